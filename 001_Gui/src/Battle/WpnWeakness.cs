@@ -1,0 +1,41 @@
+using UnityEngine;
+
+using GameUtils;
+using BattleSerializer;
+using Logic;
+using Hospital;
+using Library;
+
+namespace Battle
+{
+    /// <summary>
+    /// Weapon ability that shows a popup over the owner and the weakness effect on the target.
+    /// </summary>
+    internal class WpnWeakness : WeaponAbilityCmd
+    {
+        public WpnWeakness(BattleController battle, BattleUnit owner, BattleUnit target, BattleSerializer.CommandSerializer cmdData)
+            : base(battle, owner, target, cmdData)
+        {
+        }
+
+        public override void createHurtEffect(UnitAction hurt)
+        {
+            if (hurt != null)
+                hurt.addEventListener(GameEvent.ACTION_START, onHurtStart);
+        }
+
+        private bool onHurtStart(Logic.Event evt)
+        {
+            UnitAction hurt = (UnitAction)evt.owner;
+
+            createPopupEffect(owner, proto.name);
+
+            // The hurt action waits for the effect to finish before it completes.
+            IEventDispatcher effect = newHurtEffect("effect_weakness", true, true, false, null);
+            if (effect != null)
+                hurt.waitComplete(effect, GameEvent.EFFECT_END);
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+namespace Gui.Events
+{
+    using Logic;
+    using Gui.Misc;
+
+
+
+    /// <summary>
+    /// Promo shop screen that lists its accepted currencies as icons.
+    /// </summary>
+    public class NightmareForm : PromoEventForm
+    {
+        [BindWidget("currency_list_text")]
+        private TextWidget   _currencyText;
+
+        public NightmareForm()
+            : base()
+        {
+        }
+
+        protected override void _ConstructHierarchy()
+        {
+            base._ConstructHierarchy();
+
+            ApplyProto("events/nightmareform");
+        }
+
+        protected override void _OnConstructed()
+        {
+            base._OnConstructed();
+
+            // Icon order here sets their on-screen order; this form shows stars where others show
+            // a different currency.
+            _currencyText.Text = GameRender.GetCurrencyIcon(GameRender.CurrencyType.MECHPOINT, GameRender.IconSize.BIG) +
+                                 GameRender.GetCurrencyIcon(GameRender.CurrencyType.CELLS,GameRender.IconSize.BIG) +
+                                 GameRender.GetCurrencyIcon(GameRender.CurrencyType.STARS,GameRender.IconSize.BIG) +
+                                 GameRender.GetCurrencyIcon(GameRender.CurrencyType.MONEY,GameRender.IconSize.BIG) ;
+        }
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace Gui
+{
+    [Gui.TypeName("group_stack")]
+    public class GroupStackWidget : ScrollableStackWidget<Gui.TeamWidget, TeamItemData>
+    {
+        public GroupStackWidget()
+        {
+        }
+    }
+}

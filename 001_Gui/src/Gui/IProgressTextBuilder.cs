@@ -1,0 +1,8 @@
+namespace Gui
+{
+	public interface IProgressTextBuilder
+	{
+		string GetTextForValue(ProgressChangeTextWidget w);
+	}
+
+}

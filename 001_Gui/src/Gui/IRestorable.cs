@@ -1,0 +1,13 @@
+namespace Gui
+{
+	using History;
+
+	public interface IRestorable
+	{
+		/// <summary>
+		/// Returns an action that can later put this object back into its current state.
+		/// </summary>
+		RestoreAction Store();
+	}
+
+}

@@ -1,0 +1,8 @@
+namespace Gui
+{
+	public enum InventoryButtonBackState
+	{
+		Orange,
+		Blue
+	}
+}

@@ -1,0 +1,136 @@
+using System;
+using Core.Profile;
+using Common;
+using UnityEngine;
+using Core;
+using P31RestKit;
+
+namespace Gui
+{
+	public sealed class MigrateConfirmForm : DialogForm
+	{
+		public MigrateConfirmForm()
+		{
+		}
+
+		public event Action<Result> dialogRegisterResultAction;
+
+		[BindWidget("button_left")]
+		private ButtonWidget	_leftBtn;
+		[BindWidget("button_right")]
+		private ButtonWidget 	_rightBtn;
+		[BindWidget("label_name")]
+		private TextWidget	 	_userNameTxt;
+		[BindWidget("social_image_logo")]
+		private ImageWidget 	_social_image_logo;
+		[BindWidget("widget_social_avatar")]
+		private ImageWidget		_avatarImage;
+
+		private Result result;
+
+		public enum Result
+		{
+			None,
+			Merge,
+			New,
+		}
+
+		protected override void _ConstructHierarchy()
+		{
+			base._ConstructHierarchy();
+
+			ApplyProto("MigrateConfirmForm");
+		}
+
+		protected override void _OnConstructed()
+		{
+			base._OnConstructed();
+
+			ButtonUtil.SetPressHandler(_leftBtn, _OnBtnPressed);
+			ButtonUtil.SetPressHandler(_rightBtn, _OnBtnPressed);
+		}
+
+		private void _OnBtnPressed(ButtonWidget button)
+		{
+			// If some other button reaches this handler, result stays None but the form is still
+			// destroyed.
+			if (button == _leftBtn) {
+				result = Result.Merge;
+			} else if (button == _rightBtn) {
+				result = Result.New;
+			}
+
+			Destroy ();
+		}
+
+		protected override void _OnDestroy()
+		{
+			// The result is sent only when the form is destroyed, so closing it any other way
+			// reports None. The event is cleared after it fires so it runs at most once.
+			base._OnDestroy();
+
+			if (dialogRegisterResultAction != null) {
+				dialogRegisterResultAction(result);
+				dialogRegisterResultAction = null;
+			}
+		}
+
+		public void setAvatar(Graphics.Image avatar)
+		{
+			// A null avatar leaves the image from the prototype unchanged.
+			if (avatar == null)
+				return;
+
+			_avatarImage.Image = avatar;
+		    _avatarImage.ImageCols = 1;
+		    _avatarImage.ImageRows = 1;
+		    _avatarImage.InvalidateData();
+		}
+
+		public void setLocalBtnText(string userName, int level)
+		{
+			// The name is wrapped in a size tag, and the level is passed as the format argument to
+			// the button's own text.
+			if (!string.IsNullOrEmpty(userName))
+			    _leftBtn.Format("<size=+2>" + userName + "</size>", level);
+		}
+
+		public void setSocNetBtnText(string userName, int level)
+		{
+			if (!string.IsNullOrEmpty(userName))
+			    _rightBtn.Format("<size=+2>" + userName + "</size>", level);
+		}
+
+		public void setSocialID(SocialApi socialApi)
+		{
+			if (_social_image_logo != null) {
+				_social_image_logo.ImageFrame = SocialNetworkLogo.GetFrameIndex(socialApi);
+			}
+		}
+
+		public void setUserName(string userName)
+		{
+			_userNameTxt.Text = userName;
+		}
+
+		public static MigrateConfirmForm ShowRegister(SocialApi socialApi, SocialUserData userData)
+		{
+			var form = Widget.Spawn<MigrateConfirmForm>();
+
+			form.setUserName(userData.userName);
+			form.setSocialID(socialApi);
+
+			// When the avatar is not loaded yet, it is set once loading finishes. The callback
+			// keeps a reference to the form, even if the form has already been destroyed by then.
+			if (userData.avatarImage == null) {
+				userData.onAvatarLoaded += () => {
+					form.setAvatar(userData.avatarImage);
+				};
+			} else {
+				form.setAvatar(userData.avatarImage);
+			}
+
+			return form;
+		}
+	}
+}//Gui

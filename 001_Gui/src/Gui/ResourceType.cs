@@ -1,0 +1,12 @@
+namespace Gui
+{
+	public enum ResourceType
+	{
+		Unknown,
+		Image,
+		Font,
+		Cursor,
+		Sound,
+		Atlas
+	}
+}

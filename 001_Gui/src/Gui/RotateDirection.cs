@@ -1,0 +1,9 @@
+namespace Gui
+{
+  public enum RotateDirection
+  {
+    None,
+    Clockwise,
+    CounterClockwise
+  }
+}

@@ -1,0 +1,10 @@
+namespace Gui
+{
+	public enum ScrollAreaOrientation
+	{
+		east,
+		north,
+		west,
+		south
+	}
+}

@@ -1,0 +1,10 @@
+namespace Gui
+{
+	public enum ScrollBarOrientation
+	{
+		east,
+		north,
+		west,
+		south
+	}
+}

@@ -1,0 +1,9 @@
+namespace Gui.TaskQuests
+{
+	public interface QuestAvatarFormInterface
+	{
+		void showQuestAvatar( Logic.QuestAvatar questAvatar);
+		
+		void clickQuestButton(Logic.TaskQuestData questData);
+	}
+}

@@ -1,0 +1,10 @@
+namespace Gui
+{
+	public enum WidgetAutoSize
+	{
+		None,
+		Width,
+		Height,
+		Fill
+	}
+}

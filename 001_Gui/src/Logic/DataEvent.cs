@@ -1,0 +1,30 @@
+namespace Logic
+{
+    /// <summary>
+    /// Game event of type Data carrying a payload; subType says what kind of data changed.
+    /// </summary>
+    public class DataEvent : Event
+    {
+        public DataEvent.SubType subType;
+        public DataEvent(DataEvent.SubType subType, object data) : base(GameEvent.Data)
+        {
+            this.Data = data;
+            this.subType = subType;
+        }
+
+        public object Data
+        {
+            get;
+            set;
+        }
+
+        public enum SubType
+        {
+            UNKNOWN,
+            FACTORIES,
+            CARS,
+            PROMO_EVENTS,
+            SPECIAL_OFFER
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace Logic
+{
+	/**
+	 * List of the hero's styles.
+	 */
+	public enum HeroStyle
+	{
+		None,
+		
+		Rock,
+		
+		Karaoke,
+		
+		Urban,
+		
+		Club
+	}
+}

@@ -1,0 +1,8 @@
+namespace Logic
+{
+	public enum SpecialOfferLotType {
+		Item,
+		Exchanger,
+		Inapp
+	}
+}

@@ -1,0 +1,4 @@
+namespace Logic
+{
+	public delegate void addItemDataFunc( AbstractData data);
+}
