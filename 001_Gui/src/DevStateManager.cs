@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Logic;
-using Logic.Mods;
 using Common;
 using Common.Logger;
-using DeveloperTools;
 
 partial class DevStateManager
 {

@@ -128,7 +128,7 @@ public class GameCenterSocialApi : SocialApi
 		}
 		else if (Config.Platform.iOS_Device)
 		{
-			if (!Social.localUser.authenticated)
+			if (!UnityEngine.Social.localUser.authenticated)
 			{
 				GameCenterManager.Authenticate();
 
@@ -178,10 +178,10 @@ public class GameCenterSocialApi : SocialApi
         {
             if (AuthTimePassed < AuthTimeMax)
             {
-                if (Social.localUser.authenticated)
+                if (UnityEngine.Social.localUser.authenticated)
                 {
 					Log.d("Social.localUser.authenticated after " + AuthTimePassed + " sec");
-					HandleNativeAuthentication(Social.localUser.authenticated);
+					HandleNativeAuthentication(UnityEngine.Social.localUser.authenticated);
 					yield break;
                 }
                 AuthTimePassed += periodTime;
@@ -191,7 +191,7 @@ public class GameCenterSocialApi : SocialApi
             else
             {
 				Log.e("AuthTimeExceed " + AuthTimeMax);
-				HandleNativeAuthentication(Social.localUser.authenticated);
+				HandleNativeAuthentication(UnityEngine.Social.localUser.authenticated);
 				yield break;
             }
         }
@@ -215,13 +215,13 @@ public class GameCenterSocialApi : SocialApi
 		}
 		else if (Config.Platform.iOS_Device)
 		{
-			userData.userName = Social.localUser.userName;
+			userData.userName = UnityEngine.Social.localUser.userName;
 			// Colons are stripped from the platform id before it is used as the user id.
-			userData.userId = Social.localUser.id.Replace(":", string.Empty);
+			userData.userId = UnityEngine.Social.localUser.id.Replace(":", string.Empty);
 
 			userData.sex = SocialUserData.Sex.Male;
 
-			userData.SetAvatarTexture(Social.localUser.image);
+			userData.SetAvatarTexture(UnityEngine.Social.localUser.image);
 
 			callback(userData);
 		}
@@ -244,7 +244,7 @@ public class GameCenterSocialApi : SocialApi
 
         if (Config.Platform.iOS_Device)
         {
-            Social.ReportScore(score, leaderboardId, success =>
+            UnityEngine.Social.ReportScore(score, leaderboardId, success =>
             {
                 if (success)
                 {
@@ -262,7 +262,7 @@ public class GameCenterSocialApi : SocialApi
 	{
         if (Config.Platform.iOS_Device)
         {
-            Social.ReportProgress(achievementId, progress, success =>
+            UnityEngine.Social.ReportProgress(achievementId, progress, success =>
             {
                 if (success)
                 {
@@ -322,9 +322,9 @@ public class GameCenterSocialApi : SocialApi
         
         if (Config.Platform.iOS_Device)
 		{
-			if (Social.localUser.authenticated)
+			if (UnityEngine.Social.localUser.authenticated)
 			{
-				Social.ShowAchievementsUI();
+				UnityEngine.Social.ShowAchievementsUI();
 			}
 			else
 			{
@@ -339,9 +339,9 @@ public class GameCenterSocialApi : SocialApi
         
         if (Config.Platform.iOS_Device)
 		{
-			if (Social.localUser.authenticated)
+			if (UnityEngine.Social.localUser.authenticated)
 			{
-				Social.ShowLeaderboardUI();
+				UnityEngine.Social.ShowLeaderboardUI();
 			}
 			else
 			{

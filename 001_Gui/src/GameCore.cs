@@ -11,11 +11,9 @@ using Gui;
 using Audio;
 using Storage;
 using proto.protobuf.util;
-using Engine.Utility;
 using Logic;
 using Logic.ProtocolModels;
 
-using socialGw2;
 using Common;
 using Common.LogConsumers;
 using Network;
@@ -25,8 +23,6 @@ using Tablets.Billing.Apple;
 using Tablets.Billing.GooglePlay;
 using Statistics;
 using ExtResources;
-using DG.Tweening;
-using MixedTasksGame.Utils;
 
 using Facebook;
 using Logic.Map;
@@ -1588,7 +1584,7 @@ public sealed class GameCore : MonoBehaviour
             }
 
             if (!String.IsNullOrEmpty(heroLoadedModel.timeToken))
-                ModelFactory.InitEncryptionSystem(Convert.FromBase64String(heroLoadedModel.timeToken));
+                ModelFactory.InitEncryptionSystem(System.Convert.FromBase64String(heroLoadedModel.timeToken));
 
             if (heroLoadedModel.heroId != 0)
             {

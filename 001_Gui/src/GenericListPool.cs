@@ -3,11 +3,11 @@ using System.Collections.Generic;
 /// <summary>
 /// Per-type pool of cleared lists. Each closed generic type gets its own static Instance.
 /// </summary>
-public class GenericListPool<T> : ResourcePool
+public class ListPool<T> : ResourcePool
 {
     private List<List<T>> mData = new List<List<T>>();
 
-    public static GenericListPool<T> Instance = new GenericListPool<T>();
+    public static ListPool<T> Instance = new ListPool<T>();
 
     public override void Clear()
     {
@@ -50,6 +50,13 @@ public class GenericListPool<T> : ResourcePool
             }
         }
         return new List<T>();
+    }
+
+    public List<T> AllocateAndCopyFrom(T[] array)
+    {
+        List<T> ret = Allocate();
+        ret.AddRange(array);
+        return ret;
     }
 
     /// <summary>

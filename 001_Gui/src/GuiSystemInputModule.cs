@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Geom2d;
 using Logic;
-using Config;
+using static Config;
 using Gui;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using Animations;
 using Geom2d;
-using mygui;
 using System.Collections.Generic;
 
 /// <summary>

@@ -18,7 +18,12 @@ public enum LoginResult
 	/// <summary>
 	/// Аккаунт заблокирован
 	/// </summary>
-	Banned
+	Banned,
+
+	/// <summary>
+	/// Вход прерван (соединение закрыто)
+	/// </summary>
+	Closed
 }
 
 /// <summary>

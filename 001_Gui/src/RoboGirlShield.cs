@@ -4,7 +4,6 @@ using Geom2d;
 using Logic;
 using BattleSerializer;
 #if AK_ANIMATION
-using AsyncRequestManager;
 #endif
 
 public class RoboGirlShield : PetAbilityCmd

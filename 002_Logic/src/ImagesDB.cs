@@ -1,4 +1,3 @@
-using Algorithms;
 using Graphics;
 using UnityEngine;
 

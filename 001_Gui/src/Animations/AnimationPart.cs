@@ -226,14 +226,14 @@ namespace Animations
 		{
 		}
 
-		public void PrepareGeometry(Geom2d.Matrix2D userTransform)
+		public void PrepareGeometry(Animations.Matrix2D userTransform)
 		{
 			if (mAnimation != null && mVisible)
 			{
 				OnPrepareGeometry();
 				// Shift and scale are applied inside the caller's transform, so X and Y are in the
 				// parent's space before its own transform.
-				mAnimation.PrepareGeometry(userTransform.Mult(Geom2d.Matrix2D.TranslateScale(mShiftX, mShiftY, FullScaleX, FullScaleY)));
+				mAnimation.PrepareGeometry(userTransform.Mult(Animations.Matrix2D.TranslateScale(mShiftX, mShiftY, FullScaleX, FullScaleY)));
 			}
 		}
 
@@ -344,7 +344,7 @@ namespace Animations
 				{
 					if (parentName == null)
 					{
-						Geom2d.Rect bbox = child.GetBounds(mAnimation.Root, Geom2d.Matrix2D.Scale(InternalScale, InternalScale), excludeMasks);
+						Geom2d.Rect bbox = child.GetBounds(mAnimation.Root, Animations.Matrix2D.Scale(InternalScale, InternalScale), excludeMasks);
 						if (Flip && useFlip)
 						{
 							// Mirrors the rect about x = 0, e.g. X 10, Width 20 becomes X -30.
@@ -357,7 +357,7 @@ namespace Animations
 						ISymbol parent = mAnimation.FindChild(new SearchPath(parentName, FindChildMode.All));
 						if (parent != null)
 						{
-							return child.GetBounds(parent, Geom2d.Matrix2D.identity, excludeMasks);
+							return child.GetBounds(parent, Animations.Matrix2D.identity, excludeMasks);
 						}
 					}
 				}                

@@ -1,8 +1,5 @@
 using UnityEngine;
 using Animations;
-using GameMechanics;
-using GameMechanics.Effects;
-using GameMechanics.GameSequence;
 using System;
 
 namespace Animations

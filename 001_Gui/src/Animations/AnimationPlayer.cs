@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Logic;
+using Event = UnityEngine.Event;
 
 namespace Animations
 {

@@ -221,7 +221,7 @@ namespace Animations
 			SearchPath p = new SearchPath (sPath + ".text");
 			ISymbol textItem = mAnimation.FindChild (p);
 			ITextSymbol symbol = textItem.GetTextInterface;
-			Geom2d.Matrix2D resTransform = textItem.Transform;
+			Animations.Matrix2D resTransform = textItem.Transform;
 			float fResScaleX = resTransform.m00;
 			float fResScaleY = resTransform.m11;
 			fResScaleX *= fCustomScale;
@@ -233,7 +233,7 @@ namespace Animations
 			text.PushToSequence (sequence, new Geom2d.Rect (-size.Width / 2, -size.Height / 2, 10000, 10000));
 			// The offset is divided by the scale so it lands at half the box in unscaled units,
 			// e.g. box width 100 and scale 0.4 gives 125.
-			resTransform = resTransform.Mult (Geom2d.Matrix2D.Translate 
+			resTransform = resTransform.Mult (Animations.Matrix2D.Translate 
 			                                  (symbol.TextBoxWidth * 0.5f / fResScaleX,
 			                                   (symbol.TextBoxHeight * 0.5f + fCustomShiftY) / fResScaleY));
 			if (flip)

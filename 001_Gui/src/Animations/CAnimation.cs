@@ -1,4 +1,4 @@
-using Graphics.BatchedRender;
+using static Graphics.BatchedRender;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -7,10 +7,6 @@ using System.Linq;
 
 using Geom2d;
 using Rect = Geom2d.Rect;
-using TAnchor = Symbol.CLayer.Anchor;
-using TRotationType =Symbol.CLayer.RotationType;
-using TOrientationType = Symbol.CLayer.OrientType;
-using TMultype = Symbol.CLayer.MulType;
 using Animations;
 
 namespace Animations

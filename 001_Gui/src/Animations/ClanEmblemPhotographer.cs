@@ -5,7 +5,7 @@ using Graphics;
 using UnityEngine;
 using Logic;
 using Gui;
-using Graphics.BatchedRender;
+using static Graphics.BatchedRender;
 
 
 namespace Animations

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using TweenEngine;
 using Logic;
-using Core;
 
 namespace Animations
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Geom2d;
-using OpenHellCore;
 using Logic;
 using TweenEngine;
 

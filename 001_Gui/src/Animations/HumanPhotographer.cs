@@ -1,4 +1,4 @@
-using Graphics.BatchedRender;
+using static Graphics.BatchedRender;
 using Gui;
 using Logic;
 using System;

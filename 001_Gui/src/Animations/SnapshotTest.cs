@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Core;
 using UnityEngine;
 using Animations;
 using Logic;
 using Gui;
-using Gui.Animations;
 using Geom2d;
 using Ionic.Zip;
-using Graphics.BatchedRender;
+using static Graphics.BatchedRender;
 
 namespace Animations
 {

@@ -1,7 +1,6 @@
 using System;
 using Logic;
 
-using GameUtils.ExtensionsOperations;
 
 
 namespace Battle

@@ -1,11 +1,8 @@
 using System;
-using Battle.DataModel;
 using Logic;
 using Battle;
 using BattleSerializer;
-using View = Battle.View;
 using Geom2d;
-using Combat;
 
 namespace Battle
 {

@@ -1,10 +1,7 @@
 using System;
-using Battle.DataModel;
 using Logic;
 using Battle;
 using BattleSerializer;
-using View = Battle.View;
-using Combat;
 using Geom2d;
 
 namespace Battle

@@ -2,12 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Common;
-using Core;
-using Core.XMLUtil;
-using Core.Json;
 
-using Utility;
-using Course3d;
 using Dict = System.Collections.Generic.Dictionary<string, object>;
 
 namespace Battle
@@ -15,6 +10,7 @@ namespace Battle
 	public class BattleCommand
 	{
 		public const double MOVE_SPEED = 1.0;
+		public const int ABILITY = BattleSerializer.SerializeHelper.CMD_ABILITY;
 
 		private static Dictionary<int, Type> _commandClasses;
 		private static int _instanceNum = 0;

@@ -4,12 +4,10 @@ using System.Xml;
 
 using UnityEngine;
 
-using Battle.Pane;
 using BattleSerializer;
 using Logic;
 using Gui;
 using Common;
-using Gui.ColorSchemsPack;
 
 namespace Battle
 {

@@ -3,8 +3,6 @@ using UnityEngine;
 using GameUtils;
 using BattleSerializer;
 using Logic;
-using Hospital;
-using Library;
 
 namespace Battle
 {

@@ -1,10 +1,7 @@
 using System;
-using Battle.DataModel;
 using Logic;
 using BattleSerializer;
-using View = Battle.View;
 using Geom2d;
-using Combat;
 
 namespace Battle
 {

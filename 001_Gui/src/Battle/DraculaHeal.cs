@@ -1,9 +1,6 @@
-using Battle.DataModel;
 using Logic;
 using BattleSerializer;
-using View = Battle.View;
 using Geom2d;
-using Combat;
 
 namespace Battle
 {

@@ -1,9 +1,6 @@
 using System;
-using Battle.DataModel;
 using Logic;
 using BattleSerializer;
-using View = Battle.View;
-using Combat;
 using Geom2d;
 
 namespace Battle

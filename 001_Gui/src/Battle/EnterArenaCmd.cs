@@ -3,8 +3,6 @@ using UnityEngine;
 using Logic;
 using GameUtils;
 using BattleSerializer;
-using Hospital;
-using Library;
 
 namespace Battle
 {

@@ -1,6 +1,5 @@
 using Logic;
 
-using GameUtils.ExtensionsOperations;
 
 
 namespace Battle

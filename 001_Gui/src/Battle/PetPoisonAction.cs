@@ -3,7 +3,6 @@ using Logic;
 
 using Geom2d;
 using GameUtils;
-using GameUtils.ExtensionsOperations;
 
 
 namespace Battle

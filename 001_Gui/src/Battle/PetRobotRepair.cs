@@ -1,9 +1,6 @@
-using Battle.DataModel;
 using Logic;
 using Battle;
 using BattleSerializer;
-using View = Battle.View;
-using Combat;
 using Geom2d;
 
 namespace Battle

@@ -1,4 +1,3 @@
-using Combat;
 using Logic;
 using BattleSerializer;
 

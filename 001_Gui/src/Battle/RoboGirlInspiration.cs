@@ -4,9 +4,7 @@ using GameUtils;
 using System;
 
 #if AK_ANIMATION
-using AsyncRequestManager;
 #endif
-using Random = Logic.Random;
 
 namespace Battle
 {

@@ -8,7 +8,6 @@ namespace Battle
 {
   using Logic;
   using Logic.ProtocolModels;
-  using Logic.ScreenParameters;
   
   /// <summary>
   /// Base timed battle action: created per animation, starts, fires ACTION_START, ACTION_ACT and

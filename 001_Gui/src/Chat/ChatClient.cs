@@ -495,7 +495,7 @@ namespace Chat
         _oldWarId = _warInfo.id;
         
         // This war is already finished, so the room is joined right away and no listener is added.
-        if (GameData.heroGroup.warInfo.status == WarStatus.FINISHED)
+        if (GameData.heroGroup.warInfo.status == (int)WarStatus.FINISHED)
         {// Probably pvp result info received, war with this id has been finished => quit this war
           _onGroupWarChange(null);
         }
@@ -520,7 +520,7 @@ namespace Chat
     private bool _onGroupWarChange(Event evt)
     {
       if (GameData.heroGroup != null && GameData.heroGroup.warInfo != null &&
-        GameData.heroGroup.warInfo.status == WarStatus.FINISHED)
+        GameData.heroGroup.warInfo.status == (int)WarStatus.FINISHED)
       {
         _changeRoomState(WAR_ROOM, true);
         return true;

@@ -1,5 +1,3 @@
-using Com.Game.Module;
-using Core;
 using Gui;
 
 namespace Common

@@ -500,13 +500,13 @@ namespace Common
 			// discarded.
 			if (duration >= 365)
 			{
-				count = Convert.ToInt32(duration / 365);
+				count = System.Convert.ToInt32(duration / 365);
 				text = GetYearCountLabel(count);
 			}
 			else
 			if (duration >= 30)
 			{
-				count = Convert.ToInt32(duration / 30);
+				count = System.Convert.ToInt32(duration / 30);
 				text = GetMonthCountLabel(count);
 			}
 			else

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Common;
 
 using Gui;
-using Gui.History;
+using static Gui.History;
 using Gui.Roulette;
 
 using Logic;

@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Logic.ProtocolModels;
-using GameCore;
+using static GameCore;
 using Logic;
-using Logic.EventDispatcher;
-using Logic.GameUI;
-using Logic.GameUI.EventActions;
+using static Logic.EventDispatcher;
 using Gui;
 using Common;
-using Gui.Windows;
 
 namespace Gui
 {

@@ -1,12 +1,10 @@
 using System;
 using Logic;
-using GameCore;
+using static GameCore;
 using Common;
-using Logic.EventDispatcher;
-using Logic.GameUI;
+using static Logic.EventDispatcher;
 using Network;
 using Gui;
-using Gui.Windows;
 using Logic.ProtocolModels;
 
 namespace Gui

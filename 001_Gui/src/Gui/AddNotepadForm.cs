@@ -1,5 +1,5 @@
 using Logic;
-using GameCore;
+using static GameCore;
 using Common;
 
 namespace Gui

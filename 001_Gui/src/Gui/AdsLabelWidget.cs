@@ -1,4 +1,4 @@
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {

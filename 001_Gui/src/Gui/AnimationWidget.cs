@@ -2,9 +2,9 @@ using UnityEngine;
 using System;
 using Geom2d;
 using Graphics;
-using Logger;
+using Common.Logger;
 using Animations;
-using Animations.Symbol;
+using static Animations.Symbol;
 using Rect = Geom2d.Rect;
 
 namespace Gui

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using GameCore;
+using static GameCore;
 using Logic;
 using Common;
-using Extensions;
 
 namespace Gui
 {
@@ -244,7 +243,7 @@ public class AttackInfoForm : DialogForm, IProgressTextBuilder
             bool ignoreShield = false;
             // Remaining shield time in milliseconds. The shield expiry is in seconds and is
             // converted before subtracting server time.
-            long guildShieldTime = GameData.hero.shieldExpireTime * 1000L - LogicSession.serverTimeL;
+            long guildShieldTime = GameData.hero.shieldExpireTime * 1000L - GameCore.LogicSession.serverTimeL;
 
             ignoreShield = guildShieldTime > 0;
             
@@ -337,12 +336,12 @@ public class AttackInfoForm : DialogForm, IProgressTextBuilder
     {
         _data = data;
         _money = trueMoney;
-        LogicSession.oneSecondPassed += _oneSecondPassed;
+        GameCore.LogicSession.oneSecondPassed += _oneSecondPassed;
     }
 
     public static void StopSession()
     {
-        LogicSession.oneSecondPassed -= _oneSecondPassed;
+        GameCore.LogicSession.oneSecondPassed -= _oneSecondPassed;
     }
 
     static int _passedSecs = 0;

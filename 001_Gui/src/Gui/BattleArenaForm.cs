@@ -321,7 +321,7 @@ namespace Gui
             {
                 // Вычисляем по восьмерке
                 var classId = 0;
-                foreach (var unit in _battle.UnitProvider.TeamUnits(BattleSerializer.TEAM_RIGHT))
+                foreach (var unit in _battle.UnitProvider.TeamUnits(BattleSerializer.BattleSerializer.TEAM_RIGHT))
                 {
                     if (unit.isHero() && classId == 0)
                     {
@@ -346,7 +346,7 @@ namespace Gui
             {
                 if (_battle.IsGroup == 0)
                 {
-                    foreach (var unit in _battle.UnitProvider.TeamUnits(BattleSerializer.TEAM_LEFT))
+                    foreach (var unit in _battle.UnitProvider.TeamUnits(BattleSerializer.BattleSerializer.TEAM_LEFT))
                     {
                         if (unit != null && unit.isFighter())
                         {
@@ -354,7 +354,7 @@ namespace Gui
                             break;
                         }
                     }
-                    foreach (var unit in _battle.UnitProvider.TeamUnits(BattleSerializer.TEAM_RIGHT))
+                    foreach (var unit in _battle.UnitProvider.TeamUnits(BattleSerializer.BattleSerializer.TEAM_RIGHT))
                     {
                         if (unit != null && unit.isFighter())
                         {
@@ -365,8 +365,8 @@ namespace Gui
                 }
                 else if (_battle.IsConcert != 0)
                 {
-                    leftName = _battle.TeamName(BattleSerializer.TEAM_LEFT);
-                    rightName = _battle.TeamName(BattleSerializer.TEAM_RIGHT);
+                    leftName = _battle.TeamName(BattleSerializer.BattleSerializer.TEAM_LEFT);
+                    rightName = _battle.TeamName(BattleSerializer.BattleSerializer.TEAM_RIGHT);
                 }
 
                 _startEffect.setNames(leftName, rightName);
@@ -421,8 +421,8 @@ namespace Gui
                 return;
             }
 
-            if (_battle.UnitProvider.FirstInTeam(BattleSerializer.TEAM_LEFT) == null ||
-                _battle.UnitProvider.FirstInTeam(BattleSerializer.TEAM_RIGHT) == null)
+            if (_battle.UnitProvider.FirstInTeam(BattleSerializer.BattleSerializer.TEAM_LEFT) == null ||
+                _battle.UnitProvider.FirstInTeam(BattleSerializer.BattleSerializer.TEAM_RIGHT) == null)
             {
                 return;
             }
@@ -449,10 +449,10 @@ namespace Gui
 
         private void setTeamNames()
         {
-            var leftName = _battle.TeamName(BattleSerializer.TEAM_LEFT);
-            var rightName = _battle.TeamName(BattleSerializer.TEAM_RIGHT);
-            var leftSubTeam = _battle.TeamSubGroup(BattleSerializer.TEAM_LEFT);
-            var rightSubTeam = _battle.TeamSubGroup(BattleSerializer.TEAM_RIGHT);
+            var leftName = _battle.TeamName(BattleSerializer.BattleSerializer.TEAM_LEFT);
+            var rightName = _battle.TeamName(BattleSerializer.BattleSerializer.TEAM_RIGHT);
+            var leftSubTeam = _battle.TeamSubGroup(BattleSerializer.BattleSerializer.TEAM_LEFT);
+            var rightSubTeam = _battle.TeamSubGroup(BattleSerializer.BattleSerializer.TEAM_RIGHT);
             if (_leftTeamView != null)
             {
                 _leftTeamView.setGroupName(leftName, leftSubTeam);
@@ -561,7 +561,7 @@ namespace Gui
             BattleSerializer.HeroSerializer hero = null;
             if (_battle != null && _battle.IsQuest != 0)
             {
-                foreach (var unit in _battle.UnitProvider.TeamUnits(BattleSerializer.TEAM_LEFT))
+                foreach (var unit in _battle.UnitProvider.TeamUnits(BattleSerializer.BattleSerializer.TEAM_LEFT))
                 {
                     if (unit.isHero())
                     {
@@ -601,7 +601,7 @@ namespace Gui
                 }
                 else if (_battle.IsQuest != 0)
                 {
-                    if (_battle.Winner == BattleSerializer.TEAM_LEFT)
+                    if (_battle.Winner == BattleSerializer.BattleSerializer.TEAM_LEFT)
                     {
                         BattleSerializer.HeroSerializer hero = null;
                         foreach (var unit in _battle.UnitProvider.TeamUnits(_battle.Winner))
@@ -799,7 +799,7 @@ namespace Gui
                             isHeroWin = true;
                             // Set when the winning team is the left one. Together with isHeroWin
                             // it decides which reward panel stays visible below.
-                            isHeroLost = _battle.Winner == BattleSerializer.TEAM_LEFT;
+                            isHeroLost = _battle.Winner == BattleSerializer.BattleSerializer.TEAM_LEFT;
 
                             if (this._firstView)
                             {
@@ -830,8 +830,8 @@ namespace Gui
                         this.showRewardLeft(!isHeroWin || !isHeroLost);
                         this.showRewardRight(!isHeroWin || isHeroLost);
 
-                        var team0Unit = _battle.UnitProvider.FirstInTeam(BattleSerializer.TEAM_LEFT);
-                        var team1Unit = _battle.UnitProvider.FirstInTeam(BattleSerializer.TEAM_RIGHT);
+                        var team0Unit = _battle.UnitProvider.FirstInTeam(BattleSerializer.BattleSerializer.TEAM_LEFT);
+                        var team1Unit = _battle.UnitProvider.FirstInTeam(BattleSerializer.BattleSerializer.TEAM_RIGHT);
                         if (team0Unit != null && team0Unit.Statistic != null)
                         {
                             this.setRewardLeftStat(team0Unit.Statistic);
@@ -887,7 +887,7 @@ namespace Gui
                     this.setRightBattleType(TeamViewWidget.TeamType.TYPE_SINGLE);
                     break;
                 case TYPE_GROUP_BATTLE:
-                    if (getTeamMembersCount(BattleSerializer.TEAM_LEFT) == 1)
+                    if (getTeamMembersCount(BattleSerializer.BattleSerializer.TEAM_LEFT) == 1)
                     {
                         this.setLeftBattleType(TeamViewWidget.TeamType.TYPE_SINGLE);
                     }
@@ -895,7 +895,7 @@ namespace Gui
                     {
                         this.setLeftBattleType(TeamViewWidget.TeamType.TYPE_GROUP);
                     }
-                    if (getTeamMembersCount(BattleSerializer.TEAM_RIGHT) == 1)
+                    if (getTeamMembersCount(BattleSerializer.BattleSerializer.TEAM_RIGHT) == 1)
                     {
                         this.setRightBattleType(TeamViewWidget.TeamType.TYPE_SINGLE);
                     }
@@ -1680,7 +1680,7 @@ namespace Gui
                         effect.Value = change;
                     }
 
-                    var isLeft = owner.teamId == BattleSerializer.TEAM_LEFT;
+                    var isLeft = owner.teamId == BattleSerializer.BattleSerializer.TEAM_LEFT;
                     shift = anchorPoint + shift * owner.HeroObject.Zoom;
                     effect.Start(shift.x, shift.y, isLeft);
                     break;
@@ -1707,7 +1707,7 @@ namespace Gui
         /// </summary>
         public Vector unitAnchorPoint(int teemId)
         {
-            if (teemId == BattleSerializer.TEAM_LEFT)
+            if (teemId == BattleSerializer.BattleSerializer.TEAM_LEFT)
             {
                 return new Vector(-ANCHOR_SHIFT, 0);
             }
@@ -2483,12 +2483,12 @@ namespace Gui
 
             if (_leftTeamView != null)
             {
-                _leftTeamView.setWin(team == BattleSerializer.TEAM_LEFT);
+                _leftTeamView.setWin(team == BattleSerializer.BattleSerializer.TEAM_LEFT);
             }
 
             if (_rightTeamView != null)
             {
-                _rightTeamView.setWin(team == BattleSerializer.TEAM_RIGHT);
+                _rightTeamView.setWin(team == BattleSerializer.BattleSerializer.TEAM_RIGHT);
             }
         }
 

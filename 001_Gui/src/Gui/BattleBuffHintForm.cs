@@ -4,7 +4,7 @@ using Gui;
 using Logic;
 using Logic.ProtocolModels;
 using UnityEngine;
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {

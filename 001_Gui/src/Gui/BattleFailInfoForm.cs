@@ -1,6 +1,6 @@
 using System;
 using Common;
-using Common.Strings;
+using static Common.Strings;
 using Geom2d;
 using UnityEngine;
 

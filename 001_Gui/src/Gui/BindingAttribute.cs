@@ -23,17 +23,26 @@ namespace Gui
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public sealed class BindWidgetAttribute : BindingAttribute
 	{
+		public BindWidgetAttribute() { }
+
 		public BindWidgetAttribute(string AttributeKey)
 		{ BindingKey = AttributeKey; }
+
+		/// <summary>The key, for the form [BindWidget(name = "...")].</summary>
+		public string name
+		{
+			get { return BindingKey; }
+			set { BindingKey = value; }
+		}
 	}
 
 	/// <summary>
 	/// Marks a field or property that receives a layout setting read under the given key.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
-	public sealed class BindAttributeAttribute : BindingAttribute
+	public sealed class BindAttribute : BindingAttribute
 	{
-		public BindAttributeAttribute(string WidgetKey)
+		public BindAttribute(string WidgetKey)
 		{ BindingKey = WidgetKey; }
 	}
 
@@ -53,10 +62,10 @@ namespace Gui
 			{
 				bindings = new Dictionary<string, Tuple.CTuple<FieldInfo, PropertyInfo>>();
 
-				foreach (MarkedMember markedField in MarkedMember.GetMarkedMembers(type, typeof(BindAttributeAttribute), true))
+				foreach (MarkedMember markedField in MarkedMember.GetMarkedMembers(type, typeof(BindAttribute), true))
 				{
 					var memberInfo = markedField.member;
-					string attributeKey = (markedField.attribute as BindAttributeAttribute).BindingKey;
+					string attributeKey = (markedField.attribute as BindAttribute).BindingKey;
 					if (string.IsNullOrEmpty(attributeKey))
 					{
 						Log.e("{0}.{1} binding attribute skipped - Empty binding key",

@@ -4,7 +4,7 @@ using Geom2d;
 
 using Audio;
 
-using History;
+using static Gui.History;
 
 using Units;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Common;
-using GameCore;
+using static GameCore;
 using Gui.TaskQuests;
 using Logic;
 using Logic.ProtocolModels;

@@ -3,7 +3,6 @@ using Common;
 using Logic;
 using Gui;
 using Logic.ProtocolModels;
-using Common.localization;
 
 
 namespace Gui

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Animations;
-using Gui.GuiHacks;
 using Graphics;
 using UnityEngine;
 using Geom2d;

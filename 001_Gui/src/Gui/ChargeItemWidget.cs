@@ -1,5 +1,5 @@
 using Common;
-using GameCore;
+using static GameCore;
 using Logic;
 using Logic.ProtocolModels;
 

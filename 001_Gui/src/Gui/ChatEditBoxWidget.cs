@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Chat;
 using Logic;
-using Core;
 
 namespace Gui
 {

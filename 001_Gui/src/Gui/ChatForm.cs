@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Common;
-using ChatClient = GameCore.ChatClient;
-using LogicSession = GameCore.LogicSession;
 using Audio;
 using System.Text.RegularExpressions;
 using Logic;
@@ -120,16 +118,16 @@ public class ChatForm : Form, IFancyForm
 			base._OnConstructed();
 
 			// Subscribe chat events
-			ChatClient.dispatcher.addEventListener(ChatClient.EVENT_ROOM_JOIN,         _onJoinRoom);
-			ChatClient.dispatcher.addEventListener(ChatClient.EVENT_ROOM_LEAVE,        _onLeaveRoom);
-			ChatClient.dispatcher.addEventListener(ChatClient.EVENT_PUBLIC_MESSAGE,    _onPublicMessage);
-			ChatClient.dispatcher.addEventListener(ChatClient.EVENT_PRIVATE_MESSAGE,   _onPrivateMessage);
-			ChatClient.dispatcher.addEventListener(ChatClient.EVENT_WARNING,           _onWarningMessage);
-			ChatClient.dispatcher.addEventListener(ChatClient.EVENT_ERROR,             _onErrorMessage);
-			ChatClient.dispatcher.addEventListener(ChatClient.EVENT_REMOVE_MESSAGE,    _onRemoveMessage);
-			ChatClient.dispatcher.addEventListener(ChatClient.EVENT_REMOVE_MESSAGE_SET,_onRemoveSetMessage);
-			ChatClient.dispatcher.addEventListener(ChatClient.EVENT_CHANGE_ROOM,       _onHistory);
-			ChatClient.dispatcher.addEventListener(ChatClient.EVENT_SHOW_GAG_PROGRESS, _onShowGagProgress);
+			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_ROOM_JOIN,         _onJoinRoom);
+			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_ROOM_LEAVE,        _onLeaveRoom);
+			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_PUBLIC_MESSAGE,    _onPublicMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_PRIVATE_MESSAGE,   _onPrivateMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_WARNING,           _onWarningMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_ERROR,             _onErrorMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_REMOVE_MESSAGE,    _onRemoveMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_REMOVE_MESSAGE_SET,_onRemoveSetMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_CHANGE_ROOM,       _onHistory);
+			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_SHOW_GAG_PROGRESS, _onShowGagProgress);
 			
 			// Init messages panel
 			_stackMsg.SetArea(_areaMsg);
@@ -148,10 +146,10 @@ public class ChatForm : Form, IFancyForm
 			_buttonSend.pressed         += _buttonSend_pressed;
 			
 			// Set connected icons
-			_buttonRegular.Connected    = ChatClient.isRoomConnected(ChatClient.REGULAR_ROOM_ID);
-			_buttonRequest.Connected    = ChatClient.isRoomConnected(ChatClient.REQUEST_ROOM_ID);
-			_buttonGroup.Connected      = ChatClient.isRoomConnected(ChatClient.GROUP_ROOM_ID);
-			_buttonWar.Connected        = ChatClient.isRoomConnected(ChatClient.WAR_ROOM_ID);
+			_buttonRegular.Connected    = GameCore.ChatClient.isRoomConnected(GameCore.ChatClient.REGULAR_ROOM_ID);
+			_buttonRequest.Connected    = GameCore.ChatClient.isRoomConnected(GameCore.ChatClient.REQUEST_ROOM_ID);
+			_buttonGroup.Connected      = GameCore.ChatClient.isRoomConnected(GameCore.ChatClient.GROUP_ROOM_ID);
+			_buttonWar.Connected        = GameCore.ChatClient.isRoomConnected(GameCore.ChatClient.WAR_ROOM_ID);
 
             // check whether war room is availble
             _buttonWar.Visible          = Logic.GameData.heroGroup != null && Logic.GameData.heroGroup.warInfo != null &&
@@ -162,27 +160,27 @@ public class ChatForm : Form, IFancyForm
             _buttonGroup.Visible        = Logic.GameData.hero.grId > 0;
 
 			// Set active room
-			ChatTabButton activeButton = _getUserRoomButton(ChatClient.currentRoomId);
+			ChatTabButton activeButton = _getUserRoomButton(GameCore.ChatClient.currentRoomId);
 			if (activeButton != null)
 			{
 				_buttonTabs.PressedButtonTag = activeButton.Tag;
 			}
-			_initHistory(ChatClient.getHistory());	
+			_initHistory(GameCore.ChatClient.getHistory());	
 		}	
 		
 		protected override	void _OnDestroy()
 		{
 			// Unsubscribe chat events
-			ChatClient.dispatcher.removeEventListener(ChatClient.EVENT_ROOM_JOIN,     _onJoinRoom);
-			ChatClient.dispatcher.removeEventListener(ChatClient.EVENT_ROOM_LEAVE,    _onLeaveRoom);
-			ChatClient.dispatcher.removeEventListener(ChatClient.EVENT_PUBLIC_MESSAGE,_onPublicMessage);
-			ChatClient.dispatcher.removeEventListener(ChatClient.EVENT_PRIVATE_MESSAGE,_onPrivateMessage);
-			ChatClient.dispatcher.removeEventListener(ChatClient.EVENT_WARNING,       _onWarningMessage);
-			ChatClient.dispatcher.removeEventListener(ChatClient.EVENT_ERROR,         _onErrorMessage);
-			ChatClient.dispatcher.removeEventListener(ChatClient.EVENT_REMOVE_MESSAGE,_onRemoveMessage);
-			ChatClient.dispatcher.removeEventListener(ChatClient.EVENT_REMOVE_MESSAGE_SET,_onRemoveSetMessage);
-			ChatClient.dispatcher.removeEventListener(ChatClient.EVENT_CHANGE_ROOM,   _onHistory);
-			ChatClient.dispatcher.removeEventListener(ChatClient.EVENT_SHOW_GAG_PROGRESS, _onShowGagProgress);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_ROOM_JOIN,     _onJoinRoom);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_ROOM_LEAVE,    _onLeaveRoom);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_PUBLIC_MESSAGE,_onPublicMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_PRIVATE_MESSAGE,_onPrivateMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_WARNING,       _onWarningMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_ERROR,         _onErrorMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_REMOVE_MESSAGE,_onRemoveMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_REMOVE_MESSAGE_SET,_onRemoveSetMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_CHANGE_ROOM,   _onHistory);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_SHOW_GAG_PROGRESS, _onShowGagProgress);
 
 			// destroy magnifier controller		
 			_RemoveMagnifier();
@@ -248,12 +246,12 @@ public class ChatForm : Form, IFancyForm
 
 		private void _buttonRegular_pressed(ButtonWidget widget)
 		{
-			_changeRoom(ChatClient.REGULAR_ROOM_ID);
+			_changeRoom(GameCore.ChatClient.REGULAR_ROOM_ID);
 		}
 
 		private void _buttonRequest_pressed(ButtonWidget widget)
 		{
-			_changeRoom(ChatClient.REQUEST_ROOM_ID);
+			_changeRoom(GameCore.ChatClient.REQUEST_ROOM_ID);
 		}
 
 		private void _buttonGroup_pressed(ButtonWidget widget)
@@ -261,18 +259,18 @@ public class ChatForm : Form, IFancyForm
 			// Clears the unread counter that _onPublicMessage raises while this tab is not
 			// current.
 			_buttonGroup.Count = 0;
-			_changeRoom(ChatClient.GROUP_ROOM_ID);
+			_changeRoom(GameCore.ChatClient.GROUP_ROOM_ID);
 		}
 		
 		private void _buttonWar_pressed(ButtonWidget widget)
 		{
 			_buttonWar.Count = 0;
-			_changeRoom(ChatClient.WAR_ROOM_ID);
+			_changeRoom(GameCore.ChatClient.WAR_ROOM_ID);
 		}
 			
 		private void _buttonOff_pressed(ButtonWidget widget)
 		{
-			ChatClient.changeCurrentRoomState();
+			GameCore.ChatClient.changeCurrentRoomState();
 		}
 
 		private void _scrollMsg_moved(ScrollBarWidget widget)
@@ -312,12 +310,12 @@ public class ChatForm : Form, IFancyForm
 			SetFocus(null);
 
 			// check gag timeout
-			ChatHeroCarmeInfoProtocolModel carmeInfoModel = ChatClient.heroCarmeInfo;
+			ChatHeroCarmeInfoProtocolModel carmeInfoModel = GameCore.ChatClient.heroCarmeInfo;
 			// timeExpireGag is in server seconds; serverTimeL is in milliseconds, hence the
 			// division by 1000. Sending is blocked only while the current room is complained about
 			// and the gag has not expired yet.
-			if (ChatClient.isCurrentRoomComplained() &&
-				carmeInfoModel.timeExpireGag > LogicSession.serverTimeL / 1000)
+			if (GameCore.ChatClient.isCurrentRoomComplained() &&
+				carmeInfoModel.timeExpireGag > GameCore.LogicSession.serverTimeL / 1000)
 			{
 				// show message	
 				_showGagProgress();
@@ -367,7 +365,7 @@ public class ChatForm : Form, IFancyForm
 							string name = match.Groups[1].Value;
 							string text = ConstrainUserMessage(match.Groups[2].Value);
 							
-							ChatClient.SendPrivate(name, text);
+							GameCore.ChatClient.SendPrivate(name, text);
 						}
 					}
 				}
@@ -376,7 +374,7 @@ public class ChatForm : Form, IFancyForm
 				{                        
 					string text = ConstrainUserMessage(msg);
 					
-					ChatClient.SendPublic(text);
+					GameCore.ChatClient.SendPublic(text);
 				}
 				
 				// clear text
@@ -738,7 +736,7 @@ public class ChatForm : Form, IFancyForm
 			};
 			model.warCoinsForSale = 200;
 			// The sale expires 100 seconds after the current server time, in server seconds.
-			model.warCoinsForSaleTime = (int)(LogicSession.serverTimeL / 1000) + 100; // test 1 min 40 sec
+			model.warCoinsForSaleTime = (int)(GameCore.LogicSession.serverTimeL / 1000) + 100; // test 1 min 40 sec
 			if (model.warCoinsForSale > 0 && model.warCoinsForSaleTime > 0) {
 				// set notification in data
 				GameData.notificationData.warCoinsForSaleTime = model.warCoinsForSaleTime;
@@ -804,16 +802,16 @@ public class ChatForm : Form, IFancyForm
 			if (hist != null) {
 				foreach(ChatMessage msg in hist)
 				{
-					uint type = ChatClient.getMessageType(msg, false);
+					uint type = GameCore.ChatClient.getMessageType(msg, false);
 					chatItemData.Add(new ChatItemData(msg, type));
 				}
 			}
 			
 			// add extra message after system
-			if (!ChatClient.isConnected) {
+			if (!GameCore.ChatClient.isConnected) {
 
 				ChatMessageDataProtocolModel model = new ChatMessageDataProtocolModel();
-				model.sent = (int)(LogicSession.serverTimeL / 1000);
+				model.sent = (int)(GameCore.LogicSession.serverTimeL / 1000);
 				model.sender = TextManager.Singleton.GetText("CHAT_SYSTEM");
 				model.message = TextManager.Singleton.GetText("CHAT_ERROR_DISCONNECT");
 				model.warningMessage = true;
@@ -869,17 +867,17 @@ public class ChatForm : Form, IFancyForm
 				// unless they are battle links.
 				if (message != null && message.model.senderId != 0 && !string.IsNullOrEmpty(message.model.sender) && (message.isBattle() || !string.IsNullOrEmpty(message.model.message)))
 				{
-					if (ChatClient.isCurrentRoom((int)message.model.userRoomId)) 
+					if (GameCore.ChatClient.isCurrentRoom((int)message.model.userRoomId)) 
 					{
-						uint type = ChatClient.getMessageType(message, false);
+						uint type = GameCore.ChatClient.getMessageType(message, false);
 						ChatItemData data = new ChatItemData(message, type);
 						_stackMsg.AddMessage(data, true);
 					}
-					else if (message.model.userRoomId == ChatClient.GROUP_ROOM_ID)
+					else if (message.model.userRoomId == GameCore.ChatClient.GROUP_ROOM_ID)
 					{
 						_buttonGroup.Count++;
 					}   	
-					else if (message.model.userRoomId == ChatClient.WAR_ROOM_ID)
+					else if (message.model.userRoomId == GameCore.ChatClient.WAR_ROOM_ID)
 					{
 						_buttonWar.Count++;
 					}
@@ -897,7 +895,7 @@ public class ChatForm : Form, IFancyForm
 				ChatMessage message = chatEv.data as ChatMessage;
 				if (message != null && message.model.senderId != 0 && !string.IsNullOrEmpty(message.model.sender) && (message.isBattle() || !string.IsNullOrEmpty(message.model.message)))
 				{
-					uint type = ChatClient.getMessageType(message, true);
+					uint type = GameCore.ChatClient.getMessageType(message, true);
 					_stackMsg.AddMessage(new ChatItemData(message, type), true);
 					// Private messages are shown whatever the current room is.
 					SoundManager.PlaySoundCoroutine("private_chat");
@@ -909,7 +907,7 @@ public class ChatForm : Form, IFancyForm
 
 		private bool _onRoomList(Logic.Event evt)
 		{
-			ChatClient.SendBlackListRequest();
+			GameCore.ChatClient.SendBlackListRequest();
 
 			return false;
 		}
@@ -918,10 +916,10 @@ public class ChatForm : Form, IFancyForm
 		{
 			switch (userRoomId)
 			{
-				case ChatClient.REGULAR_ROOM_ID:  return _buttonRegular;
-				case ChatClient.REQUEST_ROOM_ID:  return _buttonRequest;
-				case ChatClient.GROUP_ROOM_ID:    return _buttonGroup;
-				case ChatClient.WAR_ROOM_ID:      return _buttonWar;
+				case GameCore.ChatClient.REGULAR_ROOM_ID:  return _buttonRegular;
+				case GameCore.ChatClient.REQUEST_ROOM_ID:  return _buttonRequest;
+				case GameCore.ChatClient.GROUP_ROOM_ID:    return _buttonGroup;
+				case GameCore.ChatClient.WAR_ROOM_ID:      return _buttonWar;
 			}
 			
 			return null;
@@ -960,8 +958,8 @@ public class ChatForm : Form, IFancyForm
 					button.Connected = false;
 					// Reloads when the current room is left, so the list shows the disconnect
 					// notice when the client is no longer connected.
-					if (ChatClient.isCurrentRoom(room)) {
-						_initHistory(ChatClient.getHistory());
+					if (GameCore.ChatClient.isCurrentRoom(room)) {
+						_initHistory(GameCore.ChatClient.getHistory());
 					}
 				}
 			}
@@ -975,7 +973,7 @@ public class ChatForm : Form, IFancyForm
 			if (chatEv != null)
 			{
 				ChatRemoveMessageResponceProtocolModel model = chatEv.data as ChatRemoveMessageResponceProtocolModel;
-				if (model != null && ChatClient.isCurrentRoom(model.room)) 
+				if (model != null && GameCore.ChatClient.isCurrentRoom(model.room)) 
 				{						
 					_stackMsg.RemoveMessage(model.messageId);
 					SoundManager.PlaySoundCoroutine("system_chat");
@@ -991,7 +989,7 @@ public class ChatForm : Form, IFancyForm
 			if (chatEv != null)
 			{
 				ChatRemoveMessageSetResponceProtocolModel model = chatEv.data as ChatRemoveMessageSetResponceProtocolModel;
-				if (model != null && ChatClient.isCurrentRoom(model.room)) 
+				if (model != null && GameCore.ChatClient.isCurrentRoom(model.room)) 
 				{						
 					_stackMsg.RemoveMessageSet(model.sender);
 					SoundManager.PlaySoundCoroutine("system_chat");
@@ -1008,9 +1006,9 @@ public class ChatForm : Form, IFancyForm
 			{       
 				int room = (int)chatEv.data;
 				
-				if (ChatClient.isCurrentRoom(room)) 
+				if (GameCore.ChatClient.isCurrentRoom(room)) 
 				{
-					_initHistory(ChatClient.getHistory());
+					_initHistory(GameCore.ChatClient.getHistory());
 				}
 			}
 			
@@ -1023,9 +1021,9 @@ public class ChatForm : Form, IFancyForm
 			if (chatEv != null)
 			{
 				ChatMessage message = chatEv.data as ChatMessage;
-				if (message != null && ChatClient.isCurrentRoom((int)message.model.userRoomId))
+				if (message != null && GameCore.ChatClient.isCurrentRoom((int)message.model.userRoomId))
 				{
-					uint type = ChatClient.getMessageType(message, false);
+					uint type = GameCore.ChatClient.getMessageType(message, false);
 					_stackMsg.AddMessage(new ChatItemData(message, type), true);
 					SoundManager.PlaySoundCoroutine("system_chat");
 				}
@@ -1042,7 +1040,7 @@ public class ChatForm : Form, IFancyForm
 				ChatEventErrorData      data = chatEv.data as ChatEventErrorData;
 				if (data != null) 
 				{
-					int timestamp = (int)(LogicSession.serverTimeL / 1000);
+					int timestamp = (int)(GameCore.LogicSession.serverTimeL / 1000);
 					string text = string.Empty;
 					// Codes not listed here leave text empty and show nothing.
 					switch (data.code)
@@ -1085,7 +1083,7 @@ public class ChatForm : Form, IFancyForm
 		}
 
 		private void _showGagProgress() {
-			int secsLeft = ChatClient.heroCarmeInfo.timeExpireGag - (int)(LogicSession.serverTimeL / 1000);
+			int secsLeft = GameCore.ChatClient.heroCarmeInfo.timeExpireGag - (int)(GameCore.LogicSession.serverTimeL / 1000);
 			// Any remaining time under a minute, including an already expired gag, is shown as one
 			// minute.
 			if (secsLeft < 60) {
@@ -1097,7 +1095,7 @@ public class ChatForm : Form, IFancyForm
 			ChatMessageDataProtocolModel mdl = new ChatMessageDataProtocolModel();
 			mdl.sender = TextManager.Singleton.GetText("CHAT_SYSTEM");
 			mdl.warningMessage = true;
-			mdl.sent = (int)(LogicSession.serverTimeL / 1000);
+			mdl.sent = (int)(GameCore.LogicSession.serverTimeL / 1000);
 			mdl.message = TextManager.Singleton.ParseAndFormat("TEXTID_CHAT_GAG_ENABLED", timeStr);
 			ChatMessage msg = new ChatMessage(mdl);
 			ChatItemData item = new ChatItemData(msg, 3 /*Warning*/);
@@ -1111,7 +1109,7 @@ public class ChatForm : Form, IFancyForm
 			ChatEvent chatEv = evt as ChatEvent;
 			
 			// The event data must be a boxed sbyte; unboxing to any other type throws.
-			if (chatEv != null && ChatClient.isCurrentRoom((sbyte)chatEv.data)) 
+			if (chatEv != null && GameCore.ChatClient.isCurrentRoom((sbyte)chatEv.data)) 
 			{				
 				_showGagProgress();
 			}
@@ -1121,9 +1119,9 @@ public class ChatForm : Form, IFancyForm
 		
 		private void _changeRoom(int roomId)
 		{
-			ChatClient.changeCurrentRoom(roomId);
+			GameCore.ChatClient.changeCurrentRoom(roomId);
 			// The list is reloaded right after the switch so it shows the new room's history.
-			_initHistory(ChatClient.getHistory());
+			_initHistory(GameCore.ChatClient.getHistory());
 		}
 
 		// debug
@@ -1135,7 +1133,7 @@ public class ChatForm : Form, IFancyForm
 			}
 
 			ChatMessageDataProtocolModel mdl = new ChatMessageDataProtocolModel();
-			mdl.sent = (int)(LogicSession.serverTimeL / 1000);
+			mdl.sent = (int)(GameCore.LogicSession.serverTimeL / 1000);
 			mdl.sender = TextManager.Singleton.GetText("CHAT_SYSTEM");
 			mdl.message = msg;
 			mdl.warningMessage = true;

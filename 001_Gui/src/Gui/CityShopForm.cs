@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Common;
 using Logic;
-using GameCore;
+using static GameCore;
 using Geom2d;
-using History;
+using static Gui.History;
 using Gui.TaskQuests;
 using Statistics;
 using GameEnum = Logic.GameEnum;
 using Logic.ProtocolModels;
-using Logger;
+using Common.Logger;
 using Audio;
 
 

@@ -5,7 +5,7 @@ namespace Gui
     /// <summary>
     /// Tapping this area closes the form that contains it.
     /// </summary>
-    [global::TypeName("CloseArea")]
+    [TypeName("CloseArea")]
     public sealed class CloseAreaWidget : TouchAreaWidget
     {
         public CloseAreaWidget()

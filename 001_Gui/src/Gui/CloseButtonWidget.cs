@@ -5,7 +5,7 @@ using Logic;
 
 namespace Gui
 {
-    [global::TypeName("close_button")]
+    [TypeName("close_button")]
     public sealed class CloseButtonWidget : ButtonWidget
     {
         public CloseButtonWidget()

@@ -1,5 +1,4 @@
 using System;
-using GameApplication;
 using Gui;
 using Logic;
 using Logic.ProtocolModels;

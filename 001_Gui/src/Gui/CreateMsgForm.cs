@@ -5,7 +5,7 @@ using Gui;
 using Common;
 using Logic.ProtocolModels;
 using Logic;
-using GameCore;
+using static GameCore;
 using Graphics;
 
 namespace Gui

@@ -1,5 +1,3 @@
-using Gui.Shop;
-using Logic.Shop;
 using System;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using GameCore;
+using static GameCore;
 using Logic.ProtocolModels;
 using Geom2d;
 using Common;

@@ -1,7 +1,7 @@
 using System;
 using Logic;
 using Logic.ProtocolModels;
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {

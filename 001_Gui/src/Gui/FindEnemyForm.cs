@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameCore;
+using static GameCore;
 using Logic;
-using Tutorial;
-using UI;
-using UIControls;
+using static Logic.Tutorial;
+using UIControls = Gui;
 using UnityEngine;
 using Logic.ProtocolModels;
 using Audio;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using Common;
-using Core;
 using GameUtils;
 using Logic;
 using Logic.ProtocolModels;

@@ -4,10 +4,9 @@ using Units;
 using Common;
 using Animations;
 using Geom2d;
-using Tooltips;
-using Logger;
+using Common.Logger;
 using TweenEngine;
-using FormattedText = Common.FormattedText;
+using FormattedText = Gui.FormattedText;
 
 namespace Gui
 {

@@ -1,8 +1,6 @@
-using Utility;
 using TweenEngine;
 using Logic;
 using Common;
-using Logic.Shop;
 using UnityEngine;
 
 namespace Gui

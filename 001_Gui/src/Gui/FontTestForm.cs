@@ -1,9 +1,7 @@
 using System;
 using Logic;
 using Common;
-using Config;
-using UIToolkit;
-using ServerCommunication;
+using static Config;
 
 namespace Gui
 {

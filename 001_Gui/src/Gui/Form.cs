@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Logic.Tutorial;
+using static Logic.Tutorial;
 using UnityEngine;
 
 namespace Gui

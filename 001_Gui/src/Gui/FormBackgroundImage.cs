@@ -1,8 +1,5 @@
 using System;
 using Logic;
-using Logic.Quests;
-using Combat.Factory;
-using Core;
 
 namespace Gui
 {

@@ -2,7 +2,6 @@ using System;
 using Animations;
 using Graphics;
 using Logic;
-using Core;
 using UnityEngine;
 using Color = UnityEngine.Color;
 using Color32 = UnityEngine.Color32;

@@ -4,12 +4,12 @@ using UnityEngine;
 
 using Audio;
 using Common;
-using GameCore;
+using static GameCore;
 using Logic;
 
 using Event = Logic.Event;
 
-using History = Common.History;
+using History = Gui.History;
 
 namespace Gui
 {

@@ -1,7 +1,7 @@
 using System;
 
 using Common;
-using GameCore;
+using static GameCore;
 using Logic;
 using Logic.ProtocolModels;
 

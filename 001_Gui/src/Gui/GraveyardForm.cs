@@ -4,8 +4,7 @@ using Common;
 using Logic.ProtocolModels;
 using Logic;
 using Logic.Group;
-using GameCore;
-using SimpleJson;
+using static GameCore;
 
 namespace Gui
 {

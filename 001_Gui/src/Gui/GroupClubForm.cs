@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using Common;
-using GameCore;
+using static GameCore;
 using GameUtils;
 using Logic;
 using Logic.Group;

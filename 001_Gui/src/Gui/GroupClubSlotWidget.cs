@@ -1,6 +1,6 @@
 using System;
 using Common;
-using GameCore;
+using static GameCore;
 using GameUtils;
 using Logic;
 using Logic.Group;

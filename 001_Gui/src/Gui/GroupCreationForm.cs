@@ -1,4 +1,4 @@
-using GameCore;
+using static GameCore;
 using Logic;
 using Logic.Group;
 using Logic.ProtocolModels;

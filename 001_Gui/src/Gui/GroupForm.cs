@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GameCore;
+using static GameCore;
 using Common;
 using Logic;
 using Logic.Group;

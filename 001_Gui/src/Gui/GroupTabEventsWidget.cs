@@ -1,7 +1,7 @@
 namespace Gui
 {
     using System.Collections.Generic;
-    using GameCore;
+    using static GameCore;
     using Logic;
     using Logic.Group;
     using Logic.ProtocolModels;

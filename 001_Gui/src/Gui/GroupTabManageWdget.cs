@@ -1,5 +1,5 @@
 using Common;
-using GameCore;
+using static GameCore;
 using Geom2d;
 using Logic;
 using Logic.Group;
@@ -481,7 +481,7 @@ namespace Gui
                 GroupMemberData member = grp.findMember(GameData.hero.id);
                 // A missing member record counts as no cooldown. The flag only picks which leave
                 // text is shown.
-                bool cooldown = member != null ? member.checkGroupCooldown(LogicSession.serverTimeL) : false;
+                bool cooldown = member != null ? member.checkGroupCooldown(GameCore.LogicSession.serverTimeL) : false;
                 if (grp.isLeader())
                 {
                     MessageForm.Warning().setMessageText("GROUP_MEMBER_DELETE_GROUP_TEXT", FormattedText.getBold(grp.name)).setTitleText("GROUP_REMOVE_TITLE").setAction(_handleRemoveGroup, "GROUP_REMOVE");

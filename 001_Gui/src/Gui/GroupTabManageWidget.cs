@@ -4,7 +4,7 @@ namespace Gui
     using System;
     using System.Collections.Generic;
     using Common;
-    using GameCore;
+    using static GameCore;
     using Logic;
     using Logic.Group;
     using Logic.ProtocolModels;
@@ -586,7 +586,7 @@ namespace Gui
             {
                 var member = group.findMember(GameData.hero.id);
                 // The cooldown only chooses which leave warning text a non-leader sees.
-                bool cooldown = member != null ? member.checkGroupCooldown(LogicSession.serverTimeL) : false;
+                bool cooldown = member != null ? member.checkGroupCooldown(GameCore.LogicSession.serverTimeL) : false;
                 // The leader is offered deletion instead of leaving.
                 if (group.isLeader())
                 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using GameCore;
+using static GameCore;
 using Common;
 using Logic;
 using Logic.Group;

@@ -2,9 +2,9 @@ using UnityEngine;
 using Common;
 using Logic;
 using System;
-using Logic.Battle;
+using Battle;
 using TweenEngine;
-using Gui.Animations;
+using Animations;
 
 
 namespace Gui

@@ -1,7 +1,7 @@
 using Logic;
 using Logic.ProtocolModels;
 using Logic.Group;
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using Common;
-using GameCore;
+using static GameCore;
 using Logic;
 using Gui.Animation;
 using Logic.ProtocolModels;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameCore;
+using static GameCore;
 using Common;
 using System;
 

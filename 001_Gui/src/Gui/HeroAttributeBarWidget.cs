@@ -1,6 +1,6 @@
 using UnityEngine;
 using Common;
-using GameCore;
+using static GameCore;
 using TweenEngine;
 using Animations;
 

@@ -2,7 +2,6 @@ using Logic;
 using Logic.ProtocolModels;
 using Common;
 using UnityEngine;
-using Utility;
 using System;
 
 

@@ -1,7 +1,7 @@
 using Animations;
 using System;
 using UnityEngine;
-using GameCore;
+using static GameCore;
 using Logic;
 using Gui.Animation;
 using System.Collections.Generic;

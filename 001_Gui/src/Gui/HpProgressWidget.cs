@@ -131,9 +131,9 @@ public class HpProgressWidget : CanvasElementWidget, IStaticGeometrySource
 		}
 		base._OnDestroy();
 	}
-	[BindAttributeAttribute("scale_grid_fill")]
+	[BindAttribute("scale_grid_fill")]
 	protected bool _scaleGridFill = true;
-	[BindAttributeAttribute("scale_grid")]
+	[BindAttribute("scale_grid")]
 	protected ScaleGrid _scaleGrid = ScaleGrid.empty;
 
 

@@ -1,6 +1,6 @@
 namespace Gui
 {
-	using History;
+	using static Gui.History;
 
 	public interface IRestorable
 	{

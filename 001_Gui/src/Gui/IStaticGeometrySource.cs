@@ -1,7 +1,7 @@
 using UnityEngine;
 using Geom2d;
 using Graphics;
-using Logger = Log.Logger;
+using Logger = Common.Logger.Logger;
 using IndexPath = System.Collections.Generic.LinkedList<int>;
 
 using Animations;

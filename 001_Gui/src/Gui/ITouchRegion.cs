@@ -1,5 +1,4 @@
 using Geom2d;
-using Geom2d.Convex;
 using Vector = Geom2d.Vector;
 
 using UnityEngine;

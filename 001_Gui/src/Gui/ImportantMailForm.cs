@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Common;
-using GameCore;
+using static GameCore;
 using Geom2d;
 using Logic;
 using Logic.ProtocolModels;
@@ -394,7 +394,7 @@ namespace Gui
 			}
 
 			// Дата в заголовке
-			DateTime dt = LogicSession.UnixTimeToDateTime(Convert.ToDouble(data.tm * 1000L));
+			DateTime dt = Logic.LogicSession.UnixTimeToDateTime(System.Convert.ToDouble(data.tm * 1000L));
 			dt = TimeZone.CurrentTimeZone.ToLocalTime(dt);
 			_lblMessage.Text = dt.ToString("HH:mm:ss") + "\n";
 			_lblMessage.Text += data.data.buildMsg();

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Common;
 using Graphics;
-using Rules;
 using Logic;
 using Logic.ProtocolModels;
 

@@ -1,6 +1,5 @@
 using Common;
 using Logic;
-using Authoring;
 using UnityEngine;
 using Gui.Animation;
 

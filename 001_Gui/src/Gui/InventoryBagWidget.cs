@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Common;
 using Logic;
 using UnityEngine;
-using Authoring;
 using Gui;
 using Gui.Animation;
 

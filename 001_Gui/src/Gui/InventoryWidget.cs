@@ -7,7 +7,7 @@ using GameObject = UnityEngine.GameObject;
 
 using Geom2d;
 using Logic;
-using Logic.GameEnum;
+using static Logic.GameEnum;
 
 [TypeName("inventory")]
 public sealed class InventoryWidget : AnchorWidget

@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Logic.ProtocolModels;
-using GameCore;
+using static GameCore;
 using Logic;
-using Logic.EventDispatcher;
-using Logic.GameUI;
-using Logic.GameUI.EventActions;
+using static Logic.EventDispatcher;
 using Gui;
 using Common;
-using Gui.Windows;
 
 namespace Gui
 {
@@ -197,7 +194,7 @@ namespace Gui
       if (GameData.invitesData.lastTimeData != null)
       {
          // The daily reward text shows only if no invite was sent on the current server day.
-         _labelReward.Visible = !GameData.invitesData.lastTimeData.IsSameDate(LogicSession.serverTimeL);
+         _labelReward.Visible = !GameData.invitesData.lastTimeData.IsSameDate(GameCore.LogicSession.serverTimeL);
       }
     }
 

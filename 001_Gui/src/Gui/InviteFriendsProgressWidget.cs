@@ -1,9 +1,7 @@
 using Logic.ProtocolModels;
-using GameCore;
+using static GameCore;
 using Logic;
-using Logic.EventDispatcher;
-using Logic.GameUI;
-using Logic.GameUI.EventActions;
+using static Logic.EventDispatcher;
 using Gui;
 
 namespace Gui

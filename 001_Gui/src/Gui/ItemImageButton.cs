@@ -2,7 +2,7 @@ using Logic;
 
 namespace Gui
 {
-    [global::TypeName("ItemImageButton")]
+    [TypeName("ItemImageButton")]
     public class ItemImageButton:CommonButton
     {
 		private const string TYPENAME = "ItemImageButton";

@@ -2,7 +2,7 @@ using System;
 
 using UnityEngine;
 
-using GameCore;
+using static GameCore;
 using Common;
 using Logic;
 using Logic.Group;

@@ -1,8 +1,7 @@
 using System;
 using Common;
-using GameCore;
+using static GameCore;
 using Logic;
-using Gui.Converter;
 
 
 namespace Gui

@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
 
-using P31UI;
 using Logic;
 using Common;
-using Engine.Utility;
 
 
 namespace Gui

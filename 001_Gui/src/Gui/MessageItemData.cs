@@ -1,5 +1,4 @@
 using Logic.Group;
-using GameMath;
 using Logic;
 
 namespace Gui

@@ -2,11 +2,9 @@ using UnityEngine;
 using Common;
 using Logic;
 using System;
-using GameMath;
 using Logic.Group;
 using Logic.ProtocolModels;
-using GameCore;
-using Common.localization;
+using static GameCore;
 
 namespace Gui
 {

@@ -1,9 +1,6 @@
 using System;
-using Core.Profile;
 using Common;
 using UnityEngine;
-using Core;
-using P31RestKit;
 
 namespace Gui
 {

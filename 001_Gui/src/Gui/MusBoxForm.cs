@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using Animations;
 using Common;
-using GameCore;
+using static GameCore;
 using Geom2d;
 using Gui.Hud;
 using Logic;
 using Logic.ProtocolModels;
 using Match3;
 using proto.protobuf.util;
-using Utility;
 using UnityEngine;
 using Event = Logic.Event;
 
@@ -976,7 +975,7 @@ namespace Gui
       var m3ConfigQuery =  new Match3StartRequestProtocolModel();
       // The notification time is in seconds and the server time in milliseconds, hence the factor
       // of 1000. A future time marks this start as paid.
-      if (GameData.notificationData.musboxGameTime * 1000L > LogicSession.serverTimeL)
+      if (GameData.notificationData.musboxGameTime * 1000L > GameCore.LogicSession.serverTimeL)
       {
         m3ConfigQuery.pay = true;
       }

@@ -1,5 +1,5 @@
 using System;
-using GameCore;
+using static GameCore;
 using Logic.ProtocolModels;
 
 namespace Gui

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Logic.ProtocolModels;
-using Common.localization;
 
 
 namespace Gui

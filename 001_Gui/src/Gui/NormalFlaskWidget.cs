@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Geom2d;
+using Rect = Geom2d.Rect;
 using Graphics;
 using Animations;
 using Common;

@@ -5,7 +5,7 @@ using UnityEngine;
 using Chat;
 
 using Common;
-using GameCore;
+using static GameCore;
 
 using Logic;
 using Logic.ProtocolModels;

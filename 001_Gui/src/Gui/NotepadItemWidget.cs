@@ -5,7 +5,7 @@ using Geom2d;
 using Command = Logic.ProtocolModels.NoteRemoveFriendRequestProtocolModel;
 using Logic;
 using Logic.Group;
-using GameCore;
+using static GameCore;
 using Logic.Mail;
 using MailData = Logic.MailData;
 
@@ -371,7 +371,7 @@ namespace Gui
 
             // tm is in seconds and is converted to milliseconds before the conversion to a date.
             // The date is then shifted to the device's local time zone.
-            var m = Logic.LogicSession.UnixTimeToDateTime(Convert.ToDouble(data.tm*1000L));
+            var m = Logic.LogicSession.UnixTimeToDateTime(System.Convert.ToDouble(data.tm*1000L));
             m = TimeZone.CurrentTimeZone.ToLocalTime(m);
             _lblMailTime.Text = m.ToString("dd.MM.yyyy HH:mm");
 
@@ -546,7 +546,7 @@ namespace Gui
 
         private void _initNews(News news)
         {
-            DateTime dt = Logic.LogicSession.UnixTimeToDateTime(Convert.ToDouble(news.date));
+            DateTime dt = Logic.LogicSession.UnixTimeToDateTime(System.Convert.ToDouble(news.date));
             _lblNewsTime.Text = TextHelper.formatDate(dt, "dd.MM.yyyy");
             _lblNewsTitle.Text = TextManager.Singleton.GetText(news.GetHeader());
             _lblNewsDesc.Text = TextManager.Singleton.GetText(news.GetBody());

@@ -1,5 +1,4 @@
 using System;
-using Core;
 using Geom2d;
 
 namespace Gui

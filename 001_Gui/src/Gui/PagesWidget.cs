@@ -1,5 +1,5 @@
 using System;
-using TrainingForm;
+using static Gui.TrainingForm;
 
 namespace Gui
 {

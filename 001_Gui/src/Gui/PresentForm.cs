@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TrainingForm;
+using static Gui.TrainingForm;
 
 namespace Gui
 {

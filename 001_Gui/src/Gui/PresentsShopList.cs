@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Logic.ProtocolModels;
 using Logic;
-using GameCore;
+using static GameCore;
 using Common;
 
 namespace Gui

@@ -1,12 +1,9 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using Config;
-using Core;
+using static Config;
 using Social;
 using Logic;
-using Widgets;
-using GUIUtils;
 using Audio;
 
 namespace Gui

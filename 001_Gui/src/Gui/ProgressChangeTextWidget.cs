@@ -1,6 +1,4 @@
 using System;
-using Core;
-using GUIUtils;
 using UnityEngine;
 
 namespace Gui

@@ -2,16 +2,14 @@ using System;
 using System.Collections.Generic;
 using Animations;
 using Common;
-using Common.Strings;
+using static Common.Strings;
 using Geom2d;
-using GUIUtils;
 using Logic;
 using Logic.ProtocolModels;
-using Config;
+using static Config;
 using Social;
 using Graphics;
 using GameUtils;
-using Core;
 
 using st = Common.TextManager;
 

@@ -4,11 +4,10 @@ using System;
 
 using Logic;
 using Common;
-using SecuredPrefs;
 using Audio;
-using History;
+using static Gui.History;
 using Logic.ProtocolModels;
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using Logic;
 using Common;
-using GameCore;
+using static GameCore;
 using Logic.ProtocolModels;
 
 namespace Gui
@@ -243,11 +243,11 @@ namespace Gui
 			
 			// statusTime is in seconds and server time in milliseconds. For example statusTime
 			// 1000 with server time 900000 gives 100000 ms remaining.
-			string statusTimes = TextHelper.MakeTimeDiff( ((long)localData.WarStatusTime*1000) - LogicSession.serverTimeL );
+			string statusTimes = TextHelper.MakeTimeDiff( ((long)localData.WarStatusTime*1000) - GameCore.LogicSession.serverTimeL );
 			
 			// Attack needs the player to be in a group, the target to be another group with at
 			// least 5 members, and either a war that may start now or the player being the leader.
-			bool needToShowAttackBtn = (GameData.hero.grId > 0) && (GameData.hero.grId != localData.Id) && (localData.Size >= 5) && (GameData.heroGroup.canStartWar(LogicSession.serverTimeL) || GameData.heroGroup.isLeader());
+			bool needToShowAttackBtn = (GameData.hero.grId > 0) && (GameData.hero.grId != localData.Id) && (localData.Size >= 5) && (GameData.heroGroup.canStartWar(GameCore.LogicSession.serverTimeL) || GameData.heroGroup.isLeader());
 			
 			switch( localData.WarStatus )
 			{

@@ -18,7 +18,7 @@ namespace Gui
 		private static Geom2d.Size _groupImage_snapshotSize = new Geom2d.Size(524, 684);
 
 		private ClanEmblemSnapshot _imgEmblem;
-		private Group.GroupData _curGroup;
+		private Logic.Group.GroupData _curGroup;
 		private GroupOfHeroesHelper _groupOfHeroesHelper;
 
 
@@ -153,7 +153,7 @@ namespace Gui
 				_imgEmblem = null;
 			}
 
-			Group.GroupEmblemData emblemModel = evt.owner as Group.GroupEmblemData;
+			Logic.Group.GroupEmblemData emblemModel = evt.owner as Logic.Group.GroupEmblemData;
 			_imgEmblem = Animations.ClanEmblemPhotographer.Instance.DrawImage(
 				_group_emblem_place.Size, HeroClassData.getHeroStyleFromLabel(emblemModel.cl),
 				emblemModel.fr, emblemModel.bg, emblemModel.frc, emblemModel.bgc);
@@ -190,7 +190,7 @@ namespace Gui
 		{
 			RatingListRequestProtocolModel model = base._buildRequestParams(first, page);
 
-			Group.GroupData group = GameData.heroGroup;
+			Logic.Group.GroupData group = GameData.heroGroup;
 			// The own ELO score is sent only on the first page of the ELO rating and only once the
 			// hero's band is initialised.
 			if (group != null && group.isInited() && _ratingType == RatingContainer.TYPE_GROUPS_ELO && first)

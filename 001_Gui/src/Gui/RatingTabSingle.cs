@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Authoring;
 using Logic;
 using Logic.ProtocolModels;
 using Units;

@@ -1,5 +1,4 @@
-using Authoring;
-using TrainingForm;
+using static Gui.TrainingForm;
 using Logic;
 using Logic.ProtocolModels;
 using Common;
@@ -272,7 +271,7 @@ namespace Gui
 
 		private void _checkFlag()
 		{
-			Group.GroupData group = Logic.GameData.heroGroup;
+			Logic.Group.GroupData group = Logic.GameData.heroGroup;
 			// With no band (id 0) only the find button's state "one" is offered.
 			bool canFlag = group.id > 0 && group.canPutFlag(GameCore.LogicSession.serverTimeL);
 			_buttonSwitch.Switch(canFlag ? "two" : "one");

@@ -53,7 +53,7 @@ public class RegionInfoGroupItemWidget : Widget
 	
 	bool EmblemHandler(Event evt)
 	{
-		var emblemData = evt.owner as Group.GroupEmblemData;
+		var emblemData = evt.owner as Logic.Group.GroupEmblemData;
 		var clanEmblem = Animations.ClanEmblemPhotographer.Instance.DrawImage(_emblemPlace.Size, HeroClassData.getHeroStyleFromLabel(emblemData.cl), emblemData.fr, emblemData.bg, emblemData.frc, emblemData.bgc);
 		clanEmblem.AttachTo(_emblemPlace);
 		return true;

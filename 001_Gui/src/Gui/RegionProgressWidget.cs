@@ -1,4 +1,3 @@
-using Authoring;
 using TweenEngine;
 using Animations;
 

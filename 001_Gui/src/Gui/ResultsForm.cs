@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Common;
-using GameCore;
+using static GameCore;
 using Logic.ProtocolModels;
 using UnityEngine;
 using Logic;
-using History;
+using static Gui.History;
 using Audio;
 using Animations;
 using Logic.Group;
@@ -448,7 +448,7 @@ namespace Gui
             // stm is in seconds and serverTimeL is in milliseconds, hence the multiplication by
             // 1000. For example, stm = 1000 and server time = 1,060,000 ms gives a 60 s
             // difference.
-            _lblTime.Format(TextHelper.MakeTimeDiff(LogicSession.serverTimeL - time * 1000L, true, false));
+            _lblTime.Format(TextHelper.MakeTimeDiff(GameCore.LogicSession.serverTimeL - time * 1000L, true, false));
         }
 
         private void _initTopList(ConcertResultData res)

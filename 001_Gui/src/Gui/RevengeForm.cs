@@ -7,6 +7,7 @@ using Graphics;
 using Animations;
 using Common;
 using Logic;
+using Event = Logic.Event;
 using Units;
 
 namespace Gui
@@ -17,7 +18,7 @@ public class RevengeForm : RevengeBaseForm
 	/// <summary>
 	/// Members picked for the revenge in pick order; index i is shown in fella slot i.
 	/// </summary>
-	private List<Group.GroupMemberData> _revenge = new List<Group.GroupMemberData>();
+	private List<Logic.Group.GroupMemberData> _revenge = new List<Logic.Group.GroupMemberData>();
 	/// <summary>
 	/// Rendered portraits keyed by hero id, owned by this form and destroyed in _OnDestroy.
 	/// </summary>
@@ -111,7 +112,7 @@ public class RevengeForm : RevengeBaseForm
 		_updateRevengePrice();
 	}
 	
-	void _createMemberSlot(Group.GroupMemberData member)
+	void _createMemberSlot(Logic.Group.GroupMemberData member)
 	{
 		var slot = SpawnSlot<RevengeHeroSlotWidget>();
 		// Called again when the hero data loads, so the portrait and any fella slot showing this
@@ -150,7 +151,7 @@ public class RevengeForm : RevengeBaseForm
 		
 		for (int idx = 0; idx < _fellas.Count; ++idx)
 		{
-			Group.GroupMemberData memberInSlot = null;
+			Logic.Group.GroupMemberData memberInSlot = null;
 			if (_revenge.Count > idx)
 			{
 				memberInSlot = _revenge[idx];
@@ -164,7 +165,7 @@ public class RevengeForm : RevengeBaseForm
 		}
 	}
 	
-	void _initSlotData(RevengeHeroSlotWidget slot, HeroData hero, Group.GroupMemberData groupMember, bool needGray, bool flip, bool isPrimary)
+	void _initSlotData(RevengeHeroSlotWidget slot, HeroData hero, Logic.Group.GroupMemberData groupMember, bool needGray, bool flip, bool isPrimary)
 	{
 		slot.initData(hero, groupMember, isPrimary);
 		_setSlotPortrait(slot, hero, needGray, flip);
@@ -240,13 +241,13 @@ public class RevengeForm : RevengeBaseForm
 		}
 	}
 	
-	bool _inRevengeVector(Group.GroupMemberData member)
+	bool _inRevengeVector(Logic.Group.GroupMemberData member)
 	{
 		// Compared by id, while removal and slot lookup below compare by reference.
 		return _revenge.FindIndex(item => item.id == member.id) >= 0;
 	}
 	
-	protected virtual void _addToRevenge(Group.GroupMemberData member)
+	protected virtual void _addToRevenge(Logic.Group.GroupMemberData member)
 	{
 		if (member != null && _revenge.Count < _maxFellasCount)
 		{
@@ -256,7 +257,7 @@ public class RevengeForm : RevengeBaseForm
 		}
 	}
 	
-	void _removeFromRevenge(Group.GroupMemberData member)
+	void _removeFromRevenge(Logic.Group.GroupMemberData member)
 	{
 		if (member == null)
 		{
@@ -268,7 +269,7 @@ public class RevengeForm : RevengeBaseForm
 		_updateFellasSlots();
 	}
 	
-	void _setSlotActive(Group.GroupMemberData member, bool value)
+	void _setSlotActive(Logic.Group.GroupMemberData member, bool value)
 	{
 		if (member == null)
 		{
@@ -286,7 +287,7 @@ public class RevengeForm : RevengeBaseForm
 	{
 		for (int idx = 0; idx < _fellas.Count; ++idx)
 		{
-			Group.GroupMemberData member = null;
+			Logic.Group.GroupMemberData member = null;
 			if (_revenge.Count > idx)
 			{
 				member = _revenge[idx];
@@ -393,7 +394,7 @@ public class RevengeForm : RevengeBaseForm
 			return false;
 		}
 		
-		var member = evt.owner as Group.GroupMemberData;
+		var member = evt.owner as Logic.Group.GroupMemberData;
 		if (member != null)
 		{
 			_fillMembersSlots();
@@ -403,7 +404,7 @@ public class RevengeForm : RevengeBaseForm
 		return false;
 	}
 	
-	void _addDataListener(Group.GroupMemberData memberData)
+	void _addDataListener(Logic.Group.GroupMemberData memberData)
 	{
 		if (memberData == null)
 		{

@@ -14,7 +14,7 @@ public class RevengeHeroSlotWidget : HeroSlotWidget
 	
 	protected bool _isPrimary;
 	protected HeroData _hero;
-	protected Group.GroupMemberData _groupMember;
+	protected Logic.Group.GroupMemberData _groupMember;
 	
 	public RevengeHeroSlotWidget()
 	{
@@ -22,13 +22,13 @@ public class RevengeHeroSlotWidget : HeroSlotWidget
 	}
 	
 	public HeroData heroData { get { return _hero; } }
-	public Group.GroupMemberData groupMember { get { return _groupMember; } }
+	public Logic.Group.GroupMemberData groupMember { get { return _groupMember; } }
 	
 	/// <summary>
 	/// Clears old listeners and data first, so reusing a slot for another hero never leaves stale
 	/// callbacks.
 	/// </summary>
-	public void initData(HeroData hero, Group.GroupMemberData member, bool isPrimary)
+	public void initData(HeroData hero, Logic.Group.GroupMemberData member, bool isPrimary)
 	{
 		_clear();
 		

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Animations;
 using Geom2d;
 using Graphics;
-using Texture;
 using Common;
 
 namespace Gui

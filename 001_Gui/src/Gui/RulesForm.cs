@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Logic;
 using Graphics;
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {
@@ -104,7 +104,7 @@ namespace Gui
              {
                  // Shows the 0:00-8:00 window of server time converted into local time by the
                  // server-to-local clock offset.
-                 TimeSpan diffServTime = LogicSession.serverTime.Subtract(DateTime.Now);
+                 TimeSpan diffServTime = GameCore.LogicSession.serverTime.Subtract(DateTime.Now);
                  TimeSpan startTime = new TimeSpan(0, 0, 0).Subtract(diffServTime);
                  TimeSpan endTime = new TimeSpan(8, 0, 0).Subtract(diffServTime);
                  string startStr = string.Format("{0}:{1:00}", startTime.Hours, startTime.Minutes);

@@ -1,12 +1,12 @@
 using UnityEngine;
 using System;
 using Logic;
-using History;
+using static Gui.History;
 using Common;
 using Gui.Map;
-using Gui.Animations;
+using Animations;
 using Logic.ProtocolModels;
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {
@@ -79,7 +79,7 @@ namespace Gui
         #region Members
 
         // Проигрыватель анимации
-        private Gui.Animations.StyleSelector _stylesAnim = null;
+        private Animations.StyleSelector _stylesAnim = null;
         // Геометрия анимации
         private Geom2d.Rect _animRect = new Geom2d.Rect();
 
@@ -121,7 +121,7 @@ namespace Gui
 
             UpdateView(true);
 
-            _stylesAnim = new Gui.Animations.StyleSelector();
+            _stylesAnim = new Animations.StyleSelector();
             _stylesAnim.Construct();
             _stylesAnim.Visible = true;
             _stylesAnim.LocalizeText(

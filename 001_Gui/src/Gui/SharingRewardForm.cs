@@ -1,5 +1,5 @@
 using Common;
-using GameCore;
+using static GameCore;
 using Logic;
 using UnityEngine;
 using Logic.ProtocolModels;
@@ -102,7 +102,7 @@ namespace Gui
         public void StartSession(SharedMessageRewardProtocolModel protocol)
         {
             _data = protocol;
-            LogicSession.oneSecondPassed += _oneSecondPassed;
+            GameCore.LogicSession.oneSecondPassed += _oneSecondPassed;
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace Gui
                 form is Gui.Map.MapForm ||
                 form is CityShopForm; }))
             {
-                LogicSession.oneSecondPassed -= _oneSecondPassed;
+                GameCore.LogicSession.oneSecondPassed -= _oneSecondPassed;
             }
         }
 
@@ -131,7 +131,7 @@ namespace Gui
 
             // Server time in ms is turned into a day index. For example, 172800000 ms gives 172800
             // s, which is day 2. A later day than the last best reward swaps in the best amounts.
-            int era = (int)(LogicSession.serverTimeL / 1000) / 86400;
+            int era = (int)(GameCore.LogicSession.serverTimeL / 1000) / 86400;
             int lastEra = lastTimeBestReward / 86400;
             if (era > lastEra)
             {

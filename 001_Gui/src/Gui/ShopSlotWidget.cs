@@ -9,7 +9,7 @@ namespace Gui
     /// Slot for one shop entry: either an item to buy (blue) or an owned item to use (yellow), grey
     /// when empty.
     /// </summary>
-    [global::TypeName("shop_slot")]
+    [TypeName("shop_slot")]
     public class ShopSlotWidget : Widget
     {
         protected static readonly Color32 GREY_SLOT_COLOR = new Color32(128, 128, 128, 255);

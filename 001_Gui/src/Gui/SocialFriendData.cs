@@ -1,8 +1,6 @@
 namespace Gui
 {
 using GameObject = UnityEngine.GameObject;
-using Viper;
-using P31;
 
 // модель данных отображения одного друга 
 public class SocialFriendData

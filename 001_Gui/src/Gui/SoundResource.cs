@@ -143,7 +143,7 @@ namespace Gui
 		}
 
 		/// <summary>
-		/// Volume parses with Convert.ToSingle; auto_upload takes an integer where any nonzero
+		/// Volume parses with System.Convert.ToSingle; auto_upload takes an integer where any nonzero
 		/// value means true, so "true" throws.
 		/// </summary>
 		public override bool SetAttribute(int theIndex, string theValue)
@@ -151,10 +151,10 @@ namespace Gui
 			switch ((SoundResourceAttribute)theIndex)
 			{
 			case SoundResourceAttribute.begin:
-				mVolume = Convert.ToSingle(theValue);
+				mVolume = System.Convert.ToSingle(theValue);
 				return true;
 			case SoundResourceAttribute.auto_upload:
-				mAutoUpload = Convert.ToInt32(theValue) != 0;
+				mAutoUpload = System.Convert.ToInt32(theValue) != 0;
 				return true;
 			default:
 				return base.SetAttribute(theIndex, theValue);

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using TextureAtlases;
 
 using Common;
 using Logic;

@@ -4,7 +4,7 @@ using System;
 
 using Logic;
 using Logic.ProtocolModels;
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {
@@ -124,7 +124,7 @@ namespace Gui
 
             // Unsubscribed in _OnDestroy; without that the static event would keep calling a
             // destroyed form.
-            LogicSession.serverTimeEvent += _OnServerTime;
+            Logic.LogicSession.serverTimeEvent += _OnServerTime;
 
             Audio.SoundManager.PlayAmbientSound(Audio.SoundManager.AmbientType.Studio);
         }
@@ -210,7 +210,7 @@ namespace Gui
 
         protected override void _OnDestroy()
         {
-            LogicSession.serverTimeEvent -= _OnServerTime;
+            Logic.LogicSession.serverTimeEvent -= _OnServerTime;
             base._OnDestroy();
         }
 
@@ -220,7 +220,7 @@ namespace Gui
         /// </summary>
         void _OnServerTime(DateTime time)
         {
-            long time_ms = LogicSession.DateTimeToUnixTime(time);
+            long time_ms = Logic.LogicSession.DateTimeToUnixTime(time);
 
             if(_heroData != null && _heroData.isInited() && !IsOther)
             {

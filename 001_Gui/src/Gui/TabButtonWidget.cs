@@ -3,7 +3,7 @@ using Common;
 
 namespace Gui
 {
-    [global::TypeName("TabButton")]
+    [TypeName("TabButton")]
     public class TabButtonWidget: ButtonWidget
     {
 		private const string TYPENAME = "TabButton";

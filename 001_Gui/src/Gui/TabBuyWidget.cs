@@ -1,5 +1,4 @@
 using System;
-using GameApplication;
 using Gui;
 using Logic;
 using Logic.ProtocolModels;
@@ -78,13 +77,13 @@ namespace Gui
                             // months, e.g. 90 gives 3.
                             if (cip.value > 300)
                             {
-                                var val = Convert.ToInt32(cip.value / 365);
+                                var val = System.Convert.ToInt32(cip.value / 365);
                                 
                                 btn.Text = val + "<br><font=tahoma_regular_10_border_smooth><color=000000>" +TextHelper.GetYearCountLabel(val)+"</color></font>";
                             }
                             else if (cip.value >= 30)
                             {
-                                var val = Convert.ToInt32(cip.value / 30);
+                                var val = System.Convert.ToInt32(cip.value / 30);
                               
                                 btn.Text = val + "<br><font=tahoma_regular_10_border_smooth><color=000000>" + TextHelper.GetMonthCountLabel(val) + "</color></font>";;
                             }
@@ -180,14 +179,14 @@ namespace Gui
             // month on a button.
             if (proto.value >= 365)
             {
-                var val = Convert.ToInt32(proto.value / 365);
+                var val = System.Convert.ToInt32(proto.value / 365);
                 
                 valueStr = val.ToString();
                 comparisonText = TextHelper.GetYearCountLabel(val);
             }
             else if (proto.value >= 31)
             {
-                var val = Convert.ToInt32(proto.value / 30);
+                var val = System.Convert.ToInt32(proto.value / 30);
                 
                 valueStr = val.ToString();
                 comparisonText = TextHelper.GetMonthCountLabel(val);

@@ -10,7 +10,7 @@ namespace Gui
     /// <summary>
     /// Shop tab for ad-reward items, laid out horizontally, with the hero's ad currencies shown.
     /// </summary>
-    [global::TypeName("shop_tab_advert")]
+    [TypeName("shop_tab_advert")]
     public class TabShopAdvert : ShopList
     {
         [BindWidget("ads")] StackWidget _adsStack;

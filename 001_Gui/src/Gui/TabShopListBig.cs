@@ -3,7 +3,7 @@ using Common;
 
 namespace Gui
 {
-    [global::TypeName("shop_list_big")]
+    [TypeName("shop_list_big")]
     public class TabShopListBig : ShopList
     {
         public TabShopListBig()

@@ -84,10 +84,10 @@ namespace Gui
 		{
 			string[] tokens = data.Split(' ');
 
-			mWidth = Convert.ToInt32(tokens[0]);
-			mHeight = Convert.ToInt32(tokens[1]);
-			mVirtualWidth = Convert.ToInt32(tokens[2]);
-			mVirtualHeight = Convert.ToInt32(tokens[3]);
+			mWidth = System.Convert.ToInt32(tokens[0]);
+			mHeight = System.Convert.ToInt32(tokens[1]);
+			mVirtualWidth = System.Convert.ToInt32(tokens[2]);
+			mVirtualHeight = System.Convert.ToInt32(tokens[3]);
 
 			mTable = Base64.Unpack<byte>(tokens[4]);
 		}

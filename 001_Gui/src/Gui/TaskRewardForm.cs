@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using Logic;
 using Gui.Hud;
-using GameCore;
+using static GameCore;
 
 #endregion
 

@@ -2,7 +2,7 @@ using Common;
 using Logic;
 using Logic.ProtocolModels;
 
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {

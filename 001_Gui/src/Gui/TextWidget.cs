@@ -1,6 +1,7 @@
 using UnityEngine;
 using Graphics;
 using Geom2d;
+using Rect = Geom2d.Rect;
 using Common;
 using System.Collections.Generic;
 

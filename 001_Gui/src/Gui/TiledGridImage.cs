@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Graphics;
 using Geom2d;
+using Rect = Geom2d.Rect;
 using Animations;
 
 namespace Gui {

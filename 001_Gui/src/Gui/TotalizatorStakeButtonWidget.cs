@@ -1,5 +1,5 @@
 using Animations;
-using GameCore;
+using static GameCore;
 using UnityEngine;
 using Logic;
 

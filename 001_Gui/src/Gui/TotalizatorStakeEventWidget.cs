@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameCore;
+using static GameCore;
 using Logic;
 using Logic.ProtocolModels;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using TextureAtlases;
 using Common;
 using Logic;
 

@@ -2,17 +2,12 @@ using System;
 using System.Collections.Generic;
 using Common;
 using Logic;
-using GameCore;
+using static GameCore;
 using Gui;
-using Gui.Forms;
-using Engine.Utility;
-using Engine.Helpers;
-using Engine.Input;
 using TweenEngine;
 using Animations;
 using Audio;
 using proto.protobuf.util;
-using Engine.Platform;
 
 namespace Gui
 {

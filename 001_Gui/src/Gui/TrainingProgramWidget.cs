@@ -2,10 +2,6 @@ using System;
 
 using Logic;
 using Common;
-using Gui.Forms;
-using Engine.Input;
-using Engine.Helpers;
-using Engine.Utility;
 using Animations;
 using TweenEngine;
 using Audio;

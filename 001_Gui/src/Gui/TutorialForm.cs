@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {
@@ -202,12 +202,12 @@ namespace Gui
         /// Forms in this list do not count as visible forms covering the tutorial. The base Form
         /// type is listed because the check compares exact types.
         /// </summary>
-        private static Type[] _ignoredVisibleFormes = { typeof(TutorialForm), typeof(Hud.HudForm), typeof(Map.MapForm), typeof(TaskQuests.TaskQuestPanel), typeof(TaskQuests.TaskQuestNotification), typeof(CommonHintForm), typeof(AbilityHintForm), typeof(ItemHintForm), typeof(Form), typeof(WaitForm), typeof(HaltForm), typeof(InventoryUseButton), typeof(RewardEffectsForm) };
+        private static System.Type[] _ignoredVisibleFormes = { typeof(TutorialForm), typeof(Hud.HudForm), typeof(Map.MapForm), typeof(TaskQuests.TaskQuestPanel), typeof(TaskQuests.TaskQuestNotification), typeof(CommonHintForm), typeof(AbilityHintForm), typeof(ItemHintForm), typeof(Form), typeof(WaitForm), typeof(HaltForm), typeof(InventoryUseButton), typeof(RewardEffectsForm) };
         /// <summary>
         /// Forms in this list do not block tutorial touches. The check compares exact types, so
         /// subclasses are not covered.
         /// </summary>
-        private static Type[] _ignoredFormes = { typeof(TutorialForm), typeof(Hud.HudForm), typeof(Map.MapForm), typeof(TaskQuests.TaskQuestPanel), typeof(TaskQuests.TaskQuestNotification), typeof(ChatForm), typeof(InventoryUseButton), typeof(RewardEffectsForm) };
+        private static System.Type[] _ignoredFormes = { typeof(TutorialForm), typeof(Hud.HudForm), typeof(Map.MapForm), typeof(TaskQuests.TaskQuestPanel), typeof(TaskQuests.TaskQuestNotification), typeof(ChatForm), typeof(InventoryUseButton), typeof(RewardEffectsForm) };
 
 		private static event System.Action<TutorialForm> _tutorialFinished = null;
 		public static event System.Action<TutorialForm> tutorialFinished

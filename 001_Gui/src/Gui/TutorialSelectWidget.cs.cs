@@ -1,5 +1,4 @@
 #if ANDROID_TEMPLATE
-using GameApplication;
 using Gui;
 using Gui.Animation;
 using Logic;

@@ -1,6 +1,5 @@
 using System;
 using Logic;
-using GameApplication;
 using Logic.ProtocolModels;
 using Common;
 

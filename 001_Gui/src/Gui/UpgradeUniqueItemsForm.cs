@@ -2,7 +2,7 @@ using System;
 
 using Common;
 using Logic;
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {

@@ -1,4 +1,3 @@
-using GameApplication;
 using Logic;
 using Logic.ProtocolModels;
 using Common;

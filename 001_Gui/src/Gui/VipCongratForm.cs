@@ -1,4 +1,3 @@
-using GameApplication;
 using Gui;
 using Logic;
 using Logic.ProtocolModels;

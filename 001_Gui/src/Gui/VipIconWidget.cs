@@ -1,5 +1,4 @@
 using System;
-using GameApplication;
 using Logic;
 
 namespace Gui

@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 
 using Logic;
+using Event = Logic.Event;
 using Common;
 using GameUtils;
 using Gui.Group;

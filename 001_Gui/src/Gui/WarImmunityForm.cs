@@ -2,8 +2,7 @@ using Common;
 using Logic;
 using Logic.Group;
 using Logic.ProtocolModels;
-using GameCore;
-using NetworkProtocol;
+using static GameCore;
 using System;
 
 namespace Gui

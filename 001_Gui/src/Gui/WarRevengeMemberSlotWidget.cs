@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Common;
 using Logic;
-using GameCore;
+using static GameCore;
 
 namespace Gui
 {
@@ -207,7 +207,7 @@ namespace Gui
 		{
 			if(_member == null) return;
 			
-			long curTime = LogicSession.serverTimeL;
+			long curTime = GameCore.LogicSession.serverTimeL;
 			
 			long reanimationTime = _member.rmtm - curTime;
 			long defenceTime = _member.rvtm - curTime;
@@ -253,7 +253,7 @@ namespace Gui
 		/// </summary>
 		public void setMaxRevengeDisable(bool value)
 		{
-			if(_member == null || !_member.isReadyForRevenge(LogicSession.serverTimeL)) return;
+			if(_member == null || !_member.isReadyForRevenge(GameCore.LogicSession.serverTimeL)) return;
 			
 			_locked = value;
 			

@@ -1,7 +1,7 @@
 using Common;
 using Logic;
 using Logic.Group;
-using GameCore;
+using static GameCore;
 using System;
 using System.Collections.Generic;
 using TweenEngine;

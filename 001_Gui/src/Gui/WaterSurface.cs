@@ -1,6 +1,5 @@
 using Graphics;
 using UnityEngine;
-using Core.AssetEntry;
 
 namespace Gui
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Animations;
 using Logic;
-using Core.AssetEntry;
 
 namespace Gui
 {

@@ -1,6 +1,6 @@
 using System;
 using Common;
-using GameCore;
+using static GameCore;
 using GameUtils;
 using Logic;
 using Logic.ProtocolModels;
@@ -211,7 +211,7 @@ namespace Gui
 				    if(_data.pst == "reg")
 				    {
 				        //register push
-				        int pushSeconds = Convert.ToInt32(_data.stm - GameCore.LogicSession.serverTimeL / 1000);
+				        int pushSeconds = System.Convert.ToInt32(_data.stm - GameCore.LogicSession.serverTimeL / 1000);
 				        Parse.RegisterLocalPush(pushSeconds, "PM_TOURNAMENT_FINISHED");
 				    }
 				break;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using Common;
-using Config;
+using static Config;
 
 namespace Logic
 {
@@ -307,9 +307,9 @@ namespace Logic
 
             string str = string.Empty;
 
-            // Only Rock through Rage are scanned; bits outside that range never appear in the
+            // Only Rock through Club are scanned; bits outside that range never appear in the
             // text.
-            for (HeroStyle c = HeroStyle.Rock; c <= HeroStyle.Rage; c++)
+            for (HeroStyle c = HeroStyle.Rock; c <= HeroStyle.Club; c++)
             {
                 HeroClassData _hcd = GameData.getClass((int) c);
                 if (_hcd != null)

@@ -1,7 +1,6 @@
 using Network;
 using System;
 using System.Collections.Generic;
-using zGame;
 using Gui;
 
 namespace Logic

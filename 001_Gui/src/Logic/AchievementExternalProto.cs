@@ -1,4 +1,4 @@
-using Config;
+using static Config;
 using System;
 using System.Xml;
 

@@ -1,6 +1,5 @@
 using Logic.ProtocolModels;
 using Network;
-using Network.Model;
 
 namespace Logic
 {

@@ -1,5 +1,4 @@
 using Logic;
-using ActionCode;
 
 namespace Logic
 {

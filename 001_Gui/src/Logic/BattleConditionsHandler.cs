@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Gui;
 using Logic.ProtocolModels;
 using Network;
-using Network.Model;
 
 namespace Logic
 {

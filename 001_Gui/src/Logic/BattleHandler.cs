@@ -231,7 +231,7 @@ namespace Logic
             // above.
             if (model.cowardResult != null)
             {
-                AbstractForm form = Gui.FindEnemyForm.getScreen();
+                Gui.Form form = Gui.FindEnemyForm.getScreen();
                 if (form != null)
                 {
                     (form as Gui.FindEnemyForm).updateCowardice(targetId,
@@ -749,7 +749,7 @@ namespace Logic
             }
             if (model.cowardResult != null)
             {
-                AbstractForm form = Gui.FindEnemyForm.getScreen();
+                Gui.Form form = Gui.FindEnemyForm.getScreen();
                 if (form != null)
                 {
                     (form as Gui.FindEnemyForm).updateCowardice(targetId,

@@ -6,7 +6,7 @@ using Gui;
 using GameUtils;
 using Logic.ProtocolModels;
 using BattleSerialiser;
-using GameCore;
+using static GameCore;
 
 namespace Logic
 {
@@ -77,7 +77,7 @@ namespace Logic
 			var res = base._parseData(obj,ignoreTargetInlines,warningUnknown);
 			// Runs after the base parse so uptm holds the parsed value; isUpgrading is derived
 			// here and is not refreshed as time passes.
-			isUpgrading = !isReady (LogicSession.serverTimeL);
+			isUpgrading = !isReady (GameCore.LogicSession.serverTimeL);
 			return res;
 		}
 

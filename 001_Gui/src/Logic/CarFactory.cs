@@ -1,6 +1,6 @@
 namespace Logic
 {
-	using GameCore;
+	using static GameCore;
 	using Common;
 	using GameUtils;
 
@@ -64,7 +64,7 @@ namespace Logic
 			bool result = base._parseData(obj, ignoreTargetInlines, warningUnknown);
 			// Computed once per parse against the server clock, so isUpgrading goes stale as time
 			// passes; call isReady for a live answer.
-			isUpgrading = !isReady(LogicSession.serverTimeL);
+			isUpgrading = !isReady(GameCore.LogicSession.serverTimeL);
 			return result;
 		}
 

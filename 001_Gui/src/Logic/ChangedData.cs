@@ -2,7 +2,7 @@ namespace Logic
 {
     using System.Collections.Generic;
 
-    using GameCore;
+    using static GameCore;
     using Common;
 
     /// <summary>

@@ -4,7 +4,7 @@ using Common;
 using Logic.ProtocolModels;
 using Gui;
 using Audio;
-using GameCore;
+using static GameCore;
 
 namespace Logic
 {

@@ -1,6 +1,6 @@
 namespace Logic
 {
-	using GameCore;
+	using static GameCore;
 	using Common;
 	using GameUtils;
 

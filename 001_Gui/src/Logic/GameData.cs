@@ -7,9 +7,8 @@ namespace Logic
 	using System.Reflection;
 	using System.Xml;
 	using GameUtils;
-	using GameCore;
-	using GameEnum;
-	using P31RestKit;
+	using static GameCore;
+	using static Logic.GameEnum;
 	using UnityEngine;
 
     public class GameData : EventDispatcher
@@ -827,7 +826,7 @@ namespace Logic
             {
                 foreach (Car car in hero.cars)
                 {
-                    if (!car.isReady(LogicSession.serverTimeL))
+                    if (!car.isReady(GameCore.LogicSession.serverTimeL))
                     {
                         CarFactory factory = findFactory(car.fid);
                         if (factory != null)
@@ -848,7 +847,7 @@ namespace Logic
             CarFactory result = null;
             foreach (CarFactory factory in heroFactories)
             {
-                if (factory.isReady(LogicSession.serverTimeL, true) && car.canUpgrade(factory.id))
+                if (factory.isReady(GameCore.LogicSession.serverTimeL, true) && car.canUpgrade(factory.id))
                 {
                     result = factory;
                     if (car.canBuyUpgrade(hero, factory.id))
@@ -1864,7 +1863,7 @@ namespace Logic
             }
 
             // Server time is in milliseconds, while gift expire times are compared in seconds.
-            int currentTime = (int)(LogicSession.serverTimeL / 1000);
+            int currentTime = (int)(GameCore.LogicSession.serverTimeL / 1000);
             // The index advances only when nothing was removed, so the element shifted into slot i
             // is still checked.
             for (int i = 0; i < giftsForVIPData.Count; )
@@ -1927,7 +1926,7 @@ namespace Logic
             {
                 return false;
             }
-            int currentTime = (int)(LogicSession.serverTimeL / 1000);
+            int currentTime = (int)(GameCore.LogicSession.serverTimeL / 1000);
             foreach (GiftForVIP item in giftsForVIPData)
             {
                 if (item.token == tokenId)
@@ -2503,7 +2502,7 @@ namespace Logic
                 initAverage(data.averagePoints);
             }
             // Server time is set before inventory, timestamps and gift expiry checks use it.
-            LogicSession.setServerTime(data.now);
+            GameCore.LogicSession.setServerTime(data.now);
             // Missing slot prices default to 0.
             invSlotPrice = data.backpackSlotPrice.GetValueOrDefault();
             battleSlotPrice = data.battleSlotPrice.GetValueOrDefault();
@@ -2586,7 +2585,7 @@ namespace Logic
                     // than the group's last message time.
                     if(hero.gmsgtm < heroGroup.msgtm)
                         notificationData.sendNotification("group_message");
-                    if(heroGroup.canPutFlag(LogicSession.serverTimeL))
+                    if(heroGroup.canPutFlag(GameCore.LogicSession.serverTimeL))
                         notificationData.sendNotification("group_flag");
                 }
             }
@@ -3572,7 +3571,7 @@ namespace Logic
                 if (data != null)
                 {
                     // проверка на корректность информации по ивенту
-                    long t0 = LogicSession.serverTimeL;
+                    long t0 = GameCore.LogicSession.serverTimeL;
                     // The rating event counts only inside its window, from start to etm inclusive.
                     // Outside it, no rating event is selected.
                     if (t0 < data.start || t0 > data.etm)
@@ -3955,7 +3954,7 @@ namespace Logic
 				// acu is multiplied by 1000 before conversion, so it is taken as seconds and
 				// converted to milliseconds. tsp is the time left until the VIP account runs out.
 				DateTime dt = (DateTime)LogicSession.UnixTimeToDateTime(hero.acu * 1000); 
-				TimeSpan tsp = dt - LogicSession.serverTime; 
+				TimeSpan tsp = dt - GameCore.LogicSession.serverTime; 
 				// Expiry reminders are scheduled only when less than 3 days remain. With 2.5 days
 				// left, the depletion push fires in 216000 s, and the second push fires one day
 				// earlier, in 129600 s.
@@ -3987,7 +3986,7 @@ namespace Logic
 					// send push
 					int deltaTime = notificationData.restoreEnergyTime + 
 						(notificationData.restoreEnergyPeriod * (hero.max_enrg - _pushEnergy)) 
-						- (int)(LogicSession.serverTimeL / 1000);
+						- (int)(GameCore.LogicSession.serverTimeL / 1000);
 					Parse.RegisterLocalPush(deltaTime, "PM_STAMINA_RESTORED");
 				}
 				else
@@ -4005,7 +4004,7 @@ namespace Logic
 					// send push
 					int deltaTime = notificationData.restoreFightsTime + 
 						(notificationData.restoreFightsPeriod * (hero.ftmx - _pushFights)) 
-						- (int)(LogicSession.serverTimeL / 1000);
+						- (int)(GameCore.LogicSession.serverTimeL / 1000);
 					Parse.RegisterLocalPush(deltaTime, "PM_LICENSE_RESTORED");
 				}
 				else

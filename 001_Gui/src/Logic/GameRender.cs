@@ -7,7 +7,6 @@ using Gui;
 using Common;
 using Units;
 using UnityEngine;
-using Lang;
 using Logic.ProtocolModels;
 using Storage;
 using Logic.Group;

@@ -1,13 +1,11 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using FlyPoligon;
 using Animations;
 using Units;
-using EventDispatcher;
+using static Logic.EventDispatcher;
 using Logic.Group;
-using Logger = GameLogger.Logger;
-using _Log_Level = GameLogger.Log_Level;
+using Logger = Common.Logger.Logger;
 namespace Logic {
 	public partial class GroupOfHeroesHelper : IDisposable {
 		#region MEMBERS

@@ -1,4 +1,4 @@
-using GameCore;
+using static GameCore;
 using System;
 using System.Collections;
 
@@ -90,7 +90,7 @@ namespace Logic
                 int v = GroupWarMemberData.MAX_COINS - lost;
                 if (v <= 0)
                 {
-                    if (LogicSession.serverTimeL > rmtm)
+                    if (GameCore.LogicSession.serverTimeL > rmtm)
                     {
                         v = 1;
                     }
@@ -145,7 +145,7 @@ namespace Logic
         {
             get
             {
-                return rmtm > LogicSession.serverTimeL;
+                return rmtm > GameCore.LogicSession.serverTimeL;
             }
         }
 
@@ -153,7 +153,7 @@ namespace Logic
         {
             get
             {
-                return atm < LogicSession.serverTimeL;
+                return atm < GameCore.LogicSession.serverTimeL;
             }
         }
     }

@@ -2,10 +2,6 @@ using System;
 
 namespace Logic
 {
-	public abstract class IHeroBase
-	{
-	}
-	
     public class HeroBase : Base_RPG_Params
     {
 

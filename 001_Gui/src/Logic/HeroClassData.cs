@@ -4,15 +4,6 @@ using GameUtils;
 
 namespace Logic
 {
-    public enum HeroStyle
-    {
-        None,
-        Karaoke,
-        Rock,
-        Urban,
-        Club
-    }
-
     public class HeroClassData : AbstractData
     {
 		[PropertyBinder]

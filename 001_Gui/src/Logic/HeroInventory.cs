@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Common;
-using GameCore;
+using static GameCore;
 using Gui;
 using Logic.ProtocolModels;
 

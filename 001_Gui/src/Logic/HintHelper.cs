@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using GameCore;
+using static GameCore;
 using Common;
 using Graphics;
 using Gui;

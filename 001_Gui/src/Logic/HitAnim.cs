@@ -1,4 +1,3 @@
-using ActionCode;
 using Common;
 using Gui;
 using Logic.ProtocolModels;

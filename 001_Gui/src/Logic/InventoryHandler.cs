@@ -1,7 +1,7 @@
 using System;
 
 using Common;
-using GameEnum;
+using static Logic.GameEnum;
 using Gui;
 using Logic.ProtocolModels;
 namespace Logic

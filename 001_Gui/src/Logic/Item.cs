@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Common;
 using Logic;
-using ActionCode;
 using Gui;
 using Logic.ProtocolModels;
 

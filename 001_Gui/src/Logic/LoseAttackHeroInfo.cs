@@ -1,6 +1,6 @@
 using UnityEngine;
 using Logic.ProtocolModels;
-using GameCore;
+using static GameCore;
 using Logic;
 
 namespace Logic {

@@ -36,5 +36,20 @@ namespace Logic
             // Each mail starts out unread.
             isNew = true;
         }
+
+        public override bool parse(object obj, bool notifyChanges, bool ignoreTargetInlines, bool warningUnknown)
+        {
+            bool res = base.parse(obj, notifyChanges, ignoreTargetInlines, warningUnknown);
+            // The description is read by the adapter of the mail's type, which builds the mail.
+            switch (type)
+            {
+                case TYPE_FIGHT: data = new MailFightData(); break;
+                case TYPE_QUEST: data = new MailQuestData(); break;
+                case TYPE_EVENTS: data = new MailOtherData(); break;
+                default: data = new MailSubData(); break;
+            }
+            data.parse(desc, false);
+            return res;
+        }
     }
 }

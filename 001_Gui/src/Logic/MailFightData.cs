@@ -106,6 +106,20 @@ namespace Logic
             return null;
         }
 
+        protected override IMailBuilder createMail(int subType, object data)
+        {
+            AbstractData builder = null;
+            switch (subType)
+            {
+                case SUB_TYPE_FIGHT: builder = new Fight(); break;
+                case SUB_TYPE_RUNAWAY: builder = new RunAway(); break;
+            }
+            if (builder == null)
+                return base.createMail(subType, data);
+            builder.parse(data, false);
+            return builder as IMailBuilder;
+        }
+
         public override bool parse(object obj, bool notifyChanges, bool ignoreTargetInlines, bool warningUnknown)
         {
             // The base parse runs first so that the subtype t is set before createMail uses it.

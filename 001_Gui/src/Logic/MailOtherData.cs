@@ -100,6 +100,58 @@ namespace Logic
             return 0;
         }
 
+        protected override IMailBuilder createMail(int subType, object data)
+        {
+            AbstractData builder = null;
+            switch (subType)
+            {
+                case SUB_GROUP_JOIN_REQUEST: builder = new GroupJoinRequest(); break;
+                case SUB_GROUP_NEW_MEMBER: builder = new GroupNewMember(); break;
+                case SUB_GROUP_MEMBER_REMOVED: builder = new GroupMemberRemoved(); break;
+                case SUB_GROUP_CREATED: builder = new GroupCreated(); break;
+                case SUB_GROUP_RANK_CHANGE: builder = new GroupRankChanged(); break;
+                case SUB_GROUP_NEW_LEADER: builder = new GroupLeaderChanged(); break;
+                case SUB_LEVEL_UP: builder = new LevelUp(); break;
+                case SUB_WORK_FINISHED: builder = new WorkFinished(); break;
+                case SUB_WORK_CANCELED: builder = new WorkCanceled(); break;
+                case SUB_REWARDED_FOR_REGION: builder = new RegionReward(); break;
+                case SUB_GROUP_DELETED: builder = new GroupDeleted(); break;
+                case SUB_HERO_MESSAGE: builder = new HeroMessage(); break;
+                case SUB_CONCERT: builder = new Concert(); break;
+                case SUB_TRADE: builder = new MarketTrade(); break;
+                case SUB_PAYMENT: builder = new PaymentData(); break;
+                case SUB_CONCERT_CANCEL: builder = new ConcertCancel(); break;
+                case SUB_REGION_LOST: builder = new MapLostRegion(); break;
+                case SUB_REAL_BALANCE: builder = new PaymentData("MAIL_OTHER_REAL_BALANCE"); break;
+                case SUB_REGION_GROUP_TOP: builder = new MapRegionTop(); break;
+                case SUB_NEW_POINTS_LEVEL: builder = new AvgPointsNewLevel(); break;
+                case SUB_NPC_BATTLE: builder = new MailNPCBattle(); break;
+                case SUB_WAR_START: builder = new WarStartMail(); break;
+                case SUB_WAR_FINISH: builder = new WarFinishMail(); break;
+                case SUB_VIP_DONATED: builder = new VipDonatedMail(); break;
+                case SUB_PROMO_RATING_REWARD: builder = new PromoEventRewardMail(true); break;
+                case SUB_GIFT_DELIVERED: builder = new GiftDeliveredMail(); break;
+                case SUB_SNOWBALL: builder = new SnowballMail(); break;
+                case SUB_EVENT_TITLE_PROMOTED: builder = new EventTitlePromoted(); break;
+                case SUB_EVENT_FRIEND_INVITE_CONFIRMED: builder = new FriendInviteAccepted(); break;
+                case SUB_EVENT_GIFT_FOR_VIP: builder = new GiftForVipMail(); break;
+                case SUB_EVENT_ITEM_LOST: builder = new ItemLostMail(); break;
+                case SUB_EVENT_ADMIN_MESSAGE: builder = new AdminMessage(); break;
+                case SUB_EVENT_ITEM_WILL_LOST: builder = new ItemWillLostMail(); break;
+                case SUB_GROUP_TITLE_CHANGE: builder = new GroupTitleChanged(); break;
+                case SUB_GROUP_WILL_NEW_LEADER: builder = new GroupLeaderWillChanged(); break;
+                case SUB_EVENT_SUBSCRIPTION_EXPIRING: builder = new SubscriptionExpiringMail(); break;
+                case SUB_EVENT_SUBSCRIPTION_EXPIRED: builder = new SubscriptionExpiredMail(); break;
+                case SUB_EVENT_TOTE_GIVE_JACKPOT: builder = new GiveJackpotMail(); break;
+                case SUB_EVENT_TOTE_GIVE_REWARD: builder = new ToteRewardMail(); break;
+                case SUB_EVENT_TOTE_PARTICIPANT: builder = new ElectedForFightMail(); break;
+            }
+            if (builder == null)
+                return base.createMail(subType, data);
+            builder.parse(data, false);
+            return builder as IMailBuilder;
+        }
+
         public override bool parse(object obj, bool notifyChanges, bool ignoreTargetInlines, bool warningUnknown)
         {
             bool res = base.parse(obj, notifyChanges, ignoreTargetInlines, warningUnknown);

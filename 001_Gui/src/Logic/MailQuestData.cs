@@ -33,6 +33,20 @@ namespace Logic
             return 0;
         }
 
+        protected override IMailBuilder createMail(int subType, object data)
+        {
+            Quest builder = null;
+            switch (subType)
+            {
+                case SUBTYPE_BATTLE_QUEST: builder = new BattleQuest(); break;
+                case SUBTYPE_TEXT_QUEST: builder = new TextQuest(); break;
+            }
+            if (builder == null)
+                return base.createMail(subType, data);
+            builder.parse(data, false);
+            return builder;
+        }
+
         public override bool parse(object obj, bool notifyChanges, bool ignoreTargetInlines, bool warningUnknown)
         {
             // The base parse must run first so that t holds the subtype passed to createMail.

@@ -2,7 +2,7 @@ using UnityEngine;
 
 using BattleSerializer;
 using Common;
-using Config;
+using static Config;
 using Logic.ProtocolModels;
 
 namespace Logic

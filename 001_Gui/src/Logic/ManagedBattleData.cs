@@ -3,7 +3,7 @@ using UnityEngine;
 
 using BattleSerializer;
 using Common;
-using Config;
+using static Config;
 using Logic.ProtocolModels;
 
 namespace Logic
@@ -86,7 +86,7 @@ namespace Logic
                 // yet.
                 bool useCompression = (GameCore.Instance != null) ? GameCore.Instance.ServerConfig.useCompression : false;
 
-                if (input.init(inputData, useCompression, (useCompression) ? LZF.LZFCompressionType.Minimal : LZF.LZFCompressionType.None))
+                if (input.init(inputData, useCompression, (int)((useCompression) ? LZF.LZFCompressionType.Minimal : LZF.LZFCompressionType.None)))
                 {
                     battleData = new BattleSerializer.BattleSerializer();
                     battleData.readExternal(input);

@@ -3,7 +3,7 @@ using UnityEngine;
 
 using BattleSerializer;
 using Common;
-using Config;
+using static Config;
 using Logic.ProtocolModels;
 
 namespace Logic
@@ -47,7 +47,7 @@ namespace Logic
                 ObjectInput input = new ObjectInput();
                 bool useCompression = (GameCore.Instance != null) ? GameCore.Instance.ServerConfig.useCompression : false;
 
-                if (input.init(inputData, useCompression, (useCompression) ? LZF.LZFCompressionType.Minimal : LZF.LZFCompressionType.None))
+                if (input.init(inputData, useCompression, (int)((useCompression) ? LZF.LZFCompressionType.Minimal : LZF.LZFCompressionType.None)))
                 {
                     BattleSerializer.BattleSerializer.readCommands(ref commands, null, input);
                 }

@@ -1,5 +1,4 @@
 using Gui;
-using zGame;
 
 namespace Logic
 {
@@ -10,7 +9,6 @@ namespace Logic
 	
 	using Logic.Roulette;
 	using Network;
-	using Gui.ChoseClub;
 	
 	/// <summary>
 	/// Routes server replies to per-command handlers and keeps the outgoing request queue. Only the

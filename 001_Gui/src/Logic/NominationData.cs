@@ -1,4 +1,4 @@
-using GameRender;
+using static Logic.GameRender;
 
 namespace Logic
 {

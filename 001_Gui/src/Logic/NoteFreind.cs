@@ -1,5 +1,5 @@
 using GameUtils;
-using GameCore;
+using static GameCore;
 
 namespace Logic
 {

@@ -6,7 +6,7 @@ using Logic.Group;
 using Logic.Roulette;
 using Logic.ProtocolModels;
 
-using GameCore;
+using static GameCore;
 
 using Gui;
 
@@ -125,7 +125,7 @@ public class NotificationData : AbstractData
 		if (!NetworkClient.isConnected)
 			return;
 
-		currentTime = LogicSession.serverTimeL;
+		currentTime = GameCore.LogicSession.serverTimeL;
 
 		HeroData hero = GameData.hero; // hack for performance
 		GroupData group = GameData.heroGroup;
@@ -253,7 +253,7 @@ public class NotificationData : AbstractData
 
 		// warCoinsForSale is compared as a time in seconds here, while buyWarcoinsActive treats it
 		// as a count and warCoinsForSaleTime as the time.
-		if (warCoinsForSaleTime > 0 && LogicSession.serverTimeL < warCoinsForSale * 1000L && GameData.hero.grId == 0)
+		if (warCoinsForSaleTime > 0 && GameCore.LogicSession.serverTimeL < warCoinsForSale * 1000L && GameData.hero.grId == 0)
 		{
 			warCoinsForSaleTime = 0;
 			warCoinsForSale = 0;
@@ -652,7 +652,7 @@ public class NotificationData : AbstractData
 		{
 			sendNotification(GENETIC_COLLECT);
 		}
-		var serverTimeMilis = (double)LogicSession.serverTimeU;
+		var serverTimeMilis = (double)GameCore.LogicSession.serverTimeU;
 		var haveAllJars = GameData.stemCellsData.jarsProtoList.Count == GameData.stemCellsData.sc;
 		// ft is in seconds and the server time here is in milliseconds, so ft is scaled by 1000.
 		bool needNotify = haveAllJars && GameData.stemCellsData.ft * 1000d < serverTimeMilis;
@@ -742,7 +742,7 @@ public class NotificationData : AbstractData
 		// Syncing the session clock from the parsed tm keeps the second-based timers consistent
 		// with the server.
 		if (changed)
-			LogicSession.setServerTime(currentTime);
+			GameCore.LogicSession.setServerTime(currentTime);
 
 		return changed;
 	}
@@ -751,7 +751,7 @@ public class NotificationData : AbstractData
 	{
 		return
 			warCoinsForSale > 0 &&
-			LogicSession.serverTimeL < warCoinsForSaleTime * 1000d &&
+			GameCore.LogicSession.serverTimeL < warCoinsForSaleTime * 1000d &&
 			GameData.hero.grId > 0;
 	}
 

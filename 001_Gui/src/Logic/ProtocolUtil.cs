@@ -1,5 +1,5 @@
 using System;
-using GameCore;
+using static GameCore;
 
 namespace Logic
 {

@@ -1,10 +1,9 @@
 using System;
 using System.Collections;
 using Logic;
-using Distributed;
 using Logic.Group;
-using GameEnum;
-using GameRender;
+using static Logic.GameEnum;
+using static Logic.GameRender;
 using Logic.ProtocolModels;
 
 

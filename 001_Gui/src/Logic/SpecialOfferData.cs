@@ -1,5 +1,5 @@
-using GameCore;
-using GameRender;
+using static GameCore;
+using static Logic.GameRender;
 using System;
 using System.Collections.Generic;
 

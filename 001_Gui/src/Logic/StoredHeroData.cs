@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Logic;
-using Distributed;
 using Common;
 using Gui;
-using Hints;
-using GameEnum;
-using GameCore;
-using GameRender;
-using Logic.Quests;
+using static Logic.GameEnum;
+using static GameCore;
+using static Logic.GameRender;
 
 
 

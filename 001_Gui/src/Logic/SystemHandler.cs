@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Network;
-using P31RestKit;
 using Logic.ProtocolModels;
 
 namespace Logic

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameRender;
+using static Logic.GameRender;
 using Logic.ProtocolModels;
 
 namespace Logic

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Network;
 using Logic.ProtocolModels;
-using P31RestKit;
 
 namespace Logic
 {

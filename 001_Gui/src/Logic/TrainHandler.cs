@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Network;
 using ProtoModel = Logic.ProtocolModels;
-using P31RestKit;
 using System.Collections.Generic;
 
 namespace Logic

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using Gui;
 
-using TaskQuestStatus = TaskQuestData.Status;
+using TaskQuestStatus = Logic.TaskQuestData.Status;
 using Logic;
 
 namespace Logic

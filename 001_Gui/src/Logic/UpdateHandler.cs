@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Logic.ProtocolModels;
 using Common;
 using Network;
-using Logic.Events;
 using Statistics;
 
 namespace Logic

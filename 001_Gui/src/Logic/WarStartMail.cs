@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Common;
-using GameCore;
+using static GameCore;
 using GameUtils;
 using UnityEngine;
 

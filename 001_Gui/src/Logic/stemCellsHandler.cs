@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using P31RestKit;
 using Network;
 
 using ProtoModels = Logic.ProtocolModels;

@@ -386,6 +386,10 @@ public class PromoEventRewardMail : PromoEventReward, IMailBuilder
 {
     public bool needReward;
 
+    public PromoEventRewardMail() : this(false)
+    {
+    }
+
     public PromoEventRewardMail(bool needReward)
     {
         this.needReward = needReward;

@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using GCAnimationTypes = GameCore.AnimationData.AnimationTypes;
 
 namespace Match3
 {

@@ -319,6 +319,11 @@ namespace Network
             if (showProgress) Gui.WaitForm.show("send:" + cmd, timeOut, timeoutHandler);
         }
 
+        public ClientMsg SendQuery(string cmd)
+        {
+            return SendQuery(cmd, null);
+        }
+
         public ClientMsg SendQuery(string cmd, object data)
         {
             return SendQuery(cmd, data, false);

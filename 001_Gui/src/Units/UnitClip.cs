@@ -1,10 +1,7 @@
 using UnityEngine;
 using System;
-using Anim;
 using System.Collections.Generic;
-using Common.Battle;
 using Geom2d;
-using GameResource;
 using Animations;
 using Battle;
 using Common;

@@ -61,7 +61,7 @@ namespace Graphics {
 		///	Creates photo by rect
 		/// </summary>
 		///	<param name="rect">Rectangle in screen space to draw on</param>
-		public ImageRect(Rect rect, Color color, Color color2, ImageRectType type, int zOrder) :
+		public ImageRect(Rect rect, Color color, Color color2, ImageRectType type, int zOrder = 0) :
 			this(rect) {
 			_color = color;
 			_color2 = color2;
@@ -136,7 +136,7 @@ namespace Graphics {
 		///	<param name="texture">Texture from sprite sheet for drawing</param>
 		///	<param name="texRect">2d coordinates rectangle in pixels</param>
 		public ImageRect(Rect theRect, ITextureRect texture, Rect texRect, Color color, Color color2,
-			ImageRectType type, int zOrder) :
+			ImageRectType type, int zOrder = 0) :
 				this(theRect, texture, texRect, color) {
 			_color2 = color2;
 			_type = type;

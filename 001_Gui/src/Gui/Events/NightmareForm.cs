@@ -1,7 +1,6 @@
 namespace Gui.Events
 {
     using Logic;
-    using Gui.Misc;
 
 
 

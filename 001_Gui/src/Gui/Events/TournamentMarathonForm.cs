@@ -1,6 +1,6 @@
 using System;
 using Common;
-using GameCore;
+using static GameCore;
 using GameUtils;
 using Logic;
 
@@ -55,7 +55,7 @@ namespace Gui.Events
             if (_promoEvent == null || _promoEvent.EventType != PromoEventType.TYPE_TOURNAMENT)
                 return;
             
-            long diff = GameData.hero.trtm * 1000L - LogicSession.serverTimeL;
+            long diff = GameData.hero.trtm * 1000L - GameCore.LogicSession.serverTimeL;
             
             HaltForm.Visualize(() => {
                 ConcertsForm.Spawn(diff >= 0);
@@ -76,7 +76,7 @@ namespace Gui.Events
             
             // Example: trtm 1000 against server time 940500 ms gives 59500 ms. That is 59 whole
             // seconds, so the countdown shows seconds.
-            long msDiff = GameData.hero.trtm * 1000L - LogicSession.serverTimeL;
+            long msDiff = GameData.hero.trtm * 1000L - GameCore.LogicSession.serverTimeL;
             if (msDiff >= 0) {
                 bool useSeconds = false;
                 

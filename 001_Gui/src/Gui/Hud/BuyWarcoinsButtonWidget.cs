@@ -1,5 +1,4 @@
 using UnityEngine;
-using TextureAtlases;
 using Common;
 using Logic;
 using Logic.ProtocolModels;
@@ -77,7 +76,7 @@ namespace Gui.Hud
 		
 		void _showWarcoinsWindow()
 		{
-			Group.ShortWarInfoData warInfoData = null;
+			Logic.Group.ShortWarInfoData warInfoData = null;
 			// Only the newest war history entry is shown; empty history opens nothing.
 			if (GameData.heroGroup.warHistory.Count > 0)
 				warInfoData = GameData.heroGroup.warHistory[0];

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TextureAtlases;
 using Common;
 using Logic;
 #if UNITY_IPHONE

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TextureAtlases;
 using Common;
 using Logic;
 

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Logic;
+using Event = Logic.Event;
 
 namespace Gui.Hud
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Logic;
+using Event = Logic.Event;
 
 namespace Gui.Hud
 {
@@ -194,7 +195,7 @@ namespace Gui.Hud
                 _imgEmblem = null;
             }
 
-            Group.GroupEmblemData gd = evt.owner as Group.GroupEmblemData;
+            Logic.Group.GroupEmblemData gd = evt.owner as Logic.Group.GroupEmblemData;
 
             _imgEmblem = Animations.ClanEmblemPhotographer.Instance.DrawImage(
                 _groupEmblemPlace.Size,

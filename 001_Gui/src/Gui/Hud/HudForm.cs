@@ -2,16 +2,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Config;
+using Platform = Config.Platform;
 using Common;
 using Animations;
-using AndroidJavaWrapper;
-using Gui.Controls;
+using static AndroidJavaWrapper;
 using Gui.Map;
-using Gui.Windows.Studio;
-using GameCore;
+using Gui.Studio;
+using static GameCore;
 using GameUtils;
-using Globals;
 using Logic;
 #endregion
 
@@ -175,10 +173,10 @@ namespace Gui.Hud
 
                             // The 45-star cost shown here must stay equal to the check in
                             // _startMinigame and the price label in _updateMusBoxTimer.
-                            MessageForm.Warning().setTitlePlainText(GameUtils.FormattedText.changeFontSize(TextManager.Singleton.ParseAndFormat("STUDIO_MINIGAME_TITLE"), 2))
-                                .setMessagePlainText(GameUtils.FormattedText.changeFontSize(TextManager.Singleton.ParseAndFormat("STUDIO_MINIGAME_FOR_REAL", rechargeResolver), 2))
+                            MessageForm.Warning().setTitlePlainText(Gui.FormattedText.changeFontSize(TextManager.Singleton.ParseAndFormat("STUDIO_MINIGAME_TITLE"), 2))
+                                .setMessagePlainText(Gui.FormattedText.changeFontSize(TextManager.Singleton.ParseAndFormat("STUDIO_MINIGAME_FOR_REAL", rechargeResolver), 2))
                                 .setActionHandler(_startMinigame)
-                                .setActionPlainText(GameUtils.FormattedText.changeFontSize(GameRender.getColoredCost(45, GameData.hero.stars, GameRender.CurrencyType.STARS, GameRender.IconSize.BIG, true, true, 0xFF0000u, true), 4));
+                                .setActionPlainText(Gui.FormattedText.changeFontSize(GameRender.getColoredCost(45, GameData.hero.stars, GameRender.CurrencyType.STARS, GameRender.IconSize.BIG, true, true, 0xFF0000u, true), 4));
                         }
                         else
                         {

@@ -1,5 +1,3 @@
-using Gui.Controls;
-using Globals;
 namespace Gui.Hud
 {
     /// <summary>

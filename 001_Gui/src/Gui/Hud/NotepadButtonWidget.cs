@@ -1,4 +1,3 @@
-using Gui.Controls;
 
 using Logic;
 

@@ -1,5 +1,3 @@
-using Gui.Controls;
-using Gui.Windows.Exchange;
 using Logic;
 
 namespace Gui.Hud

@@ -1,13 +1,10 @@
 using System;
 
-using Gui.Controls;
-using Gui.Windows;
 
-using GameCore;
+using static GameCore;
 using Logic;
-using GuiScene;
 
-using Config;
+using static Config;
 
 namespace Gui.Hud
 {

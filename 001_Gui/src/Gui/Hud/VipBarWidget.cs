@@ -1,7 +1,6 @@
 using System;
 using Common;
 using Logic;
-using Static;
 
 namespace Gui.Hud
 {

@@ -3,9 +3,8 @@ using System;
 using Common;
 using Logic;
 using Logic.ProtocolModels;
-using Static;
-using Config;
-using Log;
+using static Config;
+using static Log;
 
 namespace Gui.Hud {
   [TypeName("WarButton")]

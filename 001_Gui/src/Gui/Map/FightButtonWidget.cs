@@ -5,8 +5,7 @@ using Graphics;
 using Logic;
 using Logic.Group;
 using Common;
-using GameCore;
-using Gui.Activities;
+using static GameCore;
 
 namespace Gui.Map
 {

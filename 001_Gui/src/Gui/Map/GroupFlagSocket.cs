@@ -1,6 +1,6 @@
 using Gui;
 using Gui.Animation;
-using GameCore;
+using static GameCore;
 using Logic;
 using Logic.Group;
 using Logic.ProtocolModels;

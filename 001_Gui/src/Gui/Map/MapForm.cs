@@ -2,17 +2,14 @@ using System;
 using System.Collections.Generic;
 using Gui;
 using Gui.Group;
-using Transport;
 using Common;
 using Logic;
-using GameCore;
+using static GameCore;
 using Logic.ProtocolModels;
 using Logic.Group;
 using Graphics;
 using Gui.Animation;
 using MapSurface;
-using Gui.Rating;
-using Gui.Activities;
 
 namespace Gui.Map
 {

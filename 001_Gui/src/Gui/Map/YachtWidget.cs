@@ -3,7 +3,6 @@ using UnityEngine;
 using Graphics;
 using System.Collections.Generic;
 using Logic;
-using Core.AssetEntry;
 
 namespace Gui.Map
 {

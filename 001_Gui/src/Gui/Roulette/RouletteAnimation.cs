@@ -1,7 +1,6 @@
 using System;
 using Animations;
 using UnityEngine;
-using Logic.EventData;
 
 namespace Gui.Roulette {
 [TypeName]

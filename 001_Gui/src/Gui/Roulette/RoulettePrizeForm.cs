@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Gui;
 using Logic;
 using UnityEngine;
-using Logic.EventData;
 using Logic.ProtocolModels;
 
 namespace Gui.Roulette

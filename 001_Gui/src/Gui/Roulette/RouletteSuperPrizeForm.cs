@@ -1,7 +1,6 @@
 using Gui;
 using Logic;
 using UnityEngine;
-using Logic.EventData;
 using Logic.ProtocolModels;
 
 namespace Gui.Roulette

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 
 using Audio;
-using GameCore;
+using static GameCore;
 using GameUtils;
 
 using Logic;

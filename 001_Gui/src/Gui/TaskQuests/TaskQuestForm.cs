@@ -6,7 +6,7 @@ using Logic;
 using Logic.ProtocolModels;
 
 using Common;
-using GameCore;
+using static GameCore;
 using GameUtils;
 
 namespace Gui.TaskQuests
@@ -199,7 +199,7 @@ namespace Gui.TaskQuests
 			}
 			
             UpdateText(progress);
-			UpdateTime(LogicSession.serverTimeL);
+			UpdateTime(GameCore.LogicSession.serverTimeL);
             UpdateStatus();
             UpdateSize();
         }

@@ -1,4 +1,3 @@
-using P31RestKit;
 using System.Collections.Generic;
 using System.Linq;
 using Logic.ProtocolModels;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using GameCore;
+using static GameCore;
 using Logic.ProtocolModels;
 
 namespace Logic.Roulette

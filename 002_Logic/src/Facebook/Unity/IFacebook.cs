@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using Facebook.MiniJSON;
 using Facebook.Unity;
 using UnityEngine;
 namespace Facebook.Unity

@@ -1,7 +1,6 @@
 namespace Logic.ProtocolModels
 {
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// Wire contract for one concert. Each field pairs a protobuf tag with a DataModelProperty of
     /// the same number and a short key; tag 7 is never used here, so a new field must not take it

@@ -1,7 +1,6 @@
 namespace Logic.ProtocolModels
 {
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// Per-player outcome of a concert, with four required ints and no optional fields.
     /// </summary>

@@ -1,7 +1,6 @@
 namespace Logic.ProtocolModels
 {
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// Compact concert state, carrying status and team count without the full ConcertProtocolModel.
     /// </summary>

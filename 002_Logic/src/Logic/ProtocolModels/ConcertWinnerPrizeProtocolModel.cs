@@ -1,7 +1,6 @@
 namespace Logic.ProtocolModels
 {
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// Every prize component is nullable, so a prize may carry any subset. Null means the component
     /// is absent, which is distinct from a zero value.

@@ -1,7 +1,6 @@
 namespace Logic.ProtocolModels
 {
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// Tags start at 3; tags 1 and 2 are not used by this contract and must not be reassigned
     /// without matching the peer.

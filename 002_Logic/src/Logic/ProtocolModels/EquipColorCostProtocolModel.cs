@@ -1,7 +1,6 @@
 namespace Logic.ProtocolModels
 {
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// One colour variant's price. Even the colour itself is nullable, so an entry can lack it.
     /// </summary>

@@ -2,7 +2,6 @@ namespace Logic.ProtocolModels
 {
     using System.Collections.Generic;
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// Costs for one equipment type, split into colour entries.
     /// </summary>

@@ -1,7 +1,6 @@
 namespace Logic.ProtocolModels
 {
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// The level is always present, while scores and the group flag are optional.
     /// </summary>

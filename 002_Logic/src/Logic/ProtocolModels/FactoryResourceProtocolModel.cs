@@ -1,7 +1,6 @@
 namespace Logic.ProtocolModels
 {
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// A plain resource id and count pair; both ints are required, so zero is sent rather than
     /// omitted.

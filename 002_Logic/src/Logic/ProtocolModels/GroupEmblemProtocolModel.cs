@@ -1,7 +1,6 @@
 namespace Logic.ProtocolModels
 {
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// Emblem front and back ids, each with its own colour, which is sent as an sbyte.
     /// </summary>

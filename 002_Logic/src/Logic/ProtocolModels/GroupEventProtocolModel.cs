@@ -1,7 +1,6 @@
 namespace Logic.ProtocolModels
 {
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// Data is required by its flags yet is a reference type and may still be null at runtime; the
     /// dump prints it via its own ToString.

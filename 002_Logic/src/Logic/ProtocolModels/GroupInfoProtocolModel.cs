@@ -1,5 +1,4 @@
 using ProtoBuf;
-using ProtocolHelpers;
 
 namespace Logic.ProtocolModels
 {

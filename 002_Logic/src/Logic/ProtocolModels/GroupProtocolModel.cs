@@ -1,5 +1,4 @@
 using ProtoBuf;
-using ProtocolHelpers;
 using System.Collections.Generic;
 namespace Logic.ProtocolModels
 {

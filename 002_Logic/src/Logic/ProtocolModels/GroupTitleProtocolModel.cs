@@ -1,7 +1,6 @@
 namespace Logic.ProtocolModels
 {
     using ProtoBuf;
-    using ProtocolHelpers;
     /// <summary>
     /// A title that has a merit value and its own permission mask; member titleId values refer to
     /// this id.

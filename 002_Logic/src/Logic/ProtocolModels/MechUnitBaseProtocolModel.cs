@@ -1,6 +1,5 @@
 using System.Text;
 using JetBrains.Annotations;
-using P31RestKit;
 using ProtoBuf;
 
 namespace Logic.ProtocolModels {

@@ -1,5 +1,4 @@
 using System;
-using P31.Net.Ws.Protocol;
 using ProtoBuf;
 
 namespace Logic.ProtocolModels

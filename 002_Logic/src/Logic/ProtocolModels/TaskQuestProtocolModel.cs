@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using P31.Net.Ws.Protocol;
 using ProtoBuf;
 
 namespace Logic.ProtocolModels

@@ -1,5 +1,4 @@
 using System.Text;
-using Attributes;
 using ProtoBuf;
 
 namespace Logic.ProtocolModels

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text;
-using Attributes;
 using ProtoBuf;
 
 namespace Logic.ProtocolModels

@@ -1,6 +1,6 @@
 using System;
 using Logic.ProtocolModels;
-using GameCore;
+using static GameCore;
 using Logic;
 using Common;
 using GameUtils;

@@ -1,5 +1,4 @@
 using System;
-using Utility;
 
 using Logic;
 
@@ -74,7 +73,7 @@ namespace Gui.Studio.ActionsPanel
       }
     }
 
-    protected override Studio.ActionsPanel.InventoryUseButton.ItemAction _GetItemAction()
+    protected override InventoryUseButton.ItemAction _GetItemAction()
     {
       // Usable items get the present or use action; unusable ones offer moving to the backpack.
       return _item.canUse() ? (_item.isPresent() ? InventoryUseButton.ItemAction.ITEM_PRESENT : base._GetItemAction())

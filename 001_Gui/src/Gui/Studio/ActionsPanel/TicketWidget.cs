@@ -1,7 +1,6 @@
-using Utility;
 
 using Logic;
-using GameCore;
+using static GameCore;
 
 namespace Gui.Studio.ActionsPanel
 {

@@ -1025,10 +1025,6 @@ namespace proto.protobuf.util
                 }
             }
 
-            RuntimeTypeModel.Default.ProtostuffTypeIndexesOn = true;
-
-            RuntimeTypeModel.Default.ResolveProtostuffIndexEvent += ResolveProtostuffIndexEvent;
-
             _cryptoManager.Key = _encryptionKey;
             _cryptoManager.Mode = CipherMode.CBC;
             _cryptoManager.Padding = PaddingMode.PKCS7;
@@ -1040,7 +1036,7 @@ namespace proto.protobuf.util
             {
                 _wasInitialized[modelId] = true;
 
-                RuntimeTypeModel.Default.RegisterModel(_typeTable[modelId], modelId);
+                RuntimeTypeModel.Default.Add(_typeTable[modelId], true);
             }
         }
 
@@ -1076,7 +1072,7 @@ namespace proto.protobuf.util
         {
             RegisterModel(modelId);
 
-            return Serializer.Deserialize(destination, modelType);
+            return Serializer.Deserialize(modelType, destination);
         }
 
 

@@ -1,0 +1,7 @@
+/// <summary>
+/// Common base of the long-lived engine objects (widgets, animations, caches). It holds no state
+/// of its own.
+/// </summary>
+public abstract class RegisteredObject
+{
+}

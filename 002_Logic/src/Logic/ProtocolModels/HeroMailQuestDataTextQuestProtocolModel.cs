@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace Logic.ProtocolModels
+{
+	[DataModel(2), ProtoContract]
+	public sealed class HeroMailQuestDataTextQuestProtocolModel : HeroMailQuestDataProtocolModel
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace Logic.ProtocolModels
+{
+	[DataModel, ProtoContract]
+	public sealed class PvpFightRequestProtocolModel : AbstractData
+	{
+	}
+}

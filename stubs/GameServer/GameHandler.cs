@@ -1,0 +1,208 @@
+// Stands in for the game server's "GameHandler" extension: login/enter, hero creation, get.hero, get.stm, and replies kept as data.
+using System;
+using System.Text.RegularExpressions;
+using LitJson;
+
+namespace GameServer
+{
+    internal sealed class GameHandler
+    {
+        public const int LOGIN_INVALID_LOGIN_OR_PASSWORD = 318;
+        public const int LOGIN_LOADING_HERO_ERROR = 306;
+        public const int CREATE_VALIDATION_NAME_ERROR = 213;
+        public const int CREATE_HERO_EXIST = 231;
+        private const int EQUIP_SLOTS = 7;
+
+        private static readonly string[] STATS = { "str", "dex", "vit", "talent" };
+        private readonly Server _server;
+
+        public GameHandler(Server server)
+        {
+            _server = server;
+        }
+
+        /// <summary>
+        /// The SmartFox login always succeeds; enter.enter follows when a hero is kept for the name,
+        /// else enter.fail with 318 (no hero yet: the client goes to the new-hero screens).
+        /// </summary>
+        public void Login(Session session, string name)
+        {
+            session.LoggedIn(name);
+            _enter(session);
+        }
+
+        public void Query(Session session, string cmd, JsonData query)
+        {
+            switch (cmd)
+            {
+                case "get.hero":
+                    _getHero(session, query);
+                    break;
+                case "get.stm":
+                    JsonData time = Session.NewObject();
+                    time["tm"] = Now();
+                    session.Reply(cmd, time);
+                    break;
+                case "get.gchtkn":
+                    JsonData token = Session.NewObject();
+                    token["chtkn"] = session.chatToken;
+                    session.Reply(cmd, token);
+                    break;
+                case "create.chkhn":
+                    string name = (string)Session.Get(query, "name");
+                    JsonData check = Session.NewObject();
+                    check["valid"] = _validName(name);
+                    check["nunq"] = name != null && !_server.heroes.NameTaken(name);
+                    session.Reply(cmd, check);
+                    break;
+                case "create.rnd":
+                    session.Reply(cmd, _randomize(session, query));
+                    break;
+                case "create.hero":
+                    _createHero(session, query);
+                    break;
+                default:
+                    session.Reply(cmd, _server.ReplyData(cmd));
+                    break;
+            }
+        }
+
+        public static long Now()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        }
+
+        private void _enter(Session session)
+        {
+            session.hero = _server.heroes.Get(session.login);
+            if (session.hero == null)
+            {
+                session.Fail("enter", LOGIN_INVALID_LOGIN_OR_PASSWORD, "Invalid credentials.");
+                return;
+            }
+            session.chatToken = Guid.NewGuid().ToString("N");
+            session.Reply("enter.enter", Session.NewObject());
+        }
+
+        /// <summary>
+        /// The reply file get.hero.json in the shape of HeroLoginDataResponseProtocolModel, with the
+        /// kept hero, the server time and the chat token put in.
+        /// </summary>
+        private void _getHero(Session session, JsonData query)
+        {
+            JsonData kept = session.hero;
+            if (kept == null)
+            {
+                session.Fail("get.hero", LOGIN_LOADING_HERO_ERROR, "No hero.");
+                return;
+            }
+            JsonData login = Session.Get(query, "login");
+            JsonData reply = _server.ReplyData("get.hero");
+            reply["login"] = login != null && (bool)login;
+            reply["hid"] = kept["id"];
+            reply["stm"] = Now();
+            reply["chtkn"] = session.chatToken;
+            JsonData hero = _part(reply, "hero");
+            hero["id"] = kept["id"];
+            hero["header_id"] = kept["id"];
+            hero["body_id"] = kept["id"];
+            foreach (string key in new string[] { "name", "sex", "classID", "equip", "colors", "ctm" })
+                hero[key] = kept[key];
+            foreach (string part in new string[] { "base", "actual" })
+            {
+                JsonData stats = _part(hero, part);
+                foreach (string stat in STATS)
+                    stats[stat] = kept[stat];
+            }
+            session.Reply("get.hero", reply);
+        }
+
+        /// <summary>
+        /// Rolls the parts the query asks for (chars, equip, colors) and keeps them for create.hero.
+        /// </summary>
+        private JsonData _randomize(Session session, JsonData query)
+        {
+            JsonData data = Session.NewObject();
+            if (_flag(query, "chars"))
+            {
+                foreach (string stat in STATS)
+                    data[stat] = Random.Shared.Next(3, 9);
+            }
+            if (_flag(query, "equip"))
+                data["equip"] = _randomList(1, 4);
+            if (_flag(query, "colors"))
+                data["colors"] = _randomList(0, 4);
+            if (session.created == null) session.created = Session.NewObject();
+            foreach (string key in data.Keys)
+                session.created[key] = data[key];
+            return data;
+        }
+
+        private void _createHero(Session session, JsonData query)
+        {
+            string name = (string)Session.Get(query, "name");
+            if (session.hero != null)
+            {
+                session.Fail("create.hero", CREATE_HERO_EXIST, "Hero already exists.");
+                return;
+            }
+            if (!_validName(name) || _server.heroes.NameTaken(name))
+            {
+                session.Fail("create.hero", CREATE_VALIDATION_NAME_ERROR, "Invalid hero name.");
+                return;
+            }
+            if (session.created == null) _randomize(session, null);
+            JsonData hero = Session.NewObject();
+            hero["name"] = name.Trim();
+            hero["sex"] = _int(query, "sex", 0);
+            hero["classID"] = _int(query, "classID", 1);
+            hero["ctm"] = (int)(Now() / 1000);
+            foreach (string stat in STATS)
+                hero[stat] = _int(session.created, stat, 5);
+            hero["equip"] = Session.Get(session.created, "equip") ?? _randomList(1, 4);
+            hero["colors"] = Session.Get(session.created, "colors") ?? _randomList(0, 4);
+            session.hero = _server.heroes.Add(session.login, hero);
+            session.Reply("create.hero", Session.NewObject());
+        }
+
+        private static bool _validName(string name)
+        {
+            return name != null && Regex.IsMatch(name.Trim(), @"^[\p{L}\p{N} _\-]{3,20}$");
+        }
+
+        /// <summary>
+        /// A missing flag asks for the part, as with no query at all.
+        /// </summary>
+        private static bool _flag(JsonData query, string key)
+        {
+            JsonData value = Session.Get(query, key);
+            return value == null || (bool)value;
+        }
+
+        private static int _int(JsonData data, string key, int def)
+        {
+            JsonData value = Session.Get(data, key);
+            return value != null ? (int)value : def;
+        }
+
+        private JsonData _randomList(int min, int max)
+        {
+            JsonData list = new JsonData();
+            list.SetJsonType(JsonType.Array);
+            for (int i = 0; i < EQUIP_SLOTS; i++)
+                list.Add(Random.Shared.Next(min, max));
+            return list;
+        }
+
+        private static JsonData _part(JsonData parent, string key)
+        {
+            JsonData part = Session.Get(parent, key);
+            if (part == null)
+            {
+                part = Session.NewObject();
+                parent[key] = part;
+            }
+            return part;
+        }
+    }
+}

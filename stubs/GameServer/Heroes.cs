@@ -1,0 +1,69 @@
+// Stands in for the game server's hero storage: heroes kept by login name, in memory and in heroes.json when a data folder is set.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using LitJson;
+
+namespace GameServer
+{
+    internal sealed class Heroes
+    {
+        private readonly string _file;
+        private readonly Dictionary<string, JsonData> _byLogin = new Dictionary<string, JsonData>();
+
+        public Heroes(string dataDir)
+        {
+            if (dataDir == null) return;
+            _file = Path.Combine(dataDir, "heroes.json");
+            if (!File.Exists(_file)) return;
+            JsonData all = JsonMapper.ToObject(File.ReadAllText(_file));
+            foreach (string login in all.Keys)
+                _byLogin[login] = all[login];
+        }
+
+        public JsonData Get(string login)
+        {
+            lock (_byLogin)
+            {
+                JsonData hero;
+                return _byLogin.TryGetValue(login, out hero) ? hero : null;
+            }
+        }
+
+        public bool NameTaken(string name)
+        {
+            lock (_byLogin)
+            {
+                foreach (JsonData hero in _byLogin.Values)
+                {
+                    if (string.Equals((string)hero["name"], name, StringComparison.OrdinalIgnoreCase)) return true;
+                }
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the hero under the login with the next free id and returns it.
+        /// </summary>
+        public JsonData Add(string login, JsonData hero)
+        {
+            lock (_byLogin)
+            {
+                int id = 0;
+                foreach (JsonData kept in _byLogin.Values)
+                    id = Math.Max(id, (int)kept["id"]);
+                hero["id"] = id + 1;
+                _byLogin[login] = hero;
+                if (_file != null)
+                {
+                    JsonData all = Session.NewObject();
+                    foreach (KeyValuePair<string, JsonData> pair in _byLogin)
+                        all[pair.Key] = pair.Value;
+                    Directory.CreateDirectory(Path.GetDirectoryName(_file));
+                    File.WriteAllText(_file, all.ToJson());
+                }
+                return hero;
+            }
+        }
+    }
+}

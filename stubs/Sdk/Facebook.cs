@@ -1,0 +1,7 @@
+// Stand-in for the Facebook Unity SDK: the callback handler interface the first commit's fragments extend.
+namespace Facebook.Unity
+{
+	internal interface IFacebookCallbackHandler
+	{
+	}
+}
