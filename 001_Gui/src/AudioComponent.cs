@@ -115,7 +115,7 @@ public class AudioComponent : MonoBehaviour
 		}
 	}
 
-	public void setFadeOut(float timeout, bool fadeOutDestroy)
+	public void setFadeOut(float timeout, bool fadeOutDestroy = true)
 	{
 		this._fadeIn = false;
 		this._fadeTimeout = timeout;

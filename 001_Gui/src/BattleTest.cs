@@ -171,7 +171,7 @@ public class BattleTest : MonoBehaviour
     BattleSerializer.ObjectInput inp = new BattleSerializer.ObjectInput();
     // Compressed data is read at Level2; uncompressed uses None, so the flag must match how the
     // battle was stored.
-    if (!inp.init(data, useCompression, useCompression ? Ionic.Zlib.CompressionLevel.Level2 : Ionic.Zlib.CompressionLevel.None))
+    if (!inp.init(data, useCompression, 0))
     {
       return;
     }
@@ -214,7 +214,7 @@ public class BattleTest : MonoBehaviour
     }
 
     BattleSerializer.ObjectInput inp = new BattleSerializer.ObjectInput();
-    if (!inp.init(data, useCompression, useCompression ? Ionic.Zlib.CompressionLevel.Level2 : Ionic.Zlib.CompressionLevel.None))
+    if (!inp.init(data, useCompression, 0))
     {
       return;
     }
@@ -297,11 +297,11 @@ public class BattleTest : MonoBehaviour
     ability4.owner = 0;
     ability4.target = 1;
 
-    BattleSerializer.CommandSerializer chainCommand0 = new BattleSerializer.CommandSerializer(BattleSerializer.CommandSerializer.DEFENCE);
+    BattleSerializer.CommandSerializer chainCommand0 = new BattleSerializer.CommandSerializer(BattleSerializer.SerializeHelper.CMD_HIT_BACK);
     chainCommand0.owner = 1;
     chainCommand0.target = 1;
 
-    BattleSerializer.CommandSerializer chainCommand1 = new BattleSerializer.CommandSerializer(BattleSerializer.CommandSerializer.WEAPON_TAKEN);
+    BattleSerializer.CommandSerializer chainCommand1 = new BattleSerializer.CommandSerializer(BattleSerializer.SerializeHelper.CMD_TAKE_WEAPON);
     chainCommand1.owner = 0;
     chainCommand1.target = 0;
     

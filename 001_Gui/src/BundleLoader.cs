@@ -56,7 +56,7 @@ public class BundleLoader : MonoBehaviour
         }
     }
 
-    private Gui.Resolution _resolution = Gui.Resolution.Null;
+    private Gui.Resolution _resolution = Gui.Resolution.RES_ANY;
 
     private bool _loadHdBundles = false;
 
@@ -75,7 +75,7 @@ public class BundleLoader : MonoBehaviour
 
     public string GetPlatformInfoName()
     {
-        return (_resolution != Gui.Resolution.Null) ? Gui.Enums.ToString(_resolution) : string.Empty;
+        return (_resolution != Gui.Resolution.RES_ANY) ? Gui.Enums.ToString(_resolution) : string.Empty;
     }
 
     /// <summary>

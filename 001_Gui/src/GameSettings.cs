@@ -450,4 +450,30 @@ public class GameSettings
         PlayerPrefs.SetInt(sChatShareLastTime, time);
         PlayerPrefs.Save();
     }
+
+    private const string sBanner = "MARKETING_BANNER";
+
+    /// <summary>
+    /// The marketing banner kept from an earlier session, or null.
+    /// </summary>
+    public static Ext.MarketingStatistics.BannerInfo GetBanner()
+    {
+        string value = PlayerPrefs.GetString(sBanner, string.Empty);
+        string[] parts = value.Split('\n');
+        if (parts.Length < 4)
+            return null;
+        return new Ext.MarketingStatistics.BannerInfo(parts[0], parts[1], parts[2], parts[3]);
+    }
+
+    public static void SetBanner(Ext.MarketingStatistics.BannerInfo banner)
+    {
+        PlayerPrefs.SetString(sBanner, string.Join("\n", new string[] { banner.LandingUrl, banner.StoreUrl, banner.ImageUrl, banner.Format.ToString() }));
+        PlayerPrefs.Save();
+    }
+
+    public static void DeleteBanner()
+    {
+        PlayerPrefs.DeleteKey(sBanner);
+        PlayerPrefs.Save();
+    }
 }

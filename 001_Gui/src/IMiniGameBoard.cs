@@ -15,7 +15,7 @@ using Match3;
 /// </summary>
 public abstract class IMiniGameBoard : AnimationObject
 {
-	public enum TokenType { NONE = 0,  YELOW, RED, BLUE, VIOLET, SILVER, GOLD, GEAR };
+	public enum TokenType { NONE = 0,  YELOW, RED, BLUE, VIOLET, SILVER, GOLD, GEAR, EMPTY = NONE };
 	
 	public enum ScoreTextType { COINS = 0, FURY, SUPERSCORE };
 
@@ -31,7 +31,7 @@ public abstract class IMiniGameBoard : AnimationObject
 	
 	public abstract void ReduceBoard(float time, Action onFinish);
 	public abstract bool DestroyBoard(float gravity, Action onFinish);
-	public abstract bool FallDown(float gravity, float dropDownDelay, Action onFinish);
+	public abstract bool FallDown(float gravity, float dropDownDelay, Action onFinish = null);
 	public abstract int ReductionLevel { get; }
 	
 	public abstract IToken TokenAt (int x, int y);
@@ -40,7 +40,7 @@ public abstract class IMiniGameBoard : AnimationObject
 	public abstract bool ShowSplash(string text, bool isCombo);
 	
 	public abstract void UnselectAll();
-	public abstract void Shake(bool bVertical, float time, Action onFinish);
+	public abstract void Shake(bool bVertical, float time, Action onFinish = null);
 	
 	public abstract void SparkleWave();
 	

@@ -22,6 +22,7 @@ public class IOSNative
     [System.Runtime.InteropServices.DllImport("__Internal", EntryPoint = "_IOS_InitCallbackObjectName")] public static extern void _IOS_InitCallbackObjectName(string targetName);
 
     [System.Runtime.InteropServices.DllImport("__Internal", EntryPoint = "_IOS_LogStr")] public static extern void _IOS_LogStr(string logText);
+    [System.Runtime.InteropServices.DllImport("__Internal", EntryPoint = "_INAP_RequestAllAviableItem")] public static extern void INAP_RequestAllAviableItem(string itemsJson);
 
     [System.Runtime.InteropServices.DllImport("__Internal", EntryPoint = "_CheckNetworkAviable")] public static extern string _CheckNetworkAviable(); 
     [System.Runtime.InteropServices.DllImport("__Internal", EntryPoint = "_ParseUpdate")] public static extern void _ParseUpdate(string lang, int heroId);

@@ -14,14 +14,14 @@ public interface IToken
     /// Each animated call takes a completion callback, and the bool result shows whether the call
     /// was accepted.
     /// </summary>
-    bool ResetTemporalShift(float time, System.Action onFinish);
+    bool ResetTemporalShift(float time, System.Action onFinish = null);
     bool Swap(IToken token, float time, System.Action onFinish);
     /// <summary>
     /// This callback gets the moved token, which lets a caller chain moves.
     /// </summary>
     bool MoveTo(int x, int y, float time, System.Action<IToken> onFinish);
-    bool MoveToAndDestroy(int x, int y, float time, System.Action onFinish);
-    bool Destroy(System.Action onFinish);
-    bool SetSelect(bool select, System.Action onFinish);
-    bool ChangeType(IMiniGameBoard.TokenType newType, float time, System.Action onFinish);
+    bool MoveToAndDestroy(int x, int y, float time, System.Action onFinish = null);
+    bool Destroy(System.Action onFinish = null);
+    bool SetSelect(bool select, System.Action onFinish = null);
+    bool ChangeType(IMiniGameBoard.TokenType newType, float time, System.Action onFinish = null);
 }

@@ -182,7 +182,7 @@ public class Parse {
                     // After a refusal the wait is 2629800 s, which is about 30.4 days; otherwise
                     // it is 86400 s, one day. The prompt needs the undefined state, a finished
                     // tutorial, no story quest, one of the listed screens and no open dialog.
-                    bool show = !storyQuestPresent && TutorialForm.isMainTutorialFinished && (userDeclined ? now - lastTime > 2629800 : now - lastTime > 86400) && pushState == PushState.PS_UNDEFINED && Form.IsAny(form => form is StudioForm || form is Hud.HudForm || form is CityShopForm) && Form.IsAll(form => !(form is DialogForm));
+                    bool show = !storyQuestPresent && TutorialForm.isMainTutorialFinished && (userDeclined ? now - lastTime > 2629800 : now - lastTime > 86400) && pushState == PushState.PS_UNDEFINED && Form.IsAny(form => form is StudioForm || form is Gui.Hud.HudForm || form is CityShopForm) && Form.IsAll(form => !(form is DialogForm));
                     if (show) {
                         // The time is saved when the prompt is shown, not when the player answers,
                         // so closing the dialog still starts the wait.

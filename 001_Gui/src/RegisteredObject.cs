@@ -4,4 +4,8 @@
 /// </summary>
 public abstract class RegisteredObject
 {
+    protected static bool IsNull(object obj)
+    {
+        return obj == null;
+    }
 }

@@ -112,7 +112,7 @@ public abstract class ReloadableTextureProvider : TrivialTextureProvider
         SetTexture(texture, mState == ProviderState.BeforeLoad);
     }
     
-    protected void QueueToUnload(int providerId, bool longDelay)
+    protected void QueueToUnload(int providerId, bool longDelay = false)
     {
         if (longDelay)
         {

@@ -261,7 +261,7 @@ public abstract class SocialApi
 		}
 	}
 
-	public static void PublishToAll(SocialPublishData spData, Social_OnPublishCallback onPublishCallback, Social_OnPublishCompleteCallback onCompleteCallback)
+	public static void PublishToAll(SocialPublishData spData, Social_OnPublishCallback onPublishCallback, Social_OnPublishCompleteCallback onCompleteCallback = null)
 	{
 		if (GameCore.CanRegister())
 		{
@@ -500,7 +500,7 @@ public class SocialPublishData
 
 	private string _imageName;
 
-	public SocialPublishData(ShareType sharingType, string[] additionData, string tokenId)
+	public SocialPublishData(ShareType sharingType, string[] additionData, string tokenId = null)
 	{
 		postType = sharingType;
 		_additionData = ((additionData != null) ? additionData[0] : null);

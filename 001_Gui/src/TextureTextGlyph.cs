@@ -6,6 +6,15 @@ using UnityEngine;
 /// </summary>
 public class TextureTextGlyph : TextureRectWrapper
 {
+    /// <summary>
+    /// How a glyph is packed in its texture: in the first channel pair (alpha), with a stroke.
+    /// </summary>
+    public static class PackMode
+    {
+        public const Graphics.ImageRectType Alpha = Graphics.ImageRectType.GlyphChannel1;
+        public const Graphics.ImageRectType Stoker = Graphics.ImageRectType.GlyphWithBorder;
+    }
+
     private         int                                 mId;
     private         Graphics.ImageRectType              mGlyphType;
     private         Color                               mColor;

@@ -12,7 +12,10 @@ public class ImagesDB
         Gui = 1,
         RenderTarget = 2,
         Vector = 3,
-        BatchedRender = 4
+        BatchedRender = 4,
+        Geometry2D = 5,
+        AtlasRegion = 6,
+        MISCELLANEOUS = 7
     };
 
     public ImagesDB()

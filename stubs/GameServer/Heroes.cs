@@ -11,12 +11,15 @@ namespace GameServer
         private readonly string _file;
         private readonly Dictionary<string, JsonData> _byLogin = new Dictionary<string, JsonData>();
 
-        public Heroes(string dataDir)
+        /// <summary>
+        /// Reads dataDir/heroes.json, or the seed file while dataDir holds none yet.
+        /// </summary>
+        public Heroes(string dataDir, string seed)
         {
-            if (dataDir == null) return;
-            _file = Path.Combine(dataDir, "heroes.json");
-            if (!File.Exists(_file)) return;
-            JsonData all = JsonMapper.ToObject(File.ReadAllText(_file));
+            if (dataDir != null) _file = Path.Combine(dataDir, "heroes.json");
+            string read = _file != null && File.Exists(_file) ? _file : seed;
+            if (read == null || !File.Exists(read)) return;
+            JsonData all = JsonMapper.ToObject(File.ReadAllText(read));
             foreach (string login in all.Keys)
                 _byLogin[login] = all[login];
         }

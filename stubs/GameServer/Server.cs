@@ -25,6 +25,8 @@ namespace GameServer
         public string WwwDir;
         /// <summary>Folder of heroes.json (the kept heroes); null keeps them in memory only.</summary>
         public string DataDir;
+        /// <summary>The heroes kept from the start, read when DataDir holds none yet; null = stubs/GameServer/heroes.json found above the program.</summary>
+        public string SeedHeroes;
     }
 
     public class Server
@@ -42,9 +44,10 @@ namespace GameServer
         public Server(ServerOptions options)
         {
             this.options = options;
-            if (options.RepliesDir == null) options.RepliesDir = _findDir("replies");
-            if (options.WwwDir == null) options.WwwDir = _findDir("www");
-            heroes = new Heroes(options.DataDir);
+            if (options.RepliesDir == null) options.RepliesDir = _find("replies");
+            if (options.WwwDir == null) options.WwwDir = _find("www");
+            if (options.SeedHeroes == null) options.SeedHeroes = _find("heroes.json");
+            heroes = new Heroes(options.DataDir, options.SeedHeroes);
             game = new GameHandler(this);
             chat = new ChatHandler(this);
         }
@@ -177,14 +180,14 @@ namespace GameServer
             return File.ReadAllBytes(file);
         }
 
-        private static string _findDir(string name)
+        private static string _find(string name)
         {
             foreach (string start in new string[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
             {
                 for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 {
                     string path = Path.Combine(dir.FullName, "stubs", "GameServer", name);
-                    if (Directory.Exists(path)) return path;
+                    if (Directory.Exists(path) || File.Exists(path)) return path;
                 }
             }
             return null;

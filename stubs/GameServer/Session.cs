@@ -92,14 +92,14 @@ namespace GameServer
             {
                 case "login":
                     string name = (string)msg["name"];
-                    string pass = (string)msg["pass"];
+                    JsonData pass = Get(msg, "pass");
                     zone = (string)msg["zone"];
                     login = null;
                     lock (rooms) rooms.Clear();
                     if (zone == _server.options.Zone)
                         _server.game.Login(this, name);
                     else if (zone == ChatZone)
-                        _server.chat.Login(this, name, pass);
+                        _server.chat.Login(this, name, pass != null ? (string)pass : null);
                     else
                         LoginFailed("Zone " + zone + " does not exist");
                     break;

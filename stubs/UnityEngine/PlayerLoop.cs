@@ -435,10 +435,6 @@ namespace UnityEngine
         {
             get { return 1f; }
         }
-
-        public int priority { get; set; }
-
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Time

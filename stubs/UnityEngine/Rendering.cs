@@ -355,7 +355,7 @@ namespace UnityEngine
 
         public Color color
         {
-            get { return Get<Color>("_Color"); }
+            get { return GetColor("_Color"); }
             set { SetColor("_Color", value); }
         }
 
@@ -370,6 +370,7 @@ namespace UnityEngine
         public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName); }
         public void SetFloat(string propertyName, float value) { mProperties[propertyName] = value; }
         public void SetColor(string propertyName, Color color) { mProperties[propertyName] = color; }
+        public Color GetColor(string propertyName) { return Get<Color>(propertyName); }
         public void SetVector(string propertyName, Vector4 vector) { mProperties[propertyName] = vector; }
         public void SetMatrix(string propertyName, Matrix4x4 matrix) { mProperties[propertyName] = matrix; }
         public void EnableKeyword(string keyword) { mKeywords.Add(keyword); }

@@ -413,7 +413,7 @@ namespace Animations
 			}
 		}
 
-        public void ResetAndPlay(bool bPlay)
+        public void ResetAndPlay(bool bPlay = true)
         {
             if (mAnimation != null)
                 mAnimation.ResetAndSetSpeed(bPlay ? 1 : 0);

@@ -57,5 +57,15 @@ namespace Animations
 		{
 			mGrid.AnimObject.Update();
 		}
+		public override void OnGUI(Matrix2D transform)
+		{
+			// Geometry is drawn only on Repaint, as OnGUI also runs for input events.
+			if (Event.current.type.Equals(EventType.Repaint))
+			{
+				transform *= Matrix2D.Translate(mPosition.x - Screen.width / 2, mPosition.y - Screen.height / 2);
+				mGrid.AnimObject.PrepareGeometry(transform);
+				mGrid.AnimObject.Draw(null);
+			}
+		}
 	}
 }

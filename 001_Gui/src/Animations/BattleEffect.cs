@@ -182,7 +182,7 @@ namespace Animations
 		/// Text is rebuilt before Flip is set, since the text geometry gets its own mirror from the
 		/// flip argument.
 		/// </summary>
-		public void Start (float x, float y, bool flip)
+		public void Start (float x, float y, bool flip = false)
 		{
 			RefreshText (flip);
 

@@ -279,7 +279,7 @@ namespace Animations
         #endregion
 
         #region ANIMATOR
-        public void Play(sbyte nSpeed, bool bRecursive)
+        public void Play(sbyte nSpeed, bool bRecursive = true)
         {
             if (mRoot != null && InitContent(false))
                 mRoot.Play(nSpeed, bRecursive);

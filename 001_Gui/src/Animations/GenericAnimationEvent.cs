@@ -3,6 +3,11 @@ namespace Animations
     using Geom2d;
     public class GenericAnimationEvent : Logic.Event
     {
+        /// <summary>
+        /// Event of a "notify" command addressed to the symbol itself.
+        /// </summary>
+        public const int EVENT_THIS_SYMBOL = (int)Logic.GameEvent.GENERIC_ANIMATION_EVENT;
+
         public GenericAnimationEvent(Logic.GameEvent gameEvent, object[] data)
             : base(gameEvent)
         {

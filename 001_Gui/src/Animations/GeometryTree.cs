@@ -217,7 +217,7 @@ namespace Animations
             // A null target falls back to this tree's own texture.
             rTexture = rTexture ?? this.dstTexture;
 
-            var res = RenderManager.Instance.ScheduleRenderJob(geometry, rTexture, needAClearing: true, ignoreClear: false, name: string.Empty);
+            var res = RenderManager.Instance.ScheduleRenderJob(geometry, rTexture, true, false, string.Empty);
 
             return res;
         }
@@ -228,7 +228,7 @@ namespace Animations
             RenderManager.IJobHandler handler = null;
             if (targetRT != null)
             {
-                handler = RenderManager.Instance.ScheduleRenderJob(geometry, targetRT, needAClearing: clearRT, ignoreClear: false, name: string.Empty);
+                handler = RenderManager.Instance.ScheduleRenderJob(geometry, targetRT, clearRT, false, string.Empty);
             }
             else
             {

@@ -978,7 +978,7 @@ namespace Animations
 			effect.Root.CurTransformModifier = new TransformChangeModifier(Matrix2D.Scale(bFlip ? -scale : scale, scale));
 		}
 
-		public void ApplyColorEffect(ColorTransform color, float transitionTime, float delay, Action onFinish)
+		public void ApplyColorEffect(ColorTransform color, float transitionTime = 0, float delay = 0, Action onFinish = null)
 		{
 			if (mAnimation != null)
 			{

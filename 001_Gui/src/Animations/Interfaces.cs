@@ -91,7 +91,7 @@ namespace Animations
 		
 		
 		// playback
-		void Play(sbyte speed, bool bRecursive);
+		void Play(sbyte speed = 1, bool bRecursive = true);
 		int Speed { get; }
 		
 		
@@ -99,6 +99,8 @@ namespace Animations
 		// frame system
 		int CurrentFrame { get; set; }
 		int TotalFrames { get; }
+		void GoToFrame(int frameId);
+		void GoToFrame(string label);
 		string CurLabel { get; set; }
 		LabelsList Labels { get; }
 		ILayer GetLayer { get; }

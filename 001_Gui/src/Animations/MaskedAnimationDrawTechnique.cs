@@ -115,7 +115,7 @@ namespace Animations
 			return FindMaterial(strShaderName);
 		}
 
-		protected override void SetupMaterial(Geometry geometry, Matrix2D transform, MaterialHolder mat, ColorTransform colorTransform, RenderTextureRect rtTarget)
+		protected override void SetupMaterial(Geometry geometry, Matrix2D transform, MaterialHolder mat, Color colorTransform, RenderTextureRect rtTarget)
 		{
 			// Removes the camera transform that Apply already added, so mask positions are
 			// computed without it.

@@ -163,7 +163,7 @@ public class RenderManager
 	}
 	
 	[ThreadSafe]
-	public IJobHandler ScheduleImageEffect(ITextureRect src, RenderTextureRect dst, bool clearRT, BaseDrawTechnique drawTechnique, int indirection)
+	public IJobHandler ScheduleImageEffect(ITextureRect src, RenderTextureRect dst, bool clearRT, BaseDrawTechnique drawTechnique, int indirection = 0)
 	{
 		BatchedGeometry bg = PrepareGeometryForImageEffect(src, drawTechnique);
 		return ScheduleRenderJob(bg, dst, clearRT, true, "ImageEffect" );

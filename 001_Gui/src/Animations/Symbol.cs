@@ -947,7 +947,7 @@ namespace Animations
             }
         }
         #endregion
-        public void Play(sbyte speed, bool bRecursive)
+        public void Play(sbyte speed = 1, bool bRecursive = true)
             {
             if(bRecursive)
             {
@@ -1817,7 +1817,7 @@ namespace Animations
         /// is their index in mChildren. During a tick the attach is queued and the returned query
         /// stays InProgress until the tick ends.
         /// </summary>
-        public OperationQuery AttachChild(Symbol symbol, bool addToBack)
+        public OperationQuery AttachChild(Symbol symbol, bool addToBack = false)
 		{
 			if(!mInTick)
 			{
@@ -1982,7 +1982,7 @@ namespace Animations
             return true;
         }
 
-        public Symbol FindChildInSubtree(SearchPath path, int depth)
+        public Symbol FindChildInSubtree(SearchPath path, int depth = 0)
             {
             // The search path decides per name and depth whether to stop, fail or go deeper.
             // Children are searched depth-first in draw order, and the first match wins.

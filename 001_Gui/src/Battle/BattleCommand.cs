@@ -11,6 +11,7 @@ namespace Battle
 	{
 		public const double MOVE_SPEED = 1.0;
 		public const int ABILITY = BattleSerializer.SerializeHelper.CMD_ABILITY;
+		public const int HIT = BattleSerializer.SerializeHelper.CMD_HIT;
 
 		private static Dictionary<int, Type> _commandClasses;
 		private static int _instanceNum = 0;

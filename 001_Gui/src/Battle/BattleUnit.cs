@@ -16,6 +16,12 @@ namespace Battle
 		// teams
 		public const int TEAM_ID_LEFT = 0;
 		public const int TEAM_ID_RIGHT = 1;
+
+		public enum TeamSide
+		{
+			LeftTeam = TEAM_ID_LEFT,
+			RightTeam = TEAM_ID_RIGHT
+		}
 		public const int TEAM_ID_MAX = 2;
 		// attacker/defender
 		public const int TEAM_ATTACKER = 0;
@@ -333,7 +339,7 @@ namespace Battle
 			_actions.Clear();
 		}
 
-		public void stopCurAction(bool callEndFunc)
+		public void stopCurAction(bool callEndFunc = true)
 		{
 			stopCurAction(callEndFunc, false);
 		}
@@ -491,7 +497,17 @@ namespace Battle
 			return died;
 		}
 
-		public void applyChanges(BattleSerializer.ChangesSerializer data, bool fastView)
+		/// <summary>
+		/// Applies this unit's changes of a weapon effect.
+		/// </summary>
+		public void applyWeaponEffect(BattleCommand cmd, BattleSerializer.WeaponEffectSerializer data)
+		{
+			BattleSerializer.ChangesSerializer ch = data.findChanges(Id);
+			if (ch != null)
+				applyChanges(ch, cmd.fastView);
+		}
+
+		public void applyChanges(BattleSerializer.ChangesSerializer data, bool fastView = false)
 		{
 			applyChanges(data, fastView, false, false);
 		}
@@ -1024,7 +1040,7 @@ namespace Battle
 		}
 
 		// 0 - hands
-		public bool takeWeapon(int weapoProtoId, bool fastView)
+		public bool takeWeapon(int weapoProtoId, bool fastView = false)
 		{
 			BattleItem weapon = null;
 			ItemProto proto = null;

@@ -94,7 +94,7 @@ namespace Battle
     /// Returns null when owner is null. With no explicit class, the registered class for animType
     /// is used, and plain UnitAction when none is registered.
     /// </summary>
-    public static UnitAction createAction ( BattleUnit owner, BattleCommand command, GameEnum.eAnims animType, double timeSeconds, IDataParams actionParams, Type actionClass )
+    public static UnitAction createAction ( BattleUnit owner, BattleCommand command, GameEnum.eAnims animType, double timeSeconds, IDataParams actionParams, Type actionClass = null )
     {
       if (owner == null) 
         return null;

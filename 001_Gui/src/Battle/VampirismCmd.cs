@@ -21,7 +21,7 @@ namespace Battle
                 Vector target_pos = GameUtils.UnitUtils.battleHitPoint(owner, target, (int)Math.Abs(offs));
                 GameUtils.UnitUtils.startMoving(this, owner, true, false, target_pos, 1.0f, GameEnum.eAnims.VAMP_RUN);
 				addAction(GameEnum.eAnims.VAMP_ATTACK, 0, null, typeof(VampAction));
-                GameUtils.UnitUtils.startMoving(this, owner, true, true, null, 1.0f, GameEnum.eAnims.VAMP_RUN);
+                GameUtils.UnitUtils.startMoving(this, owner, true, true, new Vector(), 1.0f, GameEnum.eAnims.VAMP_RUN);
 				addAction(GameEnum.eAnims.VAMP_END);
                 return true;
             }

@@ -55,7 +55,7 @@ namespace Battle
       return false;
     }
 
-    protected IEventDispatcher newHurtEffect(string effectName, bool toBack, bool useMax, bool useWidth, BattleUnit unit)
+    protected IEventDispatcher newHurtEffect(string effectName, bool toBack, bool useMax, bool useWidth, BattleUnit unit = null)
     {
       if (unit == null)
       {

@@ -86,6 +86,13 @@ namespace Common {
         /// Запускает переданную корутину из текущего контекста
         /// </summary>
         /// <param name="method"></param>
+        /// <summary>
+        /// Starts the download of a resource bundle from the given path.
+        /// </summary>
+        public static WWW getDownloader(string path) {
+            return new WWW(path);
+        }
+
         public static void StartCoroutine(IEnumerator method) {
             TabletCallback.instance.StartCoroutine(method);
         }

@@ -67,7 +67,7 @@ namespace Common
 		/// <summary>
 		/// Nested meta tags carry both the class id and the hero id for the click handler.
 		/// </summary>
-		public static string BuildHeroLink(string heroName, int heroId, int classId)
+		public static string BuildHeroLink(string heroName, int heroId, int classId = 0)
 		{
 			return "<meta=class_id data=" + classId + "><meta=hero_id data=" + heroId + "><u>" + FormattedText.getBold(heroName) + @"</u></meta></meta>";
 		}

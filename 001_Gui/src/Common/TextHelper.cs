@@ -273,7 +273,7 @@ namespace Common
 			return result;
 		}
 		
-		public static string MakeTime(int hours, int minutes, int seconds)
+		public static string MakeTime(int hours, int minutes, int seconds = -1)
 		{
 			// With hours, or with seconds turned off, the result is hours:minutes, e.g. (1, 5, 30)
 			// gives "1:05"; otherwise minutes:seconds, e.g. (0, 5, 7) gives "5:07".

@@ -216,7 +216,7 @@ namespace GameUtils
 		}
 		#endregion
 
-		public T parse<T>(AbstractData obj, int id, bool notify, bool ignoreTargetInlines, bool warningUnknown) where T: AbstractData, new()
+		public T parse<T>(AbstractData obj, int id, bool notify, bool ignoreTargetInlines, bool warningUnknown = false) where T: AbstractData, new()
 		{
 			if (id <= 0)
 				return null;

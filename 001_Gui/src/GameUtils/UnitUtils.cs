@@ -5,7 +5,7 @@ namespace GameUtils
 {
 	public static class UnitUtils
 	{
-		public static UnitAction startMoving(BattleCommand cmd, BattleUnit unit, bool needBegin, bool needEnd, Geom2d.Vector point)
+		public static UnitAction startMoving(BattleCommand cmd, BattleUnit unit, bool needBegin = true, bool needEnd = true, Geom2d.Vector point = default(Geom2d.Vector))
 		{
 			return startMoving(cmd, unit, needBegin, needEnd, point, 1);
 		}

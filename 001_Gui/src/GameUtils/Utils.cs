@@ -19,6 +19,11 @@ namespace GameUtils
 		public const int DAY_SEC     = 24 * HOUR_SEC; // seconds in day
 		public const int DAY_HOUR    = 24; // hours in day
 
+		public static string Frmt(this string format, params object[] args)
+		{
+			return string.Format(format, args);
+		}
+
 		public static int rand(int range)
 		{
 			return RandomStatic.Next(range);
@@ -98,7 +103,7 @@ namespace GameUtils
 			return truncateMin(time, HOUR);
 		}
 
-		public static long truncateMin(long time, long minTime)
+		public static long truncateMin(this long time, long minTime)
 		{
 			if (time >= minTime)
 			{
@@ -121,7 +126,7 @@ namespace GameUtils
 			return time;
 		}
 
-		public static long truncateTime(long time)
+		public static long truncateTime(this long time)
 		{
 			return truncateTime(time, false);
 		}

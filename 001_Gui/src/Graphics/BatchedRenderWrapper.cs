@@ -15,7 +15,7 @@ namespace Graphics
 		private Matrix2D mTransform = Matrix2D.identity;
 		private Color mColor = Color.white;
 
-		public BatchedRenderWrapper(int imageId, BatchedRender render, bool ownRender): base(imageId)
+		public BatchedRenderWrapper(int imageId, BatchedRender render, bool ownRender = true): base(imageId)
 		{
 			mRender = render;
 			mOwnRender = ownRender;
@@ -112,7 +112,7 @@ namespace Graphics
 			return mRender.GeometriesNumber();
 		}
 
-		public int RequestGeometryId(bool bNeedToBatch, string sDbgInfo)
+		public int RequestGeometryId(bool bNeedToBatch, string sDbgInfo = "")
 		{
 			return mRender.RequestGeometryId(bNeedToBatch, sDbgInfo);
 		}

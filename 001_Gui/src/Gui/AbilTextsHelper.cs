@@ -20,7 +20,7 @@ namespace Gui
         /// theResult is reset to false first, so a caller can tell an unknown tag from one that
         /// resolved to an empty string.
         /// </summary>
-        public static void OnContextParam(string theName, ref string theValue, ref bool theResult, AbilityProto proto, Ability abil, HeroData hero, IHintData hintData, IHintData defaultData, uint hintColor, bool nextAbil)
+        public static void OnContextParam(string theName, ref string theValue, ref bool theResult, AbilityProto proto, Ability abil, HeroData hero, IHintData hintData, IHintData defaultData, uint hintColor, bool nextAbil = false)
         {
             theResult = false;
             // For the next ability the "type" tag yields only the mana cost of abil.nextAbility,

@@ -54,7 +54,7 @@ namespace Gui
             base._OnDestroy();
         }
         
-        public override void ResetAnimation(Action onFinishEvent)
+        public override void ResetAnimation(Action onFinishEvent = null)
         {
             base.ResetAnimation(onFinishEvent);
             RefreshProgress();

@@ -179,7 +179,7 @@ public class AnimationWidget :
         get { return mAnimation; }
     }
 
-    public virtual void ResetAnimation(Action onFinishEvent)
+    public virtual void ResetAnimation(Action onFinishEvent = null)
     {
         if (mAnimation == null) return;
         mAnimation.RestartRoot();

@@ -458,13 +458,13 @@ namespace Gui
 
 					// These commands freeze the icon layer on its state labels so it doesn't play
 					// into the next clip.
-					mTileAnim.AttachCommand(new SearchPath("abilities.icons", true), "inactive", new CommandRTDelegate(delegate(ISymbol s) { s.Play(Animations.PlayMode.Pause, true); return false; }));
-					mTileAnim.AttachCommand(new SearchPath("abilities.icons", true), "active",   new CommandRTDelegate(delegate(ISymbol s) { s.Play(Animations.PlayMode.Pause, true); return false; } ));
-					mTileAnim.FindChild(new SearchPath("abilities.icons", true)).CurLabel = "inactive";
+					mTileAnim.AttachCommand(new SearchPath("abilities.icons"), "inactive", new CommandRTDelegate(delegate(ISymbol s) { s.Play(Animations.PlayMode.Pause, true); return false; }));
+					mTileAnim.AttachCommand(new SearchPath("abilities.icons"), "active",   new CommandRTDelegate(delegate(ISymbol s) { s.Play(Animations.PlayMode.Pause, true); return false; } ));
+					mTileAnim.FindChild(new SearchPath("abilities.icons")).CurLabel = "inactive";
 
 					// When the reload or use clip ends, the frame rests on "closed" for
 					// AlmostReady or "static" otherwise, based on the state it settled into.
-					mTileAnim.AttachCommand(new SearchPath("abilities", true), "reloaded", new CommandRTDelegate(delegate(ISymbol s) 
+					mTileAnim.AttachCommand(new SearchPath("abilities"), "reloaded", new CommandRTDelegate(delegate(ISymbol s) 
 					{ 
 						bool bGray = false, bLock = false, bShowProgress = false;
 						ExtractStateFlags(IntSlotState, out bGray, out bLock, out bShowProgress);
@@ -472,7 +472,7 @@ namespace Gui
 						s.Play(Animations.PlayMode.Pause, false); 
 						return false;
 					}));
-					mTileAnim.AttachCommand(new SearchPath("abilities", true), "used", new CommandRTDelegate(delegate(ISymbol s) 
+					mTileAnim.AttachCommand(new SearchPath("abilities"), "used", new CommandRTDelegate(delegate(ISymbol s) 
 					{ 
 						if (mOnSlotResizeEnd != null)
 						{
@@ -486,9 +486,9 @@ namespace Gui
 						s.Play(Animations.PlayMode.Pause, false); 
 						return false;
 					} ));
-					mTileAnim.FindChild(new SearchPath("abilities", true)).CurLabel = "static";
+					mTileAnim.FindChild(new SearchPath("abilities")).CurLabel = "static";
 
-					mProgressTotalFrames = mTileAnim.FindChild(new SearchPath("progress", true)).TotalFrames;
+					mProgressTotalFrames = mTileAnim.FindChild(new SearchPath("progress")).TotalFrames;
 					mProgress = 0;
 					progressFrame = 1;
 					
@@ -595,7 +595,7 @@ namespace Gui
 							int newLeftProgFrame = ProgressToFrameId(progress);
 							int newRightProgFrame = MirrorProgress(newLeftProgFrame);
 
-							ISymbol progressSymbol = mTileAnim.FindChild(new SearchPath("progress", true));
+							ISymbol progressSymbol = mTileAnim.FindChild(new SearchPath("progress"));
 							
 							int oldCurFrame = progressSymbol.CurrentFrame;
 							int oldLeftFrame = oldCurFrame;
@@ -614,13 +614,13 @@ namespace Gui
 							if (minLeftFrame <= newLeftProgFrame)
 							{
 								progressFrame = newLeftProgFrame;
-								mTileAnim.AttachCommand(new SearchPath("progress", true), progressFrame, pauseCommand);
+								mTileAnim.AttachCommand(new SearchPath("progress"), progressFrame, pauseCommand);
 								progressSymbol.CurrentFrame = (minLeftFrame);
 							}
 							else
 							{
 								progressFrame = newRightProgFrame;
-								mTileAnim.AttachCommand(new SearchPath("progress", true), progressFrame, pauseCommand);
+								mTileAnim.AttachCommand(new SearchPath("progress"), progressFrame, pauseCommand);
 								progressSymbol.CurrentFrame = MirrorProgress(minLeftFrame);
 							}
 
@@ -671,12 +671,12 @@ namespace Gui
 						bool bNewGray = false, bNewLock = false, bNewShowProgress = false;
 						ExtractStateFlags(ExtSlotState, out bNewGray, out bNewLock, out bNewShowProgress);
 
-						ISymbol progressBar = mTileAnim.FindChild(new SearchPath("progress", true));
+						ISymbol progressBar = mTileAnim.FindChild(new SearchPath("progress"));
 						if (progressBar != null) progressBar.Visible = bNewShowProgress;
 
 						bool bStateChanged = false;
 
-						ISymbol topFrame = mTileAnim.FindChild(new SearchPath("abilities", true));
+						ISymbol topFrame = mTileAnim.FindChild(new SearchPath("abilities"));
 						if (topFrame != null)
 						{
 							// From Ready, a slow-mode change plays the use clip and raises the
@@ -735,7 +735,7 @@ namespace Gui
 						if (bGray != bNewGray)
 						{
 							// top gray frame
-							ISymbol grayFrame = mTileAnim.FindChild(new SearchPath("abilities.icons", true));
+							ISymbol grayFrame = mTileAnim.FindChild(new SearchPath("abilities.icons"));
 							if (grayFrame != null)
 							{
 								// After a jump the icon snaps to its end label; otherwise it plays
@@ -761,14 +761,14 @@ namespace Gui
 				{
 					string typeName = mSlotHandler.SlotTypeName;
 					
-					ISymbol icon_positive = mTileAnim.FindChild(new SearchPath("abilities.icons.icon_enabled", true));
+					ISymbol icon_positive = mTileAnim.FindChild(new SearchPath("abilities.icons.icon_enabled"));
 					if (icon_positive != null)
 					{
 						icon_positive.CurLabel = typeName;
 						icon_positive.Play(Animations.PlayMode.Pause, true);
 					}
 					
-					icon_positive = mTileAnim.FindChild(new SearchPath("abilities.icons.icon_disabled", true));
+					icon_positive = mTileAnim.FindChild(new SearchPath("abilities.icons.icon_disabled"));
 					if (icon_positive != null)
 					{
 						icon_positive.CurLabel = typeName;

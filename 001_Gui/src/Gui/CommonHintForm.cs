@@ -96,7 +96,7 @@ namespace Gui
             return addText(text, textHorzAlign, Color.black, 12, false, 0);
         }            
 
-        public TextWidget addText(string text, Graphics.HorzAlign textHorzAlign, Color color, int fontSize, bool bold)
+        public TextWidget addText(string text, Graphics.HorzAlign textHorzAlign, Color color, int fontSize = 12, bool bold = false)
         {
             return addText(text, textHorzAlign, color, fontSize, bold, 0);
         }
@@ -111,7 +111,7 @@ namespace Gui
             return textWidget;
         }
 
-        public void setText(TextWidget textWidget, string text, Graphics.HorzAlign textHorzAlign, Color color, int fontSize, bool bold, int lineSpacing)
+        public void setText(TextWidget textWidget, string text, Graphics.HorzAlign textHorzAlign, Color color, int fontSize = 12, bool bold = false, int lineSpacing = 0)
         {
             this._setTextParams(textWidget, text, textHorzAlign, color, fontSize, bold, lineSpacing);
             // The form is refitted after every text change, so adding lines one by one re-runs

@@ -66,8 +66,8 @@ namespace Gui
 					};
 
 				ISymbol liq = mAnimation.FindChild(new SearchPath("bottle"));
-				liq.Play((int)ISymbol.PlayAttributeIndices.StartPlay, true);
-				liq.Play((int)ISymbol.PlayAttributeIndices.Visible, false);
+				liq.Play(Animations.PlayMode.Pause, true);
+				liq.Play(Animations.PlayMode.Play, false);
 				// Labels "b1".."b4" mark the colour sections of the bottle; stopping one frame
 				// past each keeps playback inside the chosen colour.
 				mAnimation.AttachCommand(new SearchPath("bottle"), liq.Labels.Find("b1") + 1, new CommandRTDelegate(f));
@@ -75,8 +75,8 @@ namespace Gui
 				mAnimation.AttachCommand(new SearchPath("bottle"), liq.Labels.Find("b3") + 1, new CommandRTDelegate(f));
 				mAnimation.AttachCommand(new SearchPath("bottle"), liq.Labels.Find("b4") + 1, new CommandRTDelegate(f));
 
-				mAnimation.FindChild(new SearchPath("water_surface")).Play((int)ISymbol.PlayAttributeIndices.StartPlay, true);
-				mAnimation.FindChild(new SearchPath("water_depth")).Play((int)ISymbol.PlayAttributeIndices.StartPlay, true);
+				mAnimation.FindChild(new SearchPath("water_surface")).Play(Animations.PlayMode.Pause, true);
+				mAnimation.FindChild(new SearchPath("water_depth")).Play(Animations.PlayMode.Pause, true);
 
 
 				// Обработчик анимации:
@@ -86,7 +86,7 @@ namespace Gui
 				ISymbol sym = mAnimation.FindChild(SearchPath.Root);
 				if (sym != null)
 				{
-					sym.Play((int)ISymbol.PlayAttributeIndices.StartPlay, false);
+					sym.Play(Animations.PlayMode.Pause, false);
 					// Label positions stay -1 if a label is missing, and the commands below are
 					// then attached at frames derived from -1.
 					sym.Labels.TryToFind("fill", out mFillPos);
@@ -105,18 +105,18 @@ namespace Gui
 						if (as_stream != null)
 						{
 							as_stream.CurLabel = BootleProto.GetAnimationState(); 
-                            as_stream.Play((int) ISymbol.PlayAttributeIndices.StartPlay, true);
+                            as_stream.Play(Animations.PlayMode.Pause, true);
 						}
 						ISymbol as_glow = root.GetChild("bottle").GetChild("glow");
 						if (as_glow != null)
 						{
 							as_glow.CurLabel = "fill";
-							as_glow.Play((int)ISymbol.PlayAttributeIndices.Visible, true); 
+							as_glow.Play(Animations.PlayMode.Play, true); 
 							// Restarts the glow each time it reaches its last frame, so it loops
 							// while pouring.
 							mAnimation.AttachCommand(new SearchPath("bottle.glow"), as_glow.TotalFrames, new CommandRTDelegate((s) =>
 							{
-								s.Play((int)ISymbol.PlayAttributeIndices.StartPlay, true);
+								s.Play(Animations.PlayMode.Pause, true);
 								return true;
 							}));
 						}
@@ -228,12 +228,12 @@ namespace Gui
 					}
 					
 					liq.CurLabel = colors;
-					liq.Play((int)ISymbol.PlayAttributeIndices.Visible, false);
+					liq.Play(Animations.PlayMode.Play, false);
 					if(makeEmpty)
 					{
 						ISymbol glow = liq.GetChild("glow");
 						glow.CurrentFrame = 1;
-						glow.Play((int)ISymbol.PlayAttributeIndices.StartPlay, false);
+						glow.Play(Animations.PlayMode.Pause, false);
 					}
 
 					// Builds the count text once the bottle reaches its colour section;
@@ -296,7 +296,7 @@ namespace Gui
 			{
 				this.onReady = onReady;
 				sym.CurrentFrame = 1;
-				sym.Play((int) ISymbol.PlayAttributeIndices.Visible, false);
+				sym.Play(Animations.PlayMode.Play, false);
 
 				BootleProto = bottleProto;
 
@@ -326,7 +326,7 @@ namespace Gui
 		{
 			ISymbol sym = mAnimation.FindChild(SearchPath.Root);
 			sym.CurLabel = "loop";
-			sym.Play((int)ISymbol.PlayAttributeIndices.Visible, false);
+			sym.Play(Animations.PlayMode.Play, false);
 
 			_changeStage(States.FILLED_FULL);
 		}
@@ -343,7 +343,7 @@ namespace Gui
 			// Outside GO_STARTED, for example after FastGo, reaching "fill" only stops playback.
 			if (_stage==States.GO_STARTED) //заполнение начинается только после запуска анимации показа
 			{
-				root.Play((int) ISymbol.PlayAttributeIndices.StartPlay, false);
+				root.Play(Animations.PlayMode.Pause, false);
 				mProgress = 0.0f;
 
 				if (onReady != null)
@@ -375,7 +375,7 @@ namespace Gui
 			_changeStage(States.READY_TO_GO);
 			// Rewinds to the first frame and stops, ready for the next Go.
 			root.CurrentFrame = 1;
-			root.Play((int)ISymbol.PlayAttributeIndices.StartPlay, false);
+			root.Play(Animations.PlayMode.Pause, false);
 			return false;
 		}
 		#endregion AnimationWidget methods

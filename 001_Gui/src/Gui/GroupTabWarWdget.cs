@@ -191,8 +191,8 @@ namespace Gui
       if (_group != null
           && _group.isYours() 
           && !_group.immunityActive 
-          && _group.warStatus != WarStatus.Defending 
-          && _group.warStatus != WarStatus.Attacking 
+          && _group.warStatus != (int)WarStatus.Defending 
+          && _group.warStatus != (int)WarStatus.Attacking 
           && _canChangeWar) 
       {
         _immunityComponentNone = false;
@@ -229,7 +229,7 @@ namespace Gui
         // Every check uses the player's own group; _group is only the group being viewed.
         if (heroGroup.policy.groupWar || heroGroup.isLeader())
         {
-          if (heroGroup.warStatus == WarStatus.FreeForWar || heroGroup.warStatus == WarStatus.Holded)
+          if (heroGroup.warStatus == (int)WarStatus.FreeForWar || heroGroup.warStatus == (int)WarStatus.Holded)
           {
             if (!heroGroup.immunityActive && !_group.immunityActive)
             {
@@ -237,7 +237,7 @@ namespace Gui
               // Holded. Viewing your own group turns the button into a target search.
               if (_group.id != heroGroup.id)
               {
-                if (_group.warStatus == WarStatus.Holded)
+                if (_group.warStatus == (int)WarStatus.Holded)
                 {
                   _isAttack = true;
                   _btnJoinWar.Text = TextManager.Singleton.GetText("WAR_ATTACK_GROUP");
@@ -265,7 +265,7 @@ namespace Gui
       if (_group != null)
       {
         // проверяем не пора ли обновить расписание групп
-        if (_group.warStatus == WarStatus.Obstructing || _group.warStatus == WarStatus.FreeForWar)
+        if (_group.warStatus == (int)WarStatus.Obstructing || _group.warStatus == (int)WarStatus.FreeForWar)
         {
           // Once the schedule time passes, a fresh war status is requested; this repeats on every
           // tick until the server reply moves wtm forward.
@@ -380,7 +380,7 @@ namespace Gui
           ev.info = true;
           NetworkClient.SendQuery("group.info", ev, true, 15);
         }
-        if (_group.warStatus == WarStatus.Defending || _group.warStatus == WarStatus.Attacking)
+        if (_group.warStatus == (int)WarStatus.Defending || _group.warStatus == (int)WarStatus.Attacking)
         {
           if (_group.warInfo == null)
           {

@@ -19,7 +19,7 @@ namespace Gui
         if (GameData.heroGroup != null)
         {
           // запрашиваем информацию о текущих сражения
-          if (GameData.heroGroup.warStatus == WarStatus.Defending || GameData.heroGroup.warStatus == WarStatus.Attacking)
+          if (GameData.heroGroup.warStatus == (int)WarStatus.Defending || GameData.heroGroup.warStatus == (int)WarStatus.Attacking)
           {
             // открываем через рейтинг
             RatingForm.isWarFind = true;

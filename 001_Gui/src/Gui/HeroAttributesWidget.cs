@@ -205,7 +205,7 @@ namespace Gui
             }
         }
 
-        public void SetValues(IHeroBase heroBase, int average, bool isOwnHero, bool showChanges, bool force)
+        public void SetValues(IHeroBase heroBase, int average, bool isOwnHero, bool showChanges, bool force = false)
         {
             // Saved for the hint taps, which show different text for the player's own hero.
             _isOwnHero = isOwnHero;

@@ -29,7 +29,7 @@ namespace Gui
         /// Draws one portrait by wrapping the single unit in one-element lists. Returns null if
         /// nothing is drawn.
         /// </summary>
-        public static GeometrySnapshot DrawHeroPortrait(Geom2d.Size snapshotSize, Units.UnitData unitData, bool unitFlip)
+        public static GeometrySnapshot DrawHeroPortrait(Geom2d.Size snapshotSize, Units.UnitData unitData, bool unitFlip = false)
         {
             GeometrySnapshot result = null;
 

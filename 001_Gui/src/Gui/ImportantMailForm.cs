@@ -179,10 +179,10 @@ namespace Gui
 		{
 			MailData data = this.getLetter();
 
-			if (data != null && data.data.mail is Mail.Concert)
+			if (data != null && data.data.mail is Logic.Mail.Concert)
 			{
 				// Concert
-				ResultsForm.show((data.data.mail as Mail.Concert).id, false);
+				ResultsForm.show((data.data.mail as Logic.Mail.Concert).id, false);
 				this.Destroy();
 			}
 		}
@@ -290,7 +290,7 @@ namespace Gui
 			{
 				if (type == 14)
 				{
-					Mail.Concert concertData = data.data.mail as Mail.Concert;
+					Logic.Mail.Concert concertData = data.data.mail as Logic.Mail.Concert;
 					subType = "text_and_image_share";
 					this._stack = this._shareStack;
 					this._area = this._shareArea;
@@ -542,7 +542,7 @@ namespace Gui
 			else if (button == this._btnShare)
 			{
 				GetProduceTokenRequestProtocolModel request = new GetProduceTokenRequestProtocolModel();
-				Mail.Concert data = this.getLetter().data.mail as Mail.Concert;
+				Logic.Mail.Concert data = this.getLetter().data.mail as Logic.Mail.Concert;
 				request.tokenId = data.token;
 
 				ClientMsg msg = NetworkClient.SendQuery("get.produce_token", request, true);
@@ -579,7 +579,7 @@ namespace Gui
 					PartialSessionTokenProtocolModel model = msg.GetModel<PartialSessionTokenProtocolModel>();
 					if (model != null)
 					{
-						Mail.Concert concertData = this.getLetter().data.mail as Mail.Concert;
+						Logic.Mail.Concert concertData = this.getLetter().data.mail as Logic.Mail.Concert;
 						// Places above 3 share as top 10, places 1 to 3 as top 3.
 						bool isSchool = (concertData.pl > 3);
 						SocialPublishData shareData = new SocialPublishData(isSchool ? SocialPublishData.ShareType.ShareTop10 : SocialPublishData.ShareType.ShareTop3, new string[] { concertData.pl.ToString() }, model.tokenId);

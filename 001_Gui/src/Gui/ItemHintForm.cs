@@ -420,7 +420,7 @@ namespace Gui
     /// if only the item is given. Init takes the item when there is one, so changes and expiry are
     /// followed.
     /// </summary>
-    public static ItemHintForm Show(ItemProto proto, Item item, HintParams hintParams)
+    public static ItemHintForm Show(ItemProto proto, Item item, HintParams hintParams = null)
     {
       ItemHintForm form = null;
 

@@ -989,7 +989,7 @@ namespace Gui
             get { return _lockUpdateBuffs; }
         }
 
-        public static void lockUpdateBuffsPanel(IItemsFlyForm form, bool lockUpdate, bool success)
+        public static void lockUpdateBuffsPanel(IItemsFlyForm form, bool lockUpdate, bool success = false)
         {
             if (_lockUpdateBuffs == lockUpdate)
             {

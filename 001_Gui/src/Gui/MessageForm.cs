@@ -306,7 +306,7 @@ namespace Gui
             return this;
         }
         
-        public MessageForm            resizeToText(int margin)
+        public MessageForm            resizeToText(int margin = 0)
         {
             if(this._messageLabel != null && !string.IsNullOrEmpty(this._messageLabel.Text))
             {
@@ -377,7 +377,7 @@ namespace Gui
             return Success(messageTextId, titleTextId, null, null, null, false);
         }
         
-        public static MessageForm        Success(string messageTextId, string titleTextId, Action<bool> handler, string actionTextId, string soundId, bool playSound)
+        public static MessageForm        Success(string messageTextId, string titleTextId, Action<bool> handler, string actionTextId, string soundId = null, bool playSound = false)
         {
             if(string.IsNullOrEmpty(titleTextId))
             {
@@ -413,7 +413,7 @@ namespace Gui
             return Warning(messageTextId, titleTextId, null, null);
         }
         
-        public static MessageForm        Warning(string messageTextId, string titleTextId, Action<bool> handler, string actionTextId)
+        public static MessageForm        Warning(string messageTextId, string titleTextId, Action<bool> handler, string actionTextId = null)
         {
             return Warning(messageTextId, titleTextId, handler, actionTextId, OptionType.Normal, null, false);
         }
@@ -443,7 +443,7 @@ namespace Gui
             return Error(messageTextId, titleTextId, null, null, null, true);
         }
 
-        public static MessageForm        Error(string messageTextId, string titleTextId, Action<bool> handler, string actionTextId, string soundId, bool playSound)
+        public static MessageForm        Error(string messageTextId, string titleTextId, Action<bool> handler, string actionTextId = null, string soundId = null, bool playSound = true)
         {
             if(string.IsNullOrEmpty(titleTextId))
             {

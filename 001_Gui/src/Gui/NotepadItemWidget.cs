@@ -354,7 +354,7 @@ namespace Gui
             {
                 _lblMailDesc.Width = 956;
             }
-            else if (data.data.mail is HeroMessage || data.data.mail is Concert)
+            else if (data.data.mail is HeroMessage || data.data.mail is Logic.Mail.Concert)
             {
                 _lblMailDesc.Width = 1200;
             }
@@ -363,7 +363,7 @@ namespace Gui
                 _lblMailDesc.Width = 1500;
             }
 
-            _btnConcertRes.Visible = data.data.mail is Concert;
+            _btnConcertRes.Visible = data.data.mail is Logic.Mail.Concert;
             _btnMailReply.Visible = data.data.mail is HeroMessage;
             _btnStudio.Visible = data.data.mail is HeroMessage;
 
@@ -701,7 +701,7 @@ namespace Gui
 
             else if (button == _btnConcertRes)
             {
-                Concert concertMail = (_data as MailData).data.mail as Concert;
+                Logic.Mail.Concert concertMail = (_data as MailData).data.mail as Logic.Mail.Concert;
                 if( concertMail != null ) {
                     ResultsForm.show(concertMail.id, false);
                 }

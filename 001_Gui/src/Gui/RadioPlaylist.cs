@@ -16,7 +16,7 @@ namespace Gui {
             if (station != null) {
                 for (int i = 0; i < _items.Count; ++i) {
                     if (_items[i].Station.index == station.index && _items[i].Station.style == station.style) {
-                        ShowItem(_items[i], StackAlign.Center);
+                        ShowItem(_items[i], StackWidget.StackAlign.Center);
                         break;
                     }
                 }
@@ -32,7 +32,7 @@ namespace Gui {
                 for (int i = 0; i < _items.Count; ++i) {
                     if (_items[i].Station.index == station.index && _items[i].Station.style == station.style) {
                         if (!isPartiallyVisible(_items[i],0.5f)) {
-                            ShowItem(_items[i], StackAlign.Center, true);
+                            ShowItem(_items[i], StackWidget.StackAlign.Center, true);
                         }
                         break;
                     }

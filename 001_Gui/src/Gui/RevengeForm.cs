@@ -53,7 +53,7 @@ public class RevengeForm : RevengeBaseForm
 	/// <summary>
 	/// Reuses an open form instead of spawning a second one; calling again re-runs _initShow on it.
 	/// </summary>
-	static internal RevengeForm show(int enemyId, bool? ignoreShield, int? revengeBattleId, bool? revengeForBestRobbery)
+	static internal RevengeForm show(int enemyId, bool? ignoreShield, int? revengeBattleId, bool? revengeForBestRobbery = null)
 	{
 		var form = Get();
 

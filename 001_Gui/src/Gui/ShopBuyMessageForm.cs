@@ -680,7 +680,7 @@ namespace Gui
         /// Only the first shortfall is reported. Any shortfall returns false only when
         /// showNotEnoughScreens is true; when it is false the method always returns true.
         /// </summary>
-        public static bool checkForMoney(IItemPrice itemPrice, Action<bool> handler, bool showNotEnoughScreens)
+        public static bool checkForMoney(IItemPrice itemPrice, Action<bool> handler = null, bool showNotEnoughScreens = true)
         {
             HeroData heroData = GameData.hero;
             MessageForm message = null;

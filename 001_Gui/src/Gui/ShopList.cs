@@ -270,7 +270,7 @@ namespace Gui
 			}
 		}
 		
-		protected T addSlotWidget<T>(StackWidget stackWidget, ShopItemData data) where T : ShopSlotWidget, new()
+		protected T addSlotWidget<T>(StackWidget stackWidget, ShopItemData data = null) where T : ShopSlotWidget, new()
 		{
 			T slotWidget = Widget.Spawn<T>();
 			slotWidget.Size = _itemSize;

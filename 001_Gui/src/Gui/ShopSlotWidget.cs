@@ -327,7 +327,7 @@ namespace Gui
         /// Resets the slot, then fills it as a shop offer when useItemData is null, or as an owned
         /// item to use otherwise. Null data leaves it cleared.
         /// </summary>
-        public virtual void Init(ShopItemData localData, bool fullShow)
+        public virtual void Init(ShopItemData localData, bool fullShow = true)
 		{
 			Clear();
 			_data = localData;

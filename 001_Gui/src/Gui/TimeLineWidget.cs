@@ -33,7 +33,7 @@ namespace Gui
 			base._OnDestroy();
 		}
 		
-		public void setTime(TimeSpan time, bool past)
+		public void setTime(TimeSpan time, bool past = false)
 		{
 			// A past time gets a leading minus, so the same time span reads as before or after
 			// now.

@@ -293,7 +293,7 @@ namespace Gui
                 // Flag 512 is dropped before the query and set again in _onRequest only when the
                 // query succeeds.
                 GameData.storedHeroData.removeFlag(512);
-                var query = new ProtocolModels.TrainHeroRefreshRequestProtocolModel { masterId = _selectedMasterId};
+                var query = new Logic.ProtocolModels.TrainHeroRefreshRequestProtocolModel { masterId = _selectedMasterId};
                 NetworkClient.SendQuery("train.refresh", query, true, 15.0f).addEventListener(_onRequest);
 
             }
@@ -313,7 +313,7 @@ namespace Gui
 			if (master != null)
             {
                 GameData.storedHeroData.removeFlag(512);
-                var query = new ProtocolModels.TrainHeroRefreshRequestProtocolModel { masterId = _selectedMasterId};
+                var query = new Logic.ProtocolModels.TrainHeroRefreshRequestProtocolModel { masterId = _selectedMasterId};
                 NetworkClient.SendQuery("train.look", query, true, 15.0f).addEventListener(_onRequest);
 
             }
@@ -330,7 +330,7 @@ namespace Gui
             var master = GameData.getMaster(_selectedMasterId);
 			if (master != null)
 			{
-                var query = new ProtocolModels.TrainHeroRefreshRequestProtocolModel { masterId = _selectedMasterId};
+                var query = new Logic.ProtocolModels.TrainHeroRefreshRequestProtocolModel { masterId = _selectedMasterId};
                 NetworkClient.SendQuery("train.change", query, true, 15.0f);
 			}
         }
@@ -341,7 +341,7 @@ namespace Gui
 			if (master != null)
             {
                 GameData.storedHeroData.removeFlag(512);
-                var query = new ProtocolModels.TrainHeroRefreshRequestProtocolModel { masterId = _selectedMasterId};
+                var query = new Logic.ProtocolModels.TrainHeroRefreshRequestProtocolModel { masterId = _selectedMasterId};
                 NetworkClient.SendQuery("train.apply", query, true, 15.0f).addEventListener(_onRequest);
 
             }

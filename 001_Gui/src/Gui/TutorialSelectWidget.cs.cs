@@ -1,4 +1,3 @@
-#if ANDROID_TEMPLATE
 using Gui;
 using Gui.Animation;
 using Logic;
@@ -75,4 +74,3 @@ namespace Gui
         }        
     }
 }
-#endif

@@ -1,6 +1,7 @@
 using Logic;
 using UnityEngine;
 using Common;
+using Graphics;
 
 namespace Gui
 {

@@ -115,7 +115,7 @@ namespace Gui
 			}
 		}
 
-		public void resetTap(Action<TouchAreaWidget> tapped)
+		public void resetTap(Action<TouchAreaWidget> tapped = null)
 		{
 			if (_touchArea != null)
 			{
@@ -349,7 +349,7 @@ namespace Gui
 			}
 		}
 
-		public void setPortrait(GeometrySnapshot snapshot, bool needDestroy)
+		public void setPortrait(GeometrySnapshot snapshot, bool needDestroy = false)
 		{
 			// Setting the same snapshot again does nothing, so it is neither destroyed nor
 			// detached.

@@ -333,7 +333,7 @@ namespace Logic
         /// </summary>
         public int checkRequirements(HeroData hero)
         {
-            if (hero == null || hero.classID == HeroStyle.None)
+            if (hero == null || hero.classID == (int)HeroStyle.None)
                 return REQ_UNKNOWN;
 
             int     iRet = REQ_OK;

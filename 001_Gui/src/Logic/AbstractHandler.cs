@@ -76,7 +76,7 @@ namespace Logic
 			return false;
 		}
 
-		public eErrors getErrorCode(NetworkEventResponse evt, eErrors defaultError)
+		public eErrors getErrorCode(NetworkEventResponse evt, eErrors defaultError = eErrors.UNKNOWN)
 		{
 			return GetErrorCode (evt, defaultError);
 		}

@@ -295,9 +295,9 @@ namespace Logic
             getBattleFromServer(battleId, false);
         }
 
-        public static void getBattleFromServer(int battleId, bool first)
+        public static void getBattleFromServer(int battleId, bool first, bool forPvp = false)
         {
-            getBattleFromServer(battleId, first, null);
+            getBattleFromServer(battleId, first, forPvp ? _getPvpData() : null);
         }
 
         public static void getBattleFromServer(int battleId, bool first, object battleExtraData)

@@ -16,17 +16,17 @@ namespace Logic
 		public const string CAR_ACCELERATE = "acc";
 		public CarsHandler(NetworkClient client) : base(client)
 		{
-			this._registerHandler("list", new AbstractHandler.handlerDelegate(this._onCarsList), false);
-			this._registerHandler("flist", new AbstractHandler.handlerDelegate(this._onFactoriesList), false);
+			this._registerHandler("list", new AbstractHandler.handlerDelegate(this._onCarsList));
+			this._registerHandler("flist", new AbstractHandler.handlerDelegate(this._onFactoriesList));
 			// "fup" replies are handled as a full factory list, so an upgrade reply replaces every
 			// local factory rather than patching one.
-			this._registerHandler("fup", new AbstractHandler.handlerDelegate(this._onFactoriesList), false);
-			this._registerHandler("facc", new AbstractHandler.handlerDelegate(this._onFactoryAccelerate), false);
-			this._registerHandler("buy", new AbstractHandler.handlerDelegate(this._onBuy), false);
-			this._registerHandler("upinf", new AbstractHandler.handlerDelegate(this._onCarUpgradeInfo), false);
-			this._registerHandler("up", new AbstractHandler.handlerDelegate(this._onCarUpgrade), false);
-			this._registerHandler("rbuy", new AbstractHandler.handlerDelegate(this._onResouceBuy), false);
-			this._registerHandler("acc", new AbstractHandler.handlerDelegate(this._onCarAccelerate), false);
+			this._registerHandler("fup", new AbstractHandler.handlerDelegate(this._onFactoriesList));
+			this._registerHandler("facc", new AbstractHandler.handlerDelegate(this._onFactoryAccelerate));
+			this._registerHandler("buy", new AbstractHandler.handlerDelegate(this._onBuy));
+			this._registerHandler("upinf", new AbstractHandler.handlerDelegate(this._onCarUpgradeInfo));
+			this._registerHandler("up", new AbstractHandler.handlerDelegate(this._onCarUpgrade));
+			this._registerHandler("rbuy", new AbstractHandler.handlerDelegate(this._onResouceBuy));
+			this._registerHandler("acc", new AbstractHandler.handlerDelegate(this._onCarAccelerate));
 		}
 		protected void _onCarAccelerate(NetworkEventResponse evt)
 		{

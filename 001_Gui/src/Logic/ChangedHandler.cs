@@ -155,7 +155,7 @@ namespace Logic
             }
         }
 
-        public void handlePartialNotificationChanges(PartialResponseProtocolModel response, NetworkEventResponse evt)
+        public void handlePartialNotificationChanges(PartialResponseProtocolModel response, NetworkEventResponse evt = null)
         {
             if (response == null) return;
             if (string.IsNullOrEmpty(response.tag))
@@ -221,7 +221,7 @@ namespace Logic
                             var changeSource = new PropertyBinder(hero);
 
                             //получаем от класса справа (содержащем все изменения) данные 
-                            object heroGood = changeSource.getPropertyValue(result);
+                            object heroGood = changeSource.getPropertyValue(result, true);
                             //если по текущей модели изменений не было - отправляем запрос
                             if (heroGood == null)
                             {

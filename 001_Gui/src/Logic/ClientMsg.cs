@@ -59,7 +59,7 @@ namespace Logic
 
             return response.GetModel<T>(showError);
         }
-        public eErrors GetErrorCode(eErrors defaultError)
+        public eErrors GetErrorCode(eErrors defaultError = eErrors.SUCCESS)
         {
             return AbstractHandler.GetErrorCode(response, defaultError);
         }

@@ -143,7 +143,7 @@ namespace Logic
         /// A delta update. Without a prior update time (&lt;= 0), the full list is requested
         /// instead.
         /// </summary>
-        public static void sendRequest(int concertId, bool force)
+        public static void sendRequest(int concertId, bool force = false)
         {
             long updateTime = GameData.getConcertUpdateTime();
             int lastId = GameData.getLastConcertId();

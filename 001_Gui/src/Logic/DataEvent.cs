@@ -24,7 +24,22 @@ namespace Logic
             FACTORIES,
             CARS,
             PROMO_EVENTS,
-            SPECIAL_OFFER
+            SPECIAL_OFFER,
+            ITEM,
+            INVENTORY_CHANGED,
+            YOU_LOST
+        }
+    }
+
+    public static class DataEventExtensions
+    {
+        /// <summary>
+        /// Tells the data's listeners that the data changed in the given way; they read what they
+        /// show again.
+        /// </summary>
+        public static void notify(this AbstractData data, DataEvent.SubType type)
+        {
+            data.notify();
         }
     }
 }

@@ -698,7 +698,7 @@ namespace Logic
             Gui.HotNewsForm.clear();
         }
 
-        internal static bool canShareReward(bool levelUp)
+        internal static bool canShareReward(bool levelUp = false)
         {
             if (!hero.isInited())
             {
@@ -990,7 +990,7 @@ namespace Logic
             return null;
         }
 
-        public static void notifyCollectionElement(CollectionElementData data, bool showScreen)
+        public static void notifyCollectionElement(CollectionElementData data, bool showScreen = true)
         {
             // Elements with id 0 are ignored.
             if (data == null || data.id == 0)
@@ -2288,7 +2288,7 @@ namespace Logic
             return hero.id == 0 || hero.id == id;
         }
         
-        public static HeroLook getLook(int heroId, EventDispatcher.dispatchHandlerDelegate handler, bool needRequest, bool blockExistingNotification)
+        public static HeroLook getLook(int heroId, EventDispatcher.dispatchHandlerDelegate handler, bool needRequest = true, bool blockExistingNotification = false)
         {
             return getHero(heroId, handler, needRequest, false, blockExistingNotification);
         }
@@ -2451,7 +2451,7 @@ namespace Logic
                 List<ProtocolModels.ItemProtocolModel> items = null;
                 // Inventory and abilities are read through the binder from the same reply. For the
                 // player's own hero the global inventory view is refreshed as well.
-                items = (List<ProtocolModels.ItemProtocolModel>)binder.getPropertyValue("items");
+                items = (List<ProtocolModels.ItemProtocolModel>)binder.getPropertyValue("items", true);
                 if (items != null && initInventory(result.id, items) != null)
                 {
                     if (isSelf(result.id))
@@ -2461,7 +2461,7 @@ namespace Logic
                     notifyFlags |= HeroData.INVENTORY_NOTIFY_FLAG;
                 }
                 List<ProtocolModels.HeroAbilityProtocolModel> abilities = null;
-                abilities = binder.getPropertyValue("abilities") as List<ProtocolModels.HeroAbilityProtocolModel>;
+                abilities = binder.getPropertyValue("abilities", true) as List<ProtocolModels.HeroAbilityProtocolModel>;
                 if (initHeroAbilities(result.id, abilities, null, false))
                 {
                     notifyFlags |= HeroData.ABILITIES_NOTIFY_FLAG;
@@ -2755,7 +2755,7 @@ namespace Logic
             return null;
         }
 
-        public static Item findItem(int id, int heroId)
+        public static Item findItem(int id, int heroId = -1)
         {
             if (heroId < 0)
             {
@@ -2775,7 +2775,7 @@ namespace Logic
             return null;
         }
 
-        public static Item removeSelfItem(int id, bool allInStack)
+        public static Item removeSelfItem(int id, bool allInStack = false)
         {
             if (hero.items != null)
             {
@@ -2842,7 +2842,7 @@ namespace Logic
             return result;
         }
 
-        public static Item parseItem(int heroId, ProtocolModels.ItemProtocolModel model, bool needNotify)
+        public static Item parseItem(int heroId, ProtocolModels.ItemProtocolModel model, bool needNotify = true)
         {
             Item result = null;
             HeroData h = getHero(heroId);
@@ -3906,7 +3906,7 @@ namespace Logic
 					parseDungeon(item, true);
 		}
 
-		public static DungeonData parseDungeon(ProtocolModels.HeroDungeonProtocolModel data, bool notifyChanges)
+		public static DungeonData parseDungeon(ProtocolModels.HeroDungeonProtocolModel data, bool notifyChanges = false)
 		{
 			DungeonData result = null;
 			// Dungeons with id 0 are ignored. A new dungeon is parsed without change notification.
@@ -3927,7 +3927,7 @@ namespace Logic
 			return result;
 		}
 
-		public static PvpData parsePvp(AbstractData data, bool notifyChanges)
+		public static PvpData parsePvp(AbstractData data, bool notifyChanges = false)
         {
 			pvp.parse(data, notifyChanges);
 			return pvp;

@@ -370,6 +370,9 @@ namespace Logic
             SUMMON2 = 120,
             CAST_MANA = 121,
             MAX = 122,
+            DISARMED_HURT = DISARM_HURT,
+            BLOCK_SHIELD = BLOCK,
+            IDLE_SHIELD = IDLE,
         }
 
         public enum eInventoryType
@@ -380,6 +383,8 @@ namespace Logic
             INVENTORY_TYPE_STUDIO = 2,
             INVENTORY_TYPE_BAG = 3,
             INVENTORY_TYPE_WAIT = 4,
+            INVENTORY_TYPE_BACKPACK = INVENTORY_TYPE_BACKBACK,
+            INVENTORY_TYPE_WAITING = INVENTORY_TYPE_WAIT,
         }
 
         #endregion

@@ -331,7 +331,7 @@ namespace Logic
             return getCost(val, iconType, iconSize, false, false);
         }
 
-        public static string getCost(int val, CurrencyType iconType, IconSize iconSize, bool extendHeight, bool showZero)
+        public static string getCost(int val, CurrencyType iconType, IconSize iconSize, bool extendHeight, bool showZero = false)
         {
             // Passing val as its own limit means the cost is never over the limit. Only negative
             // values get coloured.
@@ -1065,7 +1065,7 @@ namespace Logic
         /// it is above 0, three digits are dropped and "K" is added. Dropped digits are truncated,
         /// not rounded.
         /// </summary>
-        public static string FormatAsMoney(int value, int maxLength)
+        public static string FormatAsMoney(int value, int maxLength = 9)
         {
             string strValue = Math.Abs(value).ToString();
             string sign = Math.Sign(value) < 0 ? "-" : string.Empty;

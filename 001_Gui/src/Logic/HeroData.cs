@@ -32,6 +32,9 @@ namespace Logic
 		public const int ABILITIES_CHANGED = 1;
 		public const int ITEMS_CHANGED = 2;
 		public const int BUFFS_CHANGED = 4;
+		public const int ABILITIES_NOTIFY_FLAG = ABILITIES_CHANGED;
+		public const int INVENTORY_NOTIFY_FLAG = ITEMS_CHANGED;
+		public const int BUFFS_NOTIFY_FLAG = BUFFS_CHANGED;
 
 		[PropertyBinder]
 		public int rate;

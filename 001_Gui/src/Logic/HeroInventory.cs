@@ -551,7 +551,7 @@ namespace Logic
         }
 
         // Можно купить или использовать объект 
-        public static bool canBuyOrUse(ItemProto proto, Item item, bool showError)
+        public static bool canBuyOrUse(ItemProto proto, Item item, bool showError = true)
         {
             if (proto == null)
                 return false;

@@ -506,7 +506,7 @@ namespace Logic
 
         #region Hard currency
 
-        public static void _rubinHintForm(Widget owner, ButtonWidget actionButton)
+        public static void _rubinHintForm(Widget owner, ButtonWidget actionButton = null)
         {
             CommonHintForm hintForm = HintHelper.createHintForm(owner, actionButton);
             int amount = GameData.hero.reals;
@@ -515,7 +515,7 @@ namespace Logic
             _fillHeaderButtonHint(hintForm, "HDR_HINT_REALS_HEADER", amountStr, "HDR_HINT_REALS_TEXT", "HDR_HINT_REALS_DESC", false);
         }
 
-        public static void _starsHintForm(Widget owner, ButtonWidget actionButton)
+        public static void _starsHintForm(Widget owner, ButtonWidget actionButton = null)
         {
             CommonHintForm hintForm = HintHelper.createHintForm(owner, actionButton);
             int amount = GameData.hero.stars;
@@ -633,7 +633,7 @@ namespace Logic
             form.setText(timerText, text, HorzAlign.Left, Color.black, 12, false, 0);
         }
 
-        public static void _moneyHintForm(Widget owner, ButtonWidget actionButton)
+        public static void _moneyHintForm(Widget owner, ButtonWidget actionButton = null)
         {
             CommonHintForm form = HintHelper.createHintForm(owner, actionButton);
 
@@ -737,7 +737,7 @@ namespace Logic
         /// positioning stay consistent. The default width limit is 800; callers may narrow it
         /// afterwards.
         /// </summary>
-        public static CommonHintForm createHintForm(Widget owner, ButtonWidget actionButton)
+        public static CommonHintForm createHintForm(Widget owner, ButtonWidget actionButton = null)
         {
             CommonHintForm form = Widget.Spawn<CommonHintForm>();
             _setTouchState(owner, actionButton, form);

@@ -120,7 +120,7 @@ namespace Logic
 
 					HeroInventory.updateSelfInventory();
 				}
-				hero.notify((int)AbstractData.Type.Inventory);
+				hero.notify((int)AbstractData.NotifyFlags.INVENTORY);
 			}
 		}
 
@@ -152,7 +152,7 @@ namespace Logic
 				if (item != null)
 				{
 					HeroInventory.updateSelfInventory();
-					GameData.hero.notify((int)AbstractData.Type.Inventory);
+					GameData.hero.notify((int)AbstractData.NotifyFlags.INVENTORY);
 					
 					// Если выкинули фб - то обновляем список
 					if (item.fbr)
@@ -204,7 +204,7 @@ namespace Logic
 			if (invChanged)
 			{
 				HeroInventory.handleUse(result);				
-				GameData.hero.notify((int)AbstractData.Type.Inventory);
+				GameData.hero.notify((int)AbstractData.NotifyFlags.INVENTORY);
 			}
 
 			// The prototype comes from the source item when present, else from the prototype id in
@@ -254,7 +254,7 @@ namespace Logic
 			// The reply is used without a null check, so a missing model throws here.
 			GameData.hero.slots = command.slot;
 			GameData.invSlotPrice = command.price;
-			GameData.hero.notify((int)AbstractData.Type.Inventory);
+			GameData.hero.notify((int)AbstractData.NotifyFlags.INVENTORY);
 
 			Statistics.GlobalLogEvent.fireEvent("purchaseVirtual", String.Format(Statistics.VirtualGoods.InventorySlot));
 		}
@@ -265,7 +265,7 @@ namespace Logic
 
 			GameData.hero.bts = command.slot;
 			GameData.battleSlotPrice = command.price;
-			GameData.hero.notify((int)AbstractData.Type.Inventory);
+			GameData.hero.notify((int)AbstractData.NotifyFlags.INVENTORY);
 
 			Statistics.GlobalLogEvent.fireEvent("purchaseVirtual", String.Format(Statistics.VirtualGoods.BattleSlot));
 		}
@@ -296,7 +296,7 @@ namespace Logic
 				if (chargeItem != null)
 				{
 					HeroInventory.updateSelfInventory();
-					GameData.hero.notify((int)AbstractData.Type.Inventory);
+					GameData.hero.notify((int)AbstractData.NotifyFlags.INVENTORY);
 				}
 			}
 

@@ -69,7 +69,7 @@ namespace Logic
 					}
 
 					HeroInventory.updateSelfInventory();
-					GameData.hero.notify((int)AbstractData.Type.Inventory);
+					GameData.hero.notify((int)AbstractData.NotifyFlags.INVENTORY);
 				}
 			}
 		}

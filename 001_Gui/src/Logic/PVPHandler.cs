@@ -37,7 +37,7 @@ namespace Logic {
 				GameData.waitingCall(() => {
 					parseFightData(protocol);
 				});
-				BattleHandler.getBattleFromServer(protocol.battleData.battleId, forPvp: true);
+				BattleHandler.getBattleFromServer(protocol.battleData.battleId, false, forPvp: true);
 			} else {
 				GameData.storedHeroData.checkForUpdate ();
 			}

@@ -83,16 +83,26 @@ namespace Logic
 			return null;
 		}
 
+		/// <summary>
+		/// Takes the mini event's new state; null ends it.
+		/// </summary>
+		public void parseMiniEvent(object data, bool notifyChanges)
+		{
+			promoMiniEvent = null;
+			if (data != null)
+			{
+				promoMiniEvent = new PromoMiniEvent();
+				promoMiniEvent.parse(data, false);
+			}
+			if (notifyChanges)
+				notify();
+		}
+
 		protected override bool _parseElement(string fieldName, object fieldValue)
 		{
 			if (fieldName == "minievt")
 			{
-				promoMiniEvent = null;
-				if (fieldValue != null)
-				{
-					promoMiniEvent = new PromoMiniEvent();
-					promoMiniEvent.parse(fieldValue, false);
-				}
+				parseMiniEvent(fieldValue, false);
 				return true;
 			}
 			if (fieldName == "ranges")

@@ -123,7 +123,7 @@ namespace Logic
 			if (model.item.id == 0)
 				return;
 			
-			var i = GameData.parseItem(GameData.hero.id, model.item, forFree: true);
+			var i = GameData.parseItem(GameData.hero.id, model.item, true);
 			
 			if (i != null)
 			{

@@ -19,7 +19,7 @@ namespace Logic
 				item = null;
 				if (fieldValue != null)
 				{
-					item = new Item();
+					item = new Item(GameEnum.eItems.ITEM_NONE);
 					item.parse(fieldValue, false);
 				}
 				return true;

@@ -602,6 +602,7 @@ namespace Logic
         {
             UNDEFINED = -1,
             NOT_ACCEPTED,
+            AVAILABLE = NOT_ACCEPTED,
             IN_PROGRESS,
             FINISHED,
             FAILED

@@ -431,7 +431,7 @@ namespace Logic
             return result;
         }
 
-		public static void updateTaskQuestButtonsOnForm( List<QuestButtonWidget> buttons, string screenName, bool showAvatar )
+		public static void updateTaskQuestButtonsOnForm( List<QuestButtonWidget> buttons, string screenName, bool showAvatar = true )
         {
             if (buttons == null)
                 return;
@@ -496,7 +496,7 @@ namespace Logic
 		/// The new button copies the placeholder's rect and name and is attached to the
 		/// placeholder's parent. The list is created on first use.
 		/// </summary>
-		public static void addTaskQuestButton( Widget qButtonPlace, ref List<QuestButtonWidget> questsPlaces, Action<QuestButtonWidget> click )
+		public static void addTaskQuestButton( Widget qButtonPlace, ref List<QuestButtonWidget> questsPlaces, Action<QuestButtonWidget> click = null )
         {
             if (qButtonPlace == null)
                 return;

@@ -260,7 +260,7 @@ namespace Logic
 		/// checkItem is set, and effect items only when checkEffects is set. dngcoin, pvpcoin,
 		/// atoms and prrt are never checked, so a reward holding only those counts as empty.
 		/// </summary>
-		public bool isEmpty(bool checkItem, bool checkEffects)
+		public bool isEmpty(bool checkItem = true, bool checkEffects = true)
 		{
 			return !(exp != 0 || fame != 0 || money != 0 || stars != 0 || wcoins != 0 || ads1 != 0 || ads2 != 0 || ads3 != 0 || sp != 0 || stcl != 0 || inf != 0 || reals != 0 || mmbcoin != 0 || ((checkItem && (hasItems() || element != null)) || (checkEffects && hasEffectItems())));
 		}
@@ -312,7 +312,7 @@ namespace Logic
 			return buildItems(false, false, " ", GameRender.IconSize.BIG);
 		}
 		
-		public string buildItems(bool showUnique, bool showNames, string delimiter, GameRender.IconSize itemSize)
+		public string buildItems(bool showUnique, bool showNames, string delimiter, GameRender.IconSize itemSize = GameRender.IconSize.BIG)
 		{
 			var sb = string.Empty;
 			if (items != null && items.Count > 0)

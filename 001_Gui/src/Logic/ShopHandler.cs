@@ -49,7 +49,7 @@ namespace Logic
 
 			// Unlike the promo buy handler, this one does not check model.item or its id before
 			// parsing.
-			var i = GameData.parseItem(GameData.hero.id, model.item, forFree: true);
+			var i = GameData.parseItem(GameData.hero.id, model.item, true);
 			
 			if (i != null)
 			{
@@ -129,7 +129,7 @@ namespace Logic
 
 			if (model.item != null)
 			{
-				var i = GameData.parseItem(GameData.hero.id, model.item, forFree: true);
+				var i = GameData.parseItem(GameData.hero.id, model.item, true);
 				
 				if (i != null)
 				{

@@ -21,6 +21,7 @@ namespace Logic
 	public class StoredHeroData : AbstractData
 	{
 		public const int CHNG_MONEY = 1;
+		public const int MONEY_DATA_FLAG = CHNG_MONEY;
 		public const int CHNG_STARS = 2;
 		public const int CHNG_FIGHTS = 4;
 		public const int CHNG_ENERGY = 8;

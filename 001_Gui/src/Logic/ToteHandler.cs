@@ -43,7 +43,7 @@ namespace Logic
             GameCore.NetworkClient.SendQuery("tote.act");
         }
 
-        public static void showTote(int toteId, bool active)
+        public static void showTote(int toteId, bool active = false)
         {
             ToteData tote = GameData.getTote(toteId);
             // Server time is in milliseconds; dividing by 1000 gives seconds to compare with the

@@ -575,7 +575,7 @@ namespace Logic
                             return false;
 
                     case TutorialCondition.GroupJoin:
-                            return heroData.grtm == make.ClubJoinState.NOT_JOINED;
+                            return heroData.grtm == 0; // never joined a club
 
                     case TutorialCondition.Letter:
                     case TutorialCondition.Genetics:

@@ -298,7 +298,7 @@ namespace Logic
                         if (protocol.opponentGroup != null)
                             enemyGroupData.parse(protocol.opponentGroup, true);
 
-                        warInfo.rs = (win == isYourAttack) ? (byte)WarInfoData.EResult.Win : (byte)WarInfoData.EResult.Loose;
+                        warInfo.rs = (win == isYourAttack) ? (int)WarInfoData.EResult.Win : (int)WarInfoData.EResult.Loose;
 
                         warInfo.notify();
 

@@ -23,6 +23,25 @@ namespace Logic
 		/// </summary>
 		public const int STATE_IMMUNITY		= -1;
 
+		/// <summary>
+		/// War states under the names of the war change pushes.
+		/// </summary>
+		public enum EStatus
+		{
+			Preparing = STATE_PREPARE,
+			Active = STATE_WAR,
+			Finished = STATE_FINISHED
+		}
+
+		/// <summary>
+		/// War result (rs): 1 when the attacker won, -1 when the defender won.
+		/// </summary>
+		public enum EResult
+		{
+			Win = 1,
+			Loose = -1
+		}
+
 		[PropertyBinder]
         public int id;
 

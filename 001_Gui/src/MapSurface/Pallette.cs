@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Animations;
 using UnityEngine;
+using Color32 = UnityEngine.Color32;
 
 namespace MapSurface
 {

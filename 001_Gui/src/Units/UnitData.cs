@@ -14,6 +14,7 @@ namespace Units
 		/// </summary>
 		public enum EquipClass: byte
 		{
+			NONE = 0,
 			skin = 1,
 			hair,
 			face,
@@ -28,6 +29,14 @@ namespace Units
     /// </summary>
     public Dictionary<EquipClass, KeyValuePair<string, List<int>>> equip;
 		public int sex;
+
+		/// <summary>
+		/// Values of sex.
+		/// </summary>
+		public static class Sex
+		{
+			public const int Male = 0;
+		}
     public short[] packedEquip;
     public byte[] packedEquipColors;
 

@@ -40,6 +40,11 @@ namespace Animations
             return Translate(v.x, v.y);
         }
 
+        public static Matrix2D Scale(float s)
+        {
+            return Scale(s, s);
+        }
+
         public static Matrix2D Scale(float sx, float sy)
         {
             return new Matrix2D(sx, 0, 0, 0, sy, 0);
@@ -121,6 +126,34 @@ namespace Animations
             m01 *= sy; m11 *= sy;
         }
 
+        /// <summary>this = this * Translate(x, y): the shift acts in local coordinates.</summary>
+        public void AddTranslateRight(float x, float y)
+        {
+            m02 += m00 * x + m01 * y;
+            m12 += m10 * x + m11 * y;
+        }
+
+        /// <summary>this = Translate(x, y) * this: the shift acts after the transform.</summary>
+        public void AddTranslateLeft(float x, float y)
+        {
+            m02 += x;
+            m12 += y;
+        }
+
+        /// <summary>this = Scale(sx, sy) * this: the scale acts after the transform.</summary>
+        public void AddScaleLeft(float sx, float sy)
+        {
+            m00 *= sx; m01 *= sx; m02 *= sx;
+            m10 *= sy; m11 *= sy; m12 *= sy;
+        }
+
+        /// <summary>Sets the diagonal; the shift stays.</summary>
+        public void SetScale(float sx, float sy)
+        {
+            m00 = sx;
+            m11 = sy;
+        }
+
         public static Matrix2D operator *(Matrix2D a, Matrix2D b)
         {
             return a.Mult(b);
@@ -150,9 +183,42 @@ namespace Animations
             m12 = y;
         }
 
+        /// <summary>The length of each mapped axis.</summary>
+        public Vector ExtractScale
+        {
+            get { return new Vector((float)Math.Sqrt(m00 * m00 + m10 * m10), (float)Math.Sqrt(m01 * m01 + m11 * m11)); }
+        }
+
+        /// <summary>No rotation or skew, and both scales above zero.</summary>
+        public bool IsPositiveScaleAndShift()
+        {
+            return m01 == 0 && m10 == 0 && m00 > 0 && m11 > 0;
+        }
+
+        public bool IsEqual(Matrix2D b)
+        {
+            return Math.Abs(m00 - b.m00) < Geom.EPSILON && Math.Abs(m01 - b.m01) < Geom.EPSILON && Math.Abs(m02 - b.m02) < Geom.EPSILON
+                && Math.Abs(m10 - b.m10) < Geom.EPSILON && Math.Abs(m11 - b.m11) < Geom.EPSILON && Math.Abs(m12 - b.m12) < Geom.EPSILON;
+        }
+
         public bool IsIdentity()
         {
             return this == identity;
+        }
+
+        public Vector ApplyTo(float x, float y)
+        {
+            return new Vector(m00 * x + m01 * y + m02, m10 * x + m11 * y + m12);
+        }
+
+        public UnityEngine.Vector3 ApplyTo(UnityEngine.Vector3 p)
+        {
+            return new UnityEngine.Vector3(m00 * p.x + m01 * p.y + m02, m10 * p.x + m11 * p.y + m12, p.z);
+        }
+
+        public UnityEngine.Vector2 ApplyTo(UnityEngine.Vector2 p)
+        {
+            return new UnityEngine.Vector2(m00 * p.x + m01 * p.y + m02, m10 * p.x + m11 * p.y + m12);
         }
 
         public Vector ApplyTo(Vector p)

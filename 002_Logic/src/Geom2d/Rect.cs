@@ -28,6 +28,16 @@ namespace Geom2d
             this.pt11 = pt11;
         }
 
+        /// <summary>From two corners; each flag swaps the corners on its axis (a flipped rect in, a plain one out, and the reverse).</summary>
+        public Rect(Vector pt00, Vector pt11, bool horzFlip, bool vertFlip)
+            : this(pt00, pt11)
+        {
+            if (horzFlip)
+                HorzFlip();
+            if (vertFlip)
+                VertFlip();
+        }
+
         public Rect(Vector position, Size size)
             : this(position.x, position.y, size.width, size.height)
         {
@@ -125,6 +135,11 @@ namespace Geom2d
             return this;
         }
 
+        public Rect Inflate(float left, float right, float top, float bottom)
+        {
+            return Inflate(new RectIndent(left, right, top, bottom));
+        }
+
         public Rect Inflate(RectIndent i)
         {
             pt00.x -= i.left; pt11.x += i.right;
@@ -160,6 +175,14 @@ namespace Geom2d
                 pt00 = new Vector(Math.Min(pt00.x, r.pt00.x), Math.Min(pt00.y, r.pt00.y));
                 pt11 = new Vector(Math.Max(pt11.x, r.pt11.x), Math.Max(pt11.y, r.pt11.y));
             }
+            return this;
+        }
+
+        /// <summary>Grows to cover the point p as well.</summary>
+        public Rect Union(Vector p)
+        {
+            pt00 = new Vector(Math.Min(pt00.x, p.x), Math.Min(pt00.y, p.y));
+            pt11 = new Vector(Math.Max(pt11.x, p.x), Math.Max(pt11.y, p.y));
             return this;
         }
 
@@ -201,6 +224,11 @@ namespace Geom2d
         public bool Contains(Vector p)
         {
             return p.x >= pt00.x && p.x <= pt11.x && p.y >= pt00.y && p.y <= pt11.y;
+        }
+
+        public bool Contains(float x, float y)
+        {
+            return Contains(new Vector(x, y));
         }
 
         public bool Contains(Rect r)
@@ -261,6 +289,14 @@ namespace Geom2d
                 if (p.y > r.pt11.y) r.pt11.y = p.y;
             }
             return r;
+        }
+
+        public static Rect Envelop(UnityEngine.Vector3[] points)
+        {
+            Vector[] v = new Vector[points != null ? points.Length : 0];
+            for (int i = 0; i < v.Length; i++)
+                v[i] = new Vector(points[i].x, points[i].y);
+            return Envelop(v);
         }
 
         public static Rect Parse(string s)

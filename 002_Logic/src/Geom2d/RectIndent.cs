@@ -23,6 +23,11 @@ namespace Geom2d
             this.bottom = bottom;
         }
 
+        public RectIndent(RectIndent i)
+            : this(i.left, i.right, i.top, i.bottom)
+        {
+        }
+
         public RectIndent(float all)
             : this(all, all, all, all)
         {

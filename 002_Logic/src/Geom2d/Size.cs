@@ -43,6 +43,8 @@ namespace Geom2d
         public static Size operator *(float k, Size s) { return new Size(s.width * k, s.height * k); }
         public static Size operator /(Size s, float k) { return new Size(s.width / k, s.height / k); }
         public static Size operator +(Size a, Size b) { return new Size(a.width + b.width, a.height + b.height); }
+        public static implicit operator Vector(Size s) { return new Vector(s.width, s.height); }
+        public static implicit operator Size(Vector v) { return new Size(v.x, v.y); }
         public static bool operator ==(Size a, Size b) { return a.width == b.width && a.height == b.height; }
         public static bool operator !=(Size a, Size b) { return !(a == b); }
 

@@ -58,9 +58,19 @@ namespace Geom2d
             return x * x + y * y;
         }
 
+        public UnityEngine.Vector2 ToVector2()
+        {
+            return new UnityEngine.Vector2(x, y);
+        }
+
         public UnityEngine.Vector3 ToVector3()
         {
             return new UnityEngine.Vector3(x, y, 0);
+        }
+
+        public UnityEngine.Vector3 ToVector3(float z)
+        {
+            return new UnityEngine.Vector3(x, y, z);
         }
 
         public static float Distance(Vector a, Vector b)
@@ -102,6 +112,7 @@ namespace Geom2d
         public static Vector operator -(Vector a) { return new Vector(-a.x, -a.y); }
         public static Vector operator *(Vector a, float k) { return new Vector(a.x * k, a.y * k); }
         public static Vector operator *(float k, Vector a) { return new Vector(a.x * k, a.y * k); }
+        public static Vector operator *(Vector a, Vector b) { return new Vector(a.x * b.x, a.y * b.y); }
         public static Vector operator /(Vector a, float k) { return new Vector(a.x / k, a.y / k); }
         public static bool operator ==(Vector a, Vector b) { return a.x == b.x && a.y == b.y; }
         public static bool operator !=(Vector a, Vector b) { return !(a == b); }

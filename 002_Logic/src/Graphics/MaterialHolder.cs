@@ -423,7 +423,7 @@ namespace Graphics {
 					if (alpha == null || !TextureFormatInfo.HasAlpha(alpha)) {
 						keyword = "NO_ALPHA";
 					}
-					else if (!hasSeparateChannelA || (!alpha.IsRenderTarget && alpha.Format == UnityEngine.TextureFormat.Alpha8)) {
+					else if (!hasSeparateChannelA || (!alpha.IsRenderTarget && alpha.Format == (int)UnityEngine.TextureFormat.Alpha8)) {
 						keyword = "SIMPLE_ALPHA";
 					}
 					else {

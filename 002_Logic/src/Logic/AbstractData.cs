@@ -23,6 +23,16 @@ namespace Logic
 		public const  int NOTIFY_ALL  = 0xffffff;
 		protected int _notify_flags;
 
+		/// <summary>
+		/// Notify flags: the hero's inventory (2), the PvP state and the PvP win streak.
+		/// </summary>
+		public enum NotifyFlags
+		{
+			INVENTORY = 2,
+			PVP_DATA = 0x10,
+			PVP_STREAK_PROGRESS = 0x20
+		}
+
 		public AbstractData()
 		{
 		}
@@ -76,9 +86,9 @@ namespace Logic
 		 * @param notifyChanges	Оповестить об изменениях данных
 		 * @return 			true - был хоть какой-то успешный парсинг
 		 */
-		public bool parse(object obj, bool notifyChanges)
+		public bool parse(object obj, bool compareData = false)
 		{
-			return parse(obj, notifyChanges, true, false);
+			return parse(obj, compareData, true, false);
 		}
 
 		public virtual bool parse(object obj, bool notifyChanges, bool ignoreTargetInlines, bool warningUnknown)

@@ -102,7 +102,7 @@ namespace Logic
         /// Null data or a null handler is ignored. The same data can be added more than once, and
         /// each entry is notified on its own.
         /// </summary>
-        public void addDataToListen(AbstractData data, EventDispatcher.dispatchHandlerDelegate handler, bool notify)
+        public void addDataToListen(AbstractData data, EventDispatcher.dispatchHandlerDelegate handler, bool doIt = false)
         {
             if (data != null && handler != null)
             {
@@ -115,7 +115,7 @@ namespace Logic
 
                 info.addListener();
 
-                if (notify)
+                if (doIt)
                     info.notify();
             }
         }

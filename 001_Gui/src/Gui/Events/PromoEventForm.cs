@@ -97,7 +97,7 @@ namespace Gui.Events
 
             if (msg.isSuccess)
             {
-                var resp = clientMsg.GetModel<ProtocolModels.PromoEventListPresentsResponseProtocolModel>();
+                var resp = clientMsg.GetModel<Logic.ProtocolModels.PromoEventListPresentsResponseProtocolModel>();
                 if (resp.items != null)
                 {
                     _shopList.ParseItems(resp.items);

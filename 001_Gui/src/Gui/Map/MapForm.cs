@@ -62,7 +62,7 @@ namespace Gui.Map
             return this.MapNavigator.GetCurrentMapRect();
         }
 
-        public void EaseLookAt(Geom2d.Vector position, float viewHeight, float duration, Action callback)
+        public void EaseLookAt(Geom2d.Vector position, float viewHeight, float duration, Action callback = null)
         {
             this.MapNavigator.EaseLookAt(position, viewHeight, duration, callback);
         }

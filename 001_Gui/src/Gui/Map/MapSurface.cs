@@ -5,6 +5,7 @@ using Graphics;
 using Logic;
 using Logic.Map;
 using UnityEngine;
+using Color32 = UnityEngine.Color32;
 using System;
 using System.Collections.Generic;
 

@@ -300,7 +300,7 @@ namespace Logic.Group
             return isYours() && (stars > 0 || reals > 0);
         }
 
-        public string getExtendCost(bool big)
+        public string getExtendCost(bool big = false)
         {
             return reals > 0 ? reals + GameRender.GetCurrencyIcon(GameRender.CurrencyType.RUBY, big ? GameRender.IconSize.BIG : GameRender.IconSize.SMALL) : stars + GameRender.GetCurrencyIcon(GameRender.CurrencyType.STARS, big ? GameRender.IconSize.BIG : GameRender.IconSize.SMALL);
         }

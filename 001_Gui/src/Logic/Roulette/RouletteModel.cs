@@ -67,19 +67,19 @@ namespace Logic.Roulette
 		/// <summary>
 		/// Spin roulette
 		/// </summary>
-		/// <param name="IsRetry">Is this a repeated shooting</param>
-		public static void Spin(bool IsRetry, bool IsForReals)
+		/// <param name="isRetry">Is this a repeated shooting</param>
+		public static void Spin(bool isRetry = false, bool forReal = false)
 		{
 			// SpinCount 0 allows only a first spin, 1 allows only a retry; any higher count blocks
 			// both.
 			int SpinCount = SpinInfo.SpinCount;
 
-			if (!IsRetry && SpinCount != 0)
+			if (!isRetry && SpinCount != 0)
 			{
 				Log.e("Cannot spin - Roulette already spinned");
 				return;
 			}
-			else if (IsRetry && SpinCount != 1)
+			else if (isRetry && SpinCount != 1)
 			{
 				if (SpinCount == 0)
 				{
@@ -94,8 +94,8 @@ namespace Logic.Roulette
 
 			var Param = new RouletteSpinRequestProtocolModel();
 
-			Param.retry				= IsRetry;
-			Param.forReals			= IsForReals;
+			Param.retry				= isRetry;
+			Param.forReals			= forReal;
 
 			// Only a request is sent here; SpinInfo changes only when the spin response reaches
 			// HandleSpinSuccess.

@@ -1,0 +1,89 @@
+// The program's start: does Unity's part for GameCore (the scene's objects and the frame loop) beside the game-server stand-in.
+//
+// Settings (environment variables): GAME_SERVER_HTTP_PORT and GAME_SERVER_PORT, the stand-in's ports (default 8080 and
+// 9339, the ones config/netConfig names); GAME_HOME (default: .run beside the Resources folder, where the run's data goes)
+// and the other settings of stubs/UnityEngine/Application.cs. Lines on standard input are console commands ("?" lists them).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+internal static class Program
+{
+    private static int Main()
+    {
+        string root = Root();
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_HOME")))
+            Environment.SetEnvironmentVariable("GAME_HOME", Path.Combine(root, ".run"));
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_RESOURCES")))
+            Environment.SetEnvironmentVariable("GAME_RESOURCES", Path.Combine(root, "Resources"));
+
+        GameServer.Server server = new GameServer.Server(new GameServer.ServerOptions
+        {
+            HttpPort = Port("GAME_SERVER_HTTP_PORT", 8080),
+            GamePort = Port("GAME_SERVER_PORT", 9339),
+            DataDir = Path.Combine(Application.persistentDataPath, "server")
+        });
+        server.Start();
+
+        // The scene: the GUI object first, so that GuiSystem wakes and starts before GameCore.
+        new GameObject("GUI", typeof(Camera), typeof(Gui.GuiSystem));
+        GameObject core = new GameObject("GameCore", typeof(GameCore), typeof(WwwDownloader), typeof(Localization));
+        core.GetComponent<Localization>().language = "en_US";
+
+        ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
+        Thread input = new Thread(() =>
+        {
+            string line;
+            while ((line = System.Console.ReadLine()) != null)
+                lines.Enqueue(line);
+            lines.Enqueue(null);
+        });
+        input.IsBackground = true;
+        input.Start();
+
+        HashSet<Gui.Form> opened = new HashSet<Gui.Form>();
+        bool ended = false;
+        for (int frame = 0; !ended && !PlayerLoop.QuitRequested; frame++)
+        {
+            PlayerLoop.RunFrame();
+            // Start has read netConfig by now; the server's own address stands in for it when the ports were set.
+            if (frame == 0)
+                GameCore.Instance.GameConfig.Config = server.ConfigUrl;
+            Gui.Form.ForEach(form =>
+            {
+                if (opened.Add(form))
+                    System.Console.WriteLine("Form opened: " + form.GetType().Name);
+            });
+            string command, arguments, text;
+            while (!ended && lines.TryDequeue(out text))
+            {
+                ended = text == null;
+                if (!ended && global::Console.ExtractWord(text, out command, out arguments))
+                    global::Console.ExecuteCommand(command, arguments, System.Console.WriteLine);
+            }
+        }
+        PlayerLoop.SendApplicationQuit();
+        server.Stop();
+        return 0;
+    }
+
+    private static int Port(string setting, int fallback)
+    {
+        int port;
+        return int.TryParse(Environment.GetEnvironmentVariable(setting), out port) ? port : fallback;
+    }
+
+    /// <summary>The folder above the program that holds Resources (the checkout).</summary>
+    private static string Root()
+    {
+        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+        {
+            if (Directory.Exists(Path.Combine(dir.FullName, "Resources")))
+                return dir.FullName;
+        }
+        return Directory.GetCurrentDirectory();
+    }
+}
