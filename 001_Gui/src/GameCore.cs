@@ -24,7 +24,6 @@ using Tablets.Billing.GooglePlay;
 using Statistics;
 using ExtResources;
 
-using Facebook;
 using Logic.Map;
 
 /// <summary>

@@ -16,6 +16,7 @@ public class Parse {
     /// </summary>
     public enum PushState { 
         PS_UNDEFINED = 0,
+        PS_UNKNOWN = PS_UNDEFINED,
         PS_ALLOWED = 1,
         PS_DISALLOWED_BY_DIALOG = 2,
         PS_DISALLOWED_BY_OPTION = 3,

@@ -18,6 +18,14 @@ public class ImagesDB
         MISCELLANEOUS = 7
     };
 
+    /// <summary>
+    /// Local ids of the miscellaneous images: WHITE is the plain white image.
+    /// </summary>
+    public static class MiscText
+    {
+        public const int WHITE = 0;
+    }
+
     public ImagesDB()
     {
     }

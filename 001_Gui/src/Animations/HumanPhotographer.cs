@@ -53,7 +53,7 @@ namespace Animations
 			Func<Human, Geom2d.Rect> logicRect,
 			List<Geom2d.Size> vImageSizes,
 			List<UnitData> vUnitsInfoList,
-			List<bool> vFlipInfoList)
+			List<bool> vFlipInfoList = null)
 		{
 			return DrawPortraits(sAction, logicRect, vImageSizes, vUnitsInfoList, vFlipInfoList, null);
 		}

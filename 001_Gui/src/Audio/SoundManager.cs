@@ -22,6 +22,7 @@ namespace Audio
 		{
 			Unknown = 0,
 			ButtonClick,
+			ButtonPress = ButtonClick,
 			ChestOpen
 		}
 
@@ -216,7 +217,7 @@ namespace Audio
         }
 
         //------------------------------------------------------
-        static public void PlaySoundCoroutine(string theId, bool isLoop, bool destroyOnEnd)
+        static public void PlaySoundCoroutine(string theId, bool isLoop, bool destroyOnEnd = false)
         {
             PlaySoundCoroutine(theId, isLoop, destroyOnEnd, false);
         }
@@ -388,7 +389,7 @@ namespace Audio
 		/// Stop a sound with theId
 		/// </summary>
 		/// <param name="theId">The identifier.</param>
-		static public void StopSound(string theId, bool stopAll)
+		static public void StopSound(string theId, bool stopAll = false)
         {
             if (stopAll)
             {

@@ -38,6 +38,14 @@ namespace Common
 		///	 - начинается с буквы английского алфавита;
 		///	 - разрешается символы: "-", "_", " ", ".", ")", "(", "*", "&", "%", "$", "@", "!" , 0-9a-zA-Z (после первого символа);
 		/// </summary>
+		/// <summary>
+		/// Minimal lengths of a name: INSIDE is a part of a name, as a search takes it.
+		/// </summary>
+		public static class ValidName
+		{
+			public const int INSIDE = 1;
+		}
+
 		public static bool IsValidName(string Name)
 		{
 			return IsValidName(Name, 4);

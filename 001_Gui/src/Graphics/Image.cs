@@ -62,6 +62,11 @@ namespace Graphics
             get { return new Geom2d.Size(FrameWidth, FrameHeight); }
         }
 
+        public uint FramesCount()
+        {
+            return mCols * mRows;
+        }
+
         public bool HasFrame(uint frame)
         {
             return frame < mCols * mRows;

@@ -161,7 +161,7 @@ namespace Gui
                         {
                             levelText += " ";
                         }
-                        levelText += Item.char2str(item.adl, colorPositive: HintHelper.PLUS_COLOR, colorNegative: HintHelper.MINUS_COLOR);
+                        levelText += Item.char2str(item.adl, true, HintHelper.PLUS_COLOR, HintHelper.MINUS_COLOR);
                         _desc = "<nbsp0>";
                         levelText += FormattedText.getColored(" (" + _desc + TextManager.Singleton.ParseAndFormat(item.name) + _desc + ") ", HintHelper.PLUS_COLOR);
                     }

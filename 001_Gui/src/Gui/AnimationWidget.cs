@@ -199,7 +199,7 @@ public class AnimationWidget :
     {
         GoToAndPlay(Animations.SearchPath.Root, label, play, recursive);
     }
-    public void GoToAndPlay(Animations.SearchPath path, string label, bool play, bool recursive)
+    public void GoToAndPlay(Animations.SearchPath path, string label, bool play, bool recursive = true)
     {
         if(mAnimation != null)
         {

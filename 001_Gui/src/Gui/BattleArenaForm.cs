@@ -2282,7 +2282,7 @@ namespace Gui
         public void setLeftBattleType(TeamViewWidget.TeamType teamType)
         {
             _leftTeamView = Widget.Spawn<TeamViewWidget>(
-                forceWidget: (TeamViewWidget tw) => tw.SetTeamType(teamType, false));
+                (TeamViewWidget tw) => tw.SetTeamType(teamType, false));
             _leftTeamView.AttachTo(_stats1);
             BindWidgets(_leftTeamView);
         }
@@ -2290,7 +2290,7 @@ namespace Gui
         public void setRightBattleType(TeamViewWidget.TeamType teamType)
         {
             _rightTeamView = Widget.Spawn<TeamViewWidget>(
-                forceWidget: (TeamViewWidget tw) => tw.SetTeamType(teamType, true));
+                (TeamViewWidget tw) => tw.SetTeamType(teamType, true));
             _rightTeamView.AttachTo(_stats2);
             BindWidgets(_rightTeamView);
         }
@@ -3198,11 +3198,10 @@ namespace Gui
             _formStored = true;
 
             return new History.RestoreAction(
-                restore:
                 () =>
                 {
                     BattleController.showBattle(
-                        bd: info,
+                        battle: info,
                         battleId: battleId,
                         isFirst: firstView,
                         // если просмотр непервый, то бой будет честный, но запущенный в режиме просмотра
@@ -3211,7 +3210,7 @@ namespace Gui
                         isView: forView,
                         battleExtraData: extraData,
                         questId: questId,
-                        recurrent: true
+                        toEnd: true
                     );
 
                     return true;

@@ -20,6 +20,19 @@ namespace Gui {
         public
         class Substitution
         {
+            /// <summary>
+            /// Keys of the substitutions, as QuestAnswer.PlayerTypes numbers them: friends and
+            /// enemies take consecutive keys from Friend0 and Enemy0.
+            /// </summary>
+            public enum Type
+            {
+                Hero = 0,
+                Opponent = 1,
+                Friend0 = 2,
+                Enemy0 = 5,
+                Outcome = 9
+            }
+
             public Substitution() {
             }
 

@@ -125,7 +125,7 @@ namespace Gui
 
         private void _Flip()
         {
-			_mpProgress.Direction = _flip ? ProgressWidget.FillDirection.Backward : ProgressWidget.FillDirection.Forward;
+			_mpProgress.Direction = _flip ? ProgressWidget.FillDirection.left : ProgressWidget.FillDirection.right;
 			_mpProgress.HorzFlip = _flip;
         }
 

@@ -411,7 +411,7 @@ namespace Gui
 
         private void _setChange(UnitData.EquipClass equipClass, EquipData equip)
         {
-            if (equip != null && equipClass != UnitData.EquipClass.none)
+            if (equip != null && equipClass != UnitData.EquipClass.NONE)
             {
                 _changes[equipClass] = equip;
                 _updateChanges();
@@ -632,7 +632,7 @@ namespace Gui
                 foreach (UnitData.EquipClass equipClass in _changes.Keys)
                 {
                     EquipData equip = _changes[equipClass];
-                    if (equip != null && equipClass != UnitData.EquipClass.none)
+                    if (equip != null && equipClass != UnitData.EquipClass.NONE)
                     {
                         // Mirrors the server change in local hero data instead of reloading it.
                         // GameData.resetEquip then marks class data for reloading.

@@ -118,16 +118,16 @@ public class ChatForm : Form, IFancyForm
 			base._OnConstructed();
 
 			// Subscribe chat events
-			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_ROOM_JOIN,         _onJoinRoom);
-			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_ROOM_LEAVE,        _onLeaveRoom);
-			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_PUBLIC_MESSAGE,    _onPublicMessage);
-			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_PRIVATE_MESSAGE,   _onPrivateMessage);
-			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_WARNING,           _onWarningMessage);
-			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_ERROR,             _onErrorMessage);
-			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_REMOVE_MESSAGE,    _onRemoveMessage);
-			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_REMOVE_MESSAGE_SET,_onRemoveSetMessage);
-			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_CHANGE_ROOM,       _onHistory);
-			GameCore.ChatClient.dispatcher.addEventListener(GameCore.ChatClient.EVENT_SHOW_GAG_PROGRESS, _onShowGagProgress);
+			GameCore.ChatClient.dispatcher.addEventListener(GameEvent.CHAT_CONNECTED_ROOM,         _onJoinRoom);
+			GameCore.ChatClient.dispatcher.addEventListener(GameEvent.CHAT_ROOM_DISCONNECTED,        _onLeaveRoom);
+			GameCore.ChatClient.dispatcher.addEventListener(GameEvent.CHAT_SEND_PUBLIC,    _onPublicMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameEvent.CHAT_SEND_PRIVATE,   _onPrivateMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameEvent.CHAT_SYSTEM_MESSAGE,           _onWarningMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameEvent.CHAT_ERROR,             _onErrorMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameEvent.CHAT_REMOVE_MESSAGE,    _onRemoveMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameEvent.CHAT_REMOVE_SET_MESSAGE,_onRemoveSetMessage);
+			GameCore.ChatClient.dispatcher.addEventListener(GameEvent.CHAT_HISTORY_CLEARED,       _onHistory);
+			GameCore.ChatClient.dispatcher.addEventListener(GameEvent.CHAT_GAG, _onShowGagProgress);
 			
 			// Init messages panel
 			_stackMsg.SetArea(_areaMsg);
@@ -146,10 +146,10 @@ public class ChatForm : Form, IFancyForm
 			_buttonSend.pressed         += _buttonSend_pressed;
 			
 			// Set connected icons
-			_buttonRegular.Connected    = GameCore.ChatClient.isRoomConnected(GameCore.ChatClient.REGULAR_ROOM_ID);
-			_buttonRequest.Connected    = GameCore.ChatClient.isRoomConnected(GameCore.ChatClient.REQUEST_ROOM_ID);
-			_buttonGroup.Connected      = GameCore.ChatClient.isRoomConnected(GameCore.ChatClient.GROUP_ROOM_ID);
-			_buttonWar.Connected        = GameCore.ChatClient.isRoomConnected(GameCore.ChatClient.WAR_ROOM_ID);
+			_buttonRegular.Connected    = GameCore.ChatClient.isRoomConnected(ChatClient.MAIN_ROOM);
+			_buttonRequest.Connected    = GameCore.ChatClient.isRoomConnected(ChatClient.REQUESTS_ROOM);
+			_buttonGroup.Connected      = GameCore.ChatClient.isRoomConnected(ChatClient.GROUP_ROOM);
+			_buttonWar.Connected        = GameCore.ChatClient.isRoomConnected(ChatClient.WAR_ROOM);
 
             // check whether war room is availble
             _buttonWar.Visible          = Logic.GameData.heroGroup != null && Logic.GameData.heroGroup.warInfo != null &&
@@ -171,16 +171,16 @@ public class ChatForm : Form, IFancyForm
 		protected override	void _OnDestroy()
 		{
 			// Unsubscribe chat events
-			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_ROOM_JOIN,     _onJoinRoom);
-			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_ROOM_LEAVE,    _onLeaveRoom);
-			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_PUBLIC_MESSAGE,_onPublicMessage);
-			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_PRIVATE_MESSAGE,_onPrivateMessage);
-			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_WARNING,       _onWarningMessage);
-			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_ERROR,         _onErrorMessage);
-			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_REMOVE_MESSAGE,_onRemoveMessage);
-			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_REMOVE_MESSAGE_SET,_onRemoveSetMessage);
-			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_CHANGE_ROOM,   _onHistory);
-			GameCore.ChatClient.dispatcher.removeEventListener(GameCore.ChatClient.EVENT_SHOW_GAG_PROGRESS, _onShowGagProgress);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameEvent.CHAT_CONNECTED_ROOM,     _onJoinRoom);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameEvent.CHAT_ROOM_DISCONNECTED,    _onLeaveRoom);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameEvent.CHAT_SEND_PUBLIC,_onPublicMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameEvent.CHAT_SEND_PRIVATE,_onPrivateMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameEvent.CHAT_SYSTEM_MESSAGE,       _onWarningMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameEvent.CHAT_ERROR,         _onErrorMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameEvent.CHAT_REMOVE_MESSAGE,_onRemoveMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameEvent.CHAT_REMOVE_SET_MESSAGE,_onRemoveSetMessage);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameEvent.CHAT_HISTORY_CLEARED,   _onHistory);
+			GameCore.ChatClient.dispatcher.removeEventListener(GameEvent.CHAT_GAG, _onShowGagProgress);
 
 			// destroy magnifier controller		
 			_RemoveMagnifier();
@@ -246,12 +246,12 @@ public class ChatForm : Form, IFancyForm
 
 		private void _buttonRegular_pressed(ButtonWidget widget)
 		{
-			_changeRoom(GameCore.ChatClient.REGULAR_ROOM_ID);
+			_changeRoom(ChatClient.MAIN_ROOM);
 		}
 
 		private void _buttonRequest_pressed(ButtonWidget widget)
 		{
-			_changeRoom(GameCore.ChatClient.REQUEST_ROOM_ID);
+			_changeRoom(ChatClient.REQUESTS_ROOM);
 		}
 
 		private void _buttonGroup_pressed(ButtonWidget widget)
@@ -259,13 +259,13 @@ public class ChatForm : Form, IFancyForm
 			// Clears the unread counter that _onPublicMessage raises while this tab is not
 			// current.
 			_buttonGroup.Count = 0;
-			_changeRoom(GameCore.ChatClient.GROUP_ROOM_ID);
+			_changeRoom(ChatClient.GROUP_ROOM);
 		}
 		
 		private void _buttonWar_pressed(ButtonWidget widget)
 		{
 			_buttonWar.Count = 0;
-			_changeRoom(GameCore.ChatClient.WAR_ROOM_ID);
+			_changeRoom(ChatClient.WAR_ROOM);
 		}
 			
 		private void _buttonOff_pressed(ButtonWidget widget)
@@ -873,11 +873,11 @@ public class ChatForm : Form, IFancyForm
 						ChatItemData data = new ChatItemData(message, type);
 						_stackMsg.AddMessage(data, true);
 					}
-					else if (message.model.userRoomId == GameCore.ChatClient.GROUP_ROOM_ID)
+					else if (message.model.userRoomId == ChatClient.GROUP_ROOM)
 					{
 						_buttonGroup.Count++;
 					}   	
-					else if (message.model.userRoomId == GameCore.ChatClient.WAR_ROOM_ID)
+					else if (message.model.userRoomId == ChatClient.WAR_ROOM)
 					{
 						_buttonWar.Count++;
 					}
@@ -916,10 +916,10 @@ public class ChatForm : Form, IFancyForm
 		{
 			switch (userRoomId)
 			{
-				case GameCore.ChatClient.REGULAR_ROOM_ID:  return _buttonRegular;
-				case GameCore.ChatClient.REQUEST_ROOM_ID:  return _buttonRequest;
-				case GameCore.ChatClient.GROUP_ROOM_ID:    return _buttonGroup;
-				case GameCore.ChatClient.WAR_ROOM_ID:      return _buttonWar;
+				case ChatClient.MAIN_ROOM:  return _buttonRegular;
+				case ChatClient.REQUESTS_ROOM:  return _buttonRequest;
+				case ChatClient.GROUP_ROOM:    return _buttonGroup;
+				case ChatClient.WAR_ROOM:      return _buttonWar;
 			}
 			
 			return null;

@@ -302,7 +302,7 @@ namespace Gui
 
 		public int NumValue { get; set; }
 
-		public ComboBoxItemData(string s, int numValue, bool enabled)
+		public ComboBoxItemData(string s, int numValue, bool enabled = true)
 				: this(s, numValue, enabled, string.Empty) { }
 
 		public ComboBoxItemData(string s, int numValue, bool enabled, string addText)

@@ -91,7 +91,7 @@ namespace Gui
         /// <summary>
         /// The shorter overloads use black 12-point regular text with no extra line spacing.
         /// </summary>
-        public TextWidget addText(string text, Graphics.HorzAlign textHorzAlign)
+        public TextWidget addText(string text, Graphics.HorzAlign textHorzAlign = Graphics.HorzAlign.Left)
         {
             return addText(text, textHorzAlign, Color.black, 12, false, 0);
         }            
@@ -148,13 +148,13 @@ namespace Gui
             return imgWidget;
         }
 
-        public CommonHintForm addSpace(int height)
+        public CommonHintForm addSpace(float height)
         {
             Widget spacer = null;
             return addSpace(height, out spacer);
         }
 
-        public CommonHintForm addSpace(int height, out Widget spacer)
+        public CommonHintForm addSpace(float height, out Widget spacer)
         {
             spacer = Widget.Spawn<Widget>();
             spacer.Height = height;

@@ -92,8 +92,8 @@ namespace Gui
             if (data.L != data.l)
                 tmp += "-" + (data.L > 0 ? data.L : 30);
 
-            if ((reason & Logic.ConcertData.REQ_REASON_LEVEL_ABOVE) != 0 ||
-                (reason & Logic.ConcertData.REQ_REASON_LEVEL_UNDER) != 0)
+            if ((reason & Logic.Tournament.REQ_MAX_LEVEL) != 0 ||
+                (reason & Logic.Tournament.REQ_MIN_LEVEL) != 0)
             {
                 tmp = FormattedText.getColored(tmp, 0x800000);
             }
@@ -114,7 +114,7 @@ namespace Gui
                     }
                 }
 
-                if ((reason & Logic.ConcertData.REQ_REASON_STYLE) != 0)
+                if ((reason & Logic.Tournament.REQ_CLASS) != 0)
                 {
                     styles = FormattedText.getColored(styles, 0x800000);
                 }
@@ -131,11 +131,11 @@ namespace Gui
                 string timeStr = TextHelper.MakeTime(time.Hour, time.Minute, -1);
                 result += FormattedText.getColored(TextManager.Singleton.ParseAndFormat("CONCERT_REQ_COOLDOWN", timeStr), 0x800000) + "<br>";
             }
-            else if (data.proto.reqClass > 0 && (reason & Logic.ConcertData.REQ_REASON_STYLE) != 0)
+            else if (data.proto.reqClass > 0 && (reason & Logic.Tournament.REQ_CLASS) != 0)
             {
                 result += FormattedText.getColored(TextManager.Singleton.ParseAndFormat("CONCERT_REQ_ANOTHER_STYLE", styles), 0x800000) + "<br>";
             }
-            else if (data.proto.group && (reason & Logic.ConcertData.REQ_REASON_NOGROUP) != 0)
+            else if (data.proto.group && (reason & Logic.Tournament.REQ_GROUP) != 0)
             {
                 result += FormattedText.getColored(TextManager.Singleton.ParseAndFormat("CONCERTS_REQ_GROUP"), 0x800000) + "<br>";
             }
@@ -177,7 +177,7 @@ namespace Gui
                 if (result.Length > 0)
                     result += " | ";
                 var itmProto = Logic.GameData.getItemProto(data.pri);
-                result += Logic.GameRender.GetItemIcon(itmProto, Logic.GameRender.IconSize.MEDIUM, itmProto.name);
+                result += Logic.GameRender.GetItemIcon(itmProto, Logic.GameRender.IconSize.MEDIUM, itmProto.name, false);
             }
 
             result = TextManager.Singleton.ParseAndFormat("CONCERTS_GRAND_PRIZE", result) + "<br>";

@@ -353,7 +353,7 @@ namespace Gui {
 			_arrow.Visible = !(heroName_status == NameStatus.Valid);
 
 			// Disable while the name is being checked.
-			_registerButton.SetState(heroName_status == NameStatus.Unknown ? ButtonWidget.State.disabled : ButtonWidget.State.normal);
+			_registerButton.SetState(heroName_status == NameStatus.Unknown ? ButtonWidget.State.Disabled : ButtonWidget.State.Normal);
 		}
 
 		/// <summary>

@@ -163,7 +163,7 @@ namespace Gui
 			_btnName.Visible = policy.memDel || GroupForm.Get().group().isLeader();
 
 			bool rankAssign = policy.rankAssign || GroupForm.Get().group().isLeader();
-			_btnOk.SetState(rankAssign ? ButtonWidget.State.Normal : ButtonWidget.State.Blocked);
+			_btnOk.SetState(rankAssign ? ButtonWidget.State.Normal : ButtonWidget.State.Disabled);
 		}
 
 		public void _handleDelete(bool result)

@@ -185,7 +185,7 @@ namespace Gui
 
             if (_heroData != null)
             {
-                _heroData.setConversionFlag(FlagsProto.ConversionFlags.OPEN_GENETIC_SHOP_FROM_GENOM_FORM, true);
+                _heroData.setConversionFlag(Logic.Tutorial.getConversionIdByName("open_genetic_shop_from_genom_form"), true);
             }
 
             Statistics.GlobalLogEvent.fireEvent("openForm", Statistics.FlurryStatistics.makeParamList("formName", GetType().ToString()));
@@ -275,9 +275,9 @@ namespace Gui
         private void _OnLockPressed(ButtonWidget w)
         {
             MessageForm_CurrencyBalance.Show(String.Empty, String.Empty, String.Empty, (res) => _OnSlotBuyHandler(res, w))
+                .setCurrencyText("YOU_HAVE_CURRENCY", GameRender.getCost(GameData.hero.reals, GameRender.CurrencyType.RUBY, GameRender.IconSize.MEDIUM, true))
                 .setMessagePlainText(FormattedText.changeFontSize(TextManager.Singleton.ParseAndFormat("GENETICS_BUY_FLASK"), 2))
                 .setTitlePlainText(FormattedText.changeFontSize(TextManager.Singleton.ParseAndFormat("SHOP_BUY_TITLE_2"), 4))
-                .setCurrencyText("YOU_HAVE_CURRENCY", GameRender.getCost(GameData.hero.reals, GameRender.CurrencyType.RUBY, GameRender.IconSize.MEDIUM, true))
                 .setActionPlainText(FormattedText.changeFontSize(GameRender.getColoredCost(GameData.stemCellsData.sp,
                                                                 GameData.hero.reals, GameRender.CurrencyType.RUBY, GameRender.IconSize.BIG, true, true, 0xFF0000u), 4))
                 .setOkButtonSound("buy_shop");

@@ -224,7 +224,7 @@ namespace Gui
 
             if (_emblem != null)
             {
-                _imgEmblem = ClanEmblemPhotographer.Instance.DrawImage(snaphotSize, (HeroStyle)GameData.hero.classID, _emblem.fr, _emblem.bg, _emblem.frc, _emblem.bgc);
+                _imgEmblem = Animations.ClanEmblemPhotographer.Instance.DrawImage(snaphotSize, (HeroStyle)GameData.hero.classID, _emblem.fr, _emblem.bg, _emblem.frc, _emblem.bgc);
                 if (_imgEmblem != null)
                 {
                     _imgEmblem.AttachTo(_widgetPlace);

@@ -180,7 +180,7 @@ namespace Gui
 
                 // Up, end and cancel all finish a gesture, so every form gets CompleteGesture even
                 // if an earlier form consumed the touch.
-                bool gestureEnded = (touch.type & (TouchType.MouseUp | TouchType.TouchEnd | TouchType.TouchCancel)) != 0;
+                bool gestureEnded = (touch.type & (TouchType.End | TouchType.Break)) != 0;
 
                 // The stack is pooled and must go back through Free on every path out of the loop.
                 StackOfWidgets ws = StackPool.Instance.AllocateWidget();

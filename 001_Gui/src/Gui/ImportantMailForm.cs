@@ -493,7 +493,7 @@ namespace Gui
 				this._btnNext.SetState(ButtonWidget.State.Disabled);
 			}
 
-			this._btnShare.SetState(this._isLetterShared() ? ButtonWidget.State.Active : ButtonWidget.State.Normal);
+			this._btnShare.SetState(this._isLetterShared() ? ButtonWidget.State.Disabled : ButtonWidget.State.Normal);
 		}
 		
 		private bool _isLetterShared()
@@ -582,7 +582,7 @@ namespace Gui
 						Logic.Mail.Concert concertData = this.getLetter().data.mail as Logic.Mail.Concert;
 						// Places above 3 share as top 10, places 1 to 3 as top 3.
 						bool isSchool = (concertData.pl > 3);
-						SocialPublishData shareData = new SocialPublishData(isSchool ? SocialPublishData.ShareType.ShareTop10 : SocialPublishData.ShareType.ShareTop3, new string[] { concertData.pl.ToString() }, model.tokenId);
+						SocialPublishData shareData = new SocialPublishData(isSchool ? SocialPublishData.ShareType.PARTICIPATED_IN_THE_TOURNAMENT : SocialPublishData.ShareType.WON_IN_THE_TOURNAMENT, new string[] { concertData.pl.ToString() }, model.tokenId);
 						SocialApi.PublishToAll(shareData, delegate(SocialApi.SocialID id, bool result)
 						{
 							if (result)

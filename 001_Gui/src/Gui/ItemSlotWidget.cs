@@ -551,7 +551,7 @@ namespace Gui
                 {
                     if (Item.isPresent())
                     {
-                        action = InventoryUseButton.ItemAction.ITEM_OPEN;
+                        action = InventoryUseButton.ItemAction.ITEM_UNPACK;
                     }
                     else
                     {

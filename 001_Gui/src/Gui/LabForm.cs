@@ -176,7 +176,7 @@ namespace Gui
             _clear(true);
 
             if (_heroData != null)
-                _heroData.setConversionFlag(Logic.GameEnum.HeroConversionFlagEnum.ITEM_UPGRADE, true);
+                _heroData.setConversionFlag(Logic.TutorialData.ITEM_UPGRADE, true);
             showQuestAvatar(null);
 
             Audio.SoundManager.PlayAmbientSound(Audio.SoundManager.AmbientType.Lab);
@@ -461,7 +461,7 @@ namespace Gui
             _upgradedItems.Clear();
             // Only types from UPGRADE_ADD_PROP through UPGRADE_MAX are kept, and an entry whose
             // createItem returns null is dropped, so that type gets no dot and no preview.
-            for (int i = (int)Logic.GameEnum.eUpgradeType.UPGRADE_ADD_PROP; i <= (int)Logic.GameEnum.eUpgradeType.UPGRADE_MAX; ++i)
+            for (int i = (int)Logic.GameEnum.eUpgrades.UPGRADE_BASE; i <= (int)Logic.GameEnum.eUpgrades.UPGRADE_MAX; ++i)
             {
                 if (items[i] != null)
                 {

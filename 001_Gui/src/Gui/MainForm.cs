@@ -180,7 +180,7 @@ namespace Gui
                 }
                 else
                 {
-                    IsTapGesture = (touch.type & (global::TouchType.Move | global::TouchType.Stationary)) != 0;
+                    IsTapGesture = (touch.type & (global::TouchType.Move | global::TouchType.Hold)) != 0;
                 }
             }
             else if (touch.type == global::TouchType.Begin)

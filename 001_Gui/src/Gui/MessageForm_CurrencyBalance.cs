@@ -22,7 +22,7 @@ namespace Gui
             return Show(messageRawText, titleTextId, string.Empty, null);
         }
         
-        public static MessageForm_CurrencyBalance Show(string messageRawText, string titleTextId, string actionTextId, Action<bool> handler)
+        public static MessageForm_CurrencyBalance Show(string messageRawText, string titleTextId, string actionTextId, Action<bool> handler = null)
         {
             if(string.IsNullOrEmpty(titleTextId))
             {

@@ -101,9 +101,9 @@ namespace Gui
 			// The addressee box is editable for join requests or when a named hero with a positive
 			// id is given.
 			bool flag = type == NewMailForm.TYPE_JOIN_REQUEST || (heroName != null && heroId > 0);
-			this._editAddressee.setState((flag) ? EditBoxWidget.State.Active : EditBoxWidget.State.Disabled);
+			this._editAddressee.setState((flag) ? EditBoxWidget.State.ENABLED : EditBoxWidget.State.DISABLED);
 			flag = (type == NewMailForm.TYPE_JOIN_REQUEST);
-			this._editSubject.setState((flag) ? EditBoxWidget.State.Active : EditBoxWidget.State.Disabled);
+			this._editSubject.setState((flag) ? EditBoxWidget.State.ENABLED : EditBoxWidget.State.DISABLED);
 			this._heroId = heroId;
 			if (heroName != null)
 			{

@@ -163,7 +163,7 @@ namespace Gui
 			// The transform accessor is registered before the tween is built so the translate
 			// tween type can be used.
 			Match3.TweenTransformAccessor.Registrate();
-			TweenEngine.Tween.To(bubbleTransform, (int)Match3.tweenType.TWEEN_TYPE_WIDGET_TRANSLATE, duration)
+			TweenEngine.Tween.To(bubbleTransform, (int)Match3.TweenTransformAccessor.TweenType.POSITION1 | (int)Match3.TweenTransformAccessor.CoordinateToChange.XY, duration)
 				.Target(target.x, target.y)
 				.Start(manager)
 				.SetCallback(action);

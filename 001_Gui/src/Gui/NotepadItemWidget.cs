@@ -522,10 +522,10 @@ namespace Gui
             _btnMailRevengeShield.Visible = revengeEnabled && ignoreRevengeAttackShield && !ignoreShield;
             
             _btnMailRevenge.SetState(revengeEnabled && (!ignoreRevengeAttackShield || ignoreShield) 
-                                     ? ButtonWidget.State.Default : ButtonWidget.State.Disabled);
+                                     ? ButtonWidget.State.Normal : ButtonWidget.State.Disabled);
 
             _btnMailRevengeShield.SetState(revengeEnabled && ignoreRevengeAttackShield && !ignoreShield 
-                                           ? ButtonWidget.State.Default : ButtonWidget.State.Disabled);
+                                           ? ButtonWidget.State.Normal : ButtonWidget.State.Disabled);
 
             // square _fight_group
             float fb_width0 = _fight_group.X;
@@ -739,7 +739,7 @@ namespace Gui
             GroupMemberData member = null;
             // Attacking a member of your own group asks for confirmation first. Otherwise the
             // handler runs immediately.
-            if (GameData.heroGroup.isYourGroupMember(opponentHeroId, out member))
+            if (GameData.heroGroup.isYourGroupMember(opponentHeroId, ref member))
             {
                 MessageForm.Warning().setMessageText("STUDIO_LABEL_SAME_GROUP_ATTACK_WARNING", new object[] { FormattedText.getBold(member.n)})
                                      .setAction((ok) => 
@@ -856,7 +856,7 @@ namespace Gui
                 data.data.setAtm(atm);
             }
 
-            _btnMailFight.SetState(atm <= 0 ? ButtonWidget.State.Default : ButtonWidget.State.Disabled);
+            _btnMailFight.SetState(atm <= 0 ? ButtonWidget.State.Normal : ButtonWidget.State.Disabled);
             if (atm > 0)
             {
                 // Times of one minute or less are flagged for bold formatting.
@@ -891,7 +891,7 @@ namespace Gui
                     data.atm = 0;
             }
 
-            _btnEnemyAttack.SetState(data.atm != null && data.atm.Value<= 0 ? ButtonWidget.State.Default : ButtonWidget.State.Disabled);
+            _btnEnemyAttack.SetState(data.atm != null && data.atm.Value<= 0 ? ButtonWidget.State.Normal : ButtonWidget.State.Disabled);
 
             if (data.atm != null && data.atm.Value > 0)
             {

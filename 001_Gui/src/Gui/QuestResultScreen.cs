@@ -320,7 +320,7 @@ namespace Gui
             }
             clear();
             GameData.storedHeroData.checkForUpdate();
-            GameData.hero.setConversionFlag((int)Conversion.TaskType.COMPLETE_QUEST, true);
+            GameData.hero.setConversionFlag(Logic.Tutorial.getConversionIdByName("complete_quest"), true);
 
             Destroy();
         }

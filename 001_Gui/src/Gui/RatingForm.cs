@@ -718,12 +718,12 @@ namespace Gui
 			{
 				// Until the RATING_EXCHANGE_2 flag is set, the group tab opens on the hero's own
 				// style and the weekly period. It also sets RATING_EXCHANGE_1.
-				if( ! GameData.hero.checkConversionFlag(Hero.HeroTutorial.RATING_EXCHANGE_2)  )
+				if( ! GameData.hero.checkConversionFlag(Logic.Tutorial.getConversionIdByName("rating_exchange_2"))  )
 				{
 					container.SelectStyle( (RatingContainer.StyleTypes)GameData.heroClass.style );
 					container.SelectTime( RatingContainer.TIME_WEEK );
 					
-					GameData.hero.setConversionFlag(Hero.HeroTutorial.RATING_EXCHANGE_1, true);
+					GameData.hero.setConversionFlag(Logic.Tutorial.getConversionIdByName("rating_exchange_1"), true);
 				}
 			}
 		}

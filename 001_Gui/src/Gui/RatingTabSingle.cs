@@ -103,9 +103,7 @@ namespace Gui
 			// all cases, even for ids of zero or below.
 			if (_curHeroId != data.Id && data.Id > 0)
 			{
-				GameData.getLook(data.Id, _OnLook
-                                    , full: true
-                                    , force_get: false);
+				GameData.getLook(data.Id, _OnLook);
 			}
 
 			_curHeroId = data.Id;
@@ -176,9 +174,7 @@ namespace Gui
 		{
 			if (_curHeroId > 0)
 			{
-				GameData.getLook(_curHeroId, _OnLook
-                                    , full: true
-                                    , force_get: false);
+				GameData.getLook(_curHeroId, _OnLook);
 			}
 			else
 			{

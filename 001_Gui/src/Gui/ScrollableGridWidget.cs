@@ -133,8 +133,8 @@ namespace Gui
                     _grid.Width = Width;
                     _grid.Height = Height;
                 }
-                else if ((_area == null || _area.Orientation == ScrollAreaOrientation.zero || _area.Orientation == ScrollAreaOrientation.west)
-                    && (_bar == null || _bar.Orientation == ScrollBarOrientation.zero || _bar.Orientation == ScrollBarOrientation.west))
+                else if ((_area == null || _area.Orientation == ScrollAreaOrientation.east || _area.Orientation == ScrollAreaOrientation.west)
+                    && (_bar == null || _bar.Orientation == ScrollBarOrientation.east || _bar.Orientation == ScrollBarOrientation.west))
                 {
                     // The extra almost-two items of width give a spare column on each side, so
                     // partly scrolled columns at both edges have views. E.g. Width 300, item width

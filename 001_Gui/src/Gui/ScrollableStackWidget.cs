@@ -187,7 +187,7 @@ namespace Gui
                     _stack.Axis = StackWidget.StackAxis.X;
                     _stack.Align = StackWidget.StackAlign.Center;
                 }
-                else if (_bar.Orientation == ScrollBarOrientation.zero || _bar.Orientation == ScrollBarOrientation.west)
+                else if (_bar.Orientation == ScrollBarOrientation.east || _bar.Orientation == ScrollBarOrientation.west)
                 {
                     // Horizontal pool with almost two spare views for partly shown edge items.
                     _maxItemCount = (int)(Mathf.RoundToInt((Width + _itemSize.Width * 2.0f - 1.0f) / _itemSize.Width));

@@ -167,7 +167,7 @@ namespace Gui
             {
                 // Stays pressed only while the finger keeps moving or resting; any other touch
                 // type ends the press.
-                isTouched = (touch.type & (TouchType.Move | TouchType.Stationary)) != 0;
+                isTouched = (touch.type & (TouchType.Move | TouchType.Hold)) != 0;
             }
             else
             {
@@ -389,7 +389,7 @@ namespace Gui
             var retCode = _proto.checkRequirements(Logic.GameData.hero, null);
             bool bCanBuy = HeroInventory.canBuyOrUse(_proto, _getUsedItem(), false);
             // Red when the hero fails the requirements or cannot buy or use it now.
-            _itemNameTextBox.TextColor = (!bCanBuy || retCode != (int)Logic.GameEnum.ReturnCode.OK) ? Color.red : Color.white;
+            _itemNameTextBox.TextColor = (!bCanBuy || retCode != Logic.ItemProto.REQ_OK) ? Color.red : Color.white;
         }
 		public void updatePrice()
 		{

@@ -46,7 +46,7 @@ public abstract class SimpleDialogForm : HeroForm
             }
             else
             {
-                _isTapGesture = (touch.type & (TouchType.Move | TouchType.Stationary)) != 0;
+                _isTapGesture = (touch.type & (TouchType.Move | TouchType.Hold)) != 0;
             }
         }
         else if (touch.type == TouchType.Begin)

@@ -220,7 +220,7 @@ namespace Gui
         /// </summary>
         void _OnServerTime(DateTime time)
         {
-            long time_ms = Logic.LogicSession.DateTimeToUnixTime(time);
+            long time_ms = (long)Logic.LogicSession.DateTimeToUnixTime(time);
 
             if(_heroData != null && _heroData.isInited() && !IsOther)
             {
@@ -434,7 +434,7 @@ namespace Gui
                 if(_heroData.id == GameData.hero.id)
                 {
 					// Show new ticket info
-					if(_heroData.checkConversionFlag(HeroData.ConversionBitIndex.SHOWN_FREE_T4T2_INFO))
+					if(_heroData.checkConversionFlag(Logic.Tutorial.getConversionIdByName("shown_free_t4t2_info")))
 					{
 						MessageForm.Success("STUDIO_FREE_TICKETS_MSG", "STUDIO_FREE_TICKETS_TITLE");
 					}

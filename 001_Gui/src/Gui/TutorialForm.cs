@@ -236,7 +236,7 @@ namespace Gui
         {
             // Forms below the HUD-window layer or at the Shop layer and above are always allowed.
             // So is every form when no tutorial is loaded or none is running.
-            return activeForm.Layer <= Layer.HudWindows || activeForm.Layer >= Layer.Shop || Logic.Tutorial.tutorialDescriptions == null || _instance == null || _instance._canActivateForm(activeForm);
+            return activeForm.Layer <= Layer.TaskQuestPanel || activeForm.Layer >= Layer.Message || Logic.Tutorial.tutorialDescriptions == null || _instance == null || _instance._canActivateForm(activeForm);
         }
 
         public static void TryStart(Logic.Tutorial.ActionType actionType, Form activeForm)
@@ -771,7 +771,7 @@ namespace Gui
                 }
 
                 // allowAll snaps make the form non-modal so that the rest of the UI stays usable.
-                FormType = _currentSnap.allowAll ? Form.Type.NonModal : Form.Type.Modal;
+                FormType = _currentSnap.allowAll ? Form.Type.Normal : Form.Type.Modal;
 
                 if (_currentSnap.showMessageBox)
                 {
@@ -1584,12 +1584,12 @@ namespace Gui
 
         private static bool _isIgnoredForm(Form form)
         {
-            return Array.Exists(_ignoredFormes, (Type ignoredForm) => form.GetType() == ignoredForm);
+            return Array.Exists(_ignoredFormes, (System.Type ignoredForm) => form.GetType() == ignoredForm);
         }
 
         private static bool _isIgnoredVisibleForm(Form form)
         {
-            return Array.Exists(_ignoredVisibleFormes, (Type ignoredForm) => form.GetType() == ignoredForm);
+            return Array.Exists(_ignoredVisibleFormes, (System.Type ignoredForm) => form.GetType() == ignoredForm);
         }
 
         public static void tryStartForOpendForms()
@@ -2163,7 +2163,7 @@ namespace Gui
                                     if (manageActionsWidget != null)
                                     {
                                         BattleAbilitySlot slot = manageActionsWidget.GetSlotByShortName(info.name);
-                                        if (slot != null && slot.SlotState != BattleAbilitySlotState.Disabled)
+                                        if (slot != null && slot.SlotState != BattleActionsGrid.SlotState.Extinct)
                                         {
                                             slot.onChangeState += _onBattleAbilitySlotChangeState;
                                             _battleAbilitySlots.Add(slot);
@@ -2200,7 +2200,7 @@ namespace Gui
                                     if (manageActionsWidget != null)
                                     {
                                         BattleAbilitySlot slot = manageActionsWidget.GetSlotByShortName(info.name);
-                                        if (slot != null && slot.SlotState != BattleAbilitySlotState.Disabled)
+                                        if (slot != null && slot.SlotState != BattleActionsGrid.SlotState.Extinct)
                                         {
                                             slot.onChangeState += _onBattleAbilitySlotChangeState;
                                             _battleAbilitySlots.Add(slot);
@@ -2511,7 +2511,7 @@ namespace Gui
         {
             // A slot that turns Disabled means the ability was used. Any other state change is
             // ignored.
-            if(slot.SlotState == BattleAbilitySlotState.Disabled)
+            if(slot.SlotState == BattleActionsGrid.SlotState.Extinct)
             {
                 slot.onChangeState -= _onBattleAbilitySlotChangeState;
                 if (_instance != null)

@@ -195,7 +195,7 @@ namespace Gui
             var text = _heroMember.calcRevengePrice(_revenge.Count) + Logic.GameRender.GetCurrencyIcon(Logic.GameRender.CurrencyType.STARS, Logic.GameRender.IconSize.BIG) + "+" + 2 + 
             Logic.GameRender.GetCurrencyIcon(Logic.GameRender.CurrencyType.ENERGY, Logic.GameRender.IconSize.BIG);
             _revengeBtn.Format(text);
-            _revengeBtn.SetState(_revenge.Count > 0  ? ButtonWidget.State.Active : ButtonWidget.State.Disabled);
+            _revengeBtn.SetState(_revenge.Count > 0  ? ButtonWidget.State.Normal : ButtonWidget.State.Disabled);
         }
         private void _addDataListener(Logic.GroupWarMemberData memberData)
         {

@@ -88,7 +88,7 @@ namespace Gui
 			if(portrait != null)
 				_heroPortrait.setPortrait(portrait);
 			
-			_heroPortrait.showPortret(_state == State.Normal);
+			_heroPortrait.showPortrait(_state == State.Normal);
 			
 			_heroPortrait.Visible = _state != State.Empty;
 			
@@ -125,7 +125,7 @@ namespace Gui
 				_state = State.Normal;
 				if (!externalPortrait)
 				{
-					_heroPortrait.setPotraitData(_member);
+					_heroPortrait.setPortraitData(_member);
 				}
 				// Passing -1 appears to keep the portrait from drawing its own level; the level is
 				// shown by _levelLabel instead.

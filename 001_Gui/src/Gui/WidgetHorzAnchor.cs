@@ -9,6 +9,8 @@ namespace Gui
 		None = -2,
 		Left = -1,
 		Center = 0,
-		Right = 1
+		Right = 1,
+		Min = Left,
+		Max = Right
 	}
 }

@@ -366,7 +366,7 @@ namespace Gui
 			}
 		}
 
-		public virtual void setPortraitData(UnitRenderData renderData, int level, bool flip)
+		public virtual void setPortraitData(UnitRenderData renderData, int level = -1, bool flip = false)
 		{
 		}
 
@@ -469,7 +469,7 @@ namespace Gui
 			ApplyProto("HeroPortraitWidget");
 		}
 
-		public override void setPortraitData(UnitRenderData renderData, int level, bool flip)
+		public override void setPortraitData(UnitRenderData renderData, int level = -1, bool flip = false)
 		{
 			setPortraitData(portraitSize, renderData, level, flip);
 		}
@@ -487,7 +487,7 @@ namespace Gui
 			ApplyProto("HeroPortraitToteWidget");
 		}
 
-		public override void setPortraitData(UnitRenderData renderData, int level, bool flip)
+		public override void setPortraitData(UnitRenderData renderData, int level = -1, bool flip = false)
 		{
 			setPortraitData(portraitSize, renderData, level, flip);
 		}
@@ -505,7 +505,7 @@ namespace Gui
 			ApplyProto("HeroPortraitToteBigWidget");
 		}
 
-		public override void setPortraitData(UnitRenderData renderData, int level, bool flip)
+		public override void setPortraitData(UnitRenderData renderData, int level = -1, bool flip = false)
 		{
 			setPortraitData(portraitSize, renderData, level, flip);
 		}
@@ -523,7 +523,7 @@ namespace Gui
 			ApplyProto("HeroPortraitBattleWidget");
 		}
 
-		public override void setPortraitData(UnitRenderData renderData, int level, bool flip)
+		public override void setPortraitData(UnitRenderData renderData, int level = -1, bool flip = false)
 		{
 			setPortraitData(portraitSize, renderData, level, flip);
 		}
@@ -541,7 +541,7 @@ namespace Gui
 			ApplyProto("HeroPortraitSmallWidget");
 		}
 
-		public override void setPortraitData(UnitRenderData renderData, int level, bool flip)
+		public override void setPortraitData(UnitRenderData renderData, int level = -1, bool flip = false)
 		{
 			setPortraitData(portraitSize, renderData, level, flip);
 		}
@@ -563,7 +563,7 @@ namespace Gui
 			ApplyProto("HeroPortraitBigWidget");
 		}
 
-		public override void setPortraitData(UnitRenderData renderData, int level, bool flip)
+		public override void setPortraitData(UnitRenderData renderData, int level = -1, bool flip = false)
 		{
 			setPortraitData(portraitSize, renderData, level, flip);
 		}

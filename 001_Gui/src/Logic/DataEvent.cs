@@ -30,16 +30,16 @@ namespace Logic
             YOU_LOST
         }
     }
+}
 
-    public static class DataEventExtensions
+public static class DataEventExtensions
+{
+    /// <summary>
+    /// Tells the data's listeners that the data changed in the given way; they read what they show
+    /// again.
+    /// </summary>
+    public static void notify(this Logic.AbstractData data, Logic.DataEvent.SubType type)
     {
-        /// <summary>
-        /// Tells the data's listeners that the data changed in the given way; they read what they
-        /// show again.
-        /// </summary>
-        public static void notify(this AbstractData data, DataEvent.SubType type)
-        {
-            data.notify();
-        }
+        data.notify(Logic.AbstractData.NOTIFY_ALL);
     }
 }

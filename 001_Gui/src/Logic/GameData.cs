@@ -2314,7 +2314,7 @@ namespace Logic
             return getHero(heroId, null, false, false, false);
         }
 
-        public static HeroData getHero(int heroId, EventDispatcher.dispatchHandlerDelegate handler, bool needRequest)
+        public static HeroData getHero(int heroId, EventDispatcher.dispatchHandlerDelegate handler, bool needRequest = true)
         {
             return getHero(heroId, handler, needRequest, false, false);
         }

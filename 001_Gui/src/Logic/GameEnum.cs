@@ -226,6 +226,7 @@ namespace Logic
             UPGRADE_PET_STRENGTH = 2,
             UPGRADE_PET_DEXTERITY = 3,
             UPGRADE_PET_VITALITY = 4,
+            UPGRADE_PET_STAMINA = UPGRADE_PET_VITALITY,
             UPGRADE_PET_ABILITY1 = 5,
             UPGRADE_PET_ABILITY2 = 6,
             UPGRADE_PET_ABILITY3 = 7,

@@ -367,7 +367,7 @@ namespace Logic
         /// owns. The icon follows the number.
         /// </summary>
         public static string getColoredCost(int val, int limitVal, CurrencyType iconType, IconSize iconSize, bool formatAsMoney, bool colored, uint reqColor, 
-            bool  extendHeight, bool showZero)
+            bool  extendHeight = false, bool showZero = false)
         {
             string result = string.Empty;
 
@@ -416,7 +416,7 @@ namespace Logic
         /// The reqColor passed here is used both for the struck defaults and for unaffordable
         /// current prices.
         /// </summary>
-        public static string BuildItemPriceDiscount(IItemPrice priceData, IItemPrice defaultPrice, HeroData hero, IconSize size, uint reqColor)
+        public static string BuildItemPriceDiscount(IItemPrice priceData, IItemPrice defaultPrice, HeroData hero, IconSize size, uint reqColor = 0xFF0000)
         {
             return BuildItemPriceDiscount(priceData, defaultPrice, hero, size, reqColor, false);
         }
@@ -623,12 +623,12 @@ namespace Logic
             return Gui.ResourceManager.Singleton.HasImage(resId);
         }
 
-        public static string GetItemIcon(ItemProto proto, IconSize itemSize)
+        public static string GetItemIcon(ItemProto proto, IconSize itemSize = IconSize.MEDIUM)
         {
             return GetItemIcon(proto, itemSize, null, false); 
         }
         
-        public static string GetItemIcon(ItemProto proto, IconSize itemSize, string name, bool isCustomText)
+        public static string GetItemIcon(ItemProto proto, IconSize itemSize, string name, bool isCustomText = false)
         {
             int iconSize = GetItemIconSize(itemSize);
 

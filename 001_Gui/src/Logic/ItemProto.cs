@@ -22,6 +22,14 @@ namespace Logic
         public const int REQ_UNKNOWN    = 1 << 2;
         public const int REQ_HERO_LEVEL = 1 << 3;
 
+        /// <summary>
+        /// Requirement flags of checkRequirements as an enum.
+        /// </summary>
+        public enum ReqKind
+        {
+            REQ_LEVEL = ItemProto.REQ_LEVEL
+        }
+
         [PropertyBinder] public int id;
         [PropertyBinder] public string shortName;
         [PropertyBinder] public GameEnum.eItems type;

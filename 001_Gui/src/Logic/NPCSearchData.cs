@@ -107,6 +107,11 @@ namespace Logic
 			return base._parseElement(fieldName, fieldValue);
 		}
 		
+		public bool hasEquip()
+		{
+			return equip != null && colors != null;
+		}
+
 		public NPCProto proto()
 		{
 			return GameData.getNpc(id);

@@ -10,6 +10,8 @@ namespace Logic
 		
 		[PropertyBinder]
 		public int stemCellsCount;
+
+		public int cellCount { get { return stemCellsCount; } }
 		
 		[PropertyBinder]
 		public int fillTime;

@@ -22,6 +22,14 @@ namespace Logic
 	{
 		public const int CHNG_MONEY = 1;
 		public const int MONEY_DATA_FLAG = CHNG_MONEY;
+
+		/// <summary>
+		/// Events of the stored data: UpdateEvent is its change notification.
+		/// </summary>
+		public enum Events
+		{
+			UpdateEvent = (int)GameEvent.EVENT_CHANGED
+		}
 		public const int CHNG_STARS = 2;
 		public const int CHNG_FIGHTS = 4;
 		public const int CHNG_ENERGY = 8;

@@ -193,6 +193,7 @@ namespace Logic
 
         public enum SnapType
         {
+            None = -1,
             StartMessage = 0,
             Message = 1,
             GroupMessage = 2,
@@ -723,6 +724,11 @@ namespace Logic
                     return conversion.Value.id;
             }
             return -1;
+        }
+
+        public static int getConversionIdByName(string name)
+        {
+            return _getConversionIdByName(name);
         }
 
         public static string getConversionNameById(int id)

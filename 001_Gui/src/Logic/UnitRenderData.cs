@@ -22,6 +22,11 @@ namespace Logic
 
 		public byte[] colors;
 
+		public int id
+		{
+			get { return getId(); }
+		}
+
 		public virtual bool isInited()
 		{
 			return equip != null && colors != null;
@@ -43,6 +48,17 @@ namespace Logic
 		public bool isSameLook(int sex, int classID, short[] equip, byte[] colors)
 		{
 			return this.sex == sex && this.classID == classID && _isSame(this.equip, equip) && _isSame(this.colors, colors);
+		}
+
+		/// <summary>
+		/// Forgets the look, so the next comparison finds it changed.
+		/// </summary>
+		public void clearLook()
+		{
+			sex = 0;
+			classID = 0;
+			equip = null;
+			colors = null;
 		}
 
 		public void setLook(UnitRenderData look)

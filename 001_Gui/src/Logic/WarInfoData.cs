@@ -34,6 +34,14 @@ namespace Logic
 		}
 
 		/// <summary>
+		/// War state as the war screen reads it: STARTED is the running war.
+		/// </summary>
+		public enum FightStatus
+		{
+			STARTED = STATE_WAR
+		}
+
+		/// <summary>
 		/// War result (rs): 1 when the attacker won, -1 when the defender won.
 		/// </summary>
 		public enum EResult

@@ -334,8 +334,10 @@ namespace Network
             return SendQuery(cmd, data, showProgress, 0);
         }
 
-        public ClientMsg SendQuery(string cmd, object data, bool showProgress, double timeOut)
+        public ClientMsg SendQuery(string cmd, object data, bool showNetworkBars, double timeoutInSeconds)
         {
+            bool showProgress = showNetworkBars;
+            double timeOut = timeoutInSeconds;
             if (Log.IsActive) Log.d("SendQuery: {0}, wait: {1}, timeout: {2}", cmd, showProgress, timeOut);
             if (!isConnected)
             {

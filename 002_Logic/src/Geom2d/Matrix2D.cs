@@ -211,6 +211,10 @@ namespace Animations
             return new Vector(m00 * x + m01 * y + m02, m10 * x + m11 * y + m12);
         }
 
+        /// <summary>
+        /// Vector, Vector2 and Vector3 convert into each other implicitly, so each has its own
+        /// ApplyTo: with one of them missing, calls with that type are ambiguous.
+        /// </summary>
         public UnityEngine.Vector3 ApplyTo(UnityEngine.Vector3 p)
         {
             return new UnityEngine.Vector3(m00 * p.x + m01 * p.y + m02, m10 * p.x + m11 * p.y + m12, p.z);

@@ -102,7 +102,7 @@ namespace Gui.Events
                         45,
                         GameData.hero.stars,
                         GameRender.CurrencyType.STARS,
-                        GameRender.IconSize.BIG, displayZeroCost: true, enoughMoney: true), +4));
+                        GameRender.IconSize.BIG, false, true), +4));
             }
             else
             {

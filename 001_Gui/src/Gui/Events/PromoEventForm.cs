@@ -100,7 +100,7 @@ namespace Gui.Events
                 var resp = clientMsg.GetModel<Logic.ProtocolModels.PromoEventListPresentsResponseProtocolModel>();
                 if (resp.items != null)
                 {
-                    _shopList.ParseItems(resp.items);
+                    _shopList.ParseItems(resp.items, false);
 
                     var countItems = _shopList.isCountItems();
                     // The timer starts only when the list has counted items; otherwise reloading

@@ -126,7 +126,7 @@ namespace Gui.Roulette
         public void SetSpinPrice(int Price, bool forReal)
         {
             SpinButton.Format(Price, GameRender.GetCurrencyIcon( forReal
-                ? GameRender.CurrencyType.TEMPLES : GameRender.CurrencyType.T_COIN ));
+                ? GameRender.CurrencyType.RUBY : GameRender.CurrencyType.TOKEN ));
         }
         
         /// <summary>

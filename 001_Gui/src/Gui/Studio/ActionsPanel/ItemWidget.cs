@@ -76,8 +76,8 @@ namespace Gui.Studio.ActionsPanel
     protected override InventoryUseButton.ItemAction _GetItemAction()
     {
       // Usable items get the present or use action; unusable ones offer moving to the backpack.
-      return _item.canUse() ? (_item.isPresent() ? InventoryUseButton.ItemAction.ITEM_PRESENT : base._GetItemAction())
-        : InventoryUseButton.ItemAction.ITEM_TO_BACKPACK;
+      return _item.canUse() ? (_item.isPresent() ? InventoryUseButton.ItemAction.ITEM_UNPACK : base._GetItemAction())
+        : InventoryUseButton.ItemAction.ITEM_MOVE;
     }
 
     protected override bool _UseItem()
