@@ -200,7 +200,7 @@ namespace Gui
 
 				// UV indents are measured against the image frame size while screen indents are
 				// taken as given.
-				RectIndent uvRectIndent = scaleGrid.ToRectIndent(image.FrameSize);
+				RectIndent uvRectIndent = scaleGrid.ToRectIndent((Vector)image.FrameSize);
 				RectIndent rectIndent = scaleGrid.ToRectIndent();
 				bool needHollow = scaleGrid.hollowCenter;
 

@@ -25,7 +25,7 @@ namespace Gui {
                 // The slice is the grid measured in image pixels and is used to pick source
                 // regions. mediumIndent is the same grid in widget units and is used to place
                 // quads.
-                var slice = scaleGrid.ToRectIndent( image.FrameSize );
+                var slice = scaleGrid.ToRectIndent( (Vector)image.FrameSize );
                 var mediumIndent = scaleGrid.ToRectIndent();
                 var centerRect = new Rect( Vector.Zero, scaleGrid.size );
                 centerRect -= mediumIndent;

@@ -56,7 +56,7 @@ namespace Gui
 			return result;
 		}
 		
-		public RectIndent ToRectIndent(Size size)
+		public RectIndent ToRectIndent(Vector size)
 		{
 			var x = 1f;
 			var y = 1f;
@@ -64,8 +64,8 @@ namespace Gui
 			// becomes 20; top 5 becomes 10.
 			if(this.size != Vector.Empty)
 			{
-				x = size.width / this.size.x;
-				y = size.height / this.size.y;
+				x = size.x / this.size.x;
+				y = size.y / this.size.y;
 			}
 			
 			return new RectIndent(this.left * x, this.right * x, this.top * y, this.bottom * y);
