@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension: login/enter, hero creation, get.hero, get.stm, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension: login/enter, hero creation, get.hero, get.stm, the map's change times, and replies kept as data.
 using System;
 using System.Text.RegularExpressions;
 using LitJson;
@@ -12,6 +12,8 @@ namespace GameServer
         public const int CREATE_VALIDATION_NAME_ERROR = 213;
         public const int CREATE_HERO_EXIST = 231;
         private const int EQUIP_SLOTS = 7;
+        /// <summary>Seconds between the map's changes of hands, which fall on the full period.</summary>
+        private const int REGION_PERIOD = 3600;
 
         private static readonly string[] STATS = { "str", "dex", "vit", "talent" };
         private readonly Server _server;
@@ -60,6 +62,9 @@ namespace GameServer
                     break;
                 case "create.hero":
                     _createHero(session, query);
+                    break;
+                case "map.map":
+                    session.Reply(cmd, _map());
                     break;
                 default:
                     session.Reply(cmd, _server.ReplyData(cmd));
@@ -163,6 +168,22 @@ namespace GameServer
             hero["colors"] = Session.Get(session.created, "colors") ?? _randomList(0, 4);
             session.hero = _server.heroes.Add(session.login, hero);
             session.Reply("create.hero", Session.NewObject());
+        }
+
+        /// <summary>
+        /// The reply file map.map.json with each region's next change time ("tm", unix seconds) put in.
+        /// </summary>
+        private JsonData _map()
+        {
+            JsonData map = _server.ReplyData("map.map");
+            long next = (Now() / 1000 / REGION_PERIOD + 1) * REGION_PERIOD;
+            JsonData regions = Session.Get(map, "regions");
+            if (regions != null)
+            {
+                foreach (JsonData region in regions)
+                    region["tm"] = next;
+            }
+            return map;
         }
 
         private static bool _validName(string name)
