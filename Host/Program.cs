@@ -9,16 +9,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 internal static class Program
 {
     private static int Main()
     {
-        string root = Root();
-        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_HOME")))
-            Environment.SetEnvironmentVariable("GAME_HOME", Path.Combine(root, ".run"));
-        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_RESOURCES")))
-            Environment.SetEnvironmentVariable("GAME_RESOURCES", Path.Combine(root, "Resources"));
+        Scene.Settings(Path.Combine(Scene.Root(), ".run"));
 
         GameServer.Server server = new GameServer.Server(new GameServer.ServerOptions
         {
@@ -28,10 +25,7 @@ internal static class Program
         });
         server.Start();
 
-        // The scene: the GUI object first, so that GuiSystem wakes and starts before GameCore.
-        new GameObject("GUI", typeof(Camera), typeof(Gui.GuiSystem));
-        GameObject core = new GameObject("GameCore", typeof(GameCore), typeof(WwwDownloader), typeof(Localization));
-        core.GetComponent<Localization>().language = "en_US";
+        Scene.Load();
 
         ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
         Thread input = new Thread(() =>
@@ -75,9 +69,31 @@ internal static class Program
         int port;
         return int.TryParse(Environment.GetEnvironmentVariable(setting), out port) ? port : fallback;
     }
+}
+
+/// <summary>The scene's objects, as Unity loads them; the tests load it too.</summary>
+public static class Scene
+{
+    /// <summary>GAME_HOME (where a run writes) unless it is set, and GAME_RESOURCES, the checkout's Resources.</summary>
+    public static void Settings(string home)
+    {
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_HOME")))
+            Environment.SetEnvironmentVariable("GAME_HOME", home);
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_RESOURCES")))
+            Environment.SetEnvironmentVariable("GAME_RESOURCES", Path.Combine(Root(), "Resources"));
+    }
+
+    /// <summary>The GUI object first, so that GuiSystem wakes and starts before GameCore; the event system turns the mouse into the GUI's touches.</summary>
+    public static void Load()
+    {
+        new GameObject("GUI", typeof(Camera), typeof(Gui.GuiSystem));
+        new GameObject("EventSystem", typeof(EventSystem), typeof(GuiSystemInputModule));
+        GameObject core = new GameObject("GameCore", typeof(GameCore), typeof(WwwDownloader), typeof(Localization));
+        core.GetComponent<Localization>().language = "en_US";
+    }
 
     /// <summary>The folder above the program that holds Resources (the checkout).</summary>
-    private static string Root()
+    public static string Root()
     {
         for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
         {

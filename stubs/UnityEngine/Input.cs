@@ -34,10 +34,17 @@ namespace UnityEngine
         public Vector2 position { get; set; }
     }
 
-    /// <summary>A desktop with no one at it: nothing is pressed, the mouse rests at the origin.</summary>
+    /// <summary>
+    /// A desktop with no keyboard in use and no touch screen. The mouse is the one device a host or
+    /// a test works: it moves it with mousePosition and presses it with SetMouseButton; a press or
+    /// release counts as Down/Up in the frame that follows it.
+    /// </summary>
     public static class Input
     {
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        private static readonly bool[] held = new bool[3];
+        private static readonly int[] changedFrame = { -1, -1, -1 };
+
+        public static Vector3 mousePosition { get; set; }
         public static int touchCount { get { return 0; } }
         public static string inputString { get { return ""; } }
         public static string compositionString { get { return ""; } }
@@ -46,9 +53,18 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+
+        public static void SetMouseButton(int button, bool down)
+        {
+            if (held[button] == down)
+                return;
+            held[button] = down;
+            changedFrame[button] = Time.frameCount + 1;
+        }
+
+        public static bool GetMouseButton(int button) { return held[button]; }
+        public static bool GetMouseButtonDown(int button) { return held[button] && changedFrame[button] == Time.frameCount; }
+        public static bool GetMouseButtonUp(int button) { return !held[button] && changedFrame[button] == Time.frameCount; }
 
         public static Touch GetTouch(int index)
         {

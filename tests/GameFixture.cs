@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+[CollectionDefinition("game")]
+public class GameCollection : ICollectionFixture<GameFixture>
+{
+}
+
+/// <summary>
+/// The game as the host starts it (Scene.Load and the frame loop) against the game-server stand-in
+/// on free ports, run once to the map screen; the tests of one collection go on from there.
+/// </summary>
+public class GameFixture : IDisposable
+{
+	public readonly GameServer.Server Server;
+	private readonly string home = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
+
+	public GameFixture()
+	{
+		Environment.SetEnvironmentVariable("GAME_HOME", home);
+		Scene.Settings(home);
+		Server = new GameServer.Server(new GameServer.ServerOptions { HttpPort = 0, GamePort = 0 });
+		Server.Start();
+		Scene.Load();
+		PlayerLoop.RunFrame();
+		// netConfig names the default ports; the server took free ones.
+		GameCore.Instance.GameConfig.Config = Server.ConfigUrl;
+		RunUntil(() => Gui.Form.Query(form => form is Gui.TaskQuests.TaskQuestPanel) != null, 60);
+	}
+
+	/// <summary>
+	/// Runs frames until no form is opening or closing and no wait form stands (a closing modal
+	/// form still takes every touch), at least for half a second.
+	/// </summary>
+	public void Settle()
+	{
+		RunUntil(() => false, 0.5);
+		RunUntil(() =>
+		{
+			System.Collections.Generic.Stack<Gui.Widget> widgets = new System.Collections.Generic.Stack<Gui.Widget>();
+			widgets.Push(Gui.GuiSystem.Root);
+			while (widgets.Count > 0)
+			{
+				Gui.Widget widget = widgets.Pop();
+				if (widget is Gui.Form && (widget is Gui.WaitForm || widget.GetAge() != Gui.Widget.Age.Constructed))
+					return false;
+				for (var child = widget.FirstChild; child != null; child = child.Next)
+					widgets.Push(child.Value);
+			}
+			return true;
+		});
+	}
+
+	/// <summary>Runs frames until done holds or the time is up; says whether it holds.</summary>
+	public bool RunUntil(Func<bool> done, double seconds = 20)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		while (!done())
+		{
+			if (DateTime.UtcNow > end)
+				return false;
+			PlayerLoop.RunFrame();
+		}
+		return true;
+	}
+
+	/// <summary>The open form of that type, once it is open (null if it does not open).</summary>
+	public T Open<T>(double seconds = 20) where T : Gui.Form
+	{
+		RunUntil(() => Gui.Form.Query(form => form is T) != null, seconds);
+		return (T)Gui.Form.Query(form => form is T);
+	}
+
+	/// <summary>A click of the mouse on the middle of the widget, through the GUI's input module.</summary>
+	public void Tap(Gui.Widget widget)
+	{
+		Settle();
+		Geom2d.Vector at = (widget.ScreenRect.Center * Gui.GuiSystem.Scale + Gui.GuiSystem.Translation) * GuiScreenInfo.AvRatio();
+		Input.mousePosition = new Vector3(at.x, GuiScreenInfo.Height - at.y, 0);
+		Input.SetMouseButton(0, true);
+		PlayerLoop.RunFrame();
+		PlayerLoop.RunFrame();
+		Input.SetMouseButton(0, false);
+		PlayerLoop.RunFrame();
+		PlayerLoop.RunFrame();
+	}
+
+	/// <summary>A line typed on the host's input: the console command's output.</summary>
+	public string Command(string line)
+	{
+		string command, arguments;
+		System.Text.StringBuilder output = new System.Text.StringBuilder();
+		if (global::Console.ExtractWord(line, out command, out arguments))
+			global::Console.ExecuteCommand(command, arguments, text => output.AppendLine(text));
+		return output.ToString();
+	}
+
+	public void Dispose()
+	{
+		PlayerLoop.SendApplicationQuit();
+		Server.Stop();
+		Directory.Delete(home, true);
+	}
+}
