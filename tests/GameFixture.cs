@@ -55,6 +55,19 @@ public class GameFixture : IDisposable
 		});
 	}
 
+	/// <summary>Closes every form but the map screen's and settles: a test starts from the map.</summary>
+	public void Home()
+	{
+		System.Collections.Generic.List<Gui.Form> open = new System.Collections.Generic.List<Gui.Form>();
+		Gui.Form.ForEach(form => open.Add(form));
+		foreach (Gui.Form form in open)
+		{
+			if (!(form is Gui.Map.MapForm || form is Gui.Hud.HudForm || form is Gui.TaskQuests.TaskQuestPanel) && form.GetAge() == Gui.Widget.Age.Constructed)
+				form.Destroy();
+		}
+		Settle();
+	}
+
 	/// <summary>Runs frames until done holds or the time is up; says whether it holds.</summary>
 	public bool RunUntil(Func<bool> done, double seconds = 20)
 	{

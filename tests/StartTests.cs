@@ -23,6 +23,7 @@ public class StartTests
 	[Fact]
 	public void CityButtonOpensTheCityMenu()
 	{
+		game.Home();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
 		Assert.NotNull(game.Open<Gui.Map.CityButtonsForm>(5));
 	}
