@@ -88,7 +88,7 @@ public static class Scene
     {
         new GameObject("GUI", typeof(Camera), typeof(Gui.GuiSystem));
         new GameObject("EventSystem", typeof(EventSystem), typeof(GuiSystemInputModule));
-        GameObject core = new GameObject("GameCore", typeof(GameCore), typeof(WwwDownloader), typeof(Localization));
+        GameObject core = new GameObject("GameCore", typeof(GameCore), typeof(WwwDownloader), typeof(Localization), typeof(Ext.MarketingStatistics.StatisticsManager));
         core.GetComponent<Localization>().language = "en_US";
     }
 

@@ -65,6 +65,9 @@ public class GameFixture : IDisposable
 			if (!(form is Gui.Map.MapForm || form is Gui.Hud.HudForm || form is Gui.TaskQuests.TaskQuestPanel) && form.GetAge() == Gui.Widget.Age.Constructed)
 				form.Destroy();
 		}
+		// A full-screen form stored the HUD in the history when it opened: bring it back.
+		if (Gui.Hud.HudForm.Get() == null)
+			Gui.MainForm.RestoreFirst();
 		Settle();
 	}
 

@@ -1198,7 +1198,7 @@ public sealed class GameCore : MonoBehaviour
 
     private static void HandleLoginResult(LoginResult loginResult)
     {
-        if (loginResult == LoginResult.Closed)
+        if (loginResult == LoginResult.Closed || loginResult == LoginResult.Fail)
         {
             Widget.Spawn<LoginForm>();
         }

@@ -66,6 +66,33 @@ namespace GameServer
                 case "map.map":
                     session.Reply(cmd, _map());
                     break;
+                case "group.info":
+                    // The reply file keeps one band per id; the query asks for one.
+                    JsonData groups = _server.ReplyData(cmd);
+                    string groupId = Convert.ToString(Session.Get(query, "group"));
+                    session.Reply(cmd, groups.ContainsKey(groupId) ? groups[groupId] : Session.NewObject());
+                    break;
+                case "get.atm":
+                    // The asking screen's tag comes back; none of the heroes asked about was attacked.
+                    JsonData times = Session.NewObject();
+                    times["req"] = Session.Get(query, "req");
+                    times["statuses"] = new JsonData();
+                    times["statuses"].SetJsonType(JsonType.Array);
+                    session.Reply(cmd, times);
+                    break;
+                case "get.equip":
+                    // The kept equip list answers for the class asked.
+                    JsonData equip = _server.ReplyData(cmd);
+                    equip["c"] = Session.Get(query, "cls") ?? equip["c"];
+                    session.Reply(cmd, equip);
+                    break;
+                case "shop.buy":
+                case "update.equip":
+                case "update.exchange":
+                case "club.buy":
+                case "shop.sell":
+                    session.Reply(cmd, _heroChanges(session, _server.ReplyData(cmd)));
+                    break;
                 default:
                     session.Reply(cmd, _server.ReplyData(cmd));
                     break;
@@ -184,6 +211,28 @@ namespace GameServer
                     region["tm"] = next;
             }
             return map;
+        }
+
+        /// <summary>
+        /// The hero changes ("_n") of a reply file name only the header values that change: the
+        /// rest of the header is the last one sent (at first the hero's of get.hero.json), and the
+        /// id is the session's hero.
+        /// </summary>
+        private JsonData _heroChanges(Session session, JsonData reply)
+        {
+            JsonData changes = Session.Get(reply, "_n");
+            if (changes == null || session.hero == null) return reply;
+            foreach (JsonData change in changes)
+            {
+                JsonData header = Session.Get(change, "header");
+                if (header == null) continue;
+                JsonData whole = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+                foreach (string key in header.Keys)
+                    whole[key] = header[key];
+                whole["id"] = session.hero["id"];
+                change["header"] = session.header = whole;
+            }
+            return reply;
         }
 
         private static bool _validName(string name)

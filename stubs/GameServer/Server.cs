@@ -95,6 +95,17 @@ namespace GameServer
             lock (_sessions) return _sessions.ToArray();
         }
 
+        /// <summary>
+        /// Sends cmd with the JSON body to every hero logged in to the game zone, as the server pushes a change.
+        /// </summary>
+        public void Push(string cmd, string json)
+        {
+            foreach (Session session in Sessions())
+            {
+                if (session.zone == options.Zone && session.hero != null) session.Reply(cmd, JsonMapper.ToObject(json));
+            }
+        }
+
         public string ServerConfigXml()
         {
             string ip = options.Ip;

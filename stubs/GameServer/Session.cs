@@ -22,6 +22,8 @@ namespace GameServer
         public string chatToken;
         /// <summary>The last create.rnd answer, used by create.hero.</summary>
         public JsonData created;
+        /// <summary>The hero header the last hero changes sent; the next ones build on it.</summary>
+        public JsonData header;
         public readonly HashSet<int> rooms = new HashSet<int>();
 
         public Session(Server server, TcpClient client)

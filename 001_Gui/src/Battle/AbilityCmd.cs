@@ -799,6 +799,7 @@ namespace Battle {
 				} else {
 					owner.SetCurPos(end.x, end.y);
 				}
+				owner.dispatchEvent(new BattleUnitEvent(BattleUnitEvent.MOVED, command));
 			}
 			return base.onEnd();
 		}

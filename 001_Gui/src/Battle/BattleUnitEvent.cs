@@ -13,11 +13,11 @@ namespace Battle
         public const GameEvent BLOCK = GameEvent.BLOCK;
         public const GameEvent CREATE_POPUP = GameEvent.CREATE_POPUP;
         public const GameEvent DODGE = GameEvent.DODGE;
-        public const GameEvent HAS_WINNER = GameEvent.HAS_WINNER;
-        public const GameEvent MANA_ANIM_EMITTED = GameEvent.MANA_ANIM_EMITTED;
+        public const GameEvent HAS_WINNER = GameEvent.Win;
+        public const GameEvent MANA_ANIM_EMITTED = GameEvent.UNIT_MANA_CHANGED_FINISHED;
         public const GameEvent MISS = GameEvent.MISS;
         public const GameEvent MOVED = GameEvent.MOVED;
-        public const GameEvent USE_ABILITY = GameEvent.USE_ABILITY;
+        public const GameEvent USE_ABILITY = GameEvent.ACTION_ACT;
 
         public object cmd;
         public object value;

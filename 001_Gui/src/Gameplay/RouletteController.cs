@@ -334,9 +334,9 @@ namespace Gameplay
 
 		#region Private
 		[SerializeField]
-		private AnimationCurve AngleEase;
+		private AnimationCurve AngleEase = new AnimationCurve(new Keyframe(0.0f, 0.0f), new Keyframe(1.0f, 1.0f));
 		[SerializeField]
-		private AnimationCurve IgnitionEase;
+		private AnimationCurve IgnitionEase = new AnimationCurve(new Keyframe(0.0f, 1.0f), new Keyframe(0.8f, 1.0f), new Keyframe(1.0f, 0.0f));
 
 		[SerializeField]
 		private float SpinRounds = 8.0f;

@@ -39,7 +39,7 @@ namespace Gui
 					Destroy();
 					GameCore.LoginAndPlay();
 				};
-			if (_snStack != null)
+			if (_snStack != null && GameCore.MainSocialApi != null)
 			{
 				ProfileForm.SpawnSupplementaryLoginWidgets(_snStack, socialApi =>
 				{

@@ -98,11 +98,11 @@ namespace Gui
 		private void _init(string subject, string heroName, int heroId, int type)
 		{
 			this._type = type;
-			// The addressee box is editable for join requests or when a named hero with a positive
-			// id is given.
-			bool flag = type == NewMailForm.TYPE_JOIN_REQUEST || (heroName != null && heroId > 0);
+			// The addressee box is fixed for join requests and when a named hero with a positive
+			// id is given; the subject is fixed for join requests.
+			bool flag = !(type == NewMailForm.TYPE_JOIN_REQUEST || (heroName != null && heroId > 0));
 			this._editAddressee.setState((flag) ? EditBoxWidget.State.ENABLED : EditBoxWidget.State.DISABLED);
-			flag = (type == NewMailForm.TYPE_JOIN_REQUEST);
+			flag = (type != NewMailForm.TYPE_JOIN_REQUEST);
 			this._editSubject.setState((flag) ? EditBoxWidget.State.ENABLED : EditBoxWidget.State.DISABLED);
 			this._heroId = heroId;
 			if (heroName != null)

@@ -78,6 +78,14 @@ namespace Gui
             _buttonOkS.pressed += _button_pressed;
             _buttonCloseF.pressed += _button_pressed;
             _buttonOkF.pressed += _button_pressed;
+        }
+
+        /// <summary>
+        /// Runs once the reply is in (StartSession comes after the form is built).
+        /// </summary>
+        public override void OnUpdateData()
+        {
+            base.OnUpdateData();
 
             // A null or zero reward yields an empty string and shows the fail anchor.
             string reward = BuildShareReward(_data);
@@ -102,6 +110,7 @@ namespace Gui
         public void StartSession(SharedMessageRewardProtocolModel protocol)
         {
             _data = protocol;
+            Invalidate();
             GameCore.LogicSession.oneSecondPassed += _oneSecondPassed;
         }
 

@@ -49,7 +49,7 @@ namespace HeapAnalyzer
 		private List<FieldInfo> staticFields = new List<FieldInfo>();
 		private HashSet<Type> processedTypes = new HashSet<Type>();
 
-		private Dictionary<object, int> mObjectMap = new Dictionary<object, int>();
+		private Dictionary<object, int> mObjectMap = new Dictionary<object, int>(ReferenceEqualityComparer.Instance);
 		private List<ObjectInfo> mObjects = new List<ObjectInfo>();
 		private List<List<ConnectionInfo>> mGraph = new List<List<ConnectionInfo>>();
 
@@ -67,9 +67,8 @@ namespace HeapAnalyzer
 			Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
 			foreach (Assembly assembly in assemblies)
 			{
-				// Only the runtime script assembly is scanned; the editor assembly shares the name
-				// prefix and is excluded explicitly.
-				if (assembly.FullName.Contains("Assembly-CSharp") && !assembly.FullName.Contains("Assembly-CSharp-Editor"))
+				// Only the runtime script assembly, the one holding this class, is scanned.
+				if (assembly == typeof(HeapAnalyzer).Assembly)
 				{
 					Debug.Log(assembly.FullName);
 					foreach (Type type in assembly.GetTypes())
@@ -315,7 +314,7 @@ namespace HeapAnalyzer
 		public static void Analyze()
 		{
 			Instance = new HeapAnalyzer();
-			Instance.DumpTo("d:/temp/dump");
+			Instance.DumpTo(Path.Combine(Application.temporaryCachePath, "dump"));
 		}
 
 		/// <summary>

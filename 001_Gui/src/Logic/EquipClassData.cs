@@ -32,7 +32,7 @@ namespace Logic
             if (protocol.types != null || protocol.purchased != null)
             {
                 types = GameRender.customizer.getEquipTypesData(protocol, sex, equipClass);
-                notify();
+                dispatchEvent(new Event(GameEvent.EQUIP_UPDATE));
             }
         }
 

@@ -207,8 +207,7 @@ namespace BattleSerialiser
 
         /// <summary>
         /// Stream layout: mask, then the scalars in this fixed order (mech coins after promo
-        /// rating), then items, element, cars and resources. readExternal reads resources before
-        /// cars, so a bundle holding both does not read back in order.
+        /// rating), then items, element, resources and cars, as readExternal reads them.
         /// </summary>
         public virtual void writeExternal(BattleSerializer.ObjectOutput outObj)
         {
@@ -302,18 +301,18 @@ namespace BattleSerialiser
                 outObj.writeInt(elementId);
             }
 
+            if (resources != null && resources.Count > 0) {
+                outObj.writeByte(resources.Count);
+                foreach (ResourceSerializer res in resources) {
+                    res.writeExternal(outObj);
+                }
+            }
+
             if (cars != null && cars.Count > 0) {
                 // The car count is limited to one byte in the same way as items.
                 outObj.writeByte(cars.Count);
                 foreach (CarSerializer car in cars) {
                     car.writeExternal(outObj);
-                }
-            }
-
-            if (resources != null && resources.Count > 0) {
-                outObj.writeByte(resources.Count);
-                foreach (ResourceSerializer res in resources) {
-                    res.writeExternal(outObj);
                 }
             }
         }

@@ -236,7 +236,6 @@ namespace Logic
         HeroChanged,
         HeroOnFrame,
         HeroOnLabel,
-        HeroesChanged,
         HintDataChanged,
         ITEM_CHANGED,
         MANA_SPEND,
@@ -317,10 +316,7 @@ namespace Logic
         ARENA_LEAVING,
         BLOCK,
         CREATE_POPUP,
-        HAS_WINNER,
-        MANA_ANIM_EMITTED,
-        MOVED,
-        USE_ABILITY
+        MOVED
     }
     public interface IEventDispatcher
     {

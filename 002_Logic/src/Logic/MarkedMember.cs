@@ -17,21 +17,30 @@ public sealed class MarkedMember
 	}
 
 	/// <summary>
-	/// Instance fields and properties of the type carrying attrType (or a subclass of it); with
-	/// inherit the members of its base classes are included, base members last.
+	/// Instance fields and properties of the type carrying attrType (or a subclass of it), one
+	/// entry per attribute; with inherit the members of its base classes are included, base
+	/// members last. A property overridden with its own attributes counts once, as the override.
 	/// </summary>
 	public static List<MarkedMember> GetMarkedMembers(Type type, Type attrType, bool inherit)
 	{
 		var result = new List<MarkedMember>();
+		var overridden = new HashSet<MethodInfo>();
 		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		for (Type t = type; t != null && t != typeof(object); t = inherit ? t.BaseType : null) {
 			foreach (MemberInfo member in t.GetMembers(flags)) {
 				if (member.MemberType != MemberTypes.Field && member.MemberType != MemberTypes.Property) {
 					continue;
 				}
-				object[] attributes = member.GetCustomAttributes(attrType, inherit);
-				if (attributes.Length > 0) {
-					result.Add(new MarkedMember(member, (Attribute)attributes[0]));
+				object[] attributes = member.GetCustomAttributes(attrType, false);
+				PropertyInfo property = member as PropertyInfo;
+				if (attributes.Length > 0 && property != null) {
+					MethodInfo accessor = property.GetGetMethod(true) ?? property.GetSetMethod(true);
+					if (accessor != null && !overridden.Add(accessor.GetBaseDefinition())) {
+						continue;
+					}
+				}
+				foreach (object attribute in attributes) {
+					result.Add(new MarkedMember(member, (Attribute)attribute));
 				}
 			}
 		}

@@ -988,6 +988,13 @@ namespace Logic {
 				
 				if(bindingAttr.isInline) {
 					
+					// An optional inline member none of whose fields the object holds is absent, as
+					// in a binary message, and gets its default.
+					if(bindingAttr.isOptional && readerData.IsObject && !_hasInlineFields_Json(readerData, schemaType, bindingAttr.alias)) {
+						_bindProperty(acceptor, memb, bindingAttr.defaultObj);
+						continue;
+					}
+					
 					// An inline member reads from the same JSON object as its parent, using its
 					// alias as the prefix for virtual names.
 					object val = _readDataModel_Json(readerData, schemaType, bindingAttr.alias);
@@ -1021,6 +1028,30 @@ namespace Logic {
 			}
 			
 			return true;
+		}
+		
+		/// <summary>
+		/// Whether the object holds a field of the inline model type, keyed as _readDataFields_Json
+		/// reads it.
+		/// </summary>
+		private static bool _hasInlineFields_Json(JsonData readerData, Type schemaType, string aliasPrefix) {
+			MarkedType model = null;
+			List<MarkedMember> bindings = null;
+			_initBindings(schemaType, null);
+			if(!_getDataModelBindings(schemaType, out model, out bindings)) {
+				return false;
+			}
+			foreach(MarkedMember memb in bindings) {
+				DataModelPropertyAttribute bindingAttr = (DataModelPropertyAttribute)memb.attribute;
+				if(bindingAttr.isInline) {
+					if(_hasInlineFields_Json(readerData, getPropertyType(memb), bindingAttr.alias)) {
+						return true;
+					}
+				} else if(readerData.ContainsKey(bindingAttr.isVirtual && !string.IsNullOrEmpty(aliasPrefix) ? aliasPrefix + "_" + bindingAttr.alias : bindingAttr.alias)) {
+					return true;
+				}
+			}
+			return false;
 		}
 		
 		private static object _readDataFieldValue_Json(JsonData data, Type dataType, string alias) {

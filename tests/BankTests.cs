@@ -1,0 +1,63 @@
+using Gui;
+using Logic;
+using Xunit;
+
+// The bank (rubies for real money), the star exchange and the VIP club: what the server sells and
+// what the hero holds after it answers. A bank pack is never paid here: the store stays unpaid.
+[Collection("game")]
+public class BankTests
+{
+	private readonly GameFixture game;
+
+	public BankTests(GameFixture game)
+	{
+		this.game = game;
+	}
+
+	private void TapHudBar(string bar)
+	{
+		game.Home();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName(bar).FindDescendantByName("action_button"));
+	}
+
+	[Fact]
+	public void BankShowsThePacksButAPackIsNotPaidWithoutTheStore()
+	{
+		int reals = GameData.hero.reals;
+		TapHudBar("gems_bar");
+		BankForm bank = game.Open<BankForm>(5);
+		BankSlotWidget pack = null;
+		Assert.True(game.RunUntil(() => (pack = bank.FindDescendant<BankSlotWidget>(s => true)) != null, 5));
+		Assert.Equal("10", ((TextWidget)pack.FindDescendantByName("label_rubins")).Text);
+		game.Tap(pack.FindDescendantByName("button_buy"));
+		bool answered = false;
+		GameCore.NetworkClient.SendQuery("get.stm", null).addEventListener(e => answered = true);
+		Assert.True(game.RunUntil(() => answered, 5));
+		Assert.Equal(reals, GameData.hero.reals);
+	}
+
+	[Fact]
+	public void ExchangeTurnsRubiesIntoStarsAsTheServerSays()
+	{
+		TapHudBar("stars_bar");
+		ExchangeForm exchange = game.Open<ExchangeForm>(5);
+		ButtonWidget ok = (ButtonWidget)exchange.FindDescendantByName("button_ok");
+		Assert.True(game.RunUntil(() => ok.GetState() == ButtonWidget.State.Normal, 5));
+		game.Tap(ok);
+		Assert.True(game.RunUntil(() => GameData.hero.stars == 10 && GameData.hero.reals == 4, 5));
+	}
+
+	[Fact]
+	public void VipClubSellsTheChosenAccount()
+	{
+		game.Home();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
+		game.Tap(game.Open<Gui.Map.CityButtonsForm>(5).FindDescendantByName("btn_shop"));
+		game.Tap(game.Open<CityShopForm>(5).FindDescendantByName("btn_vip"));
+		VIPForm vip = game.Open<VIPForm>(5);
+		game.Tap(vip.FindDescendant<ButtonWidget>(b => b.Tag == "ButtonTime1"));
+		game.Tap(vip.FindDescendantByName("button_buy"));
+		Assert.NotNull(game.Open<VipCongratForm>(5));
+		Assert.True(GameData.hero.hasVipAccount());
+	}
+}

@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using BattleSerializer;
+using BattleSerialiser;
+using Xunit;
+
+// Fights: the attack button's enemy search, the fight the server starts, the record downloaded
+// from the battle server and replayed by the battle controller up to its result.
+[Collection("game")]
+public class BattleTests
+{
+	private readonly GameFixture game;
+
+	public BattleTests(GameFixture game)
+	{
+		this.game = game;
+	}
+
+	private Gui.BattleArenaForm FightFromSearch<T>()
+	{
+		game.Home();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
+		Gui.FindEnemyForm find = game.Open<Gui.FindEnemyForm>(5);
+		Gui.FindEnemySlotWidget slot = null;
+		Assert.True(game.RunUntil(() => (slot = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is T)) != null, 5));
+		game.Tap(slot.FindDescendantByName("button_fight"));
+		return game.Open<Gui.BattleArenaForm>(10);
+	}
+
+	private void Leave(Gui.BattleArenaForm arena)
+	{
+		game.Tap(arena.FindDescendantByName("button_exit"));
+		game.Home();
+	}
+
+	[Fact]
+	public void NpcFightFromTheSearchIsReplayedToTheWin()
+	{
+		Gui.BattleArenaForm arena = FightFromSearch<Logic.NPCSearchData>();
+		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
+		Assert.Equal("Player!", ((Gui.TextWidget)arena.FindDescendantByName("win_message_username")).Text);
+		Leave(arena);
+	}
+
+	[Fact]
+	public void LostFightAgainstAHeroShowsTheFailInfo()
+	{
+		Gui.BattleArenaForm arena = FightFromSearch<Logic.SearchHero>();
+		Gui.BattleFailInfoForm fail = game.Open<Gui.BattleFailInfoForm>(20);
+		Assert.NotNull(fail);
+		game.Tap(fail.FindDescendantByName("button_ok"));
+		Leave(arena);
+	}
+
+	[Fact]
+	public void ConsoleBattleReplaysTheRecord()
+	{
+		game.Home();
+		game.Command("battle 4003");
+		Gui.BattleArenaForm arena = game.Open<Gui.BattleArenaForm>(10);
+		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
+		Leave(arena);
+	}
+
+	// LeaveArenaCmd walks a living unit off and waits for the end of its move.
+	[Fact]
+	public void AUnitWalkingOffTheArenaLetsTheReplayGoOn()
+	{
+		game.Home();
+		var battle = new BattleSerializer.BattleSerializer { arenaId = 4001, teamsName = new[] { "", "" } };
+		battle.teams.Add(new List<UnitSerializer> { new HeroSerializer { Id = 0, Name = "Player", Hp = 100, HpMax = 100, Hid = 1, Equip = new short[7], Colors = new byte[7] } });
+		battle.teams.Add(new List<UnitSerializer> { new NPCSerializer { Id = 1, Hp = 60, HpMax = 60, ProtoId = 4001 } });
+		battle.commands.Add(new ArenaCmdSerializer(SerializeHelper.CMD_LEAVE_ARENA) { owner = 1 });
+		battle.commands.Add(new CommandSerializer(SerializeHelper.CMD_WIN) { owner = 0 });
+		var output = new ObjectOutput();
+		battle.writeExternal(output);
+
+		Logic.BattleHandler.onBattleLoad(output.getRawData(), false, 4009, false, true, null, 0);
+		Gui.BattleArenaForm arena = game.Open<Gui.BattleArenaForm>(5);
+		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
+		Leave(arena);
+	}
+
+	// A reward holding both factory resources and cars reads back as it was written.
+	[Fact]
+	public void RewardWithResourcesAndCarsReadsBack()
+	{
+		var prize = new PrizeSerializer { money = 5,
+			resources = new List<ResourceSerializer> { new ResourceSerializer(2, 3, 4) },
+			cars = new List<CarSerializer> { new CarSerializer(7, 1, 2) } };
+		var output = new ObjectOutput();
+		prize.writeExternal(output);
+		var input = new ObjectInput();
+		input.init(output.getRawData(), false, 0);
+		var read = new PrizeSerializer();
+		read.readExternal(input);
+
+		Assert.Equal(4, read.resources[0].count);
+		Assert.Equal(7, read.cars[0].carId);
+	}
+
+	// In a JSON reply an inline part whose keys are all absent is absent, as in a binary one: an
+	// NPC fight without managed data is downloaded, not stepped.
+	[Fact]
+	public void NpcStartReplyWithoutManagedDataHasNone()
+	{
+		var reply = new Logic.NetworkEventResponse("battle.npc_start", JsonExtention.getJsonData("{\"bid\":5,\"first\":true}"));
+		var stepped = new Logic.NetworkEventResponse("battle.npc_start", JsonExtention.getJsonData("{\"bid\":5,\"is\":true,\"if\":false,\"d\":\"\",\"cp\":[],\"sd\":[],\"scn\":2}"));
+
+		Assert.Null(reply.GetModel<Logic.ProtocolModels.BattleNpcResponseProtocolModel>().managedBattleData);
+		Assert.Equal(2, stepped.GetModel<Logic.ProtocolModels.BattleNpcResponseProtocolModel>().managedBattleData.splitCommandNum);
+	}
+}

@@ -1,0 +1,139 @@
+using System.Linq;
+using Gui;
+using Logic;
+using Xunit;
+
+// Mail, notepad and friends: the notepad button, the mail list, letters, friends and enemies.
+[Collection("game")]
+public class MailTests
+{
+	private readonly GameFixture game;
+
+	public MailTests(GameFixture game)
+	{
+		this.game = game;
+	}
+
+	/// <summary>The widget of that name under the root.</summary>
+	internal static T W<T>(Widget root, string name) where T : Widget
+	{
+		return (T)root.FindDescendantByName(name);
+	}
+
+	/// <summary>The texts of the shown text widgets of that name under the root.</summary>
+	internal static string[] Texts(Widget root, string name)
+	{
+		System.Collections.Generic.List<string> texts = new System.Collections.Generic.List<string>();
+		System.Action<Widget> walk = null;
+		walk = w =>
+		{
+			if (!w.Visible)
+				return;
+			if (w.Name == name && w is TextWidget)
+				texts.Add(((TextWidget)w).Text);
+			foreach (Widget child in w.ChildList)
+				walk(child);
+		};
+		walk(root);
+		return texts.ToArray();
+	}
+
+	private NotepadForm OpenTab(string tag)
+	{
+		game.Home();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+		NotepadForm form = game.Open<NotepadForm>();
+		game.Tap(W<ButtonGroupWidget>(form, "button_tabs").Buttons.First(b => b.Tag == tag));
+		return form;
+	}
+
+	[Fact]
+	public void NotepadShowsTheLettersOfTheMailList()
+	{
+		NotepadForm form = OpenTab("all");
+		Assert.True(game.RunUntil(() => Texts(form, "label_mail_desc").Length == 2));
+		string[] letters = Texts(form, "label_mail_desc");
+		Assert.Contains("You challenged", letters[0]);
+		Assert.Contains("Rocky", letters[0]);
+		Assert.Equal("Welcome: The stage is yours.", letters[1]);
+	}
+
+	[Fact]
+	public void FriendsAndEnemiesAreListedAndRemoved()
+	{
+		NotepadForm form = OpenTab("fnds");
+		Assert.True(game.RunUntil(() => Texts(form, "label_friend_name").Any(t => t.Contains("Rocky"))));
+		game.Tap(form.FindDescendantByName("button_friend_delete"));
+		Assert.True(game.RunUntil(() => GameData.getFriendsCount() == 0));
+		game.Settle();
+
+		game.Tap(W<ButtonGroupWidget>(form, "button_tabs").Buttons.First(b => b.Tag == "enms"));
+		Assert.True(game.RunUntil(() => Texts(form, "label_enemy_name").Any(t => t.Contains("Slick"))));
+		game.Tap(form.FindDescendantByName("button_enemy_delete"));
+		Assert.True(game.RunUntil(() => GameData.getEnemiesCount() == 0));
+		game.Settle();
+	}
+
+	[Fact]
+	public void NewLetterIsSentOrRefusedWhenTooShort()
+	{
+		NotepadForm notepad = OpenTab("all");
+		game.Tap(notepad.FindDescendantByName("button_mail_create"));
+		NewMailForm form = game.Open<NewMailForm>();
+		W<EditBoxWidget>(form, "editbox_addressee").EditWidget.Text = "Rocky";
+		W<EditBoxWidget>(form, "editbox_message").EditWidget.Text = "Hi";
+		game.Tap(form.FindDescendantByName("button_send"));
+		MessageForm warning = game.Open<MessageForm>();
+		Assert.Equal("The letter is too short.", Texts(warning, "label_text").Single());
+		game.Tap(warning.FindDescendantByName("button_ok"));
+
+		W<EditBoxWidget>(form, "editbox_message").EditWidget.Text = "Let's play together.";
+		game.Tap(form.FindDescendantByName("button_send"));
+		Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm && Texts(f, "label_text").Contains("Your letter has been sent.")) != null));
+	}
+
+	/// <summary>A message the server pushes to the game session.</summary>
+	internal static void Push(GameFixture game, string cmd, string json)
+	{
+		foreach (GameServer.Session session in game.Server.Sessions())
+			if (session.zone != GameServer.Session.ChatZone)
+				session.Reply(cmd, LitJson.JsonMapper.ToObject(json));
+	}
+
+	[Fact]
+	public void ImportantLetterOpensFromTheNotepadButtonAndIsMarkedRead()
+	{
+		game.Home();
+		Push(game, "mail.imc", "{\"total\": 1}");
+		Assert.True(game.RunUntil(() => GameData.importantMailCount == 1));
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+		ImportantMailForm form = game.Open<ImportantMailForm>();
+		Assert.True(game.RunUntil(() => Texts(form, "label_message").Any(t => t.EndsWith("Tour news: A new tour starts today."))));
+		Assert.True(game.RunUntil(() => GameData.importantMailCount == 0));
+	}
+
+	[Fact]
+	public void AwaySummaryCountsUpTheIncome()
+	{
+		game.Home();
+		// The session spawns the summary once the main tutorial is over, which has no data here.
+		AttackInfoForm.StartSession(new OfflineActivitySummary { incs = 10, inct = 20, incw = 5 }, GameData.hero.money);
+		AttackInfoForm.StopSession();
+		AttackInfoForm form = Widget.Spawn<AttackInfoForm>();
+		game.Tap(form.FindDescendantByName("touch_consumer"));
+		Assert.True(game.RunUntil(() => W<TextWidget>(form, "label_amount_total").Text == GameRender.FormatAsMoney(35)));
+		game.Tap(form.FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Form.Query(f => f is AttackInfoForm) == null));
+	}
+
+	[Fact]
+	public void HeroIsAddedToTheNotepadAsEnemy()
+	{
+		game.Home();
+		int enemies = GameData.getEnemiesCount();
+		AddNotepadForm.Show(4, "Nova");
+		AddNotepadForm form = game.Open<AddNotepadForm>();
+		game.Tap(form.FindDescendantByName("button_add"));
+		Assert.True(game.RunUntil(() => GameData.getEnemiesCount() == enemies + 1 && Form.Query(f => f is AddNotepadForm) == null));
+	}
+}

@@ -1,0 +1,146 @@
+using System.Linq;
+using Xunit;
+
+// The city's roulette, the totalizator and the game modes the server only pushes to (cars,
+// dungeons, the atomic game, collections), against the game-server stand-in.
+[Collection("game")]
+public class MiniGameTests
+{
+	private readonly GameFixture game;
+
+	public MiniGameTests(GameFixture game)
+	{
+		this.game = game;
+	}
+
+	[Fact]
+	public void PushedCarsDungeonsAtomicGameAndCollectionsReachTheGameData()
+	{
+		game.Home();
+		game.Server.Push("car.list", "{\"list\":[{\"id\":6001,\"fid\":6002}]}");
+		game.Server.Push("dng.list", "{\"list\":[{\"id\":6003,\"lvl\":3}]}");
+		game.Server.Push("atom.info", "{\"lvl\":4,\"rf\":10}");
+		game.Server.Push("colls.list", "{\"list\":{\"list\":[{\"id\":6004,\"ttl\":5,\"c\":[1,2]}]}}");
+		Assert.True(game.RunUntil(() => Logic.GameData.getCollectionData(6004) != null, 5));
+		Assert.Equal(6002, Logic.GameData.hero.findCar(6001).fid);
+		Assert.Equal(3, Logic.GameData.findDungeon(6003).lvl);
+		Assert.Equal(4, Logic.GameData.atomicGame.lvl);
+		Assert.Equal(5, Logic.GameData.getCollectionData(6004).ttl);
+	}
+
+	[Fact]
+	public void RouletteSpinShowsTheServersPrizeAndClaimsIt()
+	{
+		game.Home();
+		int level = Logic.GameData.hero.lvl;
+		Logic.GameData.hero.lvl = Logic.Roulette.RouletteModel.MinHeroLevel;
+		try
+		{
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
+			game.Tap(game.Open<Gui.Map.CityButtonsForm>(5).FindDescendantByName("btn_roulette"));
+			game.Tap(game.Open<Gui.Roulette.RouletteForm>(5).FindDescendantByName("SpinButton"));
+			Gui.Roulette.RoulettePrizeForm prize = game.Open<Gui.Roulette.RoulettePrizeForm>(15);
+			Assert.Equal(5, Logic.Roulette.RouletteModel.SpinInfo.Prize.stars);
+			game.Tap(prize.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => Logic.Roulette.RouletteModel.SpinInfo.CanSpin && Logic.Roulette.RouletteModel.SpinInfo.Prize == null, 5));
+		}
+		finally
+		{
+			Logic.GameData.hero.lvl = level;
+		}
+	}
+
+	[Fact]
+	public void TotalizatorFromTheHotNewsShowsTheServersTote()
+	{
+		game.Home();
+		int level = Logic.GameData.hero.lvl;
+		game.Server.Push("tote.act", "{\"tts\":[{\"id\":6001,\"bt\":2000000000}]}");
+		Assert.True(game.RunUntil(() => Logic.GameData.getCurrentTote() != null, 5));
+		Logic.GameData.hero.lvl = 2;
+		Gui.TutorialForm.isMainTutorialFinished = true;
+		Gui.HotNewsForm.StopSession();
+		Gui.HotNewsForm.Show(Logic.GameData.hero.id);
+		try
+		{
+			Gui.HotNewsForm news = game.Open<Gui.HotNewsForm>(5);
+			// The finished tutorial may bring the push notifications prompt first: declined.
+			Gui.Form.Query(form => form is Gui.ConfirmDialogForm)?.Destroy();
+			game.Tap(news.FindDescendantByName("button"));
+			Gui.TotalizatorStartForm start = game.Open<Gui.TotalizatorStartForm>(5);
+			Assert.Contains("6543", ((Gui.TextWidget)start.FindDescendantByName("jackpot")).Text);
+		}
+		finally
+		{
+			Gui.TutorialForm.isMainTutorialFinished = false;
+			Logic.GameData.hero.lvl = level;
+		}
+	}
+
+	/// <summary>The board's type at x, y with the two cells a and b swapped.</summary>
+	private static IMiniGameBoard.TokenType At(IMiniGameBoard board, int x, int y, int[] a, int[] b)
+	{
+		if (x == a[0] && y == a[1]) { x = b[0]; y = b[1]; }
+		else if (x == b[0] && y == b[1]) { x = a[0]; y = a[1]; }
+		IToken token = x < 0 || y < 0 || x > 7 || y > 7 ? null : board.TokenAt(x, y);
+		return token == null || token.Type == IMiniGameBoard.TokenType.GEAR ? IMiniGameBoard.TokenType.NONE : token.Type;
+	}
+
+	/// <summary>Two neighbour cells whose swap lines up three of a kind, or null.</summary>
+	private static int[][] FindMatchingSwap(IMiniGameBoard board)
+	{
+		for (int x = 0; x < 8; x++)
+			for (int y = 0; y < 8; y++)
+				foreach (int[] b in new[] { new[] { x + 1, y }, new[] { x, y + 1 } })
+				{
+					int[] a = { x, y };
+					if (At(board, b[0], b[1], a, a) == IMiniGameBoard.TokenType.NONE || At(board, x, y, a, a) == IMiniGameBoard.TokenType.NONE)
+						continue;
+					foreach (int[] c in new[] { a, b })
+						for (int i = -2; i <= 0; i++)
+						{
+							IMiniGameBoard.TokenType t = At(board, c[0], c[1], a, b);
+							if (t != IMiniGameBoard.TokenType.NONE && Enumerable.Range(i, 3).All(k => At(board, c[0] + k, c[1], a, b) == t))
+								return new[] { a, b };
+							if (t != IMiniGameBoard.TokenType.NONE && Enumerable.Range(i, 3).All(k => At(board, c[0], c[1] + k, a, b) == t))
+								return new[] { a, b };
+						}
+				}
+		return null;
+	}
+
+	/// <summary>A click on cell x, y of the board (row 0 at the bottom).</summary>
+	private void TapCell(Gui.Widget area, int x, int y)
+	{
+		Geom2d.Rect rect = area.ScreenRect;
+		Geom2d.Vector at = (new Geom2d.Vector(rect.X + (x + 0.5f) * rect.Width / 8, rect.Y + (7.5f - y) * rect.Height / 8) * Gui.GuiSystem.Scale + Gui.GuiSystem.Translation) * GuiScreenInfo.AvRatio();
+		UnityEngine.Input.mousePosition = new UnityEngine.Vector3(at.x, GuiScreenInfo.Height - at.y, 0);
+		UnityEngine.Input.SetMouseButton(0, true);
+		game.RunUntil(() => false, 0.1);
+		UnityEngine.Input.SetMouseButton(0, false);
+		game.RunUntil(() => false, 0.1);
+	}
+
+	[Fact]
+	public void MusBoxBoardStartsASwapMatchesAndTheFinishIsSent()
+	{
+		game.Home();
+		int level = Logic.GameData.hero.lvl;
+		Logic.GameData.hero.lvl = Logic.HeroData.MINIGAME_REQUIRED_LEVEL;
+		try
+		{
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_musbox"));
+			Gui.MusBoxForm form = game.Open<Gui.MusBoxForm>(5);
+			IMiniGameBoard board = ((Gui.MinigameBoardWidget)form.FindDescendantByName("minigameboard")).GameBoard;
+			Assert.True(game.RunUntil(() => Gui.MusBoxForm.IsGameInProcess && board.TokenAt(7, 7) != null && !board.IsAnythingInAction, 10));
+			int[][] swap = FindMatchingSwap(board);
+			TapCell(form.FindDescendantByName("anim_area"), swap[0][0], swap[0][1]);
+			TapCell(form.FindDescendantByName("anim_area"), swap[1][0], swap[1][1]);
+			Assert.True(game.RunUntil(() => Gui.MusBoxForm.coins > 0, 10));
+		}
+		finally
+		{
+			Logic.GameData.hero.lvl = level;
+		}
+	}
+}

@@ -1,0 +1,93 @@
+using Xunit;
+
+// The profile (HUD settings button) and the social login it offers; the sign-in services stand in
+// as not signed in.
+[Collection("game")]
+public class ProfileTests
+{
+	private readonly GameFixture game;
+
+	public ProfileTests(GameFixture game)
+	{
+		this.game = game;
+	}
+
+	private Gui.ProfileForm OpenProfile()
+	{
+		game.Home();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_settings"));
+		return game.Open<Gui.ProfileForm>(5);
+	}
+
+	[Fact]
+	public void SignUpOffersTheNetworksAndARefusedLoginKeepsTheGuest()
+	{
+		Gui.ProfileForm profile = OpenProfile();
+		game.Tap(profile.FindDescendantByName("SignUpButton"));
+		Gui.MigrateDialogForm migrate = game.Open<Gui.MigrateDialogForm>(5);
+		game.Tap(migrate.FindDescendantByName("button_fb"));
+		Assert.True(game.RunUntil(() => migrate.GetAge() == Gui.Widget.Age.Destroyed, 5));
+		Assert.IsType<GuestSocialApi>(GameCore.MainSocialApi);
+		Assert.False(SocialApi.InstanceOf<FacebookSocialApi>().isLogin);
+	}
+
+	[Fact]
+	public void ANetworkOfTheProfileListLeadsToTheSameSignUp()
+	{
+		Gui.Widget list = OpenProfile().FindDescendantByName("connectStack");
+		game.Tap(list.FirstChild.Value.FindDescendantByName("connect"));
+		Assert.NotNull(game.Open<Gui.MigrateDialogForm>(5));
+		game.Home();
+	}
+
+	[Fact]
+	public void LogOutAsksThenReconnectsToTheLoginForm()
+	{
+		game.Tap(OpenProfile().FindDescendantByName("LogOutButton"));
+		game.Tap(game.Open<Gui.ConfirmDialogForm>(5).FindDescendantByName("button_ok"));
+		Gui.LoginForm login = game.Open<Gui.LoginForm>(30);
+		game.Tap(login.FindDescendantByName("button_login"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.name == "Player", 30));
+	}
+
+	[Fact]
+	public void TheYachtOpensTheInvitesWhoseRewardIsTakenAndWhoseInviteAsksForANetwork()
+	{
+		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("yacht"));
+		Gui.InviteFriendsForm invites = game.Open<Gui.InviteFriendsForm>(5);
+		var state = (Gui.SwitchWidget)invites.FindDescendantByName("switch_progress_button");
+		// Two friends confirmed (get.sn_gif): the first reward, for one friend, is ready.
+		Assert.Equal("button", state.ActiveTag);
+		game.Tap(invites.FindDescendantByName("button_take"));
+		Assert.True(game.RunUntil(() => state.ActiveTag == "progress", 5));
+		Assert.Equal(1, Logic.GameData.invitesData.userInvites.lastRewardFriendCount);
+		game.Tap(invites.FindDescendantByName("button_invite"));
+		Assert.NotNull(game.Open<Gui.SnLoginForm>(5));
+		game.Home();
+	}
+
+	[Fact]
+	public void ASharedPostsLinkBringsTheShareReward()
+	{
+		game.Home();
+		// Opened by the link of a post, then sent when the hero is in (as after get.hero).
+		Common.Platform.OnHandleOpenURL("http://share.invalid/?t=token", "fb");
+		Common.Platform.SendWallPostURL(Logic.GameData.hero.id);
+		Gui.SharingRewardForm form = game.Open<Gui.SharingRewardForm>(5);
+		Assert.True(game.RunUntil(() => !form.FindDescendantByName("fail").Visible, 5));
+		// get.last_tbr at login: no best reward given yet today, so the best one is offered.
+		Assert.Equal(30, Gui.SharingRewardForm.BestRewardMoney);
+		game.Home();
+	}
+
+	[Fact]
+	public void RateUsOkIsRemembered()
+	{
+		game.Home();
+		Gui.RateUsForm.Spawn();
+		game.Tap(game.Open<Gui.RateUsForm>(5).FindDescendantByName("button_ok"));
+		Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("RateUsDone", 0));
+		UnityEngine.PlayerPrefs.DeleteKey("RateUsDone");
+	}
+}

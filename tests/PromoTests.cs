@@ -1,0 +1,29 @@
+using Xunit;
+
+// A promo event the server announces: its button on the map screen, its form with the event's
+// presents, and a present bought through the shop's buy dialog.
+[Collection("game")]
+public class PromoTests
+{
+	private readonly GameFixture game;
+
+	public PromoTests(GameFixture game)
+	{
+		this.game = game;
+	}
+
+	[Fact]
+	public void PromoEventFromTheServerShowsItsButtonAndSellsItsPresent()
+	{
+		game.Home();
+		Gui.Widget button = Gui.Hud.HudForm.Get().FindDescendantByName("promo_winter");
+		game.Server.Push("promo.status", "{\"list\":[{\"id\":6001,\"label\":\"winter_sale_01\",\"presents\":true,\"start\":0,\"etm\":4000000000000}]}");
+		Assert.True(game.RunUntil(() => button.Visible, 5));
+		game.Tap(button);
+		Gui.Events.WinterEventForm form = game.Open<Gui.Events.WinterEventForm>(5);
+		Assert.True(game.RunUntil(() => form.FindDescendantByName("button_buy1") != null, 5));
+		game.Tap(form.FindDescendantByName("button_buy1"));
+		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(6101) != null, 5));
+	}
+}
