@@ -2,8 +2,9 @@ using Gui;
 using Logic;
 using Xunit;
 
-// The bank (rubies for real money), the star exchange and the VIP club: what the server sells and
-// what the hero holds after it answers. A bank pack is never paid here: the store stays unpaid.
+// The bank (rubies for real money), the star exchange, the VIP club and the special offers: what
+// the server sells and what the hero holds after it answers. A bank pack is never paid here: the
+// store stays unpaid.
 [Collection("game")]
 public class BankTests
 {
@@ -27,7 +28,7 @@ public class BankTests
 		TapHudBar("gems_bar");
 		BankForm bank = game.Open<BankForm>(5);
 		BankSlotWidget pack = null;
-		Assert.True(game.RunUntil(() => (pack = bank.FindDescendant<BankSlotWidget>(s => true)) != null, 5));
+		Assert.True(game.RunUntil(() => (pack = bank?.FindDescendant<BankSlotWidget>(s => true)) != null, 5));
 		Assert.Equal("10", ((TextWidget)pack.FindDescendantByName("label_rubins")).Text);
 		game.Tap(pack.FindDescendantByName("button_buy"));
 		bool answered = false;
@@ -39,6 +40,7 @@ public class BankTests
 	[Fact]
 	public void ExchangeTurnsRubiesIntoStarsAsTheServerSays()
 	{
+		GameData.hero.reals = 5;
 		TapHudBar("stars_bar");
 		ExchangeForm exchange = game.Open<ExchangeForm>(5);
 		ButtonWidget ok = (ButtonWidget)exchange.FindDescendantByName("button_ok");
@@ -50,6 +52,8 @@ public class BankTests
 	[Fact]
 	public void VipClubSellsTheChosenAccount()
 	{
+		// The week's account costs 3 rubies.
+		GameData.hero.reals = 5;
 		game.Home();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
 		game.Tap(game.Open<Gui.Map.CityButtonsForm>(5).FindDescendantByName("btn_shop"));
@@ -59,5 +63,17 @@ public class BankTests
 		game.Tap(vip.FindDescendantByName("button_buy"));
 		Assert.NotNull(game.Open<VipCongratForm>(5));
 		Assert.True(GameData.hero.hasVipAccount());
+	}
+
+	[Fact]
+	public void SpecialOfferButtonOpensTheOfferAndABoughtLotCountsItDown()
+	{
+		game.Home();
+		Gui.Hud.SpecialOfferButtonWidget button = null;
+		Assert.True(game.RunUntil(() => (button = Gui.Hud.HudForm.Get().FindDescendant<Gui.Hud.SpecialOfferButtonWidget>(b => b.Visible)) != null, 5));
+		game.Tap(button.FindDescendantByName("action_button"));
+		SpecialOfferForm offer = game.Open<SpecialOfferForm>(5);
+		game.Tap(offer.FindDescendant<SpecialOfferLotWidget>(l => true).FindDescendantByName("button_buy"));
+		Assert.True(game.RunUntil(() => GameData.findSpecialOffer(2001)?.startCounterValue == 9, 5));
 	}
 }

@@ -15,15 +15,25 @@ public class BattleTests
 		this.game = game;
 	}
 
-	private Gui.BattleArenaForm FightFromSearch<T>()
+	private Gui.BattleArenaForm FightFromSearch<T>(bool toEnd)
 	{
 		game.Home();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
 		Gui.FindEnemyForm find = game.Open<Gui.FindEnemyForm>(5);
 		Gui.FindEnemySlotWidget slot = null;
-		Assert.True(game.RunUntil(() => (slot = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is T)) != null, 5));
+		Assert.True(game.RunUntil(() => find != null && (slot = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is T)) != null, 5));
 		game.Tap(slot.FindDescendantByName("button_fight"));
-		return game.Open<Gui.BattleArenaForm>(10);
+		return Arena(toEnd);
+	}
+
+	// The arena once it is open; once the fight runs, the end button plays the record to its end at once.
+	private Gui.BattleArenaForm Arena(bool toEnd)
+	{
+		Gui.BattleArenaForm arena = game.Open<Gui.BattleArenaForm>(10);
+		Assert.NotNull(arena);
+		if (toEnd && game.RunUntil(() => Battle.BattleController.instance.IsInBattle(), 5))
+			game.Tap(arena.FindDescendantByName("button_end"));
+		return arena;
 	}
 
 	private void Leave(Gui.BattleArenaForm arena)
@@ -35,7 +45,7 @@ public class BattleTests
 	[Fact]
 	public void NpcFightFromTheSearchIsReplayedToTheWin()
 	{
-		Gui.BattleArenaForm arena = FightFromSearch<Logic.NPCSearchData>();
+		Gui.BattleArenaForm arena = FightFromSearch<Logic.NPCSearchData>(true);
 		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
 		Assert.Equal("Player!", ((Gui.TextWidget)arena.FindDescendantByName("win_message_username")).Text);
 		Leave(arena);
@@ -44,7 +54,7 @@ public class BattleTests
 	[Fact]
 	public void LostFightAgainstAHeroShowsTheFailInfo()
 	{
-		Gui.BattleArenaForm arena = FightFromSearch<Logic.SearchHero>();
+		Gui.BattleArenaForm arena = FightFromSearch<Logic.SearchHero>(false);
 		Gui.BattleFailInfoForm fail = game.Open<Gui.BattleFailInfoForm>(20);
 		Assert.NotNull(fail);
 		game.Tap(fail.FindDescendantByName("button_ok"));
@@ -56,7 +66,7 @@ public class BattleTests
 	{
 		game.Home();
 		game.Command("battle 4003");
-		Gui.BattleArenaForm arena = game.Open<Gui.BattleArenaForm>(10);
+		Gui.BattleArenaForm arena = Arena(true);
 		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
 		Leave(arena);
 	}
@@ -75,7 +85,7 @@ public class BattleTests
 		battle.writeExternal(output);
 
 		Logic.BattleHandler.onBattleLoad(output.getRawData(), false, 4009, false, true, null, 0);
-		Gui.BattleArenaForm arena = game.Open<Gui.BattleArenaForm>(5);
+		Gui.BattleArenaForm arena = Arena(false);
 		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
 		Leave(arena);
 	}

@@ -58,6 +58,9 @@ public class GameFixture : IDisposable
 	/// <summary>Closes every form but the map screen's and settles: a test starts from the map.</summary>
 	public void Home()
 	{
+		// A wait form closed under a pending query keeps the query waiting, and 10 s on its timeout
+		// message takes every touch: let the replies in first, and drop what still waits below.
+		RunUntil(() => Gui.WaitForm.getWaitingRequests().Length == 0, 5);
 		System.Collections.Generic.List<Gui.Form> open = new System.Collections.Generic.List<Gui.Form>();
 		Gui.Form.ForEach(form => open.Add(form));
 		foreach (Gui.Form form in open)
@@ -65,8 +68,9 @@ public class GameFixture : IDisposable
 			if (!(form is Gui.Map.MapForm || form is Gui.Hud.HudForm || form is Gui.TaskQuests.TaskQuestPanel) && form.GetAge() == Gui.Widget.Age.Constructed)
 				form.Destroy();
 		}
-		// A full-screen form stored the HUD in the history when it opened: bring it back.
-		if (Gui.Hud.HudForm.Get() == null)
+		Gui.WaitForm.clearWaiters();
+		// A full-screen form stored the HUD in the history when it opened (the HUD may still be fading out): bring it back.
+		if (Gui.Hud.HudForm.Get() == null || Gui.Hud.HudForm.Get().GetAge() != Gui.Widget.Age.Constructed)
 			Gui.MainForm.RestoreFirst();
 		Settle();
 	}

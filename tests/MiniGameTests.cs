@@ -132,11 +132,23 @@ public class MiniGameTests
 			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_musbox"));
 			Gui.MusBoxForm form = game.Open<Gui.MusBoxForm>(5);
 			IMiniGameBoard board = ((Gui.MinigameBoardWidget)form.FindDescendantByName("minigameboard")).GameBoard;
-			Assert.True(game.RunUntil(() => Gui.MusBoxForm.IsGameInProcess && board.TokenAt(7, 7) != null && !board.IsAnythingInAction, 10));
-			int[][] swap = FindMatchingSwap(board);
-			TapCell(form.FindDescendantByName("anim_area"), swap[0][0], swap[0][1]);
-			TapCell(form.FindDescendantByName("anim_area"), swap[1][0], swap[1][1]);
-			Assert.True(game.RunUntil(() => Gui.MusBoxForm.coins > 0, 10));
+			Gui.Widget area = form.FindDescendantByName("anim_area"), lockFill = form.FindDescendantByName("locking_fill");
+			int[][] swap;
+			Assert.True(game.RunUntil(() => Gui.MusBoxForm.IsGameInProcess, 10));
+			// Each move raises a row of blockers (turnsToBlock 1): the board runs out of moves and the game finishes.
+			for (int move = 0; move < 16; move++)
+			{
+				Assert.True(game.RunUntil(() => !Gui.MusBoxForm.IsGameInProcess || board.TokenAt(7, 7) != null && !lockFill.ConsumeTouches && !board.IsAnythingInAction, 10));
+				if (!Gui.MusBoxForm.IsGameInProcess || (swap = FindMatchingSwap(board)) == null)
+					break;
+				TapCell(area, swap[0][0], swap[0][1]);
+				TapCell(area, swap[1][0], swap[1][1]);
+				Assert.True(move > 0 || game.RunUntil(() => Gui.MusBoxForm.coins > 0, 5));
+			}
+			// m3.fnsh sent the game's history; its reply sets the coins.
+			Assert.True(game.RunUntil(() => !Gui.MusBoxForm.IsGameInProcess && Gui.MusBoxForm.coins == 25, 15));
+			// The shop list it asks for then comes in: nothing is left waiting.
+			Assert.True(game.RunUntil(() => Gui.WaitForm.getWaitingRequests().Length == 0, 5));
 		}
 		finally
 		{

@@ -45,6 +45,10 @@ public class ShopTests
 	[Fact]
 	public void SalonSellsTheChosenColourAndTheHeroWearsIt()
 	{
+		// The hero wears hair 1 in colour 0 and has the 10 that colour 1 costs.
+		Logic.GameData.hero.equip[1] = 1;
+		Logic.GameData.hero.colors[1] = 0;
+		Logic.GameData.hero.money = 100;
 		Gui.BoutiqueForm salon = OpenFromCity<Gui.BoutiqueForm>("btn_salon");
 		game.Tap(salon.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "hair"));
 		Gui.ColorItemWidget colour = null;

@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension: login/enter, hero creation, get.hero, get.stm, the map's change times, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension: login/enter, hero creation, get.hero, get.stm, the map's change times, the hero changes that purchase replies carry, the hero's tutorial and conversion bits, the running text quest, and replies kept as data.
 using System;
 using System.Text.RegularExpressions;
 using LitJson;
@@ -41,6 +41,7 @@ namespace GameServer
                     _getHero(session, query);
                     break;
                 case "get.stm":
+                case "get.grh":
                     JsonData time = Session.NewObject();
                     time["tm"] = Now();
                     session.Reply(cmd, time);
@@ -66,6 +67,41 @@ namespace GameServer
                 case "map.map":
                     session.Reply(cmd, _map());
                     break;
+                case "aquest.finish":
+                    // The reply file's reward and list, for the quest the hero finishes.
+                    JsonData finished = _server.ReplyData(cmd);
+                    finished["qid"] = _int(query, "id", 0);
+                    session.Reply(cmd, finished);
+                    break;
+                case "tquest.start":
+                case "tquest.finish":
+                case "tquest.cancel":
+                    // One text quest runs at a time: the start keeps its id and start time, a finish or cancel ends it.
+                    session.hero["tquest"] = cmd == "tquest.start" ? _int(query, "id", 0) : 0;
+                    session.hero["tquest_tm"] = (int)(Now() / 1000);
+                    session.Reply(cmd, _server.ReplyData(cmd));
+                    break;
+                case "tquest.list":
+                    // The running quest is in progress (2) until its duration is over, then finished (3).
+                    JsonData tquests = _server.ReplyData(cmd);
+                    foreach (JsonData tquest in tquests["q"])
+                    {
+                        if (session.hero.ContainsKey("tquest") && (int)tquest["qid"] == (int)session.hero["tquest"])
+                        {
+                            tquest["wst"] = session.hero["tquest_tm"];
+                            tquest["st"] = Now() / 1000 < (int)tquest["wst"] + (int)tquest["dr"] ? 2 : 3;
+                        }
+                    }
+                    session.Reply(cmd, tquests);
+                    break;
+                case "concert.list":
+                    // The concerts of the reply file start five minutes from now.
+                    JsonData concerts = _server.ReplyData(cmd);
+                    concerts["tm"] = Now();
+                    foreach (JsonData concert in concerts["concerts"])
+                        concert["stm"] = Now() / 1000 + 300;
+                    session.Reply(cmd, concerts);
+                    break;
                 case "group.info":
                     // The reply file keeps one band per id; the query asks for one.
                     JsonData groups = _server.ReplyData(cmd);
@@ -86,12 +122,35 @@ namespace GameServer
                     equip["c"] = Session.Get(query, "cls") ?? equip["c"];
                     session.Reply(cmd, equip);
                     break;
+                case "club.list":
+                    // One kept list per club type: club.list.json for the accounts (type 0),
+                    // club.list.<type>.json for the others.
+                    int clubType = _int(query, "type", 0);
+                    JsonData clubs = _server.ReplyData(clubType == 0 ? cmd : cmd + "." + clubType);
+                    clubs["type"] = clubType;
+                    session.Reply(cmd, clubs);
+                    break;
+                case "update.money":
+                    // The hero's money as the last hero changes left it, at the server's time.
+                    JsonData money = Session.NewObject();
+                    money["money"] = (session.header ?? _part(_server.ReplyData("get.hero"), "hero"))["money"];
+                    money["tm"] = Now();
+                    session.Reply(cmd, money);
+                    break;
                 case "shop.buy":
                 case "update.equip":
                 case "update.exchange":
                 case "club.buy":
                 case "shop.sell":
+                case "points.apply":
+                case "scf.coll":
                     session.Reply(cmd, _heroChanges(session, _server.ReplyData(cmd)));
+                    break;
+                case "update.cnv":
+                case "update.ttr":
+                    // The hero keeps the conversion and tutorial bits it is told of; the hero changes carry them back.
+                    string bitsKey = cmd.Substring("update.".Length);
+                    session.Reply(cmd, _bitChange(session, bitsKey, _int(query, bitsKey == "cnv" ? "flag" : "id", -1)));
                     break;
                 default:
                     session.Reply(cmd, _server.ReplyData(cmd));
@@ -129,17 +188,29 @@ namespace GameServer
                 return;
             }
             JsonData login = Session.Get(query, "login");
+            // Another hero (asked for by id) gets the reply file's hero under that id.
+            JsonData id = Session.Get(query, "id") ?? kept["id"];
             JsonData reply = _server.ReplyData("get.hero");
             reply["login"] = login != null && (bool)login;
-            reply["hid"] = kept["id"];
+            reply["hid"] = id;
             reply["stm"] = Now();
             reply["chtkn"] = session.chatToken;
             JsonData hero = _part(reply, "hero");
-            hero["id"] = kept["id"];
-            hero["header_id"] = kept["id"];
-            hero["body_id"] = kept["id"];
+            hero["id"] = id;
+            hero["header_id"] = id;
+            hero["body_id"] = id;
+            if ((int)id != (int)kept["id"])
+            {
+                session.Reply("get.hero", reply);
+                return;
+            }
             foreach (string key in new string[] { "name", "sex", "classID", "equip", "colors", "ctm" })
                 hero[key] = kept[key];
+            foreach (string key in new string[] { "cnv", "ttr" })
+            {
+                if (kept.ContainsKey(key))
+                    hero[key] = kept[key];
+            }
             foreach (string part in new string[] { "base", "actual" })
             {
                 JsonData stats = _part(hero, part);
@@ -232,6 +303,33 @@ namespace GameServer
                 whole["id"] = session.hero["id"];
                 change["header"] = session.header = whole;
             }
+            return reply;
+        }
+
+        /// <summary>
+        /// Sets the bit of the hero's kept "cnv" or "ttr" (eight bits to a number, as the client
+        /// reads them) and gives the hero's conversion change (flag 64) that carries both lists.
+        /// </summary>
+        private JsonData _bitChange(Session session, string key, int bit)
+        {
+            JsonData conv = Session.NewObject();
+            foreach (string name in new string[] { "cnv", "ttr" })
+            {
+                if (!session.hero.ContainsKey(name))
+                    session.hero[name] = JsonMapper.ToObject(_part(_server.ReplyData("get.hero"), "hero")[name].ToJson());
+                conv[name] = session.hero[name];
+            }
+            JsonData bits = conv[key];
+            if (bit >= 0 && bit / 8 < bits.Count)
+                bits[bit / 8] = (int)bits[bit / 8] | 1 << bit % 8;
+            JsonData change = Session.NewObject();
+            change["_t"] = 1;
+            change["type"] = "hero";
+            change["flags"] = 64;
+            change["conv"] = conv;
+            JsonData reply = Session.NewObject();
+            reply["_n"] = new JsonData();
+            reply["_n"].Add(change);
             return reply;
         }
 

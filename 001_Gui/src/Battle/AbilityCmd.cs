@@ -799,7 +799,6 @@ namespace Battle {
 				} else {
 					owner.SetCurPos(end.x, end.y);
 				}
-				owner.dispatchEvent(new BattleUnitEvent(BattleUnitEvent.MOVED, command));
 			}
 			return base.onEnd();
 		}

@@ -16,7 +16,7 @@ namespace Battle
         public const GameEvent HAS_WINNER = GameEvent.Win;
         public const GameEvent MANA_ANIM_EMITTED = GameEvent.UNIT_MANA_CHANGED_FINISHED;
         public const GameEvent MISS = GameEvent.MISS;
-        public const GameEvent MOVED = GameEvent.MOVED;
+        public const GameEvent MOVED = GameEvent.BATTLE__UNIT__ALL_ACTIONS_COMPLETED;
         public const GameEvent USE_ABILITY = GameEvent.ACTION_ACT;
 
         public object cmd;

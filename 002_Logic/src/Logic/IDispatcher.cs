@@ -239,17 +239,6 @@ namespace Logic
         HintDataChanged,
         ITEM_CHANGED,
         MANA_SPEND,
-        MATCH_GAME_BLOCK_FINISHED,
-        MATCH_GAME_BLOCK_STARTED,
-        MATCH_GAME_GAME_FINISHED,
-        MATCH_GAME_LESS_STONE_ACTIVE,
-        MATCH_GAME_NO_MORE_MOVES,
-        MATCH_GAME_ON_COMBO,
-        MATCH_GAME_ON_HAND_MATCH,
-        MATCH_GAME_ON_MATCH,
-        MATCH_GAME_ON_WAS_COMBO,
-        MATCH_GAME_WORLD_AWAKE,
-        MATCH_GAME_WORLD_SLEEP,
         NETTING_EFFECT_FINISHED,
         NETTING_ON_ACT,
         NEW_HERO,
@@ -264,7 +253,6 @@ namespace Logic
         POSE_CHANGED,
         PROMO_CLUB_AVAILABLE,
         PROPERTY_CHANGED,
-        QUEST_UPDATED,
         QuestsChanged,
         REORGANIZE,
         SHUT_DOWN_ABILITY,
@@ -316,7 +304,21 @@ namespace Logic
         ARENA_LEAVING,
         BLOCK,
         CREATE_POPUP,
-        MOVED
+        // The MusBox form's names for the events the match-three board raises. They take the
+        // board's values, so they stay last: a member after them would repeat a value.
+        MATCH_GAME_WORLD_AWAKE = WORLD_AWAKE,
+        MATCH_GAME_WORLD_SLEEP = WORLD_SLEEP,
+        MATCH_GAME_ON_HAND_MATCH = HAND_MATCH,
+        MATCH_GAME_ON_MATCH = AUTO_MATCH,
+        MATCH_GAME_ON_WAS_COMBO = COMBO,
+        MATCH_GAME_ON_COMBO = REGULAR_COMBO,
+        MATCH_GAME_NO_MORE_MOVES = GAME_FINISH,
+        MATCH_GAME_GAME_FINISHED = GAME_FINISHED,
+        MATCH_GAME_BLOCK_STARTED = BLOCKERS,
+        MATCH_GAME_BLOCK_FINISHED = BLOCKERS_FINISH,
+        MATCH_GAME_LESS_STONE_ACTIVE = LESS_STONE_ACTIVE,
+        // The task quest panel's name for the quest manager's change (notify).
+        QUEST_UPDATED = EVENT_CHANGED
     }
     public interface IEventDispatcher
     {

@@ -89,7 +89,7 @@ namespace Gui.Hud
         {
             HudForm form = Get();
             if ((form != null) && (form._bonusButtons != null))
-                form._bonusButtons.UpdateData();
+                form._bonusButtons.UpdateData(true);
         }
 
         /// <summary>

@@ -1,0 +1,153 @@
+using Xunit;
+
+// Text and task quests, ratings and achievements: each from its entry on the map screen, with the server's replies.
+[Collection("game")]
+public class QuestTests
+{
+	private readonly GameFixture game;
+
+	public QuestTests(GameFixture game)
+	{
+		this.game = game;
+	}
+
+	[Fact]
+	public void RatingButtonShowsTheServersList()
+	{
+		game.Home();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_rating"));
+		Gui.RatingForm form = game.Open<Gui.RatingForm>(5);
+		Assert.True(game.RunUntil(() => form.FindDescendant<Gui.RatingItemWidget>(r => r.Visible && ((Gui.TextWidget)r.FindDescendantByName("label_username")).Text.Contains(">Rocker<")) != null, 5));
+		game.Home();
+	}
+
+	[Fact]
+	public void ClaimedAchievementTakesTheServersRewardLevel()
+	{
+		game.Home();
+		Logic.Achievement achievement = Logic.GameData.achivements.Find(a => a.id == 1);
+		achievement.rewardLevel = 0;
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_acievements"));
+		game.Tap(game.Open<Gui.AchievementsForm>(5).FindDescendantByName("button_get"));
+		Assert.NotNull(game.Open<Gui.AchievementsShareDialog>(5));
+		Assert.Equal(1, achievement.rewardLevel);
+		game.Home();
+	}
+
+	/// <summary>The server's list holds quest 1 with that status; a tap on its actor in the panel (shown once the main tutorial is over).</summary>
+	private Logic.TaskQuestData TapTaskQuest(int status)
+	{
+		game.Home();
+		Gui.TutorialForm.isMainTutorialFinished = true;
+		try
+		{
+			Logic.GameData.removeTaskQuest(1);
+			game.Server.Push("aquest.list", "{\"list\":[{\"qid\":1,\"st\":" + status + ",\"max\":1,\"rwd\":{\"money\":20}}]}");
+			Assert.True(game.RunUntil(() => Logic.GameData.getTaskQuest(1) != null, 5));
+		}
+		finally
+		{
+			Gui.TutorialForm.isMainTutorialFinished = false;
+		}
+		// The finished tutorial may bring the push notifications prompt: declined.
+		game.Home();
+		game.Tap(Gui.Form.Query(f => f is Gui.TaskQuests.TaskQuestPanel).FindDescendantByType<Gui.TaskQuests.TaskQuestPanelActor>());
+		return Logic.GameData.getTaskQuest(1);
+	}
+
+	[Fact]
+	public void AcceptedTaskQuestIsInProgress()
+	{
+		TapTaskQuest(0);
+		Answer(game.Open<Gui.TaskQuests.QuestDialogForm>(5));
+		Assert.True(game.RunUntil(() => Logic.GameData.getTaskQuest(1).status == Logic.TaskQuestData.Status.IN_PROGRESS, 5));
+	}
+
+	/// <summary>Goes through the quest dialog's phrases and takes its offer, which closes it.</summary>
+	private void Answer(Gui.Widget dialog)
+	{
+		for (int i = 0; i < 5 && dialog.GetAge() == Gui.Widget.Age.Constructed; i++)
+			game.Tap(dialog.FindDescendantByName(dialog.FindDescendantByName("button_accept").Visible ? "button_accept" : "button_next"));
+	}
+
+	[Fact]
+	public void FinishedTaskQuestLeavesTheList()
+	{
+		TapTaskQuest(2);
+		Answer(game.Open<Gui.TaskQuests.QuestDialogForm>(5));
+		Assert.True(game.RunUntil(() => Logic.GameData.getTaskQuest(1) == null, 5));
+	}
+
+	[Fact]
+	public void CancelledTaskQuestGoesAndTheListComesBack()
+	{
+		Logic.TaskQuestData quest = TapTaskQuest(1);
+		game.Tap(game.Open<Gui.TaskQuests.TaskQuestForm>(5).FindDescendantByName("button_cancel"));
+		game.Tap(game.Open<Gui.ConfirmDialogForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Logic.GameData.getTaskQuest(1) != quest && Logic.GameData.getTaskQuest(1) != null, 5));
+	}
+
+	private void TapTextQuest()
+	{
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByType<Gui.Map.TextQuestWidget>().FindDescendantByType<Gui.Map.QuestIconWidget>());
+	}
+
+	private Logic.TextQuestData TextQuest()
+	{
+		return (Logic.TextQuestData)Logic.GameData.questList.value.Find(q => q is Logic.TextQuestData && q.qid == 1);
+	}
+
+	[Fact]
+	public void StartedTextQuestRunsUntilCancelled()
+	{
+		game.Home();
+		TapTextQuest();
+		game.Tap(game.Open<Gui.TextQuestStartForm>(5).FindDescendantByName("button_start"));
+		Assert.True(game.RunUntil(() => TextQuest() != null && TextQuest().isInProgress(), 5));
+		game.Settle();
+		TapTextQuest();
+		game.Tap(game.Open<Gui.TextQuestProgressForm>(5).FindDescendantByName("button_cancel"));
+		game.Tap(game.Open<Gui.ConfirmDialogForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => TextQuest() != null && TextQuest().isAvailable(), 5));
+	}
+
+	[Fact]
+	public void FinishedTextQuestShowsItsResultAndIsClaimed()
+	{
+		game.Home();
+		game.Server.Push("tquest.list", "{\"q\":[{\"qid\":1,\"rgn\":1,\"rwd\":{\"money\":50},\"st\":3,\"dr\":60}],\"qc\":1}");
+		game.Tap(game.Open<Gui.TextQuestResultForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => TextQuest().isAvailable(), 5));
+		game.Home();
+	}
+
+	[Fact]
+	public void PresentTaskQuestIsFinishedAndItsRewardShown()
+	{
+		game.Home();
+		game.Server.Push("aquest.list", "{\"list\":[{\"qid\":5500,\"st\":2,\"max\":1}]}");
+		Gui.TaskRewardForm form = game.Open<Gui.TaskRewardForm>(5);
+		Assert.Contains("20", ((Gui.TextWidget)form.FindDescendantByName("reward_area")).Text);
+		game.Tap(form.FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => form.GetAge() != Gui.Widget.Age.Constructed && Logic.GameData.getTaskQuest(5500) == null, 5));
+	}
+
+	[Fact]
+	public void TutorialOnAchievementsEndsWithItsConversion()
+	{
+		game.Home();
+		Logic.GameData.hero.setConversionFlag(Logic.Tutorial.getConversionIdByName("achievements_open"), false);
+		try
+		{
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_acievements"));
+			game.Tap(game.Open<Gui.TutorialForm>(5).FindDescendantByName("button_next"));
+			Assert.True(game.RunUntil(() => Gui.TutorialForm.isMainTutorialFinished && Gui.Form.Query(f => f is Gui.TutorialForm) == null, 5));
+		}
+		finally
+		{
+			Gui.TutorialForm.isMainTutorialFinished = false;
+		}
+		Assert.True(Logic.GameData.hero.checkConversionFlag(Logic.Tutorial.getConversionIdByName("achievements_tutor")));
+		game.Home();
+	}
+}

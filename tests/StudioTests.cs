@@ -1,0 +1,185 @@
+using Xunit;
+
+// The studio (the hero's own room: stats, buffs, inventory), its gym and buff shop; the items'
+// use buttons, charge and hints; the genetics lab.
+[Collection("game")]
+public class StudioTests
+{
+	private readonly GameFixture game;
+
+	public StudioTests(GameFixture game)
+	{
+		this.game = game;
+	}
+
+	// An item of the test's own (ids 5001-5499) in the hero's backpack, as the client's model keeps it.
+	private Logic.Item Give(int id, int proto, int type, int slot)
+	{
+		game.Home();
+		Logic.Item item = Logic.GameData.parseItem(Logic.GameData.hero.id, new Logic.ProtocolModels.ItemProtocolModel { id = id, protoId = proto, itemType = (sbyte)type, slot = (sbyte)slot, countMini = 1 });
+		Logic.HeroInventory.updateSelfInventory();
+		return item;
+	}
+
+	private void TakeBack()
+	{
+		game.Home();
+		Logic.GameData.hero.items.RemoveAll(item => item.id > 5000 && item.id < 5500);
+		Logic.HeroInventory.updateSelfInventory();
+	}
+
+	// The widget of the form once the form's data update has made it.
+	private T Find<T>(Gui.Widget form, System.Predicate<T> match) where T : Gui.Widget
+	{
+		T widget = null;
+		game.RunUntil(() => (widget = form.FindDescendant(match)) != null, 10);
+		return widget;
+	}
+
+	// Taps the item in the studio's inventory and the button of the use form that opens.
+	private void TapItem(int id, string button)
+	{
+		game.Tap(Find<Gui.ItemSlotWidget>(OpenStudio(), s => s.Item != null && s.Item.id == id));
+		game.Tap(game.Open<Gui.InventoryUseButton>(5).FindDescendantByName(button));
+	}
+
+	private Gui.StudioForm OpenStudio()
+	{
+		game.Home();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_studio"));
+		return game.Open<Gui.StudioForm>(5);
+	}
+
+	[Fact]
+	public void StudioAsksTheServerForTheHerosToxicity()
+	{
+		Logic.GameData.hero.toxic = 50;
+		Logic.GameData.hero.txtm = 0;
+		OpenStudio();
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.toxic == 40, 5));
+		Logic.GameData.hero.toxic = 0;
+		game.Home();
+	}
+
+	[Fact]
+	public void GymRaisesTheStatTheServerSaysForMoney()
+	{
+		game.Tap(OpenStudio().FindDescendantByName("button_training"));
+		Gui.GymForm gym = game.Open<Gui.GymForm>(5);
+		game.Tap(gym.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "Strength"));
+		Logic.PointsData points = Logic.GameData.getPointsData(Logic.PointsData.PointsType.TYPE_MONEY);
+		Assert.True(game.RunUntil(() => points.getPointsStat(Logic.PointsData.PointStatsType.Strength) == 1 && Logic.GameData.hero.money == 90, 5));
+		game.Home();
+	}
+
+	[Fact]
+	public void BuffShopListsTheClubsStimulators()
+	{
+		game.Tap(OpenStudio().FindDescendantByName("buffs_btn"));
+		Gui.BuffShopForm shop = game.Open<Gui.BuffShopForm>(5);
+		Assert.True(game.RunUntil(() => shop.FindDescendant<Gui.ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 2) != null, 5));
+		game.Home();
+	}
+
+	[Fact]
+	public void UsingAStimulatorTakesItFromTheInventory()
+	{
+		Give(5001, 5001, 4, 5);
+		TapItem(5001, "use_btn");
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(5001) == null, 5));
+		TakeBack();
+	}
+
+	[Fact]
+	public void ItemHintShowsTheServersHints()
+	{
+		Logic.Item item = Give(5001, 5001, 4, 5);
+		TapItem(5001, "button_info");
+		Assert.NotNull(game.Open<Gui.ItemHintForm>(5));
+		Assert.True(game.RunUntil(() => item.hints != null && item.hints.hintsInited(), 5));
+		TakeBack();
+	}
+
+	[Fact]
+	public void ChargeFormLoadsTheWeaponWithTheChosenAmmo()
+	{
+		Logic.Weapon weapon = (Logic.Weapon)Give(5002, 5002, 1, 6);
+		Give(5004, 5003, 12, 7);
+		TapItem(5002, "use_btn");
+		game.Tap(game.Open<Gui.ChargeForm>(5).FindDescendantByName("ammo1").FindDescendantByName("ammo_charge"));
+		Assert.True(game.RunUntil(() => weapon.chrgId == 5003, 5));
+		TakeBack();
+	}
+
+	[Fact]
+	public void BuyingABattleSlotGivesTheSlotsTheServerSays()
+	{
+		int slots = Logic.GameData.hero.bts;
+		game.Tap(Find<Gui.InventoryAddSlotButton>(OpenStudio(), b => true));
+		game.Tap(game.Open<Gui.MessageForm_CurrencyBalance>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.bts == 4, 5));
+		Logic.GameData.hero.bts = slots;
+		game.Home();
+	}
+
+	[Fact]
+	public void AbilityHintShowsTheServersHints()
+	{
+		Logic.Ability ability = new Logic.Ability { protoId = 5010, lvl = 1 };
+		Logic.GameData.hero.abilities.Add(ability);
+		game.Tap(Find<Gui.AbilitySlotWidget>(OpenStudio(), a => a.getData() == ability));
+		Assert.NotNull(game.Open<Gui.AbilityHintForm>(5));
+		Assert.True(game.RunUntil(() => ability.HintData != null && ability.HintData.hintsInited(), 5));
+		Logic.GameData.hero.abilities.Remove(ability);
+		game.Home();
+	}
+
+	// The lab opens from the city at level 6; the hero's level and a filled jar are set in the client's model.
+	private Gui.GeneticsForm OpenGenetics()
+	{
+		game.Home();
+		int level = Logic.GameData.hero.lvl;
+		Logic.GameData.hero.lvl = Logic.GameData.storedHeroData.level = 6;
+		Logic.GameData.stemCellsData.jarsProtoList.Add(Logic.GameData.getStemJar(1));
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
+		game.Tap(game.Open<Gui.Map.CityButtonsForm>(5).FindDescendantByName("btn_genetic"));
+		Gui.GeneticsForm form = game.Open<Gui.GeneticsForm>(5);
+		game.RunUntil(() => !Logic.GameData.waitingStemCellsData, 5);
+		Logic.GameData.hero.lvl = Logic.GameData.storedHeroData.level = level;
+		Logic.GameData.stemCellsData.jarsProtoList.Clear();
+		return form;
+	}
+
+	[Fact]
+	public void GeneticsCollectsTheFilledJarsForTheServersCells()
+	{
+		Logic.GameData.hero.cells = 0;
+		game.Tap(OpenGenetics().FindDescendantByName("collect_button"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.cells == 10, 5));
+		game.Home();
+	}
+
+	[Fact]
+	public void GeneticsShopListsTheStemCellOffers()
+	{
+		game.Tap(OpenGenetics().FindDescendantByName("button_buy"));
+		Gui.GeneticsShopForm shop = game.Open<Gui.GeneticsShopForm>(5);
+		Assert.True(game.RunUntil(() => shop.FindDescendant<Gui.ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 5005) != null, 5));
+		game.Home();
+	}
+
+	[Fact]
+	public void GeneticsSellsAFlaskSlotForReals()
+	{
+		Logic.StemCellsData cells = Logic.GameData.stemCellsData;
+		int slots = cells.sc, price = cells.sp;
+		Gui.GeneticsForm lab = OpenGenetics();
+		cells.sp = 3;
+		game.Tap(Find<Gui.LockedFlaskWidget>(lab, f => true));
+		game.Tap(game.Open<Gui.MessageForm_CurrencyBalance>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => cells.sc == 2, 5));
+		cells.sc = slots;
+		cells.sp = price;
+		game.Home();
+	}
+}
