@@ -216,7 +216,7 @@ namespace Gui {
                 clear();
                 setData(data);
                 if (data != null) {
-                    data.addEventListener(GameEvent.EVENT_CHANGED, onQuestChange);
+                    data.addEventListener(GameEvent.BATTLEQUEST_CHANGED, onQuestChange);
                 }
                 UpdateData(data);
             }
@@ -236,7 +236,7 @@ namespace Gui {
             _battleId = 0;
             var data = getData();
             if (data != null) {
-                data.removeEventListener(GameEvent.EVENT_CHANGED, onQuestChange);
+                data.removeEventListener(GameEvent.BATTLEQUEST_CHANGED, onQuestChange);
             }
         }
 

@@ -157,8 +157,8 @@ namespace Gui
             }
             if (_curGroup != null)
 			{
-				_curGroup.removeEventListener(Logic.GameEvent.EVENT_CHANGED, _onGroupChange);
-				_curGroup.policy.removeEventListener(Logic.GameEvent.EVENT_CHANGED, _onPolicyChange);
+				_curGroup.removeEventListener(Logic.GameEvent.BECAME_DIRTY, _onGroupChange);
+				_curGroup.policy.removeEventListener(Logic.GameEvent.BECAME_DIRTY, _onPolicyChange);
 			}
 			base._OnDestroying();
 		}
@@ -393,7 +393,7 @@ namespace Gui
 			// on the old group's policy.
 			if (_curGroup != null)
 			{
-				_curGroup.removeEventListener(Logic.GameEvent.EVENT_CHANGED, _onGroupChange);
+				_curGroup.removeEventListener(Logic.GameEvent.BECAME_DIRTY, _onGroupChange);
 				_curGroup = null;
 			}
 
@@ -411,8 +411,8 @@ namespace Gui
 					GameData.addGroup(group, false);
 					bLastRandomed = true;
 				}
-				group.addEventListener(Logic.GameEvent.EVENT_CHANGED, _onGroupChange);
-				group.policy.addEventListener(Logic.GameEvent.EVENT_CHANGED, _onPolicyChange);
+				group.addEventListener(Logic.GameEvent.BECAME_DIRTY, _onGroupChange);
+				group.policy.addEventListener(Logic.GameEvent.BECAME_DIRTY, _onPolicyChange);
 				// The mode is set before _curGroup is assigned, so the join button update inside
 				// it still sees the previous value (null after the reset above) and does nothing.
 				_switchMode(group.isYours());

@@ -157,7 +157,6 @@ namespace Logic
         ATTRIBUTE_UPDATED,
         AUTO_MATCH,
         AbilityChanged,
-        BATTLEQUEST_CHANGED,
         BATTLE_FILL_BARS,
         BATTLE_START_EFFECT_COMPLETED,
         BATTLE__UNIT__ALL_ACTIONS_COMPLETED,
@@ -172,7 +171,6 @@ namespace Logic
         BATTLE__UNIT__START_CAST,
         BATTLE__UNIT__STATS_CHANGED,
         BATTLE__UNIT__WEAPON_CHANGED,
-        BECAME_DIRTY,
         BLOCKERS,
         BLOCKERS_FINISH,
         BUFF_EFFECT_COMPLETE,
@@ -317,8 +315,11 @@ namespace Logic
         MATCH_GAME_BLOCK_STARTED = BLOCKERS,
         MATCH_GAME_BLOCK_FINISHED = BLOCKERS_FINISH,
         MATCH_GAME_LESS_STONE_ACTIVE = LESS_STONE_ACTIVE,
-        // The task quest panel's name for the quest manager's change (notify).
-        QUEST_UPDATED = EVENT_CHANGED
+        // The task quest panel's, the band screen's and the battle quest form's names for the
+        // change their data notifies.
+        QUEST_UPDATED = EVENT_CHANGED,
+        BECAME_DIRTY = EVENT_CHANGED,
+        BATTLEQUEST_CHANGED = EVENT_CHANGED
     }
     public interface IEventDispatcher
     {
