@@ -18,6 +18,8 @@ public class BattleTests
 	private Gui.BattleArenaForm FightFromSearch<T>(bool toEnd)
 	{
 		game.Home();
+		// Other tests' fights spend the hero's fights and energy.
+		Logic.GameData.hero.fights = Logic.GameData.hero.energy = 10;
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
 		Gui.FindEnemyForm find = game.Open<Gui.FindEnemyForm>(5);
 		Gui.FindEnemySlotWidget slot = null;

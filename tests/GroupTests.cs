@@ -137,4 +137,27 @@ public class GroupTests
 			SetBand(game, false);
 		}
 	}
+
+	[Fact]
+	public void HeldBandsWarTabDeclaresWar()
+	{
+		SetBand(game, true);
+		try
+		{
+			// The own band screen re-asks the band: its immunity window lies ahead.
+			OpenBandScreen<GroupForm>();
+			Assert.True(game.RunUntil(() => !GameData.heroGroup.immunityActive));
+			GroupForm form = GroupForm.Spawn(3002, GroupForm.TAB_WAR);
+			ButtonWidget attack = MailTests.W<ButtonWidget>(form, "button_join_war");
+			Assert.True(game.RunUntil(() => attack.Visible && attack.Text == "Attack"));
+			game.Tap(attack);
+			game.Tap(game.Open<WarDeclareForm>().FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => GameData.heroGroup.wid == 3003 && GameData.heroGroup.warStatus == (int)WarStatus.Prepare));
+			Assert.True(game.RunUntil(() => MailTests.W<SwitchWidget>(form, "switch_status").ActiveTag == "preparation"));
+		}
+		finally
+		{
+			SetBand(game, false);
+		}
+	}
 }

@@ -106,7 +106,14 @@ namespace GameServer
                     // The reply file keeps one band per id; the query asks for one.
                     JsonData groups = _server.ReplyData(cmd);
                     string groupId = Convert.ToString(Session.Get(query, "group"));
-                    session.Reply(cmd, groups.ContainsKey(groupId) ? groups[groupId] : Session.NewObject());
+                    JsonData band = groups.ContainsKey(groupId) ? groups[groupId] : Session.NewObject();
+                    // The band's daily war immunity (an hour's window) starts twelve hours after the asking hour.
+                    if (band.ContainsKey("id"))
+                    {
+                        band["wimmst"] = Now() + 12 * 3600000L;
+                        band["wimmend"] = Now() + 13 * 3600000L;
+                    }
+                    session.Reply(cmd, band);
                     break;
                 case "get.atm":
                     // The asking screen's tag comes back; none of the heroes asked about was attacked.
@@ -145,6 +152,12 @@ namespace GameServer
                 case "points.apply":
                 case "scf.coll":
                     session.Reply(cmd, _heroChanges(session, _server.ReplyData(cmd)));
+                    break;
+                case "iup.item":
+                    // The kept upgrade result answers for the item asked.
+                    JsonData upgrade = _server.ReplyData(cmd);
+                    upgrade["iid"] = Session.Get(query, "id");
+                    session.Reply(cmd, upgrade);
                     break;
                 case "update.cnv":
                 case "update.ttr":
