@@ -18,8 +18,10 @@ public class BattleTests
 	private Gui.BattleArenaForm FightFromSearch<T>(bool toEnd)
 	{
 		game.Home();
-		// Other tests' fights spend the hero's fights and energy.
+		// Other tests' fights spend the hero's fights and energy, set its rest time and mark the kept search's enemies as fought.
 		Logic.GameData.hero.fights = Logic.GameData.hero.energy = 10;
+		Logic.GameData.hero.atm = 0;
+		Logic.GameData.ClearFightList();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
 		Gui.FindEnemyForm find = game.Open<Gui.FindEnemyForm>(5);
 		Gui.FindEnemySlotWidget slot = null;
