@@ -24,10 +24,19 @@ public class BattleTests
 		Logic.GameData.ClearFightList();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
 		Gui.FindEnemyForm find = game.Open<Gui.FindEnemyForm>(5);
-		Gui.FindEnemySlotWidget slot = null;
-		Assert.True(game.RunUntil(() => find != null && (slot = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is T)) != null, 5));
-		game.Tap(slot.FindDescendantByName("button_fight"));
+		// The slots show their enemies one by one, each after its delay and fade.
+		Gui.Widget fight = null;
+		Assert.True(game.RunUntil(() => find != null && (fight = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is T)?.FindDescendantByName("button_fight")) != null && Shown(fight), 10));
+		game.Tap(fight);
 		return Arena(toEnd);
+	}
+
+	private static bool Shown(Gui.Widget widget)
+	{
+		for (; widget != null; widget = widget.Parent)
+			if (!widget.Visible)
+				return false;
+		return true;
 	}
 
 	// The arena once it is open; once the fight runs, the end button plays the record to its end at once.
