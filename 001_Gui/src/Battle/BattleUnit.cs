@@ -438,7 +438,7 @@ namespace Battle
 			if (Delta != 0)
 			{
 				var cmd = _currentAction != null ? _currentAction.command : null;
-				dispatchEvent(new BattleUnitEvent(GameEvent.UNIT_MANA_CHANGED, cmd, new Logic.IDataParams().Add("dmp", Delta), fastView));
+				dispatchEvent(new BattleUnitEvent(GameEvent.BATTLE__UNIT__MANA_CHANGED, cmd, new Logic.IDataParams().Add("dmp", Delta), fastView));
 			}
 		}
 
@@ -449,7 +449,7 @@ namespace Battle
 			if (HPDelta != 0)
 			{
 				BattleCommand cmd = _currentAction != null ? _currentAction.command : null;
-				dispatchEvent(new BattleUnitEvent(GameEvent.UNIT_HP_CHANGED, cmd, new Logic.IDataParams()
+				dispatchEvent(new BattleUnitEvent(GameEvent.BATTLE__UNIT__HP_CHANGED, cmd, new Logic.IDataParams()
 					.Add("dhp", HPDelta)
 					.Add("block", blockHP)
 					.Add("armor", armoredHP)
@@ -569,7 +569,7 @@ namespace Battle
 			// The change event goes out before _currentAtimationID is updated, so it can report
 			// both the new and the old animation.
 			if (labelID != _currentAtimationID)
-				dispatchEvent(new BattleUnitEvent(GameEvent.ANIM_CHANGE, null, new Logic.IDataParams().Add("cur", labelID).Add("old", _currentAtimationID)));
+				dispatchEvent(new BattleUnitEvent(GameEvent.BATTLE__UNIT__ANIMATION_CHANGED, null, new Logic.IDataParams().Add("cur", labelID).Add("old", _currentAtimationID)));
 			_currentAtimationID = labelID;
 		}
 
@@ -1023,7 +1023,7 @@ namespace Battle
 		public void applyItemEffects(BattleCommand cmd, List<int> ids)
 		{
 			itemEffects = ids;
-			dispatchEvent(new BattleUnitEvent(GameEvent.UNIT_ITEMS_EFFECT, cmd, ids, cmd.fastView));
+			dispatchEvent(new BattleUnitEvent(GameEvent.BATTLE__UNIT__ITEM_EFFECTS_APPLIED, cmd, ids, cmd.fastView));
 		}
 
 		public int getCurWeaponId()
@@ -1059,7 +1059,7 @@ namespace Battle
 				{
 					wpn.isUsed = true;
 					var cmd = _currentAction != null ? _currentAction.command : null;
-					dispatchEvent(new BattleUnitEvent(GameEvent.UNIT_WEAPON_CHANGED, cmd, wpn, fastView));
+					dispatchEvent(new BattleUnitEvent(GameEvent.BATTLE__UNIT__WEAPON_CHANGED, cmd, wpn, fastView));
 				}
 
 				if (proto != null)
@@ -1072,7 +1072,7 @@ namespace Battle
 				return true;
 			}
 
-			dispatchEvent(new BattleUnitEvent(GameEvent.UNIT_WEAPON_CHANGED, null, null, fastView));
+			dispatchEvent(new BattleUnitEvent(GameEvent.BATTLE__UNIT__WEAPON_CHANGED, null, null, fastView));
 			var h = clip.HeroObject as Animations.Human;
 			if (h != null)
 				h.Weapon = string.Empty;
@@ -1090,7 +1090,7 @@ namespace Battle
 				petItem.pet = pet;
 
 				var cmd = _currentAction != null ? _currentAction.command : null;
-				dispatchEvent(new BattleUnitEvent(GameEvent.UNIT_WEAPON_CHANGED, cmd, weapon, fastView));
+				dispatchEvent(new BattleUnitEvent(GameEvent.BATTLE__UNIT__WEAPON_CHANGED, cmd, weapon, fastView));
 				return true;
 			}
 			return false;
@@ -1143,7 +1143,7 @@ namespace Battle
 			var buff = findBuff(buffId);
 			if (buff != null)
 			{
-				dispatchEvent(new BattleUnitEvent(GameEvent.UNIT_BUFF_EXTEND, cmd, buff, cmd.fastView));
+				dispatchEvent(new BattleUnitEvent(GameEvent.BATTLE__UNIT__BUFF_EXTENDED, cmd, buff, cmd.fastView));
 			}
 		}
 
@@ -1153,7 +1153,7 @@ namespace Battle
 			if (buff != null)
 			{
 				buffs.Add(buff);
-				dispatchEvent(new BattleUnitEvent(GameEvent.UNIT_BUFF_ADD, cmd, buff, cmd.fastView));
+				dispatchEvent(new BattleUnitEvent(GameEvent.BATTLE__UNIT__BUFF_ADDED, cmd, buff, cmd.fastView));
 
 				var abil = GameData.abilityProto(buff.abilityId);
 				if (abil != null)
@@ -1210,7 +1210,7 @@ namespace Battle
 			if (buff == null)
 				return false;
 
-			dispatchEvent(new BattleUnitEvent(GameEvent.UNIT_BUFF_REMOVE, cmd, buff, cmd.fastView));
+			dispatchEvent(new BattleUnitEvent(GameEvent.BATTLE__UNIT__BUFF_REMOVED, cmd, buff, cmd.fastView));
 
 			// remove effects
 			var abil = GameData.abilityProto(buff.abilityId);
@@ -1241,7 +1241,7 @@ namespace Battle
 			if (buff != null)
 			{
 				applyChanges(change, cmd.fastView);
-				dispatchEvent(new BattleUnitEvent(GameEvent.UNIT_BUFF_APPLIED, cmd, buff, cmd.fastView));
+				dispatchEvent(new BattleUnitEvent(GameEvent.BATTLE__UNIT__BUFF_UPDATED, cmd, buff, cmd.fastView));
 			}
 		}
 

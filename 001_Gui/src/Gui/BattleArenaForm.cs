@@ -154,13 +154,13 @@ namespace Gui
             battleController = controller;
             battleController.attachBattleArena(this);
 
-            battleController.addEventListener(GameEvent.HeroChanged, onHeroesChanged);
+            battleController.addEventListener(GameEvent.HeroesChanged, onHeroesChanged);
             battleController.addEventListener(GameEvent.Win, onWin);
         }
 
         internal void deattachController()
         {
-            battleController.removeEventListener(GameEvent.HeroChanged, onHeroesChanged);
+            battleController.removeEventListener(GameEvent.HeroesChanged, onHeroesChanged);
             battleController.removeEventListener(GameEvent.Win, onWin);
             battleController.deattachBattleArena();
             battleController = null;

@@ -6,7 +6,7 @@ namespace Logic
     public class DataEvent : Event
     {
         public DataEvent.SubType subType;
-        public DataEvent(DataEvent.SubType subType, object data) : base(GameEvent.DATA_CHANGED)
+        public DataEvent(DataEvent.SubType subType, object data) : base(GameEvent.Data)
         {
             this.Data = data;
             this.subType = subType;

@@ -71,7 +71,7 @@ namespace Logic
 			if (data != null && hero == null)
 			{
 				hero = data;
-				hero.addEventListener(GameEvent.EVENT_CHANGED, onHeroUpdate);
+				hero.addEventListener(GameEvent.ATTRIBUTE_UPDATED, onHeroUpdate);
 			}
 		}
 		
@@ -79,7 +79,7 @@ namespace Logic
 		{
 			if (hero != null)
 			{
-				hero.removeEventListener(GameEvent.EVENT_CHANGED, onHeroUpdate);
+				hero.removeEventListener(GameEvent.ATTRIBUTE_UPDATED, onHeroUpdate);
 				hero = null;
 			}
 			clearHandlers();

@@ -154,23 +154,13 @@ namespace Logic
         ADD_PRIORITY,
         ANIMATION_END,
         ANIM_CHANGE,
-        ATTRIBUTE_UPDATED,
         AUTO_MATCH,
         AbilityChanged,
         BATTLE_FILL_BARS,
         BATTLE_START_EFFECT_COMPLETED,
         BATTLE__UNIT__ALL_ACTIONS_COMPLETED,
-        BATTLE__UNIT__ANIMATION_CHANGED,
-        BATTLE__UNIT__BUFF_ADDED,
-        BATTLE__UNIT__BUFF_EXTENDED,
-        BATTLE__UNIT__BUFF_REMOVED,
-        BATTLE__UNIT__BUFF_UPDATED,
-        BATTLE__UNIT__HP_CHANGED,
-        BATTLE__UNIT__ITEM_EFFECTS_APPLIED,
-        BATTLE__UNIT__MANA_CHANGED,
         BATTLE__UNIT__START_CAST,
         BATTLE__UNIT__STATS_CHANGED,
-        BATTLE__UNIT__WEAPON_CHANGED,
         BLOCKERS,
         BLOCKERS_FINISH,
         BUFF_EFFECT_COMPLETE,
@@ -196,7 +186,6 @@ namespace Logic
         DATA_CHANGED,
         DATA_UPDATED,
         DELETE_NOTIFICATION,
-        Data,
         Done,
         EFFECT_END,
         EFFECT_SHOOT,
@@ -319,7 +308,22 @@ namespace Logic
         // change their data notifies.
         QUEST_UPDATED = EVENT_CHANGED,
         BECAME_DIRTY = EVENT_CHANGED,
-        BATTLEQUEST_CHANGED = EVENT_CHANGED
+        BATTLEQUEST_CHANGED = EVENT_CHANGED,
+        // The hero store's name for the hero's change, and the data event's name.
+        ATTRIBUTE_UPDATED = EVENT_CHANGED,
+        Data = DATA_CHANGED,
+        // The battle unit's names for the events the arena's widgets listen to.
+        BATTLE__UNIT__MANA_CHANGED = UNIT_MANA_CHANGED,
+        BATTLE__UNIT__HP_CHANGED = UNIT_HP_CHANGED,
+        BATTLE__UNIT__ANIMATION_CHANGED = ANIM_CHANGE,
+        BATTLE__UNIT__ITEM_EFFECTS_APPLIED = UNIT_ITEMS_EFFECT,
+        BATTLE__UNIT__WEAPON_CHANGED = UNIT_WEAPON_CHANGED,
+        BATTLE__UNIT__BUFF_EXTENDED = UNIT_BUFF_EXTEND,
+        BATTLE__UNIT__BUFF_ADDED = UNIT_BUFF_ADD,
+        BATTLE__UNIT__BUFF_REMOVED = UNIT_BUFF_REMOVE,
+        BATTLE__UNIT__BUFF_UPDATED = UNIT_BUFF_APPLIED,
+        // The battle controller's name for the change of its heroes.
+        HeroesChanged = HeroChanged
     }
     public interface IEventDispatcher
     {
