@@ -55,9 +55,7 @@ public class BankTests
 		// The week's account costs 3 rubies.
 		GameData.hero.reals = 5;
 		game.Home();
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
-		game.Tap(game.Open<Gui.Map.CityButtonsForm>(5).FindDescendantByName("btn_shop"));
-		game.Tap(game.Open<CityShopForm>(5).FindDescendantByName("btn_vip"));
+		game.Tap(game.OpenFromCity<CityShopForm>("btn_shop").FindDescendantByName("btn_vip"));
 		VIPForm vip = game.Open<VIPForm>(5);
 		game.Tap(vip.FindDescendant<ButtonWidget>(b => b.Tag == "ButtonTime1"));
 		game.Tap(vip.FindDescendantByName("button_buy"));

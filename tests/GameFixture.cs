@@ -95,6 +95,16 @@ public class GameFixture : IDisposable
 		return (T)Gui.Form.Query(form => form is T);
 	}
 
+	/// <summary>The form that a button of the city menu opens, the menu opened by the HUD's city button.</summary>
+	public T OpenFromCity<T>(string button) where T : Gui.Form
+	{
+		Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
+		Gui.Map.CityButtonsForm city = Open<Gui.Map.CityButtonsForm>(5);
+		Assert.NotNull(city);
+		Tap(city.FindDescendantByName(button));
+		return Open<T>();
+	}
+
 	/// <summary>A click of the mouse on the middle of the widget, through the GUI's input module.</summary>
 	public void Tap(Gui.Widget widget)
 	{

@@ -37,9 +37,7 @@ public class GroupTests
 	private T OpenBandScreen<T>() where T : Form
 	{
 		game.Home();
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
-		game.Tap(game.Open<Gui.Map.CityButtonsForm>().FindDescendantByName("btn_group"));
-		return game.Open<T>();
+		return game.OpenFromCity<T>("btn_group");
 	}
 
 	private void Tab(GroupForm form, string tag)
@@ -110,9 +108,7 @@ public class GroupTests
 	public void ClubsButtonListsTheClubsAndUnlocksOne()
 	{
 		game.Home();
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
-		game.Tap(game.Open<Gui.Map.CityButtonsForm>().FindDescendantByName("btn_clubs"));
-		GroupClubForm form = game.Open<GroupClubForm>();
+		GroupClubForm form = game.OpenFromCity<GroupClubForm>("btn_clubs");
 		Assert.True(game.RunUntil(() => MailTests.Texts(form, "disabled_label_name").Contains("Studio")));
 		Widget slot = form.FindDescendantByName("scroll_list").ChildList[0].ChildList[0].ChildList.Last();
 		game.Tap(slot.FindDescendantByName("button_unlock1"));

@@ -36,9 +36,7 @@ public class MiniGameTests
 		Logic.GameData.hero.lvl = Logic.Roulette.RouletteModel.MinHeroLevel;
 		try
 		{
-			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
-			game.Tap(game.Open<Gui.Map.CityButtonsForm>(5).FindDescendantByName("btn_roulette"));
-			game.Tap(game.Open<Gui.Roulette.RouletteForm>(5).FindDescendantByName("SpinButton"));
+			game.Tap(game.OpenFromCity<Gui.Roulette.RouletteForm>("btn_roulette").FindDescendantByName("SpinButton"));
 			Gui.Roulette.RoulettePrizeForm prize = game.Open<Gui.Roulette.RoulettePrizeForm>(15);
 			Assert.Equal(5, Logic.Roulette.RouletteModel.SpinInfo.Prize.stars);
 			game.Tap(prize.FindDescendantByName("button_ok"));

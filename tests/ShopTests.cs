@@ -15,9 +15,7 @@ public class ShopTests
 	private T OpenFromCity<T>(string button) where T : Gui.Form
 	{
 		game.Home();
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
-		game.Tap(game.Open<Gui.Map.CityButtonsForm>(5).FindDescendantByName(button));
-		return game.Open<T>(5);
+		return game.OpenFromCity<T>(button);
 	}
 
 	[Fact]

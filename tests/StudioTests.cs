@@ -141,9 +141,7 @@ public class StudioTests
 		int level = Logic.GameData.hero.lvl;
 		Logic.GameData.hero.lvl = Logic.GameData.storedHeroData.level = 6;
 		Logic.GameData.stemCellsData.jarsProtoList.Add(Logic.GameData.getStemJar(1));
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
-		game.Tap(game.Open<Gui.Map.CityButtonsForm>(5).FindDescendantByName("btn_genetic"));
-		Gui.GeneticsForm form = game.Open<Gui.GeneticsForm>(5);
+		Gui.GeneticsForm form = game.OpenFromCity<Gui.GeneticsForm>("btn_genetic");
 		game.RunUntil(() => !Logic.GameData.waitingStemCellsData, 5);
 		Logic.GameData.hero.lvl = Logic.GameData.storedHeroData.level = level;
 		Logic.GameData.stemCellsData.jarsProtoList.Clear();

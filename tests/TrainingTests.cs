@@ -14,11 +14,7 @@ public class TrainingTests
 	private T OpenFromCity<T>(string button) where T : Gui.Form
 	{
 		game.Home();
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
-		Gui.Map.CityButtonsForm city = game.Open<Gui.Map.CityButtonsForm>(5);
-		Assert.NotNull(city);
-		game.Tap(city.FindDescendantByName(button));
-		T form = game.Open<T>(5);
+		T form = game.OpenFromCity<T>(button);
 		Assert.NotNull(form);
 		return form;
 	}
