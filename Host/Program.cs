@@ -2,7 +2,8 @@
 //
 // Settings (environment variables): GAME_SERVER_HTTP_PORT and GAME_SERVER_PORT, the stand-in's ports (default 8080 and
 // 9339, the ones config/netConfig names); GAME_HOME (default: .run beside the Resources folder, where the run's data goes)
-// and the other settings of stubs/UnityEngine/Application.cs. Lines on standard input are console commands ("?" lists them).
+// and the other settings of stubs/UnityEngine/Application.cs. Lines on standard input are console commands ("?" lists them),
+// run once the map screen is open; the program ends after the last one has run.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -40,6 +41,7 @@ internal static class Program
 
         HashSet<Gui.Form> opened = new HashSet<Gui.Form>();
         bool ended = false;
+        bool mapOpened = false;
         for (int frame = 0; !ended && !PlayerLoop.QuitRequested; frame++)
         {
             PlayerLoop.RunFrame();
@@ -51,6 +53,11 @@ internal static class Program
                 if (opened.Add(form))
                     System.Console.WriteLine("Form opened: " + form.GetType().Name);
             });
+            // Typed lines wait until the map screen has opened, so that they run on the game's data.
+            Gui.Map.MapForm map = Gui.Map.MapForm.Get();
+            mapOpened = mapOpened || (map != null && map.GetAge() == Gui.Widget.Age.Constructed);
+            if (!mapOpened)
+                continue;
             string command, arguments, text;
             while (!ended && lines.TryDequeue(out text))
             {

@@ -25,7 +25,7 @@ namespace GameServer
 
         /// <summary>
         /// The SmartFox login always succeeds; enter.enter follows when a hero is kept for the name,
-        /// else enter.fail with 318 (no hero yet: the client goes to the new-hero screens).
+        /// else enter.enter.fail with 318 (no hero yet: the client goes to the new-hero screens).
         /// </summary>
         public void Login(Session session, string name)
         {
@@ -181,7 +181,8 @@ namespace GameServer
             session.hero = _server.heroes.Get(session.login);
             if (session.hero == null)
             {
-                session.Fail("enter", LOGIN_INVALID_LOGIN_OR_PASSWORD, "Invalid credentials.");
+                // As the sub-command's fail, so that the client's enter handler takes the code as its own.
+                session.Fail("enter.enter", LOGIN_INVALID_LOGIN_OR_PASSWORD, "Invalid credentials.");
                 return;
             }
             session.chatToken = Guid.NewGuid().ToString("N");
@@ -320,8 +321,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Sets the bit of the hero's kept "cnv" or "ttr" (eight bits to a number, as the client
-        /// reads them) and gives the hero's conversion change (flag 64) that carries both lists.
+        /// Sets the bit of the hero's kept "cnv" or "ttr" (eight bits to a signed byte, -128..127,
+        /// as the client reads them) and gives the hero's conversion change (flag 64) that carries both lists.
         /// </summary>
         private JsonData _bitChange(Session session, string key, int bit)
         {
@@ -334,7 +335,7 @@ namespace GameServer
             }
             JsonData bits = conv[key];
             if (bit >= 0 && bit / 8 < bits.Count)
-                bits[bit / 8] = (int)bits[bit / 8] | 1 << bit % 8;
+                bits[bit / 8] = (int)(sbyte)((int)bits[bit / 8] | 1 << bit % 8);
             JsonData change = Session.NewObject();
             change["_t"] = 1;
             change["type"] = "hero";

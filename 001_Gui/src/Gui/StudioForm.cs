@@ -263,10 +263,10 @@ namespace Gui
 
                 if(_heroData.toxic > 0)
                 {
-                    // txtm is in seconds. With txtm = 1000 the query is sent once now reaches
-                    // 1,001,000 ms, and txtm becomes now plus 60 s, so at most one toxic update
-                    // per minute.
-                    if((_heroData.txtm + 1) * 1000 <= time_ms)
+                    // txtm is in seconds, scaled to ms in long (a Unix time in ms overflows an
+                    // int). With txtm = 1000 the query is sent once now reaches 1,001,000 ms, and
+                    // txtm becomes now plus 60 s, so at most one toxic update per minute.
+                    if(((long)_heroData.txtm + 1) * 1000 <= time_ms)
                     {
                         _heroData.txtm = (int)(time_ms / 1000) + 60;
                         NetworkClient.SendQuery("update.toxic", null, false);

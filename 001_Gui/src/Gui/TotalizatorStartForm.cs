@@ -227,8 +227,8 @@ namespace Gui
         private void _updateTimer()
         {
             // Battle time is in seconds and server time in milliseconds, so the battle time is
-            // scaled by 1000 before subtracting.
-            TimeSpan ts = TimeSpan.FromMilliseconds(_tote.getFakeBattleTime() * 1000 - GameCore.LogicSession.serverTimeL);
+            // scaled by 1000 in long (a Unix time in ms overflows an int) before subtracting.
+            TimeSpan ts = TimeSpan.FromMilliseconds((long)_tote.getFakeBattleTime() * 1000 - GameCore.LogicSession.serverTimeL);
 
             if(ts.Days > 0)
             {
