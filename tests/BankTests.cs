@@ -47,6 +47,13 @@ public class BankTests
 		Assert.True(game.RunUntil(() => ok.GetState() == ButtonWidget.State.Normal, 5));
 		game.Tap(ok);
 		Assert.True(game.RunUntil(() => GameData.hero.stars == 10 && GameData.hero.reals == 4, 5));
+		// The HUD's bars follow the stored hero's change.
+		Assert.True(game.RunUntil(() => HudBarShows("stars_bar", "10") && HudBarShows("gems_bar", "4"), 5));
+	}
+
+	private static bool HudBarShows(string bar, string value)
+	{
+		return ((TextWidget)Gui.Hud.HudForm.Get().FindDescendantByName(bar).FindDescendantByName("value_label")).Text == value;
 	}
 
 	[Fact]

@@ -36,8 +36,9 @@ public class StartTests
 		game.Command("name Founder");
 		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
 		Gui.SelectStyleForm style = game.Open<Gui.SelectStyleForm>(30);
-		// The server's 318 comes with a message over the style screen.
-		game.Tap(game.Open<Gui.MessageForm>().FindDescendantByName("button_ok"));
+		// The server's 318 goes to the enter handler's own fail handler: no message stands over the style screen.
+		game.Settle();
+		Assert.Null(Gui.Form.Query(f => f is Gui.MessageForm));
 		game.Tap(style.FindDescendantByName("button_start"));
 		Gui.CreateHeroForm form = game.Open<Gui.CreateHeroForm>();
 		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Founder";

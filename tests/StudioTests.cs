@@ -95,8 +95,10 @@ public class StudioTests
 	{
 		Logic.Item item = Give(5001, 5001, 4, 5);
 		TapItem(5001, "button_info");
-		Assert.NotNull(game.Open<Gui.ItemHintForm>(5));
+		Gui.ItemHintForm hint = game.Open<Gui.ItemHintForm>(5);
 		Assert.True(game.RunUntil(() => item.hints != null && item.hints.hintsInited(), 5));
+		// The form is rebuilt on the item's change and shows the server's value.
+		Assert.True(game.RunUntil(() => hint.FindDescendant<Gui.TextWidget>(t => t.Text != null && t.Text.Contains("Lasts 3600")) != null, 5));
 		TakeBack();
 	}
 
@@ -128,8 +130,10 @@ public class StudioTests
 		Logic.Ability ability = new Logic.Ability { protoId = 5010, lvl = 1 };
 		Logic.GameData.hero.abilities.Add(ability);
 		game.Tap(Find<Gui.AbilitySlotWidget>(OpenStudio(), a => a.getData() == ability));
-		Assert.NotNull(game.Open<Gui.AbilityHintForm>(5));
+		Gui.AbilityHintForm hint = game.Open<Gui.AbilityHintForm>(5);
 		Assert.True(game.RunUntil(() => ability.HintData != null && ability.HintData.hintsInited(), 5));
+		// The form is rebuilt on the ability's change and shows the server's damage.
+		Assert.True(game.RunUntil(() => hint.FindDescendant<Gui.TextWidget>(t => t.Text != null && t.Text.Contains("Deals") && t.Text.Contains("7") && !t.Text.Contains("{dmg}")) != null, 5));
 		Logic.GameData.hero.abilities.Remove(ability);
 		game.Home();
 	}
