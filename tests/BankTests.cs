@@ -37,16 +37,58 @@ public class BankTests
 		Assert.Equal(reals, GameData.hero.reals);
 	}
 
-	[Fact]
-	public void ExchangeTurnsRubiesIntoStarsAsTheServerSays()
+	// A person's drag on the widget by the offset (GUI points): pressed, moved in steps, held still, released.
+	private void Drag(Widget widget, Geom2d.Vector by)
 	{
-		GameData.hero.reals = 5;
+		game.Settle();
+		Geom2d.Vector start = widget.ScreenRect.Center;
+		Mouse(start, true);
+		for (int step = 1; step <= 4; step++)
+			Mouse(start + by * (step / 4f), true);
+		for (int frame = 0; frame < 10; frame++)
+			Mouse(start + by, true);
+		Mouse(start + by, false);
+		Mouse(start + by, false);
+	}
+
+	private void Mouse(Geom2d.Vector point, bool down)
+	{
+		Geom2d.Vector at = (point * GuiSystem.Scale + GuiSystem.Translation) * GuiScreenInfo.AvRatio();
+		UnityEngine.Input.mousePosition = new UnityEngine.Vector3(at.x, GuiScreenInfo.Height - at.y, 0);
+		UnityEngine.Input.SetMouseButton(0, down);
+		UnityEngine.PlayerLoop.RunFrame();
+	}
+
+	[Fact]
+	public void ExchangeChangesTheRubiesTurnedToIntoStars()
+	{
+		// The wheel starts at 1 ruby; a row up turns it to 2. The server's rate is 10 stars a ruby.
+		int reals = GameData.hero.reals, stars = GameData.hero.stars;
 		TapHudBar("stars_bar");
 		ExchangeForm exchange = game.Open<ExchangeForm>(5);
 		ButtonWidget ok = (ButtonWidget)exchange.FindDescendantByName("button_ok");
 		Assert.True(game.RunUntil(() => ok.GetState() == ButtonWidget.State.Normal, 5));
+		Drag(exchange.FindDescendantByName("number_picker"), new Geom2d.Vector(0, -64));
+		Assert.True(game.RunUntil(() => ((TextWidget)exchange.FindDescendantByName("receive_value")).Text.Contains("20"), 5));
 		game.Tap(ok);
-		Assert.True(game.RunUntil(() => GameData.hero.stars == 10 && GameData.hero.reals == 4, 5));
+		Assert.True(game.RunUntil(() => GameData.hero.stars == stars + 20 && GameData.hero.reals == reals - 2, 5));
+	}
+
+	[Fact]
+	public void AnAccountTooDearOffersTheBankAndTheBankOpensFromIt()
+	{
+		// The week's account costs 3 rubies; the hero has 1.
+		int reals = GameData.hero.reals;
+		GameData.hero.reals = 1;
+		game.Home();
+		game.Tap(game.OpenFromCity<CityShopForm>("btn_shop").FindDescendantByName("btn_vip"));
+		VIPForm vip = game.Open<VIPForm>(5);
+		game.Tap(vip.FindDescendant<ButtonWidget>(b => b.Tag == "ButtonTime1"));
+		game.Tap(vip.FindDescendantByName("button_buy"));
+		game.Tap(game.Open<MessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.NotNull(game.Open<BankForm>(5));
+		GameData.hero.reals = reals;
+		game.Home();
 	}
 
 	[Fact]

@@ -11,6 +11,12 @@ namespace GameServer
         public const int LOGIN_LOADING_HERO_ERROR = 306;
         public const int CREATE_VALIDATION_NAME_ERROR = 213;
         public const int CREATE_HERO_EXIST = 231;
+        public const int UPDATE_NOT_ENOUGH_REALS = 814;
+        public const int CLUB_INSUFFICIENT_STARS = 1801;
+        public const int CLUB_ITEM_NOT_AVAILABLE = 1804;
+        public const int CLUB_INSUFFICIENT_REALS = 1810;
+        public const int CLUB_INSUFFICIENT_MONEY = 1811;
+        public const int INVENTORY_ERROR = 701;
         private const int EQUIP_SLOTS = 7;
         /// <summary>Seconds between the map's changes of hands, which fall on the full period.</summary>
         private const int REGION_PERIOD = 3600;
@@ -144,10 +150,20 @@ namespace GameServer
                     money["tm"] = Now();
                     session.Reply(cmd, money);
                     break;
+                case "club.buy":
+                    _clubBuy(session, query);
+                    break;
+                case "update.exchange":
+                    _exchange(session, query);
+                    break;
+                case "inv.list":
+                    session.Reply(cmd, _inventory(session));
+                    break;
+                case "inv.mvx":
+                    _moveItem(session, query);
+                    break;
                 case "shop.buy":
                 case "update.equip":
-                case "update.exchange":
-                case "club.buy":
                 case "shop.sell":
                 case "points.apply":
                 case "scf.coll":
@@ -209,6 +225,12 @@ namespace GameServer
             reply["stm"] = Now();
             reply["chtkn"] = session.chatToken;
             JsonData hero = _part(reply, "hero");
+            // The hero's own header as the last hero changes sent it.
+            if (session.header != null && (int)id == (int)kept["id"])
+            {
+                foreach (string key in session.header.Keys)
+                    hero[key] = session.header[key];
+            }
             hero["id"] = id;
             hero["header_id"] = id;
             hero["body_id"] = id;
@@ -224,6 +246,9 @@ namespace GameServer
                 if (kept.ContainsKey(key))
                     hero[key] = kept[key];
             }
+            // The items as the hero last moved them.
+            if (kept.ContainsKey("items"))
+                reply["items"] = kept["items"];
             foreach (string part in new string[] { "base", "actual" })
             {
                 JsonData stats = _part(hero, part);
@@ -317,6 +342,173 @@ namespace GameServer
                 change["header"] = session.header = whole;
             }
             return reply;
+        }
+
+        /// <summary>
+        /// The reply file keeps one answer per item: a stimulator's use result, an account's or
+        /// other club item's purchase with the header values it changes. The price the club lists
+        /// give the item asked is taken from the hero's kept header; too little is refused as the
+        /// club refuses it.
+        /// </summary>
+        private void _clubBuy(Session session, JsonData query)
+        {
+            string item = Convert.ToString(Session.Get(query, "item"));
+            JsonData replies = _server.ReplyData("club.buy");
+            JsonData price = _clubPrice(item);
+            if (!replies.ContainsKey(item) || price == null)
+            {
+                session.Fail("club.buy", CLUB_ITEM_NOT_AVAILABLE, "The club does not sell " + item + ".");
+                return;
+            }
+            JsonData reply = replies[item];
+            JsonData whole = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+            JsonData header = _changedHeader(reply);
+            foreach (string currency in new string[] { "money", "stars", "reals" })
+            {
+                int cost = _int(price, currency, 0);
+                if (cost <= 0) continue;
+                int have = (int)whole[currency];
+                if (have < cost)
+                {
+                    session.Fail("club.buy", currency == "reals" ? CLUB_INSUFFICIENT_REALS : currency == "stars" ? CLUB_INSUFFICIENT_STARS : CLUB_INSUFFICIENT_MONEY, "Not enough " + currency + ".");
+                    return;
+                }
+                header[currency] = have - cost;
+            }
+            // An account bought while one runs extends it.
+            if (reply.ContainsKey("extend"))
+                reply["extend"] = (bool)whole["acc"];
+            session.Reply("club.buy", _heroChanges(session, reply));
+        }
+
+        /// <summary>
+        /// The price of the item in the club's lists (club.list.json, club.list.&lt;type&gt;.json), null where none lists it.
+        /// </summary>
+        private JsonData _clubPrice(string item)
+        {
+            for (int type = 0; type <= 4; type++)
+            {
+                JsonData items = Session.Get(_server.ReplyData(type == 0 ? "club.list" : "club.list." + type), "items");
+                if (items == null) continue;
+                foreach (JsonData entry in items)
+                {
+                    if (Convert.ToString(entry["id"]) == item)
+                        return Session.Get(entry, "price") ?? Session.NewObject();
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The rubies asked turn into stars at the rate of get.curs.json, from the hero's kept header.
+        /// </summary>
+        private void _exchange(Session session, JsonData query)
+        {
+            int reals = _int(query, "reals", 0);
+            JsonData whole = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+            if (reals <= 0 || (int)whole["reals"] < reals)
+            {
+                session.Fail("update.exchange", UPDATE_NOT_ENOUGH_REALS, "Not enough reals.");
+                return;
+            }
+            JsonData reply = _server.ReplyData("update.exchange");
+            JsonData header = _changedHeader(reply);
+            header["reals"] = (int)whole["reals"] - reals;
+            header["stars"] = (int)whole["stars"] + reals * (int)_server.ReplyData("get.curs")["stars"];
+            session.Reply("update.exchange", _heroChanges(session, reply));
+        }
+
+        /// <summary>
+        /// The header of the reply's first hero change (made when the reply has none).
+        /// </summary>
+        private static JsonData _changedHeader(JsonData reply)
+        {
+            JsonData changes = Session.Get(reply, "_n");
+            if (changes == null)
+            {
+                changes = new JsonData();
+                changes.SetJsonType(JsonType.Array);
+                reply["_n"] = changes;
+            }
+            if (changes.Count == 0)
+            {
+                JsonData change = Session.NewObject();
+                change["_t"] = 1;
+                change["type"] = "hero";
+                change["flags"] = ChangedHeader;
+                changes.Add(change);
+            }
+            return _part(changes[0], "header");
+        }
+
+        /// <summary>The hero change flag of a header (ChangedData.HEADER_CHANGED).</summary>
+        private const int ChangedHeader = 1;
+        /// <summary>The hero change flag of the inventory (ChangedData.INVENTORY_CHANGED).</summary>
+        private const int ChangedInventory = 4;
+
+        /// <summary>
+        /// The hero's inventory in the shape of InventoryListResponseProtocolModel: the items the
+        /// hero keeps, at first those of get.hero.json, and get.hero.json's slot prices.
+        /// </summary>
+        private JsonData _inventory(Session session)
+        {
+            JsonData login = _server.ReplyData("get.hero");
+            if (!session.hero.ContainsKey("items"))
+                session.hero["items"] = login["items"];
+            JsonData inventory = Session.NewObject();
+            inventory["hid"] = session.hero["id"];
+            inventory["items"] = session.hero["items"];
+            inventory["slotp"] = _int(login, "slotp", 0);
+            inventory["btsp"] = _int(login, "btsp", 0);
+            return inventory;
+        }
+
+        /// <summary>
+        /// Moves the kept item from the slot and inventory asked (sf, if) to the other (st, it),
+        /// swapping it with the item that stands there; the answer carries the hero's inventory
+        /// change. Inventory types: 0 backpack, 1 battle, 2 studio (an item there is on).
+        /// </summary>
+        private void _moveItem(Session session, JsonData query)
+        {
+            JsonData items = _inventory(session)["items"];
+            int bagFrom = _int(query, "bf", 0), bagTo = _int(query, "bt", 0);
+            JsonData from = _itemAt(items, _int(query, "sf", -1), _int(query, "if", -1), bagFrom);
+            if (from == null)
+            {
+                session.Fail("inv.mvx", INVENTORY_ERROR, "No item there.");
+                return;
+            }
+            JsonData to = _itemAt(items, _int(query, "st", -1), _int(query, "it", -1), bagTo);
+            if (to != null)
+                _placeItem(to, _int(query, "sf", -1), _int(query, "if", -1), bagFrom);
+            _placeItem(from, _int(query, "st", -1), _int(query, "it", -1), bagTo);
+            JsonData change = Session.NewObject();
+            change["_t"] = 1;
+            change["type"] = "hero";
+            change["flags"] = ChangedInventory;
+            change["inv"] = _inventory(session);
+            JsonData reply = Session.NewObject();
+            reply["_n"] = new JsonData();
+            reply["_n"].Add(change);
+            session.Reply("inv.mvx", reply);
+        }
+
+        private static JsonData _itemAt(JsonData items, int slot, int inventory, int bag)
+        {
+            foreach (JsonData item in items)
+            {
+                bool on = Session.Get(item, "isOn") != null && (bool)item["isOn"];
+                if ((int)item["slot"] == slot && on == (inventory == 1 || inventory == 2) && _int(item, "bag", 0) == bag)
+                    return item;
+            }
+            return null;
+        }
+
+        private static void _placeItem(JsonData item, int slot, int inventory, int bag)
+        {
+            item["slot"] = slot;
+            item["isOn"] = inventory == 1 || inventory == 2;
+            item["bag"] = bag;
         }
 
         /// <summary>
