@@ -68,6 +68,17 @@ public class ShopTests
 		Assert.Equal(reals, Logic.GameData.hero.reals);
 	}
 
+	[Fact]
+	public void TheBarsToxicityHintLeavesTheBarOpen()
+	{
+		game.Tap(OpenStudio().FindDescendantByName("buffs_btn"));
+		Gui.BuffShopForm bar = game.Open<Gui.BuffShopForm>(5);
+		game.Tap(bar.FindDescendantByName("immunity_touch"));
+		Assert.NotNull(game.Open<Gui.CommonHintForm>(5));
+		Assert.Equal(Gui.Widget.Age.Constructed, bar.GetAge());
+		game.Home();
+	}
+
 	// The studio's inventory slot of that kind and index.
 	private Gui.ItemSlotWidget Slot(Gui.StudioForm studio, Logic.GameEnum.eInventoryType type, int index)
 	{

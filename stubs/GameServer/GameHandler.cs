@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension: login/enter, hero creation, get.hero, get.stm, the map's change times, the hero changes that purchase replies carry, the hero's tutorial and conversion bits, the running text quest, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension: login/enter, hero creation, get.hero, get.stm, the map's change times, the hero changes that purchase replies carry, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, and replies kept as data.
 using System;
 using System.Text.RegularExpressions;
 using LitJson;
@@ -16,7 +16,8 @@ namespace GameServer
         public const int CLUB_ITEM_NOT_AVAILABLE = 1804;
         public const int CLUB_INSUFFICIENT_REALS = 1810;
         public const int CLUB_INSUFFICIENT_MONEY = 1811;
-        public const int INVENTORY_ERROR = 701;
+        public const int INVENTORY_CANNOT_MOVE = 710;
+        public const int INVENTORY_CANNOT_BUY_SLOT_NOT_ENOUGHT_RESOURCES = 714;
         private const int EQUIP_SLOTS = 7;
         /// <summary>Seconds between the map's changes of hands, which fall on the full period.</summary>
         private const int REGION_PERIOD = 3600;
@@ -161,6 +162,9 @@ namespace GameServer
                     break;
                 case "inv.mvx":
                     _moveItem(session, query);
+                    break;
+                case "inv.bbs":
+                    _buyBattleSlot(session);
                     break;
                 case "shop.buy":
                 case "update.equip":
@@ -382,7 +386,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The price of the item in the club's lists (club.list.json, club.list.&lt;type&gt;.json), null where none lists it.
+        /// The item's entry in the club's lists (club.list.json, club.list.&lt;type&gt;.json), whose
+        /// money, stars and reals are its price; null where none lists it.
         /// </summary>
         private JsonData _clubPrice(string item)
         {
@@ -393,7 +398,7 @@ namespace GameServer
                 foreach (JsonData entry in items)
                 {
                     if (Convert.ToString(entry["id"]) == item)
-                        return Session.Get(entry, "price") ?? Session.NewObject();
+                        return entry;
                 }
             }
             return null;
@@ -416,6 +421,24 @@ namespace GameServer
             header["reals"] = (int)whole["reals"] - reals;
             header["stars"] = (int)whole["stars"] + reals * (int)_server.ReplyData("get.curs")["stars"];
             session.Reply("update.exchange", _heroChanges(session, reply));
+        }
+
+        /// <summary>
+        /// The reply file's battle slots for the battle slot price of get.hero.json (btsp), taken
+        /// from the rubies of the hero's kept header.
+        /// </summary>
+        private void _buyBattleSlot(Session session)
+        {
+            int price = _int(_server.ReplyData("get.hero"), "btsp", 0);
+            JsonData whole = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+            if ((int)whole["reals"] < price)
+            {
+                session.Fail("inv.bbs", INVENTORY_CANNOT_BUY_SLOT_NOT_ENOUGHT_RESOURCES, "Not enough reals.");
+                return;
+            }
+            JsonData reply = _server.ReplyData("inv.bbs");
+            _changedHeader(reply)["reals"] = (int)whole["reals"] - price;
+            session.Reply("inv.bbs", _heroChanges(session, reply));
         }
 
         /// <summary>
@@ -475,7 +498,7 @@ namespace GameServer
             JsonData from = _itemAt(items, _int(query, "sf", -1), _int(query, "if", -1), bagFrom);
             if (from == null)
             {
-                session.Fail("inv.mvx", INVENTORY_ERROR, "No item there.");
+                session.Fail("inv.mvx", INVENTORY_CANNOT_MOVE, "No item there.");
                 return;
             }
             JsonData to = _itemAt(items, _int(query, "st", -1), _int(query, "it", -1), bagTo);
