@@ -349,7 +349,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The reply file keeps one answer per item: a stimulator's use result, an account's or
+        /// The reply file keeps one answer per item: a stimulator's use result (its fields inline, as
+        /// ClubBuyStimulatorResponseProtocolModel reads them), an account's or
         /// other club item's purchase with the header values it changes. The price the club lists
         /// give the item asked is taken from the hero's kept header; too little is refused as the
         /// club refuses it.
@@ -466,6 +467,8 @@ namespace GameServer
 
         /// <summary>The hero change flag of a header (ChangedData.HEADER_CHANGED).</summary>
         private const int ChangedHeader = 1;
+        /// <summary>The item type of studio items (GameEnum.eItems.ITEM_STUDIO).</summary>
+        private const int ITEM_STUDIO = 3;
         /// <summary>The hero change flag of the inventory (ChangedData.INVENTORY_CHANGED).</summary>
         private const int ChangedInventory = 4;
 
@@ -516,12 +519,17 @@ namespace GameServer
             session.Reply("inv.mvx", reply);
         }
 
+        /// <summary>
+        /// The item at the slot of the inventory (bag): an item that is on stands in the studio when
+        /// it is a studio item (type 3), else in battle.
+        /// </summary>
         private static JsonData _itemAt(JsonData items, int slot, int inventory, int bag)
         {
             foreach (JsonData item in items)
             {
                 bool on = Session.Get(item, "isOn") != null && (bool)item["isOn"];
-                if ((int)item["slot"] == slot && on == (inventory == 1 || inventory == 2) && _int(item, "bag", 0) == bag)
+                bool there = inventory == 0 ? !on : on && (_int(item, "type", 0) == ITEM_STUDIO) == (inventory == 2);
+                if ((int)item["slot"] == slot && there && _int(item, "bag", 0) == bag)
                     return item;
             }
             return null;
