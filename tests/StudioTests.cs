@@ -180,4 +180,48 @@ public class StudioTests
 		cells.sp = price;
 		game.Home();
 	}
+	// A rival's studio, opened from the enemy search's name button; its actions panel's slot of that type.
+	private T RivalAction<T>() where T : Gui.Studio.ActionsPanel.HeroActionSlotWidget
+	{
+		game.Home();
+		Logic.GameData.hero.fights = Logic.GameData.hero.energy = 10;
+		Logic.GameData.hero.atm = 0;
+		Logic.GameData.ClearFightList();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
+		Gui.FindEnemyForm find = game.Open<Gui.FindEnemyForm>(5);
+		Gui.Widget name = null;
+		Assert.True(game.RunUntil(() => (name = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is Logic.SearchHero)?.FindDescendantByName("username_btn")) != null && name.Visible && name.Parent.Visible, 10));
+		game.Tap(name);
+		Gui.StudioForm studio = game.Open<Gui.StudioForm>(10);
+		return Find<T>(studio, w => w.GetHeroData() != null);
+	}
+
+	[Fact]
+	public void RivalsStudioAddsTheHeroToTheNotepad()
+	{
+		Gui.Studio.ActionsPanel.AddNoteWidget note = RivalAction<Gui.Studio.ActionsPanel.AddNoteWidget>();
+		int enemies = Logic.GameData.getEnemiesCount();
+		game.Tap(note);
+		game.Tap(game.Open<Gui.AddNotepadForm>(5).FindDescendantByName("button_add"));
+		Assert.True(game.RunUntil(() => Logic.GameData.getEnemiesCount() == enemies + 1, 5));
+		game.Home();
+	}
+
+	[Fact]
+	public void RivalsStudioWritesALetterToTheHero()
+	{
+		Gui.Studio.ActionsPanel.SendMailWidget mail = RivalAction<Gui.Studio.ActionsPanel.SendMailWidget>();
+		game.Tap(mail);
+		Gui.NewMailForm form = game.Open<Gui.NewMailForm>(5);
+		Assert.Equal(mail.GetHeroData().name, ((Gui.EditBoxWidget)form.FindDescendantByName("editbox_addressee")).EditWidget.Text);
+		game.Home();
+	}
+
+	[Fact]
+	public void RivalsStudioAttacksTheHero()
+	{
+		game.Tap(RivalAction<Gui.Studio.ActionsPanel.AttackWidget>());
+		Assert.NotNull(game.Open<Gui.BattleArenaForm>(10));
+		game.Home();
+	}
 }
