@@ -51,7 +51,7 @@ public class MailTests
 	public void NotepadShowsTheLettersOfTheMailList()
 	{
 		NotepadForm form = OpenTab("all");
-		Assert.True(game.RunUntil(() => Texts(form, "label_mail_desc").Length == 2));
+		Assert.True(game.RunUntil(() => Texts(form, "label_mail_desc").Length == 3));
 		string[] letters = Texts(form, "label_mail_desc");
 		Assert.Contains("You challenged", letters[0]);
 		Assert.Contains("Rocky", letters[0]);
@@ -135,5 +135,25 @@ public class MailTests
 		AddNotepadForm form = game.Open<AddNotepadForm>();
 		game.Tap(form.FindDescendantByName("button_add"));
 		Assert.True(game.RunUntil(() => GameData.getEnemiesCount() == enemies + 1 && Form.Query(f => f is AddNotepadForm) == null));
+	}
+	[Fact]
+	public void RevengeLetterOpensRevengeFormWhoseButtonStartsTheFight()
+	{
+		GroupTests.SetBand(game, true);
+		GameData.hero.fights = GameData.hero.energy = 10;
+		GameData.hero.stars = 100;
+		NotepadForm notepad = OpenTab("all");
+		Widget revenge = null;
+		Assert.True(game.RunUntil(() => (revenge = notepad.FindDescendant<ButtonWidget>(b => b.Name == "button_mail_revenge" && b.Visible)) != null));
+		game.Tap(revenge);
+		RevengeForm form = game.Open<RevengeForm>();
+		// The hero and Slick, who beat the hero.
+		Assert.True(game.RunUntil(() => Texts(form.FindDescendantByName("hero_slot"), "label_name").Single().Contains(GameData.hero.name)
+			&& ((RevengeHeroSlotWidget)form.FindDescendantByName("enemy_slot")).heroData?.id == 3));
+		// Rocky, the band's other member, goes along.
+		game.Tap(form.FindDescendant<RevengeHeroSlotWidget>(s => s.groupMember != null && s.groupMember.n == "Rocky").FindDescendantByName("hero_button"));
+		game.Tap(form.FindDescendantByName("button_revenge"));
+		Assert.NotNull(game.Open<BattleArenaForm>());
+		game.Home();
 	}
 }

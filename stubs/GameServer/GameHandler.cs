@@ -116,12 +116,33 @@ namespace GameServer
                     session.Reply(cmd, band);
                     break;
                 case "get.atm":
-                    // The asking screen's tag comes back; none of the heroes asked about was attacked.
+                    // The asking screen's tag comes back; each hero asked about can be attacked now and
+                    // has no shield (its end is asked for with "shi").
                     JsonData times = Session.NewObject();
                     times["req"] = Session.Get(query, "req");
                     times["statuses"] = new JsonData();
                     times["statuses"].SetJsonType(JsonType.Array);
+                    JsonData asked = Session.Get(query, "heroes");
+                    for (int i = 0; asked != null && asked.IsArray && i < asked.Count; i++)
+                    {
+                        JsonData status = Session.NewObject();
+                        status["id"] = asked[i];
+                        status["atm"] = 0;
+                        if (Session.Get(query, "shi") != null && (bool)Session.Get(query, "shi"))
+                            status["shet"] = 0;
+                        times["statuses"].Add(status);
+                    }
                     session.Reply(cmd, times);
+                    break;
+                case "mail.mails":
+                    // The kept letters keep their spacing; the newest came a minute ago.
+                    JsonData mails = _server.ReplyData(cmd);
+                    long newest = 0;
+                    foreach (JsonData letter in mails["list"])
+                        newest = Math.Max(newest, (long)(int)letter["tm"]);
+                    foreach (JsonData letter in mails["list"])
+                        letter["tm"] = (int)(Now() / 1000 - 60 - (newest - (int)letter["tm"]));
+                    session.Reply(cmd, mails);
                     break;
                 case "get.equip":
                     // The kept equip list answers for the class asked.

@@ -56,7 +56,6 @@ namespace Logic
         SCREEN_FOCUS_IN,
         SCREEN_FOCUS_OUT,
         SCREEN_POS_CHANGE,
-        DATA_INITED,
         SHOW_TEXT_START,
         SHOW_TEXT_END,
         BILLING_FINISHED,
@@ -312,6 +311,9 @@ namespace Logic
         // The hero store's name for the hero's change, and the data event's name.
         ATTRIBUTE_UPDATED = EVENT_CHANGED,
         Data = DATA_CHANGED,
+        // The name the hero's and the quests' listeners wait under for the change their data
+        // notifies once it has come (GameData.getHero, RevengeForm's heroes).
+        DATA_INITED = EVENT_CHANGED,
         // The battle unit's names for the events the arena's widgets listen to.
         BATTLE__UNIT__MANA_CHANGED = UNIT_MANA_CHANGED,
         BATTLE__UNIT__HP_CHANGED = UNIT_HP_CHANGED,
