@@ -48,4 +48,56 @@ public class ChatTests
 		Assert.True(game.RunUntil(() => Shows<Gui.RadioItemWidget>(form, "Rock Radio"), 5));
 		Assert.False(Radio.Manager.IsInit());
 	}
+	// The chat form of the HUD's chat bar, with the hero's level set for the time of the test.
+	private Gui.ChatForm OpenChat()
+	{
+		game.Home();
+		Assert.True(game.RunUntil(() => GameCore.ChatClient.isRoomConnected(Chat.ChatClient.MAIN_ROOM)));
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_chat"));
+		return game.Open<Gui.ChatForm>(5);
+	}
+
+	[Fact]
+	public void PrivateMessageComesBackAsAPrivateLine()
+	{
+		Gui.ChatForm form = OpenChat();
+		int level = Logic.GameData.hero.lvl;
+		Logic.GameData.hero.lvl = Logic.HeroData.NOOB_LEVEL;
+		try
+		{
+			((Gui.EditBoxWidget)form.FindDescendantByName("_editbox")).EditWidget.Text = "/p Rocky: hello rocky";
+			game.Tap(form.FindDescendantByName("button_send"));
+			Assert.True(game.RunUntil(() => Shows<Gui.ChatMessageWidget>(form, "> Rocky</b>: hello rocky"), 10));
+		}
+		finally
+		{
+			Logic.GameData.hero.lvl = level;
+		}
+	}
+
+	[Fact]
+	public void ALinesMenuPutsItsAuthorOnTheBlackListAndLeavesTheChatOpen()
+	{
+		Gui.ChatForm form = OpenChat();
+		// Rocky writes in the room.
+		foreach (GameServer.Session session in game.Server.Sessions())
+			if (session.zone == GameServer.Session.ChatZone)
+				session.Reply("chat.pubMsg", LitJson.JsonMapper.ToObject("{\"x\": 9001, \"n\": \"Rocky\", \"m\": \"rock on\", \"i\": 2, \"p\": true, \"ur\": 1, \"room\": 1}"));
+		Gui.ChatMessageWidget line = null;
+		Assert.True(game.RunUntil(() => (line = form.FindDescendant<Gui.ChatMessageWidget>(w => ((Gui.TextWidget)w.FindDescendantByName("label_text")).Text?.Contains("rock on") == true)) != null, 10));
+		game.Tap(line.FindDescendantByName("touch_area"));
+		Gui.ChatMessageContextMenu menu = game.Open<Gui.ChatMessageContextMenu>(5);
+		game.Tap(menu.FindDescendantByName("button_blacklist"));
+		try
+		{
+			Assert.True(game.RunUntil(() => GameCore.ChatClient.blackList.contains("Rocky"), 5));
+			game.Settle();
+			Assert.Equal(Gui.Widget.Age.Constructed, form.GetAge());
+		}
+		finally
+		{
+			GameCore.ChatClient.blackList.del("Rocky");
+			GameCore.ChatClient.SendDelFromBlackList("Rocky");
+		}
+	}
 }

@@ -156,4 +156,11 @@ public class MailTests
 		Assert.NotNull(game.Open<BattleArenaForm>());
 		game.Home();
 	}
+	[Fact]
+	public void NewsTabShowsTheNewsWithItsDate()
+	{
+		NotepadForm form = OpenTab("news");
+		Assert.True(game.RunUntil(() => Texts(form, "label_news_title").Contains("The tour starts")));
+		Assert.Contains("01.12.2026", Texts(form, "label_news_time"));
+	}
 }

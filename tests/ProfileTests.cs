@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // The profile (HUD settings button) and the social login it offers; the sign-in services stand in
@@ -89,5 +90,82 @@ public class ProfileTests
 		game.Tap(game.Open<Gui.RateUsForm>(5).FindDescendantByName("button_ok"));
 		Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("RateUsDone", 0));
 		UnityEngine.PlayerPrefs.DeleteKey("RateUsDone");
+	}
+	[Fact]
+	public void PushedDailyRewardShowsTheDaysRewardAndClosingItAsksForIt()
+	{
+		game.Home();
+		bool sent = false;
+		UnityEngine.Application.LogCallback seen = (text, stack, type) => sent |= text.StartsWith("Send: get.ll_reward");
+		UnityEngine.Application.logMessageReceived += seen;
+		// The form waits for the main tutorial's end, which has no data here.
+		bool tutorial = Gui.TutorialForm.isMainTutorialFinished;
+		Gui.TutorialForm.isMainTutorialFinished = true;
+		try
+		{
+			MailTests.Push(game, "change.hero", "{\"_t\": 3, \"type\": \"lastlgnrwd\", \"l\": 2, \"r\": [{\"wm\": 10}, {\"wm\": 20}, {\"wm\": 30}, {\"ws\": 1}, {}]}");
+			Gui.DailyRewardForm form = game.Open<Gui.DailyRewardForm>(10);
+			Assert.Contains(Logic.GameRender.FormatAsMoney(20, 9), ((Gui.TextWidget)form.FindDescendantByName("label_today")).Text);
+			// Once the tutorial is over the game may first ask for push messages: the person declines.
+			Gui.Form prompt = Gui.Form.Query(f => f is Gui.ConfirmDialogForm);
+			if (prompt != null)
+				game.Tap(prompt.FindDescendantByName("button_cancel"));
+			game.Tap(form.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => sent, 5));
+		}
+		finally
+		{
+			Gui.TutorialForm.isMainTutorialFinished = tutorial;
+			UnityEngine.Application.logMessageReceived -= seen;
+		}
+		game.Home();
+	}
+	// A network the hero is signed in to, with two friends (the sign-in stand-ins refuse, so no real one is).
+	private sealed class SignedInNetwork : SocialApi
+	{
+		public SignedInNetwork()
+		{
+			_isLogin = true;
+		}
+
+		public override string GetLocalizedName()
+		{
+			return "Network";
+		}
+
+		public override void FriendRequest(System.Action<System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>> callback)
+		{
+			callback(new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>
+			{
+				new System.Collections.Generic.Dictionary<string, string> { { "name", "Ann" }, { "id", "11" }, { "id2", "11" } },
+				new System.Collections.Generic.Dictionary<string, string> { { "name", "Bob" }, { "id", "12" }, { "id2", "12" } },
+			});
+		}
+	}
+
+	[Fact]
+	public void AddInvitesListsTheNetworksFriendsToInvite()
+	{
+		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("yacht"));
+		game.Open<Gui.InviteFriendsForm>(5);
+		Gui.Widget.Spawn<Gui.AddInvitesForm>().SetSn(new SignedInNetwork());
+		Gui.AddInvitesForm form = game.Open<Gui.AddInvitesForm>(5);
+		Assert.Equal(new[] { "Ann", "Bob" }, form.SelectDescendantsByType<Gui.AddInvitesFriendSlotWidget>().Select(slot => ((Gui.TextWidget)slot.FindDescendantByName("text_player")).Text));
+		game.Tap(form.FindDescendantByName("check_all"));
+		Assert.True(form.SelectDescendantsByType<Gui.AddInvitesFriendSlotWidget>().All(slot => slot.IsChecked()));
+		game.Home();
+	}
+	[Fact]
+	public void AClaimedAchievementAddsItsRewardToTheHerosMoney()
+	{
+		game.Home();
+		Logic.Achievement achievement = Logic.GameData.achivements.Find(a => a.id == 1);
+		achievement.rewardLevel = 0;
+		int money = Logic.GameData.hero.money;
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_acievements"));
+		game.Tap(game.Open<Gui.AchievementsForm>(5).FindDescendantByName("button_get"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 10, 5));
+		game.Home();
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for the game server's chat zone ("Chat", extension "ChatHandler"): token login, rooms, history, public messages.
+// Stands in for the game server's chat zone ("Chat", extension "ChatHandler"): token login, rooms, history, public and private messages.
 using System.Collections.Generic;
 using LitJson;
 
@@ -80,6 +80,9 @@ namespace GameServer
                 case "chat.pubMsg":
                     _publish(session, query);
                     break;
+                case "chat.privMsg":
+                    _private(session, query);
+                    break;
                 default:
                     session.Reply(cmd, _server.ReplyData(cmd));
                     break;
@@ -105,6 +108,33 @@ namespace GameServer
             reply["room"] = room;
             reply["history"] = list;
             session.Reply("chat.history", reply);
+        }
+
+        /// <summary>
+        /// Sends the message as chat.privMsg (not public, with the addressee) to the sender and to the
+        /// chat user of the name it is for, if that one is in the chat; it is kept in no history.
+        /// </summary>
+        private void _private(Session session, JsonData query)
+        {
+            string to = (string)Session.Get(query, "to") ?? string.Empty;
+            JsonData message = Session.NewObject();
+            lock (_histories) message["x"] = ++_lastMessageId;
+            message["n"] = session.login;
+            message["m"] = (string)Session.Get(query, "txt") ?? string.Empty;
+            message["i"] = session.hero["id"];
+            message["t"] = (int)(GameHandler.Now() / 1000);
+            message["p"] = false;
+            message["n2"] = to;
+            Session addressee = null;
+            foreach (Session user in _server.Sessions())
+            {
+                if (user.zone == Session.ChatZone && user.login == to && user.hero != null)
+                    addressee = user;
+            }
+            if (addressee != null) message["i2"] = addressee.hero["id"];
+            string text = message.ToJson();
+            session.Reply("chat.privMsg", JsonMapper.ToObject(text));
+            if (addressee != null && addressee != session) addressee.Reply("chat.privMsg", JsonMapper.ToObject(text));
         }
 
         /// <summary>

@@ -134,6 +134,14 @@ namespace GameServer
                     }
                     session.Reply(cmd, times);
                     break;
+                case "achv.claim":
+                case "get.share_reward":
+                    // The reply file's reward (for the achievement asked) is added to the hero's money and stars.
+                    JsonData paid = _server.ReplyData(cmd);
+                    if (cmd == "achv.claim")
+                        paid["id"] = _int(query, "id", 1);
+                    session.Reply(cmd, _pay(session, paid, Session.Get(paid, "rwd") ?? paid));
+                    break;
                 case "mail.mails":
                     // The kept letters keep their spacing; the newest came a minute ago.
                     JsonData mails = _server.ReplyData(cmd);
@@ -338,6 +346,26 @@ namespace GameServer
                 change["header"] = session.header = whole;
             }
             return reply;
+        }
+
+        /// <summary>
+        /// Puts in the reply the hero change ("_n") that adds the reward's money and stars to the
+        /// header the last hero changes left.
+        /// </summary>
+        private JsonData _pay(Session session, JsonData reply, JsonData reward)
+        {
+            JsonData header = Session.NewObject();
+            JsonData whole = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+            foreach (string key in new string[] { "money", "stars" })
+                header[key] = _int(whole, key, 0) + _int(reward, key, 0);
+            JsonData change = Session.NewObject();
+            change["_t"] = 1;
+            change["type"] = "hero";
+            change["flags"] = 1;
+            change["header"] = header;
+            reply["_n"] = new JsonData();
+            reply["_n"].Add(change);
+            return _heroChanges(session, reply);
         }
 
         /// <summary>
