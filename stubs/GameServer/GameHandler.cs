@@ -123,12 +123,41 @@ namespace GameServer
                     session.Reply(cmd, band);
                     break;
                 case "get.atm":
-                    // The asking screen's tag comes back; none of the heroes asked about was attacked.
+                    // The asking screen's tag comes back; each hero asked about can be attacked now and
+                    // has no shield (its end is asked for with "shi").
                     JsonData times = Session.NewObject();
                     times["req"] = Session.Get(query, "req");
                     times["statuses"] = new JsonData();
                     times["statuses"].SetJsonType(JsonType.Array);
+                    JsonData asked = Session.Get(query, "heroes");
+                    for (int i = 0; asked != null && asked.IsArray && i < asked.Count; i++)
+                    {
+                        JsonData status = Session.NewObject();
+                        status["id"] = asked[i];
+                        status["atm"] = 0;
+                        if (Session.Get(query, "shi") != null && (bool)Session.Get(query, "shi"))
+                            status["shet"] = 0;
+                        times["statuses"].Add(status);
+                    }
                     session.Reply(cmd, times);
+                    break;
+                case "achv.claim":
+                case "get.share_reward":
+                    // The reply file's reward (for the achievement asked) is added to the hero's money and stars.
+                    JsonData paid = _server.ReplyData(cmd);
+                    if (cmd == "achv.claim")
+                        paid["id"] = _int(query, "id", 1);
+                    session.Reply(cmd, _pay(session, paid, Session.Get(paid, "rwd") ?? paid));
+                    break;
+                case "mail.mails":
+                    // The kept letters keep their spacing; the newest came a minute ago.
+                    JsonData mails = _server.ReplyData(cmd);
+                    long newest = 0;
+                    foreach (JsonData letter in mails["list"])
+                        newest = Math.Max(newest, (long)(int)letter["tm"]);
+                    foreach (JsonData letter in mails["list"])
+                        letter["tm"] = (int)(Now() / 1000 - 60 - (newest - (int)letter["tm"]));
+                    session.Reply(cmd, mails);
                     break;
                 case "get.equip":
                     // The kept equip list answers for the class asked.
@@ -541,6 +570,26 @@ namespace GameServer
             item["slot"] = slot;
             item["isOn"] = inventory == 1 || inventory == 2;
             item["bag"] = bag;
+        }
+
+        /// <summary>
+        /// Puts in the reply the hero change ("_n") that adds the reward's money and stars to the
+        /// header the last hero changes left.
+        /// </summary>
+        private JsonData _pay(Session session, JsonData reply, JsonData reward)
+        {
+            JsonData header = Session.NewObject();
+            JsonData whole = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+            foreach (string key in new string[] { "money", "stars" })
+                header[key] = _int(whole, key, 0) + _int(reward, key, 0);
+            JsonData change = Session.NewObject();
+            change["_t"] = 1;
+            change["type"] = "hero";
+            change["flags"] = 1;
+            change["header"] = header;
+            reply["_n"] = new JsonData();
+            reply["_n"].Add(change);
+            return _heroChanges(session, reply);
         }
 
         /// <summary>
