@@ -136,11 +136,13 @@ public class MailTests
 		game.Tap(form.FindDescendantByName("button_add"));
 		Assert.True(game.RunUntil(() => GameData.getEnemiesCount() == enemies + 1 && Form.Query(f => f is AddNotepadForm) == null));
 	}
+
 	[Fact]
 	public void RevengeLetterOpensRevengeFormWhoseButtonStartsTheFight()
 	{
 		GroupTests.SetBand(game, true);
 		GameData.hero.fights = GameData.hero.energy = 10;
+		int stars = GameData.hero.stars;
 		GameData.hero.stars = 100;
 		NotepadForm notepad = OpenTab("all");
 		Widget revenge = null;
@@ -154,8 +156,10 @@ public class MailTests
 		game.Tap(form.FindDescendant<RevengeHeroSlotWidget>(s => s.groupMember != null && s.groupMember.n == "Rocky").FindDescendantByName("hero_button"));
 		game.Tap(form.FindDescendantByName("button_revenge"));
 		Assert.NotNull(game.Open<BattleArenaForm>());
+		GameData.hero.stars = stars;
 		game.Home();
 	}
+
 	[Fact]
 	public void NewsTabShowsTheNewsWithItsDate()
 	{
