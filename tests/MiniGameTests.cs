@@ -75,6 +75,45 @@ public class MiniGameTests
 		}
 	}
 
+	[Fact]
+	public void TotalizatorStakeIsSentAndThePreviousToteShowsItsWinner()
+	{
+		game.Home();
+		int level = Logic.GameData.hero.lvl;
+		game.Server.Push("tote.act", "{\"tts\":[{\"id\":6001,\"bt\":2000000000}]}");
+		Assert.True(game.RunUntil(() => Logic.GameData.getCurrentTote() != null, 5));
+		Logic.GameData.hero.lvl = 2;
+		Gui.TutorialForm.isMainTutorialFinished = true;
+		Gui.HotNewsForm.StopSession();
+		Gui.HotNewsForm.Show(Logic.GameData.hero.id);
+		try
+		{
+			Gui.HotNewsForm news = game.Open<Gui.HotNewsForm>(5);
+			Gui.Form.Query(form => form is Gui.ConfirmDialogForm)?.Destroy();
+			game.Tap(news.FindDescendantByName("button"));
+			game.Tap(game.Open<Gui.TotalizatorStartForm>(5).FindDescendantByName("button_stakes"));
+			Gui.TotalizatorStakesForm stakes = game.Open<Gui.TotalizatorStakesForm>(5);
+			Gui.TotalizatorStakeEventWidget firstEvent = (Gui.TotalizatorStakeEventWidget)stakes.FindDescendantByName("events_stack").FirstChild.Value;
+			game.Tap(firstEvent.buttonsStack.FirstChild.Value);
+			game.Tap(stakes.FindDescendantByName("button_save"));
+			// tote.setsts answers with the stakes the server keeps for the tote.
+			Logic.ToteData tote = Logic.GameData.getTote(6001);
+			Assert.True(game.RunUntil(() => tote.stk != null && tote.stk.Exists(stake => stake.heroId == 7001 && stake.eventId == 0 && stake.value > 0), 5));
+			game.Tap(game.Open<Gui.TotalizatorStartForm>(5).FindDescendantByName("button_prev"));
+			Gui.TotalizatorResultsForm results = game.Open<Gui.TotalizatorResultsForm>(5);
+			// The jackpot's winner heads the winners' row (a winner's background, frame 0; empty slots take 1 or 2).
+			Gui.Widget winners = results.FindDescendantByName("winners_stack");
+			Assert.Equal(0u, ((Gui.ImageWidget)winners.FirstChild.Value.FindDescendantByName("player_bg")).ImageFrame);
+			Assert.NotEqual(0u, ((Gui.ImageWidget)winners.FirstChild.Next.Value.FindDescendantByName("player_bg")).ImageFrame);
+			Assert.Equal(7001, Logic.GameData.getTote(6000).pc[0].heroId);
+		}
+		finally
+		{
+			Gui.TutorialForm.isMainTutorialFinished = false;
+			Logic.GameData.hero.lvl = level;
+		}
+	}
+
 	/// <summary>The board's type at x, y with the two cells a and b swapped.</summary>
 	private static IMiniGameBoard.TokenType At(IMiniGameBoard board, int x, int y, int[] a, int[] b)
 	{

@@ -165,10 +165,78 @@ namespace GameServer
                     string bitsKey = cmd.Substring("update.".Length);
                     session.Reply(cmd, _bitChange(session, bitsKey, _int(query, bitsKey == "cnv" ? "flag" : "id", -1)));
                     break;
+                case "tote.info":
+                case "tote.result":
+                case "tote.status":
+                case "tote.setsts":
+                    session.Reply(cmd, _tote(session, cmd, query));
+                    break;
                 default:
                     session.Reply(cmd, _server.ReplyData(cmd));
                     break;
             }
+        }
+
+        /// <summary>
+        /// The tote asked for by id: the reply file's tote (tote.info.json, tote.result.json for a
+        /// finished one) under that id, with the stakes the hero made on it. tote.setsts keeps the
+        /// stakes sent (each the whole mask of one hero and event) and answers with all of them.
+        /// </summary>
+        private JsonData _tote(Session session, string cmd, JsonData query)
+        {
+            int id = _int(query, "id", 0);
+            JsonData totes = _part(session.hero, "totes");
+            JsonData stakes = Session.Get(totes, id.ToString());
+            if (stakes == null)
+            {
+                stakes = new JsonData();
+                stakes.SetJsonType(JsonType.Array);
+                totes[id.ToString()] = stakes;
+            }
+            JsonData tote = _server.ReplyData(cmd == "tote.result" ? cmd : "tote.info");
+            int cost = 0;
+            if (cmd == "tote.setsts")
+            {
+                JsonData sent = Session.Get(query, "stk");
+                for (int i = 0; sent != null && i < sent.Count; i++)
+                {
+                    JsonData stake = sent[i];
+                    JsonData kept = null;
+                    foreach (JsonData old in stakes)
+                    {
+                        if ((int)old["id"] == (int)stake["id"] && (int)old["ev"] == (int)stake["ev"])
+                            kept = old;
+                    }
+                    if (kept == null)
+                    {
+                        stakes.Add(kept = Session.NewObject());
+                        kept["id"] = stake["id"];
+                        kept["ev"] = stake["ev"];
+                        kept["vl"] = 0;
+                    }
+                    // The mask's new bits are what the stake adds, each bit worth the tote's minimal stake.
+                    cost += ((int)stake["vl"] - (int)kept["vl"]) * (int)tote["inf"]["mns"];
+                    kept["vl"] = stake["vl"];
+                }
+            }
+            if (cmd == "tote.info" || cmd == "tote.result")
+            {
+                _part(tote, "inf")["id"] = id;
+                tote["stk"] = stakes;
+                return tote;
+            }
+            JsonData reply = Session.NewObject();
+            reply["id"] = id;
+            reply["sts"] = tote["sts"];
+            if (cmd != "tote.setsts")
+                return reply;
+            // The stakes are paid in the tote's currency (money here: the reply file's "cr" 0).
+            reply["stk"] = stakes;
+            JsonData header = Session.NewObject();
+            header["money"] = (int)(session.header ?? _part(_server.ReplyData("get.hero"), "hero"))["money"] - cost;
+            reply["_n"] = JsonMapper.ToObject("[{\"_t\": 1, \"type\": \"hero\", \"flags\": 1}]");
+            reply["_n"][0]["header"] = header;
+            return _heroChanges(session, reply);
         }
 
         public static long Now()
