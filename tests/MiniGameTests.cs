@@ -159,7 +159,7 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void MusBoxBoardStartsASwapMatchesAndTheFinishIsSent()
+	public void MusBoxGamePlayedToItsEndShowsItsPrizeAndTheShopExchangesTheTokens()
 	{
 		game.Home();
 		int level = Logic.GameData.hero.lvl;
@@ -184,8 +184,14 @@ public class MiniGameTests
 			}
 			// m3.fnsh sent the game's history; its reply sets the coins.
 			Assert.True(game.RunUntil(() => !Gui.MusBoxForm.IsGameInProcess && Gui.MusBoxForm.coins == 25, 15));
-			// The shop list it asks for then comes in: nothing is left waiting.
-			Assert.True(game.RunUntil(() => Gui.WaitForm.getWaitingRequests().Length == 0, 5));
+			// The item the game won shows in the prize form, then the shop list it asks for comes in.
+			game.Tap(game.Open<Gui.MusBoxPrizeForm>(10).FindDescendantByName("button_ok"));
+			Assert.NotNull(Logic.GameData.hero.findItem(6201));
+			Assert.True(game.RunUntil(() => Gui.WaitForm.getWaitingRequests().Length == 0 && form.FindDescendantByName("musboxshop").Visible, 5));
+			// Leaving the shop exchanges the tokens left for the money m3.fnsh offered.
+			int money = Logic.GameData.hero.money;
+			game.Tap(form.FindDescendantByName("button_exit"));
+			Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 50, 5));
 		}
 		finally
 		{

@@ -165,6 +165,10 @@ namespace GameServer
                     string bitsKey = cmd.Substring("update.".Length);
                     session.Reply(cmd, _bitChange(session, bitsKey, _int(query, bitsKey == "cnv" ? "flag" : "id", -1)));
                     break;
+                case "m3.exch":
+                    // The tokens left after a game go for the money that m3.fnsh offered ("exchange").
+                    session.Reply(cmd, _pay(session, "money", (int)_server.ReplyData("m3.fnsh")["exchange"]));
+                    break;
                 case "tote.info":
                 case "tote.result":
                 case "tote.status":
@@ -232,8 +236,19 @@ namespace GameServer
                 return reply;
             // The stakes are paid in the tote's currency (money here: the reply file's "cr" 0).
             reply["stk"] = stakes;
+            reply["_n"] = _pay(session, "money", -cost)["_n"];
+            return reply;
+        }
+
+        /// <summary>
+        /// A reply whose hero changes ("_n") add the amount to the header value (money, stars...)
+        /// that the last hero changes left.
+        /// </summary>
+        private JsonData _pay(Session session, string key, int amount)
+        {
             JsonData header = Session.NewObject();
-            header["money"] = (int)(session.header ?? _part(_server.ReplyData("get.hero"), "hero"))["money"] - cost;
+            header[key] = (int)(session.header ?? _part(_server.ReplyData("get.hero"), "hero"))[key] + amount;
+            JsonData reply = Session.NewObject();
             reply["_n"] = JsonMapper.ToObject("[{\"_t\": 1, \"type\": \"hero\", \"flags\": 1}]");
             reply["_n"][0]["header"] = header;
             return _heroChanges(session, reply);
