@@ -134,17 +134,18 @@ public class StudioTests
 		game.Home();
 	}
 
-	// The lab opens from the city at level 6; the hero's level and a filled jar are set in the client's model.
+	// The lab opens from the city at level 6: the hero's level is set in the client's model, and scf.list,
+	// sent as a level-up sends it, brings the server's filled jar.
 	private Gui.GeneticsForm OpenGenetics()
 	{
 		game.Home();
 		int level = Logic.GameData.hero.lvl;
 		Logic.GameData.hero.lvl = Logic.GameData.storedHeroData.level = 6;
-		Logic.GameData.stemCellsData.jarsProtoList.Add(Logic.GameData.getStemJar(1));
+		Logic.StemCellsHandler.requestStemCells(Logic.GameData.hero, 0, true);
+		Assert.True(game.RunUntil(() => Logic.GameData.stemCellsData.jarsProtoList.Count > 0, 5));
 		Gui.GeneticsForm form = game.OpenFromCity<Gui.GeneticsForm>("btn_genetic");
 		game.RunUntil(() => !Logic.GameData.waitingStemCellsData, 5);
 		Logic.GameData.hero.lvl = Logic.GameData.storedHeroData.level = level;
-		Logic.GameData.stemCellsData.jarsProtoList.Clear();
 		return form;
 	}
 

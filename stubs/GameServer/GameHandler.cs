@@ -150,8 +150,15 @@ namespace GameServer
                 case "club.buy":
                 case "shop.sell":
                 case "points.apply":
-                case "scf.coll":
                     session.Reply(cmd, _heroChanges(session, _server.ReplyData(cmd)));
+                    break;
+                case "scf.coll":
+                    // The jars of scf.list are collected for their cells (10 a jar, as stemcelljars.xml
+                    // says); the next jar fills in its hour from now.
+                    JsonData collected = _server.ReplyData(cmd);
+                    collected["ft"] = Now() / 1000 + 3600;
+                    collected["_n"] = _pay(session, "stcl", 10 * _server.ReplyData("scf.list")["list"].Count)["_n"];
+                    session.Reply(cmd, collected);
                     break;
                 case "iup.item":
                     // The kept upgrade result answers for the item asked.
