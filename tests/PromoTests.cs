@@ -26,4 +26,15 @@ public class PromoTests
 		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(6101) != null, 5));
 	}
+
+	[Fact]
+	public void SummerEventOpensFromItsHudButton()
+	{
+		game.Home();
+		Gui.Widget button = Gui.Hud.HudForm.Get().FindDescendantByName("promo_summer");
+		game.Server.Push("promo.status", "{\"list\":[{\"id\":6002,\"label\":\"spring_1\",\"presents\":true,\"start\":0,\"etm\":4000000000000}]}");
+		Assert.True(game.RunUntil(() => button.Visible, 5));
+		game.Tap(button);
+		Assert.NotNull(game.Open<Gui.Events.SummerEventForm>(5));
+	}
 }
