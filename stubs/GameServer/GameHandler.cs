@@ -172,6 +172,13 @@ namespace GameServer
                     string bitsKey = cmd.Substring("update.".Length);
                     session.Reply(cmd, _bitChange(session, bitsKey, _int(query, bitsKey == "cnv" ? "flag" : "id", -1)));
                     break;
+                case "update.tf":
+                    // The finished tutorial (conversion bit 42) pays the reply file's prize.
+                    JsonData prize = _server.ReplyData(cmd);
+                    prize["_n"] = _bitChange(session, "cnv", 42)["_n"];
+                    prize["_n"].Add(_pay(session, "money", (int)prize["money"])["_n"][0]);
+                    session.Reply(cmd, prize);
+                    break;
                 case "m3.exch":
                     // The tokens left after a game go for the money that m3.fnsh offered ("exchange").
                     session.Reply(cmd, _pay(session, "money", (int)_server.ReplyData("m3.fnsh")["exchange"]));

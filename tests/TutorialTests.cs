@@ -1,0 +1,47 @@
+using Xunit;
+
+// The main tutorial group a new hero goes through on the map screen, to its completion form.
+[Collection("game")]
+public class TutorialTests
+{
+	private readonly GameFixture game;
+
+	public TutorialTests(GameFixture game)
+	{
+		this.game = game;
+	}
+
+	[Fact]
+	public void NewHeroGoesThroughTheMainTutorialToItsCompletion()
+	{
+		game.Home();
+		game.Command("name Learner");
+		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
+		Gui.SelectStyleForm style = game.Open<Gui.SelectStyleForm>(30);
+		game.Tap(game.Open<Gui.MessageForm>().FindDescendantByName("button_ok"));
+		game.Tap(style.FindDescendantByName("button_start"));
+		Gui.CreateHeroForm form = game.Open<Gui.CreateHeroForm>();
+		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Learner";
+		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
+		Assert.True(game.RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));
+		game.Tap(ok);
+		try
+		{
+			// The map screen starts the group: its first message, then the last, whose completion sends update.tf.
+			Gui.TutorialForm tutorial = game.Open<Gui.TutorialForm>(30);
+			Assert.True(game.RunUntil(() => tutorial.FindDescendantByName("button_next") != null, 10));
+			game.Tap(tutorial.FindDescendantByName("button_next"));
+			Gui.TutorialCompleteForm complete = game.Open<Gui.TutorialCompleteForm>(10);
+			Assert.NotNull(complete);
+			Assert.True(Logic.GameData.hero.checkConversionFlag(Logic.Tutorial.getConversionIdByName("main_tutorial")));
+			game.Tap(complete.FindDescendantByName("button_ok"));
+		}
+		finally
+		{
+			game.Home();
+			game.Command("name");
+			game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
+			Assert.True(game.RunUntil(() => Logic.GameData.hero.name == "Player", 30));
+		}
+	}
+}
