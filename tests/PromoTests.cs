@@ -37,4 +37,19 @@ public class PromoTests
 		game.Tap(button);
 		Assert.NotNull(game.Open<Gui.Events.SummerEventForm>(5));
 	}
+
+	[Fact]
+	public void LootEventOpensFromTheEventPanel()
+	{
+		game.Home();
+		// The event is running (promo.status), rated (promo.rtlist), and the hero's scores name it.
+		game.Server.Push("promo.status", "{\"list\":[{\"id\":6003,\"label\":\"loot_1\",\"type\":4,\"start\":0,\"etm\":4000000000000}]}");
+		game.Server.Push("promo.rtlist", "{\"list\":[{\"id\":6003,\"label\":\"loot_1\",\"type\":4,\"start\":0,\"etm\":4000000000000}]}");
+		MailTests.Push(game, "change.hero", "{\"_t\":26,\"type\":\"evsc\",\"eid\":6003,\"score\":5,\"prg\":1,\"prgmax\":10}");
+		Gui.Widget socket = Gui.Hud.HudForm.Get().FindDescendantByName("promo_event_panel");
+		Assert.True(game.RunUntil(() => socket.FindDescendantByName("EventButton") != null, 5));
+		System.Console.WriteLine("PROBE " + socket.FindDescendantByName("EventButton").ScreenRect + " " + Logic.GameData.ratingEventProgress.PromoEvent?.EventType + " " + socket.FindDescendantByName("EventButton").Visible+ " " + socket.Visible);
+		game.Tap(socket.FindDescendantByName("EventButton"));
+		Assert.NotNull(game.Open<Gui.Events.LootEventForm>(5));
+	}
 }
