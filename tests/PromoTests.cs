@@ -48,7 +48,6 @@ public class PromoTests
 		MailTests.Push(game, "change.hero", "{\"_t\":26,\"type\":\"evsc\",\"eid\":6003,\"score\":5,\"prg\":1,\"prgmax\":10}");
 		Gui.Widget socket = Gui.Hud.HudForm.Get().FindDescendantByName("promo_event_panel");
 		Assert.True(game.RunUntil(() => socket.FindDescendantByName("EventButton") != null, 5));
-		System.Console.WriteLine("PROBE " + socket.FindDescendantByName("EventButton").ScreenRect + " " + Logic.GameData.ratingEventProgress.PromoEvent?.EventType + " " + socket.FindDescendantByName("EventButton").Visible+ " " + socket.Visible);
 		game.Tap(socket.FindDescendantByName("EventButton"));
 		Assert.NotNull(game.Open<Gui.Events.LootEventForm>(5));
 	}

@@ -27,7 +27,7 @@ public class TutorialTests
 		game.Tap(ok);
 		try
 		{
-			// The map screen starts the group: its first message, then the last, whose completion sends update.tf.
+			// The map screen's conversion starts the group: its first message, then the last, whose completion sends update.tf.
 			Gui.TutorialForm tutorial = game.Open<Gui.TutorialForm>(30);
 			Assert.True(game.RunUntil(() => tutorial.FindDescendantByName("button_next") != null, 10));
 			game.Tap(tutorial.FindDescendantByName("button_next"));
