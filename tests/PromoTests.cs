@@ -26,4 +26,29 @@ public class PromoTests
 		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(6101) != null, 5));
 	}
+
+	[Fact]
+	public void SummerEventOpensFromItsHudButton()
+	{
+		game.Home();
+		Gui.Widget button = Gui.Hud.HudForm.Get().FindDescendantByName("promo_summer");
+		game.Server.Push("promo.status", "{\"list\":[{\"id\":6002,\"label\":\"spring_1\",\"presents\":true,\"start\":0,\"etm\":4000000000000}]}");
+		Assert.True(game.RunUntil(() => button.Visible, 5));
+		game.Tap(button);
+		Assert.NotNull(game.Open<Gui.Events.SummerEventForm>(5));
+	}
+
+	[Fact]
+	public void LootEventOpensFromTheEventPanel()
+	{
+		game.Home();
+		// The event is running (promo.status), rated (promo.rtlist), and the hero's scores name it.
+		game.Server.Push("promo.status", "{\"list\":[{\"id\":6003,\"label\":\"loot_1\",\"type\":4,\"start\":0,\"etm\":4000000000000}]}");
+		game.Server.Push("promo.rtlist", "{\"list\":[{\"id\":6003,\"label\":\"loot_1\",\"type\":4,\"start\":0,\"etm\":4000000000000}]}");
+		MailTests.Push(game, "change.hero", "{\"_t\":26,\"type\":\"evsc\",\"eid\":6003,\"score\":5,\"prg\":1,\"prgmax\":10}");
+		Gui.Widget socket = Gui.Hud.HudForm.Get().FindDescendantByName("promo_event_panel");
+		Assert.True(game.RunUntil(() => socket.FindDescendantByName("EventButton") != null, 5));
+		game.Tap(socket.FindDescendantByName("EventButton"));
+		Assert.NotNull(game.Open<Gui.Events.LootEventForm>(5));
+	}
 }

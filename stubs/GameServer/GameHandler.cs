@@ -199,8 +199,15 @@ namespace GameServer
                 case "update.equip":
                 case "shop.sell":
                 case "points.apply":
-                case "scf.coll":
                     session.Reply(cmd, _heroChanges(session, _server.ReplyData(cmd)));
+                    break;
+                case "scf.coll":
+                    // The jars of scf.list are collected for their cells (10 a jar, as stemcelljars.xml
+                    // says); the next jar fills in its hour from now.
+                    JsonData collected = _server.ReplyData(cmd);
+                    collected["ft"] = Now() / 1000 + 3600;
+                    collected["_n"] = _pay(session, "stcl", 10 * _server.ReplyData("scf.list")["list"].Count)["_n"];
+                    session.Reply(cmd, collected);
                     break;
                 case "iup.item":
                     // The kept upgrade result answers for the item asked.
@@ -214,10 +221,100 @@ namespace GameServer
                     string bitsKey = cmd.Substring("update.".Length);
                     session.Reply(cmd, _bitChange(session, bitsKey, _int(query, bitsKey == "cnv" ? "flag" : "id", -1)));
                     break;
+                case "update.tf":
+                    // The finished tutorial (conversion bit 42) pays the reply file's prize.
+                    JsonData prize = _server.ReplyData(cmd);
+                    prize["_n"] = _bitChange(session, "cnv", 42)["_n"];
+                    prize["_n"].Add(_pay(session, "money", (int)prize["money"])["_n"][0]);
+                    session.Reply(cmd, prize);
+                    break;
+                case "m3.exch":
+                    // The tokens left after a game go for the money that m3.fnsh offered ("exchange").
+                    session.Reply(cmd, _pay(session, "money", (int)_server.ReplyData("m3.fnsh")["exchange"]));
+                    break;
+                case "tote.info":
+                case "tote.result":
+                case "tote.status":
+                case "tote.setsts":
+                    session.Reply(cmd, _tote(session, cmd, query));
+                    break;
                 default:
                     session.Reply(cmd, _server.ReplyData(cmd));
                     break;
             }
+        }
+
+        /// <summary>
+        /// The tote asked for by id: the reply file's tote (tote.info.json, tote.result.json for a
+        /// finished one) under that id, with the stakes the hero made on it. tote.setsts keeps the
+        /// stakes sent (each the whole mask of one hero and event) and answers with all of them.
+        /// </summary>
+        private JsonData _tote(Session session, string cmd, JsonData query)
+        {
+            int id = _int(query, "id", 0);
+            JsonData totes = _part(session.hero, "totes");
+            JsonData stakes = Session.Get(totes, id.ToString());
+            if (stakes == null)
+            {
+                stakes = new JsonData();
+                stakes.SetJsonType(JsonType.Array);
+                totes[id.ToString()] = stakes;
+            }
+            JsonData tote = _server.ReplyData(cmd == "tote.result" ? cmd : "tote.info");
+            int cost = 0;
+            if (cmd == "tote.setsts")
+            {
+                JsonData sent = Session.Get(query, "stk");
+                for (int i = 0; sent != null && i < sent.Count; i++)
+                {
+                    JsonData stake = sent[i];
+                    JsonData kept = null;
+                    foreach (JsonData old in stakes)
+                    {
+                        if ((int)old["id"] == (int)stake["id"] && (int)old["ev"] == (int)stake["ev"])
+                            kept = old;
+                    }
+                    if (kept == null)
+                    {
+                        stakes.Add(kept = Session.NewObject());
+                        kept["id"] = stake["id"];
+                        kept["ev"] = stake["ev"];
+                        kept["vl"] = 0;
+                    }
+                    // The mask's new bits are what the stake adds, each bit worth the tote's minimal stake.
+                    cost += ((int)stake["vl"] - (int)kept["vl"]) * (int)tote["inf"]["mns"];
+                    kept["vl"] = stake["vl"];
+                }
+            }
+            if (cmd == "tote.info" || cmd == "tote.result")
+            {
+                _part(tote, "inf")["id"] = id;
+                tote["stk"] = stakes;
+                return tote;
+            }
+            JsonData reply = Session.NewObject();
+            reply["id"] = id;
+            reply["sts"] = tote["sts"];
+            if (cmd != "tote.setsts")
+                return reply;
+            // The stakes are paid in the tote's currency (money here: the reply file's "cr" 0).
+            reply["stk"] = stakes;
+            reply["_n"] = _pay(session, "money", -cost)["_n"];
+            return reply;
+        }
+
+        /// <summary>
+        /// A reply whose hero changes ("_n") add the amount to the header value (money, stars...)
+        /// that the last hero changes left.
+        /// </summary>
+        private JsonData _pay(Session session, string key, int amount)
+        {
+            JsonData header = Session.NewObject();
+            header[key] = (int)(session.header ?? _part(_server.ReplyData("get.hero"), "hero"))[key] + amount;
+            JsonData reply = Session.NewObject();
+            reply["_n"] = JsonMapper.ToObject("[{\"_t\": 1, \"type\": \"hero\", \"flags\": 1}]");
+            reply["_n"][0]["header"] = header;
+            return _heroChanges(session, reply);
         }
 
         public static long Now()
