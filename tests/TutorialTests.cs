@@ -18,7 +18,6 @@ public class TutorialTests
 		game.Command("name Learner");
 		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
 		Gui.SelectStyleForm style = game.Open<Gui.SelectStyleForm>(30);
-		game.Tap(game.Open<Gui.MessageForm>().FindDescendantByName("button_ok"));
 		game.Tap(style.FindDescendantByName("button_start"));
 		Gui.CreateHeroForm form = game.Open<Gui.CreateHeroForm>();
 		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Learner";
