@@ -30,6 +30,39 @@ public class StartTests
 	}
 
 	[Fact]
+	public void CityMenuClosesOnATapBesideIt()
+	{
+		game.Home();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
+		Gui.Map.CityButtonsForm city = game.Open<Gui.Map.CityButtonsForm>(5);
+		// The middle of the screen, between the menu's wings.
+		game.Tap(city);
+		Assert.True(game.RunUntil(() => Gui.Form.Query(form => form is Gui.Map.CityButtonsForm) == null, 5));
+		Assert.Null(Gui.Form.Query(form => form is Gui.RegionInfoForm));
+	}
+
+	[Fact]
+	public void BannedNameGetsTheBanMessageWithItsEndAndReasonAndOkClosesIt()
+	{
+		game.Home();
+		game.Command("name Banned");
+		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
+		Gui.BanMessage ban = game.Open<Gui.BanMessage>(30);
+		Assert.NotNull(ban);
+		LitJson.JsonData kept = game.Server.heroes.Get("Banned")["ban"];
+		string end = Common.TextHelper.formatDate(Logic.LogicSession.UnixTimeToDateTime((int)kept["utt"] * 1000d).ToLocalTime());
+		Assert.Equal(new string[] { end, (string)kept["desc"] }, Gui.BanMessage.MessageParams);
+		game.Tap(ban.FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Gui.Form.Query(form => form is Gui.BanMessage) == null, 5));
+		// Back to the kept hero from the login screen the ban left open.
+		Gui.LoginForm login = game.Open<Gui.LoginForm>(5);
+		game.Command("name");
+		Assert.True(game.RunUntil(() => login.GetAge() != Gui.Widget.Age.Constructed, 30));
+		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.name == "Player" && Gui.Form.Query(form => form is Gui.TaskQuests.TaskQuestPanel) != null, 30));
+	}
+
+	[Fact]
 	public void NewNameMakesAHeroThroughTheStyleAndNameScreens()
 	{
 		game.Home();
@@ -38,13 +71,22 @@ public class StartTests
 		Gui.SelectStyleForm style = game.Open<Gui.SelectStyleForm>(30);
 		// The server's 318 comes with a message over the style screen.
 		game.Tap(game.Open<Gui.MessageForm>().FindDescendantByName("button_ok"));
+		game.Tap(style.FindDescendantByName("rock_area"));
 		game.Tap(style.FindDescendantByName("button_start"));
 		Gui.CreateHeroForm form = game.Open<Gui.CreateHeroForm>();
+		// The ability and item that create.rnd sent for the style show on the name screen.
+		Gui.ItemSlotWidget item = MailTests.W<Gui.ItemSlotWidget>(form, "slot_item");
+		Gui.AbilitySlotWidget ability = MailTests.W<Gui.AbilitySlotWidget>(form, "slot_ability");
+		Assert.True(game.RunUntil(() => item.ItemProto != null && ability.getData() != null));
 		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Founder";
 		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
 		Assert.True(game.RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));
+		int itemId = item.ItemProto.id;
+		int abilityId = ability.getData().getId();
 		game.Tap(ok);
 		Assert.True(game.RunUntil(() => Logic.GameData.hero != null && Logic.GameData.hero.name == "Founder", 30));
+		Assert.Equal((int)Logic.HeroStyle.Rock, Logic.GameData.hero.classID);
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItemByProto(itemId) != null && Logic.GameData.hero.findAbility(abilityId) != null));
 		game.Home();
 		game.Command("name");
 		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));

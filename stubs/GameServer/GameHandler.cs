@@ -9,6 +9,7 @@ namespace GameServer
     {
         public const int LOGIN_INVALID_LOGIN_OR_PASSWORD = 318;
         public const int LOGIN_LOADING_HERO_ERROR = 306;
+        public const int LOGIN_HERO_WAS_BANNED = 321;
         public const int CREATE_VALIDATION_NAME_ERROR = 213;
         public const int CREATE_HERO_EXIST = 231;
         private const int EQUIP_SLOTS = 7;
@@ -25,7 +26,8 @@ namespace GameServer
 
         /// <summary>
         /// The SmartFox login always succeeds; enter.enter follows when a hero is kept for the name,
-        /// else enter.fail with 318 (no hero yet: the client goes to the new-hero screens).
+        /// else enter.fail with 318 (no hero yet: the client goes to the new-hero screens), or with 321
+        /// when the kept hero is banned.
         /// </summary>
         public void Login(Session session, string name)
         {
@@ -65,7 +67,7 @@ namespace GameServer
                     _createHero(session, query);
                     break;
                 case "map.map":
-                    session.Reply(cmd, _map());
+                    session.Reply(cmd, _map(query));
                     break;
                 case "aquest.finish":
                     // The reply file's reward and list, for the quest the hero finishes.
@@ -184,6 +186,17 @@ namespace GameServer
                 session.Fail("enter", LOGIN_INVALID_LOGIN_OR_PASSWORD, "Invalid credentials.");
                 return;
             }
+            JsonData ban = Session.Get(session.hero, "ban");
+            if (ban != null)
+            {
+                // A banned hero's enter fails with 321 and the ban's end ("utt", unix seconds), period and reason.
+                JsonData banned = JsonMapper.ToObject(ban.ToJson());
+                banned["code"] = LOGIN_HERO_WAS_BANNED;
+                banned["msg"] = "Hero is banned.";
+                session.hero = null;
+                session.Reply("enter.fail", banned);
+                return;
+            }
             session.chatToken = Guid.NewGuid().ToString("N");
             session.Reply("enter.enter", Session.NewObject());
         }
@@ -230,6 +243,11 @@ namespace GameServer
                 foreach (string stat in STATS)
                     stats[stat] = kept[stat];
             }
+            // The ability and item the hero was created with (create.rnd's "aid" and "iid").
+            if (kept.ContainsKey("aid"))
+                reply["abilities"].Add(JsonMapper.ToObject("{\"protoId\":" + kept["aid"].ToJson() + ",\"lvl\":1}"));
+            if (kept.ContainsKey("iid"))
+                reply["items"].Add(JsonMapper.ToObject("{\"type\":1,\"id\":" + (100000 + (int)kept["iid"]) + ",\"protoId\":" + kept["iid"].ToJson() + ",\"lvl\":0,\"slot\":0,\"bag\":0}"));
             session.Reply("get.hero", reply);
         }
 
@@ -243,6 +261,13 @@ namespace GameServer
             {
                 foreach (string stat in STATS)
                     data[stat] = Random.Shared.Next(3, 9);
+                // The style's starting ability and item, one of each that create.rnd.json offers the style asked for.
+                JsonData start = Session.Get(_server.ReplyData("create.rnd"), Convert.ToString(_int(query, "c", 1)));
+                if (start != null)
+                {
+                    data["aid"] = start["aid"][Random.Shared.Next(start["aid"].Count)];
+                    data["iid"] = start["iid"][Random.Shared.Next(start["iid"].Count)];
+                }
             }
             if (_flag(query, "equip"))
                 data["equip"] = _randomList(1, 4);
@@ -277,14 +302,20 @@ namespace GameServer
                 hero[stat] = _int(session.created, stat, 5);
             hero["equip"] = Session.Get(session.created, "equip") ?? _randomList(1, 4);
             hero["colors"] = Session.Get(session.created, "colors") ?? _randomList(0, 4);
+            foreach (string key in new string[] { "aid", "iid" })
+            {
+                if (session.created.ContainsKey(key))
+                    hero[key] = session.created[key];
+            }
             session.hero = _server.heroes.Add(session.login, hero);
             session.Reply("create.hero", Session.NewObject());
         }
 
         /// <summary>
-        /// The reply file map.map.json with each region's next change time ("tm", unix seconds) put in.
+        /// The reply file map.map.json with each region's next change time ("tm", unix seconds) put in;
+        /// the regions' tops only when the query asks for them.
         /// </summary>
-        private JsonData _map()
+        private JsonData _map(JsonData query)
         {
             JsonData map = _server.ReplyData("map.map");
             long next = (Now() / 1000 / REGION_PERIOD + 1) * REGION_PERIOD;
@@ -292,7 +323,14 @@ namespace GameServer
             if (regions != null)
             {
                 foreach (JsonData region in regions)
+                {
                     region["tm"] = next;
+                    if (!_flag(query, "top"))
+                    {
+                        foreach (string top in new string[] { "top", "ctop", "gtop" })
+                            region.Remove(top);
+                    }
+                }
             }
             return map;
         }
