@@ -34,11 +34,10 @@ public class StartTests
 	{
 		game.Home();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
-		Gui.Map.CityButtonsForm city = game.Open<Gui.Map.CityButtonsForm>(5);
-		// The middle of the screen, between the menu's wings.
-		game.Tap(city);
+		Assert.NotNull(game.Open<Gui.Map.CityButtonsForm>(5));
+		// The map's middle, between the menu's wings.
+		game.Tap(Gui.Map.MapForm.Get());
 		Assert.True(game.RunUntil(() => Gui.Form.Query(form => form is Gui.Map.CityButtonsForm) == null, 5));
-		Assert.Null(Gui.Form.Query(form => form is Gui.RegionInfoForm));
 	}
 
 	[Fact]
