@@ -45,6 +45,33 @@ public class GroupTests
 		game.Tap(MailTests.W<ButtonGroupWidget>(form, "button_tabs").Buttons.First(b => b.Tag == tag));
 	}
 
+	/// <summary>Keys typed into the edit field, one by one.</summary>
+	private static void Type(EditBoxWidget box, string text)
+	{
+		foreach (char key in text)
+			box.EditWidget.HandleChar(key);
+	}
+
+	/// <summary>The bands' rating's row of that band, once listed, tapped; then the band's picture.</summary>
+	private void OpenFromRating(RatingForm rating, string band)
+	{
+		Widget row = null;
+		Assert.True(game.RunUntil(() => (row = rating.FindDescendant<RatingItemWidget>(r => r.Visible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains(band)))) != null));
+		game.Tap(row.FindDescendantByName("touch_area"));
+		Assert.True(game.RunUntil(() => MailTests.Texts(rating, "label_groupname").Contains(band)));
+		game.Tap(rating.FindDescendantByName("group_touch"));
+	}
+
+	/// <summary>The hero's level and stars for the test, as the server's hero changes would set them.</summary>
+	private static System.Action Raise(int level, int stars)
+	{
+		HeroData hero = GameData.hero;
+		int oldLevel = hero.lvl, oldStars = hero.stars;
+		hero.lvl = level;
+		hero.stars = stars;
+		return () => { hero.lvl = oldLevel; hero.stars = oldStars; };
+	}
+
 	[Fact]
 	public void BandButtonWithoutBandOffersToFoundOneFromLevelSeven()
 	{
@@ -52,6 +79,120 @@ public class GroupTests
 		GroupNewForm form = OpenBandScreen<GroupNewForm>();
 		game.Tap(form.FindDescendantByName("button_create"));
 		Assert.Equal("A band can be founded from level 7.", MailTests.Texts(game.Open<MessageForm>(), "label_text").Single());
+	}
+
+	[Fact]
+	public void LevelSevenHeroFoundsABandWithATypedName()
+	{
+		SetBand(game, false);
+		System.Action restore = Raise(7, 600);
+		int founded = 0;
+		try
+		{
+			GroupNewForm start = OpenBandScreen<GroupNewForm>();
+			game.Tap(start.FindDescendantByName("button_create"));
+			GroupCreationForm form = game.Open<GroupCreationForm>();
+			EditBoxWidget name = MailTests.W<EditBoxWidget>(form, "editbox_group_name");
+			TextWidget status = MailTests.W<TextWidget>(form, "label_status");
+
+			// No name: the server refuses the founding and the hero stays without a band.
+			game.Tap(form.FindDescendantByName("button_action"));
+			Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm) != null));
+			Assert.Equal(0, GameData.hero.grId);
+			game.Home();
+
+			game.Tap(OpenBandScreen<GroupNewForm>().FindDescendantByName("button_create"));
+			form = game.Open<GroupCreationForm>();
+			name = MailTests.W<EditBoxWidget>(form, "editbox_group_name");
+			status = MailTests.W<TextWidget>(form, "label_status");
+			Type(name, "X");
+			Assert.True(game.RunUntil(() => status.Visible && status.TextId == "GROUP_NAME_STATUS_INVALID"));
+			Type(name, "-Men");
+			Assert.True(game.RunUntil(() => status.TextId == "GROUP_NAME_STATUS_AVAILABLE"));
+			game.Tap(form.FindDescendantByName("button_action"));
+			Assert.True(game.RunUntil(() => GameData.hero.gr == "X-Men"));
+			founded = GameData.hero.grId;
+			GroupForm band = game.Open<GroupForm>();
+			Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "X-Men" })));
+		}
+		finally
+		{
+			restore();
+			if (founded != 0)
+			{
+				MailTests.Push(game, "change.hero", "{\"_t\":11,\"type\":\"groupChg\",\"gid\":" + founded + ",\"rm\":true}");
+				Assert.True(game.RunUntil(() => GameData.hero.grId == 0));
+			}
+			game.Home();
+		}
+	}
+
+	[Fact]
+	public void HeroAsksToJoinFromTheBandsRatingAndTheLeaderAcceptsARequest()
+	{
+		SetBand(game, false);
+		System.Action restore = Raise(4, 0);
+		try
+		{
+			game.Tap(OpenBandScreen<GroupNewForm>().FindDescendantByName("button_join"));
+			OpenFromRating(game.Open<RatingForm>(), "The Rivals");
+			GroupForm band = game.Open<GroupForm>();
+			Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "The Rivals" })));
+			game.Tap(band.FindDescendantByName("button_join"));
+			NewMailForm letter = game.Open<NewMailForm>();
+			Type(MailTests.W<EditBoxWidget>(letter, "editbox_message"), "I play drums.");
+			game.Tap(letter.FindDescendantByName("button_send"));
+			GameServer.Session session = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone);
+			Assert.True(game.RunUntil(() => session.hero.ContainsKey("band_requests") && session.hero["band_requests"].Count == 1));
+			Assert.Equal(3002, (int)session.hero["band_requests"][0]["band"]);
+		}
+		finally
+		{
+			restore();
+		}
+
+		// The leader of The Roadies sees the request waiting there and accepts it.
+		SetBand(game, true);
+		try
+		{
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Tab(form, "manage");
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_msg").Contains("Let me play bass.")));
+			Assert.Equal("Disband", MailTests.W<ButtonWidget>(form, "button_leave").Text);
+			int size = GameData.heroGroup.sz;
+			game.Tap(form.FindDescendantByName("button_join"));
+			Assert.True(game.RunUntil(() => GameData.heroGroup.sz == size + 1));
+			Assert.True(game.RunUntil(() => !MailTests.Texts(form, "label_msg").Contains("Let me play bass.")));
+		}
+		finally
+		{
+			SetBand(game, false);
+		}
+	}
+
+	[Fact]
+	public void MembersTabListsTheMembersAndSendsTheRankSet()
+	{
+		SetBand(game, true);
+		try
+		{
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Tab(form, "members");
+			Widget row = null;
+			Assert.True(game.RunUntil(() => (row = form.FindDescendant<MemberItemWidget>(r => r.Visible && MailTests.Texts(r, "label_name").Any(t => t.Contains("Rocky")))) != null));
+			Assert.Contains(MailTests.Texts(form, "label_name"), t => t.Contains("Player"));
+			game.Tap(row.FindDescendantByName("touch_area"));
+			game.Tap(row.FindDescendantByName("button_edit"));
+			EditRankForm edit = game.Open<EditRankForm>();
+			game.Tap(edit.FindDescendantByName("button_open"));
+			game.Tap(edit.FindDescendant<TextWidget>(t => t.Name == "text_slot" && t.Text.Contains("Leader")));
+			game.Tap(edit.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => GameData.heroGroup.members.First(m => m.id == 2).rid == 1));
+		}
+		finally
+		{
+			SetBand(game, false);
+		}
 	}
 
 	[Fact]

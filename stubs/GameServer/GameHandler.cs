@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension: login/enter, hero creation, get.hero, get.stm, the map's change times, the hero changes that purchase replies carry, the hero's tutorial and conversion bits, the running text quest, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, get.hero, get.stm, the map's change times, the hero changes that purchase replies carry, the hero's tutorial and conversion bits, the running text quest, and replies kept as data.
 using System;
 using System.Text.RegularExpressions;
 using LitJson;
@@ -17,10 +17,12 @@ namespace GameServer
 
         private static readonly string[] STATS = { "str", "dex", "vit", "talent" };
         private readonly Server _server;
+        private readonly BandHandler _bands;
 
         public GameHandler(Server server)
         {
             _server = server;
+            _bands = new BandHandler(server, _heroChanges);
         }
 
         /// <summary>
@@ -99,12 +101,18 @@ namespace GameServer
                     JsonData concerts = _server.ReplyData(cmd);
                     concerts["tm"] = Now();
                     foreach (JsonData concert in concerts["concerts"])
+                    {
                         concert["stm"] = Now() / 1000 + 300;
+                        // The hero's place kept from concert.add and concert.deq.
+                        JsonData signed = Session.Get(_bands.Concerts(session), concert["id"].ToString());
+                        if (signed != null)
+                            concert["pst"] = (bool)signed ? "reg" : "av";
+                    }
                     session.Reply(cmd, concerts);
                     break;
                 case "group.info":
-                    // The reply file keeps one band per id; the query asks for one.
-                    JsonData groups = _server.ReplyData(cmd);
+                    // The kept bands (at first the reply file's), one per id; the query asks for one.
+                    JsonData groups = JsonMapper.ToObject(_bands.Bands(session).ToJson());
                     string groupId = Convert.ToString(Session.Get(query, "group"));
                     JsonData band = groups.ContainsKey(groupId) ? groups[groupId] : Session.NewObject();
                     // The band's daily war immunity (an hour's window) starts twelve hours after the asking hour.
@@ -166,7 +174,8 @@ namespace GameServer
                     session.Reply(cmd, _bitChange(session, bitsKey, _int(query, bitsKey == "cnv" ? "flag" : "id", -1)));
                     break;
                 default:
-                    session.Reply(cmd, _server.ReplyData(cmd));
+                    if (!_bands.Query(session, cmd, query))
+                        session.Reply(cmd, _server.ReplyData(cmd));
                     break;
             }
         }

@@ -1,0 +1,393 @@
+// Stands in for the game server's band (group), band club and concert queries that need more than a kept reply: the bands the session's hero sees (founded, joined, ranks set) kept in the hero, the bands' rating, join requests, the war status, the clubs unlocked and played, and the concerts the hero signed up for.
+using System;
+using System.Text.RegularExpressions;
+using LitJson;
+
+namespace GameServer
+{
+    internal sealed class BandHandler
+    {
+        public const int GROUP_INVALID_NAME = 903;
+        public const int GROUP_INVALID_HAS_GROUP = 907;
+        public const int GROUP_NO_REQUEST = 917;
+        public const int CONCERT_NO_CONCERT = 1004;
+        /// <summary>Seconds a club session lasts here, so that its reward can be taken in a short run.</summary>
+        private const int CLUB_SESSION = 2;
+        /// <summary>Seconds from a war status answer to the next change of the band's war schedule.</summary>
+        private const int WAR_STATUS_PERIOD = 3600;
+
+        /// <summary>Stars the founding of a band costs (GroupCreationForm's price).</summary>
+        private const int CREATE_COST = 600;
+
+        private readonly Server _server;
+        private readonly Func<Session, JsonData, JsonData> _heroChanges;
+
+        /// <summary>heroChanges completes the header of a reply's hero changes (GameHandler's).</summary>
+        public BandHandler(Server server, Func<Session, JsonData, JsonData> heroChanges)
+        {
+            _server = server;
+            _heroChanges = heroChanges;
+        }
+
+        /// <summary>Answers the query if it is one of these; says whether it was.</summary>
+        public bool Query(Session session, string cmd, JsonData query)
+        {
+            switch (cmd)
+            {
+                case "group.check":
+                    string checkedName = (string)Session.Get(query, "name");
+                    if (!_validName(checkedName))
+                    {
+                        session.Fail(cmd, GROUP_INVALID_NAME, "Invalid band name.");
+                        break;
+                    }
+                    JsonData check = Session.NewObject();
+                    check["enable"] = _bandNamed(session, checkedName) == null;
+                    session.Reply(cmd, check);
+                    break;
+                case "group.create":
+                    _create(session, query);
+                    break;
+                case "group.join":
+                    // The request waits in the asked band's list ("band") until its leader answers it.
+                    JsonData request = _server.ReplyData(cmd);
+                    request["band"] = _int(query, "group", 0);
+                    request["id"] = _requests(session).Count + 7100;
+                    request["hid"] = session.hero["id"];
+                    request["n"] = session.hero["name"];
+                    request["msg"] = Session.Get(query, "msg") ?? "";
+                    request["tm"] = GameHandler.Now() / 1000;
+                    _requests(session).Add(request);
+                    session.Reply(cmd, Session.NewObject());
+                    break;
+                case "group.rqn_list":
+                    // The requests to the band the hero leads: the kept one and those sent here.
+                    JsonData list = _server.ReplyData(cmd);
+                    JsonData requests = _array();
+                    foreach (JsonData kept in list["requests"])
+                    {
+                        if (!_answered(session, (int)kept["id"]))
+                            requests.Add(kept);
+                    }
+                    JsonData leads = _band(session, (int)session.hero["id"]);
+                    foreach (JsonData sent in _requests(session))
+                    {
+                        if (leads != null && (int)sent["band"] == (int)leads["id"] && !_answered(session, (int)sent["id"]))
+                        {
+                            JsonData shown = JsonMapper.ToObject(sent.ToJson());
+                            shown.Remove("band");
+                            requests.Add(shown);
+                        }
+                    }
+                    list["requests"] = requests;
+                    list["total"] = requests.Count;
+                    if (Session.Get(query, "req") != null)
+                        list["req"] = query["req"];
+                    session.Reply(cmd, list);
+                    break;
+                case "group.app_join":
+                case "group.cancel_join":
+                    _answerRequest(session, cmd, _int(query, "request", 0));
+                    break;
+                case "group.lst_rank":
+                    JsonData led = _band(session, (int)session.hero["id"]);
+                    JsonData ranks = Session.NewObject();
+                    ranks["grId"] = led != null ? led["id"] : 0;
+                    ranks["ranks"] = led != null ? Session.Get(led, "ranks") ?? _array() : _array();
+                    session.Reply(cmd, ranks);
+                    break;
+                case "group.set_rank":
+                    JsonData band = _band(session, (int)session.hero["id"]);
+                    int memberId = _int(query, "member", 0);
+                    int rankId = _int(query, "rank", 0);
+                    foreach (JsonData member in band != null ? band["members"] : _array())
+                    {
+                        if ((int)member["id"] == memberId)
+                            member["rid"] = rankId;
+                    }
+                    JsonData set = Session.NewObject();
+                    set["hid"] = memberId;
+                    set["rid"] = rankId;
+                    session.Reply(cmd, set);
+                    break;
+                case "group.wst":
+                    // The band the hero is in keeps its war status until the next change of the schedule.
+                    JsonData own = _band(session, (int)session.hero["id"]);
+                    JsonData status = Session.NewObject();
+                    status["wst"] = own != null && own.ContainsKey("wst") ? own["wst"] : 1;
+                    status["wtm"] = (int)(GameHandler.Now() / 1000) + WAR_STATUS_PERIOD;
+                    session.Reply(cmd, status);
+                    break;
+                case "rate.list":
+                    // The bands' ratings ("gf", "ge") list the bands, the others the heroes.
+                    string type = (string)Session.Get(query, "type") ?? "";
+                    JsonData rating = _server.ReplyData(type.StartsWith("g") ? cmd + ".g" : cmd);
+                    session.Reply(cmd, rating);
+                    break;
+                case "gclub.unlock":
+                    int unlocked = _int(query, "clubId", 0);
+                    JsonData cooldowns = _clubs(session);
+                    JsonData cooldown = Session.NewObject();
+                    cooldown["clubId"] = unlocked;
+                    cooldown["tm"] = (int)(GameHandler.Now() / 1000) + 7 * 24 * 3600;
+                    cooldowns.Add(cooldown);
+                    JsonData unlock = Session.NewObject();
+                    unlock["list"] = cooldowns;
+                    unlock["clubId"] = unlocked;
+                    session.Reply(cmd, unlock);
+                    break;
+                case "gclub.start":
+                    // The club's session runs from now; the hero changes carry it.
+                    int started = _int(query, "clubId", 0);
+                    session.hero["clubId"] = started;
+                    JsonData start = _server.ReplyData(cmd);
+                    start["list"] = _clubs(session);
+                    start["clubId"] = started;
+                    start["clubtm"] = (int)(GameHandler.Now() / 1000) + CLUB_SESSION;
+                    _header(start)["clubId"] = started;
+                    _header(start)["clubtm"] = start["clubtm"];
+                    session.Reply(cmd, _heroChanges(session, start));
+                    break;
+                case "gclub.reward":
+                    // The club the hero played gives the reply file's prize and closes.
+                    JsonData reward = _server.ReplyData(cmd);
+                    reward["clubId"] = session.hero.ContainsKey("clubId") ? session.hero["clubId"] : 0;
+                    JsonData before = session.header ?? _server.ReplyData("get.hero")["hero"];
+                    _header(reward)["money"] = (int)before["money"] + (int)reward["money"];
+                    session.hero["clubId"] = 0;
+                    session.Reply(cmd, _heroChanges(session, reward));
+                    break;
+                case "concert.add":
+                case "concert.deq":
+                    // The hero's place in the concert asked for: signed up ("reg") or free again ("av").
+                    int concertId = _int(query, "concert", 0);
+                    JsonData concert = _concert(concertId);
+                    if (concert == null)
+                    {
+                        session.Fail(cmd, CONCERT_NO_CONCERT, "No such concert.");
+                        break;
+                    }
+                    bool add = cmd == "concert.add";
+                    Concerts(session)[concertId.ToString()] = add;
+                    JsonData place = Session.NewObject();
+                    place["id"] = concertId;
+                    place["st"] = concert["st"];
+                    place["tc"] = (int)concert["tc"] + (add ? 1 : 0);
+                    place["pst"] = add ? "reg" : "av";
+                    place["tm"] = GameHandler.Now();
+                    session.Reply(cmd, place);
+                    break;
+                case "concert.teams":
+                    JsonData teams = _server.ReplyData(cmd);
+                    teams["tm"] = GameHandler.Now();
+                    session.Reply(cmd, teams);
+                    break;
+                case "concert.res":
+                    // The kept result, for the concert asked for and the hero.
+                    int resultId = _int(query, "concert", 0);
+                    JsonData result = _server.ReplyData(cmd);
+                    JsonData finished = _concert(resultId);
+                    if (finished == null)
+                    {
+                        session.Fail(cmd, CONCERT_NO_CONCERT, "No such concert.");
+                        break;
+                    }
+                    result["c_sh"]["id"] = resultId;
+                    result["c_sh"]["st"] = finished["st"];
+                    result["res"]["hid"] = session.hero["id"];
+                    result["res"]["name"] = session.hero["name"];
+                    result["tm"] = GameHandler.Now();
+                    session.Reply(cmd, result);
+                    break;
+                default:
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The bands as the session's hero sees them: the reply file group.info.json's at first,
+        /// then as founding, joining and ranks change them.
+        /// </summary>
+        public JsonData Bands(Session session)
+        {
+            if (!session.hero.ContainsKey("bands"))
+                session.hero["bands"] = _server.ReplyData("group.info");
+            return session.hero["bands"];
+        }
+
+        /// <summary>The player's status ("reg" or "av") kept for each concert the hero signed up for or left.</summary>
+        public JsonData Concerts(Session session)
+        {
+            if (!session.hero.ContainsKey("concerts"))
+                session.hero["concerts"] = Session.NewObject();
+            return session.hero["concerts"];
+        }
+
+        /// <summary>The join requests the session's hero sent.</summary>
+        private JsonData _requests(Session session)
+        {
+            if (!session.hero.ContainsKey("band_requests"))
+                session.hero["band_requests"] = _array();
+            return session.hero["band_requests"];
+        }
+
+        private void _create(Session session, JsonData query)
+        {
+            string name = (string)Session.Get(query, "name");
+            if (!_validName(name) || _bandNamed(session, name) != null)
+            {
+                session.Fail("group.create", GROUP_INVALID_NAME, "Invalid band name.");
+                return;
+            }
+            // A new band of the reply file's shape, led by the hero.
+            JsonData band = _server.ReplyData("group.create");
+            JsonData group = band["group"];
+            group["id"] = 3100 + Bands(session).Count;
+            group["name"] = name.Trim();
+            group["desc"] = Session.Get(query, "desc") ?? "";
+            group["ldrId"] = session.hero["id"];
+            group["ldr"] = session.hero["name"];
+            group["classID"] = session.hero["classID"];
+            group["ctm"] = (int)(GameHandler.Now() / 1000);
+            JsonData leader = group["members"][0];
+            leader["id"] = session.hero["id"];
+            leader["n"] = session.hero["name"];
+            leader["c"] = session.hero["classID"];
+            leader["grId"] = group["id"];
+            leader["tm"] = group["ctm"];
+            JsonData emblem = band["emblem"];
+            foreach (string key in new string[] { "fr", "bg" })
+                emblem[key] = _int(query, key, 0);
+            emblem["frc"] = _int(query, "color1", 0);
+            emblem["bgc"] = _int(query, "color2", 0);
+            JsonData kept = JsonMapper.ToObject(group.ToJson());
+            kept["emblem"] = JsonMapper.ToObject(emblem.ToJson());
+            kept["founded"] = true;
+            Bands(session)[group["id"].ToString()] = kept;
+            // The founding's price is charged from the stars the last hero changes left.
+            JsonData header = session.header ?? _server.ReplyData("get.hero")["hero"];
+            _header(band)["stars"] = Math.Max(0, (int)header["stars"] - CREATE_COST);
+            JsonData reply = JsonMapper.ToObject(group.ToJson());
+            reply["emblem"] = emblem;
+            reply["_n"] = band["_n"];
+            session.Reply("group.create", _heroChanges(session, reply));
+        }
+
+        private void _answerRequest(Session session, string cmd, int requestId)
+        {
+            JsonData request = null;
+            foreach (JsonData kept in _server.ReplyData("group.rqn_list")["requests"])
+            {
+                if ((int)kept["id"] == requestId)
+                    request = kept;
+            }
+            foreach (JsonData sent in _requests(session))
+            {
+                if ((int)sent["id"] == requestId)
+                    request = sent;
+            }
+            JsonData band = _band(session, (int)session.hero["id"]);
+            if (request == null || band == null || _answered(session, requestId))
+            {
+                session.Fail(cmd, GROUP_NO_REQUEST, "No such request.");
+                return;
+            }
+            if (!session.hero.ContainsKey("band_answered"))
+                session.hero["band_answered"] = _array();
+            session.hero["band_answered"].Add(requestId);
+            if (cmd == "group.app_join")
+            {
+                JsonData member = JsonMapper.ToObject(band["members"][band["members"].Count - 1].ToJson());
+                member["id"] = request["hid"];
+                member["n"] = request["n"];
+                member["l"] = request["l"];
+                member["rid"] = 0;
+                member["tm"] = (int)(GameHandler.Now() / 1000);
+                band["members"].Add(member);
+                band["sz"] = band["members"].Count;
+            }
+            JsonData reply = Session.NewObject();
+            reply["id"] = requestId;
+            session.Reply(cmd, reply);
+        }
+
+        private static bool _answered(Session session, int requestId)
+        {
+            if (!session.hero.ContainsKey("band_answered"))
+                return false;
+            foreach (JsonData id in session.hero["band_answered"])
+            {
+                if ((int)id == requestId)
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>The band with the hero among its members (the last founded first), or null.</summary>
+        private JsonData _band(Session session, int heroId)
+        {
+            JsonData found = null;
+            foreach (string id in Bands(session).Keys)
+            {
+                foreach (JsonData member in Bands(session)[id]["members"])
+                {
+                    if ((int)member["id"] == heroId)
+                        found = Bands(session)[id];
+                }
+            }
+            return found;
+        }
+
+        private JsonData _bandNamed(Session session, string name)
+        {
+            foreach (string id in Bands(session).Keys)
+            {
+                if (string.Equals((string)Bands(session)[id]["name"], name.Trim(), StringComparison.OrdinalIgnoreCase))
+                    return Bands(session)[id];
+            }
+            return null;
+        }
+
+        private JsonData _concert(int id)
+        {
+            foreach (JsonData concert in _server.ReplyData("concert.list")["concerts"])
+            {
+                if ((int)concert["id"] == id)
+                    return concert;
+            }
+            return null;
+        }
+
+        private JsonData _clubs(Session session)
+        {
+            if (!session.hero.ContainsKey("club_cooldowns"))
+                session.hero["club_cooldowns"] = _array();
+            return session.hero["club_cooldowns"];
+        }
+
+        /// <summary>The header of the reply's hero change.</summary>
+        private static JsonData _header(JsonData reply)
+        {
+            return reply["_n"][0]["header"];
+        }
+
+        private static bool _validName(string name)
+        {
+            return name != null && Regex.IsMatch(name.Trim(), @"^[\p{L}\p{N} _\-]{3,20}$");
+        }
+
+        private static int _int(JsonData data, string key, int def)
+        {
+            JsonData value = Session.Get(data, key);
+            return value != null && value.IsInt ? (int)value : def;
+        }
+
+        private static JsonData _array()
+        {
+            JsonData list = new JsonData();
+            list.SetJsonType(JsonType.Array);
+            return list;
+        }
+    }
+}
