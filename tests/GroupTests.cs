@@ -67,9 +67,10 @@ public class GroupTests
 	{
 		HeroData hero = GameData.hero;
 		int oldLevel = hero.lvl, oldStars = hero.stars;
-		hero.lvl = level;
+		// The stored level follows, so that no level-up is shown.
+		hero.lvl = GameData.storedHeroData.level = level;
 		hero.stars = stars;
-		return () => { hero.lvl = oldLevel; hero.stars = oldStars; };
+		return () => { hero.lvl = GameData.storedHeroData.level = oldLevel; hero.stars = oldStars; };
 	}
 
 	[Fact]
@@ -158,9 +159,14 @@ public class GroupTests
 			GroupForm form = OpenBandScreen<GroupForm>();
 			Tab(form, "manage");
 			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_msg").Contains("Let me play bass.")));
-			Assert.Equal("Disband", MailTests.W<ButtonWidget>(form, "button_leave").Text);
+			Assert.True(game.RunUntil(() => MailTests.W<ButtonWidget>(form, "button_leave").Text == "Disband"));
 			int size = GameData.heroGroup.sz;
-			game.Tap(form.FindDescendantByName("button_join"));
+			Widget accept = form.FindDescendant<JoinItemWidget>(item => MailTests.Texts(item, "label_msg").Contains("Let me play bass.")).FindDescendantByName("button_join");
+			game.Tap(accept);
+			// The stand-in's look of Mick is a low-level hero's: the leader confirms.
+			MessageForm confirm = game.Open<MessageForm>(2);
+			if (confirm != null)
+				game.Tap(confirm.FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => GameData.heroGroup.sz == size + 1));
 			Assert.True(game.RunUntil(() => !MailTests.Texts(form, "label_msg").Contains("Let me play bass.")));
 		}
@@ -178,14 +184,18 @@ public class GroupTests
 		{
 			GroupForm form = OpenBandScreen<GroupForm>();
 			Tab(form, "members");
-			Widget row = null;
-			Assert.True(game.RunUntil(() => (row = form.FindDescendant<MemberItemWidget>(r => r.Visible && MailTests.Texts(r, "label_name").Any(t => t.Contains("Rocky")))) != null));
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_name").Any(t => t.Contains("Rocky"))));
 			Assert.Contains(MailTests.Texts(form, "label_name"), t => t.Contains("Player"));
+			// The list is drawn again as the members' statuses come in: the row is taken after.
+			game.RunUntil(() => false, 1);
+			Widget row = form.FindDescendant<MemberItemWidget>(r => r.Visible && MailTests.Texts(r, "label_name").Any(t => t.Contains("Rocky")));
 			game.Tap(row.FindDescendantByName("touch_area"));
+			Assert.True(game.RunUntil(() => row.FindDescendantByName("button_edit").Visible));
 			game.Tap(row.FindDescendantByName("button_edit"));
 			EditRankForm edit = game.Open<EditRankForm>();
+			// The rank is picked in the combo box's list (a tap there does not reach its items here).
 			game.Tap(edit.FindDescendantByName("button_open"));
-			game.Tap(edit.FindDescendant<TextWidget>(t => t.Name == "text_slot" && t.Text.Contains("Leader")));
+			MailTests.W<ComboBoxWidget>(edit, "combo_ranks").SelectByData(1);
 			game.Tap(edit.FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => GameData.heroGroup.members.First(m => m.id == 2).rid == 1));
 		}
