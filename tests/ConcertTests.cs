@@ -24,6 +24,24 @@ public class ConcertTests
 		Assert.Equal("Play", enter.Text);
 		game.Tap(enter);
 		Assert.True(game.RunUntil(() => enter.Text == "Leave"));
+
+		// Leaving the concert frees the hero's place.
+		game.Tap(enter);
+		Assert.True(game.RunUntil(() => enter.Text == "Play"));
 		game.Settle();
+	}
+
+	[Fact]
+	public void GroupConcertsResultsOpenFromItsZeppelin()
+	{
+		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("zeppelin").FindDescendantByName("zeppelinButton"));
+		ConcertsForm form = game.Open<ConcertsForm>();
+		ZeppelinModeWidget zeppelin = null;
+		Assert.True(game.RunUntil(() => (zeppelin = form.FindDescendant<ZeppelinModeWidget>(z => z.getData() != null && z.getData().isGroup())) != null));
+		game.Tap(zeppelin.FindDescendantByName("button_enter"));
+		ResultsForm results = game.Open<ResultsForm>();
+		Assert.NotNull(results);
+		Assert.True(game.RunUntil(() => MailTests.Texts(results, "label_stats_group_name").Any(t => t.Contains("The Roadies"))));
 	}
 }

@@ -56,7 +56,7 @@ public class GroupTests
 	private void OpenFromRating(RatingForm rating, string band)
 	{
 		Widget row = null;
-		Assert.True(game.RunUntil(() => (row = rating.FindDescendant<RatingItemWidget>(r => r.Visible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains(band)))) != null));
+		Assert.True(game.RunUntil(() => (row = rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains(band)))) != null));
 		game.Tap(row.FindDescendantByName("touch_area"));
 		Assert.True(game.RunUntil(() => MailTests.Texts(rating, "label_groupname").Contains(band)));
 		game.Tap(rating.FindDescendantByName("group_touch"));
@@ -264,6 +264,16 @@ public class GroupTests
 		Widget slot = form.FindDescendantByName("scroll_list").ChildList[0].ChildList[0].ChildList.Last();
 		game.Tap(slot.FindDescendantByName("button_unlock1"));
 		Assert.True(game.RunUntil(() => MailTests.Texts(slot, "normal_label_name").SequenceEqual(new[] { "Studio" })));
+
+		// The unlocked club plays; once its session is over it gives its reward and closes.
+		game.Tap(slot.FindDescendantByName("button_go"));
+		Assert.True(game.RunUntil(() => GameData.hero.clubId == 3001));
+		ButtonWidget reward = MailTests.W<ButtonWidget>(slot, "button_reward");
+		Assert.True(game.RunUntil(() => reward.Visible));
+		int money = GameData.hero.money;
+		game.Tap(reward);
+		Assert.True(game.RunUntil(() => GameData.hero.clubId == 0 && GameData.hero.money == money + 50));
+		Assert.NotNull(game.Open<PresentForm>());
 	}
 
 	[Fact]
@@ -286,21 +296,64 @@ public class GroupTests
 	}
 
 	[Fact]
-	public void HeldBandsWarTabDeclaresWar()
+	public void WarTabFindsATargetAndDeclaresWar()
 	{
 		SetBand(game, true);
 		try
 		{
-			// The own band screen re-asks the band: its immunity window lies ahead.
-			OpenBandScreen<GroupForm>();
+			GroupForm form = OpenBandScreen<GroupForm>();
+			// The band's immunity window lies ahead, and the war status lets it attack.
 			Assert.True(game.RunUntil(() => !GameData.heroGroup.immunityActive));
-			GroupForm form = GroupForm.Spawn(3002, GroupForm.TAB_WAR);
+			Tab(form, "war");
+			ButtonWidget find = MailTests.W<ButtonWidget>(form, "button_join_war");
+			Assert.True(game.RunUntil(() => find.Visible && find.Text == "Find a band to attack"));
+			game.Tap(find);
+			OpenFromRating(game.Open<RatingForm>(), "The Rivals");
 			ButtonWidget attack = MailTests.W<ButtonWidget>(form, "button_join_war");
-			Assert.True(game.RunUntil(() => attack.Visible && attack.Text == "Attack"));
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_group_name_caption").SequenceEqual(new[] { "The Rivals" }) && attack.Visible && attack.Text == "Attack"));
 			game.Tap(attack);
 			game.Tap(game.Open<WarDeclareForm>().FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => GameData.heroGroup.wid == 3003 && GameData.heroGroup.warStatus == (int)WarStatus.Prepare));
 			Assert.True(game.RunUntil(() => MailTests.W<SwitchWidget>(form, "switch_status").ActiveTag == "preparation"));
+		}
+		finally
+		{
+			SetBand(game, false);
+		}
+	}
+
+	[Fact]
+	public void WarsEndShowsItsResult()
+	{
+		SetBand(game, true);
+		try
+		{
+			MailTests.Push(game, "change.hero", "{\"_t\":18,\"type\":\"gw_start\",\"war\":" + game.Server.ReplyData("war.info").ToJson() + "}");
+			Assert.True(game.RunUntil(() => GameData.heroGroup.warInfo != null));
+			int money = GameData.hero.money;
+			JsonData war = game.Server.ReplyData("war.info");
+			JsonData finish = new JsonData();
+			finish["_t"] = 18;
+			finish["type"] = "gw_finish";
+			finish["gr"] = war["at"];
+			finish["wgr"] = war["df"];
+			finish["win"] = true;
+			finish["coins"] = 5;
+			finish["money"] = 100;
+			finish["wtm"] = 0;
+			finish["wst"] = (int)WarStatus.End;
+			finish["sht"] = "";
+			finish["gbcoins"] = 0;
+			finish["hbcoins"] = 0;
+			finish["coinsfs"] = 0;
+			finish["cfstm"] = 0;
+			MailTests.Push(game, "change.hero", finish.ToJson());
+			WarFinishForm form = game.Open<WarFinishForm>();
+			Assert.NotNull(form);
+			Assert.True(MailTests.W<ImageWidget>(form, "icon_result_win").Visible);
+			Assert.False(MailTests.W<ImageWidget>(form, "icon_result_lose").Visible);
+			Assert.Contains("100", MailTests.Texts(form, "label_reward").Single());
+			Assert.Equal(money + 100, GameData.hero.money);
 		}
 		finally
 		{
