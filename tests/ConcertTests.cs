@@ -42,6 +42,8 @@ public class ConcertTests
 		game.Tap(zeppelin.FindDescendantByName("button_enter"));
 		ResultsForm results = game.Open<ResultsForm>();
 		Assert.NotNull(results);
-		Assert.True(game.RunUntil(() => MailTests.Texts(results, "label_stats_group_name").Any(t => t.Contains("The Roadies"))));
+		// The band's place at the top of the list.
+		Assert.True(game.RunUntil(() => MailTests.Texts(results, "label_name").Contains("The Roadies")));
+		game.Home();
 	}
 }

@@ -177,6 +177,14 @@ namespace GameServer
                     place["tm"] = GameHandler.Now();
                     session.Reply(cmd, place);
                     break;
+                case "concert.upd":
+                    // The kept concerts do not change between lists: no concert is new since the asker's time.
+                    JsonData update = Session.NewObject();
+                    update["concerts"] = _array();
+                    update["tm"] = GameHandler.Now();
+                    update["tpr"] = _server.ReplyData("concert.list")["tpr"];
+                    session.Reply(cmd, update);
+                    break;
                 case "concert.teams":
                     JsonData teams = _server.ReplyData(cmd);
                     teams["tm"] = GameHandler.Now();
