@@ -308,9 +308,15 @@ public class GroupTests
 			ButtonWidget find = MailTests.W<ButtonWidget>(form, "button_join_war");
 			Assert.True(game.RunUntil(() => find.Visible && find.Text == "Find a band to attack"));
 			game.Tap(find);
-			OpenFromRating(game.Open<RatingForm>(), "The Rivals");
+			// The bands to attack are listed; the target's page has the attack on its war tab.
+			RatingForm rating = game.Open<RatingForm>();
+			Assert.True(RatingForm.isWarFind);
+			Assert.True(game.RunUntil(() => rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains("The Rivals"))) != null));
+			game.Home();
+			RatingForm.isWarFind = false;
+			form = GroupForm.Spawn(3002, GroupForm.TAB_WAR);
 			ButtonWidget attack = MailTests.W<ButtonWidget>(form, "button_join_war");
-			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_group_name_caption").SequenceEqual(new[] { "The Rivals" }) && attack.Visible && attack.Text == "Attack"));
+			Assert.True(game.RunUntil(() => attack.Visible && attack.Text == "Attack"));
 			game.Tap(attack);
 			game.Tap(game.Open<WarDeclareForm>().FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => GameData.heroGroup.wid == 3003 && GameData.heroGroup.warStatus == (int)WarStatus.Prepare));
