@@ -8,7 +8,6 @@ namespace GameServer
     internal sealed class BandHandler
     {
         public const int GROUP_INVALID_NAME = 903;
-        public const int GROUP_INVALID_HAS_GROUP = 907;
         public const int GROUP_NO_REQUEST = 917;
         public const int CONCERT_NO_CONCERT = 1004;
         /// <summary>Seconds a club session lasts here, so that its reward can be taken in a short run.</summary>
@@ -271,7 +270,6 @@ namespace GameServer
             emblem["bgc"] = _int(query, "color2", 0);
             JsonData kept = JsonMapper.ToObject(group.ToJson());
             kept["emblem"] = JsonMapper.ToObject(emblem.ToJson());
-            kept["founded"] = true;
             Bands(session)[group["id"].ToString()] = kept;
             // The founding's price is charged from the stars the last hero changes left.
             JsonData header = session.header ?? _server.ReplyData("get.hero")["hero"];
@@ -332,7 +330,7 @@ namespace GameServer
             return false;
         }
 
-        /// <summary>The band with the hero among its members (the last founded first), or null.</summary>
+        /// <summary>The band with the hero among its members (one the hero founded over the reply file's), or null.</summary>
         private JsonData _band(Session session, int heroId)
         {
             JsonData found = null;
