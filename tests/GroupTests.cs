@@ -45,6 +45,34 @@ public class GroupTests
 		game.Tap(MailTests.W<ButtonGroupWidget>(form, "button_tabs").Buttons.First(b => b.Tag == tag));
 	}
 
+	/// <summary>Keys typed into the edit field, one by one.</summary>
+	private static void Type(EditBoxWidget box, string text)
+	{
+		foreach (char key in text)
+			box.EditWidget.HandleChar(key);
+	}
+
+	/// <summary>The bands' rating's row of that band, once listed, tapped; then the band's picture.</summary>
+	private void OpenFromRating(RatingForm rating, string band)
+	{
+		Widget row = null;
+		Assert.True(game.RunUntil(() => (row = rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains(band)))) != null));
+		game.Tap(row.FindDescendantByName("touch_area"));
+		Assert.True(game.RunUntil(() => MailTests.Texts(rating, "label_groupname").Contains(band)));
+		game.Tap(rating.FindDescendantByName("group_touch"));
+	}
+
+	/// <summary>The hero's level and stars for the test, as the server's hero changes would set them.</summary>
+	private static System.Action Raise(int level, int stars)
+	{
+		HeroData hero = GameData.hero;
+		int oldLevel = hero.lvl, oldStars = hero.stars;
+		// The stored level follows, so that no level-up is shown.
+		hero.lvl = GameData.storedHeroData.level = level;
+		hero.stars = stars;
+		return () => { hero.lvl = GameData.storedHeroData.level = oldLevel; hero.stars = oldStars; };
+	}
+
 	[Fact]
 	public void BandButtonWithoutBandOffersToFoundOneFromLevelSeven()
 	{
@@ -52,6 +80,129 @@ public class GroupTests
 		GroupNewForm form = OpenBandScreen<GroupNewForm>();
 		game.Tap(form.FindDescendantByName("button_create"));
 		Assert.Equal("A band can be founded from level 7.", MailTests.Texts(game.Open<MessageForm>(), "label_text").Single());
+	}
+
+	[Fact]
+	public void LevelSevenHeroFoundsABandWithATypedName()
+	{
+		SetBand(game, false);
+		System.Action restore = Raise(7, 600);
+		int founded = 0;
+		try
+		{
+			GroupNewForm start = OpenBandScreen<GroupNewForm>();
+			game.Tap(start.FindDescendantByName("button_create"));
+			GroupCreationForm form = game.Open<GroupCreationForm>();
+			EditBoxWidget name = MailTests.W<EditBoxWidget>(form, "editbox_group_name");
+			TextWidget status = MailTests.W<TextWidget>(form, "label_status");
+
+			// No name: the server refuses the founding and the hero stays without a band.
+			game.Tap(form.FindDescendantByName("button_action"));
+			Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm) != null));
+			Assert.Equal(0, GameData.hero.grId);
+			game.Home();
+
+			game.Tap(OpenBandScreen<GroupNewForm>().FindDescendantByName("button_create"));
+			form = game.Open<GroupCreationForm>();
+			name = MailTests.W<EditBoxWidget>(form, "editbox_group_name");
+			status = MailTests.W<TextWidget>(form, "label_status");
+			Type(name, "X");
+			Assert.True(game.RunUntil(() => status.Visible && status.TextId == "GROUP_NAME_STATUS_INVALID"));
+			Type(name, "-Men");
+			Assert.True(game.RunUntil(() => status.TextId == "GROUP_NAME_STATUS_AVAILABLE"));
+			game.Tap(form.FindDescendantByName("button_action"));
+			Assert.True(game.RunUntil(() => GameData.hero.gr == "X-Men"));
+			founded = GameData.hero.grId;
+			GroupForm band = game.Open<GroupForm>();
+			Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "X-Men" })));
+		}
+		finally
+		{
+			restore();
+			if (founded != 0)
+			{
+				MailTests.Push(game, "change.hero", "{\"_t\":11,\"type\":\"groupChg\",\"gid\":" + founded + ",\"rm\":true}");
+				Assert.True(game.RunUntil(() => GameData.hero.grId == 0));
+			}
+			game.Home();
+		}
+	}
+
+	[Fact]
+	public void HeroAsksToJoinFromTheBandsRatingAndTheLeaderAcceptsARequest()
+	{
+		SetBand(game, false);
+		System.Action restore = Raise(4, 0);
+		try
+		{
+			game.Tap(OpenBandScreen<GroupNewForm>().FindDescendantByName("button_join"));
+			OpenFromRating(game.Open<RatingForm>(), "The Rivals");
+			GroupForm band = game.Open<GroupForm>();
+			Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "The Rivals" })));
+			game.Tap(band.FindDescendantByName("button_join"));
+			NewMailForm letter = game.Open<NewMailForm>();
+			Type(MailTests.W<EditBoxWidget>(letter, "editbox_message"), "I play drums.");
+			game.Tap(letter.FindDescendantByName("button_send"));
+			GameServer.Session session = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone);
+			Assert.True(game.RunUntil(() => session.hero.ContainsKey("band_requests") && session.hero["band_requests"].Count == 1));
+			Assert.Equal(3002, (int)session.hero["band_requests"][0]["band"]);
+		}
+		finally
+		{
+			restore();
+		}
+
+		// The leader of The Roadies sees the request waiting there and accepts it.
+		SetBand(game, true);
+		try
+		{
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Tab(form, "manage");
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_msg").Contains("Let me play bass.")));
+			Assert.True(game.RunUntil(() => MailTests.W<ButtonWidget>(form, "button_leave").Text == "Disband"));
+			int size = GameData.heroGroup.sz;
+			Widget accept = form.FindDescendant<JoinItemWidget>(item => MailTests.Texts(item, "label_msg").Contains("Let me play bass.")).FindDescendantByName("button_join");
+			game.Tap(accept);
+			// The stand-in's look of Mick is a low-level hero's: the leader confirms.
+			MessageForm confirm = game.Open<MessageForm>(2);
+			if (confirm != null)
+				game.Tap(confirm.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => GameData.heroGroup.sz == size + 1));
+			Assert.True(game.RunUntil(() => !MailTests.Texts(form, "label_msg").Contains("Let me play bass.")));
+		}
+		finally
+		{
+			SetBand(game, false);
+		}
+	}
+
+	[Fact]
+	public void MembersTabListsTheMembersAndSendsTheRankSet()
+	{
+		SetBand(game, true);
+		try
+		{
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Tab(form, "members");
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_name").Any(t => t.Contains("Rocky"))));
+			Assert.Contains(MailTests.Texts(form, "label_name"), t => t.Contains("Player"));
+			// The list is drawn again as the members' statuses come in: the row is taken after.
+			game.RunUntil(() => false, 1);
+			Widget row = form.FindDescendant<MemberItemWidget>(r => r.Visible && MailTests.Texts(r, "label_name").Any(t => t.Contains("Rocky")));
+			game.Tap(row.FindDescendantByName("touch_area"));
+			Assert.True(game.RunUntil(() => row.FindDescendantByName("button_edit").Visible));
+			game.Tap(row.FindDescendantByName("button_edit"));
+			EditRankForm edit = game.Open<EditRankForm>();
+			// The rank is picked in the combo box's list (a tap there does not reach its items here).
+			game.Tap(edit.FindDescendantByName("button_open"));
+			MailTests.W<ComboBoxWidget>(edit, "combo_ranks").SelectByData(1);
+			game.Tap(edit.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => GameData.heroGroup.members.First(m => m.id == 2).rid == 1));
+		}
+		finally
+		{
+			SetBand(game, false);
+		}
 	}
 
 	[Fact]
@@ -113,6 +264,16 @@ public class GroupTests
 		Widget slot = form.FindDescendantByName("scroll_list").ChildList[0].ChildList[0].ChildList.Last();
 		game.Tap(slot.FindDescendantByName("button_unlock1"));
 		Assert.True(game.RunUntil(() => MailTests.Texts(slot, "normal_label_name").SequenceEqual(new[] { "Studio" })));
+
+		// The unlocked club plays; once its session is over it gives its reward and closes.
+		game.Tap(slot.FindDescendantByName("button_go"));
+		Assert.True(game.RunUntil(() => GameData.hero.clubId == 3001));
+		ButtonWidget reward = MailTests.W<ButtonWidget>(slot, "button_reward");
+		Assert.True(game.RunUntil(() => reward.Visible));
+		int money = GameData.hero.money;
+		game.Tap(reward);
+		Assert.True(game.RunUntil(() => GameData.hero.clubId == 0 && GameData.hero.money == money + 50));
+		Assert.NotNull(game.Open<PresentForm>());
 	}
 
 	[Fact]
@@ -135,21 +296,70 @@ public class GroupTests
 	}
 
 	[Fact]
-	public void HeldBandsWarTabDeclaresWar()
+	public void WarTabFindsATargetAndDeclaresWar()
 	{
 		SetBand(game, true);
 		try
 		{
-			// The own band screen re-asks the band: its immunity window lies ahead.
-			OpenBandScreen<GroupForm>();
+			GroupForm form = OpenBandScreen<GroupForm>();
+			// The band's immunity window lies ahead, and the war status lets it attack.
 			Assert.True(game.RunUntil(() => !GameData.heroGroup.immunityActive));
-			GroupForm form = GroupForm.Spawn(3002, GroupForm.TAB_WAR);
+			Tab(form, "war");
+			ButtonWidget find = MailTests.W<ButtonWidget>(form, "button_join_war");
+			Assert.True(game.RunUntil(() => find.Visible && find.Text == "Find a band to attack"));
+			game.Tap(find);
+			// The bands to attack are listed; the target's page has the attack on its war tab.
+			RatingForm rating = game.Open<RatingForm>();
+			Assert.True(RatingForm.isWarFind);
+			Assert.True(game.RunUntil(() => rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains("The Rivals"))) != null));
+			game.Home();
+			RatingForm.isWarFind = false;
+			form = GroupForm.Spawn(3002, GroupForm.TAB_WAR);
 			ButtonWidget attack = MailTests.W<ButtonWidget>(form, "button_join_war");
 			Assert.True(game.RunUntil(() => attack.Visible && attack.Text == "Attack"));
 			game.Tap(attack);
 			game.Tap(game.Open<WarDeclareForm>().FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => GameData.heroGroup.wid == 3003 && GameData.heroGroup.warStatus == (int)WarStatus.Prepare));
 			Assert.True(game.RunUntil(() => MailTests.W<SwitchWidget>(form, "switch_status").ActiveTag == "preparation"));
+		}
+		finally
+		{
+			SetBand(game, false);
+		}
+	}
+
+	[Fact]
+	public void WarsEndShowsItsResult()
+	{
+		SetBand(game, true);
+		try
+		{
+			MailTests.Push(game, "change.hero", "{\"_t\":18,\"type\":\"gw_start\",\"war\":" + game.Server.ReplyData("war.info").ToJson() + "}");
+			Assert.True(game.RunUntil(() => GameData.heroGroup.warInfo != null));
+			int money = GameData.hero.money;
+			JsonData war = game.Server.ReplyData("war.info");
+			JsonData finish = new JsonData();
+			finish["_t"] = 18;
+			finish["type"] = "gw_finish";
+			finish["gr"] = war["at"];
+			finish["wgr"] = war["df"];
+			finish["win"] = true;
+			finish["coins"] = 5;
+			finish["money"] = 100;
+			finish["wtm"] = 0;
+			finish["wst"] = (int)WarStatus.End;
+			finish["sht"] = "";
+			finish["gbcoins"] = 0;
+			finish["hbcoins"] = 0;
+			finish["coinsfs"] = 0;
+			finish["cfstm"] = 0;
+			MailTests.Push(game, "change.hero", finish.ToJson());
+			WarFinishForm form = game.Open<WarFinishForm>();
+			Assert.NotNull(form);
+			Assert.True(MailTests.W<ImageWidget>(form, "icon_result_win").Visible);
+			Assert.False(MailTests.W<ImageWidget>(form, "icon_result_lose").Visible);
+			Assert.Contains("100", MailTests.Texts(form, "label_reward").Single());
+			Assert.Equal(money + 100, GameData.hero.money);
 		}
 		finally
 		{
