@@ -62,13 +62,18 @@ public class StudioTests
 	}
 
 	[Fact]
-	public void GymRaisesTheStatTheServerSaysForMoney()
+	public void GymRaisesTheTappedStatForMoney()
 	{
 		game.Tap(OpenStudio().FindDescendantByName("button_training"));
 		Gui.GymForm gym = game.Open<Gui.GymForm>(5);
-		game.Tap(gym.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "Strength"));
 		Logic.PointsData points = Logic.GameData.getPointsData(Logic.PointsData.PointsType.TYPE_MONEY);
-		Assert.True(game.RunUntil(() => points.getPointsStat(Logic.PointsData.PointStatsType.Strength) == 1 && Logic.GameData.hero.money == 90, 5));
+		int dexterity = points.getPointsStat(Logic.PointsData.PointStatsType.Dexterity), strength = points.getPointsStat(Logic.PointsData.PointStatsType.Strength);
+		Assert.StartsWith("A point costs 10", ((Gui.TextWidget)gym.FindDescendantByName("label_price")).Text);
+		game.Tap(gym.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "Dexterity"));
+		Assert.True(game.RunUntil(() => points.getPointsStat(Logic.PointsData.PointStatsType.Dexterity) == dexterity + 1 && Logic.GameData.hero.money == 90, 5));
+		Assert.Equal(strength, points.getPointsStat(Logic.PointsData.PointStatsType.Strength));
+		game.Tap(gym.FindDescendantByName("button_close"));
+		Assert.True(game.RunUntil(() => gym.GetAge() != Gui.Widget.Age.Constructed, 5));
 		game.Home();
 	}
 

@@ -149,9 +149,12 @@ namespace GameServer
                 case "update.exchange":
                 case "club.buy":
                 case "shop.sell":
-                case "points.apply":
                 case "scf.coll":
                     session.Reply(cmd, _heroChanges(session, _server.ReplyData(cmd)));
+                    break;
+                case "points.apply":
+                    // The asked stat of the asked points type gets one point more; the hero keeps the counts.
+                    session.Reply(cmd, _heroChanges(session, _applyPoint(session, _int(query, "type", 1), _int(query, "char", 0))));
                     break;
                 case "iup.item":
                     // The kept upgrade result answers for the item asked.
@@ -343,6 +346,30 @@ namespace GameServer
             JsonData reply = Session.NewObject();
             reply["_n"] = new JsonData();
             reply["_n"].Add(change);
+            return reply;
+        }
+
+        /// <summary>
+        /// The reply file points.apply.json for the stat asked, its value one above the hero's kept
+        /// count of that type and stat.
+        /// </summary>
+        private JsonData _applyPoint(Session session, int type, int stat)
+        {
+            JsonData reply = _server.ReplyData("points.apply");
+            string key = "points" + type;
+            if (!session.hero.ContainsKey(key))
+                session.hero[key] = JsonMapper.ToObject("[0,0,0,0]");
+            JsonData stats = session.hero[key];
+            if (stat < 0 || stat >= stats.Count)
+                return reply;
+            stats[stat] = (int)stats[stat] + 1;
+            int total = 0;
+            foreach (JsonData value in stats)
+                total += (int)value;
+            reply["t"] = type;
+            reply["pt"] = stat;
+            reply["pv"] = stats[stat];
+            reply["total"] = total;
             return reply;
         }
 
