@@ -74,6 +74,27 @@ public class BattleTests
 		Leave(arena);
 	}
 
+	// With no fights left a fight opens the license shop instead, which lists the server's offers.
+	[Fact]
+	public void NoFightsLeftOpensTheLicenseShopWithItsOffers()
+	{
+		game.Home();
+		Logic.GameData.hero.fights = 0;
+		Logic.GameData.hero.energy = 10;
+		Logic.GameData.hero.atm = 0;
+		Logic.GameData.ClearFightList();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
+		Gui.FindEnemyForm find = game.Open<Gui.FindEnemyForm>(5);
+		Gui.Widget fight = null;
+		Assert.True(game.RunUntil(() => (fight = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() != null)?.FindDescendantByName("button_fight")) != null && Shown(fight), 10));
+		game.Tap(fight);
+		Gui.LicenseShopForm shop = game.Open<Gui.LicenseShopForm>(5);
+		Assert.NotNull(shop);
+		Assert.True(game.RunUntil(() => shop.FindDescendant<Gui.LicenseSlotWidget>(s => s.Proto != null && s.Proto.id == 4) != null, 5));
+		Logic.GameData.hero.fights = 10;
+		game.Home();
+	}
+
 	[Fact]
 	public void ConsoleBattleReplaysTheRecord()
 	{

@@ -152,6 +152,14 @@ namespace GameServer
                 case "scf.coll":
                     session.Reply(cmd, _heroChanges(session, _server.ReplyData(cmd)));
                     break;
+                case "update.flist":
+                case "update.fbuy":
+                case "update.frf":
+                    // The fight licenses' list comes back on sale an hour from now.
+                    JsonData licenses = _heroChanges(session, _server.ReplyData(cmd));
+                    licenses["tm"] = (int)(Now() / 1000 + 3600);
+                    session.Reply(cmd, licenses);
+                    break;
                 case "points.apply":
                     // The asked stat of the asked points type gets one point more; the hero keeps the counts.
                     session.Reply(cmd, _heroChanges(session, _applyPoint(session, _int(query, "type", 1), _int(query, "char", 0))));
