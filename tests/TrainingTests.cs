@@ -76,11 +76,17 @@ public class TrainingTests
 		game.Home();
 	}
 
-	// The fight the server starts for the quest is replayed and ends on the quest's result screen.
+	// The fight the server starts for the quest (after two bargains, each angering the rival more)
+	// is replayed and ends on the quest's result screen.
 	[Fact]
-	public void BattleQuestFightEndsOnTheQuestsResult()
+	public void BattleQuestFightAfterTwoBargainsEndsOnTheQuestsResult()
 	{
-		game.Tap(QuestButton(OpenBattleQuest(), "button_fight"));
+		Gui.BattleQuestForm form = OpenBattleQuest();
+		game.Tap(QuestButton(form, "button_more"));
+		Assert.True(game.RunUntil(() => ((Logic.BattleQuestData)form.getData()).anger == 60, 5));
+		game.Tap(QuestButton(form, "button_more"));
+		Assert.True(game.RunUntil(() => ((Logic.BattleQuestData)form.getData()).anger == 90, 5));
+		game.Tap(QuestButton(form, "button_fight"));
 		Gui.BattleArenaForm arena = game.Open<Gui.BattleArenaForm>(10);
 		Assert.NotNull(arena);
 		Assert.True(game.RunUntil(() => Battle.BattleController.instance.IsInBattle(), 5));

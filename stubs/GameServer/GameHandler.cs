@@ -160,6 +160,17 @@ namespace GameServer
                     licenses["tm"] = (int)(Now() / 1000 + 3600);
                     session.Reply(cmd, licenses);
                     break;
+                case "bquest.view":
+                case "bquest.bet":
+                    // A look at the quest starts its bargain at the reply file's anger; each bargain angers the rival more.
+                    JsonData bquest = _server.ReplyData(cmd);
+                    int anger = cmd == "bquest.view" ? (int)bquest["anger"] : _int(session.hero, "bquest_anger", 30) + 30;
+                    session.hero["bquest_anger"] = bquest["anger"] = Math.Min(anger, 100);
+                    bquest["qid"] = _int(query, "id", (int)bquest["qid"]);
+                    if (anger >= 100)
+                        bquest["rs"] = 3;
+                    session.Reply(cmd, bquest);
+                    break;
                 case "points.apply":
                     // The asked stat of the asked points type gets one point more; the hero keeps the counts.
                     session.Reply(cmd, _heroChanges(session, _applyPoint(session, _int(query, "type", 1), _int(query, "char", 0))));
