@@ -46,6 +46,70 @@ public class TrainingTests
 		}
 	}
 
+	// "New program" buys the master a new program; the training taken with it is rolled back
+	// (offered from level 5). The hero's rubies and training point are set for each paid step.
+	[Fact]
+	public void NewProgramIsOfferedAndTheTrainingRolledBack()
+	{
+		game.Home();
+		Logic.HeroData hero = Logic.GameData.hero;
+		int ups = hero.ups, lvl = hero.lvl;
+		hero.ups = 1;
+		try
+		{
+			Gui.TrainingForm form = game.OpenFromCity<Gui.TrainingForm>("btn_masters");
+			Logic.MasterData master = Logic.GameData.getMaster(1);
+			var buttons = (Gui.SwitchWidget)form.FindDescendantByName("switch_buttons");
+			Assert.True(game.RunUntil(() => master.program != null && buttons.ActiveTag == "Two", 5));
+			Logic.TrainProgramData offered = master.program;
+			hero.reals = 10;
+			game.Tap(form.FindDescendantByName("button_left"));
+			Assert.True(game.RunUntil(() => master.program != offered && master.program != null, 5));
+			// The paid refresh brought the server's header, training points too.
+			hero.ups = 1;
+			hero.lvl = Logic.GameData.storedHeroData.level = 5;
+			hero.notify();
+			Assert.True(game.RunUntil(() => buttons.ActiveTag == "Two", 5));
+			game.Tap(form.FindDescendantByName("button_right"));
+			game.Tap(game.Open<Gui.TrainingResultForm>(5).FindDescendantByName("button_ok"));
+			Gui.Widget retry = form.FindDescendantByName("retry_widget");
+			Assert.True(game.RunUntil(() => retry.Visible, 5));
+			game.Tap(form.FindDescendantByName("button_retry"));
+			Gui.TrainingRollbackForm rollback = game.Open<Gui.TrainingRollbackForm>(5);
+			Assert.NotNull(rollback.FindDescendantByType<Gui.TrainingProgramWidget>());
+			hero.reals = 10;
+			game.Tap(rollback.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => !retry.Visible, 5));
+		}
+		finally
+		{
+			hero.ups = ups;
+			hero.lvl = Logic.GameData.storedHeroData.level = lvl;
+			game.Home();
+		}
+	}
+
+	// The style is changed from the masters' screen: the offer, the style screen, the server's
+	// price agreed to; the hero the server sends again has the new style.
+	[Fact]
+	public void StyleIsChangedThroughTheOffer()
+	{
+		Gui.TrainingForm form = OpenFromCity<Gui.TrainingForm>("btn_masters");
+		int style = Logic.GameData.hero.classID;
+		game.Tap(form.FindDescendantByName("button_reset_style"));
+		game.Tap(game.Open<Gui.ChangeStyleForm>(5).FindDescendantByName("button_ok"));
+		Gui.SelectStyleForm select = game.Open<Gui.SelectStyleForm>(5);
+		Assert.NotNull(select);
+		// The hero's own style is locked: the next one is taken.
+		string[] areas = { "rock_area", "karaoke_area", "urban_area", "club_area" };
+		game.Tap(select.FindDescendantByName(areas[style % 4]));
+		Logic.GameData.hero.reals = 10;
+		game.Tap(select.FindDescendantByName("button_start"));
+		game.Tap(game.Open<Gui.MessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.classID == style % 4 + 1, 5));
+		game.Home();
+	}
+
 	private Gui.BattleQuestForm OpenBattleQuest()
 	{
 		game.Home();

@@ -15,6 +15,9 @@ namespace GameServer
         /// <summary>Seconds between the map's changes of hands, which fall on the full period.</summary>
         private const int REGION_PERIOD = 3600;
 
+        private const int ROLLBACK_COST = 1;
+        private const int CHANGE_CLASS_COST = 3;
+
         private static readonly string[] STATS = { "str", "dex", "vit", "talent" };
         private readonly Server _server;
 
@@ -170,6 +173,65 @@ namespace GameServer
                     if (anger >= 100)
                         bquest["rs"] = 3;
                     session.Reply(cmd, bquest);
+                    break;
+                case "get.tryCnt":
+                    // A rollback is offered while the hero has trainings to take back.
+                    JsonData tries = Session.NewObject();
+                    tries["cost"] = ROLLBACK_COST;
+                    tries["rb"] = _list(session.hero, "trained").Count > 0;
+                    session.Reply(cmd, tries);
+                    break;
+                case "train.look":
+                case "train.refresh":
+                    // The asked master's program: the kept one to look at, a new one (paid in rubies) on refresh.
+                    int master = _int(query, "master", 1);
+                    JsonData program = cmd == "train.refresh" ? _newProgram(master) : _program(session, master);
+                    session.hero["program" + master] = program;
+                    JsonData look = Session.NewObject();
+                    look["levelUpData"] = JsonMapper.ToObject(program.ToJson());
+                    session.Reply(cmd, cmd == "train.refresh" ? _charge(session, look, "reals", (int)_server.ReplyData("train.programs")["refreshCost"]) : look);
+                    break;
+                case "train.apply":
+                    // The hero trains with the asked master's program and keeps it for a rollback.
+                    int trainer = _int(query, "master", 1);
+                    _list(session.hero, "trained").Add(JsonMapper.ToObject(_program(session, trainer).ToJson()));
+                    session.hero["program" + trainer] = null;
+                    JsonData applied = _server.ReplyData(cmd);
+                    applied["masterId"] = trainer;
+                    session.Reply(cmd, applied);
+                    break;
+                case "train.get":
+                    // The trainings the hero can take back, the last one first.
+                    JsonData ups = JsonMapper.ToObject(_list(session.hero, "trained").ToJson());
+                    JsonData last = new JsonData();
+                    last.SetJsonType(JsonType.Array);
+                    for (int i = ups.Count - 1; i >= 0; i--)
+                        last.Add(ups[i]);
+                    JsonData got = Session.NewObject();
+                    got["ups"] = last;
+                    session.Reply(cmd, got);
+                    break;
+                case "train.rollback":
+                    // The asked number of last trainings is taken back for rubies.
+                    JsonData kept = _list(session.hero, "trained");
+                    JsonData rest = new JsonData();
+                    rest.SetJsonType(JsonType.Array);
+                    for (int i = 0; i < kept.Count - _int(query, "ups", 1); i++)
+                        rest.Add(kept[i]);
+                    session.hero["trained"] = rest;
+                    session.Reply(cmd, _charge(session, Session.NewObject(), "reals", ROLLBACK_COST));
+                    break;
+                case "get.chgcls_cost":
+                    JsonData classCost = Session.NewObject();
+                    classCost["cost"] = CHANGE_CLASS_COST;
+                    session.Reply(cmd, classCost);
+                    break;
+                case "update.chgcls":
+                    // The hero takes the asked style for rubies; the hero change (flag 2, no hero inline) has the client ask for the hero again.
+                    session.hero["classID"] = _int(query, "cid", (int)session.hero["classID"]);
+                    JsonData changed = _charge(session, Session.NewObject(), "reals", CHANGE_CLASS_COST);
+                    changed["_n"][0]["flags"] = 3;
+                    session.Reply(cmd, changed);
                     break;
                 case "points.apply":
                     // The asked stat of the asked points type gets one point more; the hero keeps the counts.
@@ -342,6 +404,42 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The reply with the hero change that takes the amount from the hero's header value (never below 0).
+        /// </summary>
+        private JsonData _charge(Session session, JsonData reply, string key, int amount)
+        {
+            JsonData header = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+            JsonData change = JsonMapper.ToObject("{\"_t\":1,\"type\":\"hero\",\"flags\":1,\"header\":{}}");
+            change["header"][key] = Math.Max(0, (int)header[key] - amount);
+            reply["_n"] = new JsonData();
+            reply["_n"].Add(change);
+            return _heroChanges(session, reply);
+        }
+
+        /// <summary>The master's kept program, else the reply file train.programs.json's for that master.</summary>
+        private JsonData _program(Session session, int master)
+        {
+            JsonData program = Session.Get(session.hero, "program" + master);
+            if (program != null)
+                return program;
+            program = _server.ReplyData("train.programs")["trains"][0];
+            program["masterId"] = master;
+            return program;
+        }
+
+        /// <summary>A new program of the master: each stat 1 to max, for the ability of the reply file's program.</summary>
+        private JsonData _newProgram(int master)
+        {
+            JsonData program = Session.NewObject();
+            foreach (string stat in STATS)
+                program[stat] = Random.Shared.Next(1, 4);
+            program["protoId"] = _server.ReplyData("train.programs")["trains"][0]["protoId"];
+            program["masterId"] = master;
+            program["max"] = 3;
+            return program;
+        }
+
+        /// <summary>
         /// Sets the bit of the hero's kept "cnv" or "ttr" (eight bits to a number, as the client
         /// reads them) and gives the hero's conversion change (flag 64) that carries both lists.
         /// </summary>
@@ -418,6 +516,18 @@ namespace GameServer
             list.SetJsonType(JsonType.Array);
             for (int i = 0; i < EQUIP_SLOTS; i++)
                 list.Add(Random.Shared.Next(min, max));
+            return list;
+        }
+
+        private static JsonData _list(JsonData parent, string key)
+        {
+            JsonData list = Session.Get(parent, key);
+            if (list == null)
+            {
+                list = new JsonData();
+                list.SetJsonType(JsonType.Array);
+                parent[key] = list;
+            }
             return list;
         }
 
