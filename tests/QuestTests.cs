@@ -55,6 +55,22 @@ public class QuestTests
 		return Logic.GameData.getTaskQuest(1);
 	}
 
+	// The hero that logs in (again, through the profile's log out) has the server's task quest in the panel.
+	[Fact]
+	public void TaskQuestOfTheLoginStandsInThePanel()
+	{
+		game.Home();
+		Logic.GameData.removeTaskQuest(1);
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_settings"));
+		game.Tap(game.Open<Gui.ProfileForm>(5).FindDescendantByName("LogOutButton"));
+		game.Tap(game.Open<Gui.ConfirmDialogForm>(5).FindDescendantByName("button_ok"));
+		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
+		Gui.Widget panel = null;
+		Assert.True(game.RunUntil(() => (panel = Gui.Form.Query(f => f is Gui.TaskQuests.TaskQuestPanel)) != null
+			&& panel.FindDescendant<Gui.TaskQuests.TaskQuestPanelItem>(i => i.GetQuest() != null && i.GetQuest().qid == 1) != null, 30));
+		game.Home();
+	}
+
 	[Fact]
 	public void AcceptedTaskQuestIsInProgress()
 	{
