@@ -162,6 +162,24 @@ public class TrainingTests
 		game.Home();
 	}
 
+	// The hero's broken item put on the upgrade slot gets the server's repair price; the free
+	// master repairs it for money.
+	[Fact]
+	public void LaboratoryRepairsABrokenItem()
+	{
+		Gui.LabForm lab = OpenFromCity<Gui.LabForm>("btn_laboratory");
+		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
+		Logic.Item item = Logic.GameData.hero.findItem(2003);
+		Assert.True(item.br);
+		Logic.GameData.hero.money = 100;
+		game.Tap(lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item == item));
+		game.Tap(upgrade);
+		Assert.True(game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master1_price1")).Text.StartsWith("30 "), 5));
+		game.Tap(lab.FindDescendantByName("button_master1"));
+		Assert.True(game.RunUntil(() => !item.br, 10));
+		game.Home();
+	}
+
 	// An item of the hero put on the upgrade slot gets the server's upgrade price; the free master,
 	// its chance agreed to, tries the upgrade and the server's failed try moves the item's progress.
 	[Fact]
@@ -170,7 +188,7 @@ public class TrainingTests
 		Gui.LabForm lab = OpenFromCity<Gui.LabForm>("btn_laboratory");
 		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
 		// Any item the hero holds (the shop's tests sell one and buy another).
-		Gui.ItemSlotWidget slot = lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item != null);
+		Gui.ItemSlotWidget slot = lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item != null && !s.Item.br);
 		Logic.Item item = slot.Item;
 		int upr = item.upr;
 		game.Tap(slot);

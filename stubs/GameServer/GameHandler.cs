@@ -15,6 +15,9 @@ namespace GameServer
         /// <summary>Seconds between the map's changes of hands, which fall on the full period.</summary>
         private const int REGION_PERIOD = 3600;
 
+        private const int UPGRADE_ITEM_NOT_FOUND = 1900;
+        private const int REPAIR_MONEY = 30;
+        private const int REPAIR_STARS = 2;
         private const int ROLLBACK_COST = 1;
         private const int CHANGE_CLASS_COST = 3;
 
@@ -233,6 +236,27 @@ namespace GameServer
                     changed["_n"][0]["flags"] = 3;
                     session.Reply(cmd, changed);
                     break;
+                case "iup.inf":
+                    // A broken item of the hero (one get.hero.json has broken, not yet repaired) gets the repair price.
+                    if (_broken(session, _int(query, "id", 0)))
+                        session.Reply(cmd, JsonMapper.ToObject("{\"broken\":true,\"repair\":{\"money\":" + REPAIR_MONEY + ",\"stars\":" + REPAIR_STARS + "}}"));
+                    else
+                        session.Reply(cmd, _server.ReplyData(cmd));
+                    break;
+                case "iup.rep":
+                    // The item is repaired for money, or for stars with the paying master.
+                    int repairId = _int(query, "id", 0);
+                    if (!_broken(session, repairId))
+                    {
+                        session.Fail(cmd, UPGRADE_ITEM_NOT_FOUND, "Nothing to repair.");
+                        break;
+                    }
+                    _list(session.hero, "repaired").Add(repairId);
+                    JsonData repaired = Session.NewObject();
+                    repaired["id"] = repairId;
+                    JsonData stars = Session.Get(query, "stars");
+                    session.Reply(cmd, stars != null && (bool)stars ? _charge(session, repaired, "stars", REPAIR_STARS) : _charge(session, repaired, "money", REPAIR_MONEY));
+                    break;
                 case "points.apply":
                     // The asked stat of the asked points type gets one point more; the hero keeps the counts.
                     session.Reply(cmd, _heroChanges(session, _applyPoint(session, _int(query, "type", 1), _int(query, "char", 0))));
@@ -307,6 +331,11 @@ namespace GameServer
             {
                 if (kept.ContainsKey(key))
                     hero[key] = kept[key];
+            }
+            foreach (JsonData item in reply["items"])
+            {
+                if (!_broken(session, (int)item["id"]))
+                    item["br"] = false;
             }
             foreach (string part in new string[] { "base", "actual" })
             {
@@ -414,6 +443,22 @@ namespace GameServer
             reply["_n"] = new JsonData();
             reply["_n"].Add(change);
             return _heroChanges(session, reply);
+        }
+
+        /// <summary>Whether the hero's item is broken in get.hero.json and not repaired since.</summary>
+        private bool _broken(Session session, int id)
+        {
+            foreach (JsonData repaired in _list(session.hero, "repaired"))
+            {
+                if ((int)repaired == id)
+                    return false;
+            }
+            foreach (JsonData item in _server.ReplyData("get.hero")["items"])
+            {
+                if ((int)item["id"] == id)
+                    return Session.Get(item, "br") != null && (bool)item["br"];
+            }
+            return false;
         }
 
         /// <summary>The master's kept program, else the reply file train.programs.json's for that master.</summary>
