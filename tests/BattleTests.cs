@@ -55,12 +55,15 @@ public class BattleTests
 		game.Home();
 	}
 
+	// The won fight's reward reaches the hero with the fight's reply.
 	[Fact]
 	public void NpcFightFromTheSearchIsReplayedToTheWin()
 	{
+		int exp = Logic.GameData.hero.exp;
 		Gui.BattleArenaForm arena = FightFromSearch<Logic.NPCSearchData>(true);
 		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
 		Assert.Equal("Player!", ((Gui.TextWidget)arena.FindDescendantByName("win_message_username")).Text);
+		Assert.Equal(exp + 5, Logic.GameData.hero.exp);
 		Leave(arena);
 	}
 

@@ -127,13 +127,15 @@ public class QuestTests
 		Assert.True(game.RunUntil(() => TextQuest() != null && TextQuest().isAvailable(), 5));
 	}
 
+	// The claimed quest's reward (the server's list's) reaches the hero.
 	[Fact]
 	public void FinishedTextQuestShowsItsResultAndIsClaimed()
 	{
 		game.Home();
+		int exp = Logic.GameData.hero.exp;
 		game.Server.Push("tquest.list", "{\"q\":[{\"qid\":1,\"rgn\":1,\"rwd\":{\"money\":50},\"st\":3,\"dr\":60}],\"qc\":1}");
 		game.Tap(game.Open<Gui.TextQuestResultForm>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => TextQuest().isAvailable(), 5));
+		Assert.True(game.RunUntil(() => TextQuest().isAvailable() && Logic.GameData.hero.exp == exp + 10, 5));
 		game.Home();
 	}
 

@@ -19,6 +19,8 @@ namespace GameServer
         private const int REPAIR_MONEY = 30;
         private const int REPAIR_STARS = 2;
         private const int ROLLBACK_COST = 1;
+        private const int NPC_WIN_MONEY = 10;
+        private const int NPC_WIN_EXP = 5;
         private const int CHANGE_CLASS_COST = 3;
 
         private static readonly string[] STATS = { "str", "dex", "vit", "talent" };
@@ -77,7 +79,7 @@ namespace GameServer
                     // The reply file's reward and list, for the quest the hero finishes.
                     JsonData finished = _server.ReplyData(cmd);
                     finished["qid"] = _int(query, "id", 0);
-                    session.Reply(cmd, finished);
+                    session.Reply(cmd, _reward(session, finished, finished["rwd"]));
                     break;
                 case "tquest.start":
                 case "tquest.finish":
@@ -85,7 +87,32 @@ namespace GameServer
                     // One text quest runs at a time: the start keeps its id and start time, a finish or cancel ends it.
                     session.hero["tquest"] = cmd == "tquest.start" ? _int(query, "id", 0) : 0;
                     session.hero["tquest_tm"] = (int)(Now() / 1000);
-                    session.Reply(cmd, _server.ReplyData(cmd));
+                    JsonData textQuest = _server.ReplyData(cmd);
+                    // The finished quest's reward (from the quest list) goes to the hero.
+                    if (cmd == "tquest.finish")
+                    {
+                        foreach (JsonData listed in _server.ReplyData("tquest.list")["q"])
+                        {
+                            if ((int)listed["qid"] == _int(query, "id", 0))
+                                textQuest = _reward(session, textQuest, listed["rwd"]);
+                        }
+                    }
+                    session.Reply(cmd, textQuest);
+                    break;
+                case "battle.npc_start":
+                    // The NPC fight (the kept record is a win) takes a fight and energy and pays its reward.
+                    session.Reply(cmd, _change(session, _server.ReplyData(cmd), ("fights", -1), ("energy", -1), ("money", NPC_WIN_MONEY), ("exp", NPC_WIN_EXP)));
+                    break;
+                case "battle.hero_start":
+                    // The fight against a hero (the kept record is lost) takes a fight and the reply's energy.
+                    JsonData heroFight = _server.ReplyData(cmd);
+                    session.Reply(cmd, _change(session, heroFight, ("fights", -1), ("energy", -_int(heroFight, "energy", 1))));
+                    break;
+                case "bquest.start":
+                    // The quest's fight (the kept record is a win) pays the quest's reward.
+                    JsonData questFight = _server.ReplyData(cmd);
+                    session.hero["bquest_anger"] = 30;
+                    session.Reply(cmd, _reward(session, questFight, questFight["qst"]["rwd"]));
                     break;
                 case "tquest.list":
                     // The running quest is in progress (2) until its duration is over, then finished (3).
@@ -437,9 +464,25 @@ namespace GameServer
         /// </summary>
         private JsonData _charge(Session session, JsonData reply, string key, int amount)
         {
+            return _change(session, reply, (key, -amount));
+        }
+
+        /// <summary>The reply with the hero change that adds a reward's money and experience.</summary>
+        private JsonData _reward(Session session, JsonData reply, JsonData reward)
+        {
+            return _change(session, reply, ("money", _int(reward, "money", 0)), ("exp", _int(reward, "exp", 0)));
+        }
+
+        /// <summary>
+        /// The reply with the hero change that adds each amount (a negative one takes) to the hero's
+        /// header value, none below 0.
+        /// </summary>
+        private JsonData _change(Session session, JsonData reply, params (string key, int amount)[] amounts)
+        {
             JsonData header = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
             JsonData change = JsonMapper.ToObject("{\"_t\":1,\"type\":\"hero\",\"flags\":1,\"header\":{}}");
-            change["header"][key] = Math.Max(0, (int)header[key] - amount);
+            foreach ((string key, int amount) in amounts)
+                change["header"][key] = Math.Max(0, (int)header[key] + amount);
             reply["_n"] = new JsonData();
             reply["_n"].Add(change);
             return _heroChanges(session, reply);
