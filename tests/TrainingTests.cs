@@ -53,7 +53,7 @@ public class TrainingTests
 	{
 		game.Home();
 		Logic.HeroData hero = Logic.GameData.hero;
-		int ups = hero.ups, lvl = hero.lvl;
+		int ups = hero.ups, lvl = hero.lvl, reals = hero.reals;
 		hero.ups = 1;
 		try
 		{
@@ -85,6 +85,7 @@ public class TrainingTests
 		{
 			hero.ups = ups;
 			hero.lvl = Logic.GameData.storedHeroData.level = lvl;
+			hero.reals = reals;
 			game.Home();
 		}
 	}
@@ -95,7 +96,7 @@ public class TrainingTests
 	public void StyleIsChangedThroughTheOffer()
 	{
 		Gui.TrainingForm form = OpenFromCity<Gui.TrainingForm>("btn_masters");
-		int style = Logic.GameData.hero.classID;
+		int style = Logic.GameData.hero.classID, reals = Logic.GameData.hero.reals;
 		game.Tap(form.FindDescendantByName("button_reset_style"));
 		game.Tap(game.Open<Gui.ChangeStyleForm>(5).FindDescendantByName("button_ok"));
 		Gui.SelectStyleForm select = game.Open<Gui.SelectStyleForm>(5);
@@ -107,6 +108,7 @@ public class TrainingTests
 		game.Tap(select.FindDescendantByName("button_start"));
 		game.Tap(game.Open<Gui.MessageForm>(5).FindDescendantByName("button_ok"));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.classID == style % 4 + 1, 5));
+		Logic.GameData.hero.reals = reals;
 		game.Home();
 	}
 
@@ -171,12 +173,14 @@ public class TrainingTests
 		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
 		Logic.Item item = Logic.GameData.hero.findItem(2003);
 		Assert.True(item.br);
+		int money = Logic.GameData.hero.money;
 		Logic.GameData.hero.money = 100;
 		game.Tap(lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item == item));
 		game.Tap(upgrade);
 		Assert.True(game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master1_price1")).Text.StartsWith("30 "), 5));
 		game.Tap(lab.FindDescendantByName("button_master1"));
 		Assert.True(game.RunUntil(() => !item.br, 10));
+		Logic.GameData.hero.money = money;
 		game.Home();
 	}
 

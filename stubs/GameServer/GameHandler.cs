@@ -188,8 +188,13 @@ namespace GameServer
                 case "update.flist":
                 case "update.fbuy":
                 case "update.frf":
-                    // The fight licenses' list comes back on sale an hour from now.
-                    JsonData licenses = _heroChanges(session, _server.ReplyData(cmd));
+                    // The fight licenses' list comes back on sale an hour from now; a license bought
+                    // gives a fight for its money price, a refresh costs the list's price in rubies.
+                    JsonData licenses = _server.ReplyData(cmd);
+                    if (cmd == "update.fbuy")
+                        licenses = _change(session, licenses, ("fights", 1), ("money", -(int)licenses["fprice"][0]["price"]["money"]));
+                    else if (cmd == "update.frf")
+                        licenses = _charge(session, licenses, "reals", (int)licenses["price"]);
                     licenses["tm"] = (int)(Now() / 1000 + 3600);
                     session.Reply(cmd, licenses);
                     break;
@@ -257,7 +262,7 @@ namespace GameServer
                     session.Reply(cmd, classCost);
                     break;
                 case "update.chgcls":
-                    // The hero takes the asked style for rubies; the hero change (flag 2, no hero inline) has the client ask for the hero again.
+                    // The hero takes the asked style for rubies; the hero change (flags 3: header and hero, no hero inline) has the client ask for the hero again.
                     session.hero["classID"] = _int(query, "cid", (int)session.hero["classID"]);
                     JsonData changed = _charge(session, Session.NewObject(), "reals", CHANGE_CLASS_COST);
                     changed["_n"][0]["flags"] = 3;
