@@ -91,25 +91,37 @@ public class TrainingTests
 	}
 
 	// The style is changed from the masters' screen: the offer, the style screen, the server's
-	// price agreed to; the hero the server sends again has the new style.
+	// price agreed to; the hero the server sends again has the new style. The style is changed
+	// back the same way.
 	[Fact]
 	public void StyleIsChangedThroughTheOffer()
 	{
-		Gui.TrainingForm form = OpenFromCity<Gui.TrainingForm>("btn_masters");
 		int style = Logic.GameData.hero.classID, reals = Logic.GameData.hero.reals;
+		try
+		{
+			ChangeStyle(style % 4 + 1);
+		}
+		finally
+		{
+			ChangeStyle(style);
+			Logic.GameData.hero.reals = reals;
+			game.Home();
+		}
+	}
+
+	private void ChangeStyle(int style)
+	{
+		Gui.TrainingForm form = OpenFromCity<Gui.TrainingForm>("btn_masters");
 		game.Tap(form.FindDescendantByName("button_reset_style"));
 		game.Tap(game.Open<Gui.ChangeStyleForm>(5).FindDescendantByName("button_ok"));
 		Gui.SelectStyleForm select = game.Open<Gui.SelectStyleForm>(5);
 		Assert.NotNull(select);
-		// The hero's own style is locked: the next one is taken.
 		string[] areas = { "rock_area", "karaoke_area", "urban_area", "club_area" };
-		game.Tap(select.FindDescendantByName(areas[style % 4]));
+		game.Tap(select.FindDescendantByName(areas[style - 1]));
 		Logic.GameData.hero.reals = 10;
 		game.Tap(select.FindDescendantByName("button_start"));
 		game.Tap(game.Open<Gui.MessageForm>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.classID == style % 4 + 1, 5));
-		Logic.GameData.hero.reals = reals;
-		game.Home();
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.classID == style, 5));
 	}
 
 	private Gui.BattleQuestForm OpenBattleQuest()
