@@ -96,6 +96,7 @@ public class TrainingTests
 	[Fact]
 	public void StyleIsChangedThroughTheOffer()
 	{
+		game.Home();
 		int style = Logic.GameData.hero.classID, reals = Logic.GameData.hero.reals;
 		try
 		{
@@ -103,7 +104,15 @@ public class TrainingTests
 		}
 		finally
 		{
-			ChangeStyle(style);
+			// A style screen left open (its change not done) is closed as a person would, which shows the map again.
+			var select = (Gui.SelectStyleForm)Gui.Form.Query(f => f is Gui.SelectStyleForm);
+			if (select != null)
+			{
+				Gui.Form.Query(f => f is Gui.MessageForm)?.Destroy();
+				game.Tap(select.FindDescendantByName("button_close"));
+			}
+			if (Logic.GameData.hero.classID != style)
+				ChangeStyle(style);
 			Logic.GameData.hero.reals = reals;
 			game.Home();
 		}
