@@ -55,12 +55,15 @@ public class BattleTests
 		game.Home();
 	}
 
+	// The won fight's reward reaches the hero with the fight's reply.
 	[Fact]
 	public void NpcFightFromTheSearchIsReplayedToTheWin()
 	{
+		int exp = Logic.GameData.hero.exp;
 		Gui.BattleArenaForm arena = FightFromSearch<Logic.NPCSearchData>(true);
 		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
 		Assert.Equal("Player!", ((Gui.TextWidget)arena.FindDescendantByName("win_message_username")).Text);
+		Assert.Equal(exp + 5, Logic.GameData.hero.exp);
 		Leave(arena);
 	}
 
@@ -72,6 +75,27 @@ public class BattleTests
 		Assert.NotNull(fail);
 		game.Tap(fail.FindDescendantByName("button_ok"));
 		Leave(arena);
+	}
+
+	// With no fights left a fight opens the license shop instead, which lists the server's offers.
+	[Fact]
+	public void NoFightsLeftOpensTheLicenseShopWithItsOffers()
+	{
+		game.Home();
+		Logic.GameData.hero.fights = 0;
+		Logic.GameData.hero.energy = 10;
+		Logic.GameData.hero.atm = 0;
+		Logic.GameData.ClearFightList();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
+		Gui.FindEnemyForm find = game.Open<Gui.FindEnemyForm>(5);
+		Gui.Widget fight = null;
+		Assert.True(game.RunUntil(() => (fight = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() != null)?.FindDescendantByName("button_fight")) != null && Shown(fight), 10));
+		game.Tap(fight);
+		Gui.LicenseShopForm shop = game.Open<Gui.LicenseShopForm>(5);
+		Assert.NotNull(shop);
+		Assert.True(game.RunUntil(() => shop.FindDescendant<Gui.LicenseSlotWidget>(s => s.Proto != null && s.Proto.id == 4) != null, 5));
+		Logic.GameData.hero.fights = 10;
+		game.Home();
 	}
 
 	[Fact]

@@ -46,6 +46,93 @@ public class TrainingTests
 		}
 	}
 
+	// "New program" buys the master a new program; the training taken with it is rolled back
+	// (offered from level 5). The hero's rubies and training point are set for each paid step.
+	[Fact]
+	public void NewProgramIsOfferedAndTheTrainingRolledBack()
+	{
+		game.Home();
+		Logic.HeroData hero = Logic.GameData.hero;
+		int ups = hero.ups, lvl = hero.lvl, reals = hero.reals;
+		hero.ups = 1;
+		try
+		{
+			Gui.TrainingForm form = game.OpenFromCity<Gui.TrainingForm>("btn_masters");
+			Logic.MasterData master = Logic.GameData.getMaster(1);
+			var buttons = (Gui.SwitchWidget)form.FindDescendantByName("switch_buttons");
+			Assert.True(game.RunUntil(() => master.program != null && buttons.ActiveTag == "Two", 5));
+			Logic.TrainProgramData offered = master.program;
+			hero.reals = 10;
+			game.Tap(form.FindDescendantByName("button_left"));
+			Assert.True(game.RunUntil(() => master.program != offered && master.program != null, 5));
+			// The paid refresh brought the server's header, training points too.
+			hero.ups = 1;
+			hero.lvl = Logic.GameData.storedHeroData.level = 5;
+			hero.notify();
+			Assert.True(game.RunUntil(() => buttons.ActiveTag == "Two", 5));
+			game.Tap(form.FindDescendantByName("button_right"));
+			game.Tap(game.Open<Gui.TrainingResultForm>(5).FindDescendantByName("button_ok"));
+			Gui.Widget retry = form.FindDescendantByName("retry_widget");
+			Assert.True(game.RunUntil(() => retry.Visible, 5));
+			game.Tap(form.FindDescendantByName("button_retry"));
+			Gui.TrainingRollbackForm rollback = game.Open<Gui.TrainingRollbackForm>(5);
+			Assert.NotNull(rollback.FindDescendantByType<Gui.TrainingProgramWidget>());
+			hero.reals = 10;
+			game.Tap(rollback.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => !retry.Visible, 5));
+		}
+		finally
+		{
+			hero.ups = ups;
+			hero.lvl = Logic.GameData.storedHeroData.level = lvl;
+			hero.reals = reals;
+			game.Home();
+		}
+	}
+
+	// The style is changed from the masters' screen: the offer, the style screen, the server's
+	// price agreed to; the hero the server sends again has the new style. The style is changed
+	// back the same way.
+	[Fact]
+	public void StyleIsChangedThroughTheOffer()
+	{
+		game.Home();
+		int style = Logic.GameData.hero.classID, reals = Logic.GameData.hero.reals;
+		try
+		{
+			ChangeStyle(style % 4 + 1);
+		}
+		finally
+		{
+			// A style screen left open (its change not done) is closed as a person would, which shows the map again.
+			var select = (Gui.SelectStyleForm)Gui.Form.Query(f => f is Gui.SelectStyleForm);
+			if (select != null)
+			{
+				Gui.Form.Query(f => f is Gui.MessageForm)?.Destroy();
+				game.Tap(select.FindDescendantByName("button_close"));
+			}
+			if (Logic.GameData.hero.classID != style)
+				ChangeStyle(style);
+			Logic.GameData.hero.reals = reals;
+			game.Home();
+		}
+	}
+
+	private void ChangeStyle(int style)
+	{
+		Gui.TrainingForm form = OpenFromCity<Gui.TrainingForm>("btn_masters");
+		game.Tap(form.FindDescendantByName("button_reset_style"));
+		game.Tap(game.Open<Gui.ChangeStyleForm>(5).FindDescendantByName("button_ok"));
+		Gui.SelectStyleForm select = game.Open<Gui.SelectStyleForm>(5);
+		Assert.NotNull(select);
+		string[] areas = { "rock_area", "karaoke_area", "urban_area", "club_area" };
+		game.Tap(select.FindDescendantByName(areas[style - 1]));
+		Logic.GameData.hero.reals = 10;
+		game.Tap(select.FindDescendantByName("button_start"));
+		game.Tap(game.Open<Gui.MessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.classID == style, 5));
+	}
+
 	private Gui.BattleQuestForm OpenBattleQuest()
 	{
 		game.Home();
@@ -76,11 +163,17 @@ public class TrainingTests
 		game.Home();
 	}
 
-	// The fight the server starts for the quest is replayed and ends on the quest's result screen.
+	// The fight the server starts for the quest (after two bargains, each angering the rival more)
+	// is replayed and ends on the quest's result screen.
 	[Fact]
-	public void BattleQuestFightEndsOnTheQuestsResult()
+	public void BattleQuestFightAfterTwoBargainsEndsOnTheQuestsResult()
 	{
-		game.Tap(QuestButton(OpenBattleQuest(), "button_fight"));
+		Gui.BattleQuestForm form = OpenBattleQuest();
+		game.Tap(QuestButton(form, "button_more"));
+		Assert.True(game.RunUntil(() => ((Logic.BattleQuestData)form.getData()).anger == 60, 5));
+		game.Tap(QuestButton(form, "button_more"));
+		Assert.True(game.RunUntil(() => ((Logic.BattleQuestData)form.getData()).anger == 90, 5));
+		game.Tap(QuestButton(form, "button_fight"));
 		Gui.BattleArenaForm arena = game.Open<Gui.BattleArenaForm>(10);
 		Assert.NotNull(arena);
 		Assert.True(game.RunUntil(() => Battle.BattleController.instance.IsInBattle(), 5));
@@ -92,6 +185,26 @@ public class TrainingTests
 		game.Home();
 	}
 
+	// The hero's broken item put on the upgrade slot gets the server's repair price; the free
+	// master repairs it for money.
+	[Fact]
+	public void LaboratoryRepairsABrokenItem()
+	{
+		Gui.LabForm lab = OpenFromCity<Gui.LabForm>("btn_laboratory");
+		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
+		Logic.Item item = Logic.GameData.hero.findItem(2003);
+		Assert.True(item.br);
+		int money = Logic.GameData.hero.money;
+		Logic.GameData.hero.money = 100;
+		game.Tap(lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item == item));
+		game.Tap(upgrade);
+		Assert.True(game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master1_price1")).Text.StartsWith("30 "), 5));
+		game.Tap(lab.FindDescendantByName("button_master1"));
+		Assert.True(game.RunUntil(() => !item.br, 10));
+		Logic.GameData.hero.money = money;
+		game.Home();
+	}
+
 	// An item of the hero put on the upgrade slot gets the server's upgrade price; the free master,
 	// its chance agreed to, tries the upgrade and the server's failed try moves the item's progress.
 	[Fact]
@@ -100,7 +213,7 @@ public class TrainingTests
 		Gui.LabForm lab = OpenFromCity<Gui.LabForm>("btn_laboratory");
 		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
 		// Any item the hero holds (the shop's tests sell one and buy another).
-		Gui.ItemSlotWidget slot = lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item != null);
+		Gui.ItemSlotWidget slot = lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item != null && !s.Item.br);
 		Logic.Item item = slot.Item;
 		int upr = item.upr;
 		game.Tap(slot);

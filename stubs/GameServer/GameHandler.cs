@@ -23,6 +23,14 @@ namespace GameServer
         /// <summary>Seconds between the map's changes of hands, which fall on the full period.</summary>
         private const int REGION_PERIOD = 3600;
 
+        private const int UPGRADE_ITEM_NOT_FOUND = 1900;
+        private const int REPAIR_MONEY = 30;
+        private const int REPAIR_STARS = 2;
+        private const int ROLLBACK_COST = 1;
+        private const int NPC_WIN_MONEY = 10;
+        private const int NPC_WIN_EXP = 5;
+        private const int CHANGE_CLASS_COST = 3;
+
         private static readonly string[] STATS = { "str", "dex", "vit", "talent" };
         private readonly Server _server;
         private readonly BandHandler _bands;
@@ -82,7 +90,7 @@ namespace GameServer
                     // The reply file's reward and list, for the quest the hero finishes.
                     JsonData finished = _server.ReplyData(cmd);
                     finished["qid"] = _int(query, "id", 0);
-                    session.Reply(cmd, finished);
+                    session.Reply(cmd, _reward(session, finished, finished["rwd"]));
                     break;
                 case "tquest.start":
                 case "tquest.finish":
@@ -90,7 +98,32 @@ namespace GameServer
                     // One text quest runs at a time: the start keeps its id and start time, a finish or cancel ends it.
                     session.hero["tquest"] = cmd == "tquest.start" ? _int(query, "id", 0) : 0;
                     session.hero["tquest_tm"] = (int)(Now() / 1000);
-                    session.Reply(cmd, _server.ReplyData(cmd));
+                    JsonData textQuest = _server.ReplyData(cmd);
+                    // The finished quest's reward (from the quest list) goes to the hero.
+                    if (cmd == "tquest.finish")
+                    {
+                        foreach (JsonData listed in _server.ReplyData("tquest.list")["q"])
+                        {
+                            if ((int)listed["qid"] == _int(query, "id", 0))
+                                textQuest = _reward(session, textQuest, listed["rwd"]);
+                        }
+                    }
+                    session.Reply(cmd, textQuest);
+                    break;
+                case "battle.npc_start":
+                    // The NPC fight (the kept record is a win) takes a fight and energy and pays its reward.
+                    session.Reply(cmd, _change(session, _server.ReplyData(cmd), ("fights", -1), ("energy", -1), ("money", NPC_WIN_MONEY), ("exp", NPC_WIN_EXP)));
+                    break;
+                case "battle.hero_start":
+                    // The fight against a hero (the kept record is lost) takes a fight and the reply's energy.
+                    JsonData heroFight = _server.ReplyData(cmd);
+                    session.Reply(cmd, _change(session, heroFight, ("fights", -1), ("energy", -_int(heroFight, "energy", 1))));
+                    break;
+                case "bquest.start":
+                    // The quest's fight (the kept record is a win) pays the quest's reward.
+                    JsonData questFight = _server.ReplyData(cmd);
+                    session.hero["bquest_anger"] = 30;
+                    session.Reply(cmd, _reward(session, questFight, questFight["qst"]["rwd"]));
                     break;
                 case "tquest.list":
                     // The running quest is in progress (2) until its duration is over, then finished (3).
@@ -208,7 +241,6 @@ namespace GameServer
                 case "shop.buy":
                 case "update.equip":
                 case "shop.sell":
-                case "points.apply":
                     session.Reply(cmd, _heroChanges(session, _server.ReplyData(cmd)));
                     break;
                 case "scf.coll":
@@ -218,6 +250,114 @@ namespace GameServer
                     collected["ft"] = Now() / 1000 + 3600;
                     collected["_n"] = _pay(session, "stcl", 10 * _server.ReplyData("scf.list")["list"].Count)["_n"];
                     session.Reply(cmd, collected);
+                    break;
+                case "update.flist":
+                case "update.fbuy":
+                case "update.frf":
+                    // The fight licenses' list comes back on sale an hour from now; a license bought
+                    // gives a fight for its money price, a refresh costs the list's price in rubies.
+                    JsonData licenses = _server.ReplyData(cmd);
+                    if (cmd == "update.fbuy")
+                        licenses = _change(session, licenses, ("fights", 1), ("money", -(int)licenses["fprice"][0]["price"]["money"]));
+                    else if (cmd == "update.frf")
+                        licenses = _charge(session, licenses, "reals", (int)licenses["price"]);
+                    licenses["tm"] = (int)(Now() / 1000 + 3600);
+                    session.Reply(cmd, licenses);
+                    break;
+                case "bquest.view":
+                case "bquest.bet":
+                    // A look at the quest starts its bargain at the reply file's anger; each bargain angers the rival more.
+                    JsonData bquest = _server.ReplyData(cmd);
+                    int anger = cmd == "bquest.view" ? (int)bquest["anger"] : _int(session.hero, "bquest_anger", 30) + 30;
+                    session.hero["bquest_anger"] = bquest["anger"] = Math.Min(anger, 100);
+                    bquest["qid"] = _int(query, "id", (int)bquest["qid"]);
+                    if (anger >= 100)
+                        bquest["rs"] = 3;
+                    session.Reply(cmd, bquest);
+                    break;
+                case "get.tryCnt":
+                    // A rollback is offered while the hero has trainings to take back.
+                    JsonData tries = Session.NewObject();
+                    tries["cost"] = ROLLBACK_COST;
+                    tries["rb"] = _list(session.hero, "trained").Count > 0;
+                    session.Reply(cmd, tries);
+                    break;
+                case "train.look":
+                case "train.refresh":
+                    // The asked master's program: the kept one to look at, a new one (paid in rubies) on refresh.
+                    int master = _int(query, "master", 1);
+                    JsonData program = cmd == "train.refresh" ? _newProgram(master) : _program(session, master);
+                    session.hero["program" + master] = program;
+                    JsonData look = Session.NewObject();
+                    look["levelUpData"] = JsonMapper.ToObject(program.ToJson());
+                    session.Reply(cmd, cmd == "train.refresh" ? _charge(session, look, "reals", (int)_server.ReplyData("train.programs")["refreshCost"]) : look);
+                    break;
+                case "train.apply":
+                    // The hero trains with the asked master's program and keeps it for a rollback.
+                    int trainer = _int(query, "master", 1);
+                    _list(session.hero, "trained").Add(JsonMapper.ToObject(_program(session, trainer).ToJson()));
+                    session.hero["program" + trainer] = null;
+                    JsonData applied = _server.ReplyData(cmd);
+                    applied["masterId"] = trainer;
+                    session.Reply(cmd, applied);
+                    break;
+                case "train.get":
+                    // The trainings the hero can take back, the last one first.
+                    JsonData ups = JsonMapper.ToObject(_list(session.hero, "trained").ToJson());
+                    JsonData last = new JsonData();
+                    last.SetJsonType(JsonType.Array);
+                    for (int i = ups.Count - 1; i >= 0; i--)
+                        last.Add(ups[i]);
+                    JsonData got = Session.NewObject();
+                    got["ups"] = last;
+                    session.Reply(cmd, got);
+                    break;
+                case "train.rollback":
+                    // The asked number of last trainings is taken back for rubies.
+                    JsonData kept = _list(session.hero, "trained");
+                    JsonData rest = new JsonData();
+                    rest.SetJsonType(JsonType.Array);
+                    for (int i = 0; i < kept.Count - _int(query, "ups", 1); i++)
+                        rest.Add(kept[i]);
+                    session.hero["trained"] = rest;
+                    session.Reply(cmd, _charge(session, Session.NewObject(), "reals", ROLLBACK_COST));
+                    break;
+                case "get.chgcls_cost":
+                    JsonData classCost = Session.NewObject();
+                    classCost["cost"] = CHANGE_CLASS_COST;
+                    session.Reply(cmd, classCost);
+                    break;
+                case "update.chgcls":
+                    // The hero takes the asked style for rubies; the hero change (flags 3: header and hero, no hero inline) has the client ask for the hero again.
+                    session.hero["classID"] = _int(query, "cid", (int)session.hero["classID"]);
+                    JsonData changed = _charge(session, Session.NewObject(), "reals", CHANGE_CLASS_COST);
+                    changed["_n"][0]["flags"] = 3;
+                    session.Reply(cmd, changed);
+                    break;
+                case "iup.inf":
+                    // A broken item of the hero (one get.hero.json has broken, not yet repaired) gets the repair price.
+                    if (_broken(session, _int(query, "id", 0)))
+                        session.Reply(cmd, JsonMapper.ToObject("{\"broken\":true,\"repair\":{\"money\":" + REPAIR_MONEY + ",\"stars\":" + REPAIR_STARS + "}}"));
+                    else
+                        session.Reply(cmd, _server.ReplyData(cmd));
+                    break;
+                case "iup.rep":
+                    // The item is repaired for money, or for stars with the paying master.
+                    int repairId = _int(query, "id", 0);
+                    if (!_broken(session, repairId))
+                    {
+                        session.Fail(cmd, UPGRADE_ITEM_NOT_FOUND, "Nothing to repair.");
+                        break;
+                    }
+                    _list(session.hero, "repaired").Add(repairId);
+                    JsonData repaired = Session.NewObject();
+                    repaired["id"] = repairId;
+                    JsonData stars = Session.Get(query, "stars");
+                    session.Reply(cmd, stars != null && (bool)stars ? _charge(session, repaired, "stars", REPAIR_STARS) : _charge(session, repaired, "money", REPAIR_MONEY));
+                    break;
+                case "points.apply":
+                    // The asked stat of the asked points type gets one point more; the hero keeps the counts.
+                    session.Reply(cmd, _heroChanges(session, _applyPoint(session, _int(query, "type", 1), _int(query, "char", 0))));
                     break;
                 case "iup.item":
                     // The kept upgrade result answers for the item asked.
@@ -402,6 +542,11 @@ namespace GameServer
             // The items as the hero last moved them.
             if (kept.ContainsKey("items"))
                 reply["items"] = kept["items"];
+            foreach (JsonData item in reply["items"])
+            {
+                if (!_broken(session, (int)item["id"]))
+                    item["br"] = false;
+            }
             foreach (string part in new string[] { "base", "actual" })
             {
                 JsonData stats = _part(hero, part);
@@ -737,6 +882,74 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The reply with the hero change that takes the amount from the hero's header value (never below 0).
+        /// </summary>
+        private JsonData _charge(Session session, JsonData reply, string key, int amount)
+        {
+            return _change(session, reply, (key, -amount));
+        }
+
+        /// <summary>The reply with the hero change that adds a reward's money and experience.</summary>
+        private JsonData _reward(Session session, JsonData reply, JsonData reward)
+        {
+            return _change(session, reply, ("money", _int(reward, "money", 0)), ("exp", _int(reward, "exp", 0)));
+        }
+
+        /// <summary>
+        /// The reply with the hero change that adds each amount (a negative one takes) to the hero's
+        /// header value, none below 0.
+        /// </summary>
+        private JsonData _change(Session session, JsonData reply, params (string key, int amount)[] amounts)
+        {
+            JsonData header = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+            JsonData change = JsonMapper.ToObject("{\"_t\":1,\"type\":\"hero\",\"flags\":1,\"header\":{}}");
+            foreach ((string key, int amount) in amounts)
+                change["header"][key] = Math.Max(0, (int)header[key] + amount);
+            reply["_n"] = new JsonData();
+            reply["_n"].Add(change);
+            return _heroChanges(session, reply);
+        }
+
+        /// <summary>Whether the hero's item is broken in get.hero.json and not repaired since.</summary>
+        private bool _broken(Session session, int id)
+        {
+            foreach (JsonData repaired in _list(session.hero, "repaired"))
+            {
+                if ((int)repaired == id)
+                    return false;
+            }
+            foreach (JsonData item in _server.ReplyData("get.hero")["items"])
+            {
+                if ((int)item["id"] == id)
+                    return Session.Get(item, "br") != null && (bool)item["br"];
+            }
+            return false;
+        }
+
+        /// <summary>The master's kept program, else the reply file train.programs.json's for that master.</summary>
+        private JsonData _program(Session session, int master)
+        {
+            JsonData program = Session.Get(session.hero, "program" + master);
+            if (program != null)
+                return program;
+            program = _server.ReplyData("train.programs")["trains"][0];
+            program["masterId"] = master;
+            return program;
+        }
+
+        /// <summary>A new program of the master: each stat 1 to max, for the ability of the reply file's program.</summary>
+        private JsonData _newProgram(int master)
+        {
+            JsonData program = Session.NewObject();
+            foreach (string stat in STATS)
+                program[stat] = Random.Shared.Next(1, 4);
+            program["protoId"] = _server.ReplyData("train.programs")["trains"][0]["protoId"];
+            program["masterId"] = master;
+            program["max"] = 3;
+            return program;
+        }
+
+        /// <summary>
         /// Sets the bit of the hero's kept "cnv" or "ttr" (eight bits to a signed byte, -128..127,
         /// as the client reads them) and gives the hero's conversion change (flag 64) that carries both lists.
         /// </summary>
@@ -760,6 +973,30 @@ namespace GameServer
             JsonData reply = Session.NewObject();
             reply["_n"] = new JsonData();
             reply["_n"].Add(change);
+            return reply;
+        }
+
+        /// <summary>
+        /// The reply file points.apply.json for the stat asked, its value one above the hero's kept
+        /// count of that type and stat.
+        /// </summary>
+        private JsonData _applyPoint(Session session, int type, int stat)
+        {
+            JsonData reply = _server.ReplyData("points.apply");
+            string key = "points" + type;
+            if (!session.hero.ContainsKey(key))
+                session.hero[key] = JsonMapper.ToObject("[0,0,0,0]");
+            JsonData stats = session.hero[key];
+            if (stat < 0 || stat >= stats.Count)
+                return reply;
+            stats[stat] = (int)stats[stat] + 1;
+            int total = 0;
+            foreach (JsonData value in stats)
+                total += (int)value;
+            reply["t"] = type;
+            reply["pt"] = stat;
+            reply["pv"] = stats[stat];
+            reply["total"] = total;
             return reply;
         }
 
@@ -789,6 +1026,18 @@ namespace GameServer
             list.SetJsonType(JsonType.Array);
             for (int i = 0; i < EQUIP_SLOTS; i++)
                 list.Add(Random.Shared.Next(min, max));
+            return list;
+        }
+
+        private static JsonData _list(JsonData parent, string key)
+        {
+            JsonData list = Session.Get(parent, key);
+            if (list == null)
+            {
+                list = new JsonData();
+                list.SetJsonType(JsonType.Array);
+                parent[key] = list;
+            }
             return list;
         }
 
