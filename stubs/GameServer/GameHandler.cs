@@ -529,6 +529,10 @@ namespace GameServer
             hero["body_id"] = id;
             if ((int)id != (int)kept["id"])
             {
+                // The conversion and tutorial flags are the player's own: the client hands every
+                // parsed "cnv" to the tutorial, so another hero's would start a tutorial over its studio.
+                hero.Remove("cnv");
+                hero.Remove("ttr");
                 session.Reply("get.hero", reply);
                 return;
             }
