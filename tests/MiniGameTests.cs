@@ -58,6 +58,8 @@ public class MiniGameTests
 		Logic.GameData.hero.lvl = 2;
 		Gui.TutorialForm.isMainTutorialFinished = true;
 		Gui.HotNewsForm.StopSession();
+		// The news dismissed by an earlier test (its "don't show" box) would not show again.
+		UnityEngine.PlayerPrefs.DeleteKey("hotnews" + Logic.GameData.hero.id);
 		Gui.HotNewsForm.Show(Logic.GameData.hero.id);
 		try
 		{
@@ -85,6 +87,8 @@ public class MiniGameTests
 		Logic.GameData.hero.lvl = 2;
 		Gui.TutorialForm.isMainTutorialFinished = true;
 		Gui.HotNewsForm.StopSession();
+		// The news dismissed by an earlier test (its "don't show" box) would not show again.
+		UnityEngine.PlayerPrefs.DeleteKey("hotnews" + Logic.GameData.hero.id);
 		Gui.HotNewsForm.Show(Logic.GameData.hero.id);
 		try
 		{

@@ -529,6 +529,8 @@ namespace GameServer
             hero["body_id"] = id;
             if ((int)id != (int)kept["id"])
             {
+                // Conversion flags are the player's own (the client hands every parsed "cnv" to the tutorial).
+                hero.Remove("cnv");
                 session.Reply("get.hero", reply);
                 return;
             }
