@@ -190,7 +190,8 @@ namespace GameServer
                     JsonData paid = _server.ReplyData(cmd);
                     if (cmd == "achv.claim")
                         paid["id"] = _int(query, "id", 1);
-                    session.Reply(cmd, _pay(session, paid, Session.Get(paid, "rwd") ?? paid));
+                    JsonData reward = Session.Get(paid, "rwd") ?? paid;
+                    session.Reply(cmd, _change(session, paid, ("money", _int(reward, "money", 0)), ("stars", _int(reward, "stars", 0))));
                     break;
                 case "mail.mails":
                     // The kept letters keep their spacing; the newest came a minute ago.
@@ -248,7 +249,7 @@ namespace GameServer
                     // says); the next jar fills in its hour from now.
                     JsonData collected = _server.ReplyData(cmd);
                     collected["ft"] = Now() / 1000 + 3600;
-                    collected["_n"] = _pay(session, "stcl", 10 * _server.ReplyData("scf.list")["list"].Count)["_n"];
+                    collected["_n"] = _change(session, Session.NewObject(), ("stcl", 10 * _server.ReplyData("scf.list")["list"].Count))["_n"];
                     session.Reply(cmd, collected);
                     break;
                 case "update.flist":
@@ -375,12 +376,12 @@ namespace GameServer
                     // The finished tutorial (conversion bit 42) pays the reply file's prize.
                     JsonData prize = _server.ReplyData(cmd);
                     prize["_n"] = _bitChange(session, "cnv", 42)["_n"];
-                    prize["_n"].Add(_pay(session, "money", (int)prize["money"])["_n"][0]);
+                    prize["_n"].Add(_change(session, Session.NewObject(), ("money", (int)prize["money"]))["_n"][0]);
                     session.Reply(cmd, prize);
                     break;
                 case "m3.exch":
                     // The tokens left after a game go for the money that m3.fnsh offered ("exchange").
-                    session.Reply(cmd, _pay(session, "money", (int)_server.ReplyData("m3.fnsh")["exchange"]));
+                    session.Reply(cmd, _change(session, Session.NewObject(), ("money", (int)_server.ReplyData("m3.fnsh")["exchange"])));
                     break;
                 case "tote.info":
                 case "tote.result":
@@ -450,22 +451,8 @@ namespace GameServer
                 return reply;
             // The stakes are paid in the tote's currency (money here: the reply file's "cr" 0).
             reply["stk"] = stakes;
-            reply["_n"] = _pay(session, "money", -cost)["_n"];
+            reply["_n"] = _change(session, Session.NewObject(), ("money", -cost))["_n"];
             return reply;
-        }
-
-        /// <summary>
-        /// A reply whose hero changes ("_n") add the amount to the header value (money, stars...)
-        /// that the last hero changes left.
-        /// </summary>
-        private JsonData _pay(Session session, string key, int amount)
-        {
-            JsonData header = Session.NewObject();
-            header[key] = (int)(session.header ?? _part(_server.ReplyData("get.hero"), "hero"))[key] + amount;
-            JsonData reply = Session.NewObject();
-            reply["_n"] = JsonMapper.ToObject("[{\"_t\": 1, \"type\": \"hero\", \"flags\": 1}]");
-            reply["_n"][0]["header"] = header;
-            return _heroChanges(session, reply);
         }
 
         public static long Now()
@@ -861,26 +848,6 @@ namespace GameServer
             item["slot"] = slot;
             item["isOn"] = inventory == 1 || inventory == 2;
             item["bag"] = bag;
-        }
-
-        /// <summary>
-        /// Puts in the reply the hero change ("_n") that adds the reward's money and stars to the
-        /// header the last hero changes left.
-        /// </summary>
-        private JsonData _pay(Session session, JsonData reply, JsonData reward)
-        {
-            JsonData header = Session.NewObject();
-            JsonData whole = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
-            foreach (string key in new string[] { "money", "stars" })
-                header[key] = _int(whole, key, 0) + _int(reward, key, 0);
-            JsonData change = Session.NewObject();
-            change["_t"] = 1;
-            change["type"] = "hero";
-            change["flags"] = 1;
-            change["header"] = header;
-            reply["_n"] = new JsonData();
-            reply["_n"].Add(change);
-            return _heroChanges(session, reply);
         }
 
         /// <summary>
