@@ -15,7 +15,8 @@ public class BattleTests
 		this.game = game;
 	}
 
-	private Gui.BattleArenaForm FightFromSearch<T>(bool toEnd)
+	/// <summary>The enemy search from the HUD's attack button, with the hero ready to fight.</summary>
+	internal static Gui.FindEnemyForm OpenEnemySearch(GameFixture game)
 	{
 		game.Home();
 		// Other tests' fights spend the hero's fights and energy, set its rest time and mark the kept search's enemies as fought.
@@ -23,7 +24,12 @@ public class BattleTests
 		Logic.GameData.hero.atm = 0;
 		Logic.GameData.ClearFightList();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
-		Gui.FindEnemyForm find = game.Open<Gui.FindEnemyForm>(5);
+		return game.Open<Gui.FindEnemyForm>(5);
+	}
+
+	private Gui.BattleArenaForm FightFromSearch<T>(bool toEnd)
+	{
+		Gui.FindEnemyForm find = OpenEnemySearch(game);
 		// The slots show their enemies one by one, each after its delay and fade.
 		Gui.Widget fight = null;
 		Assert.True(game.RunUntil(() => find != null && (fight = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is T)?.FindDescendantByName("button_fight")) != null && Shown(fight), 10));

@@ -48,11 +48,13 @@ public class MiniGameTests
 		}
 	}
 
-	[Fact]
-	public void TotalizatorFromTheHotNewsShowsTheServersTote()
+	/// <summary>
+	/// The totalizator's start form, opened from the hot news about the tote the server pushes; the
+	/// hero is at level 2, past the tutorial (the caller puts both back).
+	/// </summary>
+	private Gui.TotalizatorStartForm OpenToteFromTheNews()
 	{
 		game.Home();
-		int level = Logic.GameData.hero.lvl;
 		game.Server.Push("tote.act", "{\"tts\":[{\"id\":6001,\"bt\":2000000000}]}");
 		Assert.True(game.RunUntil(() => Logic.GameData.getCurrentTote() != null, 5));
 		Logic.GameData.hero.lvl = 2;
@@ -61,14 +63,20 @@ public class MiniGameTests
 		// The news dismissed by an earlier test (its "don't show" box) would not show again.
 		UnityEngine.PlayerPrefs.DeleteKey("hotnews" + Logic.GameData.hero.id);
 		Gui.HotNewsForm.Show(Logic.GameData.hero.id);
+		Gui.HotNewsForm news = game.Open<Gui.HotNewsForm>(5);
+		// The finished tutorial may bring the push notifications prompt first: declined.
+		Gui.Form.Query(form => form is Gui.ConfirmDialogForm)?.Destroy();
+		game.Tap(news.FindDescendantByName("button"));
+		return game.Open<Gui.TotalizatorStartForm>(5);
+	}
+
+	[Fact]
+	public void TotalizatorFromTheHotNewsShowsTheServersTote()
+	{
+		int level = Logic.GameData.hero.lvl;
 		try
 		{
-			Gui.HotNewsForm news = game.Open<Gui.HotNewsForm>(5);
-			// The finished tutorial may bring the push notifications prompt first: declined.
-			Gui.Form.Query(form => form is Gui.ConfirmDialogForm)?.Destroy();
-			game.Tap(news.FindDescendantByName("button"));
-			Gui.TotalizatorStartForm start = game.Open<Gui.TotalizatorStartForm>(5);
-			Assert.Contains("6543", ((Gui.TextWidget)start.FindDescendantByName("jackpot")).Text);
+			Assert.Contains("6543", ((Gui.TextWidget)OpenToteFromTheNews().FindDescendantByName("jackpot")).Text);
 		}
 		finally
 		{
@@ -80,22 +88,10 @@ public class MiniGameTests
 	[Fact]
 	public void TotalizatorStakeIsSentAndThePreviousToteShowsItsWinner()
 	{
-		game.Home();
 		int level = Logic.GameData.hero.lvl;
-		game.Server.Push("tote.act", "{\"tts\":[{\"id\":6001,\"bt\":2000000000}]}");
-		Assert.True(game.RunUntil(() => Logic.GameData.getCurrentTote() != null, 5));
-		Logic.GameData.hero.lvl = 2;
-		Gui.TutorialForm.isMainTutorialFinished = true;
-		Gui.HotNewsForm.StopSession();
-		// The news dismissed by an earlier test (its "don't show" box) would not show again.
-		UnityEngine.PlayerPrefs.DeleteKey("hotnews" + Logic.GameData.hero.id);
-		Gui.HotNewsForm.Show(Logic.GameData.hero.id);
 		try
 		{
-			Gui.HotNewsForm news = game.Open<Gui.HotNewsForm>(5);
-			Gui.Form.Query(form => form is Gui.ConfirmDialogForm)?.Destroy();
-			game.Tap(news.FindDescendantByName("button"));
-			game.Tap(game.Open<Gui.TotalizatorStartForm>(5).FindDescendantByName("button_stakes"));
+			game.Tap(OpenToteFromTheNews().FindDescendantByName("button_stakes"));
 			Gui.TotalizatorStakesForm stakes = game.Open<Gui.TotalizatorStakesForm>(5);
 			Gui.TotalizatorStakeEventWidget firstEvent = (Gui.TotalizatorStakeEventWidget)stakes.FindDescendantByName("events_stack").FirstChild.Value;
 			game.Tap(firstEvent.buttonsStack.FirstChild.Value);

@@ -156,16 +156,4 @@ public class ProfileTests
 		Assert.True(form.SelectDescendantsByType<Gui.AddInvitesFriendSlotWidget>().All(slot => slot.IsChecked()));
 		game.Home();
 	}
-	[Fact]
-	public void AClaimedAchievementAddsItsRewardToTheHerosMoney()
-	{
-		game.Home();
-		Logic.Achievement achievement = Logic.GameData.achivements.Find(a => a.id == 1);
-		achievement.rewardLevel = 0;
-		int money = Logic.GameData.hero.money;
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_acievements"));
-		game.Tap(game.Open<Gui.AchievementsForm>(5).FindDescendantByName("button_get"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 10, 5));
-		game.Home();
-	}
 }

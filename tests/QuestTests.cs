@@ -22,15 +22,17 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void ClaimedAchievementTakesTheServersRewardLevel()
+	public void ClaimedAchievementTakesTheServersRewardLevelAndAddsItsReward()
 	{
 		game.Home();
 		Logic.Achievement achievement = Logic.GameData.achivements.Find(a => a.id == 1);
 		achievement.rewardLevel = 0;
+		int money = Logic.GameData.hero.money;
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_acievements"));
 		game.Tap(game.Open<Gui.AchievementsForm>(5).FindDescendantByName("button_get"));
 		Assert.NotNull(game.Open<Gui.AchievementsShareDialog>(5));
 		Assert.Equal(1, achievement.rewardLevel);
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 10, 5));
 		game.Home();
 	}
 

@@ -190,15 +190,11 @@ public class StudioTests
 		cells.sp = price;
 		game.Home();
 	}
+
 	// A rival's studio, opened from the enemy search's name button; its actions panel's slot of that type.
 	private T RivalAction<T>() where T : Gui.Studio.ActionsPanel.HeroActionSlotWidget
 	{
-		game.Home();
-		Logic.GameData.hero.fights = Logic.GameData.hero.energy = 10;
-		Logic.GameData.hero.atm = 0;
-		Logic.GameData.ClearFightList();
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
-		Gui.FindEnemyForm find = game.Open<Gui.FindEnemyForm>(5);
+		Gui.FindEnemyForm find = BattleTests.OpenEnemySearch(game);
 		Gui.Widget name = null;
 		Assert.True(game.RunUntil(() => (name = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is Logic.SearchHero)?.FindDescendantByName("username_btn")) != null && name.Visible && name.Parent.Visible, 10));
 		game.Tap(name);
