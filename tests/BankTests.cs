@@ -87,11 +87,7 @@ public class BankTests
 		// The week's account costs 3 rubies; the hero has 1.
 		int reals = GameData.hero.reals;
 		GameData.hero.reals = 1;
-		game.Home();
-		game.Tap(game.OpenFromCity<CityShopForm>("btn_shop").FindDescendantByName("btn_vip"));
-		VIPForm vip = game.Open<VIPForm>(5);
-		game.Tap(vip.FindDescendant<ButtonWidget>(b => b.Tag == "ButtonTime1"));
-		game.Tap(vip.FindDescendantByName("button_buy"));
+		BuyTheWeeksAccount();
 		game.Tap(game.Open<MessageForm>(5).FindDescendantByName("button_ok"));
 		Assert.NotNull(game.Open<BankForm>(5));
 		GameData.hero.reals = reals;
@@ -103,13 +99,19 @@ public class BankTests
 	{
 		// The week's account costs 3 rubies.
 		GameData.hero.reals = 5;
+		BuyTheWeeksAccount();
+		Assert.NotNull(game.Open<VipCongratForm>(5));
+		Assert.True(GameData.hero.hasVipAccount());
+	}
+
+	/// <summary>The week's account chosen in the VIP club, from the shop, and the buy button tapped.</summary>
+	private void BuyTheWeeksAccount()
+	{
 		game.Home();
 		game.Tap(game.OpenFromCity<CityShopForm>("btn_shop").FindDescendantByName("btn_vip"));
 		VIPForm vip = game.Open<VIPForm>(5);
 		game.Tap(vip.FindDescendant<ButtonWidget>(b => b.Tag == "ButtonTime1"));
 		game.Tap(vip.FindDescendantByName("button_buy"));
-		Assert.NotNull(game.Open<VipCongratForm>(5));
-		Assert.True(GameData.hero.hasVipAccount());
 	}
 
 	[Fact]
