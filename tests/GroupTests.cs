@@ -193,9 +193,8 @@ public class GroupTests
 			Assert.True(game.RunUntil(() => row.FindDescendantByName("button_edit").Visible));
 			game.Tap(row.FindDescendantByName("button_edit"));
 			EditRankForm edit = game.Open<EditRankForm>();
-			// The rank is picked in the combo box's list (a tap there does not reach its items here).
 			game.Tap(edit.FindDescendantByName("button_open"));
-			MailTests.W<ComboBoxWidget>(edit, "combo_ranks").SelectByData(1);
+			game.Tap(edit.FindDescendant<ComboBoxItemWidget>(i => i.worldVisible && MailTests.Texts(i, "text_slot").Any(t => t.Contains("Leader"))));
 			game.Tap(edit.FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => GameData.heroGroup.members.First(m => m.id == 2).rid == 1));
 		}
