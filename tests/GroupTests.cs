@@ -311,9 +311,12 @@ public class GroupTests
 			RatingForm rating = game.Open<RatingForm>();
 			Assert.True(RatingForm.isWarFind);
 			Assert.True(game.RunUntil(() => rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains("The Rivals"))) != null));
-			game.Home();
-			RatingForm.isWarFind = false;
-			form = GroupForm.Spawn(3002, GroupForm.TAB_WAR);
+			// The band's page closes behind the list; the row is tapped once it is gone.
+			Assert.True(game.RunUntil(() => Form.Query(f => f is GroupForm) == null));
+			game.Tap(rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains("The Rivals"))).FindDescendantByName("touch_area"));
+			Assert.True(game.RunUntil(() => MailTests.Texts(rating, "label_groupname").Contains("The Rivals")));
+			game.Tap(rating.FindDescendantByName("group_touch"));
+			form = game.Open<GroupForm>();
 			ButtonWidget attack = MailTests.W<ButtonWidget>(form, "button_join_war");
 			Assert.True(game.RunUntil(() => attack.Visible && attack.Text == "Attack"));
 			game.Tap(attack);
