@@ -193,9 +193,8 @@ public class GroupTests
 			Assert.True(game.RunUntil(() => row.FindDescendantByName("button_edit").Visible));
 			game.Tap(row.FindDescendantByName("button_edit"));
 			EditRankForm edit = game.Open<EditRankForm>();
-			// The rank is picked in the combo box's list (a tap there does not reach its items here).
 			game.Tap(edit.FindDescendantByName("button_open"));
-			MailTests.W<ComboBoxWidget>(edit, "combo_ranks").SelectByData(1);
+			game.Tap(edit.FindDescendant<ComboBoxItemWidget>(i => i.worldVisible && MailTests.Texts(i, "text_slot").Any(t => t.Contains("Leader"))));
 			game.Tap(edit.FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => GameData.heroGroup.members.First(m => m.id == 2).rid == 1));
 		}
@@ -312,9 +311,12 @@ public class GroupTests
 			RatingForm rating = game.Open<RatingForm>();
 			Assert.True(RatingForm.isWarFind);
 			Assert.True(game.RunUntil(() => rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains("The Rivals"))) != null));
-			game.Home();
-			RatingForm.isWarFind = false;
-			form = GroupForm.Spawn(3002, GroupForm.TAB_WAR);
+			// The band's page closes behind the list; the row is tapped once it is gone.
+			Assert.True(game.RunUntil(() => Form.Query(f => f is GroupForm) == null));
+			game.Tap(rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains("The Rivals"))).FindDescendantByName("touch_area"));
+			Assert.True(game.RunUntil(() => MailTests.Texts(rating, "label_groupname").Contains("The Rivals")));
+			game.Tap(rating.FindDescendantByName("group_touch"));
+			form = game.Open<GroupForm>();
 			ButtonWidget attack = MailTests.W<ButtonWidget>(form, "button_join_war");
 			Assert.True(game.RunUntil(() => attack.Visible && attack.Text == "Attack"));
 			game.Tap(attack);
