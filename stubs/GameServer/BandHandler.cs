@@ -151,7 +151,7 @@ namespace GameServer
                     // The club the hero played gives the reply file's prize and closes.
                     JsonData reward = _server.ReplyData(cmd);
                     reward["clubId"] = session.hero.ContainsKey("clubId") ? session.hero["clubId"] : 0;
-                    JsonData before = session.header ?? _server.ReplyData("get.hero")["hero"];
+                    JsonData before = session.KeptHeader;
                     _header(reward)["money"] = (int)before["money"] + (int)reward["money"];
                     session.hero["clubId"] = 0;
                     session.Reply(cmd, _heroChanges(session, reward));
@@ -272,7 +272,7 @@ namespace GameServer
             kept["emblem"] = JsonMapper.ToObject(emblem.ToJson());
             Bands(session)[group["id"].ToString()] = kept;
             // The founding's price is charged from the stars the last hero changes left.
-            JsonData header = session.header ?? _server.ReplyData("get.hero")["hero"];
+            JsonData header = session.KeptHeader;
             _header(band)["stars"] = Math.Max(0, (int)header["stars"] - CREATE_COST);
             JsonData reply = JsonMapper.ToObject(group.ToJson());
             reply["emblem"] = emblem;

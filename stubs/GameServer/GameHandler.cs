@@ -220,7 +220,7 @@ namespace GameServer
                 case "update.money":
                     // The hero's money as the last hero changes left it, at the server's time.
                     JsonData money = Session.NewObject();
-                    money["money"] = (session.header ?? _part(_server.ReplyData("get.hero"), "hero"))["money"];
+                    money["money"] = session.KeptHeader["money"];
                     money["tm"] = Now();
                     session.Reply(cmd, money);
                     break;
@@ -647,7 +647,7 @@ namespace GameServer
             {
                 JsonData header = Session.Get(change, "header");
                 if (header == null) continue;
-                JsonData whole = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+                JsonData whole = session.KeptHeader;
                 foreach (string key in header.Keys)
                     whole[key] = header[key];
                 whole["id"] = session.hero["id"];
@@ -674,7 +674,7 @@ namespace GameServer
                 return;
             }
             JsonData reply = replies[item];
-            JsonData whole = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+            JsonData whole = session.KeptHeader;
             JsonData header = _changedHeader(reply);
             foreach (string currency in new string[] { "money", "stars", "reals" })
             {
@@ -719,7 +719,7 @@ namespace GameServer
         private void _exchange(Session session, JsonData query)
         {
             int reals = _int(query, "reals", 0);
-            JsonData whole = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+            JsonData whole = session.KeptHeader;
             if (reals <= 0 || (int)whole["reals"] < reals)
             {
                 session.Fail("update.exchange", UPDATE_NOT_ENOUGH_REALS, "Not enough reals.");
@@ -739,7 +739,7 @@ namespace GameServer
         private void _buyBattleSlot(Session session)
         {
             int price = _int(_server.ReplyData("get.hero"), "btsp", 0);
-            JsonData whole = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+            JsonData whole = session.KeptHeader;
             if ((int)whole["reals"] < price)
             {
                 session.Fail("inv.bbs", INVENTORY_CANNOT_BUY_SLOT_NOT_ENOUGHT_RESOURCES, "Not enough reals.");
@@ -870,7 +870,7 @@ namespace GameServer
         /// </summary>
         private JsonData _change(Session session, JsonData reply, params (string key, int amount)[] amounts)
         {
-            JsonData header = session.header ?? _part(_server.ReplyData("get.hero"), "hero");
+            JsonData header = session.KeptHeader;
             JsonData change = JsonMapper.ToObject("{\"_t\":1,\"type\":\"hero\",\"flags\":1,\"header\":{}}");
             foreach ((string key, int amount) in amounts)
                 change["header"][key] = Math.Max(0, (int)header[key] + amount);

@@ -26,6 +26,12 @@ namespace GameServer
         public JsonData header;
         public readonly HashSet<int> rooms = new HashSet<int>();
 
+        /// <summary>The hero header as the last hero changes left it; before any, get.hero.json's.</summary>
+        public JsonData KeptHeader
+        {
+            get { return header ?? _server.ReplyData("get.hero")["hero"]; }
+        }
+
         public Session(Server server, TcpClient client)
         {
             _server = server;
