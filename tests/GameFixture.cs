@@ -119,6 +119,15 @@ public class GameFixture : IDisposable
 		PlayerLoop.RunFrame();
 	}
 
+	/// <summary>A tap on the edit box's field, then the text typed on the keyboard.</summary>
+	public void Type(Gui.EditBoxWidget box, string text)
+	{
+		Tap(box.EditWidget);
+		Input.TypeKeys(text);
+		PlayerLoop.RunFrame();
+		PlayerLoop.RunFrame();
+	}
+
 	/// <summary>A line typed on the host's input: the console command's output.</summary>
 	public string Command(string line)
 	{

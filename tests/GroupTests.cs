@@ -45,13 +45,6 @@ public class GroupTests
 		game.Tap(MailTests.W<ButtonGroupWidget>(form, "button_tabs").Buttons.First(b => b.Tag == tag));
 	}
 
-	/// <summary>Keys typed into the edit field, one by one.</summary>
-	private static void Type(EditBoxWidget box, string text)
-	{
-		foreach (char key in text)
-			box.EditWidget.HandleChar(key);
-	}
-
 	/// <summary>The bands' rating's row of that band, once listed, tapped; then the band's picture.</summary>
 	private void OpenFromRating(RatingForm rating, string band)
 	{
@@ -106,9 +99,9 @@ public class GroupTests
 			form = game.Open<GroupCreationForm>();
 			name = MailTests.W<EditBoxWidget>(form, "editbox_group_name");
 			status = MailTests.W<TextWidget>(form, "label_status");
-			Type(name, "X");
+			game.Type(name, "X");
 			Assert.True(game.RunUntil(() => status.Visible && status.TextId == "GROUP_NAME_STATUS_INVALID"));
-			Type(name, "-Men");
+			game.Type(name, "-Men");
 			Assert.True(game.RunUntil(() => status.TextId == "GROUP_NAME_STATUS_AVAILABLE"));
 			game.Tap(form.FindDescendantByName("button_action"));
 			Assert.True(game.RunUntil(() => GameData.hero.gr == "X-Men"));
@@ -141,7 +134,7 @@ public class GroupTests
 			Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "The Rivals" })));
 			game.Tap(band.FindDescendantByName("button_join"));
 			NewMailForm letter = game.Open<NewMailForm>();
-			Type(MailTests.W<EditBoxWidget>(letter, "editbox_message"), "I play drums.");
+			game.Type(MailTests.W<EditBoxWidget>(letter, "editbox_message"), "I play drums.");
 			game.Tap(letter.FindDescendantByName("button_send"));
 			GameServer.Session session = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone);
 			Assert.True(game.RunUntil(() => session.hero.ContainsKey("band_requests") && session.hero["band_requests"].Count == 1));
@@ -161,14 +154,21 @@ public class GroupTests
 			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_msg").Contains("Let me play bass.")));
 			Assert.True(game.RunUntil(() => MailTests.W<ButtonWidget>(form, "button_leave").Text == "Disband"));
 			int size = GameData.heroGroup.sz;
-			Widget accept = form.FindDescendant<JoinItemWidget>(item => MailTests.Texts(item, "label_msg").Contains("Let me play bass.")).FindDescendantByName("button_join");
-			game.Tap(accept);
+			JoinItemWidget request = form.FindDescendant<JoinItemWidget>(item => MailTests.Texts(item, "label_msg").Contains("Let me play bass."));
+			// The request's day, not the epoch's.
+			Assert.Contains("11.2023", MailTests.Texts(request, "label_name").Single());
+			game.Tap(request.FindDescendantByName("button_join"));
 			// The stand-in's look of Mick is a low-level hero's: the leader confirms.
 			MessageForm confirm = game.Open<MessageForm>(2);
 			if (confirm != null)
 				game.Tap(confirm.FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => GameData.heroGroup.sz == size + 1));
 			Assert.True(game.RunUntil(() => !MailTests.Texts(form, "label_msg").Contains("Let me play bass.")));
+
+			// Mick is among the members when the band's page opens again.
+			form = OpenBandScreen<GroupForm>();
+			Tab(form, "members");
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_name").Any(t => t.Contains("Mick"))));
 		}
 		finally
 		{
@@ -205,6 +205,36 @@ public class GroupTests
 	}
 
 	[Fact]
+	public void LeaderAddsARankThatIsThereOnReopeningAndRemovesIt()
+	{
+		SetBand(game, true);
+		try
+		{
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Tab(form, "manage");
+			game.Tap(form.FindDescendantByName("button_add_rank"));
+			NewRankForm add = game.Open<NewRankForm>();
+			game.Type(MailTests.W<EditBoxWidget>(add, "editbox_rank"), "Drummer");
+			game.Tap(add.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => GameData.heroGroup.ranks.Any(r => r.name == "Drummer")));
+
+			form = OpenBandScreen<GroupForm>();
+			Tab(form, "manage");
+			game.Tap(form.FindDescendantByName("combo_ranks").FindDescendantByName("button_open"));
+			ComboBoxItemWidget drummer = null;
+			Assert.True(game.RunUntil(() => (drummer = form.FindDescendant<ComboBoxItemWidget>(i => i.worldVisible && MailTests.Texts(i, "text_slot").Any(t => t.Contains("Drummer")))) != null));
+			game.Tap(drummer);
+			game.Tap(form.FindDescendantByName("button_delete_rank"));
+			game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => !GameData.heroGroup.ranks.Any(r => r.name == "Drummer")));
+		}
+		finally
+		{
+			SetBand(game, false);
+		}
+	}
+
+	[Fact]
 	public void AcceptedJoinRequestShowsTheBandWithItsBoard()
 	{
 		SetBand(game, true);
@@ -216,14 +246,58 @@ public class GroupTests
 
 			Tab(form, "messages");
 			Assert.True(game.RunUntil(() => MailTests.Texts(form, "parent_msg").Contains("Rehearsal at eight.")));
+			// The post's day, not the epoch's.
+			Assert.Contains("11.2023", MailTests.Texts(form, "parent_name").Single());
 			game.Tap(form.FindDescendantByName("button_create"));
 			CreateMsgForm create = game.Open<CreateMsgForm>();
-			MailTests.W<EditBoxWidget>(create, "editbox_msg").EditWidget.Text = "See you there.";
+			game.Type(MailTests.W<EditBoxWidget>(create, "editbox_msg"), "See you there.");
 			game.Tap(create.FindDescendantByName("button_ok"));
-			Assert.True(game.RunUntil(() => Form.Query(f => f is CreateMsgForm) == null));
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "parent_msg").SequenceEqual(new[] { "See you there.", "Rehearsal at eight." })));
+			game.Tap(form.FindDescendant<MessageItemWidget>(item => MailTests.Texts(item, "parent_msg").Contains("Rehearsal at eight.")).FindDescendantByName("button_reply"));
+			ReplyMessageForm reply = game.Open<ReplyMessageForm>();
+			game.Type(MailTests.W<EditBoxWidget>(reply, "editbox_msg"), "Count me in.");
+			game.Tap(reply.FindDescendantByName("button_ok"));
+
+			// The post and the answer are on the board when the band's page opens again.
+			form = OpenBandScreen<GroupForm>();
+			Tab(form, "messages");
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "parent_msg").SequenceEqual(new[] { "See you there.", "Rehearsal at eight." })));
+			game.Tap(form.FindDescendant<MessageItemWidget>(item => MailTests.Texts(item, "parent_msg").Contains("Rehearsal at eight.")).FindDescendantByName("area"));
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "child_msg").Contains("Count me in.")));
 		}
 		finally
 		{
+			SetBand(game, false);
+		}
+	}
+
+	[Fact]
+	public void ThePagedListsOfTheNotepadRatingsBandTabsAndConcertsRunWithoutException()
+	{
+		SetBand(game, true);
+		int thrown = 0;
+		UnityEngine.Application.LogCallback seen = (text, stack, type) => thrown += type == UnityEngine.LogType.Exception ? 1 : 0;
+		UnityEngine.Application.logMessageReceived += seen;
+		try
+		{
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+			Assert.NotNull(game.Open<NotepadForm>());
+			game.Home();
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_rating"));
+			RatingForm rating = game.Open<RatingForm>();
+			game.Tap(MailTests.W<ButtonGroupWidget>(rating, "rating_tabs_buttons").Buttons.First(b => b.Tag == "Group"));
+			GroupForm form = OpenBandScreen<GroupForm>();
+			foreach (string tab in new[] { "manage", "events", "messages" })
+				Tab(form, tab);
+			game.Home();
+			game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("zeppelin").FindDescendantByName("zeppelinButton"));
+			Assert.NotNull(game.Open<ConcertsForm>());
+			game.Settle();
+			Assert.Equal(0, thrown);
+		}
+		finally
+		{
+			UnityEngine.Application.logMessageReceived -= seen;
 			SetBand(game, false);
 		}
 	}
@@ -273,6 +347,11 @@ public class GroupTests
 		game.Tap(reward);
 		Assert.True(game.RunUntil(() => GameData.hero.clubId == 0 && GameData.hero.money == money + 50));
 		Assert.NotNull(game.Open<PresentForm>());
+
+		// The club stays unlocked when the clubs open again.
+		game.Home();
+		form = game.OpenFromCity<GroupClubForm>("btn_clubs");
+		Assert.True(game.RunUntil(() => MailTests.Texts(form, "normal_label_name").Contains("Studio")));
 	}
 
 	[Fact]
@@ -323,6 +402,8 @@ public class GroupTests
 			game.Tap(game.Open<WarDeclareForm>().FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => GameData.heroGroup.wid == 3003 && GameData.heroGroup.warStatus == (int)WarStatus.Prepare));
 			Assert.True(game.RunUntil(() => MailTests.W<SwitchWidget>(form, "switch_status").ActiveTag == "preparation"));
+			// The war starts when the hour of preparation is over.
+			Assert.True(game.RunUntil(() => MailTests.W<TextWidget>(form, "preparation_status_time").Text.Contains("59 min")), MailTests.W<TextWidget>(form, "preparation_status_time").Text);
 		}
 		finally
 		{

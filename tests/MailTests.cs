@@ -80,14 +80,14 @@ public class MailTests
 		NotepadForm notepad = OpenTab("all");
 		game.Tap(notepad.FindDescendantByName("button_mail_create"));
 		NewMailForm form = game.Open<NewMailForm>();
-		W<EditBoxWidget>(form, "editbox_addressee").EditWidget.Text = "Rocky";
-		W<EditBoxWidget>(form, "editbox_message").EditWidget.Text = "Hi";
+		game.Type(W<EditBoxWidget>(form, "editbox_addressee"), "Rocky");
+		game.Type(W<EditBoxWidget>(form, "editbox_message"), "Hi");
 		game.Tap(form.FindDescendantByName("button_send"));
 		MessageForm warning = game.Open<MessageForm>();
 		Assert.Equal("The letter is too short.", Texts(warning, "label_text").Single());
 		game.Tap(warning.FindDescendantByName("button_ok"));
 
-		W<EditBoxWidget>(form, "editbox_message").EditWidget.Text = "Let's play together.";
+		game.Type(W<EditBoxWidget>(form, "editbox_message"), ", let's play together.");
 		game.Tap(form.FindDescendantByName("button_send"));
 		Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm && Texts(f, "label_text").Contains("Your letter has been sent.")) != null));
 	}

@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 
 // The profile (HUD settings button) and the social login it offers; the sign-in services stand in
-// as not signed in.
+// as not signed in, and Google+ signs in by itself in the editor.
 [Collection("game")]
 public class ProfileTests
 {
@@ -120,40 +120,38 @@ public class ProfileTests
 		}
 		game.Home();
 	}
-	// A network the hero is signed in to, with two friends (the sign-in stand-ins refuse, so no real one is).
-	private sealed class SignedInNetwork : SocialApi
-	{
-		public SignedInNetwork()
-		{
-			_isLogin = true;
-		}
-
-		public override string GetLocalizedName()
-		{
-			return "Network";
-		}
-
-		public override void FriendRequest(System.Action<System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>> callback)
-		{
-			callback(new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>
-			{
-				new System.Collections.Generic.Dictionary<string, string> { { "name", "Ann" }, { "id", "11" }, { "id2", "11" } },
-				new System.Collections.Generic.Dictionary<string, string> { { "name", "Bob" }, { "id", "12" }, { "id2", "12" } },
-			});
-		}
-	}
-
 	[Fact]
-	public void AddInvitesListsTheNetworksFriendsToInvite()
+	public void KeepingTheHeroThroughGooglePlusComesBackToItAndInviteListsTheNetworksFriends()
 	{
 		game.Home();
-		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("yacht"));
-		game.Open<Gui.InviteFriendsForm>(5);
-		Gui.Widget.Spawn<Gui.AddInvitesForm>().SetSn(new SignedInNetwork());
-		Gui.AddInvitesForm form = game.Open<Gui.AddInvitesForm>(5);
-		Assert.Equal(new[] { "Ann", "Bob" }, form.SelectDescendantsByType<Gui.AddInvitesFriendSlotWidget>().Select(slot => ((Gui.TextWidget)slot.FindDescendantByName("text_player")).Text));
-		game.Tap(form.FindDescendantByName("check_all"));
-		Assert.True(form.SelectDescendantsByType<Gui.AddInvitesFriendSlotWidget>().All(slot => slot.IsChecked()));
-		game.Home();
+		int hero = Logic.GameData.hero.id;
+		game.Tap(OpenProfile().FindDescendantByName("SignUpButton"));
+		// Google+ signs in by itself in the editor; the player keeps this hero under its login.
+		game.Tap(game.Open<Gui.MigrateDialogForm>(5).FindDescendantByName("button_g+"));
+		game.Tap(game.Open<Gui.MigrateConfirmForm>(10).FindDescendantByName("button_left"));
+		// The game reconnects under the network's login, to the same hero.
+		Assert.True(game.RunUntil(() => Gui.Map.MapForm.Get() == null, 10));
+		Assert.True(game.RunUntil(() => Gui.Map.MapForm.Get() != null && Logic.GameData.hero.id == hero, 30));
+		Assert.IsType<GooglePlusSocialApi>(GameCore.MainSocialApi);
+		try
+		{
+			game.Home();
+			game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("yacht"));
+			game.Tap(game.Open<Gui.InviteFriendsForm>(5).FindDescendantByName("button_invite"));
+			game.Tap(game.Open<Gui.SnLoginForm>(5).FindDescendant<Gui.ButtonWidget>(b => b.Name == "connect" && b.Text == "Google+"));
+			Gui.AddInvitesForm form = game.Open<Gui.AddInvitesForm>(5);
+			Assert.NotEmpty(form.SelectDescendantsByType<Gui.AddInvitesFriendSlotWidget>());
+			game.Tap(form.FindDescendantByName("check_all"));
+			Assert.True(form.SelectDescendantsByType<Gui.AddInvitesFriendSlotWidget>().All(slot => slot.IsChecked()));
+		}
+		finally
+		{
+			// Back to the guest, as the console's "guest" and PLAY do.
+			game.Home();
+			game.Command("guest");
+			game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
+			Assert.True(game.RunUntil(() => GameCore.MainSocialApi is GuestSocialApi && Gui.Map.MapForm.Get() != null && Logic.GameData.hero.id == hero, 30));
+			game.Home();
+		}
 	}
 }

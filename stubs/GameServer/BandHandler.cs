@@ -1,5 +1,6 @@
-// Stands in for the game server's band (group), band club and concert queries that need more than a kept reply: the bands the session's hero sees (founded, joined, ranks set) kept in the hero, the bands' rating, join requests, the war status, the clubs unlocked and played, and the concerts the hero signed up for.
+// Stands in for the game server's band (group), band club and concert queries that need more than a kept reply: the bands the session's hero sees (founded, joined, ranks made, changed, removed and set, the board's posts) kept in the hero, the bands' rating, join requests, the war status and a war declared, the clubs unlocked and played, and the concerts the hero signed up for.
 using System;
+using System.Collections;
 using System.Text.RegularExpressions;
 using LitJson;
 
@@ -9,6 +10,7 @@ namespace GameServer
     {
         public const int GROUP_INVALID_NAME = 903;
         public const int GROUP_NO_REQUEST = 917;
+        public const int GROUP_MOD_FAILED = 912;
         public const int CONCERT_NO_CONCERT = 1004;
         /// <summary>Seconds a club session lasts here, so that its reward can be taken in a short run.</summary>
         private const int CLUB_SESSION = 2;
@@ -55,7 +57,7 @@ namespace GameServer
                     request["hid"] = session.hero["id"];
                     request["n"] = session.hero["name"];
                     request["msg"] = Session.Get(query, "msg") ?? "";
-                    request["tm"] = GameHandler.Now() / 1000;
+                    request["tm"] = GameHandler.Now();
                     _requests(session).Add(request);
                     session.Reply(cmd, Session.NewObject());
                     break;
@@ -108,6 +110,51 @@ namespace GameServer
                     set["hid"] = memberId;
                     set["rid"] = rankId;
                     session.Reply(cmd, set);
+                    break;
+                case "group.new_rank":
+                case "group.chg_rank":
+                case "group.rem_rank":
+                    _rank(session, cmd, query);
+                    break;
+                case "group.bb":
+                    // The posts under the one asked (0: the topics), newest first, from the page asked, each with its count of answers.
+                    int parent = _int(query, "pid", 0);
+                    JsonData posts = _array();
+                    JsonData board = _board(session);
+                    for (int i = board.Count - 1; i >= 0; i--)
+                    {
+                        if ((int)board[i]["pid"] == parent)
+                            posts.Add(board[i]);
+                        int answers = 0;
+                        foreach (JsonData answer in board)
+                            answers += (int)answer["pid"] == (int)board[i]["mid"] ? 1 : 0;
+                        board[i]["cm"] = answers;
+                    }
+                    JsonData page = _server.ReplyData(cmd);
+                    page["msgs"] = _array();
+                    for (int i = _int(query, "skip", 0); i < posts.Count; i++)
+                        page["msgs"].Add(posts[i]);
+                    page["total"] = posts.Count;
+                    page["pid"] = parent;
+                    session.Reply(cmd, page);
+                    break;
+                case "group.bb_msg":
+                case "group.bb_c_msg":
+                case "group.bb_d_msg":
+                    _post(session, cmd, query);
+                    break;
+                case "gclub.list":
+                    JsonData unlockedClubs = Session.NewObject();
+                    unlockedClubs["list"] = _clubs(session);
+                    session.Reply(cmd, unlockedClubs);
+                    break;
+                case "war.start":
+                    // The war declared starts when its preparation is over and lasts as long as the reply file's.
+                    JsonData war = _server.ReplyData(cmd);
+                    int length = (int)war["end"] - (int)war["start"];
+                    war["start"] = (int)(GameHandler.Now() / 1000) + WAR_STATUS_PERIOD;
+                    war["end"] = (int)war["start"] + length;
+                    session.Reply(cmd, war);
                     break;
                 case "group.wst":
                     // The band the hero is in keeps its war status until the next change of the schedule.
@@ -316,6 +363,95 @@ namespace GameServer
             JsonData reply = Session.NewObject();
             reply["id"] = requestId;
             session.Reply(cmd, reply);
+        }
+
+        /// <summary>A rank of the band the hero leads made (new_rank), given the policy asked (chg_rank) or removed (rem_rank).</summary>
+        private void _rank(Session session, string cmd, JsonData query)
+        {
+            JsonData band = _band(session, (int)session.hero["id"]);
+            JsonData ranks = Session.Get(band, "ranks") ?? _array();
+            JsonData reply = Session.NewObject();
+            if (band != null && cmd == "group.new_rank")
+            {
+                int id = 0;
+                foreach (JsonData kept in ranks)
+                    id = Math.Max(id, (int)kept["id"]);
+                JsonData rank = Session.NewObject();
+                rank["id"] = id + 1;
+                rank["name"] = Session.Get(query, "name") ?? "";
+                rank["policy"] = _int(query, "policy", 0);
+                ranks.Add(rank);
+                band["ranks"] = ranks;
+                reply["grId"] = band["id"];
+                reply["rid"] = rank["id"];
+                reply["name"] = rank["name"];
+                session.Reply(cmd, reply);
+                return;
+            }
+            JsonData asked = null;
+            foreach (JsonData kept in ranks)
+            {
+                if ((int)kept["id"] == _int(query, "rank", 0))
+                    asked = kept;
+            }
+            if (asked == null)
+            {
+                session.Fail(cmd, GROUP_MOD_FAILED, "No such rank.");
+                return;
+            }
+            reply["rid"] = asked["id"];
+            if (cmd == "group.chg_rank")
+                reply["policy"] = asked["policy"] = _int(query, "policy", 0);
+            else
+            {
+                // The members of a removed rank have none.
+                ranks.Remove(asked);
+                foreach (JsonData member in band["members"])
+                {
+                    if (_int(member, "rid", 0) == (int)asked["id"])
+                        member["rid"] = 0;
+                }
+            }
+            session.Reply(cmd, reply);
+        }
+
+        /// <summary>A post of the hero on the board of its band: a topic (bb_msg), an answer to the post asked (bb_c_msg), or the post asked deleted with its answers (bb_d_msg).</summary>
+        private void _post(Session session, string cmd, JsonData query)
+        {
+            JsonData board = _board(session);
+            int id = 0;
+            for (int i = board.Count - 1; i >= 0; i--)
+            {
+                id = Math.Max(id, (int)board[i]["mid"]);
+                int deleted = cmd == "group.bb_d_msg" ? _int(query, "id", 0) : -1;
+                if ((int)board[i]["mid"] == deleted || (int)board[i]["pid"] == deleted)
+                    ((IList)board).RemoveAt(i);
+            }
+            JsonData reply = Session.NewObject();
+            reply["pid"] = _int(query, "pid", 0);
+            if (cmd != "group.bb_d_msg")
+            {
+                JsonData posted = Session.NewObject();
+                posted["n"] = session.hero["name"];
+                posted["c"] = session.hero["classID"];
+                posted["l"] = session.KeptHeader["lvl"];
+                posted["hid"] = session.hero["id"];
+                posted["mid"] = id + 1;
+                posted["pid"] = reply["pid"];
+                posted["tm"] = GameHandler.Now();
+                posted["msg"] = Session.Get(query, "msg") ?? "";
+                board.Add(posted);
+            }
+            session.Reply(cmd, reply);
+        }
+
+        /// <summary>The posts on the board of the band the hero is in: at first the reply file group.bb.json's, then as posted.</summary>
+        private JsonData _board(Session session)
+        {
+            JsonData band = _band(session, (int)session.hero["id"]) ?? Session.NewObject();
+            if (!band.ContainsKey("board"))
+                band["board"] = _server.ReplyData("group.bb")["msgs"];
+            return band["board"];
         }
 
         private static bool _answered(Session session, int requestId)

@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, get.hero, get.stm, the map's change times, the hero changes that purchase replies carry, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero, get.stm, the map's change times, the hero changes that purchase replies carry, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, and replies kept as data.
 using System;
 using System.Text.RegularExpressions;
 using LitJson;
@@ -83,6 +83,11 @@ namespace GameServer
                 case "create.hero":
                     _createHero(session, query);
                     break;
+                case "sys.rpcply":
+                    // The player keeps the hero under the social network's login ("code") it signed in with.
+                    _server.heroes.Link((string)Session.Get(query, "code"), session.hero);
+                    session.Reply(cmd, Session.NewObject());
+                    break;
                 case "map.map":
                     session.Reply(cmd, _map(query));
                     break;
@@ -153,8 +158,12 @@ namespace GameServer
                     session.Reply(cmd, concerts);
                     break;
                 case "group.info":
-                    // The kept bands (at first the reply file's), one per id; the query asks for one.
-                    JsonData groups = JsonMapper.ToObject(_bands.Bands(session).ToJson());
+                    // The kept bands (at first the reply file's), one per id; the query asks for one. They are
+                    // copied through a writer: ToJson() keeps the text of its first call on the outer object,
+                    // which members and ranks changed since would not be in.
+                    JsonWriter copy = new JsonWriter();
+                    _bands.Bands(session).ToJson(copy);
+                    JsonData groups = JsonMapper.ToObject(copy.ToString());
                     string groupId = Convert.ToString(Session.Get(query, "group"));
                     JsonData band = groups.ContainsKey(groupId) ? groups[groupId] : Session.NewObject();
                     // The band's daily war immunity (an hour's window) starts twelve hours after the asking hour.

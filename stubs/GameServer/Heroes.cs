@@ -56,6 +56,17 @@ namespace GameServer
                 foreach (JsonData kept in _byLogin.Values)
                     id = Math.Max(id, (int)kept["id"]);
                 hero["id"] = id + 1;
+                return Link(login, hero);
+            }
+        }
+
+        /// <summary>
+        /// Keeps the hero under the login too (a social network's login the player keeps it under) and returns it.
+        /// </summary>
+        public JsonData Link(string login, JsonData hero)
+        {
+            lock (_byLogin)
+            {
                 _byLogin[login] = hero;
                 if (_file != null)
                 {

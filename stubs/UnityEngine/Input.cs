@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: input devices (no key, button or touch is ever down), the on-screen keyboard and immediate-mode GUI (draws nothing).
+// Stands in for the Unity engine: input devices (the mouse and the keys typed that a host or test works; no other key, button or touch is ever down), the on-screen keyboard and immediate-mode GUI (draws nothing).
 namespace UnityEngine
 {
     public enum KeyCode
@@ -35,18 +35,27 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A desktop with no keyboard in use and no touch screen. The mouse is the one device a host or
-    /// a test works: it moves it with mousePosition and presses it with SetMouseButton; a press or
-    /// release counts as Down/Up in the frame that follows it.
+    /// A desktop with no touch screen. A host or a test works the mouse: it moves it with
+    /// mousePosition and presses it with SetMouseButton; a press or release counts as Down/Up in the
+    /// frame that follows it. It types keys with TypeKeys: their characters are inputString in the
+    /// frame that follows.
     /// </summary>
     public static class Input
     {
         private static readonly bool[] held = new bool[3];
         private static readonly int[] changedFrame = { -1, -1, -1 };
+        private static string typed = "";
+        private static int typedFrame = -1;
 
         public static Vector3 mousePosition { get; set; }
         public static int touchCount { get { return 0; } }
-        public static string inputString { get { return ""; } }
+        public static string inputString { get { return typedFrame == Time.frameCount ? typed : ""; } }
+
+        public static void TypeKeys(string text)
+        {
+            typed = text;
+            typedFrame = Time.frameCount + 1;
+        }
         public static string compositionString { get { return ""; } }
         public static IMECompositionMode imeCompositionMode { get; set; }
 
