@@ -119,6 +119,23 @@ public class GameFixture : IDisposable
 		PlayerLoop.RunFrame();
 	}
 
+	/// <summary>Runs the steps; the first exception the log shows meanwhile, with its stack (null if none).</summary>
+	public string ExceptionLogged(Action steps)
+	{
+		string thrown = null;
+		Application.LogCallback seen = (text, stack, type) => thrown = thrown ?? (type == LogType.Exception || type == LogType.Error && text.Contains("Exception") ? text + "\n" + stack : null);
+		Application.logMessageReceived += seen;
+		try
+		{
+			steps();
+		}
+		finally
+		{
+			Application.logMessageReceived -= seen;
+		}
+		return thrown;
+	}
+
 	/// <summary>A line typed on the host's input: the console command's output.</summary>
 	public string Command(string line)
 	{

@@ -35,9 +35,11 @@ public class StartTests
 		game.Home();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_city"));
 		Assert.NotNull(game.Open<Gui.Map.CityButtonsForm>(5));
-		// The map's middle, between the menu's wings.
-		game.Tap(Gui.Map.MapForm.Get());
+		int region = Logic.GameData.curFightRegion.RegionId;
+		// The map's other region (of 1 and 2), between the menu's wings.
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("fight_socket_" + (3 - region)));
 		Assert.True(game.RunUntil(() => Gui.Form.Query(form => form is Gui.Map.CityButtonsForm) == null, 5));
+		Assert.Equal(region, Logic.GameData.curFightRegion.RegionId);
 	}
 
 	[Fact]
@@ -78,6 +80,7 @@ public class StartTests
 		Gui.ItemSlotWidget item = MailTests.W<Gui.ItemSlotWidget>(form, "slot_item");
 		Gui.AbilitySlotWidget ability = MailTests.W<Gui.AbilitySlotWidget>(form, "slot_ability");
 		Assert.True(game.RunUntil(() => item.ItemProto != null && ability.getData() != null));
+		Assert.Null(game.ExceptionLogged(() => game.Tap(item)));
 		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Founder";
 		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
 		Assert.True(game.RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));
