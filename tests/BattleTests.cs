@@ -76,8 +76,14 @@ public class BattleTests
 	[Fact]
 	public void LostFightAgainstAHeroShowsTheFailInfo()
 	{
-		Gui.BattleArenaForm arena = FightFromSearch<Logic.SearchHero>(false);
-		Gui.BattleFailInfoForm fail = game.Open<Gui.BattleFailInfoForm>(20);
+		Gui.BattleArenaForm arena = null;
+		Gui.BattleFailInfoForm fail = null;
+		// The record is replayed hit by hit, each hit with its damage effect.
+		Assert.Null(game.ExceptionLogged(() =>
+		{
+			arena = FightFromSearch<Logic.SearchHero>(false);
+			fail = game.Open<Gui.BattleFailInfoForm>(20);
+		}));
 		Assert.NotNull(fail);
 		game.Tap(fail.FindDescendantByName("button_ok"));
 		Leave(arena);
