@@ -27,15 +27,21 @@ public class PromoTests
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(6101) != null, 5));
 	}
 
+	// With two events running, each HUD button opens its own event.
 	[Fact]
-	public void SummerEventOpensFromItsHudButton()
+	public void EachPromoButtonOpensItsOwnEvent()
 	{
 		game.Home();
-		Gui.Widget button = Gui.Hud.HudForm.Get().FindDescendantByName("promo_summer");
-		game.Server.Push("promo.status", "{\"list\":[{\"id\":6002,\"label\":\"spring_1\",\"presents\":true,\"start\":0,\"etm\":4000000000000}]}");
-		Assert.True(game.RunUntil(() => button.Visible, 5));
-		game.Tap(button);
+		Gui.Widget summer = Gui.Hud.HudForm.Get().FindDescendantByName("promo_summer");
+		Gui.Widget winter = Gui.Hud.HudForm.Get().FindDescendantByName("promo_winter");
+		game.Server.Push("promo.status", "{\"list\":[{\"id\":6001,\"label\":\"winter_sale_01\",\"presents\":true,\"start\":0,\"etm\":4000000000000},{\"id\":6002,\"label\":\"spring_1\",\"presents\":true,\"start\":0,\"etm\":4000000000000}]}");
+		Assert.True(game.RunUntil(() => summer.Visible && winter.Visible, 5));
+		game.Tap(summer);
 		Assert.NotNull(game.Open<Gui.Events.SummerEventForm>(5));
+		game.Home();
+		game.Tap(winter);
+		Assert.NotNull(game.Open<Gui.Events.WinterEventForm>(5));
+		game.Home();
 	}
 
 	[Fact]
