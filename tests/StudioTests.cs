@@ -144,14 +144,15 @@ public class StudioTests
 	}
 
 	// The lab opens from the city at level 6: the hero's level is set in the client's model, and scf.list,
-	// sent as a level-up sends it, brings the server's filled jar.
-	private Gui.GeneticsForm OpenGenetics()
+	// sent as a level-up sends it, brings the server's filled jar (unless the jars are kept as they are).
+	private Gui.GeneticsForm OpenGenetics(bool list = true)
 	{
 		game.Home();
 		int level = Logic.GameData.hero.lvl;
 		Logic.GameData.hero.lvl = Logic.GameData.storedHeroData.level = 6;
-		Logic.StemCellsHandler.requestStemCells(Logic.GameData.hero, 0, true);
-		Assert.True(game.RunUntil(() => Logic.GameData.stemCellsData.jarsProtoList.Count > 0, 5));
+		if (list)
+			Logic.StemCellsHandler.requestStemCells(Logic.GameData.hero, 0, true);
+		Assert.True(game.RunUntil(() => !list || Logic.GameData.stemCellsData.jarsProtoList.Count > 0, 5));
 		Gui.GeneticsForm form = game.OpenFromCity<Gui.GeneticsForm>("btn_genetic");
 		game.RunUntil(() => !Logic.GameData.waitingStemCellsData, 5);
 		Logic.GameData.hero.lvl = Logic.GameData.storedHeroData.level = level;
@@ -159,11 +160,12 @@ public class StudioTests
 	}
 
 	[Fact]
-	public void GeneticsCollectsTheFilledJarsForTheServersCells()
+	public void GeneticsCollectsTheFilledJarsForTheServersCellsAndReopens()
 	{
 		Logic.GameData.hero.cells = 0;
 		game.Tap(OpenGenetics().FindDescendantByName("collect_button"));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.cells == 10, 5));
+		Assert.Null(game.ExceptionLogged(() => Assert.NotNull(OpenGenetics(false))));
 		game.Home();
 	}
 

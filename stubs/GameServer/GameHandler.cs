@@ -246,7 +246,7 @@ namespace GameServer
                     break;
                 case "scf.coll":
                     // The jars of scf.list are collected for their cells (10 a jar, as stemcelljars.xml
-                    // says); the next jar fills in its hour from now.
+                    // says); the next jar, which the reply lists, fills in its hour from now.
                     JsonData collected = _server.ReplyData(cmd);
                     collected["ft"] = Now() / 1000 + 3600;
                     collected["_n"] = _change(session, Session.NewObject(), ("stcl", 10 * _server.ReplyData("scf.list")["list"].Count))["_n"];
