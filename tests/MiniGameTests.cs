@@ -159,7 +159,7 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void MusBoxGamePlayedToItsEndShowsItsPrizeAndTheShopExchangesTheTokens()
+	public void MusBoxGamePlayedToItsEndShowsItsPrizeAndTheShopSellsAndExchangesTheTokens()
 	{
 		game.Home();
 		int level = Logic.GameData.hero.lvl;
@@ -188,10 +188,15 @@ public class MiniGameTests
 			game.Tap(game.Open<Gui.MusBoxPrizeForm>(10).FindDescendantByName("button_ok"));
 			Assert.NotNull(Logic.GameData.hero.findItem(6201));
 			Assert.True(game.RunUntil(() => Gui.WaitForm.getWaitingRequests().Length == 0 && form.FindDescendantByName("musboxshop").Visible, 5));
-			// Leaving the shop exchanges the tokens left for the money m3.fnsh offered.
+			// The shop's item for 20 of the 25 tokens: m3.buy takes them and gives the hero the item.
+			int owned = Logic.GameData.hero.items.Count(item => item.protoId == 2001);
+			game.Tap(form.FindDescendant<Gui.MusBoxShopSlotWidget>(slot => slot.Proto != null).buyButton);
+			game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => Gui.MusBoxForm.coins == 5 && Logic.GameData.hero.items.Count(item => item.protoId == 2001) == owned + 1, 5));
+			// Leaving the shop exchanges the 5 tokens left at the rate m3.fnsh offered (50 money for 25).
 			int money = Logic.GameData.hero.money;
 			game.Tap(form.FindDescendantByName("button_exit"));
-			Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 50, 5));
+			Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 10, 5));
 		}
 		finally
 		{

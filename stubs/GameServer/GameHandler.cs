@@ -379,9 +379,39 @@ namespace GameServer
                     prize["_n"].Add(_change(session, Session.NewObject(), ("money", (int)prize["money"]))["_n"][0]);
                     session.Reply(cmd, prize);
                     break;
+                case "m3.fnsh":
+                    // The game's tokens stay the hero's until the shop or the exchange takes them.
+                    JsonData m3Game = _server.ReplyData(cmd);
+                    session.hero["m3tokens"] = m3Game["coins"];
+                    session.Reply(cmd, m3Game);
+                    break;
                 case "m3.exch":
-                    // The tokens left after a game go for the money that m3.fnsh offered ("exchange").
-                    session.Reply(cmd, _change(session, Session.NewObject(), ("money", (int)_server.ReplyData("m3.fnsh")["exchange"])));
+                    // The tokens left after a game go for money at the rate m3.fnsh offered ("exchange" for its "coins").
+                    JsonData m3Rate = _server.ReplyData("m3.fnsh");
+                    session.Reply(cmd, _change(session, Session.NewObject(), ("money", _int(session.hero, "m3tokens", 0) * (int)m3Rate["exchange"] / (int)m3Rate["coins"])));
+                    session.hero["m3tokens"] = 0;
+                    break;
+                case "m3.buy":
+                    // The m3.shop item asked, for its token price out of the hero's tokens: the hero gets it
+                    // (made like m3.fnsh's won item) as a reward change, and the reply says what the tokens left fetch.
+                    JsonData m3Won = _server.ReplyData("m3.fnsh"), m3Offer = null;
+                    foreach (JsonData entry in _server.ReplyData("m3.shop")["items"])
+                        m3Offer = (int)entry["id"] == _int(query, "id", 0) ? entry : m3Offer;
+                    int m3Tokens = _int(session.hero, "m3tokens", 0);
+                    const int MATCH3_NOT_ENOUGH_COINS = 2700;
+                    if (m3Offer == null || (int)m3Offer["cost"] > m3Tokens)
+                    {
+                        session.Fail(cmd, MATCH3_NOT_ENOUGH_COINS, "Not enough tokens.");
+                        break;
+                    }
+                    session.hero["m3tokens"] = m3Tokens -= (int)m3Offer["cost"];
+                    JsonData m3Bought = Session.NewObject();
+                    m3Bought["exchange"] = m3Tokens * (int)m3Won["exchange"] / (int)m3Won["coins"];
+                    m3Bought["_n"] = JsonMapper.ToObject("[{\"_t\":1,\"type\":\"hero\",\"flags\":1024,\"rwrd\":[]}]");
+                    m3Bought["_n"][0]["rwrd"].Add(m3Won["item"]);
+                    m3Won["item"]["id"] = (int)(Now() % int.MaxValue);
+                    m3Won["item"]["protoId"] = m3Offer["protoId"];
+                    session.Reply(cmd, m3Bought);
                     break;
                 case "tote.info":
                 case "tote.result":
