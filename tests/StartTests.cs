@@ -80,7 +80,9 @@ public class StartTests
 		Gui.ItemSlotWidget item = MailTests.W<Gui.ItemSlotWidget>(form, "slot_item");
 		Gui.AbilitySlotWidget ability = MailTests.W<Gui.AbilitySlotWidget>(form, "slot_ability");
 		Assert.True(game.RunUntil(() => item.ItemProto != null && ability.getData() != null));
+		// A tap on the item shows its hint, which the next tap closes.
 		Assert.Null(game.ExceptionLogged(() => game.Tap(item)));
+		game.Tap(game.Open<Gui.ItemHintForm>(5));
 		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Founder";
 		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
 		Assert.True(game.RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));
