@@ -275,29 +275,27 @@ public class GroupTests
 	public void ThePagedListsOfTheNotepadRatingsBandTabsAndConcertsRunWithoutException()
 	{
 		SetBand(game, true);
-		int thrown = 0;
-		UnityEngine.Application.LogCallback seen = (text, stack, type) => thrown += type == UnityEngine.LogType.Exception ? 1 : 0;
-		UnityEngine.Application.logMessageReceived += seen;
 		try
 		{
-			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
-			Assert.NotNull(game.Open<NotepadForm>());
-			game.Home();
-			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_rating"));
-			RatingForm rating = game.Open<RatingForm>();
-			game.Tap(MailTests.W<ButtonGroupWidget>(rating, "rating_tabs_buttons").Buttons.First(b => b.Tag == "Group"));
-			GroupForm form = OpenBandScreen<GroupForm>();
-			foreach (string tab in new[] { "manage", "events", "messages" })
-				Tab(form, tab);
-			game.Home();
-			game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("zeppelin").FindDescendantByName("zeppelinButton"));
-			Assert.NotNull(game.Open<ConcertsForm>());
-			game.Settle();
-			Assert.Equal(0, thrown);
+			Assert.Null(game.ExceptionLogged(() =>
+			{
+				game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+				Assert.NotNull(game.Open<NotepadForm>());
+				game.Home();
+				game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_rating"));
+				RatingForm rating = game.Open<RatingForm>();
+				game.Tap(MailTests.W<ButtonGroupWidget>(rating, "rating_tabs_buttons").Buttons.First(b => b.Tag == "Group"));
+				GroupForm form = OpenBandScreen<GroupForm>();
+				foreach (string tab in new[] { "manage", "events", "messages" })
+					Tab(form, tab);
+				game.Home();
+				game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("zeppelin").FindDescendantByName("zeppelinButton"));
+				Assert.NotNull(game.Open<ConcertsForm>());
+				game.Settle();
+			}));
 		}
 		finally
 		{
-			UnityEngine.Application.logMessageReceived -= seen;
 			SetBand(game, false);
 		}
 	}
