@@ -94,14 +94,48 @@ public class BankTests
 		game.Home();
 	}
 
+	// The week's account costs 3 rubies (items.xml); its 7 days run on from the account's end, or from now.
 	[Fact]
-	public void VipClubSellsTheChosenAccount()
+	public void VipClubSellsTheWeeksAccountAndTheVipBarShowsItsDays()
 	{
-		// The week's account costs 3 rubies.
-		GameData.hero.reals = 5;
+		HeroData hero = GameData.hero;
+		int reals = hero.reals;
+		double days = hero.hasVipAccount() ? (LogicSession.UnixTimeToDateTime(hero.acu * 1000L).ToLocalTime() - System.DateTime.Now).TotalDays : 0;
 		BuyTheWeeksAccount();
 		Assert.NotNull(game.Open<VipCongratForm>(5));
-		Assert.True(GameData.hero.hasVipAccount());
+		game.Home();
+		Assert.True(game.RunUntil(() => hero.reals == reals - 3 && HudBarShows("vip_bar", System.Math.Round(days + 7) + " d"), 5));
+	}
+
+	// The shop of the energy bar sells energy drinks (10 money for 5 energy, items.xml): the second
+	// changes what the first left by as much.
+	[Fact]
+	public void EnergyShopSellsDrinksForTheirMoney()
+	{
+		HeroData hero = GameData.hero;
+		TapHudBar("energy_bar");
+		StaminaShopForm shop = game.Open<StaminaShopForm>(5);
+		ShopSlotWidget drink = null;
+		Assert.True(game.RunUntil(() => (drink = shop.FindDescendant<ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 7)) != null, 5));
+		int money = hero.money;
+		game.Tap(drink.buyButton);
+		game.Tap(game.Open<ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => hero.money != money, 5));
+		money = hero.money;
+		int energy = hero.energy;
+		game.Tap(drink.buyButton);
+		game.Tap(game.Open<ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => hero.money == money - 10 && hero.energy == energy + 5, 5));
+	}
+
+	// The ticket bar sells a concert ticket for the concert list's price in rubies.
+	[Fact]
+	public void TicketBarSellsATicketForItsRubies()
+	{
+		int reals = GameData.hero.reals, tickets = GameData.hero.cts;
+		TapHudBar("ticket_bar");
+		game.Tap(game.Open<ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => GameData.hero.reals == reals - GameData.ticketPrice && GameData.hero.cts == tickets + 1, 5));
 	}
 
 	/// <summary>The week's account chosen in the VIP club, from the shop, and the buy button tapped.</summary>
@@ -122,7 +156,10 @@ public class BankTests
 		Assert.True(game.RunUntil(() => (button = Gui.Hud.HudForm.Get().FindDescendant<Gui.Hud.SpecialOfferButtonWidget>(b => b.Visible)) != null, 5));
 		game.Tap(button.FindDescendantByName("action_button"));
 		SpecialOfferForm offer = game.Open<SpecialOfferForm>(5);
+		// The lot sells a tambourine (40 money in items.xml) at its discount of 50%.
+		int money = GameData.hero.money, tambourines = GameData.hero.items.FindAll(i => i.protoId == 2002).Count;
 		game.Tap(offer.FindDescendant<SpecialOfferLotWidget>(l => true).FindDescendantByName("button_buy"));
 		Assert.True(game.RunUntil(() => GameData.findSpecialOffer(2001)?.startCounterValue == 9, 5));
+		Assert.True(game.RunUntil(() => GameData.hero.money == money - 20 && GameData.hero.items.FindAll(i => i.protoId == 2002).Count == tambourines + 1, 5));
 	}
 }

@@ -99,8 +99,29 @@ public class BattleTests
 		game.Tap(fight);
 		Gui.LicenseShopForm shop = game.Open<Gui.LicenseShopForm>(5);
 		Assert.NotNull(shop);
-		Assert.True(game.RunUntil(() => shop.FindDescendant<Gui.LicenseSlotWidget>(s => s.Proto != null && s.Proto.id == 4) != null, 5));
+		Gui.LicenseSlotWidget license = null;
+		Assert.True(game.RunUntil(() => (license = shop.FindDescendant<Gui.LicenseSlotWidget>(s => s.Proto != null && s.Proto.id == 4)) != null, 5));
+		// The license's price in the list (20 money) is shown and taken; the fight comes with it.
+		Assert.StartsWith("20", ((Gui.TextWidget)license.FindDescendantByName("price_text_box")).Text);
+		int money = Logic.GameData.hero.money;
+		game.Tap(license.buyButton);
+		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money - 20 && Logic.GameData.hero.fights > 0, 5));
 		Logic.GameData.hero.fights = 10;
+		game.Home();
+	}
+
+	// The find button's search costs the hero's level in money, as the button says.
+	[Fact]
+	public void SearchOfTheFindButtonTakesItsMoney()
+	{
+		Gui.FindEnemyForm find = OpenEnemySearch(game);
+		var button = (Gui.ButtonWidget)find.FindDescendantByName("button_find");
+		Assert.True(game.RunUntil(() => button.GetState() == Gui.ButtonWidget.State.Normal, 10));
+		int money = Logic.GameData.hero.money, level = Logic.GameData.hero.lvl;
+		Assert.Contains(level + "", button.Text);
+		game.Tap(button);
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money - level, 5));
 		game.Home();
 	}
 

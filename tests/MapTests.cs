@@ -36,18 +36,12 @@ public class MapTests
 	[Fact]
 	public void HudShowsMoneyEnergyAndFightsAndTheMoneyAPurchaseLeaves()
 	{
-		Logic.GameData.hero.money = 100;
 		game.Home();
-		Gui.CityShopForm shop = game.OpenFromCity<Gui.CityShopForm>("btn_shop");
-		game.Tap(shop.FindDescendantByName("btn_weapon"));
-		ShopSlotWidget slot = null;
-		Assert.True(game.RunUntil(() => (slot = shop.FindDescendant<ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 2001)) != null, 5));
-		game.Tap(slot.buyButton);
-		game.Tap(game.Open<ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == 70, 5));
+		ShopTests.Buy(game, game.OpenFromCity<Gui.CityShopForm>("btn_shop"), 2001, 30);
 		game.Home();
 		Logic.HeroData hero = Logic.GameData.hero;
-		Assert.True(game.RunUntil(() => Bar("cash_bar") == "70", 5));
+		var cash = (Gui.Hud.CashBarWidget)Gui.Hud.HudForm.Get().FindDescendantByName("cash_bar");
+		Assert.True(game.RunUntil(() => Bar("cash_bar") == Logic.GameRender.FormatAsMoney(hero.money, cash.getMaxVisualLength()), 5));
 		Assert.Equal(hero.energy + "/" + hero.max_enrg, Bar("energy_bar"));
 		Assert.Equal(hero.fights + "/" + hero.ftmx, Bar("fights_bar"));
 	}

@@ -19,26 +19,60 @@ public class ShopTests
 		return game.OpenFromCity<T>(button);
 	}
 
-	[Fact]
-	public void BuyFromTheListTakesTheMoneyAndGivesTheItemTheServerSays()
+	// The slot of the weapons tab that sells the item of that prototype.
+	private static Gui.ShopSlotWidget Weapon(GameFixture game, Gui.CityShopForm shop, int proto)
 	{
-		Gui.CityShopForm shop = OpenFromCity<Gui.CityShopForm>("btn_shop");
-		game.Tap(shop.FindDescendantByName("btn_weapon"));
+		if (shop.FindDescendant<Gui.ShopSlotWidget>(s => s.Proto != null && s.Proto.id == proto) == null)
+			game.Tap(shop.FindDescendantByName("btn_weapon"));
 		Gui.ShopSlotWidget slot = null;
-		Assert.True(game.RunUntil(() => (slot = shop.FindDescendant<Gui.ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 2001)) != null, 5));
-		game.Tap(slot.buyButton);
-		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == 70 && Logic.GameData.hero.findItem(2001) != null, 5));
+		Assert.True(game.RunUntil(() => (slot = shop.FindDescendant<Gui.ShopSlotWidget>(s => s.Proto != null && s.Proto.id == proto)) != null, 5));
+		return slot;
 	}
 
+	/// <summary>The weapon of that prototype bought in the shop: the money its price less, a new item of the hero's.</summary>
+	internal static Logic.Item Buy(GameFixture game, Gui.CityShopForm shop, int proto, int price)
+	{
+		Logic.HeroData hero = Logic.GameData.hero;
+		int money = hero.money;
+		System.Collections.Generic.List<Logic.Item> had = new System.Collections.Generic.List<Logic.Item>(hero.items);
+		game.Tap(Weapon(game, shop, proto).buyButton);
+		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Logic.Item bought = null;
+		Assert.True(game.RunUntil(() => (bought = hero.items.Find(i => i.protoId == proto && !had.Exists(h => h.id == i.id))) != null && hero.money == money - price, 5));
+		return bought;
+	}
+
+	// Drumsticks (30) and a guitar (100), each a new item in a backpack slot of its own; a guitar with
+	// too little money is refused.
 	[Fact]
-	public void SellingAnItemRemovesItAndPaysWhatTheServerSays()
+	public void PurchasesTakeTheirPricesAndGiveTheItemsAskedInFreeSlots()
 	{
 		Gui.CityShopForm shop = OpenFromCity<Gui.CityShopForm>("btn_shop");
-		game.Tap(shop.FindDescendant<Gui.ItemSlotWidget>(s => s.Item != null && s.Item.id == 2002));
+		Logic.Item sticks = Buy(game, shop, 2001, 30), guitar = Buy(game, shop, 1, 100);
+		Logic.HeroData hero = Logic.GameData.hero;
+		foreach (Logic.Item item in new[] { sticks, guitar })
+			Assert.Single(hero.items, i => !i.isOn && i.slot == item.slot);
+		int money = hero.money, guitars = hero.items.FindAll(i => i.protoId == 1).Count;
+		hero.money = 99;
+		game.Tap(Weapon(game, shop, 1).buyButton);
+		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.NotNull(game.Open<Gui.MessageForm>(5));
+		hero.money = money;
+		Assert.Equal(guitars, hero.items.FindAll(i => i.protoId == 1).Count);
+		game.Home();
+	}
+
+	// Drumsticks bought and sold again: the shop offers half their price, pays it and takes them.
+	[Fact]
+	public void SellingAnItemRemovesItAndPaysItsSellPrice()
+	{
+		Gui.CityShopForm shop = OpenFromCity<Gui.CityShopForm>("btn_shop");
+		Logic.Item sticks = Buy(game, shop, 2001, 30);
+		int money = Logic.GameData.hero.money;
+		game.Tap(shop.FindDescendant<Gui.ItemSlotWidget>(s => s.Item != null && s.Item.id == sticks.id));
 		game.Tap(shop.FindDescendantByName("sell_slot"));
 		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == 115 && Logic.GameData.hero.findItem(2002) == null, 5));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 15 && Logic.GameData.hero.findItem(sticks.id) == null, 5));
 		// The tap on the sell slot stays in the slot: the shop is still open.
 		Assert.Equal(Gui.Widget.Age.Constructed, shop.GetAge());
 	}
@@ -87,37 +121,37 @@ public class ShopTests
 		return slot;
 	}
 
+	// Drumsticks bought, then moved in the studio to battle slot 2: they stand there after the reply,
+	// which carries the hero's kept inventory.
 	[Fact]
-	public void AnItemMovedToBattleSlot2StandsThereAfterTheReply()
+	public void ABoughtItemMovedToBattleSlot2StandsThereAfterTheReply()
 	{
-		// The hero's inventory as the server keeps it (the tambourine in backpack slot 1).
-		game.Home();
-		bool listed = false;
-		GameCore.NetworkClient.SendQuery("inv.list", null).addEventListener(e => listed = true);
-		Assert.True(game.RunUntil(() => listed, 5));
+		Logic.Item sticks = Buy(game, OpenFromCity<Gui.CityShopForm>("btn_shop"), 2001, 30);
+		int slot = sticks.slot;
 		Gui.StudioForm studio = OpenStudio();
-		game.Tap(Slot(studio, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BACKPACK, 1));
+		game.Tap(Slot(studio, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BACKPACK, slot));
 		game.Tap(Slot(studio, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BATTLE, 2));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(2002) is Logic.Item item && item.isOn && item.slot == 2, 5));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(sticks.id) is Logic.Item item && item.isOn && item.slot == 2, 5));
 		// Back to the backpack for the other tests.
-		Logic.HeroInventory.requestInventoryMove(2, 1, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BATTLE, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BACKPACK);
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(2002) is Logic.Item item && !item.isOn && item.slot == 1, 5));
+		Logic.HeroInventory.requestInventoryMove(2, slot, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BATTLE, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BACKPACK);
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(sticks.id) is Logic.Item item && !item.isOn && item.slot == slot, 5));
 		game.Home();
 	}
 
 	[Fact]
 	public void SalonSellsTheChosenColourAndTheHeroWearsIt()
 	{
-		// The hero wears hair 1 in colour 0 and has the 10 that colour 1 costs.
+		// The hero wears hair 1 in colour 0; colour 1 costs 10 (get.equip.json).
+		game.Home();
 		Logic.GameData.hero.equip[1] = 1;
 		Logic.GameData.hero.colors[1] = 0;
-		Logic.GameData.hero.money = 100;
+		int money = Logic.GameData.hero.money;
 		Gui.BoutiqueForm salon = OpenFromCity<Gui.BoutiqueForm>("btn_salon");
 		game.Tap(salon.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "hair"));
 		Gui.ColorItemWidget colour = null;
 		Assert.True(game.RunUntil(() => (colour = salon.FindDescendant<Gui.ColorItemWidget>(c => c.FindDescendantByName("price").Visible)) != null, 5));
 		game.Tap(colour.FindDescendantByName("area"));
 		game.Tap(salon.FindDescendantByName("button_buy"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == 90 && Logic.GameData.hero.colors[1] == 1, 5));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money - 10 && Logic.GameData.hero.colors[1] == 1, 5));
 	}
 }

@@ -61,17 +61,21 @@ public class StudioTests
 		game.Home();
 	}
 
+	// The tapped stat gets a point (and the hero one dexterity more) for the point's price.
 	[Fact]
 	public void GymRaisesTheTappedStatForMoney()
 	{
 		game.Tap(OpenStudio().FindDescendantByName("button_training"));
 		Gui.GymForm gym = game.Open<Gui.GymForm>(5);
+		Logic.HeroData hero = Logic.GameData.hero;
 		Logic.PointsData points = Logic.GameData.getPointsData(Logic.PointsData.PointsType.TYPE_MONEY);
 		int dexterity = points.getPointsStat(Logic.PointsData.PointStatsType.Dexterity), strength = points.getPointsStat(Logic.PointsData.PointStatsType.Strength);
+		int money = hero.money, heroDexterity = hero.getDexterity(), heroStrength = hero.getStrength();
 		Assert.StartsWith("A point costs 10", ((Gui.TextWidget)gym.FindDescendantByName("label_price")).Text);
 		game.Tap(gym.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "Dexterity"));
-		Assert.True(game.RunUntil(() => points.getPointsStat(Logic.PointsData.PointStatsType.Dexterity) == dexterity + 1 && Logic.GameData.hero.money == 90, 5));
+		Assert.True(game.RunUntil(() => points.getPointsStat(Logic.PointsData.PointStatsType.Dexterity) == dexterity + 1 && hero.money == money - 10 && hero.getDexterity() == heroDexterity + 1, 5));
 		Assert.Equal(strength, points.getPointsStat(Logic.PointsData.PointStatsType.Strength));
+		Assert.Equal(heroStrength, hero.getStrength());
 		game.Tap(gym.FindDescendantByName("button_close"));
 		Assert.True(game.RunUntil(() => gym.GetAge() != Gui.Widget.Age.Constructed, 5));
 		game.Home();
@@ -89,9 +93,9 @@ public class StudioTests
 	[Fact]
 	public void UsingAStimulatorTakesItFromTheInventory()
 	{
-		Give(5001, 5001, 4, 5);
-		TapItem(5001, "use_btn");
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(5001) == null, 5));
+		Give(5005, 5001, 4, 5);
+		TapItem(5005, "use_btn");
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(5005) == null, 5));
 		TakeBack();
 	}
 
@@ -118,14 +122,17 @@ public class StudioTests
 		TakeBack();
 	}
 
+	// Each battle slot bought adds one for its 10 rubies.
 	[Fact]
-	public void BuyingABattleSlotGivesTheSlotsTheServerSays()
+	public void BuyingBattleSlotsAddsOneForEach()
 	{
-		int slots = Logic.GameData.hero.bts;
-		game.Tap(Find<Gui.InventoryAddSlotButton>(OpenStudio(), b => true));
-		game.Tap(game.Open<Gui.MessageForm_CurrencyBalance>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.bts == 4, 5));
-		Logic.GameData.hero.bts = slots;
+		for (int bought = 0; bought < 2; bought++)
+		{
+			int slots = Logic.GameData.hero.bts, reals = Logic.GameData.hero.reals;
+			game.Tap(Find<Gui.InventoryAddSlotButton>(OpenStudio(), b => true));
+			game.Tap(game.Open<Gui.MessageForm_CurrencyBalance>(5).FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => Logic.GameData.hero.bts == slots + 1 && Logic.GameData.hero.reals == reals - 10, 5));
+		}
 		game.Home();
 	}
 
@@ -161,18 +168,24 @@ public class StudioTests
 	[Fact]
 	public void GeneticsCollectsTheFilledJarsForTheServersCells()
 	{
-		Logic.GameData.hero.cells = 0;
+		int cells = Logic.GameData.hero.cells;
 		game.Tap(OpenGenetics().FindDescendantByName("collect_button"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.cells == 10, 5));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.cells == cells + 10, 5));
 		game.Home();
 	}
 
+	// The genetics shop sells its 50 stem cells for 5 rubies (items.xml).
 	[Fact]
-	public void GeneticsShopListsTheStemCellOffers()
+	public void GeneticsShopSellsTheStemCellOffer()
 	{
 		game.Tap(OpenGenetics().FindDescendantByName("button_buy"));
 		Gui.GeneticsShopForm shop = game.Open<Gui.GeneticsShopForm>(5);
-		Assert.True(game.RunUntil(() => shop.FindDescendant<Gui.ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 5005) != null, 5));
+		Gui.ShopSlotWidget cells = null;
+		Assert.True(game.RunUntil(() => (cells = shop.FindDescendant<Gui.ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 5005)) != null, 5));
+		int stemCells = Logic.GameData.hero.cells, reals = Logic.GameData.hero.reals;
+		game.Tap(cells.buyButton);
+		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.cells == stemCells + 50 && Logic.GameData.hero.reals == reals - 5, 5));
 		game.Home();
 	}
 

@@ -20,7 +20,8 @@ public class TrainingTests
 	}
 
 	// With a training point (given here, taken back after), the program of the hero's master
-	// is applied: the result form shows the master and the masters' programs are cleared.
+	// is applied: the result form shows the master, the masters' programs are cleared and the
+	// hero's stats rise by the program's.
 	[Fact]
 	public void MastersTrainTheHeroWithTheProgramOfTheMasterTheServerNames()
 	{
@@ -32,11 +33,16 @@ public class TrainingTests
 			var title = (Gui.TextWidget)Gui.TrainingForm.WidgetFindHelper.findTagNameChild("trainer1_on", "label_title", form.FindDescendantByName("switch_portraits"));
 			Assert.True(game.RunUntil(() => title.Text.StartsWith("Master of rhythm") && title.Text.Contains("(your master)"), 5));
 			Assert.Equal("Two", ((Gui.SwitchWidget)form.FindDescendantByName("switch_buttons")).ActiveTag);
+			Logic.HeroData hero = Logic.GameData.hero;
+			Logic.TrainProgramData program = Logic.GameData.getMaster(1).program;
+			int strength = hero.getStrength(), dexterity = hero.getDexterity(), vitality = hero.getVitality(), talent = hero.getTalent();
 			game.Tap(form.FindDescendantByName("button_right"));
 			Gui.TrainingResultForm result = game.Open<Gui.TrainingResultForm>(5);
 			Assert.NotNull(result);
 			Assert.StartsWith("Master of rhythm", ((Gui.TextWidget)result.FindDescendantByName("label_master")).Text);
 			Assert.Null(Logic.GameData.getMaster(1).program);
+			Assert.True(game.RunUntil(() => hero.ups == 0 && hero.getStrength() == strength + program.getStrength() && hero.getDexterity() == dexterity + program.getDexterity()
+				&& hero.getVitality() == vitality + program.getVitality() && hero.getTalent() == talent + program.getTalent(), 5));
 			game.Tap(result.FindDescendantByName("button_ok"));
 		}
 		finally
@@ -53,7 +59,7 @@ public class TrainingTests
 	{
 		game.Home();
 		Logic.HeroData hero = Logic.GameData.hero;
-		int ups = hero.ups, lvl = hero.lvl, reals = hero.reals;
+		int ups = hero.ups, lvl = hero.lvl;
 		hero.ups = 1;
 		try
 		{
@@ -62,22 +68,22 @@ public class TrainingTests
 			var buttons = (Gui.SwitchWidget)form.FindDescendantByName("switch_buttons");
 			Assert.True(game.RunUntil(() => master.program != null && buttons.ActiveTag == "Two", 5));
 			Logic.TrainProgramData offered = master.program;
-			hero.reals = 10;
 			game.Tap(form.FindDescendantByName("button_left"));
 			Assert.True(game.RunUntil(() => master.program != offered && master.program != null, 5));
 			// The paid refresh brought the server's header, training points too.
 			hero.ups = 1;
-			hero.lvl = Logic.GameData.storedHeroData.level = 5;
 			hero.notify();
 			Assert.True(game.RunUntil(() => buttons.ActiveTag == "Two", 5));
 			game.Tap(form.FindDescendantByName("button_right"));
 			game.Tap(game.Open<Gui.TrainingResultForm>(5).FindDescendantByName("button_ok"));
+			// The training's header brought the server's level too.
+			hero.lvl = Logic.GameData.storedHeroData.level = 5;
+			hero.notify();
 			Gui.Widget retry = form.FindDescendantByName("retry_widget");
 			Assert.True(game.RunUntil(() => retry.Visible, 5));
 			game.Tap(form.FindDescendantByName("button_retry"));
 			Gui.TrainingRollbackForm rollback = game.Open<Gui.TrainingRollbackForm>(5);
 			Assert.NotNull(rollback.FindDescendantByType<Gui.TrainingProgramWidget>());
-			hero.reals = 10;
 			game.Tap(rollback.FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => !retry.Visible, 5));
 		}
@@ -85,7 +91,6 @@ public class TrainingTests
 		{
 			hero.ups = ups;
 			hero.lvl = Logic.GameData.storedHeroData.level = lvl;
-			hero.reals = reals;
 			game.Home();
 		}
 	}
@@ -97,7 +102,7 @@ public class TrainingTests
 	public void StyleIsChangedThroughTheOffer()
 	{
 		game.Home();
-		int style = Logic.GameData.hero.classID, reals = Logic.GameData.hero.reals;
+		int style = Logic.GameData.hero.classID;
 		try
 		{
 			ChangeStyle(style % 4 + 1);
@@ -113,13 +118,14 @@ public class TrainingTests
 			}
 			if (Logic.GameData.hero.classID != style)
 				ChangeStyle(style);
-			Logic.GameData.hero.reals = reals;
 			game.Home();
 		}
 	}
 
 	private void ChangeStyle(int style)
 	{
+		// One price, the config's, offered and taken.
+		int reals = Logic.GameData.hero.reals, price = Config.GetValue(ConfigParam.CHANGE_STYLE_COST, 100);
 		Gui.TrainingForm form = OpenFromCity<Gui.TrainingForm>("btn_masters");
 		game.Tap(form.FindDescendantByName("button_reset_style"));
 		game.Tap(game.Open<Gui.ChangeStyleForm>(5).FindDescendantByName("button_ok"));
@@ -127,10 +133,9 @@ public class TrainingTests
 		Assert.NotNull(select);
 		string[] areas = { "rock_area", "karaoke_area", "urban_area", "club_area" };
 		game.Tap(select.FindDescendantByName(areas[style - 1]));
-		Logic.GameData.hero.reals = 10;
 		game.Tap(select.FindDescendantByName("button_start"));
 		game.Tap(game.Open<Gui.MessageForm>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.classID == style, 5));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.classID == style && Logic.GameData.hero.reals == reals - price, 5));
 	}
 
 	private Gui.BattleQuestForm OpenBattleQuest()
@@ -194,36 +199,34 @@ public class TrainingTests
 		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
 		Logic.Item item = Logic.GameData.hero.findItem(2003);
 		Assert.True(item.br);
-		int money = Logic.GameData.hero.money;
-		Logic.GameData.hero.money = 100;
 		game.Tap(lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item == item));
 		game.Tap(upgrade);
 		Assert.True(game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master1_price1")).Text.StartsWith("30 "), 5));
 		game.Tap(lab.FindDescendantByName("button_master1"));
 		Assert.True(game.RunUntil(() => !item.br, 10));
-		Logic.GameData.hero.money = money;
 		game.Home();
 	}
 
-	// An item of the hero put on the upgrade slot gets the server's upgrade price; the free master,
-	// its chance agreed to, tries the upgrade and the server's failed try moves the item's progress.
+	// A guitar bought and put on the upgrade slot gets the server's upgrade price and previews of
+	// itself; the free master, its chance agreed to, tries the upgrade for that money, and the
+	// server's failed try moves the item's progress.
 	[Fact]
 	public void LaboratoryUpgradesAnItemAtTheServersPrice()
 	{
+		game.Home();
+		Logic.Item item = ShopTests.Buy(game, game.OpenFromCity<Gui.CityShopForm>("btn_shop"), 1, 100);
 		Gui.LabForm lab = OpenFromCity<Gui.LabForm>("btn_laboratory");
 		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
-		// Any item the hero holds (the shop's tests sell one and buy another).
-		Gui.ItemSlotWidget slot = lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item != null && !s.Item.br);
-		Logic.Item item = slot.Item;
-		int upr = item.upr;
-		game.Tap(slot);
+		int upr = item.upr, money = Logic.GameData.hero.money;
+		game.Tap(lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item == item));
 		game.Tap(upgrade);
 		Assert.True(game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master1_price1")).Text.StartsWith("60 "), 5));
+		Assert.Equal(Common.TextManager.Singleton.GetText(item.proto.name), ((Gui.TextWidget)lab.FindDescendantByName("label_upgrade")).Text.Split(" +")[0]);
 		game.Tap(lab.FindDescendantByName("button_master1"));
 		Gui.MessageForm chance = game.Open<Gui.MessageForm>(5);
 		Assert.Equal("Upgrade by chance", ((Gui.TextWidget)chance.FindDescendantByName("label_title")).Text);
 		game.Tap(chance.FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => item.upr == 30, 5));
+		Assert.True(game.RunUntil(() => item.upr == 30 && Logic.GameData.hero.money == money - 60, 5));
 		Assert.Equal(Gui.Widget.Age.Constructed, lab.GetAge());
 		item.upr = upr;
 		game.Home();

@@ -1,6 +1,9 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, get.hero, get.stm, the map's change times, the hero changes that purchase replies carry, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, get.hero, get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, and replies kept as data.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using LitJson;
 
 namespace GameServer
@@ -29,7 +32,6 @@ namespace GameServer
         private const int ROLLBACK_COST = 1;
         private const int NPC_WIN_MONEY = 10;
         private const int NPC_WIN_EXP = 5;
-        private const int CHANGE_CLASS_COST = 3;
 
         private static readonly string[] STATS = { "str", "dex", "vit", "talent" };
         private readonly Server _server;
@@ -239,10 +241,41 @@ namespace GameServer
                 case "inv.bbs":
                     _buyBattleSlot(session);
                     break;
+                case "inv.use":
+                    // The item asked is used up: the hero's kept item (its prototype named) leaves the inventory.
+                    JsonData used = Session.NewObject();
+                    used["id"] = _int(query, "id", 0);
+                    JsonData usedItem = _keptItem(session, (int)used["id"]);
+                    if (usedItem != null)
+                    {
+                        used["protoId"] = usedItem["protoId"];
+                        _inventory(session)["items"].Remove(usedItem);
+                    }
+                    session.Reply(cmd, used);
+                    break;
                 case "shop.buy":
-                case "update.equip":
+                    _shopBuy(session, query);
+                    break;
+                case "shop.sp":
                 case "shop.sell":
-                    session.Reply(cmd, _heroChanges(session, _server.ReplyData(cmd)));
+                    _shopSell(session, cmd, _int(query, "id", 0));
+                    break;
+                case "update.equip":
+                    _buyEquip(session, Session.Get(query, "ids"));
+                    break;
+                case "concert.ticket":
+                    // A concert ticket (the TICKET item of items.xml) for concert.list's ticket price in rubies, which stays.
+                    JsonData ticket = Session.NewObject();
+                    ticket["price"] = _server.ReplyData("concert.list")["tpr"];
+                    _give(_itemProto("category", "TICKET"), ticket, session.KeptHeader);
+                    if (_pay(session, cmd, ticket, ("reals", (int)ticket["price"], NOT_ENOUGH_REALS)))
+                        session.Reply(cmd, ticket);
+                    break;
+                case "battle.find":
+                    // A search the player asks for ("m", the find button) costs the hero's level in money, as the button says.
+                    JsonData found = _server.ReplyData(cmd);
+                    if (!_flag(query, "m") || _pay(session, cmd, found, ("money", (int)session.KeptHeader["lvl"], BATTLE_NOT_ENOUGH_MONEY)))
+                        session.Reply(cmd, found);
                     break;
                 case "scf.coll":
                     // The jars of scf.list are collected for their cells (10 a jar, as stemcelljars.xml
@@ -256,14 +289,13 @@ namespace GameServer
                 case "update.fbuy":
                 case "update.frf":
                     // The fight licenses' list comes back on sale an hour from now; a license bought
-                    // gives a fight for its money price, a refresh costs the list's price in rubies.
-                    JsonData licenses = _server.ReplyData(cmd);
-                    if (cmd == "update.fbuy")
-                        licenses = _change(session, licenses, ("fights", 1), ("money", -(int)licenses["fprice"][0]["price"]["money"]));
-                    else if (cmd == "update.frf")
-                        licenses = _charge(session, licenses, "reals", (int)licenses["price"]);
+                    // leaves the list for its price there, a refresh costs the list's price in rubies.
+                    JsonData licenses = _server.ReplyData(cmd == "update.fbuy" ? "update.flist" : cmd);
                     licenses["tm"] = (int)(Now() / 1000 + 3600);
-                    session.Reply(cmd, licenses);
+                    if (cmd == "update.fbuy")
+                        _buyLicense(session, licenses, _int(query, "id", 0));
+                    else
+                        session.Reply(cmd, cmd == "update.frf" ? _charge(session, licenses, "reals", (int)licenses["price"]) : licenses);
                     break;
                 case "bquest.view":
                 case "bquest.bet":
@@ -294,13 +326,16 @@ namespace GameServer
                     session.Reply(cmd, cmd == "train.refresh" ? _charge(session, look, "reals", (int)_server.ReplyData("train.programs")["refreshCost"]) : look);
                     break;
                 case "train.apply":
-                    // The hero trains with the asked master's program and keeps it for a rollback.
+                    // The hero trains with the asked master's program for a training point (the program's
+                    // stats added) and keeps the program for a rollback.
                     int trainer = _int(query, "master", 1);
-                    _list(session.hero, "trained").Add(JsonMapper.ToObject(_program(session, trainer).ToJson()));
+                    JsonData trained = new JsonData();
+                    trained.Add(JsonMapper.ToObject(_program(session, trainer).ToJson()));
+                    _list(session.hero, "trained").Add(trained[0]);
                     session.hero["program" + trainer] = null;
-                    JsonData applied = _server.ReplyData(cmd);
+                    JsonData applied = Session.NewObject();
                     applied["masterId"] = trainer;
-                    session.Reply(cmd, applied);
+                    session.Reply(cmd, _train(session, _change(session, applied, ("ups", -1)), trained, 1));
                     break;
                 case "train.get":
                     // The trainings the hero can take back, the last one first.
@@ -316,31 +351,38 @@ namespace GameServer
                 case "train.rollback":
                     // The asked number of last trainings is taken back for rubies.
                     JsonData kept = _list(session.hero, "trained");
-                    JsonData rest = new JsonData();
+                    JsonData rest = new JsonData(), takenBack = new JsonData();
                     rest.SetJsonType(JsonType.Array);
-                    for (int i = 0; i < kept.Count - _int(query, "ups", 1); i++)
-                        rest.Add(kept[i]);
+                    takenBack.SetJsonType(JsonType.Array);
+                    for (int i = 0; i < kept.Count; i++)
+                        (i < kept.Count - _int(query, "ups", 1) ? rest : takenBack).Add(kept[i]);
                     session.hero["trained"] = rest;
-                    session.Reply(cmd, _charge(session, Session.NewObject(), "reals", ROLLBACK_COST));
+                    // Each training taken back gives back its point and its program's stats.
+                    session.Reply(cmd, _train(session, _change(session, Session.NewObject(), ("reals", -ROLLBACK_COST), ("ups", takenBack.Count)), takenBack, -1));
                     break;
                 case "get.chgcls_cost":
+                    // A change of style costs the rubies of the config's CHANGE_STYLE_COST, which ChangeStyleForm shows.
                     JsonData classCost = Session.NewObject();
-                    classCost["cost"] = CHANGE_CLASS_COST;
+                    classCost["cost"] = _server.SharedSetting("CHANGE_STYLE_COST");
                     session.Reply(cmd, classCost);
                     break;
                 case "update.chgcls":
-                    // The hero takes the asked style for rubies; the hero change (flags 3: header and hero, no hero inline) has the client ask for the hero again.
-                    session.hero["classID"] = _int(query, "cid", (int)session.hero["classID"]);
-                    JsonData changed = _charge(session, Session.NewObject(), "reals", CHANGE_CLASS_COST);
+                    // The hero takes the asked style for that price; the hero change (flags 3: header and hero, no hero inline) has the client ask for the hero again.
+                    JsonData changed = Session.NewObject();
+                    _changedHeader(changed);
                     changed["_n"][0]["flags"] = 3;
-                    session.Reply(cmd, changed);
+                    if (_pay(session, cmd, changed, ("reals", _server.SharedSetting("CHANGE_STYLE_COST"), UPDATE_NOT_ENOUGH_REALS)))
+                    {
+                        session.hero["classID"] = _int(query, "cid", (int)session.hero["classID"]);
+                        session.Reply(cmd, changed);
+                    }
                     break;
                 case "iup.inf":
                     // A broken item of the hero (one get.hero.json has broken, not yet repaired) gets the repair price.
                     if (_broken(session, _int(query, "id", 0)))
                         session.Reply(cmd, JsonMapper.ToObject("{\"broken\":true,\"repair\":{\"money\":" + REPAIR_MONEY + ",\"stars\":" + REPAIR_STARS + "}}"));
                     else
-                        session.Reply(cmd, _server.ReplyData(cmd));
+                        _upgradeInfo(session, _int(query, "id", 0));
                     break;
                 case "iup.rep":
                     // The item is repaired for money, or for stars with the paying master.
@@ -358,13 +400,17 @@ namespace GameServer
                     break;
                 case "points.apply":
                     // The asked stat of the asked points type gets one point more; the hero keeps the counts.
-                    session.Reply(cmd, _heroChanges(session, _applyPoint(session, _int(query, "type", 1), _int(query, "char", 0))));
+                    _applyPoint(session, _int(query, "type", 1), _int(query, "char", 0));
                     break;
                 case "iup.item":
-                    // The kept upgrade result answers for the item asked.
+                    // The kept upgrade result answers for the item asked, for iup.inf's price: the free
+                    // master's money, or the paying master's money and stars.
                     JsonData upgrade = _server.ReplyData(cmd);
                     upgrade["iid"] = Session.Get(query, "id");
-                    session.Reply(cmd, upgrade);
+                    JsonData upgradeCost = _server.ReplyData("iup.inf")["cost"];
+                    bool paying = Session.Get(query, "stars") != null && (bool)query["stars"];
+                    if (_pay(session, cmd, upgrade, ("money", (int)upgradeCost[paying ? "mb" : "mf"], UPGRADE_ITEM_NOT_ENOUGH_MONEY), ("stars", paying ? (int)upgradeCost["stars"] : 0, UPGRADE_ITEM_NOT_ENOUGH_STARS)))
+                        session.Reply(cmd, upgrade);
                     break;
                 case "update.cnv":
                 case "update.ttr":
@@ -523,7 +569,7 @@ namespace GameServer
             }
             foreach (string key in new string[] { "name", "sex", "classID", "equip", "colors", "ctm" })
                 hero[key] = kept[key];
-            foreach (string key in new string[] { "cnv", "ttr" })
+            foreach (string key in new string[] { "cnv", "ttr", "bts" })
             {
                 if (kept.ContainsKey(key))
                     hero[key] = kept[key];
@@ -657,48 +703,34 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The reply file keeps one answer per item: a stimulator's use result (its fields inline, as
-        /// ClubBuyStimulatorResponseProtocolModel reads them), an account's or
-        /// other club item's purchase with the header values it changes. The price the club lists
-        /// give the item asked is taken from the hero's kept header; too little is refused as the
-        /// club refuses it.
+        /// The club sells the items its lists name at their price in items.xml, taken from the hero's
+        /// kept header (too little is refused as the club refuses it), with the item's effect: its
+        /// category's value (_give), or a stimulator's use result that the reply file keeps by item (its
+        /// fields inline, as ClubBuyStimulatorResponseProtocolModel reads them).
         /// </summary>
         private void _clubBuy(Session session, JsonData query)
         {
             string item = Convert.ToString(Session.Get(query, "item"));
-            JsonData replies = _server.ReplyData("club.buy");
-            JsonData price = _clubPrice(item);
-            if (!replies.ContainsKey(item) || price == null)
+            XElement proto = _itemProto("id", item);
+            if (!_clubListed(item) || proto == null)
             {
                 session.Fail("club.buy", CLUB_ITEM_NOT_AVAILABLE, "The club does not sell " + item + ".");
                 return;
             }
-            JsonData reply = replies[item];
+            JsonData reply = Session.Get(_server.ReplyData("club.buy"), item) ?? JsonMapper.ToObject("{\"protoId\":" + item + "}");
             JsonData whole = session.KeptHeader;
-            JsonData header = _changedHeader(reply);
-            foreach (string currency in new string[] { "money", "stars", "reals" })
-            {
-                int cost = _int(price, currency, 0);
-                if (cost <= 0) continue;
-                int have = (int)whole[currency];
-                if (have < cost)
-                {
-                    session.Fail("club.buy", currency == "reals" ? CLUB_INSUFFICIENT_REALS : currency == "stars" ? CLUB_INSUFFICIENT_STARS : CLUB_INSUFFICIENT_MONEY, "Not enough " + currency + ".");
-                    return;
-                }
-                header[currency] = have - cost;
-            }
             // An account bought while one runs extends it.
-            if (reply.ContainsKey("extend"))
+            if ((string)proto.Attribute("category") == "ACCOUNT")
                 reply["extend"] = (bool)whole["acc"];
-            session.Reply("club.buy", _heroChanges(session, reply));
+            _give(proto, reply, whole);
+            if (_pay(session, "club.buy", reply, _costs(_price(proto, 0), CLUB_INSUFFICIENT_MONEY, CLUB_INSUFFICIENT_STARS, CLUB_INSUFFICIENT_REALS)))
+                session.Reply("club.buy", reply);
         }
 
         /// <summary>
-        /// The item's entry in the club's lists (club.list.json, club.list.&lt;type&gt;.json), whose
-        /// money, stars and reals are its price; null where none lists it.
+        /// Whether the club's lists (club.list.json, club.list.&lt;type&gt;.json) name the item.
         /// </summary>
-        private JsonData _clubPrice(string item)
+        private bool _clubListed(string item)
         {
             for (int type = 0; type <= 4; type++)
             {
@@ -707,10 +739,97 @@ namespace GameServer
                 foreach (JsonData entry in items)
                 {
                     if (Convert.ToString(entry["id"]) == item)
-                        return entry;
+                        return true;
                 }
             }
-            return null;
+            return false;
+        }
+
+        /// <summary>The header value that each club item category of items.xml adds the item's value to (ClubItemProto.eCategory).</summary>
+        private static readonly Dictionary<string, string> CLUB_GIVES = new Dictionary<string, string> { { "ENERGY", "energy" }, { "FIGHTS", "fights" }, { "TICKET", "cts" }, { "STEM_CELLS", "stcl" } };
+
+        /// <summary>
+        /// Puts the effect of an item of items.xml into the reply's hero change: its category's header
+        /// value rises by the item's value; an account's days run on from its end, or from now.
+        /// </summary>
+        private static void _give(XElement proto, JsonData reply, JsonData whole)
+        {
+            string category = (string)proto.Attribute("category") ?? "";
+            int value = (int?)proto.Attribute("value") ?? 0;
+            JsonData header = _changedHeader(reply);
+            if (category == "ACCOUNT")
+            {
+                header["acc"] = true;
+                header["acu"] = (int)Math.Max(Now() / 1000, (bool)whole["acc"] ? (int)whole["acu"] : 0) + value * 86400;
+            }
+            else if (CLUB_GIVES.ContainsKey(category))
+                header[CLUB_GIVES[category]] = (int)whole[CLUB_GIVES[category]] + value;
+        }
+
+        /// <summary>The first item prototype of the client's items.xml whose attribute has that value, or null.</summary>
+        private XElement _itemProto(string attribute, string value)
+        {
+            return _server.Prototypes("items").Elements().FirstOrDefault(proto => (string)proto.Attribute(attribute) == value);
+        }
+
+        private static readonly string[] CURRENCIES = { "money", "stars", "reals" };
+
+        /// <summary>The price of a prototype of items.xml (its cost, stars and reals) less the discount in percent, as money, stars and reals.</summary>
+        private static JsonData _price(XElement proto, int discount)
+        {
+            string[] attributes = { "cost", "stars", "reals" };
+            JsonData price = Session.NewObject();
+            for (int i = 0; i < CURRENCIES.Length; i++)
+                price[CURRENCIES[i]] = ((int?)proto.Attribute(attributes[i]) ?? 0) * (100 - discount) / 100;
+            return price;
+        }
+
+        /// <summary>The price's money, stars and reals, each with the error code (in that order) of its lack, as _pay takes them.</summary>
+        private static (string, int, int)[] _costs(JsonData price, params int[] codes)
+        {
+            var costs = new (string, int, int)[CURRENCIES.Length];
+            for (int i = 0; i < costs.Length; i++)
+                costs[i] = (CURRENCIES[i], _int(price, CURRENCIES[i], 0), codes[i]);
+            return costs;
+        }
+
+        private const int NOT_ENOUGH_REALS = 103;
+        private const int BATTLE_NOT_ENOUGH_MONEY = 521;
+        private const int UPDATE_ERROR = 801;
+        private const int UPDATE_NOT_ENOUGH_STARS = 806;
+        private const int UPDATE_NOT_ENOUGH_MONEY = 813;
+        private const int SHOP_NOT_ENOUGH_MONEY = 1102;
+        private const int SHOP_NOT_ENOUGH_STARS = 1103;
+        private const int SHOP_NOT_ENOUGH_REALS = 1104;
+        private const int SHOP_NO_PLACE_TO_STORE = 1105;
+        private const int SHOP_CANT_BE_BOUGHT = 1107;
+        private const int SHOP_CANT_BE_SOLD = 1109;
+        private const int UPGRADE_ITEM_NOT_ENOUGH_MONEY = 1903;
+        private const int UPGRADE_ITEM_NOT_ENOUGH_STARS = 1904;
+        private const int CHAR_POINTS_ERROR = 2400;
+        private const int CHAR_POINTS_NOT_ENOUGH_MONEY = 2401;
+        private const int CHAR_POINTS_NOT_ENOUGH_STEM_CELLS = 2409;
+
+        /// <summary>
+        /// Takes each cost from the hero's kept header into the reply's hero change, beside the changes
+        /// put there before; when the hero has too little of one, the query fails with that currency's
+        /// code instead. Says whether it is paid (the caller then answers with the reply).
+        /// </summary>
+        private bool _pay(Session session, string cmd, JsonData reply, params (string currency, int cost, int code)[] costs)
+        {
+            JsonData whole = session.KeptHeader;
+            JsonData header = _changedHeader(reply);
+            foreach ((string currency, int cost, int code) in costs)
+            {
+                if ((int)whole[currency] < cost)
+                {
+                    session.Fail(cmd, code, "Not enough " + currency + ".");
+                    return false;
+                }
+                header[currency] = (int)whole[currency] - cost;
+            }
+            _heroChanges(session, reply);
+            return true;
         }
 
         /// <summary>
@@ -733,21 +852,183 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The reply file's battle slots for the battle slot price of get.hero.json (btsp), taken
-        /// from the rubies of the hero's kept header.
+        /// One battle slot more than the hero keeps (at first get.hero.json's "bts") for get.hero.json's
+        /// battle slot price (btsp), taken from the rubies of the hero's kept header.
         /// </summary>
         private void _buyBattleSlot(Session session)
         {
-            int price = _int(_server.ReplyData("get.hero"), "btsp", 0);
-            JsonData whole = session.KeptHeader;
-            if ((int)whole["reals"] < price)
+            JsonData login = _server.ReplyData("get.hero");
+            JsonData reply = Session.NewObject();
+            reply["bts"] = _int(session.hero, "bts", (int)login["hero"]["bts"]) + 1;
+            reply["price"] = _int(login, "btsp", 0);
+            if (_pay(session, "inv.bbs", reply, ("reals", (int)reply["price"], INVENTORY_CANNOT_BUY_SLOT_NOT_ENOUGHT_RESOURCES)))
             {
-                session.Fail("inv.bbs", INVENTORY_CANNOT_BUY_SLOT_NOT_ENOUGHT_RESOURCES, "Not enough reals.");
+                session.hero["bts"] = reply["bts"];
+                session.Reply("inv.bbs", reply);
+            }
+        }
+
+        /// <summary>
+        /// The item asked (a prototype of items.xml) goes to the first free backpack slot for its price
+        /// there, or a special offer lot's (soff.list.json: that price less the lot's discount in
+        /// percent), taken from the hero's kept header; the hero keeps the item.
+        /// </summary>
+        private void _shopBuy(Session session, JsonData query)
+        {
+            XElement proto = _itemProto("id", _int(query, "id", 0).ToString());
+            JsonData items = _inventory(session)["items"];
+            int slot = _freeSlot(items);
+            if (proto == null || slot < 0)
+            {
+                session.Fail("shop.buy", proto == null ? SHOP_CANT_BE_BOUGHT : SHOP_NO_PLACE_TO_STORE, "The item cannot be bought.");
                 return;
             }
-            JsonData reply = _server.ReplyData("inv.bbs");
-            _changedHeader(reply)["reals"] = (int)whole["reals"] - price;
-            session.Reply("inv.bbs", _heroChanges(session, reply));
+            int id = 0;
+            foreach (JsonData kept in items)
+                id = Math.Max(id, (int)kept["id"]);
+            JsonData item = JsonMapper.ToObject("{\"lvl\":0,\"up\":0,\"upr\":0,\"bag\":0,\"hits\":0,\"achrg\":0,\"chrgId\":0}");
+            item["type"] = Array.IndexOf(ITEM_TYPES, (string)proto.Attribute("type"));
+            item["id"] = id + 1;
+            item["protoId"] = (int)proto.Attribute("id");
+            item["slot"] = slot;
+            JsonData reply = Session.NewObject();
+            reply["item"] = item;
+            JsonData price = _price(proto, _lotDiscount(_int(query, "soid", 0), _int(query, "solid", 0)));
+            if (_pay(session, "shop.buy", reply, _costs(price, SHOP_NOT_ENOUGH_MONEY, SHOP_NOT_ENOUGH_STARS, SHOP_NOT_ENOUGH_REALS)))
+            {
+                items.Add(item);
+                session.Reply("shop.buy", reply);
+            }
+        }
+
+        /// <summary>The item types of items.xml in the order of their numbers (GameEnum.eItems).</summary>
+        private static readonly string[] ITEM_TYPES = { "ITEM_NONE", "ITEM_WEAPON", "ITEM_CARD", "ITEM_STUDIO", "ITEM_STIMULATOR", "ITEM_PRESENT", "ITEM_PET", "ITEM_AMULET", "ITEM_CLUB", "ITEM_QUEST", "ITEM_BAG", "ITEM_PANDORA_BOX", "ITEM_CHARGE" };
+
+        /// <summary>The first backpack slot (of get.hero.json's "slots") that no kept item stands in, or -1.</summary>
+        private int _freeSlot(JsonData items)
+        {
+            for (int slot = 0; slot < _int(_server.ReplyData("get.hero"), "slots", 0); slot++)
+            {
+                if (_itemAt(items, slot, 0, 0) == null)
+                    return slot;
+            }
+            return -1;
+        }
+
+        /// <summary>The discount in percent of the special offer's lot (soff.list.json), 0 for none.</summary>
+        private int _lotDiscount(int offer, int lot)
+        {
+            foreach (JsonData listed in _server.ReplyData("soff.list")["l"])
+            {
+                foreach (JsonData sold in listed["lot"])
+                {
+                    if ((int)listed["id"] == offer && (int)sold["id"] == lot)
+                        return (int)sold["ds"];
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The hero's kept item asked is bought back for half its price in items.xml: shop.sp names that
+        /// price, shop.sell pays it and takes the item from the hero.
+        /// </summary>
+        private void _shopSell(Session session, string cmd, int id)
+        {
+            JsonData item = _keptItem(session, id);
+            XElement proto = item != null ? _itemProto("id", item["protoId"].ToString()) : null;
+            if (proto == null)
+            {
+                session.Fail(cmd, SHOP_CANT_BE_SOLD, "The item cannot be sold.");
+                return;
+            }
+            int money = (int)_price(proto, 0)["money"] / 2;
+            JsonData reply = Session.NewObject();
+            if (cmd == "shop.sp")
+            {
+                reply["money"] = money;
+                session.Reply(cmd, reply);
+                return;
+            }
+            _inventory(session)["items"].Remove(item);
+            reply["id"] = id;
+            session.Reply(cmd, _change(session, reply, ("money", money)));
+        }
+
+        /// <summary>
+        /// The look bought in the salon: each id asked (a colour of equipcosts.xml, as the client makes
+        /// them) costs that colour's price in get.equip.json, taken from the hero's kept header.
+        /// </summary>
+        private void _buyEquip(Session session, JsonData ids)
+        {
+            string[] costs = { "mc", "sc", "rc" };
+            JsonData price = Session.NewObject();
+            for (int i = 0; ids != null && i < ids.Count; i++)
+            {
+                XElement colour = _server.Prototypes("equipcosts").Descendants("c").FirstOrDefault(c => (int)c.Attribute("id") == (int)ids[i]);
+                foreach (JsonData type in _server.ReplyData("get.equip")["t"])
+                {
+                    foreach (JsonData cost in type["cl"])
+                    {
+                        if (colour == null || (int)type["tn"] != (int)colour.Parent.Attribute("num") || (int)cost["cl"] != (int)colour.Attribute("num"))
+                            continue;
+                        for (int c = 0; c < costs.Length; c++)
+                            price[CURRENCIES[c]] = _int(price, CURRENCIES[c], 0) + _int(cost, costs[c], 0);
+                    }
+                }
+            }
+            JsonData reply = Session.NewObject();
+            if (_pay(session, "update.equip", reply, _costs(price, UPDATE_NOT_ENOUGH_MONEY, UPDATE_NOT_ENOUGH_STARS, UPDATE_NOT_ENOUGH_REALS)))
+                session.Reply("update.equip", reply);
+        }
+
+        /// <summary>
+        /// The license asked leaves the list for its price there (fprice, the price inline), taken from
+        /// the hero's kept header, and gives its item's fights (items.xml).
+        /// </summary>
+        private void _buyLicense(Session session, JsonData licenses, int id)
+        {
+            JsonData price = null;
+            foreach (JsonData offer in licenses["fprice"])
+            {
+                if ((int)offer["id"] == id)
+                    price = offer;
+            }
+            XElement proto = _itemProto("id", id.ToString());
+            if (price == null || proto == null)
+            {
+                session.Fail("update.fbuy", UPDATE_ERROR, "No such license.");
+                return;
+            }
+            for (int i = 0; i < licenses["list"].Count; i++)
+            {
+                if ((int)licenses["list"][i] == id)
+                    licenses["list"][i] = 0;
+            }
+            _give(proto, licenses, session.KeptHeader);
+            if (_pay(session, "update.fbuy", licenses, _costs(price, UPDATE_NOT_ENOUGH_MONEY, UPDATE_NOT_ENOUGH_STARS, UPDATE_NOT_ENOUGH_REALS)))
+                session.Reply("update.fbuy", licenses);
+        }
+
+        /// <summary>
+        /// The reply file iup.inf.json (the upgrades' previews, their price and mask) for the hero's kept
+        /// item asked: the previews are of that item's prototype.
+        /// </summary>
+        private void _upgradeInfo(Session session, int id)
+        {
+            JsonData item = _keptItem(session, id);
+            if (item == null)
+            {
+                session.Fail("iup.inf", UPGRADE_ITEM_NOT_FOUND, "No such item.");
+                return;
+            }
+            JsonData info = _server.ReplyData("iup.inf");
+            foreach (JsonData upgrade in info["items"])
+            {
+                upgrade["item"]["type"] = item["type"];
+                upgrade["item"]["protoId"] = item["protoId"];
+            }
+            session.Reply("iup.inf", info);
         }
 
         /// <summary>
@@ -779,6 +1060,8 @@ namespace GameServer
         private const int ITEM_STUDIO = 3;
         /// <summary>The hero change flag of the inventory (ChangedData.INVENTORY_CHANGED).</summary>
         private const int ChangedInventory = 4;
+        /// <summary>The hero change flag of the body, the stats (ChangedData.BODY_CHANGED).</summary>
+        private const int ChangedBody = 32;
 
         /// <summary>
         /// The hero's inventory in the shape of InventoryListResponseProtocolModel: the items the
@@ -795,6 +1078,17 @@ namespace GameServer
             inventory["slotp"] = _int(login, "slotp", 0);
             inventory["btsp"] = _int(login, "btsp", 0);
             return inventory;
+        }
+
+        /// <summary>The hero's kept item of that id, or null.</summary>
+        private JsonData _keptItem(Session session, int id)
+        {
+            foreach (JsonData item in _inventory(session)["items"])
+            {
+                if ((int)item["id"] == id)
+                    return item;
+            }
+            return null;
         }
 
         /// <summary>
@@ -919,6 +1213,28 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The reply with the body change (flag 32) of the programs trained (sign 1) or taken back (-1)
+        /// added to its first hero change: their stats added to the hero's, which keeps them; base and
+        /// actual alike, as get.hero answers them.
+        /// </summary>
+        private JsonData _train(Session session, JsonData reply, JsonData programs, int sign)
+        {
+            JsonData body = Session.NewObject();
+            body["id"] = session.hero["id"];
+            body["base"] = body["actual"] = Session.NewObject();
+            foreach (string stat in STATS)
+            {
+                foreach (JsonData program in programs)
+                    session.hero[stat] = (int)session.hero[stat] + sign * _int(program, stat, 0);
+                body["base"][stat] = session.hero[stat];
+            }
+            JsonData change = reply["_n"][0];
+            change["flags"] = (int)change["flags"] | ChangedBody;
+            change["body"] = body;
+            return reply;
+        }
+
+        /// <summary>
         /// Sets the bit of the hero's kept "cnv" or "ttr" (eight bits to a signed byte, -128..127,
         /// as the client reads them) and gives the hero's conversion change (flag 64) that carries both lists.
         /// </summary>
@@ -945,28 +1261,45 @@ namespace GameServer
             return reply;
         }
 
+        /// <summary>The stats in the order of the points' stat numbers (PointsData.PointStatsType).</summary>
+        private static readonly string[] POINT_STATS = { "str", "dex", "talent", "vit" };
+
         /// <summary>
-        /// The reply file points.apply.json for the stat asked, its value one above the hero's kept
-        /// count of that type and stat.
+        /// One point of the asked type into the asked stat, for the type's price in points.get.json (in
+        /// stem cells for type 2, else money): the hero keeps the count of each type and stat, and the
+        /// stat rises by one.
         /// </summary>
-        private JsonData _applyPoint(Session session, int type, int stat)
+        private void _applyPoint(Session session, int type, int stat)
         {
-            JsonData reply = _server.ReplyData("points.apply");
+            JsonData points = null;
+            foreach (JsonData kind in _server.ReplyData("points.get")["points"])
+            {
+                if ((int)kind["t"] == type)
+                    points = kind;
+            }
             string key = "points" + type;
             if (!session.hero.ContainsKey(key))
                 session.hero[key] = JsonMapper.ToObject("[0,0,0,0]");
             JsonData stats = session.hero[key];
-            if (stat < 0 || stat >= stats.Count)
-                return reply;
-            stats[stat] = (int)stats[stat] + 1;
-            int total = 0;
+            if (points == null || stat < 0 || stat >= stats.Count)
+            {
+                session.Fail("points.apply", CHAR_POINTS_ERROR, "No such point.");
+                return;
+            }
+            JsonData reply = points;
+            reply.Remove("stats");
+            reply["pt"] = stat;
+            reply["pv"] = (int)stats[stat] + 1;
+            int total = 1;
             foreach (JsonData value in stats)
                 total += (int)value;
-            reply["t"] = type;
-            reply["pt"] = stat;
-            reply["pv"] = stats[stat];
             reply["total"] = total;
-            return reply;
+            bool cells = type == 2;
+            if (_pay(session, "points.apply", reply, (cells ? "stcl" : "money", (int)points["cost"], cells ? CHAR_POINTS_NOT_ENOUGH_STEM_CELLS : CHAR_POINTS_NOT_ENOUGH_MONEY)))
+            {
+                stats[stat] = reply["pv"];
+                session.Reply("points.apply", _train(session, reply, JsonMapper.ToObject("[{\"" + POINT_STATS[stat] + "\":1}]"), 1));
+            }
         }
 
         private static bool _validName(string name)

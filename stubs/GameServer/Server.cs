@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using LitJson;
 
 namespace GameServer
@@ -27,6 +28,8 @@ namespace GameServer
         public string DataDir;
         /// <summary>The heroes kept from the start, read when DataDir holds none yet; null = stubs/GameServer/heroes.json found above the program.</summary>
         public string SeedHeroes;
+        /// <summary>The client's Resources folder, whose game data (the items' prices and effects) the server reads; null = the setting GAME_RESOURCES, else Resources found above the program.</summary>
+        public string ResourcesDir;
     }
 
     public class Server
@@ -47,6 +50,7 @@ namespace GameServer
             if (options.RepliesDir == null) options.RepliesDir = _find("replies");
             if (options.WwwDir == null) options.WwwDir = _find("www");
             if (options.SeedHeroes == null) options.SeedHeroes = _find("heroes.json");
+            if (options.ResourcesDir == null) options.ResourcesDir = Environment.GetEnvironmentVariable("GAME_RESOURCES") ?? _find(Path.Combine("..", "..", "Resources"));
             heroes = new Heroes(options.DataDir, options.SeedHeroes);
             game = new GameHandler(this);
             chat = new ChatHandler(this);
@@ -129,6 +133,27 @@ namespace GameServer
             string file = options.RepliesDir != null ? Path.Combine(options.RepliesDir, cmd + ".json") : null;
             if (file == null || !File.Exists(file)) return Session.NewObject();
             return JsonMapper.ToObject(File.ReadAllText(file));
+        }
+
+        /// <summary>
+        /// The client's game data Resources/data/prototypes/&lt;name&gt;.xml, whose prices and effects the server's answers follow.
+        /// </summary>
+        internal XElement Prototypes(string name)
+        {
+            return XElement.Load(Path.Combine(options.ResourcesDir, "data", "prototypes", name + ".xml"));
+        }
+
+        /// <summary>
+        /// A setting of the config shared with the client (www/extres/config/shared_config.txt, NAME=value lines).
+        /// </summary>
+        internal int SharedSetting(string name)
+        {
+            foreach (string line in File.ReadAllLines(Path.Combine(options.WwwDir, "extres", "config", "shared_config.txt")))
+            {
+                if (line.StartsWith(name + "="))
+                    return int.Parse(line.Substring(name.Length + 1));
+            }
+            throw new KeyNotFoundException(name);
         }
 
         private static void _thread(ThreadStart run)
