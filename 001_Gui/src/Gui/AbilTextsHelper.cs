@@ -114,7 +114,7 @@ namespace Gui
 
         public static string makeDescText(AbilityProto proto, Ability abil)
         {
-            return FormattedText.getColored(proto.desc, HintHelper.LABEL_NAME_COLOR);
+            return FormattedText.getColored(TextManager.Singleton.ParseAndFormat(proto.desc), HintHelper.LABEL_NAME_COLOR);
         }
 
         public static string makeManaText(AbilityProto proto, Ability abil)
