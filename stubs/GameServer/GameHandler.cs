@@ -799,8 +799,8 @@ namespace GameServer
 
         /// <summary>
         /// Moves the kept item from the slot and inventory asked (sf, if) to the other (st, it),
-        /// swapping it with the item that stands there; the answer carries the hero's inventory
-        /// change. Inventory types: 0 backpack, 1 battle, 2 studio (an item there is on).
+        /// swapping it with the item that stands there; the answer carries the move asked and the
+        /// hero's inventory change. Inventory types: 0 backpack, 1 battle, 2 studio (an item there is on).
         /// </summary>
         private void _moveItem(Session session, JsonData query)
         {
@@ -821,7 +821,7 @@ namespace GameServer
             change["type"] = "hero";
             change["flags"] = ChangedInventory;
             change["inv"] = _inventory(session);
-            JsonData reply = Session.NewObject();
+            JsonData reply = query;
             reply["_n"] = new JsonData();
             reply["_n"].Add(change);
             session.Reply("inv.mvx", reply);
