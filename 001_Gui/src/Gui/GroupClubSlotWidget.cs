@@ -218,7 +218,7 @@ namespace Gui
 		
 		/// <summary>
 		/// Server time stm is in milliseconds; hero.clubtm and cooldown tm are seconds, hence the
-		/// *1000.
+		/// *1000, taken in long (a Unix time in ms overflows an int).
 		/// </summary>
 		public void update(long stm)
 		{
@@ -232,7 +232,7 @@ namespace Gui
 				if (hero.clubId == _club.id)
 				{
 					state = "active";
-					activeTime = hero.clubtm * 1000;
+					activeTime = (long)hero.clubtm * 1000;
 				} else
 				{
 					bool unlocked = _club.unlimited || (_cooldown != null && _cooldown.isUnlocked(stm, _club.promo));
@@ -284,7 +284,7 @@ namespace Gui
 				}
 				
 				long activeSecLeft = Math.Max(activeTime - stm, 0);
-				long unlockSecLeft = _cooldown != null ? Math.Max((_cooldown.tm * 1000) - stm, 0) : 0;
+				long unlockSecLeft = _cooldown != null ? Math.Max(((long)_cooldown.tm * 1000) - stm, 0) : 0;
 				
 				// Locked when any club the hero runs is on cooldown or this promo club still
 				// waits, but never for the hero's own active club.

@@ -1106,9 +1106,10 @@ namespace Gui
         }
 
         // The war start and end times are in seconds and the server clock is in milliseconds, so
-        // they are multiplied by 1000 before the difference is taken. For example, start 1000 at
-        // server time 1,060,000 ms gives 60,000 ms elapsed.
-        long time = (curTime - _warInfo.start * 1000);
+        // they are multiplied by 1000 in long (a Unix time in ms overflows an int) before the
+        // difference is taken. For example, start 1000 at server time 1,060,000 ms gives 60,000 ms
+        // elapsed.
+        long time = (curTime - (long)_warInfo.start * 1000);
         _warTimeLabel.Text = TextManager.Singleton.ParseAndFormat("WAR_START_TIME_TEXT", TextHelper.MakeTimeDiff(Utils.truncateTime(time)));
       }
       else
@@ -1125,7 +1126,7 @@ namespace Gui
           _resultsLabel.TextId = "WAR_FINISHED_RESULT_UNKNOWN";
         }
 
-        long time = (curTime - _warInfo.end * 1000);
+        long time = (curTime - (long)_warInfo.end * 1000);
         _warTimeLabel.Text = TextManager.Singleton.ParseAndFormat("WAR_FINISHED_TIME_TEXT", TextHelper.MakeTimeDiff(Utils.truncateTime(time)));
       }
 
@@ -1169,9 +1170,10 @@ namespace Gui
       var curTime = GameCore.LogicSession.serverTimeL;
 
       bool isSafe = true;
-      // The end time is in seconds and the server clock in milliseconds. A war already past its
-      // end is clamped to zero so the countdown never shows a negative time.
-      long diff = _warInfo.end * 1000 - curTime;
+      // The end time is in seconds and the server clock in milliseconds, scaled in long (a Unix
+      // time in ms overflows an int). A war already past its end is clamped to zero so the
+      // countdown never shows a negative time.
+      long diff = (long)_warInfo.end * 1000 - curTime;
       if (diff < 0)
       {
         diff = 0;
@@ -1187,9 +1189,10 @@ namespace Gui
           var attackBuff = GameData.hero.checkBuff(_buffAttackItemProto.id);
           if (attackBuff != null)
           {
-            // Buff expiry is in seconds like the war times. The timer counts as safe only while
-            // more than a minute remains, so the last 60 seconds are drawn differently.
-            diff = attackBuff.tm * 1000 - curTime;
+            // Buff expiry is in seconds like the war times, scaled in long the same way. The timer
+            // counts as safe only while more than a minute remains, so the last 60 seconds are
+            // drawn differently.
+            diff = (long)attackBuff.tm * 1000 - curTime;
             isSafe = diff > 60 * 1000;
             _activeAttackTimer.Text = TextHelper.MakeTimeDiff(Utils.truncateTime(diff), true, isSafe);
           }
@@ -1200,7 +1203,7 @@ namespace Gui
           var defendBuff = GameData.hero.checkBuff(_buffDefendItemProto.id);
           if (defendBuff != null)
           {
-            diff = defendBuff.tm * 1000 - curTime;
+            diff = (long)defendBuff.tm * 1000 - curTime;
             isSafe = diff > 60 * 1000;
             _activeDefenseTimer.Text = TextHelper.MakeTimeDiff(Utils.truncateTime(diff), true, isSafe);
           }
