@@ -17,12 +17,15 @@ public class GameCollection : ICollectionFixture<GameFixture>
 public class GameFixture : IDisposable
 {
 	public readonly GameServer.Server Server;
+	/// <summary>The lines the game logged since its start, each after its type ("Error: ...", "Log: ...").</summary>
+	public readonly System.Collections.Concurrent.ConcurrentQueue<string> Logged = new System.Collections.Concurrent.ConcurrentQueue<string>();
 	private readonly string home = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 
 	public GameFixture()
 	{
 		Environment.SetEnvironmentVariable("GAME_HOME", home);
 		Scene.Settings(home);
+		Application.logMessageReceived += (text, stack, type) => Logged.Enqueue(type + ": " + text);
 		Server = new GameServer.Server(new GameServer.ServerOptions { HttpPort = 0, GamePort = 0 });
 		Server.Start();
 		Scene.Load();

@@ -263,6 +263,8 @@ public class GroupTests
 		Widget slot = form.FindDescendantByName("scroll_list").ChildList[0].ChildList[0].ChildList.Last();
 		game.Tap(slot.FindDescendantByName("button_unlock1"));
 		Assert.True(game.RunUntil(() => MailTests.Texts(slot, "normal_label_name").SequenceEqual(new[] { "Studio" })));
+		// It is open for the week the server gave (its end a Unix time in seconds).
+		Assert.Equal("Open for 7 d", MailTests.Texts(slot, "normal_label_info").Single());
 
 		// The unlocked club plays; once its session is over it gives its reward and closes.
 		game.Tap(slot.FindDescendantByName("button_go"));
@@ -287,6 +289,8 @@ public class GroupTests
 			game.Tap(button.FindDescendantByName("action_button"));
 			WarForm form = game.Open<WarForm>();
 			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_name").SequenceEqual(new[] { "Player", "Vera" })));
+			// The countdown to the war's end (a Unix time in seconds) is the time left, not zero.
+			Assert.True(game.RunUntil(() => System.Text.RegularExpressions.Regex.IsMatch(MailTests.W<TextWidget>(form, "label_war_time").Text, "^The war ends in .*[1-9]")));
 		}
 		finally
 		{

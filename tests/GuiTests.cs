@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // A progress bar is fed counts (loading steps, training gains); the count is kept within 0..max
@@ -18,8 +20,8 @@ public class ProgressWidgetTests
 	}
 }
 
-// What every screen rests on: the message forms of each option type and the touch areas that take
-// a tap without closing their screen.
+// What every screen rests on: the message forms of each option type, the touch areas that take
+// a tap without closing their screen, and texts shown with no key in brackets or open placeholder.
 [Collection("game")]
 public class GuiTests
 {
@@ -28,6 +30,54 @@ public class GuiTests
 	public GuiTests(GameFixture game)
 	{
 		this.game = game;
+	}
+
+	/// <summary>The shown texts under the root with a key in brackets ("[KEY]", "[+]") or an open placeholder ("{name}").</summary>
+	internal static string[] Unfilled(Gui.Widget root)
+	{
+		return MailTests.Texts(root, null).Where(text => Regex.IsMatch(text, @"\[([A-Z0-9_]+|\+)\]|\{\w+\}")).ToArray();
+	}
+
+	/// <summary>The form of that type once its shown texts include the text, with none unfilled.</summary>
+	private void AssertFilled<T>(string text) where T : Gui.Form
+	{
+		T form = game.Open<T>(5);
+		Assert.True(game.RunUntil(() => MailTests.Texts(form, null).Any(t => t.Contains(text)), 5));
+		Assert.Empty(Unfilled(form));
+	}
+
+	[Fact]
+	public void ScreensShowTheirTextsWithNoKeyInBracketsOrOpenPlaceholder()
+	{
+		game.Home();
+		// The HUD's bars (their "+" buttons), a new letter (its close button).
+		Assert.Empty(Unfilled(Gui.Hud.HudForm.Get()));
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+		game.Tap(game.Open<Gui.NotepadForm>().FindDescendantByName("button_mail_create"));
+		AssertFilled<Gui.NewMailForm>("Send");
+		// A master's ability: its hint's description.
+		game.Home();
+		Gui.TrainingForm masters = game.OpenFromCity<Gui.TrainingForm>("btn_masters");
+		game.Tap(masters.FindDescendant<Gui.AbilitySlotWidget>(slot => slot.Visible && slot.getData() != null));
+		AssertFilled<Gui.AbilityHintForm>("A strong kick");
+		// The lab's upgrade of an item: its damage now and after.
+		game.Home();
+		Gui.LabForm lab = game.OpenFromCity<Gui.LabForm>("btn_laboratory");
+		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
+		game.Tap(lab.FindDescendant<Gui.ItemSlotWidget>(slot => slot != upgrade && slot.Item != null && !slot.Item.br));
+		game.Tap(upgrade);
+		AssertFilled<Gui.LabForm>("Damage");
+		// The concerts (the band's one too) and a running event's form.
+		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("zeppelin").FindDescendantByName("zeppelinButton"));
+		AssertFilled<Gui.ConcertsForm>("Band concert");
+		game.Home();
+		game.Server.Push("promo.status", "{\"list\":[{\"id\":6001,\"label\":\"winter_sale_01\",\"presents\":true,\"start\":0,\"etm\":4000000000000}]}");
+		Gui.Widget winter = Gui.Hud.HudForm.Get().FindDescendantByName("promo_winter");
+		Assert.True(game.RunUntil(() => winter.Visible, 5));
+		game.Tap(winter);
+		AssertFilled<Gui.Events.WinterEventForm>("Winter sale");
+		game.Home();
 	}
 
 	[Fact]

@@ -20,7 +20,7 @@ public class MailTests
 		return (T)root.FindDescendantByName(name);
 	}
 
-	/// <summary>The texts of the shown text widgets of that name under the root.</summary>
+	/// <summary>The texts of the shown text widgets of that name (of any name when null) under the root.</summary>
 	internal static string[] Texts(Widget root, string name)
 	{
 		System.Collections.Generic.List<string> texts = new System.Collections.Generic.List<string>();
@@ -29,7 +29,7 @@ public class MailTests
 		{
 			if (!w.Visible)
 				return;
-			if (w.Name == name && w is TextWidget)
+			if ((name == null || w.Name == name) && w is TextWidget)
 				texts.Add(((TextWidget)w).Text);
 			foreach (Widget child in w.ChildList)
 				walk(child);

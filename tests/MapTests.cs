@@ -1,8 +1,8 @@
 using Gui;
 using Xunit;
 
-// The map screen and the HUD over it: a region's fight button and the region's info, the hero's
-// money, energy and fights on the HUD's bars.
+// The map screen and the HUD over it: a region's fight button, the region's info and the map rules,
+// the hero's money, energy and fights on the HUD's bars.
 [Collection("game")]
 public class MapTests
 {
@@ -31,6 +31,15 @@ public class MapTests
 		Logic.RegionData region = Logic.GameData.getRegion(Logic.GameData.curFightRegion.RegionId);
 		Assert.Equal(Common.TextManager.Singleton.GetText(region.name), MailTests.W<TextWidget>(form, "label_title").Text);
 		Assert.Contains(region.top[0].name, MailTests.W<TextWidget>(MailTests.W<RegionInfoItemWidget>(form, "player_1"), "label_group_name").Text);
+		// The owner band (none), the band's next reward for map_bonuses.xml's day and the heroes' stars.
+		Assert.Equal("Held by: none", MailTests.W<TextWidget>(form, "owner_group_name").Text);
+		Assert.Equal("Next band reward: +1 stars for 1 d", MailTests.W<TextWidget>(form, "label_group_reward").Text);
+		Assert.StartsWith("Reward for the best heroes: 50 ", MailTests.W<TextWidget>(form, "label_reward_stars").Text);
+		// The map rules open on their first page.
+		game.Tap(form.FindDescendantByName("button_info"));
+		RulesFormBase rules = game.Open<RulesFormBase>(5);
+		Assert.Equal(Common.TextManager.Singleton.GetText("MAP_RULES_PAGE_1"), ((TextWidget)MailTests.W<SwitchWidget>(rules, "pages_switch").FirstActiveChild).Text);
+		game.Home();
 	}
 
 	[Fact]

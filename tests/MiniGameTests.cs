@@ -94,6 +94,8 @@ public class MiniGameTests
 			game.Tap(OpenToteFromTheNews().FindDescendantByName("button_stakes"));
 			Gui.TotalizatorStakesForm stakes = game.Open<Gui.TotalizatorStakesForm>(5);
 			Gui.TotalizatorStakeEventWidget firstEvent = (Gui.TotalizatorStakeEventWidget)stakes.FindDescendantByName("events_stack").FirstChild.Value;
+			// The tote's events (events 0 and 1 of its mask) show their names and descriptions.
+			Assert.Empty(GuiTests.Unfilled(stakes));
 			game.Tap(firstEvent.buttonsStack.FirstChild.Value);
 			game.Tap(stakes.FindDescendantByName("button_save"));
 			// tote.setsts answers with the stakes the server keeps for the tote.

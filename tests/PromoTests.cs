@@ -49,6 +49,7 @@ public class PromoTests
 		Gui.Widget socket = Gui.Hud.HudForm.Get().FindDescendantByName("promo_event_panel");
 		Assert.True(game.RunUntil(() => socket.FindDescendantByName("EventButton") != null, 5));
 		game.Tap(socket.FindDescendantByName("EventButton"));
-		Assert.NotNull(game.Open<Gui.Events.LootEventForm>(5));
+		Gui.Events.LootEventForm form = game.Open<Gui.Events.LootEventForm>(5);
+		Assert.Contains("Loot hunt", MailTests.Texts(form, null));
 	}
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // Text and task quests, ratings and achievements: each from its entry on the map screen, with the server's replies.
@@ -44,7 +45,7 @@ public class QuestTests
 		try
 		{
 			Logic.GameData.removeTaskQuest(1);
-			game.Server.Push("aquest.list", "{\"list\":[{\"qid\":1,\"st\":" + status + ",\"max\":1,\"rwd\":{\"money\":20}}]}");
+			game.Server.Push("aquest.list", "{\"__schema\":0,\"list\":[{\"qid\":1,\"st\":" + status + ",\"max\":1,\"rwd\":{\"money\":20}}]}");
 			Assert.True(game.RunUntil(() => Logic.GameData.getTaskQuest(1) != null, 5));
 		}
 		finally
@@ -100,9 +101,12 @@ public class QuestTests
 	public void CancelledTaskQuestGoesAndTheListComesBack()
 	{
 		Logic.TaskQuestData quest = TapTaskQuest(1);
+		int logged = game.Logged.Count;
 		game.Tap(game.Open<Gui.TaskQuests.TaskQuestForm>(5).FindDescendantByName("button_cancel"));
 		game.Tap(game.Open<Gui.ConfirmDialogForm>(5).FindDescendantByName("button_ok"));
 		Assert.True(game.RunUntil(() => Logic.GameData.getTaskQuest(1) != quest && Logic.GameData.getTaskQuest(1) != null, 5));
+		// The list's reply names its scheme (the base list's).
+		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("Scheme not found"));
 	}
 
 	private void TapTextQuest()
@@ -145,7 +149,7 @@ public class QuestTests
 	public void PresentTaskQuestIsFinishedAndItsRewardShown()
 	{
 		game.Home();
-		game.Server.Push("aquest.list", "{\"list\":[{\"qid\":5500,\"st\":2,\"max\":1}]}");
+		game.Server.Push("aquest.list", "{\"__schema\":0,\"list\":[{\"qid\":5500,\"st\":2,\"max\":1}]}");
 		Gui.TaskRewardForm form = game.Open<Gui.TaskRewardForm>(5);
 		Assert.Contains("20", ((Gui.TextWidget)form.FindDescendantByName("reward_area")).Text);
 		game.Tap(form.FindDescendantByName("button_ok"));

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // The city's shop and salon, the studio's bar (buff shop) and the hero's inventory: the lists the
@@ -96,9 +97,12 @@ public class ShopTests
 		GameCore.NetworkClient.SendQuery("inv.list", null).addEventListener(e => listed = true);
 		Assert.True(game.RunUntil(() => listed, 5));
 		Gui.StudioForm studio = OpenStudio();
+		int logged = game.Logged.Count;
 		game.Tap(Slot(studio, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BACKPACK, 1));
 		game.Tap(Slot(studio, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BATTLE, 2));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(2002) is Logic.Item item && item.isOn && item.slot == 2, 5));
+		// The move's reply reads into its model.
+		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("Can't convert"));
 		// Back to the backpack for the other tests.
 		Logic.HeroInventory.requestInventoryMove(2, 1, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BATTLE, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BACKPACK);
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(2002) is Logic.Item item && !item.isOn && item.slot == 1, 5));

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // The start as Unity runs it: the scene's GUI and GameCore objects and the frame loop, against the
@@ -78,6 +79,13 @@ public class StartTests
 		Gui.ItemSlotWidget item = MailTests.W<Gui.ItemSlotWidget>(form, "slot_item");
 		Gui.AbilitySlotWidget ability = MailTests.W<Gui.AbilitySlotWidget>(form, "slot_ability");
 		Assert.True(game.RunUntil(() => item.ItemProto != null && ability.getData() != null));
+		// The ability's hint (either that create.rnd draws) shows its description, or its damage from
+		// the ability's data; a tap on it closes it.
+		game.Tap(ability);
+		Gui.AbilityHintForm hint = game.Open<Gui.AbilityHintForm>(5);
+		Assert.True(game.RunUntil(() => MailTests.Texts(hint, null).Any(text => text.EndsWith("A strong kick at the enemy.</color>") || text == "Deals <color=8000>7</color> damage.")));
+		game.Tap(hint);
+		Assert.True(game.RunUntil(() => Gui.Form.Query(f => f is Gui.AbilityHintForm) == null));
 		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Founder";
 		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
 		Assert.True(game.RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));

@@ -64,8 +64,13 @@ public class StudioTests
 	[Fact]
 	public void GymRaisesTheTappedStatForMoney()
 	{
-		game.Tap(OpenStudio().FindDescendantByName("button_training"));
+		// The studio's and the gym's stat bars show the stats' names.
+		string[] stats = { "Strength", "Dexterity", "Talent", "Vitality" };
+		Gui.StudioForm studio = OpenStudio();
+		Assert.Equal(stats, MailTests.Texts(studio.FindDescendantByType<Gui.HeroAttributesWidget>(), "label"));
+		game.Tap(studio.FindDescendantByName("button_training"));
 		Gui.GymForm gym = game.Open<Gui.GymForm>(5);
+		Assert.Equal(stats, MailTests.Texts(gym.FindDescendantByType<Gui.HeroAttributesWidget>(), "label"));
 		Logic.PointsData points = Logic.GameData.getPointsData(Logic.PointsData.PointsType.TYPE_MONEY);
 		int dexterity = points.getPointsStat(Logic.PointsData.PointStatsType.Dexterity), strength = points.getPointsStat(Logic.PointsData.PointStatsType.Strength);
 		Assert.StartsWith("A point costs 10", ((Gui.TextWidget)gym.FindDescendantByName("label_price")).Text);
