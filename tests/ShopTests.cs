@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // The city's shop and salon, the studio's bar (buff shop) and the hero's inventory: the lists the
@@ -129,9 +130,12 @@ public class ShopTests
 		Logic.Item sticks = Buy(game, OpenFromCity<Gui.CityShopForm>("btn_shop"), 2001, 30);
 		int slot = sticks.slot;
 		Gui.StudioForm studio = OpenStudio();
+		int logged = game.Logged.Count;
 		game.Tap(Slot(studio, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BACKPACK, slot));
 		game.Tap(Slot(studio, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BATTLE, 2));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(sticks.id) is Logic.Item item && item.isOn && item.slot == 2, 5));
+		// The move's reply reads into its model.
+		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("Can't convert"));
 		// Back to the backpack for the other tests.
 		Logic.HeroInventory.requestInventoryMove(2, slot, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BATTLE, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BACKPACK);
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(sticks.id) is Logic.Item item && !item.isOn && item.slot == slot, 5));

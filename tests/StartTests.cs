@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // The start as Unity runs it: the scene's GUI and GameCore objects and the frame loop, against the
@@ -83,6 +84,13 @@ public class StartTests
 		// A tap on the item shows its hint, which the next tap closes.
 		Assert.Null(game.ExceptionLogged(() => game.Tap(item)));
 		game.Tap(game.Open<Gui.ItemHintForm>(5));
+		// The ability's hint (either that create.rnd draws) shows its description, or its damage from
+		// the ability's data; a tap on it closes it.
+		game.Tap(ability);
+		Gui.AbilityHintForm hint = game.Open<Gui.AbilityHintForm>(5);
+		Assert.True(game.RunUntil(() => MailTests.Texts(hint, null).Any(text => text.EndsWith("A strong kick at the enemy.</color>") || text == "Deals <color=8000>7</color> damage.")));
+		game.Tap(hint);
+		Assert.True(game.RunUntil(() => Gui.Form.Query(f => f is Gui.AbilityHintForm) == null));
 		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Founder";
 		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
 		Assert.True(game.RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));
