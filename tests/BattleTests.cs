@@ -61,15 +61,18 @@ public class BattleTests
 		game.Home();
 	}
 
-	// The won fight's reward reaches the hero with the fight's reply.
+	// The won fight's reward, as the win screen shows it, reaches the hero with the fight's reply.
 	[Fact]
 	public void NpcFightFromTheSearchIsReplayedToTheWin()
 	{
-		int exp = Logic.GameData.hero.exp;
+		game.Home();
+		int exp = Logic.GameData.hero.exp, money = Logic.GameData.hero.money;
 		Gui.BattleArenaForm arena = FightFromSearch<Logic.NPCSearchData>(true);
 		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
 		Assert.Equal("Player!", ((Gui.TextWidget)arena.FindDescendantByName("win_message_username")).Text);
-		Assert.Equal(exp + 5, Logic.GameData.hero.exp);
+		string shown = ((Gui.TextWidget)arena.FindDescendantByName("win_reward_text")).Text;
+		Assert.StartsWith(Logic.GameData.hero.money - money + "<nbsp0><image=textures/common/icons/icon_money_big", shown);
+		Assert.Contains(" " + (Logic.GameData.hero.exp - exp) + "<nbsp0><image=textures/common/icons/icon_xp_big", shown);
 		Leave(arena);
 	}
 

@@ -69,8 +69,9 @@ public class MailTests
 
 		game.Tap(W<ButtonGroupWidget>(form, "button_tabs").Buttons.First(b => b.Tag == "enms"));
 		Assert.True(game.RunUntil(() => Texts(form, "label_enemy_name").Any(t => t.Contains("Slick"))));
+		int enemies = GameData.getEnemiesCount();
 		game.Tap(form.FindDescendantByName("button_enemy_delete"));
-		Assert.True(game.RunUntil(() => GameData.getEnemiesCount() == 0));
+		Assert.True(game.RunUntil(() => GameData.getEnemiesCount() == enemies - 1));
 		game.Settle();
 	}
 
@@ -127,17 +128,6 @@ public class MailTests
 	}
 
 	[Fact]
-	public void HeroIsAddedToTheNotepadAsEnemy()
-	{
-		game.Home();
-		int enemies = GameData.getEnemiesCount();
-		AddNotepadForm.Show(4, "Nova");
-		AddNotepadForm form = game.Open<AddNotepadForm>();
-		game.Tap(form.FindDescendantByName("button_add"));
-		Assert.True(game.RunUntil(() => GameData.getEnemiesCount() == enemies + 1 && Form.Query(f => f is AddNotepadForm) == null));
-	}
-
-	[Fact]
 	public void RevengeLetterOpensRevengeFormWhoseButtonStartsTheFight()
 	{
 		GroupTests.SetBand(game, true);
@@ -151,7 +141,8 @@ public class MailTests
 		RevengeForm form = game.Open<RevengeForm>();
 		// The hero and Slick, who beat the hero.
 		Assert.True(game.RunUntil(() => Texts(form.FindDescendantByName("hero_slot"), "label_name").Single().Contains(GameData.hero.name)
-			&& ((RevengeHeroSlotWidget)form.FindDescendantByName("enemy_slot")).heroData?.id == 3));
+			&& ((RevengeHeroSlotWidget)form.FindDescendantByName("enemy_slot")).heroData?.id == 3
+			&& Texts(form.FindDescendantByName("enemy_slot"), "label_name").Single().Contains("Slick")));
 		// Rocky, the band's other member, goes along.
 		game.Tap(form.FindDescendant<RevengeHeroSlotWidget>(s => s.groupMember != null && s.groupMember.n == "Rocky").FindDescendantByName("hero_button"));
 		game.Tap(form.FindDescendantByName("button_revenge"));

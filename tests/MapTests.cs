@@ -33,6 +33,39 @@ public class MapTests
 		Assert.Contains(region.top[0].name, MailTests.W<TextWidget>(MailTests.W<RegionInfoItemWidget>(form, "player_1"), "label_group_name").Text);
 	}
 
+	// Back on the map from the studio, the map asks for its regions again (without tops within a
+	// minute of the last time) and gets them.
+	[Fact]
+	public void ReturningToTheMapGetsItsRegions()
+	{
+		bool untopped = false, got = false, failed = false;
+		UnityEngine.Application.LogCallback seen = (text, stack, type) =>
+		{
+			untopped |= text.StartsWith("[ Sending ]") && text.Contains("\"c\":\"map.map\"") && text.Contains("\"top\":false");
+			got |= untopped && text == "[INCOMING event]: map.map";
+			failed |= text.Contains("map.map.fail");
+		};
+		UnityEngine.Application.logMessageReceived += seen;
+		try
+		{
+			for (int i = 0; i < 2 && !got && !failed; i++)
+			{
+				game.Home();
+				game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_studio"));
+				// A tap beside the studio's widgets steps back to the map.
+				game.Tap(game.Open<Gui.StudioForm>(5).FindDescendantByName("hero_area"));
+				game.RunUntil(() => got || failed, 5);
+			}
+			Assert.False(failed);
+			Assert.True(got);
+		}
+		finally
+		{
+			UnityEngine.Application.logMessageReceived -= seen;
+		}
+		game.Home();
+	}
+
 	[Fact]
 	public void HudShowsMoneyEnergyAndFightsAndTheMoneyAPurchaseLeaves()
 	{

@@ -28,19 +28,24 @@ public class MiniGameTests
 		Assert.Equal(5, Logic.GameData.getCollectionData(6004).ttl);
 	}
 
+	// A spin takes its tickets and shows the server's prize, which the claim gives the hero.
 	[Fact]
 	public void RouletteSpinShowsTheServersPrizeAndClaimsIt()
 	{
 		game.Home();
-		int level = Logic.GameData.hero.lvl;
-		Logic.GameData.hero.lvl = Logic.Roulette.RouletteModel.MinHeroLevel;
+		Logic.HeroData hero = Logic.GameData.hero;
+		int level = hero.lvl, tickets = hero.mechRewardCoins;
+		hero.lvl = Logic.Roulette.RouletteModel.MinHeroLevel;
 		try
 		{
 			game.Tap(game.OpenFromCity<Gui.Roulette.RouletteForm>("btn_roulette").FindDescendantByName("SpinButton"));
 			Gui.Roulette.RoulettePrizeForm prize = game.Open<Gui.Roulette.RoulettePrizeForm>(15);
-			Assert.Equal(5, Logic.Roulette.RouletteModel.SpinInfo.Prize.stars);
+			Assert.Equal(tickets - Logic.Roulette.RouletteModel.SpinPrice, hero.mechRewardCoins);
+			Logic.RewardData won = Logic.Roulette.RouletteModel.SpinInfo.Prize;
+			int money = hero.money, stars = hero.stars, exp = hero.exp;
 			game.Tap(prize.FindDescendantByName("button_ok"));
-			Assert.True(game.RunUntil(() => Logic.Roulette.RouletteModel.SpinInfo.CanSpin && Logic.Roulette.RouletteModel.SpinInfo.Prize == null, 5));
+			Assert.True(game.RunUntil(() => Logic.Roulette.RouletteModel.SpinInfo.CanSpin && Logic.Roulette.RouletteModel.SpinInfo.Prize == null
+				&& hero.money == money + won.money && hero.stars == stars + won.stars && hero.exp == exp + won.exp, 5));
 		}
 		finally
 		{
@@ -98,14 +103,14 @@ public class MiniGameTests
 			game.Tap(stakes.FindDescendantByName("button_save"));
 			// tote.setsts answers with the stakes the server keeps for the tote.
 			Logic.ToteData tote = Logic.GameData.getTote(6001);
-			Assert.True(game.RunUntil(() => tote.stk != null && tote.stk.Exists(stake => stake.heroId == 7001 && stake.eventId == 0 && stake.value > 0), 5));
+			Assert.True(game.RunUntil(() => tote.stk != null && tote.stk.Exists(stake => stake.heroId == 4002 && stake.eventId == 0 && stake.value > 0), 5));
 			game.Tap(game.Open<Gui.TotalizatorStartForm>(5).FindDescendantByName("button_prev"));
 			Gui.TotalizatorResultsForm results = game.Open<Gui.TotalizatorResultsForm>(5);
 			// The jackpot's winner heads the winners' row (a winner's background, frame 0; empty slots take 1 or 2).
 			Gui.Widget winners = results.FindDescendantByName("winners_stack");
 			Assert.Equal(0u, ((Gui.ImageWidget)winners.FirstChild.Value.FindDescendantByName("player_bg")).ImageFrame);
 			Assert.NotEqual(0u, ((Gui.ImageWidget)winners.FirstChild.Next.Value.FindDescendantByName("player_bg")).ImageFrame);
-			Assert.Equal(7001, Logic.GameData.getTote(6000).pc[0].heroId);
+			Assert.Equal(4002, Logic.GameData.getTote(6000).pc[0].heroId);
 		}
 		finally
 		{

@@ -58,10 +58,11 @@ public class ProfileTests
 		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("yacht"));
 		Gui.InviteFriendsForm invites = game.Open<Gui.InviteFriendsForm>(5);
 		var state = (Gui.SwitchWidget)invites.FindDescendantByName("switch_progress_button");
-		// Two friends confirmed (get.sn_gif): the first reward, for one friend, is ready.
+		// Two friends confirmed (get.sn_gif): the first reward, 100 money for one friend, is ready.
 		Assert.Equal("button", state.ActiveTag);
+		int money = Logic.GameData.hero.money;
 		game.Tap(invites.FindDescendantByName("button_take"));
-		Assert.True(game.RunUntil(() => state.ActiveTag == "progress", 5));
+		Assert.True(game.RunUntil(() => state.ActiveTag == "progress" && Logic.GameData.hero.money == money + 100, 5));
 		Assert.Equal(1, Logic.GameData.invitesData.userInvites.lastRewardFriendCount);
 		game.Tap(invites.FindDescendantByName("button_invite"));
 		Assert.NotNull(game.Open<Gui.SnLoginForm>(5));
@@ -75,10 +76,12 @@ public class ProfileTests
 		// Opened by the link of a post, then sent when the hero is in (as after get.hero).
 		Common.Platform.OnHandleOpenURL("http://share.invalid/?t=token", "fb");
 		Common.Platform.SendWallPostURL(Logic.GameData.hero.id);
+		int money = Logic.GameData.hero.money;
 		Gui.SharingRewardForm form = game.Open<Gui.SharingRewardForm>(5);
 		Assert.True(game.RunUntil(() => !form.FindDescendantByName("fail").Visible, 5));
-		// get.last_tbr at login: no best reward given yet today, so the best one is offered.
+		// get.last_tbr at login: no best reward given yet today, so the best one is offered and paid.
 		Assert.Equal(30, Gui.SharingRewardForm.BestRewardMoney);
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 30, 5));
 		game.Home();
 	}
 

@@ -12,10 +12,12 @@ public class PromoTests
 		this.game = game;
 	}
 
+	// The present is sold for the price the event's presents list gives it.
 	[Fact]
 	public void PromoEventFromTheServerShowsItsButtonAndSellsItsPresent()
 	{
 		game.Home();
+		int money = Logic.GameData.hero.money;
 		Gui.Widget button = Gui.Hud.HudForm.Get().FindDescendantByName("promo_winter");
 		game.Server.Push("promo.status", "{\"list\":[{\"id\":6001,\"label\":\"winter_sale_01\",\"presents\":true,\"start\":0,\"etm\":4000000000000}]}");
 		Assert.True(game.RunUntil(() => button.Visible, 5));
@@ -24,7 +26,8 @@ public class PromoTests
 		Assert.True(game.RunUntil(() => form.FindDescendantByName("button_buy1") != null, 5));
 		game.Tap(form.FindDescendantByName("button_buy1"));
 		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(6101) != null, 5));
+		int price = ((Logic.IItemPrice)Logic.GameData.getItemProto(6001)).Money();
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(6101) != null && Logic.GameData.hero.money == money - price, 5));
 	}
 
 	[Fact]

@@ -18,6 +18,11 @@ public class QuestTests
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_rating"));
 		Gui.RatingForm form = game.Open<Gui.RatingForm>(5);
 		Assert.True(game.RunUntil(() => form.FindDescendant<Gui.RatingItemWidget>(r => r.Visible && ((Gui.TextWidget)r.FindDescendantByName("label_username")).Text.Contains(">Rocker<")) != null, 5));
+		// A name searched finds the rating's hero of that name.
+		((Gui.EditBoxWidget)form.FindDescendantByName("editbox_send")).EditWidget.Text = "play";
+		game.Tap(form.FindDescendantByName("button_search"));
+		Assert.True(game.RunUntil(() => System.Array.Exists(MailTests.Texts(form, "label_username"), t => t.Contains(">Player<"))
+			&& !System.Array.Exists(MailTests.Texts(form, "label_username"), t => t.Contains("Rocker")), 5));
 		game.Home();
 	}
 

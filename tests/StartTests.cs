@@ -48,6 +48,9 @@ public class StartTests
 		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
 		Gui.BanMessage ban = game.Open<Gui.BanMessage>(30);
 		Assert.NotNull(ban);
+		// The server's 321 goes to the enter handler's own fail handler: the ban stands alone.
+		game.Settle();
+		Assert.Null(Gui.Form.Query(f => f is Gui.MessageForm && f != ban));
 		LitJson.JsonData kept = game.Server.heroes.Get("Banned")["ban"];
 		string end = Common.TextHelper.formatDate(Logic.LogicSession.UnixTimeToDateTime((int)kept["utt"] * 1000d).ToLocalTime());
 		Assert.Equal(new string[] { end, (string)kept["desc"] }, Gui.BanMessage.MessageParams);

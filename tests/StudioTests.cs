@@ -176,18 +176,16 @@ public class StudioTests
 		game.Home();
 	}
 
+	// A locked flask slot is bought for the slot price the server's list gave.
 	[Fact]
 	public void GeneticsSellsAFlaskSlotForReals()
 	{
 		Logic.StemCellsData cells = Logic.GameData.stemCellsData;
-		int slots = cells.sc, price = cells.sp;
 		Gui.GeneticsForm lab = OpenGenetics();
-		cells.sp = 3;
+		int slots = cells.sc, price = cells.sp, reals = Logic.GameData.hero.reals;
 		game.Tap(Find<Gui.LockedFlaskWidget>(lab, f => true));
 		game.Tap(game.Open<Gui.MessageForm_CurrencyBalance>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => cells.sc == 2, 5));
-		cells.sc = slots;
-		cells.sp = price;
+		Assert.True(game.RunUntil(() => cells.sc == slots + 1 && Logic.GameData.hero.reals == reals - price, 5));
 		game.Home();
 	}
 
@@ -202,6 +200,7 @@ public class StudioTests
 		return Find<T>(studio, w => w.GetHeroData() != null);
 	}
 
+	// The rival added as an enemy stands in the notepad's enemies under its name until it is deleted there.
 	[Fact]
 	public void RivalsStudioAddsTheHeroToTheNotepad()
 	{
@@ -211,15 +210,28 @@ public class StudioTests
 		game.Tap(game.Open<Gui.AddNotepadForm>(5).FindDescendantByName("button_add"));
 		Assert.True(game.RunUntil(() => Logic.GameData.getEnemiesCount() == enemies + 1, 5));
 		game.Home();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+		Gui.NotepadForm notepad = game.Open<Gui.NotepadForm>(5);
+		game.Tap(System.Linq.Enumerable.First(MailTests.W<Gui.ButtonGroupWidget>(notepad, "button_tabs").Buttons, b => b.Tag == "enms"));
+		Gui.NotepadItemWidget rival = Find<Gui.NotepadItemWidget>(notepad, row => row.Visible && System.Array.Exists(MailTests.Texts(row, "label_enemy_name"), name => name.Contains("Rival")));
+		enemies = Logic.GameData.getEnemiesCount();
+		game.Tap(rival.FindDescendantByName("button_enemy_delete"));
+		// The notepad asks for the list again: the server's has the rival no more.
+		Assert.True(game.RunUntil(() => Logic.GameData.getEnemiesCount() == enemies - 1, 5));
+		game.Settle();
+		Assert.Equal(enemies - 1, Logic.GameData.getEnemiesCount());
+		Assert.DoesNotContain(MailTests.Texts(notepad, "label_enemy_name"), name => name.Contains("Rival"));
+		game.Home();
 	}
 
+	// The letter goes to the rival under the name the search showed.
 	[Fact]
 	public void RivalsStudioWritesALetterToTheHero()
 	{
 		Gui.Studio.ActionsPanel.SendMailWidget mail = RivalAction<Gui.Studio.ActionsPanel.SendMailWidget>();
 		game.Tap(mail);
 		Gui.NewMailForm form = game.Open<Gui.NewMailForm>(5);
-		Assert.Equal(mail.GetHeroData().name, ((Gui.EditBoxWidget)form.FindDescendantByName("editbox_addressee")).EditWidget.Text);
+		Assert.Equal("Rival", ((Gui.EditBoxWidget)form.FindDescendantByName("editbox_addressee")).EditWidget.Text);
 		game.Home();
 	}
 

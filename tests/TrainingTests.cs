@@ -164,11 +164,14 @@ public class TrainingTests
 	}
 
 	// The fight the server starts for the quest (after two bargains, each angering the rival more)
-	// is replayed and ends on the quest's result screen.
+	// is replayed and ends on the quest's result screen, whose reward the hero has (the conversion
+	// that the fight's start sends keeps the experience).
 	[Fact]
 	public void BattleQuestFightAfterTwoBargainsEndsOnTheQuestsResult()
 	{
 		Gui.BattleQuestForm form = OpenBattleQuest();
+		Logic.HeroData hero = Logic.GameData.hero;
+		int money = hero.money, exp = hero.exp;
 		game.Tap(QuestButton(form, "button_more"));
 		Assert.True(game.RunUntil(() => ((Logic.BattleQuestData)form.getData()).anger == 60, 5));
 		game.Tap(QuestButton(form, "button_more"));
@@ -180,6 +183,9 @@ public class TrainingTests
 		game.Tap(arena.FindDescendantByName("button_end"));
 		Gui.QuestResultScreen result = game.Open<Gui.QuestResultScreen>(20);
 		Assert.NotNull(result);
+		game.Settle();
+		Assert.StartsWith("<b>" + (hero.money - money) + "<nbsp0><image=textures/common/icons/icon_money", ((Gui.TextWidget)result.FindDescendantByName("label_reward")).Text);
+		Assert.StartsWith(hero.exp - exp + " ", ((Gui.TextWidget)result.FindDescendantByName("label_xp")).Text);
 		game.Tap(result.FindDescendantByName("button_ok"));
 		game.Tap(arena.FindDescendantByName("button_exit"));
 		game.Home();
@@ -194,14 +200,12 @@ public class TrainingTests
 		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
 		Logic.Item item = Logic.GameData.hero.findItem(2003);
 		Assert.True(item.br);
-		int money = Logic.GameData.hero.money;
 		Logic.GameData.hero.money = 100;
 		game.Tap(lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item == item));
 		game.Tap(upgrade);
 		Assert.True(game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master1_price1")).Text.StartsWith("30 "), 5));
 		game.Tap(lab.FindDescendantByName("button_master1"));
 		Assert.True(game.RunUntil(() => !item.br, 10));
-		Logic.GameData.hero.money = money;
 		game.Home();
 	}
 

@@ -1,6 +1,9 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, get.hero, get.stm, the map's change times, the hero changes that purchase replies carry, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, get.hero (another hero as the other replies name it), get.stm, the map's change times, the hero changes that purchase replies carry, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, the rewards of fights (from their records), quests, the roulette, invites and shares, the kept notepad lists, and replies kept as data.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using LitJson;
 
 namespace GameServer
@@ -27,8 +30,6 @@ namespace GameServer
         private const int REPAIR_MONEY = 30;
         private const int REPAIR_STARS = 2;
         private const int ROLLBACK_COST = 1;
-        private const int NPC_WIN_MONEY = 10;
-        private const int NPC_WIN_EXP = 5;
         private const int CHANGE_CLASS_COST = 3;
 
         private static readonly string[] STATS = { "str", "dex", "vit", "talent" };
@@ -44,7 +45,7 @@ namespace GameServer
         /// <summary>
         /// The SmartFox login always succeeds; enter.enter follows when a hero is kept for the name,
         /// else enter.enter.fail with 318 (no hero yet: the client goes to the new-hero screens), or
-        /// enter.fail with 321 when the kept hero is banned.
+        /// with 321 when the kept hero is banned.
         /// </summary>
         public void Login(Session session, string name)
         {
@@ -111,19 +112,20 @@ namespace GameServer
                     session.Reply(cmd, textQuest);
                     break;
                 case "battle.npc_start":
-                    // The NPC fight (the kept record is a win) takes a fight and energy and pays its reward.
-                    session.Reply(cmd, _change(session, _server.ReplyData(cmd), ("fights", -1), ("energy", -1), ("money", NPC_WIN_MONEY), ("exp", NPC_WIN_EXP)));
-                    break;
                 case "battle.hero_start":
-                    // The fight against a hero (the kept record is lost) takes a fight and the reply's energy.
-                    JsonData heroFight = _server.ReplyData(cmd);
-                    session.Reply(cmd, _change(session, heroFight, ("fights", -1), ("energy", -_int(heroFight, "energy", 1))));
+                    // A fight takes a fight and energy (the reply's, else one) and pays the reward its record shows the hero.
+                    JsonData fight = _server.ReplyData(cmd);
+                    session.Reply(cmd, _reward(session, fight, _fightReward(session, fight), ("fights", -1), ("energy", -_int(fight, "energy", 1))));
                     break;
                 case "bquest.start":
-                    // The quest's fight (the kept record is a win) pays the quest's reward.
+                    // The quest's fight (the kept record is a win) takes the quest's energy (bquests.xml) and pays the quest's reward.
                     JsonData questFight = _server.ReplyData(cmd);
                     session.hero["bquest_anger"] = 30;
-                    session.Reply(cmd, _reward(session, questFight, questFight["qst"]["rwd"]));
+                    // As the quest form counts it: a share of the hero's most energy, else the quest's energy, at least one.
+                    XElement quest = _prototype("bquests", _int(query, "id", 0));
+                    int percent = (int?)quest?.Attribute("energyPercent") ?? 0;
+                    int questEnergy = percent != 0 ? percent * (int)session.KeptHeader["max_enrg"] / 100 : (int?)quest?.Attribute("energy") ?? 0;
+                    session.Reply(cmd, _reward(session, questFight, questFight["qst"]["rwd"], ("energy", -Math.Max(1, questEnergy))));
                     break;
                 case "tquest.list":
                     // The running quest is in progress (2) until its duration is over, then finished (3).
@@ -185,13 +187,158 @@ namespace GameServer
                     session.Reply(cmd, times);
                     break;
                 case "achv.claim":
-                case "get.share_reward":
                     // The reply file's reward (for the achievement asked) is added to the hero's money and stars.
                     JsonData paid = _server.ReplyData(cmd);
-                    if (cmd == "achv.claim")
-                        paid["id"] = _int(query, "id", 1);
-                    JsonData reward = Session.Get(paid, "rwd") ?? paid;
+                    paid["id"] = _int(query, "id", 1);
+                    JsonData reward = paid["rwd"];
                     session.Reply(cmd, _change(session, paid, ("money", _int(reward, "money", 0)), ("stars", _int(reward, "stars", 0))));
+                    break;
+                case "get.last_tbr":
+                case "get.share_reward":
+                    // A share pays get.last_tbr's best reward on the first share of a day (the day of the
+                    // hero's kept share time is past, as the sharing form reckons it), else the reply file's.
+                    JsonData best = _server.ReplyData("get.last_tbr");
+                    best["lt"] = _int(session.hero, "lst", (int)best["lt"]);
+                    if (cmd == "get.last_tbr")
+                    {
+                        session.Reply(cmd, best);
+                        break;
+                    }
+                    JsonData shared = (int)best["lt"] / 86400 < Now() / 1000 / 86400 ? best : _server.ReplyData(cmd);
+                    shared["lst"] = session.hero["lst"] = (int)(Now() / 1000);
+                    session.Reply(cmd, _reward(session, shared, shared));
+                    break;
+                case "get.sn_gif":
+                case "get.sn_grfi":
+                    // The invites' rewards (get.sn_gif) with the last one the hero took; the next that
+                    // the confirmed friends reach is taken (types 1 money, 2 stars, 3 rubies).
+                    JsonData invites = _server.ReplyData("get.sn_gif");
+                    invites["lr"] = _int(session.hero, "invites_lr", (int)invites["lr"]);
+                    JsonData due = null;
+                    foreach (JsonData tier in invites["rp"])
+                    {
+                        if (due == null && (int)tier["fc"] > (int)invites["lr"] && (int)tier["fc"] <= invites["c"].Count)
+                            due = tier;
+                    }
+                    if (cmd == "get.sn_gif")
+                        session.Reply(cmd, invites);
+                    else if (due == null)
+                        session.Fail(cmd, -1, "No invites reward is due.");
+                    else
+                    {
+                        session.hero["invites_lr"] = due["fc"];
+                        JsonData inviteReward = Session.NewObject();
+                        inviteReward[new string[] { "item", "money", "stars", "reals" }[(int)due["rt"]]] = due["c"];
+                        session.Reply(cmd, _reward(session, due, inviteReward));
+                    }
+                    break;
+                case "mrlt.info":
+                    // The wheel of the reply file as the hero's last spin left it.
+                    JsonData wheel = _server.ReplyData(cmd);
+                    wheel["roulette"] = _roulette(session);
+                    session.Reply(cmd, wheel);
+                    break;
+                case "mrlt.spin":
+                    // A pocket of the wheel at random; a spin costs the wheel's price in tickets, or its
+                    // rubies' price when asked, a retry the retry price in rubies.
+                    JsonData pockets = _server.ReplyData("mrlt.info");
+                    JsonData pocket = pockets["pockets"][Random.Shared.Next(pockets["pockets"].Count)];
+                    JsonData spun = _roulette(session);
+                    spun["pocket"] = pocket["id"];
+                    spun["spinCount"] = (int)spun["spinCount"] + 1;
+                    spun["reward"] = pocket["reward"];
+                    JsonData spin = Session.NewObject();
+                    foreach (string key in spun.Keys)
+                        spin[key] = spun[key];
+                    string spinPrice = _set(query, "retry") ? "retry" : _set(query, "reals") ? "rprice" : "price";
+                    session.Reply(cmd, _charge(session, spin, spinPrice == "price" ? "mrc" : "reals", (int)pockets[spinPrice]));
+                    break;
+                case "mrlt.claim":
+                    // The last spin's prize goes to the hero; the wheel waits for a new spin.
+                    JsonData won = Session.Get(_roulette(session), "reward");
+                    session.hero["roulette"] = _server.ReplyData("mrlt.info")["roulette"];
+                    session.Reply(cmd, _reward(session, Session.NewObject(), won));
+                    break;
+                case "scf.list":
+                case "scf.sbuy":
+                    // The jars with the hero's kept flask slots (at first the list's); a slot bought costs
+                    // the list's slot price in rubies.
+                    JsonData jars = _server.ReplyData("scf.list");
+                    jars["sc"] = session.hero["scf_slots"] = _int(session.hero, "scf_slots", (int)jars["sc"]) + (cmd == "scf.sbuy" ? 1 : 0);
+                    session.Reply(cmd, cmd == "scf.sbuy" ? _charge(session, jars, "reals", (int)jars["sp"]) : jars);
+                    break;
+                case "promo.buy":
+                    // The present asked, for the price promo.presents gives it (its "altp" when asked).
+                    int presentId = _int(query, "id", 0);
+                    JsonData present = null;
+                    foreach (JsonData listed in _server.ReplyData("promo.presents")["items"])
+                    {
+                        if ((int)listed["id"] == presentId)
+                            present = _set(query, "alt") ? listed["altp"] : listed;
+                    }
+                    JsonData bought = _server.ReplyData(cmd);
+                    bought["item"]["protoId"] = presentId;
+                    session.Reply(cmd, _change(session, bought, ("money", -_int(present, "money", 0)), ("stars", -_int(present, "stars", 0)), ("reals", -_int(present, "reals", 0))));
+                    break;
+                case "note.enemies":
+                case "note.friends":
+                    // The hero's kept list, whole.
+                    JsonData noted = _server.ReplyData(cmd);
+                    noted["msgs"] = _notes(session, cmd);
+                    noted["total"] = noted["msgs"].Count;
+                    session.Reply(cmd, noted);
+                    break;
+                case "note.adde":
+                case "note.addf":
+                    // The hero asked, as the stand-in names it elsewhere, joins the list with the comment typed.
+                    JsonData entry = Session.NewObject();
+                    entry["hid"] = _int(query, cmd == "note.adde" ? "enemy" : "friend", 0);
+                    entry["desc"] = Session.Get(query, "comment") ?? "";
+                    JsonData other = _otherHero(_server.ReplyData("get.hero")["hero"], (int)entry["hid"]);
+                    entry["n"] = other["name"];
+                    entry["online"] = false;
+                    entry["l"] = other["lvl"];
+                    _notes(session, cmd == "note.adde" ? "note.enemies" : "note.friends").Add(JsonMapper.ToObject(entry.ToJson()));
+                    session.Reply(cmd, entry);
+                    break;
+                case "note.reme":
+                case "note.remf":
+                    // The hero asked leaves the list.
+                    string noteList = cmd == "note.reme" ? "note.enemies" : "note.friends";
+                    JsonData gone = Session.NewObject();
+                    gone["id"] = _int(query, cmd == "note.reme" ? "enemy" : "friend", 0);
+                    JsonData left = new JsonData();
+                    left.SetJsonType(JsonType.Array);
+                    foreach (JsonData note in _notes(session, noteList))
+                    {
+                        if ((int)note["hid"] != (int)gone["id"])
+                            left.Add(note);
+                    }
+                    session.hero[noteList] = left;
+                    session.Reply(cmd, gone);
+                    break;
+                case "rate.find":
+                    // The rating's rows (as rate.list lists them for the type asked) whose name holds the name asked.
+                    string searched = (string)Session.Get(query, "name") ?? "";
+                    JsonData rated = _server.ReplyData(((string)Session.Get(query, "type") ?? "").StartsWith("g") ? "rate.list.g" : "rate.list");
+                    JsonData found = new JsonData();
+                    found.SetJsonType(JsonType.Array);
+                    foreach (JsonData row in rated["list"])
+                    {
+                        if (((string)row["name"]).IndexOf(searched, StringComparison.OrdinalIgnoreCase) >= 0)
+                            found.Add(row);
+                    }
+                    rated["list"] = found;
+                    rated["pages"] = 1;
+                    rated["total"] = found.Count;
+                    session.Reply(cmd, rated);
+                    break;
+                case "soff.list":
+                    // The offers end a day from now (unix seconds).
+                    JsonData offers = _server.ReplyData(cmd);
+                    foreach (JsonData offer in offers["l"])
+                        offer["et"] = (int)(Now() / 1000 + 24 * 3600);
+                    session.Reply(cmd, offers);
                     break;
                 case "mail.mails":
                     // The kept letters keep their spacing; the newest came a minute ago.
@@ -249,6 +396,7 @@ namespace GameServer
                     // says); the next jar fills in its hour from now.
                     JsonData collected = _server.ReplyData(cmd);
                     collected["ft"] = Now() / 1000 + 3600;
+                    collected["sc"] = _int(session.hero, "scf_slots", (int)collected["sc"]);
                     collected["_n"] = _change(session, Session.NewObject(), ("stcl", 10 * _server.ReplyData("scf.list")["list"].Count))["_n"];
                     session.Reply(cmd, collected);
                     break;
@@ -472,12 +620,13 @@ namespace GameServer
             JsonData ban = Session.Get(session.hero, "ban");
             if (ban != null)
             {
-                // A banned hero's enter fails with 321 and the ban's end ("utt", unix seconds), period and reason.
+                // A banned hero's enter fails with 321 and the ban's end ("utt", unix seconds), period and
+                // reason, as the sub-command's fail (the enter handler's own, which leaves the ban to BanMessage).
                 JsonData banned = JsonMapper.ToObject(ban.ToJson());
                 banned["code"] = LOGIN_HERO_WAS_BANNED;
                 banned["msg"] = "Hero is banned.";
                 session.hero = null;
-                session.Reply("enter.fail", banned);
+                session.Reply("enter.enter.fail", banned);
                 return;
             }
             session.chatToken = Guid.NewGuid().ToString("N");
@@ -497,7 +646,7 @@ namespace GameServer
                 return;
             }
             JsonData login = Session.Get(query, "login");
-            // Another hero (asked for by id) gets the reply file's hero under that id.
+            // Another hero (asked for by id) gets the reply file's hero under that id, as the other replies name it.
             JsonData id = Session.Get(query, "id") ?? kept["id"];
             JsonData reply = _server.ReplyData("get.hero");
             reply["login"] = login != null && (bool)login;
@@ -516,6 +665,7 @@ namespace GameServer
             hero["body_id"] = id;
             if ((int)id != (int)kept["id"])
             {
+                _otherHero(hero, (int)id);
                 // Conversion flags are the player's own (the client hands every parsed "cnv" to the tutorial).
                 hero.Remove("cnv");
                 session.Reply("get.hero", reply);
@@ -627,7 +777,10 @@ namespace GameServer
                     if (!_flag(query, "top"))
                     {
                         foreach (string top in new string[] { "top", "ctop", "gtop" })
-                            region.Remove(top);
+                        {
+                            if (region.ContainsKey(top))
+                                region.Remove(top);
+                        }
                     }
                 }
             }
@@ -858,10 +1011,52 @@ namespace GameServer
             return _change(session, reply, (key, -amount));
         }
 
-        /// <summary>The reply with the hero change that adds a reward's money and experience.</summary>
-        private JsonData _reward(Session session, JsonData reply, JsonData reward)
+        /// <summary>
+        /// The reply with the hero change that adds each amount of the reward that the hero's header
+        /// holds (money, stars, exp...), and the other amounts given.
+        /// </summary>
+        private JsonData _reward(Session session, JsonData reply, JsonData reward, params (string key, int amount)[] more)
         {
-            return _change(session, reply, ("money", _int(reward, "money", 0)), ("exp", _int(reward, "exp", 0)));
+            List<(string, int)> amounts = new List<(string, int)>(more);
+            foreach (string key in reward != null && reward.IsObject ? reward.Keys : new string[0])
+            {
+                if (session.KeptHeader.ContainsKey(key) && reward[key].IsInt)
+                    amounts.Add((key, (int)reward[key]));
+            }
+            return _change(session, reply, amounts.ToArray());
+        }
+
+        /// <summary>
+        /// The reward the fight's record (www/battle/&lt;bid&gt;, as the battle server serves it) shows
+        /// the hero when its team wins: the record's prize and the hero's statistic.
+        /// </summary>
+        private JsonData _fightReward(Session session, JsonData fight)
+        {
+            BattleSerializer.ObjectInput input = new BattleSerializer.ObjectInput();
+            input.init(File.ReadAllBytes(Path.Combine(_server.options.WwwDir, "battle", fight["bid"].ToString())), false, 0);
+            BattleSerializer.BattleSerializer battle = new BattleSerializer.BattleSerializer();
+            battle.readExternal(input);
+            JsonData reward = Session.NewObject();
+            foreach (BattleSerializer.UnitSerializer unit in battle.teams[battle.winner])
+            {
+                if (unit is BattleSerializer.HeroSerializer hero && hero.Hid == (int)session.hero["id"])
+                {
+                    reward["money"] = (battle.reward?.money ?? 0) + (unit.Statistic?.Money ?? 0);
+                    reward["exp"] = (battle.reward?.exp ?? 0) + (unit.Statistic?.Exp ?? 0);
+                }
+            }
+            return reward;
+        }
+
+        /// <summary>The prototype of that id in Resources/data/prototypes/&lt;file&gt;.xml, the data the client reads.</summary>
+        private static XElement _prototype(string file, int id)
+        {
+            foreach (XElement proto in XDocument.Load(Path.Combine(UnityEngine.Resources.Root, "data", "prototypes", file + ".xml")).Root.Elements())
+            {
+                if ((int?)proto.Attribute("id") == id)
+                    return proto;
+            }
+            return null;
         }
 
         /// <summary>
@@ -920,7 +1115,8 @@ namespace GameServer
 
         /// <summary>
         /// Sets the bit of the hero's kept "cnv" or "ttr" (eight bits to a signed byte, -128..127,
-        /// as the client reads them) and gives the hero's conversion change (flag 64) that carries both lists.
+        /// as the client reads them) and gives the hero's conversion change (flag 64) that carries both lists
+        /// and the hero's experience (which the client takes from it, as 0 when it is missing).
         /// </summary>
         private JsonData _bitChange(Session session, string key, int bit)
         {
@@ -931,6 +1127,8 @@ namespace GameServer
                     session.hero[name] = JsonMapper.ToObject(_part(_server.ReplyData("get.hero"), "hero")[name].ToJson());
                 conv[name] = session.hero[name];
             }
+            conv["exp"] = session.KeptHeader["exp"];
+            conv["dexp"] = session.KeptHeader["dexp"];
             JsonData bits = conv[key];
             if (bit >= 0 && bit / 8 < bits.Count)
                 bits[bit / 8] = (int)(sbyte)((int)bits[bit / 8] | 1 << bit % 8);
@@ -967,6 +1165,74 @@ namespace GameServer
             reply["pv"] = stats[stat];
             reply["total"] = total;
             return reply;
+        }
+
+        /// <summary>The hero's kept roulette (pocket, spins, prize), at first mrlt.info.json's.</summary>
+        private JsonData _roulette(Session session)
+        {
+            if (!session.hero.ContainsKey("roulette"))
+                session.hero["roulette"] = _server.ReplyData("mrlt.info")["roulette"];
+            return session.hero["roulette"];
+        }
+
+        /// <summary>The hero's kept notepad list (note.enemies, note.friends), at first the reply file's.</summary>
+        private JsonData _notes(Session session, string list)
+        {
+            if (!session.hero.ContainsKey(list))
+                session.hero[list] = _server.ReplyData(list)["msgs"];
+            return session.hero[list];
+        }
+
+        /// <summary>Where another hero's fields come from in the replies that name it.</summary>
+        private static readonly Dictionary<string, string> OTHER_HERO_FIELDS = new Dictionary<string, string>
+        {
+            { "name", "name" }, { "n", "name" }, { "lvl", "lvl" }, { "l", "lvl" }, { "sex", "sex" }, { "classID", "classID" },
+            { "classId", "classID" }, { "c", "classID" }, { "equip", "equip" }, { "colors", "colors" }, { "fame", "fame" },
+            { "wins", "wins" }, { "loss", "loss" }, { "str", "str" }, { "dex", "dex" }, { "vit", "vit" }, { "talent", "talent" },
+        };
+
+        /// <summary>
+        /// Another hero (get.hero.json's hero given) as the stand-in's replies name it (the enemy search,
+        /// ratings, notepad, mail, bands, map tops, war, concerts): each field from the first named
+        /// entry of that hero ("hid", else "id") that has it.
+        /// </summary>
+        private JsonData _otherHero(JsonData hero, int id)
+        {
+            HashSet<string> set = new HashSet<string>();
+            foreach (string file in Directory.GetFiles(_server.options.RepliesDir, "*.json"))
+                _nameOther(JsonMapper.ToObject(File.ReadAllText(file)), hero, id, set);
+            return hero;
+        }
+
+        private static void _nameOther(JsonData data, JsonData hero, int id, HashSet<string> set)
+        {
+            if (data.IsArray)
+            {
+                foreach (JsonData item in data)
+                    _nameOther(item, hero, id, set);
+            }
+            if (!data.IsObject)
+                return;
+            JsonData key = Session.Get(data, "hid") ?? Session.Get(data, "id");
+            JsonData name = Session.Get(data, "name") ?? Session.Get(data, "n");
+            foreach (string field in key != null && key.IsInt && (int)key == id && name != null && name.IsString && (string)name != "" ? data.Keys : new string[0])
+            {
+                if (!OTHER_HERO_FIELDS.TryGetValue(field, out string to) || !set.Add(to))
+                    continue;
+                if (Array.IndexOf(STATS, to) < 0)
+                    hero[to] = data[field];
+                else
+                    hero["base"][to] = hero["actual"][to] = data[field];
+            }
+            foreach (string field in data.Keys)
+                _nameOther(data[field], hero, id, set);
+        }
+
+        /// <summary>Whether the query sets the flag.</summary>
+        private static bool _set(JsonData query, string key)
+        {
+            JsonData value = Session.Get(query, key);
+            return value != null && (bool)value;
         }
 
         private static bool _validName(string name)
