@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, get.hero, get.stm, the map's change times, the hero changes that purchase replies carry, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, get.hero, get.stm, the map's change times, the hero changes that purchase replies carry, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, the day's login reward, and replies kept as data.
 using System;
 using System.Text.RegularExpressions;
 using LitJson;
@@ -192,6 +192,19 @@ namespace GameServer
                         paid["id"] = _int(query, "id", 1);
                     JsonData reward = Session.Get(paid, "rwd") ?? paid;
                     session.Reply(cmd, _change(session, paid, ("money", _int(reward, "money", 0)), ("stars", _int(reward, "stars", 0))));
+                    break;
+                case "get.ll_reward":
+                    // Once a day, the prize of the hero's day of the login reward (money, stars, coins) reaches the hero, whose next login offers the next day's.
+                    JsonData daily = _dailyReward(session.hero);
+                    JsonData day = daily["r"][Math.Min((int)daily["l"], daily["r"].Count) - 1];
+                    if (_int(session.hero, "llt", 0) == _today())
+                    {
+                        session.Reply(cmd, Session.NewObject());
+                        break;
+                    }
+                    session.hero["llt"] = _today();
+                    session.hero["lld"] = (int)daily["l"] + 1;
+                    session.Reply(cmd, _change(session, Session.NewObject(), ("money", _int(day, "wm", 0)), ("stars", _int(day, "ws", 0)), ("mrc", _int(day, "wmrc", 0))));
                     break;
                 case "mail.mails":
                     // The kept letters keep their spacing; the newest came a minute ago.
@@ -523,11 +536,16 @@ namespace GameServer
             }
             foreach (string key in new string[] { "name", "sex", "classID", "equip", "colors", "ctm" })
                 hero[key] = kept[key];
-            foreach (string key in new string[] { "cnv", "ttr" })
+            foreach (string key in new string[] { "cnv", "ttr", "lvl" })
             {
                 if (kept.ContainsKey(key))
                     hero[key] = kept[key];
             }
+            // The hero changes build on the header sent at login (the kept hero's level among it).
+            if (session.header == null) session.header = hero;
+            // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
+            if ((bool)reply["login"] && _int(kept, "llt", 0) != _today())
+                reply["offntf"] = JsonMapper.ToObject("[" + _dailyReward(kept).ToJson() + "]");
             // The items as the hero last moved them.
             if (kept.ContainsKey("items"))
                 reply["items"] = kept["items"];
@@ -848,6 +866,20 @@ namespace GameServer
             item["slot"] = slot;
             item["isOn"] = inventory == 1 || inventory == 2;
             item["bag"] = bag;
+        }
+
+        /// <summary>The login reward (get.ll_reward.json's chain) at the day the hero is on, from 1.</summary>
+        private JsonData _dailyReward(JsonData kept)
+        {
+            JsonData chain = _server.ReplyData("get.ll_reward");
+            chain["l"] = _int(kept, "lld", 1);
+            return chain;
+        }
+
+        /// <summary>Today as days since 1970 (UTC).</summary>
+        private static int _today()
+        {
+            return (int)(Now() / 86400000);
         }
 
         /// <summary>
