@@ -30,7 +30,11 @@ public class GameFixture : IDisposable
 		// netConfig names the default ports; the server took free ones.
 		GameCore.Instance.GameConfig.Config = Server.ConfigUrl;
 		RunUntil(() => Gui.Form.Query(form => form is Gui.TaskQuests.TaskQuestPanel) != null, 60);
+		Home();
 	}
+
+	/// <summary>The hero of the last login whose forms Home() met.</summary>
+	private Logic.HeroData loggedIn;
 
 	/// <summary>
 	/// Runs frames until no form is opening or closing and no wait form stands (a closing modal
@@ -61,18 +65,50 @@ public class GameFixture : IDisposable
 		// A wait form closed under a pending query keeps the query waiting, and 10 s on its timeout
 		// message takes every touch: let the replies in first, and drop what still waits below.
 		RunUntil(() => Gui.WaitForm.getWaitingRequests().Length == 0, 5);
-		System.Collections.Generic.List<Gui.Form> open = new System.Collections.Generic.List<Gui.Form>();
-		Gui.Form.ForEach(form => open.Add(form));
-		foreach (Gui.Form form in open)
+		MeetLogin();
+		// A second round closes what opened as the others closed (the push prompt waits for no dialog).
+		for (int round = 0; round < 2; round++)
 		{
-			if (!(form is Gui.Map.MapForm || form is Gui.Hud.HudForm || form is Gui.TaskQuests.TaskQuestPanel) && form.GetAge() == Gui.Widget.Age.Constructed)
+			System.Collections.Generic.List<Gui.Form> open = new System.Collections.Generic.List<Gui.Form>();
+			Gui.Form.ForEach(form =>
+			{
+				if (!(form is Gui.Map.MapForm || form is Gui.Hud.HudForm || form is Gui.TaskQuests.TaskQuestPanel) && form.GetAge() == Gui.Widget.Age.Constructed)
+					open.Add(form);
+			});
+			if (round > 0 && open.Count == 0)
+				break;
+			foreach (Gui.Form form in open)
 				form.Destroy();
+			Gui.WaitForm.clearWaiters();
+			// A full-screen form stored the HUD in the history when it opened (the HUD may still be fading out): bring it back.
+			if (Gui.Hud.HudForm.Get() == null || Gui.Hud.HudForm.Get().GetAge() != Gui.Widget.Age.Constructed)
+				Gui.MainForm.RestoreFirst();
+			Settle();
 		}
-		Gui.WaitForm.clearWaiters();
-		// A full-screen form stored the HUD in the history when it opened (the HUD may still be fading out): bring it back.
-		if (Gui.Hud.HudForm.Get() == null || Gui.Hud.HudForm.Get().GetAge() != Gui.Widget.Age.Constructed)
-			Gui.MainForm.RestoreFirst();
-		Settle();
+	}
+
+	/// <summary>
+	/// The game started again for the kept hero (the console's name command, then PLAY) up to its map screen
+	/// and the forms the login opens there.
+	/// </summary>
+	public void Restart()
+	{
+		Command("name");
+		Tap(Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
+		Assert.True(RunUntil(() => Logic.GameData.hero.name == "Player" && Gui.Form.Query(form => form is Gui.TaskQuests.TaskQuestPanel) != null, 30));
+		MeetLogin();
+	}
+
+	/// <summary>
+	/// Once a login's map is up and its main tutorial passed, what waits for that opens within a few seconds:
+	/// the push messages prompt, the daily reward (when offered) and the hot news. Waits for them once a login.
+	/// </summary>
+	private void MeetLogin()
+	{
+		if (loggedIn == Logic.GameData.hero)
+			return;
+		loggedIn = Logic.GameData.hero;
+		RunUntil(() => Gui.DailyRewardForm._oneSecondPassed == null && Gui.Form.Query(form => form is Gui.HotNewsForm) != null, 5);
 	}
 
 	/// <summary>Runs frames until done holds or the time is up; says whether it holds.</summary>

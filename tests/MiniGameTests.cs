@@ -49,23 +49,14 @@ public class MiniGameTests
 	}
 
 	/// <summary>
-	/// The totalizator's start form, opened from the hot news about the tote the server pushes; the
-	/// hero is at level 2, past the tutorial (the caller puts both back).
+	/// The totalizator's start form, opened from the hot news that a login of the kept hero brings about the
+	/// server's tote; their "don't show" box is unticked first, so that the next login brings them again.
 	/// </summary>
 	private Gui.TotalizatorStartForm OpenToteFromTheNews()
 	{
-		game.Home();
-		game.Server.Push("tote.act", "{\"tts\":[{\"id\":6001,\"bt\":2000000000}]}");
-		Assert.True(game.RunUntil(() => Logic.GameData.getCurrentTote() != null, 5));
-		Logic.GameData.hero.lvl = 2;
-		Gui.TutorialForm.isMainTutorialFinished = true;
-		Gui.HotNewsForm.StopSession();
-		// The news dismissed by an earlier test (its "don't show" box) would not show again.
-		UnityEngine.PlayerPrefs.DeleteKey("hotnews" + Logic.GameData.hero.id);
-		Gui.HotNewsForm.Show(Logic.GameData.hero.id);
-		Gui.HotNewsForm news = game.Open<Gui.HotNewsForm>(5);
-		// The finished tutorial may bring the push notifications prompt first: declined.
-		Gui.Form.Query(form => form is Gui.ConfirmDialogForm)?.Destroy();
+		game.Restart();
+		Gui.HotNewsForm news = game.Open<Gui.HotNewsForm>(10);
+		game.Tap(news.FindDescendantByName("button_checkbox"));
 		game.Tap(news.FindDescendantByName("button"));
 		return game.Open<Gui.TotalizatorStartForm>(5);
 	}
@@ -73,45 +64,29 @@ public class MiniGameTests
 	[Fact]
 	public void TotalizatorFromTheHotNewsShowsTheServersTote()
 	{
-		int level = Logic.GameData.hero.lvl;
-		try
-		{
-			Assert.Contains("6543", ((Gui.TextWidget)OpenToteFromTheNews().FindDescendantByName("jackpot")).Text);
-		}
-		finally
-		{
-			Gui.TutorialForm.isMainTutorialFinished = false;
-			Logic.GameData.hero.lvl = level;
-		}
+		Assert.Contains("6543", ((Gui.TextWidget)OpenToteFromTheNews().FindDescendantByName("jackpot")).Text);
+		game.Home();
 	}
 
 	[Fact]
 	public void TotalizatorStakeIsSentAndThePreviousToteShowsItsWinner()
 	{
-		int level = Logic.GameData.hero.lvl;
-		try
-		{
-			game.Tap(OpenToteFromTheNews().FindDescendantByName("button_stakes"));
-			Gui.TotalizatorStakesForm stakes = game.Open<Gui.TotalizatorStakesForm>(5);
-			Gui.TotalizatorStakeEventWidget firstEvent = (Gui.TotalizatorStakeEventWidget)stakes.FindDescendantByName("events_stack").FirstChild.Value;
-			game.Tap(firstEvent.buttonsStack.FirstChild.Value);
-			game.Tap(stakes.FindDescendantByName("button_save"));
-			// tote.setsts answers with the stakes the server keeps for the tote.
-			Logic.ToteData tote = Logic.GameData.getTote(6001);
-			Assert.True(game.RunUntil(() => tote.stk != null && tote.stk.Exists(stake => stake.heroId == 7001 && stake.eventId == 0 && stake.value > 0), 5));
-			game.Tap(game.Open<Gui.TotalizatorStartForm>(5).FindDescendantByName("button_prev"));
-			Gui.TotalizatorResultsForm results = game.Open<Gui.TotalizatorResultsForm>(5);
-			// The jackpot's winner heads the winners' row (a winner's background, frame 0; empty slots take 1 or 2).
-			Gui.Widget winners = results.FindDescendantByName("winners_stack");
-			Assert.Equal(0u, ((Gui.ImageWidget)winners.FirstChild.Value.FindDescendantByName("player_bg")).ImageFrame);
-			Assert.NotEqual(0u, ((Gui.ImageWidget)winners.FirstChild.Next.Value.FindDescendantByName("player_bg")).ImageFrame);
-			Assert.Equal(7001, Logic.GameData.getTote(6000).pc[0].heroId);
-		}
-		finally
-		{
-			Gui.TutorialForm.isMainTutorialFinished = false;
-			Logic.GameData.hero.lvl = level;
-		}
+		game.Tap(OpenToteFromTheNews().FindDescendantByName("button_stakes"));
+		Gui.TotalizatorStakesForm stakes = game.Open<Gui.TotalizatorStakesForm>(5);
+		Gui.TotalizatorStakeEventWidget firstEvent = (Gui.TotalizatorStakeEventWidget)stakes.FindDescendantByName("events_stack").FirstChild.Value;
+		game.Tap(firstEvent.buttonsStack.FirstChild.Value);
+		game.Tap(stakes.FindDescendantByName("button_save"));
+		// tote.setsts answers with the stakes the server keeps for the tote.
+		Logic.ToteData tote = Logic.GameData.getTote(6001);
+		Assert.True(game.RunUntil(() => tote.stk != null && tote.stk.Exists(stake => stake.heroId == 7001 && stake.eventId == 0 && stake.value > 0), 5));
+		game.Tap(game.Open<Gui.TotalizatorStartForm>(5).FindDescendantByName("button_prev"));
+		Gui.TotalizatorResultsForm results = game.Open<Gui.TotalizatorResultsForm>(5);
+		// The jackpot's winner heads the winners' row (a winner's background, frame 0; empty slots take 1 or 2).
+		Gui.Widget winners = results.FindDescendantByName("winners_stack");
+		Assert.Equal(0u, ((Gui.ImageWidget)winners.FirstChild.Value.FindDescendantByName("player_bg")).ImageFrame);
+		Assert.NotEqual(0u, ((Gui.ImageWidget)winners.FirstChild.Next.Value.FindDescendantByName("player_bg")).ImageFrame);
+		Assert.Equal(7001, Logic.GameData.getTote(6000).pc[0].heroId);
+		game.Home();
 	}
 
 	/// <summary>The board's type at x, y with the two cells a and b swapped.</summary>

@@ -91,33 +91,20 @@ public class ProfileTests
 		Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("RateUsDone", 0));
 		UnityEngine.PlayerPrefs.DeleteKey("RateUsDone");
 	}
+	// Once the map is up the day's login reward opens by itself; Take pays the prize it shows (day 1 of the
+	// stand-in's get.ll_reward.json: 10 money). The hot news open over it: closed, kept for the next login.
 	[Fact]
-	public void PushedDailyRewardShowsTheDaysRewardAndClosingItAsksForIt()
+	public void DailyRewardOpensOnceTheMapIsUpAndTakePaysIt()
 	{
-		game.Home();
-		bool sent = false;
-		UnityEngine.Application.LogCallback seen = (text, stack, type) => sent |= text.StartsWith("Send: get.ll_reward");
-		UnityEngine.Application.logMessageReceived += seen;
-		// The form waits for the main tutorial's end, which has no data here.
-		bool tutorial = Gui.TutorialForm.isMainTutorialFinished;
-		Gui.TutorialForm.isMainTutorialFinished = true;
-		try
-		{
-			MailTests.Push(game, "change.hero", "{\"_t\": 3, \"type\": \"lastlgnrwd\", \"l\": 2, \"r\": [{\"wm\": 10}, {\"wm\": 20}, {\"wm\": 30}, {\"ws\": 1}, {}]}");
-			Gui.DailyRewardForm form = game.Open<Gui.DailyRewardForm>(10);
-			Assert.Contains(Logic.GameRender.FormatAsMoney(20, 9), ((Gui.TextWidget)form.FindDescendantByName("label_today")).Text);
-			// Once the tutorial is over the game may first ask for push messages: the person declines.
-			Gui.Form prompt = Gui.Form.Query(f => f is Gui.ConfirmDialogForm);
-			if (prompt != null)
-				game.Tap(prompt.FindDescendantByName("button_cancel"));
-			game.Tap(form.FindDescendantByName("button_ok"));
-			Assert.True(game.RunUntil(() => sent, 5));
-		}
-		finally
-		{
-			Gui.TutorialForm.isMainTutorialFinished = tutorial;
-			UnityEngine.Application.logMessageReceived -= seen;
-		}
+		game.Restart();
+		Gui.DailyRewardForm form = game.Open<Gui.DailyRewardForm>(10);
+		Gui.HotNewsForm news = game.Open<Gui.HotNewsForm>(10);
+		game.Tap(news.FindDescendantByName("button_checkbox"));
+		game.Tap(news.FindDescendantByName("button_close"));
+		Assert.Contains(Logic.GameRender.FormatAsMoney(10, 9), ((Gui.TextWidget)form.FindDescendantByName("label_today")).Text);
+		int money = Logic.GameData.hero.money;
+		game.Tap(form.FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 10, 5));
 		game.Home();
 	}
 	// A network the hero is signed in to, with two friends (the sign-in stand-ins refuse, so no real one is).

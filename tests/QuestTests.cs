@@ -40,26 +40,26 @@ public class QuestTests
 	private Logic.TaskQuestData TapTaskQuest(int status)
 	{
 		game.Home();
-		Gui.TutorialForm.isMainTutorialFinished = true;
-		try
-		{
-			Logic.GameData.removeTaskQuest(1);
-			game.Server.Push("aquest.list", "{\"list\":[{\"qid\":1,\"st\":" + status + ",\"max\":1,\"rwd\":{\"money\":20}}]}");
-			Assert.True(game.RunUntil(() => Logic.GameData.getTaskQuest(1) != null, 5));
-		}
-		finally
-		{
-			Gui.TutorialForm.isMainTutorialFinished = false;
-		}
-		// The finished tutorial may bring the push notifications prompt: declined.
-		game.Home();
-		game.Tap(Gui.Form.Query(f => f is Gui.TaskQuests.TaskQuestPanel).FindDescendantByType<Gui.TaskQuests.TaskQuestPanelActor>());
+		Logic.GameData.removeTaskQuest(1);
+		game.Server.Push("aquest.list", "{\"list\":[{\"qid\":1,\"st\":" + status + ",\"max\":1,\"rwd\":{\"money\":20}}]}");
+		Assert.True(game.RunUntil(() => Logic.GameData.getTaskQuest(1) != null, 5));
+		TapPanelQuest();
 		return Logic.GameData.getTaskQuest(1);
 	}
 
-	// The hero that logs in (again, through the profile's log out) has the server's task quest in the panel.
+	/// <summary>A tap on the quest's actor in the task quest panel, unfolded by its toggle first where a screen folded it.</summary>
+	private void TapPanelQuest()
+	{
+		Gui.Widget panel = Gui.Form.Query(f => f is Gui.TaskQuests.TaskQuestPanel);
+		if (!Gui.TaskQuests.TaskQuestPanel.IsExpanded)
+			game.Tap(panel.FindDescendantByName("ToggleButton"));
+		game.Tap(panel.FindDescendantByType<Gui.TaskQuests.TaskQuestPanelActor>());
+	}
+
+	// The hero that logs in (again, through the profile's log out) has the server's task quest in the panel,
+	// shown once the main tutorial passed; past the forms the login opens, a tap on it opens the quest.
 	[Fact]
-	public void TaskQuestOfTheLoginStandsInThePanel()
+	public void TaskQuestOfTheLoginStandsInThePanelAndOpens()
 	{
 		game.Home();
 		Logic.GameData.removeTaskQuest(1);
@@ -68,8 +68,11 @@ public class QuestTests
 		game.Tap(game.Open<Gui.ConfirmDialogForm>(5).FindDescendantByName("button_ok"));
 		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
 		Gui.Widget panel = null;
-		Assert.True(game.RunUntil(() => (panel = Gui.Form.Query(f => f is Gui.TaskQuests.TaskQuestPanel)) != null
+		Assert.True(game.RunUntil(() => (panel = Gui.Form.Query(f => f is Gui.TaskQuests.TaskQuestPanel)) != null && panel.Visible
 			&& panel.FindDescendant<Gui.TaskQuests.TaskQuestPanelItem>(i => i.GetQuest() != null && i.GetQuest().qid == 1) != null, 30));
+		game.Home();
+		TapPanelQuest();
+		Assert.NotNull(game.Open<Gui.TaskQuests.QuestDialogForm>(5));
 		game.Home();
 	}
 
@@ -157,16 +160,9 @@ public class QuestTests
 	{
 		game.Home();
 		Logic.GameData.hero.setConversionFlag(Logic.Tutorial.getConversionIdByName("achievements_open"), false);
-		try
-		{
-			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_acievements"));
-			game.Tap(game.Open<Gui.TutorialForm>(5).FindDescendantByName("button_next"));
-			Assert.True(game.RunUntil(() => Gui.TutorialForm.isMainTutorialFinished && Gui.Form.Query(f => f is Gui.TutorialForm) == null, 5));
-		}
-		finally
-		{
-			Gui.TutorialForm.isMainTutorialFinished = false;
-		}
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_acievements"));
+		game.Tap(game.Open<Gui.TutorialForm>(5).FindDescendantByName("button_next"));
+		Assert.True(game.RunUntil(() => Gui.Form.Query(f => f is Gui.TutorialForm) == null, 5));
 		Assert.True(Logic.GameData.hero.checkConversionFlag(Logic.Tutorial.getConversionIdByName("achievements_tutor")));
 		game.Home();
 	}

@@ -26,21 +26,21 @@ public class TutorialTests
 		game.Tap(ok);
 		try
 		{
-			// The map screen's conversion starts the group: its first message, then the last, whose completion sends update.tf.
+			// The map screen starts the group: its first message, then the last, which sends update.tf and lets
+			// the completion form it brings open; a tap on that message ends the group, and the form stays.
 			Gui.TutorialForm tutorial = game.Open<Gui.TutorialForm>(30);
 			Assert.True(game.RunUntil(() => tutorial.FindDescendantByName("button_next") != null, 10));
 			game.Tap(tutorial.FindDescendantByName("button_next"));
 			Gui.TutorialCompleteForm complete = game.Open<Gui.TutorialCompleteForm>(10);
-			Assert.NotNull(complete);
 			Assert.True(Logic.GameData.hero.checkConversionFlag(Logic.Tutorial.getConversionIdByName("main_tutorial")));
-			game.Tap(complete.FindDescendantByName("button_ok"));
+			game.Tap(tutorial.FindDescendantByName("button_next"));
+			Assert.True(game.RunUntil(() => tutorial.GetAge() != Gui.Widget.Age.Constructed, 5));
+			Assert.Equal(Gui.Widget.Age.Constructed, complete.GetAge());
 		}
 		finally
 		{
 			game.Home();
-			game.Command("name");
-			game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
-			Assert.True(game.RunUntil(() => Logic.GameData.hero.name == "Player", 30));
+			game.Restart();
 		}
 	}
 }
