@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, the rewards of fights (from their records), quests, the roulette, invites and shares, the kept notepad lists, the match-3 token shop, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, the rewards of fights (from their records), quests, the roulette, invites and shares, the day's login reward, the kept notepad lists, the match-3 token shop, and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -348,6 +348,19 @@ namespace GameServer
                     foreach (JsonData offer in offers["l"])
                         offer["et"] = (int)(Now() / 1000 + 24 * 3600);
                     session.Reply(cmd, offers);
+                    break;
+                case "get.ll_reward":
+                    // Once a day, the prize of the hero's day of the login reward (money, stars, coins) reaches the hero, whose next login offers the next day's.
+                    JsonData daily = _dailyReward(session.hero);
+                    JsonData day = daily["r"][Math.Min((int)daily["l"], daily["r"].Count) - 1];
+                    if (_int(session.hero, "llt", 0) == _today())
+                    {
+                        session.Reply(cmd, Session.NewObject());
+                        break;
+                    }
+                    session.hero["llt"] = _today();
+                    session.hero["lld"] = (int)daily["l"] + 1;
+                    session.Reply(cmd, _change(session, Session.NewObject(), ("money", _int(day, "wm", 0)), ("stars", _int(day, "ws", 0)), ("mrc", _int(day, "wmrc", 0))));
                     break;
                 case "mail.mails":
                     // The kept letters keep their spacing; the newest came a minute ago.
@@ -756,11 +769,16 @@ namespace GameServer
             }
             foreach (string key in new string[] { "name", "sex", "classID", "equip", "colors", "ctm" })
                 hero[key] = kept[key];
-            foreach (string key in new string[] { "cnv", "ttr", "bts" })
+            foreach (string key in new string[] { "cnv", "ttr", "bts", "lvl" })
             {
                 if (kept.ContainsKey(key))
                     hero[key] = kept[key];
             }
+            // The hero changes build on the header sent at login (the kept hero's level among it).
+            if (session.header == null) session.header = hero;
+            // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
+            if ((bool)reply["login"] && _int(kept, "llt", 0) != _today())
+                reply["offntf"] = JsonMapper.ToObject("[" + _dailyReward(kept).ToJson() + "]");
             // The items as the hero last moved them.
             if (kept.ContainsKey("items"))
                 reply["items"] = kept["items"];
@@ -1332,6 +1350,20 @@ namespace GameServer
             item["slot"] = slot;
             item["isOn"] = inventory == 1 || inventory == 2;
             item["bag"] = bag;
+        }
+
+        /// <summary>The login reward (get.ll_reward.json's chain) at the day the hero is on, from 1.</summary>
+        private JsonData _dailyReward(JsonData kept)
+        {
+            JsonData chain = _server.ReplyData("get.ll_reward");
+            chain["l"] = _int(kept, "lld", 1);
+            return chain;
+        }
+
+        /// <summary>Today as days since 1970 (UTC).</summary>
+        private static int _today()
+        {
+            return (int)(Now() / 86400000);
         }
 
         /// <summary>
