@@ -64,7 +64,7 @@ public class GuiTests
 		game.Home();
 		Gui.LabForm lab = game.OpenFromCity<Gui.LabForm>("btn_laboratory");
 		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
-		game.Tap(lab.FindDescendant<Gui.ItemSlotWidget>(slot => slot != upgrade && slot.Item != null && !slot.Item.br));
+		game.Tap(lab.FindDescendant<Gui.ItemSlotWidget>(slot => slot != upgrade && slot.Item is Logic.Weapon && !slot.Item.br));
 		game.Tap(upgrade);
 		AssertFilled<Gui.LabForm>("Damage");
 		// The concerts (the band's one too) and a running event's form.
