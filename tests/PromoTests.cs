@@ -12,22 +12,34 @@ public class PromoTests
 		this.game = game;
 	}
 
-	// The present is sold for the price the event's presents list gives it.
+	// The hero's presents of the event (prototype 6001).
+	private static int Presents()
+	{
+		return Logic.GameData.hero.items.FindAll(item => item.protoId == 6001).Count;
+	}
+
+	// Two presents are sold for the price the event's presents list gives them, each a new item that the hero keeps.
 	[Fact]
 	public void PromoEventFromTheServerShowsItsButtonAndSellsItsPresent()
 	{
 		game.Home();
-		int money = Logic.GameData.hero.money;
+		int money = Logic.GameData.hero.money, presents = Presents();
 		Gui.Widget button = Gui.Hud.HudForm.Get().FindDescendantByName("promo_winter");
 		game.Server.Push("promo.status", "{\"list\":[{\"id\":6001,\"label\":\"winter_sale_01\",\"presents\":true,\"start\":0,\"etm\":4000000000000}]}");
 		Assert.True(game.RunUntil(() => button.Visible, 5));
 		game.Tap(button);
 		Gui.Events.WinterEventForm form = game.Open<Gui.Events.WinterEventForm>(5);
 		Assert.True(game.RunUntil(() => form.FindDescendantByName("button_buy1") != null, 5));
-		game.Tap(form.FindDescendantByName("button_buy1"));
-		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
 		int price = ((Logic.IItemPrice)Logic.GameData.getItemProto(6001)).Money();
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(6101) != null && Logic.GameData.hero.money == money - price, 5));
+		for (int bought = 1; bought <= 2; bought++)
+		{
+			game.Tap(form.FindDescendantByName("button_buy1"));
+			game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => Presents() == presents + bought && Logic.GameData.hero.money == money - bought * price, 5));
+		}
+		game.Restart();
+		Assert.Equal(presents + 2, Presents());
+		game.Home();
 	}
 
 	// With two events running, each HUD button opens its own event.

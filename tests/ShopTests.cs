@@ -157,5 +157,9 @@ public class ShopTests
 		game.Tap(colour.FindDescendantByName("area"));
 		game.Tap(salon.FindDescendantByName("button_buy"));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money - 10 && Logic.GameData.hero.colors[1] == 1, 5));
+		// The hero keeps the look: a new login wears it.
+		game.Restart();
+		Assert.Equal(1, Logic.GameData.hero.colors[1]);
+		game.Home();
 	}
 }

@@ -61,7 +61,7 @@ public class StudioTests
 		game.Home();
 	}
 
-	// The tapped stat gets a point (and the hero one dexterity more) for the point's price.
+	// The tapped stat gets a point (and the hero one dexterity more) for the point's price; the hero keeps it.
 	[Fact]
 	public void GymRaisesTheTappedStatForMoney()
 	{
@@ -83,6 +83,9 @@ public class StudioTests
 		Assert.Equal(heroStrength, hero.getStrength());
 		game.Tap(gym.FindDescendantByName("button_close"));
 		Assert.True(game.RunUntil(() => gym.GetAge() != Gui.Widget.Age.Constructed, 5));
+		// The hero keeps the point: the gym has it after a new login.
+		game.Restart();
+		Assert.True(game.RunUntil(() => Logic.GameData.getPointsData(Logic.PointsData.PointsType.TYPE_MONEY).getPointsStat(Logic.PointsData.PointStatsType.Dexterity) == dexterity + 1, 5));
 		game.Home();
 	}
 

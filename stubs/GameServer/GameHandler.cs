@@ -276,19 +276,6 @@ namespace GameServer
                     jars["sc"] = session.hero["scf_slots"] = _int(session.hero, "scf_slots", (int)jars["sc"]) + (cmd == "scf.sbuy" ? 1 : 0);
                     session.Reply(cmd, cmd == "scf.sbuy" ? _charge(session, jars, "reals", (int)jars["sp"]) : jars);
                     break;
-                case "promo.buy":
-                    // The present asked, for the price promo.presents gives it (its "altp" when asked).
-                    int presentId = _int(query, "id", 0);
-                    JsonData present = null;
-                    foreach (JsonData listed in _server.ReplyData("promo.presents")["items"])
-                    {
-                        if ((int)listed["id"] == presentId)
-                            present = _set(query, "alt") ? listed["altp"] : listed;
-                    }
-                    JsonData bought = _server.ReplyData(cmd);
-                    bought["item"]["protoId"] = presentId;
-                    session.Reply(cmd, _change(session, bought, ("money", -_int(present, "money", 0)), ("stars", -_int(present, "stars", 0)), ("reals", -_int(present, "reals", 0))));
-                    break;
                 case "note.enemies":
                 case "note.friends":
                     // The hero's kept list, whole.
@@ -421,7 +408,8 @@ namespace GameServer
                     session.Reply(cmd, used);
                     break;
                 case "shop.buy":
-                    _shopBuy(session, query);
+                case "promo.buy":
+                    _shopBuy(session, cmd, query);
                     break;
                 case "shop.sp":
                 case "shop.sell":
@@ -569,6 +557,16 @@ namespace GameServer
                 case "points.apply":
                     // The asked stat of the asked points type gets one point more; the hero keeps the counts.
                     _applyPoint(session, _int(query, "type", 1), _int(query, "char", 0));
+                    break;
+                case "points.get":
+                    // The reply file's prices, with the counts of each type that the hero keeps.
+                    JsonData pointTypes = _server.ReplyData(cmd);
+                    foreach (JsonData kind in pointTypes["points"])
+                    {
+                        if (session.hero.ContainsKey("points" + kind["t"]))
+                            kind["total"] = (kind["stats"] = session.hero["points" + kind["t"]]).Cast<JsonData>().Sum(count => (int)count);
+                    }
+                    session.Reply(cmd, pointTypes);
                     break;
                 case "iup.item":
                     // The kept upgrade result answers for the item asked, for iup.inf's price: the free
@@ -1079,16 +1077,19 @@ namespace GameServer
         /// <summary>
         /// The item asked (a prototype of items.xml) goes to the first free backpack slot for its price
         /// there, or a special offer lot's (soff.list.json: that price less the lot's discount in
-        /// percent), taken from the hero's kept header; the hero keeps the item.
+        /// percent), or a present's of promo.buy (_presentPrice), taken from the hero's kept header; the
+        /// hero keeps the item, unless it is a present sent to another hero ("heroId"): the player then
+        /// gets none (id 0, as the client reads it).
         /// </summary>
-        private void _shopBuy(Session session, JsonData query)
+        private void _shopBuy(Session session, string cmd, JsonData query)
         {
             XElement proto = _itemProto("id", _int(query, "id", 0).ToString());
             JsonData items = _inventory(session)["items"];
             int slot = _freeSlot(items);
-            if (proto == null || slot < 0)
+            JsonData price = proto == null ? null : cmd == "promo.buy" ? _presentPrice(query) : _price(proto, _lotDiscount(_int(query, "soid", 0), _int(query, "solid", 0)));
+            if (price == null || slot < 0)
             {
-                session.Fail("shop.buy", proto == null ? SHOP_CANT_BE_BOUGHT : SHOP_NO_PLACE_TO_STORE, "The item cannot be bought.");
+                session.Fail(cmd, price == null ? SHOP_CANT_BE_BOUGHT : SHOP_NO_PLACE_TO_STORE, "The item cannot be bought.");
                 return;
             }
             int id = 0;
@@ -1101,12 +1102,27 @@ namespace GameServer
             item["slot"] = slot;
             JsonData reply = Session.NewObject();
             reply["item"] = item;
-            JsonData price = _price(proto, _lotDiscount(_int(query, "soid", 0), _int(query, "solid", 0)));
-            if (_pay(session, "shop.buy", reply, _costs(price, SHOP_NOT_ENOUGH_MONEY, SHOP_NOT_ENOUGH_STARS, SHOP_NOT_ENOUGH_REALS)))
+            if (_pay(session, cmd, reply, _costs(price, SHOP_NOT_ENOUGH_MONEY, SHOP_NOT_ENOUGH_STARS, SHOP_NOT_ENOUGH_REALS)))
             {
-                items.Add(item);
-                session.Reply("shop.buy", reply);
+                int to = _int(query, "heroId", 0);
+                if (to == 0 || to == (int)session.hero["id"])
+                    items.Add(item);
+                else
+                    item["id"] = 0;
+                session.Reply(cmd, reply);
             }
+        }
+
+        /// <summary>The price of the present asked in promo.presents.json (its "altp" when asked), or null when none is sold.</summary>
+        private JsonData _presentPrice(JsonData query)
+        {
+            JsonData price = null;
+            foreach (JsonData listed in _server.ReplyData("promo.presents")["items"])
+            {
+                if ((int)listed["id"] == _int(query, "id", 0))
+                    price = _set(query, "alt") ? listed["altp"] : listed;
+            }
+            return price;
         }
 
         /// <summary>The item types of items.xml in the order of their numbers (GameEnum.eItems).</summary>
@@ -1165,15 +1181,24 @@ namespace GameServer
 
         /// <summary>
         /// The look bought in the salon: each id asked (a colour of equipcosts.xml, as the client makes
-        /// them) costs that colour's price in get.equip.json, taken from the hero's kept header.
+        /// them) costs that colour's price in get.equip.json, taken from the hero's kept header; the
+        /// hero keeps its part's type and colour.
         /// </summary>
         private void _buyEquip(Session session, JsonData ids)
         {
             string[] costs = { "mc", "sc", "rc" };
             JsonData price = Session.NewObject();
+            JsonData equip = JsonMapper.ToObject(session.hero["equip"].ToJson()), colors = JsonMapper.ToObject(session.hero["colors"].ToJson());
             for (int i = 0; ids != null && i < ids.Count; i++)
             {
                 XElement colour = _server.Prototypes("equipcosts").Descendants("c").FirstOrDefault(c => (int)c.Attribute("id") == (int)ids[i]);
+                // The part (equipcosts.xml's "e", from 1) is the index of the hero's equip and colours.
+                int part = colour != null ? (int)colour.Parent.Parent.Attribute("id") - 1 : -1;
+                if (part >= 0)
+                {
+                    equip[part] = (int)colour.Parent.Attribute("num");
+                    colors[part] = (int)colour.Attribute("num");
+                }
                 foreach (JsonData type in _server.ReplyData("get.equip")["t"])
                 {
                     foreach (JsonData cost in type["cl"])
@@ -1187,7 +1212,11 @@ namespace GameServer
             }
             JsonData reply = Session.NewObject();
             if (_pay(session, "update.equip", reply, _costs(price, UPDATE_NOT_ENOUGH_MONEY, UPDATE_NOT_ENOUGH_STARS, UPDATE_NOT_ENOUGH_REALS)))
+            {
+                session.hero["equip"] = equip;
+                session.hero["colors"] = colors;
                 session.Reply("update.equip", reply);
+            }
         }
 
         /// <summary>
