@@ -1655,7 +1655,8 @@ namespace GameServer
                 else
                     hero["base"][to] = hero["actual"][to] = data[field];
             }
-            foreach (string field in data.Keys)
+            // A band's ranks have ids of their own.
+            foreach (string field in data.Keys.Where(field => field != "ranks"))
                 _nameOther(data[field], hero, id, set);
         }
 
