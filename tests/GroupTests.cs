@@ -193,6 +193,8 @@ public class GroupTests
 			Assert.True(game.RunUntil(() => row.FindDescendantByName("button_edit").Visible));
 			game.Tap(row.FindDescendantByName("button_edit"));
 			EditRankForm edit = game.Open<EditRankForm>();
+			// Rocky's join day, not the epoch's.
+			Assert.Contains("11.2023", MailTests.Texts(edit, "label_info").Single());
 			game.Tap(edit.FindDescendantByName("button_open"));
 			game.Tap(edit.FindDescendant<ComboBoxItemWidget>(i => i.worldVisible && MailTests.Texts(i, "text_slot").Any(t => t.Contains("Leader"))));
 			game.Tap(edit.FindDescendantByName("button_ok"));

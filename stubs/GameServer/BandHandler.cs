@@ -309,7 +309,8 @@ namespace GameServer
             leader["n"] = session.hero["name"];
             leader["c"] = session.hero["classID"];
             leader["grId"] = group["id"];
-            leader["tm"] = group["ctm"];
+            // A member's join time is in milliseconds (GroupMemberData.tm), the band's in seconds.
+            leader["tm"] = GameHandler.Now();
             JsonData emblem = band["emblem"];
             foreach (string key in new string[] { "fr", "bg" })
                 emblem[key] = _int(query, key, 0);
@@ -356,7 +357,7 @@ namespace GameServer
                 member["n"] = request["n"];
                 member["l"] = request["l"];
                 member["rid"] = 0;
-                member["tm"] = (int)(GameHandler.Now() / 1000);
+                member["tm"] = GameHandler.Now();
                 band["members"].Add(member);
                 band["sz"] = band["members"].Count;
             }
