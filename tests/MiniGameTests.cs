@@ -63,7 +63,11 @@ public class MiniGameTests
 		Gui.HotNewsForm news = game.Open<Gui.HotNewsForm>(10);
 		game.Tap(news.FindDescendantByName("button_checkbox"));
 		game.Tap(news.FindDescendantByName("button"));
-		return game.Open<Gui.TotalizatorStartForm>(5);
+		Gui.TotalizatorStartForm tote = game.Open<Gui.TotalizatorStartForm>(5);
+		// The day's reward, while it is offered, stands over the tote: taken first.
+		if (Gui.Form.Query(f => f is Gui.DailyRewardForm) is Gui.DailyRewardForm reward)
+			game.Tap(reward.FindDescendantByName("button_ok"));
+		return tote;
 	}
 
 	[Fact]
@@ -78,7 +82,9 @@ public class MiniGameTests
 	{
 		game.Tap(OpenToteFromTheNews().FindDescendantByName("button_stakes"));
 		Gui.TotalizatorStakesForm stakes = game.Open<Gui.TotalizatorStakesForm>(5);
-		Gui.TotalizatorStakeEventWidget firstEvent = (Gui.TotalizatorStakeEventWidget)stakes.FindDescendantByName("events_stack").FirstChild.Value;
+		Gui.Widget events = stakes.FindDescendantByName("events_stack");
+		Assert.True(game.RunUntil(() => events.FirstChild != null, 5));
+		Gui.TotalizatorStakeEventWidget firstEvent = (Gui.TotalizatorStakeEventWidget)events.FirstChild.Value;
 		// The tote's events (events 0 and 1 of its mask) show their names and descriptions.
 		Assert.Empty(GuiTests.Unfilled(stakes));
 		game.Tap(firstEvent.buttonsStack.FirstChild.Value);
@@ -148,6 +154,7 @@ public class MiniGameTests
 		Logic.GameData.hero.lvl = Logic.HeroData.MINIGAME_REQUIRED_LEVEL;
 		try
 		{
+			int owned = Logic.GameData.hero.items.Count(item => item.protoId == 2001);
 			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_musbox"));
 			Gui.MusBoxForm form = game.Open<Gui.MusBoxForm>(5);
 			IMiniGameBoard board = ((Gui.MinigameBoardWidget)form.FindDescendantByName("minigameboard")).GameBoard;
@@ -166,12 +173,12 @@ public class MiniGameTests
 			}
 			// m3.fnsh sent the game's history; its reply sets the coins.
 			Assert.True(game.RunUntil(() => !Gui.MusBoxForm.IsGameInProcess && Gui.MusBoxForm.coins == 25, 15));
-			// The item the game won shows in the prize form, then the shop list it asks for comes in.
+			// The item the game won (drumsticks) shows in the prize form, then the shop list it asks for comes in.
 			game.Tap(game.Open<Gui.MusBoxPrizeForm>(10).FindDescendantByName("button_ok"));
-			Assert.NotNull(Logic.GameData.hero.findItem(6201));
+			Assert.Equal(owned + 1, Logic.GameData.hero.items.Count(item => item.protoId == 2001));
 			Assert.True(game.RunUntil(() => Gui.WaitForm.getWaitingRequests().Length == 0 && form.FindDescendantByName("musboxshop").Visible, 5));
 			// The shop's item for 20 of the 25 tokens: m3.buy takes them and gives the hero the item.
-			int owned = Logic.GameData.hero.items.Count(item => item.protoId == 2001);
+			owned++;
 			game.Tap(form.FindDescendant<Gui.MusBoxShopSlotWidget>(slot => slot.Proto != null).buyButton);
 			game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => Gui.MusBoxForm.coins == 5 && Logic.GameData.hero.items.Count(item => item.protoId == 2001) == owned + 1, 5));

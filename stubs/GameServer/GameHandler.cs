@@ -592,9 +592,10 @@ namespace GameServer
                     session.Reply(cmd, prize);
                     break;
                 case "m3.fnsh":
-                    // The game's tokens stay the hero's until the shop or the exchange takes them.
+                    // The game's tokens stay the hero's until the shop or the exchange takes them; the won item is kept.
                     JsonData m3Game = _server.ReplyData(cmd);
                     session.hero["m3tokens"] = m3Game["coins"];
+                    m3Game["item"] = _keepNewItem(session, m3Game["item"]["protoId"]);
                     session.Reply(cmd, m3Game);
                     break;
                 case "m3.exch":
@@ -604,8 +605,8 @@ namespace GameServer
                     session.hero["m3tokens"] = 0;
                     break;
                 case "m3.buy":
-                    // The m3.shop item asked, for its token price out of the hero's tokens: the hero gets it
-                    // (made like m3.fnsh's won item) as a reward change, and the reply says what the tokens left fetch.
+                    // The m3.shop item asked, for its token price out of the hero's tokens: the hero keeps it
+                    // and gets it as a reward change, and the reply says what the tokens left fetch.
                     JsonData m3Won = _server.ReplyData("m3.fnsh"), m3Offer = null;
                     foreach (JsonData offer in _server.ReplyData("m3.shop")["items"])
                         m3Offer = (int)offer["id"] == _int(query, "id", 0) ? offer : m3Offer;
@@ -620,9 +621,7 @@ namespace GameServer
                     JsonData m3Bought = Session.NewObject();
                     m3Bought["exchange"] = m3Tokens * (int)m3Won["exchange"] / (int)m3Won["coins"];
                     m3Bought["_n"] = JsonMapper.ToObject("[{\"_t\":1,\"type\":\"hero\",\"flags\":1024,\"rwrd\":[]}]");
-                    m3Bought["_n"][0]["rwrd"].Add(m3Won["item"]);
-                    m3Won["item"]["id"] = (int)(Now() % int.MaxValue);
-                    m3Won["item"]["protoId"] = m3Offer["protoId"];
+                    m3Bought["_n"][0]["rwrd"].Add(_keepNewItem(session, m3Offer["protoId"]));
                     session.Reply(cmd, m3Bought);
                     break;
                 case "tote.info":
@@ -1085,21 +1084,13 @@ namespace GameServer
         {
             XElement proto = _itemProto("id", _int(query, "id", 0).ToString());
             JsonData items = _inventory(session)["items"];
-            int slot = _freeSlot(items);
             JsonData price = proto == null ? null : cmd == "promo.buy" ? _presentPrice(query) : _price(proto, _lotDiscount(_int(query, "soid", 0), _int(query, "solid", 0)));
-            if (price == null || slot < 0)
+            JsonData item = proto == null ? null : _newItem(items, proto);
+            if (price == null || item == null)
             {
                 session.Fail(cmd, price == null ? SHOP_CANT_BE_BOUGHT : SHOP_NO_PLACE_TO_STORE, "The item cannot be bought.");
                 return;
             }
-            int id = 0;
-            foreach (JsonData kept in items)
-                id = Math.Max(id, (int)kept["id"]);
-            JsonData item = JsonMapper.ToObject("{\"lvl\":0,\"up\":0,\"upr\":0,\"bag\":0,\"hits\":0,\"achrg\":0,\"chrgId\":0}");
-            item["type"] = Array.IndexOf(ITEM_TYPES, (string)proto.Attribute("type"));
-            item["id"] = id + 1;
-            item["protoId"] = (int)proto.Attribute("id");
-            item["slot"] = slot;
             JsonData reply = Session.NewObject();
             reply["item"] = item;
             if (_pay(session, cmd, reply, _costs(price, SHOP_NOT_ENOUGH_MONEY, SHOP_NOT_ENOUGH_STARS, SHOP_NOT_ENOUGH_REALS)))
@@ -1123,6 +1114,35 @@ namespace GameServer
                     price = _set(query, "alt") ? listed["altp"] : listed;
             }
             return price;
+        }
+
+        /// <summary>
+        /// A new item of the prototype in the first free backpack slot, under the id after the kept
+        /// items' last (the caller keeps it); null when no slot is free.
+        /// </summary>
+        private JsonData _newItem(JsonData items, XElement proto)
+        {
+            int slot = _freeSlot(items), id = 0;
+            if (slot < 0)
+                return null;
+            foreach (JsonData kept in items)
+                id = Math.Max(id, (int)kept["id"]);
+            JsonData item = JsonMapper.ToObject("{\"lvl\":0,\"up\":0,\"upr\":0,\"bag\":0,\"hits\":0,\"achrg\":0,\"chrgId\":0}");
+            item["type"] = Array.IndexOf(ITEM_TYPES, (string)proto.Attribute("type"));
+            item["id"] = id + 1;
+            item["protoId"] = (int)proto.Attribute("id");
+            item["slot"] = slot;
+            return item;
+        }
+
+        /// <summary>A new item of the prototype (items.xml id) that the hero keeps from now on; null when no backpack slot is free.</summary>
+        private JsonData _keepNewItem(Session session, JsonData protoId)
+        {
+            JsonData items = _inventory(session)["items"];
+            JsonData item = _newItem(items, _itemProto("id", protoId.ToString()));
+            if (item != null)
+                items.Add(item);
+            return item;
         }
 
         /// <summary>The item types of items.xml in the order of their numbers (GameEnum.eItems).</summary>
