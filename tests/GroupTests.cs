@@ -272,27 +272,26 @@ public class GroupTests
 	}
 
 	[Fact]
-	public void ThePagedListsOfTheNotepadRatingsBandTabsAndConcertsRunWithoutException()
+	public void ThePagedListsOfTheNotepadRatingsBandTabsAndConcertsRunWithoutAnError()
 	{
 		SetBand(game, true);
 		try
 		{
-			Assert.Null(game.ExceptionLogged(() =>
-			{
-				game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
-				Assert.NotNull(game.Open<NotepadForm>());
-				game.Home();
-				game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_rating"));
-				RatingForm rating = game.Open<RatingForm>();
-				game.Tap(MailTests.W<ButtonGroupWidget>(rating, "rating_tabs_buttons").Buttons.First(b => b.Tag == "Group"));
-				GroupForm form = OpenBandScreen<GroupForm>();
-				foreach (string tab in new[] { "manage", "events", "messages" })
-					Tab(form, tab);
-				game.Home();
-				game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("zeppelin").FindDescendantByName("zeppelinButton"));
-				Assert.NotNull(game.Open<ConcertsForm>());
-				game.Settle();
-			}));
+			int logged = game.Logged.Count;
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+			Assert.NotNull(game.Open<NotepadForm>());
+			game.Home();
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_rating"));
+			RatingForm rating = game.Open<RatingForm>();
+			game.Tap(MailTests.W<ButtonGroupWidget>(rating, "rating_tabs_buttons").Buttons.First(b => b.Tag == "Group"));
+			GroupForm form = OpenBandScreen<GroupForm>();
+			foreach (string tab in new[] { "manage", "events", "messages" })
+				Tab(form, tab);
+			game.Home();
+			game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("zeppelin").FindDescendantByName("zeppelinButton"));
+			Assert.NotNull(game.Open<ConcertsForm>());
+			game.Settle();
+			Assert.Empty(game.Logged.Skip(logged).Where(line => line.StartsWith("Error") || line.StartsWith("Exception")));
 		}
 		finally
 		{
