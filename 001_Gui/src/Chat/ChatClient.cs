@@ -8,6 +8,7 @@ using proto.protobuf.util;
 using SmartFoxClientAPI;
 using SmartFoxClientAPI.Data;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 /// <summary>
@@ -177,7 +178,8 @@ namespace Chat
     }
 
     // NOTE: Client Base Callback Functions
-    private List<Action> acts = new List<Action>();
+    // Filled on SmartFox's reading thread and drained on the game loop, so it is a thread-safe queue.
+    private ConcurrentQueue<Action> acts = new ConcurrentQueue<Action>();
     private void _OnConnection(SmartFoxClient client, bool success, bool validProtocol, string error)
     {
       // Events from an abandoned client, such as one replaced by Enter or nulled by Disconnect,
@@ -189,7 +191,7 @@ namespace Chat
       // SmartFox raises events off the main thread, so handlers only queue work in acts; service()
       // runs it on the game loop. Touching _histories or dispatching here directly would race the
       // UI.
-      acts.Add(() =>
+      acts.Enqueue(() =>
       {
         Log.i(success ? "Chat Connection successful." : "Chat Connectin failed: " + error);
         HeroData first = GameData.hero;
@@ -215,7 +217,7 @@ namespace Chat
       {
         return;
       }
-      acts.Add(() =>
+      acts.Enqueue(() =>
       {
         // All history is dropped on a lost connection because the rooms are rejoined and refetched
         // after reconnecting.
@@ -237,7 +239,7 @@ namespace Chat
       {
         return;
       }
-      acts.Add(() =>
+      acts.Enqueue(() =>
       {
         if (success)
         {
@@ -258,7 +260,7 @@ namespace Chat
       {
         return;
       }
-      acts.Add(() =>
+      acts.Enqueue(() =>
       {
         StopKeepAliveTimer();
         Log.i("Logout");
@@ -272,7 +274,7 @@ namespace Chat
       {
         return;
       }
-      acts.Add(() =>
+      acts.Enqueue(() =>
       {
         Log.i("RoomListUpdate");
         SendBlackListRequest();
@@ -314,7 +316,7 @@ namespace Chat
       {
         return;
       }
-      acts.Add(() =>
+      acts.Enqueue(() =>
       {
         Log.i("Joined room \"{0}\".", room.GetName());
         _StartKeepAliveTimer();
@@ -358,7 +360,7 @@ namespace Chat
         Log.i("[chat INCOMING event]: " + cmd);
       }
       var evt = NetworkClient.GetNetworkResponseEvent(cmd, data);
-      acts.Add(() => _handleEvent(evt));
+      acts.Enqueue(() => _handleEvent(evt));
     }
 
     void _OnDebugMessage(SmartFoxClient client, string s)
@@ -805,13 +807,14 @@ namespace Chat
     public void service(float deltaTime, float time)
     {
       // Drains in arrival order. An action queued while this loop runs, such as a reply handled
-      // during dispatch, runs in the same call because the loop rechecks Count.
-      while (acts.Count > 0)
+      // during dispatch, runs in the same call because the loop looks at the queue again.
+      Action act;
+      while (acts.TryPeek(out act))
       {
-        acts[0]();
-        // The action is removed only after it runs. If it throws, it stays at index 0 and runs
+        act();
+        // The action is removed only after it runs. If it throws, it stays first and runs
         // again on the next service call.
-        acts.RemoveAt(0);
+        acts.TryDequeue(out act);
       }
     }
 
