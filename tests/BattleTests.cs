@@ -150,7 +150,7 @@ public class BattleTests
 	{
 		game.Home();
 		var battle = new BattleSerializer.BattleSerializer { arenaId = 4001, teamsName = new[] { "", "" } };
-		battle.teams.Add(new List<UnitSerializer> { new HeroSerializer { Id = 0, Name = "Player", Hp = 100, HpMax = 100, Hid = 1, Equip = new short[7], Colors = new byte[7] } });
+		battle.teams.Add(new List<UnitSerializer> { new HeroSerializer { Id = 0, Name = "Player", Hp = 100, HpMax = 100, Hid = 1, Equip = new short[] { 1, 1, 1, 1, 1, 1, 1 }, Colors = new byte[7] } });
 		battle.teams.Add(new List<UnitSerializer> { new NPCSerializer { Id = 1, Hp = 60, HpMax = 60, ProtoId = 4001 } });
 		battle.commands.Add(new ArenaCmdSerializer(SerializeHelper.CMD_LEAVE_ARENA) { owner = 1 });
 		battle.commands.Add(new CommandSerializer(SerializeHelper.CMD_WIN) { owner = 0 });

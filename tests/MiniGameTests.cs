@@ -162,15 +162,19 @@ public class MiniGameTests
 			int[][] swap;
 			Assert.True(game.RunUntil(() => Gui.MusBoxForm.IsGameInProcess, 10));
 			// Each move raises a row of blockers (turnsToBlock 1): the board runs out of moves and the game finishes.
-			for (int move = 0; move < 16; move++)
+			// A swap ends the token's selection, whatever frame its animation is at.
+			Assert.Null(game.ExceptionLogged(() =>
 			{
-				Assert.True(game.RunUntil(() => !Gui.MusBoxForm.IsGameInProcess || board.TokenAt(7, 7) != null && !lockFill.ConsumeTouches && !board.IsAnythingInAction, 10));
-				if (!Gui.MusBoxForm.IsGameInProcess || (swap = FindMatchingSwap(board)) == null)
-					break;
-				TapCell(area, swap[0][0], swap[0][1]);
-				TapCell(area, swap[1][0], swap[1][1]);
-				Assert.True(move > 0 || game.RunUntil(() => Gui.MusBoxForm.coins > 0, 5));
-			}
+				for (int move = 0; move < 16; move++)
+				{
+					Assert.True(game.RunUntil(() => !Gui.MusBoxForm.IsGameInProcess || board.TokenAt(7, 7) != null && !lockFill.ConsumeTouches && !board.IsAnythingInAction, 10));
+					if (!Gui.MusBoxForm.IsGameInProcess || (swap = FindMatchingSwap(board)) == null)
+						break;
+					TapCell(area, swap[0][0], swap[0][1]);
+					TapCell(area, swap[1][0], swap[1][1]);
+					Assert.True(move > 0 || game.RunUntil(() => Gui.MusBoxForm.coins > 0, 5));
+				}
+			}));
 			// m3.fnsh sent the game's history; its reply sets the coins.
 			Assert.True(game.RunUntil(() => !Gui.MusBoxForm.IsGameInProcess && Gui.MusBoxForm.coins == 25, 15));
 			// The item the game won (drumsticks) shows in the prize form, then the shop list it asks for comes in.

@@ -106,9 +106,11 @@ public class ShopTests
 	[Fact]
 	public void TheBarsToxicityHintLeavesTheBarOpen()
 	{
+		game.Restart();
 		game.Tap(OpenStudio().FindDescendantByName("buffs_btn"));
 		Gui.BuffShopForm bar = game.Open<Gui.BuffShopForm>(5);
-		game.Tap(bar.FindDescendantByName("immunity_touch"));
+		// The hint lists the stats' hints that the new login gave.
+		Assert.Null(game.ExceptionLogged(() => game.Tap(bar.FindDescendantByName("immunity_touch"))));
 		Assert.NotNull(game.Open<Gui.CommonHintForm>(5));
 		Assert.Equal(Gui.Widget.Age.Constructed, bar.GetAge());
 		game.Home();
@@ -150,10 +152,13 @@ public class ShopTests
 		Logic.GameData.hero.equip[1] = 1;
 		Logic.GameData.hero.colors[1] = 0;
 		int money = Logic.GameData.hero.money;
+		int logged = game.Logged.Count;
 		Gui.BoutiqueForm salon = OpenFromCity<Gui.BoutiqueForm>("btn_salon");
 		game.Tap(salon.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "hair"));
 		Gui.ColorItemWidget colour = null;
 		Assert.True(game.RunUntil(() => (colour = salon.FindDescendant<Gui.ColorItemWidget>(c => c.FindDescendantByName("price").Visible)) != null, 5));
+		// The hair previews, drawn with no misc piece (type 0), find each part they draw.
+		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("not found. Sex"));
 		game.Tap(colour.FindDescendantByName("area"));
 		game.Tap(salon.FindDescendantByName("button_buy"));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money - 10 && Logic.GameData.hero.colors[1] == 1, 5));

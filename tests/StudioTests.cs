@@ -194,8 +194,12 @@ public class StudioTests
 		Assert.True(game.RunUntil(() => (cells = shop.FindDescendant<Gui.ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 5005)) != null, 5));
 		int stemCells = Logic.GameData.hero.cells, reals = Logic.GameData.hero.reals;
 		game.Tap(cells.buyButton);
-		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.cells == stemCells + 50 && Logic.GameData.hero.reals == reals - 5, 5));
+		// The lab behind the shop shows the new count with its panel's effect.
+		Assert.Null(game.ExceptionLogged(() =>
+		{
+			game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => Logic.GameData.hero.cells == stemCells + 50 && Logic.GameData.hero.reals == reals - 5, 5));
+		}));
 		game.Home();
 	}
 
