@@ -27,15 +27,22 @@ public class QuestTests
 		game.Home();
 	}
 
+	// The server opened the achievements to the hero (conversion achievements_open): their tutorial comes
+	// the first time they open and ends with its conversion; a claim then takes the server's reward level
+	// and adds its reward.
 	[Fact]
-	public void ClaimedAchievementTakesTheServersRewardLevelAndAddsItsReward()
+	public void AchievementsTutorialEndsWithItsConversionAndAClaimPaysItsReward()
 	{
 		game.Home();
 		Logic.Achievement achievement = Logic.GameData.achivements.Find(a => a.id == 1);
 		achievement.rewardLevel = 0;
 		int money = Logic.GameData.hero.money;
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_acievements"));
-		game.Tap(game.Open<Gui.AchievementsForm>(5).FindDescendantByName("button_get"));
+		Gui.AchievementsForm form = game.Open<Gui.AchievementsForm>(5);
+		game.Tap(game.Open<Gui.TutorialForm>(5).FindDescendantByName("button_next"));
+		Assert.True(game.RunUntil(() => Gui.Form.Query(f => f is Gui.TutorialForm) == null, 5));
+		Assert.True(Logic.GameData.hero.checkConversionFlag(Logic.Tutorial.getConversionIdByName("achievements_tutor")));
+		game.Tap(form.FindDescendantByName("button_get"));
 		Assert.NotNull(game.Open<Gui.AchievementsShareDialog>(5));
 		Assert.Equal(1, achievement.rewardLevel);
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 10, 5));
@@ -162,17 +169,5 @@ public class QuestTests
 		Assert.Contains("20", ((Gui.TextWidget)form.FindDescendantByName("reward_area")).Text);
 		game.Tap(form.FindDescendantByName("button_ok"));
 		Assert.True(game.RunUntil(() => form.GetAge() != Gui.Widget.Age.Constructed && Logic.GameData.getTaskQuest(5500) == null, 5));
-	}
-
-	[Fact]
-	public void TutorialOnAchievementsEndsWithItsConversion()
-	{
-		game.Home();
-		Logic.GameData.hero.setConversionFlag(Logic.Tutorial.getConversionIdByName("achievements_open"), false);
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_acievements"));
-		game.Tap(game.Open<Gui.TutorialForm>(5).FindDescendantByName("button_next"));
-		Assert.True(game.RunUntil(() => Gui.Form.Query(f => f is Gui.TutorialForm) == null, 5));
-		Assert.True(Logic.GameData.hero.checkConversionFlag(Logic.Tutorial.getConversionIdByName("achievements_tutor")));
-		game.Home();
 	}
 }
