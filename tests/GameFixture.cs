@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -167,21 +168,12 @@ public class GameFixture : IDisposable
 		PlayerLoop.RunFrame();
 	}
 
-	/// <summary>Runs the steps; the first exception the log shows meanwhile, with its stack (null if none).</summary>
+	/// <summary>Runs the steps; the first exception the log (Logged) shows meanwhile (null if none).</summary>
 	public string ExceptionLogged(Action steps)
 	{
-		string thrown = null;
-		Application.LogCallback seen = (text, stack, type) => thrown = thrown ?? (type == LogType.Exception || type == LogType.Error && text.Contains("Exception") ? text + "\n" + stack : null);
-		Application.logMessageReceived += seen;
-		try
-		{
-			steps();
-		}
-		finally
-		{
-			Application.logMessageReceived -= seen;
-		}
-		return thrown;
+		int before = Logged.Count;
+		steps();
+		return Logged.Skip(before).FirstOrDefault(line => line.StartsWith(LogType.Exception + ": ") || line.StartsWith(LogType.Error + ": ") && line.Contains("Exception"));
 	}
 
 	/// <summary>A line typed on the host's input: the console command's output.</summary>

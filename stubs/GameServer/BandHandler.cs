@@ -374,11 +374,8 @@ namespace GameServer
             JsonData reply = Session.NewObject();
             if (band != null && cmd == "group.new_rank")
             {
-                int id = 0;
-                foreach (JsonData kept in ranks)
-                    id = Math.Max(id, (int)kept["id"]);
                 JsonData rank = Session.NewObject();
-                rank["id"] = id + 1;
+                rank["id"] = Session.NextId(ranks, "id");
                 rank["name"] = Session.Get(query, "name") ?? "";
                 rank["policy"] = _int(query, "policy", 0);
                 ranks.Add(rank);
@@ -420,10 +417,9 @@ namespace GameServer
         private void _post(Session session, string cmd, JsonData query)
         {
             JsonData board = _board(session);
-            int id = 0;
+            int id = Session.NextId(board, "mid");
             for (int i = board.Count - 1; i >= 0; i--)
             {
-                id = Math.Max(id, (int)board[i]["mid"]);
                 int deleted = cmd == "group.bb_d_msg" ? _int(query, "id", 0) : -1;
                 if ((int)board[i]["mid"] == deleted || (int)board[i]["pid"] == deleted)
                     ((IList)board).RemoveAt(i);
@@ -437,7 +433,7 @@ namespace GameServer
                 posted["c"] = session.hero["classID"];
                 posted["l"] = session.KeptHeader["lvl"];
                 posted["hid"] = session.hero["id"];
-                posted["mid"] = id + 1;
+                posted["mid"] = id;
                 posted["pid"] = reply["pid"];
                 posted["tm"] = GameHandler.Now();
                 posted["msg"] = Session.Get(query, "msg") ?? "";

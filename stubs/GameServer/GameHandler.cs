@@ -574,7 +574,7 @@ namespace GameServer
                     JsonData upgrade = _server.ReplyData(cmd);
                     upgrade["iid"] = Session.Get(query, "id");
                     JsonData upgradeCost = _server.ReplyData("iup.inf")["cost"];
-                    bool paying = Session.Get(query, "stars") != null && (bool)query["stars"];
+                    bool paying = _set(query, "stars");
                     if (_pay(session, cmd, upgrade, ("money", (int)upgradeCost[paying ? "mb" : "mf"], UPGRADE_ITEM_NOT_ENOUGH_MONEY), ("stars", paying ? (int)upgradeCost["stars"] : 0, UPGRADE_ITEM_NOT_ENOUGH_STARS)))
                         session.Reply(cmd, upgrade);
                     break;
@@ -611,7 +611,6 @@ namespace GameServer
                     foreach (JsonData offer in _server.ReplyData("m3.shop")["items"])
                         m3Offer = (int)offer["id"] == _int(query, "id", 0) ? offer : m3Offer;
                     int m3Tokens = _int(session.hero, "m3tokens", 0);
-                    const int MATCH3_NOT_ENOUGH_COINS = 2700;
                     if (m3Offer == null || (int)m3Offer["cost"] > m3Tokens)
                     {
                         session.Fail(cmd, MATCH3_NOT_ENOUGH_COINS, "Not enough tokens.");
@@ -1014,6 +1013,7 @@ namespace GameServer
         private const int CHAR_POINTS_ERROR = 2400;
         private const int CHAR_POINTS_NOT_ENOUGH_MONEY = 2401;
         private const int CHAR_POINTS_NOT_ENOUGH_STEM_CELLS = 2409;
+        private const int MATCH3_NOT_ENOUGH_COINS = 2700;
 
         /// <summary>
         /// Takes each cost from the hero's kept header into the reply's hero change, beside the changes
@@ -1122,14 +1122,12 @@ namespace GameServer
         /// </summary>
         private JsonData _newItem(JsonData items, XElement proto)
         {
-            int slot = _freeSlot(items), id = 0;
+            int slot = _freeSlot(items);
             if (slot < 0)
                 return null;
-            foreach (JsonData kept in items)
-                id = Math.Max(id, (int)kept["id"]);
             JsonData item = JsonMapper.ToObject("{\"lvl\":0,\"up\":0,\"upr\":0,\"bag\":0,\"hits\":0,\"achrg\":0,\"chrgId\":0}");
             item["type"] = Array.IndexOf(ITEM_TYPES, (string)proto.Attribute("type"));
-            item["id"] = id + 1;
+            item["id"] = Session.NextId(items, "id");
             item["protoId"] = (int)proto.Attribute("id");
             item["slot"] = slot;
             return item;
@@ -1151,7 +1149,8 @@ namespace GameServer
         /// <summary>The first backpack slot (of get.hero.json's "slots") that no kept item stands in, or -1.</summary>
         private int _freeSlot(JsonData items)
         {
-            for (int slot = 0; slot < _int(_server.ReplyData("get.hero"), "slots", 0); slot++)
+            int slots = _int(_server.ReplyData("get.hero"), "slots", 0);
+            for (int slot = 0; slot < slots; slot++)
             {
                 if (_itemAt(items, slot, 0, 0) == null)
                     return slot;
@@ -1461,14 +1460,9 @@ namespace GameServer
         }
 
         /// <summary>The prototype of that id in Resources/data/prototypes/&lt;file&gt;.xml, the data the client reads.</summary>
-        private static XElement _prototype(string file, int id)
+        private XElement _prototype(string file, int id)
         {
-            foreach (XElement proto in XDocument.Load(Path.Combine(UnityEngine.Resources.Root, "data", "prototypes", file + ".xml")).Root.Elements())
-            {
-                if ((int?)proto.Attribute("id") == id)
-                    return proto;
-            }
-            return null;
+            return _server.Prototypes(file).Elements().FirstOrDefault(proto => (int?)proto.Attribute("id") == id);
         }
 
         /// <summary>

@@ -180,6 +180,15 @@ namespace GameServer
             return data;
         }
 
+        /// <summary>One above the highest id (under the key) of the list's entries, 1 for an empty list.</summary>
+        public static int NextId(JsonData list, string key)
+        {
+            int id = 0;
+            foreach (JsonData entry in list)
+                id = Math.Max(id, (int)entry[key]);
+            return id + 1;
+        }
+
         public static JsonData Get(JsonData data, string key)
         {
             return data != null && data.IsObject && data.ContainsKey(key) ? data[key] : null;
