@@ -75,13 +75,19 @@ public class MailTests
 		game.Settle();
 	}
 
-	[Fact]
-	public void NewLetterIsSentOrRefusedWhenTooShort()
+	private NewMailForm NewLetter(string addressee)
 	{
-		NotepadForm notepad = OpenTab("all");
-		game.Tap(notepad.FindDescendantByName("button_mail_create"));
+		game.Tap(OpenTab("all").FindDescendantByName("button_mail_create"));
 		NewMailForm form = game.Open<NewMailForm>();
-		game.Type(W<EditBoxWidget>(form, "editbox_addressee"), "Rocky");
+		game.Type(W<EditBoxWidget>(form, "editbox_addressee"), addressee);
+		return form;
+	}
+
+	// A letter to Rocky, whom the server knows, is sent; one too short stays, one to a name no hero has is refused.
+	[Fact]
+	public void NewLetterIsSentOrRefusedWhenTooShortOrToNoHero()
+	{
+		NewMailForm form = NewLetter("Rocky");
 		game.Type(W<EditBoxWidget>(form, "editbox_message"), "Hi");
 		game.Tap(form.FindDescendantByName("button_send"));
 		MessageForm warning = game.Open<MessageForm>();
@@ -91,6 +97,12 @@ public class MailTests
 		game.Type(W<EditBoxWidget>(form, "editbox_message"), ", let's play together.");
 		game.Tap(form.FindDescendantByName("button_send"));
 		Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm && Texts(f, "label_text").Contains("Your letter has been sent.")) != null));
+
+		form = NewLetter("Nobody");
+		game.Type(W<EditBoxWidget>(form, "editbox_message"), "Hi, let's play together.");
+		game.Tap(form.FindDescendantByName("button_send"));
+		Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm && Texts(f, "label_text").Contains("This hero is not valid.")) != null));
+		game.Home();
 	}
 
 	/// <summary>A message the server pushes to the game session.</summary>

@@ -134,6 +134,17 @@ public class MiniGameTests
 		return null;
 	}
 
+	/// <summary>The tokens the board counted in the last frame of its game (the finish's reply sets the server's).</summary>
+	private int counted;
+
+	/// <summary>Keeps the board's count while the game runs; holds at no frame.</summary>
+	private bool Count()
+	{
+		if (Gui.MusBoxForm.IsGameInProcess)
+			counted = Gui.MusBoxForm.coins;
+		return false;
+	}
+
 	/// <summary>A click on cell x, y of the board (row 0 at the bottom).</summary>
 	private void TapCell(Gui.Widget area, int x, int y)
 	{
@@ -141,9 +152,9 @@ public class MiniGameTests
 		Geom2d.Vector at = (new Geom2d.Vector(rect.X + (x + 0.5f) * rect.Width / 8, rect.Y + (7.5f - y) * rect.Height / 8) * Gui.GuiSystem.Scale + Gui.GuiSystem.Translation) * GuiScreenInfo.AvRatio();
 		UnityEngine.Input.mousePosition = new UnityEngine.Vector3(at.x, GuiScreenInfo.Height - at.y, 0);
 		UnityEngine.Input.SetMouseButton(0, true);
-		game.RunUntil(() => false, 0.1);
+		game.RunUntil(Count, 0.1);
 		UnityEngine.Input.SetMouseButton(0, false);
-		game.RunUntil(() => false, 0.1);
+		game.RunUntil(Count, 0.1);
 	}
 
 	[Fact]
@@ -167,7 +178,7 @@ public class MiniGameTests
 			{
 				for (int move = 0; move < 16; move++)
 				{
-					Assert.True(game.RunUntil(() => !Gui.MusBoxForm.IsGameInProcess || board.TokenAt(7, 7) != null && !lockFill.ConsumeTouches && !board.IsAnythingInAction, 10));
+					Assert.True(game.RunUntil(() => Count() || !Gui.MusBoxForm.IsGameInProcess || board.TokenAt(7, 7) != null && !lockFill.ConsumeTouches && !board.IsAnythingInAction, 10));
 					if (!Gui.MusBoxForm.IsGameInProcess || (swap = FindMatchingSwap(board)) == null)
 						break;
 					TapCell(area, swap[0][0], swap[0][1]);
@@ -175,21 +186,23 @@ public class MiniGameTests
 					Assert.True(move > 0 || game.RunUntil(() => Gui.MusBoxForm.coins > 0, 5));
 				}
 			}));
-			// m3.fnsh sent the game's history; its reply sets the coins.
-			Assert.True(game.RunUntil(() => !Gui.MusBoxForm.IsGameInProcess && Gui.MusBoxForm.coins == 25, 15));
+			// m3.fnsh sent the game's history and the tokens the board counted; its reply pays them.
+			Assert.True(game.RunUntil(() => Count() || !Gui.MusBoxForm.IsGameInProcess, 15));
+			Assert.True(counted > 20);
+			Assert.Equal(counted, Gui.MusBoxForm.coins);
 			// The item the game won (drumsticks) shows in the prize form, then the shop list it asks for comes in.
 			game.Tap(game.Open<Gui.MusBoxPrizeForm>(10).FindDescendantByName("button_ok"));
 			Assert.Equal(owned + 1, Logic.GameData.hero.items.Count(item => item.protoId == 2001));
 			Assert.True(game.RunUntil(() => Gui.WaitForm.getWaitingRequests().Length == 0 && form.FindDescendantByName("musboxshop").Visible, 5));
-			// The shop's item for 20 of the 25 tokens: m3.buy takes them and gives the hero the item.
+			// The shop's item for 20 of the tokens: m3.buy takes them and gives the hero the item.
 			owned++;
 			game.Tap(form.FindDescendant<Gui.MusBoxShopSlotWidget>(slot => slot.Proto != null).buyButton);
 			game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
-			Assert.True(game.RunUntil(() => Gui.MusBoxForm.coins == 5 && Logic.GameData.hero.items.Count(item => item.protoId == 2001) == owned + 1, 5));
-			// Leaving the shop exchanges the 5 tokens left at the rate m3.fnsh offered (50 money for 25).
+			Assert.True(game.RunUntil(() => Gui.MusBoxForm.coins == counted - 20 && Logic.GameData.hero.items.Count(item => item.protoId == 2001) == owned + 1, 5));
+			// Leaving the shop exchanges the tokens left at the rate m3.fnsh offered (50 money for 25).
 			int money = Logic.GameData.hero.money;
 			game.Tap(form.FindDescendantByName("button_exit"));
-			Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 10, 5));
+			Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + (counted - 20) * 2, 5));
 		}
 		finally
 		{

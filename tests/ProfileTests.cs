@@ -96,8 +96,9 @@ public class ProfileTests
 	}
 	// Once the map is up the day's login reward opens by itself; Take pays the prize it shows (day 1 of the
 	// stand-in's get.ll_reward.json: 10 money). The hot news open over it: closed, kept for the next login.
+	// The hero keeps what Take and a purchase left: a new login shows the same money, rubies, level and items.
 	[Fact]
-	public void DailyRewardOpensOnceTheMapIsUpAndTakePaysIt()
+	public void DailyRewardOpensOnceTheMapIsUpAndTakePaysItAndANewLoginKeepsIt()
 	{
 		game.Restart();
 		Gui.DailyRewardForm form = game.Open<Gui.DailyRewardForm>(10);
@@ -108,6 +109,15 @@ public class ProfileTests
 		int money = Logic.GameData.hero.money;
 		game.Tap(form.FindDescendantByName("button_ok"));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + 10, 5));
+		game.Home();
+		ShopTests.Buy(game, game.OpenFromCity<Gui.CityShopForm>("btn_shop"), 2001, 30);
+		Logic.HeroData hero = Logic.GameData.hero;
+		int[] kept = { hero.money, hero.reals, hero.lvl };
+		int[] items = hero.items.Select(item => item.id).OrderBy(id => id).ToArray();
+		game.Restart();
+		hero = Logic.GameData.hero;
+		Assert.Equal(kept, new[] { hero.money, hero.reals, hero.lvl });
+		Assert.Equal(items, hero.items.Select(item => item.id).OrderBy(id => id));
 		game.Home();
 	}
 	[Fact]

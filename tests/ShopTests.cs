@@ -85,14 +85,17 @@ public class ShopTests
 		return game.Open<Gui.StudioForm>(5);
 	}
 
+	// The studio asks for the hero's toxicity (the reply sets the next asking time, 2000000000) and shows
+	// the kept hero's own (50). The coffee costs money;
+	// the server's use result leaves the hero no toxicity.
 	[Fact]
-	public void CoffeeFromTheBarLowersToxicityAsTheServerSaysAndMakesNoVip()
+	public void StudioShowsTheHerosToxicityWhichCoffeeFromTheBarLowersAndMakesNoVip()
 	{
-		// The coffee costs money; the server's use result leaves the hero no toxicity.
-		Logic.GameData.hero.toxic = 50;
+		Gui.StudioForm studio = OpenStudio();
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.txtm == 2000000000 && ((Gui.TextWidget)studio.FindDescendantByName("label_toxic")).Text == "50%", 5));
 		bool vip = Logic.GameData.hero.hasVipAccount();
 		int reals = Logic.GameData.hero.reals;
-		game.Tap(OpenStudio().FindDescendantByName("buffs_btn"));
+		game.Tap(studio.FindDescendantByName("buffs_btn"));
 		Gui.BuffShopForm bar = game.Open<Gui.BuffShopForm>(5);
 		Gui.ShopSlotWidget coffee = null;
 		Assert.True(game.RunUntil(() => (coffee = bar.FindDescendant<Gui.ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 2)) != null, 5));

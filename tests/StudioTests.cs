@@ -50,17 +50,6 @@ public class StudioTests
 		return game.Open<Gui.StudioForm>(5);
 	}
 
-	[Fact]
-	public void StudioAsksTheServerForTheHerosToxicity()
-	{
-		Logic.GameData.hero.toxic = 50;
-		Logic.GameData.hero.txtm = 0;
-		OpenStudio();
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.toxic == 40, 5));
-		Logic.GameData.hero.toxic = 0;
-		game.Home();
-	}
-
 	// The tapped stat gets a point (and the hero one dexterity more) for the point's price; the hero keeps it.
 	[Fact]
 	public void GymRaisesTheTappedStatForMoney()

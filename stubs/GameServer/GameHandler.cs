@@ -11,6 +11,7 @@ namespace GameServer
 {
     internal sealed class GameHandler
     {
+        public const int INVALID_HERO = 2;
         public const int LOGIN_INVALID_LOGIN_OR_PASSWORD = 318;
         public const int LOGIN_LOADING_HERO_ERROR = 306;
         public const int LOGIN_HERO_WAS_BANNED = 321;
@@ -380,6 +381,20 @@ namespace GameServer
                     money["tm"] = Now();
                     session.Reply(cmd, money);
                     break;
+                case "update.toxic":
+                    // The hero's toxicity as the last hero changes left it, with the reply file's time.
+                    JsonData toxic = _server.ReplyData(cmd);
+                    toxic["toxic"] = session.KeptHeader["toxic"];
+                    session.Reply(cmd, toxic);
+                    break;
+                case "mail.mmsg":
+                    // A letter goes to the hero of the id asked, or to a hero of the name typed that the stand-in knows.
+                    JsonData addressee = Session.Get(query, "name");
+                    if (_int(query, "hid", 0) > 0 || addressee != null && addressee.IsString && _heroNamed((string)addressee))
+                        session.Reply(cmd, Session.NewObject());
+                    else
+                        session.Fail(cmd, INVALID_HERO, "No hero has that name.");
+                    break;
                 case "club.buy":
                     _clubBuy(session, query);
                     break;
@@ -592,9 +607,13 @@ namespace GameServer
                     session.Reply(cmd, prize);
                     break;
                 case "m3.fnsh":
-                    // The game's tokens stay the hero's until the shop or the exchange takes them; the won item is kept.
+                    // The tokens and score the board counted; the tokens stay the hero's until the shop or the exchange
+                    // takes them, at the rate of m3.fnsh.json ("exchange" for its "coins"); the won item is kept.
                     JsonData m3Game = _server.ReplyData(cmd);
-                    session.hero["m3tokens"] = m3Game["coins"];
+                    int m3Counted = _int(query, "coins", 0);
+                    m3Game["exchange"] = m3Counted * (int)m3Game["exchange"] / (int)m3Game["coins"];
+                    session.hero["m3tokens"] = m3Game["coins"] = m3Counted;
+                    m3Game["score"] = _int(query, "score", 0);
                     m3Game["item"] = _keepNewItem(session, m3Game["item"]["protoId"]);
                     session.Reply(cmd, m3Game);
                     break;
@@ -746,11 +765,12 @@ namespace GameServer
             reply["stm"] = Now();
             reply["chtkn"] = session.chatToken;
             JsonData hero = _part(reply, "hero");
-            // The hero's own header as the last hero changes sent it.
-            if (session.header != null && (int)id == (int)kept["id"])
+            // The hero's own header as the last hero changes left it, kept with the hero.
+            JsonData header = Session.Get(kept, "header");
+            if (header != null && (int)id == (int)kept["id"])
             {
-                foreach (string key in session.header.Keys)
-                    hero[key] = session.header[key];
+                foreach (string key in header.Keys)
+                    hero[key] = header[key];
             }
             hero["id"] = id;
             hero["header_id"] = id;
@@ -765,13 +785,13 @@ namespace GameServer
             }
             foreach (string key in new string[] { "name", "sex", "classID", "equip", "colors", "ctm" })
                 hero[key] = kept[key];
-            foreach (string key in new string[] { "cnv", "ttr", "bts", "lvl" })
+            foreach (string key in header == null ? new string[] { "cnv", "ttr", "bts", "lvl", "toxic" } : new string[] { "cnv", "ttr", "bts" })
             {
                 if (kept.ContainsKey(key))
                     hero[key] = kept[key];
             }
-            // The hero changes build on the header sent at login (the kept hero's level among it).
-            if (session.header == null) session.header = hero;
+            // The hero changes build on the header sent at the first login (the kept hero's level and toxicity among it).
+            if (header == null) kept["header"] = hero;
             // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
             if ((bool)reply["login"] && _int(kept, "llt", 0) != _today())
                 reply["offntf"] = JsonMapper.ToObject("[" + _dailyReward(kept).ToJson() + "]");
@@ -901,7 +921,7 @@ namespace GameServer
                 foreach (string key in header.Keys)
                     whole[key] = header[key];
                 whole["id"] = session.hero["id"];
-                change["header"] = session.header = whole;
+                change["header"] = session.hero["header"] = whole;
             }
             return reply;
         }
@@ -1672,6 +1692,24 @@ namespace GameServer
             // A band's ranks have ids of their own.
             foreach (string field in data.Keys.Where(field => field != "ranks"))
                 _nameOther(data[field], hero, id, set);
+        }
+
+        /// <summary>Whether a kept hero has the name, or a hero the replies name as _otherHero reads them ("hid", else "id").</summary>
+        private bool _heroNamed(string name)
+        {
+            return _server.heroes.NameTaken(name) || Directory.GetFiles(_server.options.RepliesDir, "*.json").Any(file => _named(JsonMapper.ToObject(File.ReadAllText(file)), name));
+        }
+
+        private static bool _named(JsonData data, string name)
+        {
+            if (data.IsArray)
+                return data.Cast<JsonData>().Any(item => _named(item, name));
+            if (!data.IsObject)
+                return false;
+            JsonData key = Session.Get(data, "hid") ?? Session.Get(data, "id");
+            JsonData named = Session.Get(data, "name") ?? Session.Get(data, "n");
+            return key != null && key.IsInt && named != null && named.IsString && (string)named != "" && string.Equals((string)named, name, StringComparison.OrdinalIgnoreCase)
+                || data.Keys.Any(field => _named(data[field], name));
         }
 
         /// <summary>Whether the query sets the flag.</summary>

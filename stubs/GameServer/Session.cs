@@ -22,14 +22,12 @@ namespace GameServer
         public string chatToken;
         /// <summary>The last create.rnd answer, used by create.hero.</summary>
         public JsonData created;
-        /// <summary>The hero header the last hero changes sent; the next ones build on it.</summary>
-        public JsonData header;
         public readonly HashSet<int> rooms = new HashSet<int>();
 
-        /// <summary>The hero header as the last hero changes left it; before any, get.hero.json's.</summary>
+        /// <summary>The hero header as the last hero changes left it, kept with the hero; before any, get.hero.json's.</summary>
         public JsonData KeptHeader
         {
-            get { return header ?? _server.ReplyData("get.hero")["hero"]; }
+            get { return Get(hero, "header") ?? _server.ReplyData("get.hero")["hero"]; }
         }
 
         public Session(Server server, TcpClient client)
