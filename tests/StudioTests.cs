@@ -227,27 +227,32 @@ public class StudioTests
 		return Find<T>(studio, w => w.GetHeroData() != null);
 	}
 
-	// The rival added as an enemy stands in the notepad's enemies under its name until it is deleted there.
+	// The rival ticked as a friend stands in the notepad's friends under its name with the comment typed,
+	// until it is deleted there.
 	[Fact]
 	public void RivalsStudioAddsTheHeroToTheNotepad()
 	{
 		Gui.Studio.ActionsPanel.AddNoteWidget note = RivalAction<Gui.Studio.ActionsPanel.AddNoteWidget>();
-		int enemies = Logic.GameData.getEnemiesCount();
+		int friends = Logic.GameData.getFriendsCount();
 		game.Tap(note);
-		game.Tap(game.Open<Gui.AddNotepadForm>(5).FindDescendantByName("button_add"));
-		Assert.True(game.RunUntil(() => Logic.GameData.getEnemiesCount() == enemies + 1, 5));
+		Gui.AddNotepadForm add = game.Open<Gui.AddNotepadForm>(5);
+		game.Tap(add.FindDescendantByName("checkbox_friend"));
+		game.Type((Gui.EditBoxWidget)add.FindDescendantByName("editbox_comment"), "Plays bass");
+		game.Tap(add.FindDescendantByName("button_add"));
+		Assert.True(game.RunUntil(() => Logic.GameData.getFriendsCount() == friends + 1, 5));
 		game.Home();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
 		Gui.NotepadForm notepad = game.Open<Gui.NotepadForm>(5);
-		game.Tap(System.Linq.Enumerable.First(MailTests.W<Gui.ButtonGroupWidget>(notepad, "button_tabs").Buttons, b => b.Tag == "enms"));
-		Gui.NotepadItemWidget rival = Find<Gui.NotepadItemWidget>(notepad, row => row.Visible && System.Array.Exists(MailTests.Texts(row, "label_enemy_name"), name => name.Contains("Rival")));
-		enemies = Logic.GameData.getEnemiesCount();
-		game.Tap(rival.FindDescendantByName("button_enemy_delete"));
+		game.Tap(System.Linq.Enumerable.First(MailTests.W<Gui.ButtonGroupWidget>(notepad, "button_tabs").Buttons, b => b.Tag == "fnds"));
+		Gui.NotepadItemWidget rival = Find<Gui.NotepadItemWidget>(notepad, row => row.Visible && System.Array.Exists(MailTests.Texts(row, "label_friend_name"), name => name.Contains("Rival")));
+		Assert.Equal(new[] { "Plays bass" }, MailTests.Texts(rival, "label_friend_desc"));
+		friends = Logic.GameData.getFriendsCount();
+		game.Tap(rival.FindDescendantByName("button_friend_delete"));
 		// The notepad asks for the list again: the server's has the rival no more.
-		Assert.True(game.RunUntil(() => Logic.GameData.getEnemiesCount() == enemies - 1, 5));
+		Assert.True(game.RunUntil(() => Logic.GameData.getFriendsCount() == friends - 1, 5));
 		game.Settle();
-		Assert.Equal(enemies - 1, Logic.GameData.getEnemiesCount());
-		Assert.DoesNotContain(MailTests.Texts(notepad, "label_enemy_name"), name => name.Contains("Rival"));
+		Assert.Equal(friends - 1, Logic.GameData.getFriendsCount());
+		Assert.DoesNotContain(MailTests.Texts(notepad, "label_friend_name"), name => name.Contains("Rival"));
 		game.Home();
 	}
 
