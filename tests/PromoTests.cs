@@ -59,6 +59,7 @@ public class PromoTests
 		game.Home();
 	}
 
+	// The event's panel stands in the promo buttons' row, off the energy bar: the bar still shows its hint and shop.
 	[Fact]
 	public void LootEventOpensFromTheEventPanel()
 	{
@@ -69,6 +70,15 @@ public class PromoTests
 		MailTests.Push(game, "change.hero", "{\"_t\":26,\"type\":\"evsc\",\"eid\":6003,\"score\":5,\"prg\":1,\"prgmax\":10}");
 		Gui.Widget socket = Gui.Hud.HudForm.Get().FindDescendantByName("promo_event_panel");
 		Assert.True(game.RunUntil(() => socket.FindDescendantByName("EventButton") != null, 5));
+		// A tap on the bar shows its hint, its + the energy shop.
+		Gui.Widget energy = Gui.Hud.HudForm.Get().FindDescendantByName("energy_bar");
+		game.Tap(energy);
+		Assert.NotNull(game.Open<Gui.CommonHintForm>(5));
+		Assert.Null(Gui.Form.Query(form => form is Gui.Events.LootEventForm));
+		game.Home();
+		game.Tap(energy.FindDescendantByName("action_button"));
+		Assert.NotNull(game.Open<Gui.StaminaShopForm>(5));
+		game.Home();
 		game.Tap(socket.FindDescendantByName("EventButton"));
 		Gui.Events.LootEventForm form = game.Open<Gui.Events.LootEventForm>(5);
 		Assert.Contains("Loot hunt", MailTests.Texts(form, null));
