@@ -148,12 +148,21 @@ public class BankTests
 		game.Tap(vip.FindDescendantByName("button_buy"));
 	}
 
+	// Two offers at once (soff.list): each button opens its own offer.
 	[Fact]
-	public void SpecialOfferButtonOpensTheOfferAndABoughtLotCountsItDown()
+	public void EachSpecialOfferButtonOpensItsOwnOfferAndABoughtLotCountsItDown()
 	{
 		game.Home();
-		Gui.Hud.SpecialOfferButtonWidget button = null;
-		Assert.True(game.RunUntil(() => (button = Gui.Hud.HudForm.Get().FindDescendant<Gui.Hud.SpecialOfferButtonWidget>(b => b.Visible)) != null, 5));
+		System.Collections.Generic.IList<Gui.Hud.SpecialOfferButtonWidget> buttons = null;
+		Assert.True(game.RunUntil(() => (buttons = Gui.Hud.HudForm.Get().SelectDescendants<Gui.Hud.SpecialOfferButtonWidget>(b => b.Visible)).Count == 2, 5));
+		foreach (Gui.Hud.SpecialOfferButtonWidget each in buttons)
+		{
+			game.Home();
+			game.Tap(each.FindDescendantByName("action_button"));
+			Assert.Equal(each.GetOfferData().offerId, game.Open<SpecialOfferForm>(5).GetData().offerId);
+		}
+		game.Home();
+		Gui.Hud.SpecialOfferButtonWidget button = System.Linq.Enumerable.First(buttons, b => b.GetOfferData().offerId == 2001);
 		game.Tap(button.FindDescendantByName("action_button"));
 		SpecialOfferForm offer = game.Open<SpecialOfferForm>(5);
 		// The lot sells a tambourine (40 money in items.xml) at its discount of 50%.
