@@ -39,6 +39,8 @@ public class ChatTests
 		}
 	}
 
+	// A station's play button shows the loading clock and logs no error (the machine has no audio
+	// device, so the radio never starts its library and the station stays loading).
 	[Fact]
 	public void RadioButtonOpensTheStationsOfThePlaylist()
 	{
@@ -47,6 +49,11 @@ public class ChatTests
 		Gui.RadioForm form = game.Open<Gui.RadioForm>(5);
 		Assert.True(game.RunUntil(() => Shows<Gui.RadioItemWidget>(form, "Rock Radio"), 5));
 		Assert.False(Radio.Manager.IsInit());
+		int before = game.Logged.Count;
+		game.Tap(form.SelectDescendantsByType<Gui.RadioItemWidget>().First(row => MailTests.Texts(row, "label_title").Contains("Rock Radio")).FindDescendantByName("button_play"));
+		Assert.True(form.FindDescendantByName("clock_image").Visible);
+		Assert.DoesNotContain(game.Logged.Skip(before), line => line.StartsWith("Error: "));
+		game.Home();
 	}
 	// The chat form of the HUD's chat bar, with the hero's level set for the time of the test.
 	private Gui.ChatForm OpenChat()
