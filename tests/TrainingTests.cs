@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // The city's masters (training), battle quests and the laboratory.
@@ -158,13 +159,23 @@ public class TrainingTests
 	}
 
 	// The map's battle quest opens with the server's quest; a bargain adds both lines and the server's anger.
+	// The third angers the rival to the full: his refusal is played to its end, then the form shows the
+	// full gauge and takes no more bargain or fight.
 	[Fact]
-	public void BattleQuestOnTheMapBargainsAsTheServerSays()
+	public void BattleQuestOnTheMapBargainsAsTheServerSaysUntilTheRivalRefuses()
 	{
 		Gui.BattleQuestForm form = OpenBattleQuest();
+		var data = (Logic.BattleQuestData)form.getData();
 		game.Tap(QuestButton(form, "button_more"));
 		Assert.True(game.RunUntil(() => ((Gui.TextWidget)form.FindDescendantByName("label_dialogue")).Text.EndsWith("Not for that little."), 5));
-		Assert.Equal(60, ((Logic.BattleQuestData)form.getData()).anger);
+		Assert.Equal(60, data.anger);
+		int logged = game.Logged.Count;
+		game.Tap(QuestButton(form, "button_more"));
+		game.Tap(QuestButton(form, "button_more"));
+		Assert.True(game.RunUntil(() => data.declined && ((Gui.ProgressWidget)form.FindDescendantByName("progress_rage")).Value == 1, 5));
+		foreach (string name in new[] { "button_more", "button_fight" })
+			Assert.Equal(Gui.ButtonWidget.State.Disabled, ((Gui.ButtonWidget)Gui.TrainingForm.WidgetFindHelper.findTagNameChild("two", name, form.FindDescendantByName("buttons_switch"))).GetState());
+		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("Impossible!!"));
 		game.Home();
 	}
 
