@@ -1,3 +1,4 @@
+using System.Linq;
 using Gui;
 using Xunit;
 
@@ -19,15 +20,20 @@ public class MapTests
 		return MailTests.W<TextWidget>(Gui.Hud.HudForm.Get().FindDescendantByName(name), "value_label").Text;
 	}
 
+	// Region 2, tapped on the map, gets its fight button, which opens its info with the images it shows all there.
 	[Fact]
 	public void FightButtonOfTheCurrentRegionOpensTheRegionsInfo()
 	{
 		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("fight_socket_2"));
 		Gui.Map.FightButtonWidget button = null;
-		Assert.True(game.RunUntil(() => (button = Gui.Map.FightButtonSocket.GetActiveFightButton()) != null));
+		Assert.True(game.RunUntil(() => (button = Gui.Map.FightButtonSocket.GetActiveFightButton()) != null && Logic.GameData.curFightRegion.RegionId == 2, 5));
+		int logged = game.Logged.Count;
 		game.Tap(button.Fight);
 		RegionInfoForm form = game.Open<RegionInfoForm>(5);
 		Assert.NotNull(form);
+		game.Settle();
+		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("not found!"));
 		Logic.RegionData region = Logic.GameData.getRegion(Logic.GameData.curFightRegion.RegionId);
 		Assert.Equal(Common.TextManager.Singleton.GetText(region.name), MailTests.W<TextWidget>(form, "label_title").Text);
 		Assert.Contains(region.top[0].name, MailTests.W<TextWidget>(MailTests.W<RegionInfoItemWidget>(form, "player_1"), "label_group_name").Text);
@@ -40,6 +46,8 @@ public class MapTests
 		RulesFormBase rules = game.Open<RulesFormBase>(5);
 		Assert.Equal(Common.TextManager.Singleton.GetText("MAP_RULES_PAGE_1"), ((TextWidget)MailTests.W<SwitchWidget>(rules, "pages_switch").FirstActiveChild).Text);
 		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("fight_socket_1"));
+		Assert.True(game.RunUntil(() => Logic.GameData.curFightRegion.RegionId == 1, 5));
 	}
 
 	// Back on the map from the studio, the map asks for its regions again (without tops within a
@@ -86,5 +94,20 @@ public class MapTests
 		Assert.True(game.RunUntil(() => Bar("cash_bar") == Logic.GameRender.FormatAsMoney(hero.money, cash.getMaxVisualLength()), 5));
 		Assert.Equal(hero.energy + "/" + hero.max_enrg, Bar("energy_bar"));
 		Assert.Equal(hero.fights + "/" + hero.ftmx, Bar("fights_bar"));
+	}
+
+	// Each HUD bar's hint opens on a tap, with the images it shows all there.
+	[Fact]
+	public void EachBarsHintOpensWithItsImages()
+	{
+		game.Home();
+		int logged = game.Logged.Count;
+		foreach (string bar in new[] { "hero_bar", "cash_bar", "energy_bar", "fights_bar", "gems_bar", "stars_bar", "vip_bar", "ticket_bar" })
+		{
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName(bar).FindDescendantByName("hint_area_tap"));
+			Assert.True(game.RunUntil(() => Form.Query(form => form is CommonHintForm) != null, 5), bar);
+			game.Home();
+		}
+		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("not found!"));
 	}
 }

@@ -87,7 +87,17 @@ public class MiniGameTests
 		Gui.TotalizatorStakeEventWidget firstEvent = (Gui.TotalizatorStakeEventWidget)events.FirstChild.Value;
 		// The tote's events (events 0 and 1 of its mask) show their names and descriptions.
 		Assert.Empty(GuiTests.Unfilled(stakes));
-		game.Tap(firstEvent.buttonsStack.FirstChild.Value);
+		// Staked up to the tote's most steps (each raise noted), the button shows its lock, whose image is there.
+		Gui.TotalizatorStakeButtonWidget stake = (Gui.TotalizatorStakeButtonWidget)firstEvent.buttonsStack.FirstChild.Value;
+		int logged = game.Logged.Count;
+		for (int step = 0; step < 5; step++)
+		{
+			game.Tap(stake);
+			if (step > 0)
+				game.Tap(game.Open<Gui.TotalizatorNotifyForm>(5).FindDescendantByName("button_ok"));
+		}
+		Assert.Equal(Gui.ButtonWidget.State.Disabled, stake.GetState());
+		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("not found!"));
 		game.Tap(stakes.FindDescendantByName("button_save"));
 		// tote.setsts answers with the stakes the server keeps for the tote.
 		Logic.ToteData tote = Logic.GameData.getTote(6001);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // A promo event the server announces: its button on the map screen, its form with the event's
@@ -42,21 +43,26 @@ public class PromoTests
 		game.Home();
 	}
 
-	// With two events running, each HUD button opens its own event.
+	// With the events running, each HUD button opens its own event, whose presents' images are all there.
 	[Fact]
 	public void EachPromoButtonOpensItsOwnEvent()
 	{
 		game.Home();
-		Gui.Widget summer = Gui.Hud.HudForm.Get().FindDescendantByName("promo_summer");
-		Gui.Widget winter = Gui.Hud.HudForm.Get().FindDescendantByName("promo_winter");
-		game.Server.Push("promo.status", "{\"list\":[{\"id\":6001,\"label\":\"winter_sale_01\",\"presents\":true,\"start\":0,\"etm\":4000000000000},{\"id\":6002,\"label\":\"spring_1\",\"presents\":true,\"start\":0,\"etm\":4000000000000}]}");
-		Assert.True(game.RunUntil(() => summer.Visible && winter.Visible, 5));
-		game.Tap(summer);
-		Assert.NotNull(game.Open<Gui.Events.SummerEventForm>(5));
-		game.Home();
-		game.Tap(winter);
-		Assert.NotNull(game.Open<Gui.Events.WinterEventForm>(5));
-		game.Home();
+		string[][] events = { new[] { "winter_sale_01", "promo_winter", "WinterEventForm" }, new[] { "spring_1", "promo_summer", "SummerEventForm" },
+			new[] { "Invasion_mutants1", "promo_mutants", "MutantInvasionForm" }, new[] { "zombimusic", "promo_zombie", "ZombieMusicForm" },
+			new[] { "nightmare2", "promo_nightmare", "NightmareForm" }, new[] { "patrik_day", "promo_patrik", "PatrikDayForm" }, new[] { "MayEaster_1", "promo_easter", "MayEasterForm" } };
+		game.Server.Push("promo.status", "{\"list\":[" + string.Join(",", events.Select((e, i) => "{\"id\":" + (6001 + i) + ",\"label\":\"" + e[0] + "\",\"presents\":true,\"start\":0,\"etm\":4000000000000}")) + "]}");
+		int logged = game.Logged.Count;
+		foreach (string[] e in events)
+		{
+			Gui.Widget button = Gui.Hud.HudForm.Get().FindDescendantByName(e[1]);
+			Assert.True(game.RunUntil(() => button.Visible, 5));
+			game.Tap(button);
+			Assert.True(game.RunUntil(() => Gui.Form.Query(form => form.GetType().Name == e[2]) != null, 5), e[2]);
+			game.Settle();
+			game.Home();
+		}
+		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("not found!"));
 	}
 
 	[Fact]
