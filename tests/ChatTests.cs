@@ -39,8 +39,9 @@ public class ChatTests
 		}
 	}
 
-	// A station's play button shows the loading clock and logs no error (the machine has no audio
-	// device, so the radio never starts its library and the station stays loading).
+	// A station's play button plays it (on the radio's silent output): the form unlocks, its loading
+	// clock gone, and shows the station playing, the row's and the form's buttons offering stop; the
+	// form's stop stops it. No error is logged.
 	[Fact]
 	public void RadioButtonOpensTheStationsOfThePlaylist()
 	{
@@ -48,10 +49,15 @@ public class ChatTests
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_radio"));
 		Gui.RadioForm form = game.Open<Gui.RadioForm>(5);
 		Assert.True(game.RunUntil(() => Shows<Gui.RadioItemWidget>(form, "Rock Radio"), 5));
-		Assert.False(Radio.Manager.IsInit());
 		int before = game.Logged.Count;
-		game.Tap(form.SelectDescendantsByType<Gui.RadioItemWidget>().First(row => MailTests.Texts(row, "label_title").Contains("Rock Radio")).FindDescendantByName("button_play"));
-		Assert.True(form.FindDescendantByName("clock_image").Visible);
+		System.Func<Gui.PlayButton> row = () => (Gui.PlayButton)form.SelectDescendantsByType<Gui.RadioItemWidget>().First(r => MailTests.Texts(r, "label_title").Contains("Rock Radio")).FindDescendantByName("button_play");
+		Gui.PlayButton play = MailTests.W<Gui.PlayButton>(form, "button_radio_play");
+		game.Tap(row());
+		Assert.True(game.RunUntil(() => !form.FindDescendantByName("clock_image").Visible && row().GetPlayState() == Gui.PlayButton.PlayState.Stop, 5));
+		Assert.Equal(Gui.PlayButton.PlayState.Stop, play.GetPlayState());
+		Assert.NotEqual(Gui.ButtonWidget.State.Disabled, play.GetState());
+		game.Tap(play);
+		Assert.True(game.RunUntil(() => play.GetPlayState() == Gui.PlayButton.PlayState.Play && row().GetPlayState() == Gui.PlayButton.PlayState.Play, 5));
 		Assert.DoesNotContain(game.Logged.Skip(before), line => line.StartsWith("Error: "));
 		game.Home();
 	}
