@@ -15,17 +15,46 @@ public class BankTests
 		this.game = game;
 	}
 
-	private void TapHudBar(string bar)
+	private static void TapHudBar(GameFixture game, string bar)
 	{
 		game.Home();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName(bar).FindDescendantByName("action_button"));
+	}
+
+	/// <summary>Rubies exchanged for stars, the wheel's one ruby at a time, until the hero has that many stars.</summary>
+	internal static void StarsFor(GameFixture game, int stars)
+	{
+		while (GameData.hero.stars < stars)
+		{
+			int had = GameData.hero.stars;
+			TapHudBar(game, "stars_bar");
+			ButtonWidget ok = (ButtonWidget)game.Open<ExchangeForm>(5).FindDescendantByName("button_ok");
+			Assert.True(game.RunUntil(() => ok.GetState() == ButtonWidget.State.Normal, 5));
+			game.Tap(ok);
+			Assert.True(game.RunUntil(() => GameData.hero.stars > had, 5));
+		}
+		game.Home();
+	}
+
+	/// <summary>An energy drink bought in the energy bar's shop; the hero's energy comes as the server keeps it.</summary>
+	internal static void BuyDrink(GameFixture game)
+	{
+		int money = GameData.hero.money;
+		TapHudBar(game, "energy_bar");
+		StaminaShopForm shop = game.Open<StaminaShopForm>(5);
+		ShopSlotWidget drink = null;
+		Assert.True(game.RunUntil(() => (drink = shop.FindDescendant<ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 7)) != null, 5));
+		game.Tap(drink.buyButton);
+		game.Tap(game.Open<ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => GameData.hero.money != money, 5));
+		game.Home();
 	}
 
 	[Fact]
 	public void BankShowsThePacksButAPackIsNotPaidWithoutTheStore()
 	{
 		int reals = GameData.hero.reals;
-		TapHudBar("gems_bar");
+		TapHudBar(game, "gems_bar");
 		BankForm bank = game.Open<BankForm>(5);
 		BankSlotWidget pack = null;
 		Assert.True(game.RunUntil(() => (pack = bank?.FindDescendant<BankSlotWidget>(s => true)) != null, 5));
@@ -64,7 +93,7 @@ public class BankTests
 	{
 		// The wheel starts at 1 ruby; a row up turns it to 2. The server's rate is 10 stars a ruby.
 		int reals = GameData.hero.reals, stars = GameData.hero.stars;
-		TapHudBar("stars_bar");
+		TapHudBar(game, "stars_bar");
 		ExchangeForm exchange = game.Open<ExchangeForm>(5);
 		ButtonWidget ok = (ButtonWidget)exchange.FindDescendantByName("button_ok");
 		Assert.True(game.RunUntil(() => ok.GetState() == ButtonWidget.State.Normal, 5));
@@ -113,18 +142,9 @@ public class BankTests
 	public void EnergyShopSellsDrinksForTheirMoney()
 	{
 		HeroData hero = GameData.hero;
-		TapHudBar("energy_bar");
-		StaminaShopForm shop = game.Open<StaminaShopForm>(5);
-		ShopSlotWidget drink = null;
-		Assert.True(game.RunUntil(() => (drink = shop.FindDescendant<ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 7)) != null, 5));
-		int money = hero.money;
-		game.Tap(drink.buyButton);
-		game.Tap(game.Open<ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => hero.money != money, 5));
-		money = hero.money;
-		int energy = hero.energy;
-		game.Tap(drink.buyButton);
-		game.Tap(game.Open<ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		BuyDrink(game);
+		int money = hero.money, energy = hero.energy;
+		BuyDrink(game);
 		Assert.True(game.RunUntil(() => hero.money == money - 10 && hero.energy == energy + 5, 5));
 	}
 
@@ -133,7 +153,7 @@ public class BankTests
 	public void TicketBarSellsATicketForItsRubies()
 	{
 		int reals = GameData.hero.reals, tickets = GameData.hero.cts;
-		TapHudBar("ticket_bar");
+		TapHudBar(game, "ticket_bar");
 		game.Tap(game.Open<ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
 		Assert.True(game.RunUntil(() => GameData.hero.reals == reals - GameData.ticketPrice && GameData.hero.cts == tickets + 1, 5));
 	}

@@ -18,18 +18,18 @@ public class BattleTests
 	/// <summary>The enemy search from the HUD's attack button, with the hero ready to fight.</summary>
 	internal static Gui.FindEnemyForm OpenEnemySearch(GameFixture game)
 	{
-		game.Home();
-		// Other tests' fights spend the hero's fights and energy, set its rest time and mark the kept search's enemies as fought.
-		Logic.GameData.hero.fights = Logic.GameData.hero.energy = 10;
+		// An energy drink gives the hero a fight's energy, as the server keeps it.
+		BankTests.BuyDrink(game);
+		// Other tests' fights spend the hero's fights, set its rest time and mark the kept search's enemies as fought.
+		Logic.GameData.hero.fights = 10;
 		Logic.GameData.hero.atm = 0;
 		Logic.GameData.ClearFightList();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
 		return game.Open<Gui.FindEnemyForm>(5);
 	}
 
-	private Gui.BattleArenaForm FightFromSearch<T>(bool toEnd)
+	private Gui.BattleArenaForm FightFromSearch<T>(Gui.FindEnemyForm find, bool toEnd)
 	{
-		Gui.FindEnemyForm find = OpenEnemySearch(game);
 		// The slots show their enemies one by one, each after its delay and fade.
 		Gui.Widget fight = null;
 		Assert.True(game.RunUntil(() => find != null && (fight = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is T)?.FindDescendantByName("button_fight")) != null && Shown(fight), 10));
@@ -61,13 +61,15 @@ public class BattleTests
 		game.Home();
 	}
 
-	// The won fight's reward, as the win screen shows it, reaches the hero with the fight's reply.
+	// The won fight's reward, as the win screen shows it, reaches the hero with the fight's reply, which
+	// takes the 2 energy the fight button shows.
 	[Fact]
 	public void NpcFightFromTheSearchIsReplayedToTheWin()
 	{
-		game.Home();
-		int exp = Logic.GameData.hero.exp, money = Logic.GameData.hero.money;
-		Gui.BattleArenaForm arena = FightFromSearch<Logic.NPCSearchData>(true);
+		Gui.FindEnemyForm find = OpenEnemySearch(game);
+		int exp = Logic.GameData.hero.exp, money = Logic.GameData.hero.money, energy = Logic.GameData.hero.energy;
+		Gui.BattleArenaForm arena = FightFromSearch<Logic.NPCSearchData>(find, true);
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.energy == energy - 2, 5));
 		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
 		Assert.Equal("Player!", ((Gui.TextWidget)arena.FindDescendantByName("win_message_username")).Text);
 		string shown = ((Gui.TextWidget)arena.FindDescendantByName("win_reward_text")).Text;
@@ -84,7 +86,7 @@ public class BattleTests
 		// The record is replayed hit by hit, each hit with its damage effect.
 		Assert.Null(game.ExceptionLogged(() =>
 		{
-			arena = FightFromSearch<Logic.SearchHero>(false);
+			arena = FightFromSearch<Logic.SearchHero>(OpenEnemySearch(game), false);
 			fail = game.Open<Gui.BattleFailInfoForm>(20);
 		}));
 		Assert.NotNull(fail);

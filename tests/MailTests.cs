@@ -127,27 +127,39 @@ public class MailTests
 		Assert.True(game.RunUntil(() => Form.Query(f => f is AttackInfoForm) == null));
 	}
 
-	[Fact]
-	public void RevengeLetterOpensRevengeFormWhoseButtonStartsTheFight()
+	/// <summary>The revenge form of the letter's revenge button, Slick (who beat the hero) against the hero, with Rocky of the band along.</summary>
+	private RevengeForm Revenge()
 	{
-		GroupTests.SetBand(game, true);
-		GameData.hero.fights = GameData.hero.energy = 10;
-		int stars = GameData.hero.stars;
-		GameData.hero.stars = 100;
 		NotepadForm notepad = OpenTab("all");
 		Widget revenge = null;
 		Assert.True(game.RunUntil(() => (revenge = notepad.FindDescendant<ButtonWidget>(b => b.Name == "button_mail_revenge" && b.Visible)) != null));
 		game.Tap(revenge);
 		RevengeForm form = game.Open<RevengeForm>();
-		// The hero and Slick, who beat the hero.
 		Assert.True(game.RunUntil(() => Texts(form.FindDescendantByName("hero_slot"), "label_name").Single().Contains(GameData.hero.name)
 			&& ((RevengeHeroSlotWidget)form.FindDescendantByName("enemy_slot")).heroData?.id == 3
 			&& Texts(form.FindDescendantByName("enemy_slot"), "label_name").Single().Contains("Slick")));
-		// Rocky, the band's other member, goes along.
 		game.Tap(form.FindDescendant<RevengeHeroSlotWidget>(s => s.groupMember != null && s.groupMember.n == "Rocky").FindDescendantByName("hero_button"));
+		return form;
+	}
+
+	// The revenge of one member costs the stars and energy its button shows (80 and 1): with fewer
+	// stars it is refused; with stars exchanged for rubies it fights Slick and takes them.
+	[Fact]
+	public void RevengeLetterFightsItsSenderForTheStarsShown()
+	{
+		GroupTests.SetBand(game, true);
+		Assert.True(GameData.hero.stars < 80);
+		game.Tap(Revenge().FindDescendantByName("button_revenge"));
+		Assert.Equal("Not enough stars.", Texts(game.Open<MessageForm>(), "label_text").Single());
+
+		BankTests.StarsFor(game, 80);
+		BankTests.BuyDrink(game);
+		RevengeForm form = Revenge();
+		Assert.StartsWith("Revenge for 80<nbsp0>", ((ButtonWidget)form.FindDescendantByName("button_revenge")).Text);
+		int stars = GameData.hero.stars, energy = GameData.hero.energy;
 		game.Tap(form.FindDescendantByName("button_revenge"));
-		Assert.NotNull(game.Open<BattleArenaForm>());
-		GameData.hero.stars = stars;
+		BattleArenaForm arena = game.Open<BattleArenaForm>();
+		Assert.True(game.RunUntil(() => W<TextWidget>(arena, "start_message_right").Text == "Slick" && GameData.hero.stars == stars - 80 && GameData.hero.energy == energy - 1));
 		game.Home();
 	}
 

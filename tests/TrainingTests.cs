@@ -214,27 +214,39 @@ public class TrainingTests
 	}
 
 	// A guitar bought and put on the upgrade slot gets the server's upgrade price and previews of
-	// itself; the free master, its chance agreed to, tries the upgrade for that money, and the
-	// server's failed try moves the item's progress.
+	// itself; the free master, its chance agreed to, tries the upgrade for that money, and each
+	// failed try adds its progress to the guitar's (30 of the next level's 1000, then 60); the sure
+	// master, for money and stars, raises the guitar's level.
 	[Fact]
 	public void LaboratoryUpgradesAnItemAtTheServersPrice()
 	{
-		game.Home();
+		BankTests.StarsFor(game, 4);
 		Logic.Item item = ShopTests.Buy(game, game.OpenFromCity<Gui.CityShopForm>("btn_shop"), 1, 100);
 		Gui.LabForm lab = OpenFromCity<Gui.LabForm>("btn_laboratory");
 		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
-		int upr = item.upr, money = Logic.GameData.hero.money;
 		game.Tap(lab.FindDescendant<Gui.ItemSlotWidget>(s => s != upgrade && s.Item == item));
 		game.Tap(upgrade);
-		Assert.True(game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master1_price1")).Text.StartsWith("60 "), 5));
-		Assert.Equal(Common.TextManager.Singleton.GetText(item.proto.name), ((Gui.TextWidget)lab.FindDescendantByName("label_upgrade")).Text.Split(" +")[0]);
-		game.Tap(lab.FindDescendantByName("button_master1"));
-		Gui.MessageForm chance = game.Open<Gui.MessageForm>(5);
-		Assert.Equal("Upgrade by chance", ((Gui.TextWidget)chance.FindDescendantByName("label_title")).Text);
-		game.Tap(chance.FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => item.upr == 30 && Logic.GameData.hero.money == money - 60, 5));
+		for (int upr = 30; upr <= 60; upr += 30)
+		{
+			int money = Logic.GameData.hero.money;
+			Assert.True(game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master1_price1")).Text.StartsWith("60 "), 5));
+			Assert.Equal(Common.TextManager.Singleton.GetText(item.proto.name), ((Gui.TextWidget)lab.FindDescendantByName("label_upgrade")).Text.Split(" +")[0]);
+			game.Tap(lab.FindDescendantByName("button_master1"));
+			Gui.MessageForm chance = game.Open<Gui.MessageForm>(5);
+			Assert.Equal("Upgrade by chance", ((Gui.TextWidget)chance.FindDescendantByName("label_title")).Text);
+			game.Tap(chance.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => item.upr == upr && Logic.GameData.hero.money == money - 60, 5));
+		}
+		int level = item.lvl, stars = Logic.GameData.hero.stars;
+		Assert.True(game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master2_price4")).Text.StartsWith("60 "), 5));
+		// The upgraded guitar takes the server's item and hints with no exception.
+		Assert.Null(game.ExceptionLogged(() =>
+		{
+			game.Tap(lab.FindDescendantByName("button_master2"));
+			Assert.True(game.RunUntil(() => item.lvl == level + 1 && item.upr == 0 && Logic.GameData.hero.stars == stars - 4, 10));
+			game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master2_price4")).Text != "", 5);
+		}));
 		Assert.Equal(Gui.Widget.Age.Constructed, lab.GetAge());
-		item.upr = upr;
 		game.Home();
 	}
 }

@@ -118,9 +118,23 @@ namespace GameServer
                     break;
                 case "battle.npc_start":
                 case "battle.hero_start":
-                    // A fight takes a fight and energy (the reply's, else one) and pays the reward its record shows the hero.
+                    // A fight takes a fight and the energy the client asks of it (BattleHandler.FIGHT_ENERGY_COST), a
+                    // revenge from a letter ("sr") the stars and energy its form shows (the shared config's RE_START_PRICE
+                    // and RE_ENERGY_COST, with RE_START_KOEF and RE_ENERGY_KOEF for each member more); it pays the
+                    // reward its record shows the hero. A hero's fight is against the hero asked.
                     JsonData fight = _server.ReplyData(cmd);
-                    session.Reply(cmd, _reward(session, fight, _fightReward(session, fight), ("fights", -1), ("energy", -_int(fight, "energy", 1))));
+                    BattleSerializer.BattleSerializer record = _record(fight);
+                    int more = _set(query, "sr") ? Session.Get(query, "revenge").Count - 1 : -1;
+                    int fightStars = more < 0 ? 0 : _server.SharedSetting("RE_START_PRICE") + more * _server.SharedSetting("RE_START_KOEF");
+                    int fightEnergy = more < 0 ? Logic.BattleHandler.FIGHT_ENERGY_COST : _server.SharedSetting("RE_ENERGY_COST") + more * _server.SharedSetting("RE_ENERGY_KOEF");
+                    if ((int)session.KeptHeader["stars"] < fightStars)
+                        session.Fail(cmd, BATTLE_NOT_ENOUGH_STARS, "Not enough stars.");
+                    else
+                    {
+                        if (cmd == "battle.hero_start")
+                            _heroFight(fight, record, _int(query, "t", 0), fightEnergy);
+                        session.Reply(cmd, _reward(session, fight, _fightReward(session, record), ("fights", -1), ("energy", -fightEnergy), ("stars", -fightStars)));
+                    }
                     break;
                 case "bquest.start":
                     // The quest's fight (the kept record is a win) takes the quest's energy (bquests.xml) and pays the quest's reward.
@@ -569,14 +583,7 @@ namespace GameServer
                     session.Reply(cmd, pointTypes);
                     break;
                 case "iup.item":
-                    // The kept upgrade result answers for the item asked, for iup.inf's price: the free
-                    // master's money, or the paying master's money and stars.
-                    JsonData upgrade = _server.ReplyData(cmd);
-                    upgrade["iid"] = Session.Get(query, "id");
-                    JsonData upgradeCost = _server.ReplyData("iup.inf")["cost"];
-                    bool paying = _set(query, "stars");
-                    if (_pay(session, cmd, upgrade, ("money", (int)upgradeCost[paying ? "mb" : "mf"], UPGRADE_ITEM_NOT_ENOUGH_MONEY), ("stars", paying ? (int)upgradeCost["stars"] : 0, UPGRADE_ITEM_NOT_ENOUGH_STARS)))
-                        session.Reply(cmd, upgrade);
+                    _upgrade(session, query);
                     break;
                 case "update.cnv":
                 case "update.ttr":
@@ -999,6 +1006,7 @@ namespace GameServer
 
         private const int NOT_ENOUGH_REALS = 103;
         private const int BATTLE_NOT_ENOUGH_MONEY = 521;
+        private const int BATTLE_NOT_ENOUGH_STARS = 525;
         private const int UPDATE_ERROR = 801;
         private const int UPDATE_NOT_ENOUGH_STARS = 806;
         private const int UPDATE_NOT_ENOUGH_MONEY = 813;
@@ -1268,7 +1276,7 @@ namespace GameServer
 
         /// <summary>
         /// The reply file iup.inf.json (the upgrades' previews, their price and mask) for the hero's kept
-        /// item asked: the previews are of that item's prototype.
+        /// item asked: the previews are of that item's prototype at its next level.
         /// </summary>
         private void _upgradeInfo(Session session, int id)
         {
@@ -1283,8 +1291,48 @@ namespace GameServer
             {
                 upgrade["item"]["type"] = item["type"];
                 upgrade["item"]["protoId"] = item["protoId"];
+                upgrade["item"]["lvl"] = (int)item["lvl"] + 1;
             }
             session.Reply("iup.inf", info);
+        }
+
+        /// <summary>
+        /// The hero's kept item asked is upgraded for iup.inf's price: the paying master's (money and
+        /// stars) raises its level surely, to iup.inf's preview; the free master's (money) try fails as
+        /// the reply file's does (the stand-in rolls no chance) and adds its progress (uprd times upml)
+        /// to the item's kept one (upr, in thousandths of the next level), which raises the level once
+        /// it fills it.
+        /// </summary>
+        private void _upgrade(Session session, JsonData query)
+        {
+            JsonData item = _keptItem(session, _int(query, "id", 0));
+            if (item == null)
+            {
+                session.Fail("iup.item", UPGRADE_ITEM_NOT_FOUND, "No such item.");
+                return;
+            }
+            JsonData upgrade = _server.ReplyData("iup.item");
+            JsonData info = _server.ReplyData("iup.inf"), cost = info["cost"];
+            bool paying = _set(query, "stars");
+            int progress = paying ? 1000 : _int(item, "upr", 0) + (int)upgrade["uprd"] * (int)upgrade["upml"];
+            upgrade["iid"] = item["id"];
+            upgrade["rs"] = progress >= 1000;
+            upgrade["upr"] = progress >= 1000 ? 0 : progress;
+            if (!_pay(session, "iup.item", upgrade, ("money", (int)cost[paying ? "mb" : "mf"], UPGRADE_ITEM_NOT_ENOUGH_MONEY), ("stars", paying ? (int)cost["stars"] : 0, UPGRADE_ITEM_NOT_ENOUGH_STARS)))
+                return;
+            item["upr"] = upgrade["upr"];
+            if (progress >= 1000)
+            {
+                item["lvl"] = (int)item["lvl"] + 1;
+                upgrade["itm"] = item;
+                // The upgraded item's hints are those of iup.inf's preview of the upgrade asked.
+                foreach (JsonData preview in info["items"])
+                {
+                    if ((int)preview["idx"] == _int(query, "type", 0))
+                        upgrade["hint"] = preview["hint"];
+                }
+            }
+            session.Reply("iup.item", upgrade);
         }
 
         /// <summary>
@@ -1437,16 +1485,47 @@ namespace GameServer
             return _change(session, reply, amounts.ToArray());
         }
 
-        /// <summary>
-        /// The reward the fight's record (www/battle/&lt;bid&gt;, as the battle server serves it) shows
-        /// the hero when its team wins: the record's prize and the hero's statistic.
-        /// </summary>
-        private JsonData _fightReward(Session session, JsonData fight)
+        /// <summary>The fight's record (www/battle/&lt;bid&gt;, as the battle server serves it).</summary>
+        private BattleSerializer.BattleSerializer _record(JsonData fight)
         {
             BattleSerializer.ObjectInput input = new BattleSerializer.ObjectInput();
             input.init(File.ReadAllBytes(Path.Combine(_server.options.WwwDir, "battle", fight["bid"].ToString())), false, 0);
             BattleSerializer.BattleSerializer battle = new BattleSerializer.BattleSerializer();
             battle.readExternal(input);
+            return battle;
+        }
+
+        /// <summary>
+        /// The fight's reply against the hero asked, for that energy: the record's defending hero becomes
+        /// the hero asked, as the other replies name it (id, name, level, look); the battle server keeps
+        /// the record under a new id, which the reply takes.
+        /// </summary>
+        private void _heroFight(JsonData fight, BattleSerializer.BattleSerializer battle, int id, int energy)
+        {
+            JsonData other = _otherHero(_server.ReplyData("get.hero")["hero"], id);
+            foreach (BattleSerializer.HeroSerializer hero in battle.teams[BattleSerializer.BattleSerializer.TEAM_RIGHT].OfType<BattleSerializer.HeroSerializer>())
+            {
+                hero.Hid = id;
+                hero.Name = (string)other["name"];
+                hero.Lvl = (int)other["lvl"];
+                hero.Sex = (int)other["sex"];
+                hero.ClassID = (int)other["classID"];
+                hero.Equip = other["equip"].Cast<JsonData>().Select(part => (short)(int)part).ToArray();
+                hero.Colors = other["colors"].Cast<JsonData>().Select(colour => (byte)(int)colour).ToArray();
+            }
+            BattleSerializer.ObjectOutput output = new BattleSerializer.ObjectOutput();
+            battle.writeExternal(output);
+            fight["hid"] = id;
+            fight["energy"] = energy;
+            fight["bid"] = _server.KeepRecord(output.getRawData());
+        }
+
+        /// <summary>
+        /// The reward the fight's record shows the hero when its team wins: the record's prize and the
+        /// hero's statistic.
+        /// </summary>
+        private JsonData _fightReward(Session session, BattleSerializer.BattleSerializer battle)
+        {
             JsonData reward = Session.NewObject();
             foreach (BattleSerializer.UnitSerializer unit in battle.teams[battle.winner])
             {

@@ -1,7 +1,8 @@
-// Stands in for the game's server: the HTTP side (server config, static files) and the SmartFox side (game and chat zones).
+// Stands in for the game's server: the HTTP side (server config, static files, the records of the fights asked) and the SmartFox side (game and chat zones).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -156,6 +157,20 @@ namespace GameServer
             throw new KeyNotFoundException(name);
         }
 
+        /// <summary>The fight records the game's answers made, by path (/battle/&lt;bid&gt;), served beside www's files.</summary>
+        private readonly Dictionary<string, byte[]> _records = new Dictionary<string, byte[]>();
+
+        /// <summary>Keeps a fight's record under the id after those of www/battle and the kept records; gives the id.</summary>
+        internal int KeepRecord(byte[] record)
+        {
+            lock (_records)
+            {
+                int bid = Directory.GetFiles(Path.Combine(options.WwwDir, "battle")).Concat(_records.Keys).Max(path => int.TryParse(Path.GetFileName(path), out int id) ? id : 0) + 1;
+                _records["/battle/" + bid] = record;
+                return bid;
+            }
+        }
+
         private static void _thread(ThreadStart run)
         {
             Thread thread = new Thread(run);
@@ -209,6 +224,10 @@ namespace GameServer
 
         private byte[] _readFile(string path)
         {
+            lock (_records)
+            {
+                if (_records.TryGetValue(path, out byte[] record)) return record;
+            }
             if (options.WwwDir == null) return null;
             string root = Path.GetFullPath(options.WwwDir) + Path.DirectorySeparatorChar;
             string file = Path.GetFullPath(Path.Combine(root, path.TrimStart('/')));
