@@ -76,7 +76,7 @@ public class GroupTests
 	}
 
 	[Fact]
-	public void LevelSevenHeroFoundsABandWithATypedName()
+	public void LevelSevenHeroFoundsABandWithATypedNameThatStaysItsBand()
 	{
 		SetBand(game, false);
 		System.Action restore = Raise(7, 600);
@@ -108,17 +108,50 @@ public class GroupTests
 			founded = GameData.hero.grId;
 			GroupForm band = game.Open<GroupForm>();
 			Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "X-Men" })));
+
+			// The hero changes of a concert ticket bought after leave the band the hero's.
+			ConcertTests.BuyTicket(game);
+			band = OpenBandScreen<GroupForm>();
+			Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "X-Men" })));
 		}
 		finally
 		{
 			restore();
-			if (founded != 0)
-			{
-				MailTests.Push(game, "change.hero", "{\"_t\":11,\"type\":\"groupChg\",\"gid\":" + founded + ",\"rm\":true}");
-				Assert.True(game.RunUntil(() => GameData.hero.grId == 0));
-			}
-			game.Home();
+			if (founded != 0 && GameData.hero.grId == founded)
+				Disband();
 		}
+	}
+
+	/// <summary>The hero founds a band of that name from the band button, at level 7 with the founding's stars; its id.</summary>
+	private int Found(string name)
+	{
+		GroupNewForm start = OpenBandScreen<GroupNewForm>();
+		System.Action restore = Raise(7, 600);
+		try
+		{
+			game.Tap(start.FindDescendantByName("button_create"));
+			GroupCreationForm form = game.Open<GroupCreationForm>();
+			TextWidget status = MailTests.W<TextWidget>(form, "label_status");
+			game.Type(MailTests.W<EditBoxWidget>(form, "editbox_group_name"), name);
+			Assert.True(game.RunUntil(() => status.TextId == "GROUP_NAME_STATUS_AVAILABLE"));
+			game.Tap(form.FindDescendantByName("button_action"));
+			Assert.True(game.RunUntil(() => GameData.hero.gr == name));
+			return GameData.hero.grId;
+		}
+		finally
+		{
+			restore();
+		}
+	}
+
+	/// <summary>The leader of a band of one disbands it from its manage tab.</summary>
+	private void Disband()
+	{
+		GroupForm form = OpenBandScreen<GroupForm>();
+		Tab(form, "manage");
+		game.Tap(form.FindDescendantByName("button_leave"));
+		game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => GameData.hero.grId == 0));
 	}
 
 	[Fact]
@@ -195,10 +228,18 @@ public class GroupTests
 			EditRankForm edit = game.Open<EditRankForm>();
 			// Rocky's join day, not the epoch's.
 			Assert.Contains("11.2023", MailTests.Texts(edit, "label_info").Single());
+			// The band's ranks, and the client's own leader rank once (the band's hand-over).
 			game.Tap(edit.FindDescendantByName("button_open"));
-			game.Tap(edit.FindDescendant<ComboBoxItemWidget>(i => i.worldVisible && MailTests.Texts(i, "text_slot").Any(t => t.Contains("Leader"))));
+			Assert.Single(MailTests.Texts(edit, "text_slot"), t => t.Contains("Leader"));
+			game.Tap(edit.FindDescendant<ComboBoxItemWidget>(i => i.worldVisible && MailTests.Texts(i, "text_slot").Any(t => t.Contains("Veteran"))));
 			game.Tap(edit.FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => GameData.heroGroup.members.First(m => m.id == 2).rid == 1));
+
+			// The ranks the leader can delete have no leader among them.
+			Tab(form, "manage");
+			game.Tap(form.FindDescendantByName("combo_ranks").FindDescendantByName("button_open"));
+			Assert.True(game.RunUntil(() => MailTests.Texts(form.FindDescendantByName("combo_ranks"), "text_slot").Contains("Veteran")));
+			Assert.DoesNotContain(MailTests.Texts(form.FindDescendantByName("combo_ranks"), "text_slot"), t => t.Contains("Leader"));
 		}
 		finally
 		{
@@ -301,18 +342,50 @@ public class GroupTests
 		}
 	}
 
+	// A disbanded band's name is free again; a member who hands the band over and leaves is gone from its members.
 	[Fact]
-	public void LeaderDisbandsTheBandAfterTwoConfirmations()
+	public void DisbandedBandsNameIsFreeAgainAndAMemberWhoLeavesIsGone()
 	{
-		SetBand(game, true);
+		SetBand(game, false);
+		Found("The Crew");
+		Disband();
+		Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm && MailTests.Texts(f, "label_text").Contains("The band <b>The Crew</b> is disbanded.")) != null));
+		int crew = Found("The Crew");
+
+		// Melody's request accepted, the band is handed over to her.
 		GroupForm form = OpenBandScreen<GroupForm>();
 		Tab(form, "manage");
-		game.Tap(form.FindDescendantByName("button_leave"));
+		JoinItemWidget request = null;
+		Assert.True(game.RunUntil(() => (request = form.FindDescendant<JoinItemWidget>(item => MailTests.Texts(item, "label_msg").Contains("I sing."))) != null));
+		game.Tap(request.FindDescendantByName("button_join"));
+		Assert.True(game.RunUntil(() => GameData.heroGroup.sz == 2));
+		form = OpenBandScreen<GroupForm>();
+		Tab(form, "members");
+		Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_name").Any(t => t.Contains("Melody"))));
+		game.RunUntil(() => false, 1);
+		Widget row = form.FindDescendant<MemberItemWidget>(r => r.Visible && MailTests.Texts(r, "label_name").Any(t => t.Contains("Melody")));
+		game.Tap(row.FindDescendantByName("touch_area"));
+		game.Tap(row.FindDescendantByName("button_edit"));
+		EditRankForm edit = game.Open<EditRankForm>();
+		game.Tap(edit.FindDescendantByName("button_open"));
+		game.Tap(edit.FindDescendant<ComboBoxItemWidget>(i => i.worldVisible && MailTests.Texts(i, "text_slot").Any(t => t.Contains("Leader"))));
+		game.Tap(edit.FindDescendantByName("button_ok"));
 		game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
-		game.Settle();
+		Assert.True(game.RunUntil(() => GameData.heroGroup.ldrId == 8));
+
+		// The hero leaves; Melody stays the band's only member.
+		form = OpenBandScreen<GroupForm>();
+		Tab(form, "manage");
+		ButtonWidget leave = MailTests.W<ButtonWidget>(form, "button_leave");
+		Assert.True(game.RunUntil(() => leave.Text == "Leave"));
+		game.Tap(leave);
 		game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
 		Assert.True(game.RunUntil(() => GameData.hero.grId == 0));
-		Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm && MailTests.Texts(f, "label_text").Contains("The band <b>The Roadies</b> is disbanded.")) != null));
+		game.Home();
+		form = GroupForm.Spawn(crew);
+		Tab(form, "members");
+		Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_name").Any(t => t.Contains("Melody"))));
+		Assert.DoesNotContain(MailTests.Texts(form, "label_name"), t => t.Contains("Player"));
 		game.Home();
 	}
 
@@ -327,27 +400,35 @@ public class GroupTests
 		Assert.Equal("You can join a band from level 4.", MailTests.Texts(game.Open<MessageForm>(), "label_text").Single());
 	}
 
+	// The clubs' prices and times are group_clubs.xml's: the garage's 200 war coins are more than the hero's,
+	// the studio opens for 50 for a week, and its show takes 10.
 	[Fact]
-	public void ClubsButtonListsTheClubsAndUnlocksOne()
+	public void ClubsTakeTheirPricesForAnUnlockAndAShow()
 	{
 		game.Home();
 		GroupClubForm form = game.OpenFromCity<GroupClubForm>("btn_clubs");
-		Assert.True(game.RunUntil(() => MailTests.Texts(form, "disabled_label_name").Contains("Studio")));
-		Widget slot = form.FindDescendantByName("scroll_list").ChildList[0].ChildList[0].ChildList.Last();
-		game.Tap(slot.FindDescendantByName("button_unlock1"));
-		Assert.True(game.RunUntil(() => MailTests.Texts(slot, "normal_label_name").SequenceEqual(new[] { "Studio" })));
-		// It is open for the week the server gave (its end a Unix time in seconds).
-		Assert.Equal("Open for 7 d", MailTests.Texts(slot, "normal_label_info").Single());
+		GroupClubSlotWidget garage = null, studio = null;
+		Assert.True(game.RunUntil(() => (garage = form.FindDescendant<GroupClubSlotWidget>(s => s.clubId() == 1)) != null && (studio = form.FindDescendant<GroupClubSlotWidget>(s => s.clubId() == 3001)) != null));
+		int coins = GameData.hero.wcoins;
+		game.Tap(garage.FindDescendantByName("button_unlock1"));
+		Assert.StartsWith("Not enough war coins.", MailTests.Texts(game.Open<MessageForm>(), "label_text").Single());
+		game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
 
-		// The unlocked club plays; once its session is over it gives its reward and closes.
-		game.Tap(slot.FindDescendantByName("button_go"));
-		Assert.True(game.RunUntil(() => GameData.hero.clubId == 3001));
-		ButtonWidget reward = MailTests.W<ButtonWidget>(slot, "button_reward");
+		game.Tap(studio.FindDescendantByName("button_unlock1"));
+		Assert.True(game.RunUntil(() => MailTests.Texts(studio, "normal_label_name").SequenceEqual(new[] { "Studio" }) && GameData.hero.wcoins == coins - 50));
+		Assert.Equal("Open for 7 d", MailTests.Texts(studio, "normal_label_info").Single());
+
+		// The show plays; once its session is over it gives its reward and closes, and its sharing (from level 4) finds the club's token.
+		game.Tap(studio.FindDescendantByName("button_go"));
+		Assert.True(game.RunUntil(() => GameData.hero.clubId == 3001 && GameData.hero.wcoins == coins - 60));
+		ButtonWidget reward = MailTests.W<ButtonWidget>(studio, "button_reward");
 		Assert.True(game.RunUntil(() => reward.Visible));
-		int money = GameData.hero.money;
+		int money = GameData.hero.money, logged = game.Logged.Count;
 		game.Tap(reward);
 		Assert.True(game.RunUntil(() => GameData.hero.clubId == 0 && GameData.hero.money == money + 50));
 		Assert.NotNull(game.Open<PresentForm>());
+		Assert.NotNull(Social.PublishUtil.GetToken("club"));
+		Assert.Empty(game.Logged.Skip(logged).Where(line => line.StartsWith("Error") || line.StartsWith("Exception")));
 
 		// The club stays unlocked when the clubs open again.
 		game.Home();
@@ -407,6 +488,11 @@ public class GroupTests
 			Assert.True(game.RunUntil(() => MailTests.W<SwitchWidget>(form, "switch_status").ActiveTag == "preparation"));
 			// The war starts when the hour of preparation is over.
 			Assert.True(game.RunUntil(() => MailTests.W<TextWidget>(form, "preparation_status_time").Text.Contains("59 min")), MailTests.W<TextWidget>(form, "preparation_status_time").Text);
+
+			// The band keeps the war: its page opened again shows the preparation.
+			form = OpenBandScreen<GroupForm>();
+			Tab(form, "war");
+			Assert.True(game.RunUntil(() => MailTests.W<SwitchWidget>(form, "switch_status").ActiveTag == "preparation" && MailTests.W<TextWidget>(form, "preparation_status_time").Text.Contains("59 min")));
 		}
 		finally
 		{

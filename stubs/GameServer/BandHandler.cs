@@ -1,7 +1,9 @@
-// Stands in for the game server's band (group), band club and concert queries that need more than a kept reply: the bands the session's hero sees (founded, joined, ranks made, changed, removed and set, the board's posts) kept in the hero, the bands' rating, join requests, the war status and a war declared, the clubs unlocked and played, and the concerts the hero signed up for.
+// Stands in for the game server's band (group), band club and concert queries that need more than a kept reply: the bands the session's hero sees (founded, joined, disbanded, handed over, left, ranks made, changed, removed and set, the board's posts) kept in the hero, the bands' rating, join requests, the war status and a war declared, the clubs unlocked and played, and the concerts the hero signed up for.
 using System;
 using System.Collections;
+using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using LitJson;
 
 namespace GameServer
@@ -11,7 +13,11 @@ namespace GameServer
         public const int GROUP_INVALID_NAME = 903;
         public const int GROUP_NO_REQUEST = 917;
         public const int GROUP_MOD_FAILED = 912;
+        public const int GROUP_NO_MEMBER = 914;
         public const int CONCERT_NO_CONCERT = 1004;
+        public const int CONCERT_HERO_HAS_NO_TICKETS = 1006;
+        public const int GROUP_CLUB_NOT_ENOUGH_WAR_COINS = 3001;
+        public const int GROUP_CLUB_NOT_ENOUGH_REALS = 3002;
         /// <summary>Seconds a club session lasts here, so that its reward can be taken in a short run.</summary>
         private const int CLUB_SESSION = 2;
         /// <summary>Seconds from a war status answer to the next change of the band's war schedule.</summary>
@@ -48,6 +54,39 @@ namespace GameServer
                     break;
                 case "group.create":
                     _create(session, query);
+                    break;
+                case "group.delete":
+                case "group.leave":
+                    // The band the hero leads is removed (delete), or the hero from the band it is in (leave): the hero has no band.
+                    JsonData left = _band(session, (int)session.hero["id"]);
+                    JsonData gone = _server.ReplyData("group.leave");
+                    gone["hid"] = session.hero["id"];
+                    if (left != null)
+                    {
+                        gone["grId"] = left["id"];
+                        if (cmd == "group.delete")
+                            Bands(session).Remove(left["id"].ToString());
+                        ((IList)left["members"]).Remove(_member(left, (int)session.hero["id"]));
+                        left["sz"] = left["members"].Count;
+                    }
+                    session.Reply(cmd, _heroChanges(session, gone));
+                    break;
+                case "group.leader":
+                    // The member asked leads the band the hero leads from now.
+                    JsonData handed = _band(session, (int)session.hero["id"]);
+                    JsonData heir = _member(handed, _int(query, "leader", 0));
+                    if (heir == null)
+                    {
+                        session.Fail(cmd, GROUP_NO_MEMBER, "No such member.");
+                        break;
+                    }
+                    handed["ldrId"] = heir["id"];
+                    handed["ldr"] = heir["n"];
+                    JsonData swapped = Session.NewObject();
+                    swapped["old"] = session.hero["id"];
+                    swapped["nw"] = heir["id"];
+                    swapped["grId"] = handed["id"];
+                    session.Reply(cmd, swapped);
                     break;
                 case "group.join":
                     // The request waits in the asked band's list ("band") until its leader answers it.
@@ -149,11 +188,20 @@ namespace GameServer
                     session.Reply(cmd, unlockedClubs);
                     break;
                 case "war.start":
-                    // The war declared starts when its preparation is over and lasts as long as the reply file's.
+                    // The war declared starts when its preparation is over and lasts as long as the reply file's;
+                    // the band the hero is in keeps it in its preparation (war status 2).
                     JsonData war = _server.ReplyData(cmd);
                     int length = (int)war["end"] - (int)war["start"];
                     war["start"] = (int)(GameHandler.Now() / 1000) + WAR_STATUS_PERIOD;
                     war["end"] = (int)war["start"] + length;
+                    JsonData declaring = _band(session, (int)session.hero["id"]);
+                    if (declaring != null)
+                    {
+                        declaring["wid"] = war["id"];
+                        declaring["wgid"] = war["df"]["id"];
+                        declaring["wst"] = 2;
+                        declaring["wtm"] = war["start"];
+                    }
                     session.Reply(cmd, war);
                     break;
                 case "group.wst":
@@ -161,7 +209,7 @@ namespace GameServer
                     JsonData own = _band(session, (int)session.hero["id"]);
                     JsonData status = Session.NewObject();
                     status["wst"] = own != null && own.ContainsKey("wst") ? own["wst"] : 1;
-                    status["wtm"] = (int)(GameHandler.Now() / 1000) + WAR_STATUS_PERIOD;
+                    status["wtm"] = _int(own, "wid", 0) != 0 ? own["wtm"] : (int)(GameHandler.Now() / 1000) + WAR_STATUS_PERIOD;
                     session.Reply(cmd, status);
                     break;
                 case "rate.list":
@@ -171,22 +219,30 @@ namespace GameServer
                     session.Reply(cmd, rating);
                     break;
                 case "gclub.unlock":
+                    // For the club's price in war coins, or in rubies when asked (group_clubs.xml), it opens for the club's time.
                     int unlocked = _int(query, "clubId", 0);
+                    XElement club = _proto("group_clubs", unlocked);
+                    bool inReals = (bool)(Session.Get(query, "reals") ?? false);
+                    JsonData unlock = _server.ReplyData(cmd);
+                    int unlockPrice = (int?)club?.Attribute(inReals ? "unlockReals" : "unlockMoney") ?? 0;
+                    if (!_pay(session, cmd, unlock, inReals ? "reals" : "wcoins", unlockPrice, inReals ? GROUP_CLUB_NOT_ENOUGH_REALS : GROUP_CLUB_NOT_ENOUGH_WAR_COINS))
+                        break;
                     JsonData cooldowns = _clubs(session);
                     JsonData cooldown = Session.NewObject();
                     cooldown["clubId"] = unlocked;
-                    cooldown["tm"] = (int)(GameHandler.Now() / 1000) + 7 * 24 * 3600;
+                    cooldown["tm"] = (int)(GameHandler.Now() / 1000) + ((int?)club?.Attribute("unlockTime") ?? 0);
                     cooldowns.Add(cooldown);
-                    JsonData unlock = Session.NewObject();
                     unlock["list"] = cooldowns;
                     unlock["clubId"] = unlocked;
-                    session.Reply(cmd, unlock);
+                    session.Reply(cmd, _heroChanges(session, unlock));
                     break;
                 case "gclub.start":
-                    // The club's session runs from now; the hero changes carry it.
+                    // The club's session, for its play price in war coins, runs from now; the hero changes carry it.
                     int started = _int(query, "clubId", 0);
-                    session.hero["clubId"] = started;
                     JsonData start = _server.ReplyData(cmd);
+                    if (!_pay(session, cmd, start, "wcoins", (int?)_proto("group_clubs", started)?.Attribute("actionPrice") ?? 0, GROUP_CLUB_NOT_ENOUGH_WAR_COINS))
+                        break;
+                    session.hero["clubId"] = started;
                     start["list"] = _clubs(session);
                     start["clubId"] = started;
                     start["clubtm"] = (int)(GameHandler.Now() / 1000) + CLUB_SESSION;
@@ -195,8 +251,11 @@ namespace GameServer
                     session.Reply(cmd, _heroChanges(session, start));
                     break;
                 case "gclub.reward":
-                    // The club the hero played gives the reply file's prize and closes.
+                    // The club the hero played gives the reply file's prize and closes; its sharing token
+                    // (a new id) pays what a share pays.
                     JsonData reward = _server.ReplyData(cmd);
+                    reward["_n"][1]["tid"] = Guid.NewGuid().ToString("N");
+                    reward["_n"][1]["reward"] = _server.ReplyData("get.share_reward");
                     reward["clubId"] = session.hero.ContainsKey("clubId") ? session.hero["clubId"] : 0;
                     JsonData before = session.KeptHeader;
                     _header(reward)["money"] = (int)before["money"] + (int)reward["money"];
@@ -214,14 +273,18 @@ namespace GameServer
                         break;
                     }
                     bool add = cmd == "concert.add";
+                    // A sign-up for a concert whose tournament asks for a ticket (tournaments.xml) spends one.
+                    JsonData place = _server.ReplyData(cmd);
+                    bool ticket = (bool?)_proto("tournaments", (int)concert["protoId"])?.Attribute("reqTicket") ?? false;
+                    if (add && ticket && !_pay(session, cmd, place, "cts", 1, CONCERT_HERO_HAS_NO_TICKETS))
+                        break;
                     Concerts(session)[concertId.ToString()] = add;
-                    JsonData place = Session.NewObject();
                     place["id"] = concertId;
                     place["st"] = concert["st"];
                     place["tc"] = (int)concert["tc"] + (add ? 1 : 0);
                     place["pst"] = add ? "reg" : "av";
                     place["tm"] = GameHandler.Now();
-                    session.Reply(cmd, place);
+                    session.Reply(cmd, _heroChanges(session, place));
                     break;
                 case "concert.upd":
                     // The kept concerts do not change between lists: no concert is new since the asker's time.
@@ -297,7 +360,11 @@ namespace GameServer
             // A new band of the reply file's shape, led by the hero.
             JsonData band = _server.ReplyData("group.create");
             JsonData group = band["group"];
-            group["id"] = 3100 + Bands(session).Count;
+            // One more than the kept bands' ids, so that no two kept bands share one.
+            int id = 3100;
+            foreach (string keptId in Bands(session).Keys)
+                id = Math.Max(id, int.Parse(keptId) + 1);
+            group["id"] = id;
             group["name"] = name.Trim();
             group["desc"] = Session.Get(query, "desc") ?? "";
             group["ldrId"] = session.hero["id"];
@@ -322,6 +389,9 @@ namespace GameServer
             // The founding's price is charged from the stars the last hero changes left.
             JsonData header = session.KeptHeader;
             _header(band)["stars"] = Math.Max(0, (int)header["stars"] - CREATE_COST);
+            // The band is the founder's.
+            _header(band)["grId"] = group["id"];
+            _header(band)["gr"] = group["name"];
             JsonData reply = JsonMapper.ToObject(group.ToJson());
             reply["emblem"] = emblem;
             reply["_n"] = band["_n"];
@@ -486,6 +556,37 @@ namespace GameServer
                     return Bands(session)[id];
             }
             return null;
+        }
+
+        /// <summary>The band's member of that id, or null.</summary>
+        private static JsonData _member(JsonData band, int heroId)
+        {
+            foreach (JsonData member in band != null ? band["members"] : _array())
+            {
+                if ((int)member["id"] == heroId)
+                    return member;
+            }
+            return null;
+        }
+
+        /// <summary>The prototype of that id in the client's data Resources/data/prototypes/&lt;name&gt;.xml, or null.</summary>
+        private XElement _proto(string name, int id)
+        {
+            return _server.Prototypes(name).Elements().FirstOrDefault(proto => (int?)proto.Attribute("id") == id);
+        }
+
+        /// <summary>
+        /// Takes the cost from the hero's kept header into the reply's hero change; when the hero has
+        /// too little, the query fails with the code instead. Says whether it is paid.
+        /// </summary>
+        private static bool _pay(Session session, string cmd, JsonData reply, string currency, int cost, int code)
+        {
+            int left = (int)session.KeptHeader[currency] - cost;
+            if (left < 0)
+                session.Fail(cmd, code, "Not enough " + currency + ".");
+            else
+                _header(reply)[currency] = left;
+            return left >= 0;
         }
 
         private JsonData _concert(int id)
