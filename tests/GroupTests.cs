@@ -113,6 +113,10 @@ public class GroupTests
 			ConcertTests.BuyTicket(game);
 			band = OpenBandScreen<GroupForm>();
 			Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "X-Men" })));
+			// And so does a new login.
+			game.Restart();
+			band = OpenBandScreen<GroupForm>();
+			Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "X-Men" })));
 		}
 		finally
 		{
