@@ -221,7 +221,7 @@ namespace GameServer
                 case "gclub.unlock":
                     // For the club's price in war coins, or in rubies when asked (group_clubs.xml), it opens for the club's time.
                     int unlocked = _int(query, "clubId", 0);
-                    XElement club = _proto("group_clubs", unlocked);
+                    XElement club = _server.Prototype("group_clubs", unlocked);
                     bool inReals = (bool)(Session.Get(query, "reals") ?? false);
                     JsonData unlock = _server.ReplyData(cmd);
                     int unlockPrice = (int?)club?.Attribute(inReals ? "unlockReals" : "unlockMoney") ?? 0;
@@ -240,7 +240,7 @@ namespace GameServer
                     // The club's session, for its play price in war coins, runs from now; the hero changes carry it.
                     int started = _int(query, "clubId", 0);
                     JsonData start = _server.ReplyData(cmd);
-                    if (!_pay(session, cmd, start, "wcoins", (int?)_proto("group_clubs", started)?.Attribute("actionPrice") ?? 0, GROUP_CLUB_NOT_ENOUGH_WAR_COINS))
+                    if (!_pay(session, cmd, start, "wcoins", (int?)_server.Prototype("group_clubs", started)?.Attribute("actionPrice") ?? 0, GROUP_CLUB_NOT_ENOUGH_WAR_COINS))
                         break;
                     session.hero["clubId"] = started;
                     start["list"] = _clubs(session);
@@ -275,7 +275,7 @@ namespace GameServer
                     bool add = cmd == "concert.add";
                     // A sign-up for a concert whose tournament asks for a ticket (tournaments.xml) spends one.
                     JsonData place = _server.ReplyData(cmd);
-                    bool ticket = (bool?)_proto("tournaments", (int)concert["protoId"])?.Attribute("reqTicket") ?? false;
+                    bool ticket = (bool?)_server.Prototype("tournaments", (int)concert["protoId"])?.Attribute("reqTicket") ?? false;
                     if (add && ticket && !_pay(session, cmd, place, "cts", 1, CONCERT_HERO_HAS_NO_TICKETS))
                         break;
                     Concerts(session)[concertId.ToString()] = add;
@@ -567,12 +567,6 @@ namespace GameServer
                     return member;
             }
             return null;
-        }
-
-        /// <summary>The prototype of that id in the client's data Resources/data/prototypes/&lt;name&gt;.xml, or null.</summary>
-        private XElement _proto(string name, int id)
-        {
-            return _server.Prototypes(name).Elements().FirstOrDefault(proto => (int?)proto.Attribute("id") == id);
         }
 
         /// <summary>

@@ -142,7 +142,7 @@ namespace GameServer
                     JsonData questFight = _server.ReplyData(cmd);
                     session.hero["bquest_anger"] = 30;
                     // As the quest form counts it: a share of the hero's most energy, else the quest's energy, at least one.
-                    XElement quest = _prototype("bquests", _int(query, "id", 0));
+                    XElement quest = _server.Prototype("bquests", _int(query, "id", 0));
                     int percent = (int?)quest?.Attribute("energyPercent") ?? 0;
                     int questEnergy = percent != 0 ? percent * (int)session.KeptHeader["max_enrg"] / 100 : (int?)quest?.Attribute("energy") ?? 0;
                     session.Reply(cmd, _reward(session, questFight, questFight["qst"]["rwd"], ("energy", -Math.Max(1, questEnergy))));
@@ -1556,12 +1556,6 @@ namespace GameServer
                 }
             }
             return reward;
-        }
-
-        /// <summary>The prototype of that id in Resources/data/prototypes/&lt;file&gt;.xml, the data the client reads.</summary>
-        private XElement _prototype(string file, int id)
-        {
-            return _server.Prototypes(file).Elements().FirstOrDefault(proto => (int?)proto.Attribute("id") == id);
         }
 
         /// <summary>

@@ -144,6 +144,12 @@ namespace GameServer
             return XElement.Load(Path.Combine(options.ResourcesDir, "data", "prototypes", name + ".xml"));
         }
 
+        /// <summary>The prototype of that id in the game data Resources/data/prototypes/&lt;name&gt;.xml, or null.</summary>
+        internal XElement Prototype(string name, int id)
+        {
+            return Prototypes(name).Elements().FirstOrDefault(proto => (int?)proto.Attribute("id") == id);
+        }
+
         /// <summary>
         /// A setting of the config shared with the client (www/extres/config/shared_config.txt, NAME=value lines).
         /// </summary>
