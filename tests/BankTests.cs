@@ -186,9 +186,14 @@ public class BankTests
 		game.Tap(button.FindDescendantByName("action_button"));
 		SpecialOfferForm offer = game.Open<SpecialOfferForm>(5);
 		// The lot sells a tambourine (40 money in items.xml) at its discount of 50%.
-		int money = GameData.hero.money, tambourines = GameData.hero.items.FindAll(i => i.protoId == 2002).Count;
+		int money = GameData.hero.money, tambourines = GameData.hero.items.FindAll(i => i.protoId == 2002).Count, counter = GameData.findSpecialOffer(2001).startCounterValue;
 		game.Tap(offer.FindDescendant<SpecialOfferLotWidget>(l => true).FindDescendantByName("button_buy"));
-		Assert.True(game.RunUntil(() => GameData.findSpecialOffer(2001)?.startCounterValue == 9, 5));
+		Assert.True(game.RunUntil(() => GameData.findSpecialOffer(2001)?.startCounterValue == counter - 1, 5));
 		Assert.True(game.RunUntil(() => GameData.hero.money == money - 20 && GameData.hero.items.FindAll(i => i.protoId == 2002).Count == tambourines + 1, 5));
+		// The server's counter, asked when the button opens the offer again, is the one counted down.
+		game.Home();
+		game.Tap(button.FindDescendantByName("action_button"));
+		Assert.NotNull(game.Open<SpecialOfferForm>(5));
+		Assert.Equal(counter - 1, GameData.findSpecialOffer(2001).startCounterValue);
 	}
 }

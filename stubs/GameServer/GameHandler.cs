@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites and shares, the day's login reward, the kept notepad lists, the match-3 token shop, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites and shares, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -345,11 +345,21 @@ namespace GameServer
                     session.Reply(cmd, rated);
                     break;
                 case "soff.list":
-                    // The offers end a day from now (unix seconds).
+                    // The offers end a day from now (unix seconds); their counters are the hero's.
                     JsonData offers = _server.ReplyData(cmd);
                     foreach (JsonData offer in offers["l"])
+                    {
                         offer["et"] = (int)(Now() / 1000 + 24 * 3600);
+                        offer["cv"] = _offerCounter(session, (int)offer["id"]);
+                    }
                     session.Reply(cmd, offers);
+                    break;
+                case "soff.gc":
+                    // The counter of the offer asked.
+                    JsonData counter = Session.NewObject();
+                    counter["i"] = _int(query, "i", 0);
+                    counter["v"] = _offerCounter(session, (int)counter["i"]);
+                    session.Reply(cmd, counter);
                     break;
                 case "get.ll_reward":
                     // Once a day, the prize of the hero's day of the login reward (money, stars, coins) reaches the hero, whose next login offers the next day's.
@@ -1128,6 +1138,10 @@ namespace GameServer
                     items.Add(item);
                 else
                     item["id"] = 0;
+                // A special offer's item lot counts its offer down by one.
+                int offerId = _int(query, "soid", 0);
+                if (offerId != 0)
+                    _part(session.hero, "soffc")[offerId.ToString()] = _offerCounter(session, offerId) - 1;
                 session.Reply(cmd, reply);
             }
         }
@@ -1184,6 +1198,19 @@ namespace GameServer
                     return slot;
             }
             return -1;
+        }
+
+        /// <summary>The hero's counter of the special offer: soff.list.json's ("cv") less the lots the hero bought.</summary>
+        private int _offerCounter(Session session, int offer)
+        {
+            JsonData kept = Session.Get(_part(session.hero, "soffc"), offer.ToString());
+            if (kept != null) return (int)kept;
+            foreach (JsonData listed in _server.ReplyData("soff.list")["l"])
+            {
+                if ((int)listed["id"] == offer)
+                    return (int)listed["cv"];
+            }
+            return 0;
         }
 
         /// <summary>The discount in percent of the special offer's lot (soff.list.json), 0 for none.</summary>
