@@ -68,15 +68,24 @@ namespace GameServer
             lock (_byLogin)
             {
                 _byLogin[login] = hero;
-                if (_file != null)
-                {
-                    JsonData all = Session.NewObject();
-                    foreach (KeyValuePair<string, JsonData> pair in _byLogin)
-                        all[pair.Key] = pair.Value;
-                    Directory.CreateDirectory(Path.GetDirectoryName(_file));
-                    File.WriteAllText(_file, all.ToJson());
-                }
+                Save();
                 return hero;
+            }
+        }
+
+        /// <summary>
+        /// Writes the heroes as they are now (their header and items as the last changes left them) to heroes.json.
+        /// </summary>
+        public void Save()
+        {
+            lock (_byLogin)
+            {
+                if (_file == null) return;
+                JsonData all = Session.NewObject();
+                foreach (KeyValuePair<string, JsonData> pair in _byLogin)
+                    all[pair.Key] = pair.Value;
+                Directory.CreateDirectory(Path.GetDirectoryName(_file));
+                File.WriteAllText(_file, all.ToJson());
             }
         }
     }

@@ -93,6 +93,7 @@ namespace GameServer
             _smartFox.Stop();
             foreach (Session session in Sessions())
                 session.Close();
+            heroes.Save();
         }
 
         internal Session[] Sessions()
