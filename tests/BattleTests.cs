@@ -20,8 +20,7 @@ public class BattleTests
 	{
 		// An energy drink gives the hero a fight's energy, as the server keeps it.
 		BankTests.BuyDrink(game);
-		// Other tests' fights spend the hero's fights, set its rest time and mark the kept search's enemies as fought.
-		Logic.GameData.hero.fights = 10;
+		// Other tests' fights set the hero's rest time and mark the kept search's enemies as fought.
 		Logic.GameData.hero.atm = 0;
 		Logic.GameData.ClearFightList();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
@@ -98,9 +97,8 @@ public class BattleTests
 	[Fact]
 	public void NoFightsLeftOpensTheLicenseShopWithItsOffers()
 	{
-		game.Home();
+		BankTests.BuyDrink(game);
 		Logic.GameData.hero.fights = 0;
-		Logic.GameData.hero.energy = 10;
 		Logic.GameData.hero.atm = 0;
 		Logic.GameData.ClearFightList();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
@@ -118,7 +116,6 @@ public class BattleTests
 		game.Tap(license.buyButton);
 		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money - 20 && Logic.GameData.hero.fights > 0, 5));
-		Logic.GameData.hero.fights = 10;
 		game.Home();
 	}
 
