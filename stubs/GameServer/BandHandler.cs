@@ -28,12 +28,20 @@ namespace GameServer
 
         private readonly Server _server;
         private readonly Func<Session, JsonData, JsonData> _heroChanges;
+        private readonly Payment _pay;
 
-        /// <summary>heroChanges completes the header of a reply's hero changes (GameHandler's).</summary>
-        public BandHandler(Server server, Func<Session, JsonData, JsonData> heroChanges)
+        /// <summary>
+        /// Takes each cost from the hero's kept header into the reply's hero change, or fails the query
+        /// with the cost's code when the hero has too little; says whether it is paid (GameHandler's).
+        /// </summary>
+        internal delegate bool Payment(Session session, string cmd, JsonData reply, params (string currency, int cost, int code)[] costs);
+
+        /// <summary>heroChanges completes the header of a reply's hero changes, pay takes a price (GameHandler's).</summary>
+        public BandHandler(Server server, Func<Session, JsonData, JsonData> heroChanges, Payment pay)
         {
             _server = server;
             _heroChanges = heroChanges;
+            _pay = pay;
         }
 
         /// <summary>Answers the query if it is one of these; says whether it was.</summary>
@@ -225,7 +233,7 @@ namespace GameServer
                     bool inReals = (bool)(Session.Get(query, "reals") ?? false);
                     JsonData unlock = _server.ReplyData(cmd);
                     int unlockPrice = (int?)club?.Attribute(inReals ? "unlockReals" : "unlockMoney") ?? 0;
-                    if (!_pay(session, cmd, unlock, inReals ? "reals" : "wcoins", unlockPrice, inReals ? GROUP_CLUB_NOT_ENOUGH_REALS : GROUP_CLUB_NOT_ENOUGH_WAR_COINS))
+                    if (!_pay(session, cmd, unlock, (inReals ? "reals" : "wcoins", unlockPrice, inReals ? GROUP_CLUB_NOT_ENOUGH_REALS : GROUP_CLUB_NOT_ENOUGH_WAR_COINS)))
                         break;
                     JsonData cooldowns = _clubs(session);
                     JsonData cooldown = Session.NewObject();
@@ -234,13 +242,13 @@ namespace GameServer
                     cooldowns.Add(cooldown);
                     unlock["list"] = cooldowns;
                     unlock["clubId"] = unlocked;
-                    session.Reply(cmd, _heroChanges(session, unlock));
+                    session.Reply(cmd, unlock);
                     break;
                 case "gclub.start":
                     // The club's session, for its play price in war coins, runs from now; the hero changes carry it.
                     int started = _int(query, "clubId", 0);
                     JsonData start = _server.ReplyData(cmd);
-                    if (!_pay(session, cmd, start, "wcoins", (int?)_server.Prototype("group_clubs", started)?.Attribute("actionPrice") ?? 0, GROUP_CLUB_NOT_ENOUGH_WAR_COINS))
+                    if (!_pay(session, cmd, start, ("wcoins", (int?)_server.Prototype("group_clubs", started)?.Attribute("actionPrice") ?? 0, GROUP_CLUB_NOT_ENOUGH_WAR_COINS)))
                         break;
                     session.hero["clubId"] = started;
                     start["list"] = _clubs(session);
@@ -276,7 +284,7 @@ namespace GameServer
                     // A sign-up for a concert whose tournament asks for a ticket (tournaments.xml) spends one.
                     JsonData place = _server.ReplyData(cmd);
                     bool ticket = (bool?)_server.Prototype("tournaments", (int)concert["protoId"])?.Attribute("reqTicket") ?? false;
-                    if (add && ticket && !_pay(session, cmd, place, "cts", 1, CONCERT_HERO_HAS_NO_TICKETS))
+                    if (add && ticket && !_pay(session, cmd, place, ("cts", 1, CONCERT_HERO_HAS_NO_TICKETS)))
                         break;
                     Concerts(session)[concertId.ToString()] = add;
                     place["id"] = concertId;
@@ -567,20 +575,6 @@ namespace GameServer
                     return member;
             }
             return null;
-        }
-
-        /// <summary>
-        /// Takes the cost from the hero's kept header into the reply's hero change; when the hero has
-        /// too little, the query fails with the code instead. Says whether it is paid.
-        /// </summary>
-        private static bool _pay(Session session, string cmd, JsonData reply, string currency, int cost, int code)
-        {
-            int left = (int)session.KeptHeader[currency] - cost;
-            if (left < 0)
-                session.Fail(cmd, code, "Not enough " + currency + ".");
-            else
-                _header(reply)[currency] = left;
-            return left >= 0;
         }
 
         private JsonData _concert(int id)

@@ -40,7 +40,7 @@ namespace GameServer
         public GameHandler(Server server)
         {
             _server = server;
-            _bands = new BandHandler(server, _heroChanges);
+            _bands = new BandHandler(server, _heroChanges, _pay);
         }
 
         /// <summary>
@@ -628,7 +628,7 @@ namespace GameServer
                     // takes them, at the rate of m3.fnsh.json ("exchange" for its "coins"); the won item is kept.
                     JsonData m3Game = _server.ReplyData(cmd);
                     int m3Counted = _int(query, "coins", 0);
-                    m3Game["exchange"] = m3Counted * (int)m3Game["exchange"] / (int)m3Game["coins"];
+                    m3Game["exchange"] = _m3Money(m3Counted);
                     session.hero["m3tokens"] = m3Game["coins"] = m3Counted;
                     m3Game["score"] = _int(query, "score", 0);
                     m3Game["item"] = _keepNewItem(session, m3Game["item"]["protoId"]);
@@ -636,14 +636,13 @@ namespace GameServer
                     break;
                 case "m3.exch":
                     // The tokens left after a game go for money at the rate m3.fnsh offered ("exchange" for its "coins").
-                    JsonData m3Rate = _server.ReplyData("m3.fnsh");
-                    session.Reply(cmd, _change(session, Session.NewObject(), ("money", _int(session.hero, "m3tokens", 0) * (int)m3Rate["exchange"] / (int)m3Rate["coins"])));
+                    session.Reply(cmd, _change(session, Session.NewObject(), ("money", _m3Money(_int(session.hero, "m3tokens", 0)))));
                     session.hero["m3tokens"] = 0;
                     break;
                 case "m3.buy":
                     // The m3.shop item asked, for its token price out of the hero's tokens: the hero keeps it
                     // and gets it as a reward change, and the reply says what the tokens left fetch.
-                    JsonData m3Won = _server.ReplyData("m3.fnsh"), m3Offer = null;
+                    JsonData m3Offer = null;
                     foreach (JsonData offer in _server.ReplyData("m3.shop")["items"])
                         m3Offer = (int)offer["id"] == _int(query, "id", 0) ? offer : m3Offer;
                     int m3Tokens = _int(session.hero, "m3tokens", 0);
@@ -654,7 +653,7 @@ namespace GameServer
                     }
                     session.hero["m3tokens"] = m3Tokens -= (int)m3Offer["cost"];
                     JsonData m3Bought = Session.NewObject();
-                    m3Bought["exchange"] = m3Tokens * (int)m3Won["exchange"] / (int)m3Won["coins"];
+                    m3Bought["exchange"] = _m3Money(m3Tokens);
                     m3Bought["_n"] = JsonMapper.ToObject("[{\"_t\":1,\"type\":\"hero\",\"flags\":1024,\"rwrd\":[]}]");
                     m3Bought["_n"][0]["rwrd"].Add(_keepNewItem(session, m3Offer["protoId"]));
                     session.Reply(cmd, m3Bought);
@@ -1200,31 +1199,31 @@ namespace GameServer
             return -1;
         }
 
+        /// <summary>The money the match-3 tokens fetch, at the rate of m3.fnsh.json ("exchange" for its "coins").</summary>
+        private int _m3Money(int tokens)
+        {
+            JsonData rate = _server.ReplyData("m3.fnsh");
+            return tokens * (int)rate["exchange"] / (int)rate["coins"];
+        }
+
         /// <summary>The hero's counter of the special offer: soff.list.json's ("cv") less the lots the hero bought.</summary>
         private int _offerCounter(Session session, int offer)
         {
             JsonData kept = Session.Get(_part(session.hero, "soffc"), offer.ToString());
-            if (kept != null) return (int)kept;
-            foreach (JsonData listed in _server.ReplyData("soff.list")["l"])
-            {
-                if ((int)listed["id"] == offer)
-                    return (int)listed["cv"];
-            }
-            return 0;
+            return kept != null ? (int)kept : _int(_offer(offer), "cv", 0);
         }
 
         /// <summary>The discount in percent of the special offer's lot (soff.list.json), 0 for none.</summary>
         private int _lotDiscount(int offer, int lot)
         {
-            foreach (JsonData listed in _server.ReplyData("soff.list")["l"])
-            {
-                foreach (JsonData sold in listed["lot"])
-                {
-                    if ((int)listed["id"] == offer && (int)sold["id"] == lot)
-                        return (int)sold["ds"];
-                }
-            }
-            return 0;
+            JsonData listed = _offer(offer);
+            return _int(listed?["lot"].Cast<JsonData>().FirstOrDefault(sold => (int)sold["id"] == lot), "ds", 0);
+        }
+
+        /// <summary>The special offer of that id in soff.list.json, or null.</summary>
+        private JsonData _offer(int id)
+        {
+            return _server.ReplyData("soff.list")["l"].Cast<JsonData>().FirstOrDefault(listed => (int)listed["id"] == id);
         }
 
         /// <summary>
@@ -1764,52 +1763,56 @@ namespace GameServer
         private JsonData _otherHero(JsonData hero, int id)
         {
             HashSet<string> set = new HashSet<string>();
-            foreach (string file in Directory.GetFiles(_server.options.RepliesDir, "*.json"))
-                _nameOther(JsonMapper.ToObject(File.ReadAllText(file)), hero, id, set);
+            foreach (JsonData entry in _namedHeroes().Where(entry => (int)_heroKey(entry) == id))
+            {
+                foreach (string field in entry.Keys)
+                {
+                    if (!OTHER_HERO_FIELDS.TryGetValue(field, out string to) || !set.Add(to))
+                        continue;
+                    if (Array.IndexOf(STATS, to) < 0)
+                        hero[to] = entry[field];
+                    else
+                        hero["base"][to] = hero["actual"][to] = entry[field];
+                }
+            }
             return hero;
         }
 
-        private static void _nameOther(JsonData data, JsonData hero, int id, HashSet<string> set)
-        {
-            if (data.IsArray)
-            {
-                foreach (JsonData item in data)
-                    _nameOther(item, hero, id, set);
-            }
-            if (!data.IsObject)
-                return;
-            JsonData key = Session.Get(data, "hid") ?? Session.Get(data, "id");
-            JsonData name = Session.Get(data, "name") ?? Session.Get(data, "n");
-            foreach (string field in key != null && key.IsInt && (int)key == id && name != null && name.IsString && (string)name != "" ? data.Keys : new string[0])
-            {
-                if (!OTHER_HERO_FIELDS.TryGetValue(field, out string to) || !set.Add(to))
-                    continue;
-                if (Array.IndexOf(STATS, to) < 0)
-                    hero[to] = data[field];
-                else
-                    hero["base"][to] = hero["actual"][to] = data[field];
-            }
-            // A band's ranks have ids of their own.
-            foreach (string field in data.Keys.Where(field => field != "ranks"))
-                _nameOther(data[field], hero, id, set);
-        }
-
-        /// <summary>Whether a kept hero has the name, or a hero the replies name as _otherHero reads them ("hid", else "id").</summary>
+        /// <summary>Whether a kept hero has the name, or a hero the replies name (_namedHeroes).</summary>
         private bool _heroNamed(string name)
         {
-            return _server.heroes.NameTaken(name) || Directory.GetFiles(_server.options.RepliesDir, "*.json").Any(file => _named(JsonMapper.ToObject(File.ReadAllText(file)), name));
+            return _server.heroes.NameTaken(name) || _namedHeroes().Any(entry => string.Equals((string)_heroName(entry), name, StringComparison.OrdinalIgnoreCase));
         }
 
-        private static bool _named(JsonData data, string name)
+        /// <summary>
+        /// Each entry of the reply files that names a hero (an id "hid", else "id", and a name "name",
+        /// else "n"), in the files' order, outer entries first.
+        /// </summary>
+        private IEnumerable<JsonData> _namedHeroes()
+        {
+            return Directory.GetFiles(_server.options.RepliesDir, "*.json").SelectMany(file => _named(JsonMapper.ToObject(File.ReadAllText(file))));
+        }
+
+        private static IEnumerable<JsonData> _named(JsonData data)
         {
             if (data.IsArray)
-                return data.Cast<JsonData>().Any(item => _named(item, name));
+                return data.Cast<JsonData>().SelectMany(_named);
             if (!data.IsObject)
-                return false;
-            JsonData key = Session.Get(data, "hid") ?? Session.Get(data, "id");
-            JsonData named = Session.Get(data, "name") ?? Session.Get(data, "n");
-            return key != null && key.IsInt && named != null && named.IsString && (string)named != "" && string.Equals((string)named, name, StringComparison.OrdinalIgnoreCase)
-                || data.Keys.Any(field => _named(data[field], name));
+                return Enumerable.Empty<JsonData>();
+            JsonData key = _heroKey(data), name = _heroName(data);
+            IEnumerable<JsonData> self = key != null && key.IsInt && name != null && name.IsString && (string)name != "" ? new[] { data } : Enumerable.Empty<JsonData>();
+            // A band's ranks have ids of their own.
+            return self.Concat(data.Keys.Where(field => field != "ranks").SelectMany(field => _named(data[field])));
+        }
+
+        private static JsonData _heroKey(JsonData entry)
+        {
+            return Session.Get(entry, "hid") ?? Session.Get(entry, "id");
+        }
+
+        private static JsonData _heroName(JsonData entry)
+        {
+            return Session.Get(entry, "name") ?? Session.Get(entry, "n");
         }
 
         /// <summary>Whether the query sets the flag.</summary>
