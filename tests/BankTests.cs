@@ -152,10 +152,9 @@ public class BankTests
 	[Fact]
 	public void TicketBarSellsATicketForItsRubies()
 	{
-		int reals = GameData.hero.reals, tickets = GameData.hero.cts;
-		TapHudBar(game, "ticket_bar");
-		game.Tap(game.Open<ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => GameData.hero.reals == reals - GameData.ticketPrice && GameData.hero.cts == tickets + 1, 5));
+		int reals = GameData.hero.reals;
+		ConcertTests.BuyTicket(game);
+		Assert.Equal(reals - GameData.ticketPrice, GameData.hero.reals);
 	}
 
 	/// <summary>The week's account chosen in the VIP club, from the shop, and the buy button tapped.</summary>
