@@ -730,9 +730,13 @@ namespace GameServer
             return reply;
         }
 
+        /// <summary>How far the stand-in's clock is moved from the machine's, in ms (a test moves it; the client's clock stays).</summary>
+        public static long Moved;
+
+        /// <summary>The stand-in's clock: the machine's, moved by Moved (unix ms).</summary>
         public static long Now()
         {
-            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + Moved;
         }
 
         private void _enter(Session session)
