@@ -157,6 +157,38 @@ public class BankTests
 		Assert.Equal(reals - GameData.ticketPrice, GameData.hero.reals);
 	}
 
+	// A week's account bought, then the server's clock moved past its end (the client's takes the server's
+	// at a new login): the header the client then asks for ends the account, and the client asks no more.
+	[Fact]
+	public void AVipWeekThatRanOutEndsWithTheServersHeaderAndItsQueries()
+	{
+		HeroData hero = GameData.hero;
+		BuyTheWeeksAccount();
+		Assert.True(game.RunUntil(() => hero.hasVipAccount(), 5));
+		try
+		{
+			GameServer.GameHandler.Moved = (hero.acu + 60) * 1000L - GameServer.GameHandler.Now();
+			game.Restart();
+			Assert.True(game.RunUntil(() => !GameData.hero.acc, 5));
+			int asked = Asked(game, "get.header");
+			Assert.NotEqual(0, asked);
+			game.RunUntil(() => false, 3);
+			Assert.Equal(asked, Asked(game, "get.header"));
+		}
+		finally
+		{
+			GameServer.GameHandler.Moved = 0;
+			game.Restart();
+			game.Home();
+		}
+	}
+
+	/// <summary>How many times the log shows the query sent.</summary>
+	private static int Asked(GameFixture game, string query)
+	{
+		return System.Linq.Enumerable.Count(game.Logged, line => line.Contains("SendQuery: " + query + ","));
+	}
+
 	/// <summary>The week's account chosen in the VIP club, from the shop, and the buy button tapped.</summary>
 	private void BuyTheWeeksAccount()
 	{

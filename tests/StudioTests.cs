@@ -133,6 +133,22 @@ public class StudioTests
 		game.Home();
 	}
 
+	// A description typed in the studio's info tab is the hero's: it is there after a new login.
+	[Fact]
+	public void DescriptionTypedInTheStudioIsThereAfterANewLogin()
+	{
+		Gui.StudioForm studio = OpenStudio();
+		game.Tap(studio.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "info"));
+		game.Type((Gui.EditBoxWidget)studio.FindDescendantByName("label_info"), "Bass since 1999");
+		game.Tap(studio.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "inventory"));
+		game.Restart();
+		studio = OpenStudio();
+		game.Tap(studio.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "info"));
+		var box = (Gui.EditBoxWidget)studio.FindDescendantByName("label_info");
+		Assert.True(game.RunUntil(() => box.EditWidget.Text == "Bass since 1999", 5));
+		game.Home();
+	}
+
 	[Fact]
 	public void AbilityHintShowsTheServersHints()
 	{

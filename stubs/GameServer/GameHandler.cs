@@ -72,6 +72,28 @@ namespace GameServer
                     token["chtkn"] = session.chatToken;
                     session.Reply(cmd, token);
                     break;
+                case "get.header":
+                    // The hero's kept header under its id; a VIP account whose end (acu, unix seconds) has passed is over.
+                    JsonData ownHeader = session.KeptHeader, sentHeader = Session.NewObject();
+                    if ((bool)ownHeader["acc"] && (int)ownHeader["acu"] * 1000L <= Now())
+                        ownHeader["acc"] = false;
+                    foreach (string key in ownHeader.Keys)
+                        sentHeader[key] = ownHeader[key];
+                    sentHeader["id"] = session.hero["id"];
+                    session.Reply(cmd, sentHeader);
+                    break;
+                case "update.chg_dsc":
+                    // The hero keeps the description typed in its studio.
+                    session.hero["desc"] = Session.Get(query, "desc") ?? "";
+                    session.Reply(cmd, Session.NewObject());
+                    break;
+                case "get.hero_desc":
+                    // The description kept with the hero asked; a hero the stand-in does not keep has none.
+                    JsonData described = Session.NewObject();
+                    described["id"] = _int(query, "hid", (int)session.hero["id"]);
+                    described["desc"] = Session.Get(_server.heroes.ById((int)described["id"]), "desc") ?? "";
+                    session.Reply(cmd, described);
+                    break;
                 case "create.chkhn":
                     string name = (string)Session.Get(query, "name");
                     JsonData check = Session.NewObject();

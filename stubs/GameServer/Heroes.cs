@@ -45,6 +45,19 @@ namespace GameServer
             }
         }
 
+        /// <summary>The kept hero of that id, or null.</summary>
+        public JsonData ById(int id)
+        {
+            lock (_byLogin)
+            {
+                foreach (JsonData hero in _byLogin.Values)
+                {
+                    if ((int)hero["id"] == id) return hero;
+                }
+                return null;
+            }
+        }
+
         /// <summary>
         /// Keeps the hero under the login with the next free id and returns it.
         /// </summary>
