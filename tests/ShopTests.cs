@@ -78,6 +78,30 @@ public class ShopTests
 		Assert.Equal(Gui.Widget.Age.Constructed, shop.GetAge());
 	}
 
+	// Two golden microphones bought for their stars (2 each, items.xml): the shop buys none back for money,
+	// so the sell slot offers to throw each away; the one thrown is gone, the other stays, and after a new
+	// login neither is there.
+	[Fact]
+	public void AnItemTheShopDoesNotBuyBackIsThrownAway()
+	{
+		BankTests.StarsFor(game, 4);
+		Gui.CityShopForm shop = OpenFromCity<Gui.CityShopForm>("btn_shop");
+		Logic.Item[] microphones = { Buy(game, shop, 2020, 0), Buy(game, shop, 2020, 0) };
+		foreach (Logic.Item item in microphones)
+		{
+			game.Tap(shop.FindDescendant<Gui.ItemSlotWidget>(s => s.Item != null && s.Item.id == item.id));
+			game.Tap(shop.FindDescendantByName("sell_slot"));
+			Gui.ShopBuyMessageForm drop = game.Open<Gui.ShopBuyMessageForm>(5);
+			Assert.Equal("Throw away", ((Gui.ButtonWidget)drop.FindDescendantByName("button_ok")).Text);
+			game.Tap(drop.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => Logic.GameData.hero.findItem(item.id) == null, 5));
+			Assert.Equal(item == microphones[0], Logic.GameData.hero.findItem(microphones[1].id) != null);
+		}
+		game.Restart();
+		Assert.DoesNotContain(Logic.GameData.hero.items, i => microphones.Any(m => m.id == i.id));
+		game.Home();
+	}
+
 	private Gui.StudioForm OpenStudio()
 	{
 		game.Home();

@@ -133,6 +133,38 @@ public class StudioTests
 		game.Home();
 	}
 
+	// A backpack slot, at the end of the backpack scrolled to, adds one for the 5 rubies the login gave as its
+	// price; with fewer rubies on the server (the client's stay as they are), the server refuses it.
+	[Fact]
+	public void BuyingABackpackSlotAddsOneAndTooFewRubiesAreRefused()
+	{
+		Logic.HeroData hero = Logic.GameData.hero;
+		int slots = hero.slots, reals = hero.reals;
+		BuyBackpackSlot();
+		Assert.True(game.RunUntil(() => hero.slots == slots + 1 && hero.reals == reals - 5, 5));
+		LitJson.JsonData kept = System.Linq.Enumerable.First(game.Server.Sessions(), s => s.zone != GameServer.Session.ChatZone).KeptHeader;
+		kept["reals"] = 4;
+		try
+		{
+			BuyBackpackSlot();
+			Assert.Equal("Not enough money for a slot.", MailTests.Texts(game.Open<Gui.MessageForm>(5), "label_text")[0]);
+			Assert.Equal(slots + 1, hero.slots);
+		}
+		finally
+		{
+			kept["reals"] = reals - 5;
+		}
+		game.Home();
+	}
+
+	private void BuyBackpackSlot()
+	{
+		Gui.StudioForm studio = OpenStudio();
+		BankTests.Drag(game, studio.FindDescendantByName("scroll_iventory"), new Geom2d.Vector(0, 240));
+		game.Tap(Find<Gui.InventoryAddSlotButton>(studio, b => b.Parent.Name == "backpack_slots"));
+		game.Tap(game.Open<Gui.MessageForm_CurrencyBalance>(5).FindDescendantByName("button_ok"));
+	}
+
 	// A description typed in the studio's info tab is the hero's: it is there after a new login.
 	[Fact]
 	public void DescriptionTypedInTheStudioIsThereAfterANewLogin()

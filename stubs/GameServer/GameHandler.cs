@@ -23,6 +23,7 @@ namespace GameServer
         public const int CLUB_INSUFFICIENT_REALS = 1810;
         public const int CLUB_INSUFFICIENT_MONEY = 1811;
         public const int INVENTORY_CANNOT_MOVE = 710;
+        public const int INVENTORY_CANNOT_DROP = 708;
         public const int INVENTORY_CANNOT_BUY_SLOT_NOT_ENOUGHT_RESOURCES = 714;
         private const int EQUIP_SLOTS = 7;
         /// <summary>Seconds between the map's changes of hands, which fall on the full period.</summary>
@@ -454,7 +455,23 @@ namespace GameServer
                     _moveItem(session, query);
                     break;
                 case "inv.bbs":
-                    _buyBattleSlot(session);
+                    _buySlot(session, cmd, "bts", "btsp");
+                    break;
+                case "inv.buyslot":
+                    _buySlot(session, cmd, "slots", "slotp");
+                    break;
+                case "inv.drop":
+                    // The hero's kept item asked is thrown away.
+                    JsonData dropped = _keptItem(session, _int(query, "id", 0));
+                    if (dropped == null)
+                    {
+                        session.Fail(cmd, INVENTORY_CANNOT_DROP, "No such item.");
+                        break;
+                    }
+                    _inventory(session)["items"].Remove(dropped);
+                    JsonData thrown = Session.NewObject();
+                    thrown["id"] = dropped["id"];
+                    session.Reply(cmd, thrown);
                     break;
                 case "inv.use":
                     // The item asked is used up: the hero's kept item (its prototype named) leaves the inventory.
@@ -832,6 +849,9 @@ namespace GameServer
                 if (kept.ContainsKey(key))
                     hero[key] = kept[key];
             }
+            // The backpack slots the hero bought.
+            if (kept.ContainsKey("slots"))
+                hero["slots"] = kept["slots"];
             // The hero changes build on the header sent at the first login (the kept hero's level and toxicity among it).
             if (header == null) kept["header"] = hero;
             // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
@@ -1120,19 +1140,20 @@ namespace GameServer
         }
 
         /// <summary>
-        /// One battle slot more than the hero keeps (at first get.hero.json's "bts") for get.hero.json's
-        /// battle slot price (btsp), taken from the rubies of the hero's kept header.
+        /// One slot more than the hero keeps under the key (battle slots "bts", backpack slots "slots";
+        /// at first get.hero.json's hero's) for get.hero.json's price of such a slot (btsp, slotp), taken
+        /// from the rubies of the hero's kept header.
         /// </summary>
-        private void _buyBattleSlot(Session session)
+        private void _buySlot(Session session, string cmd, string key, string price)
         {
             JsonData login = _server.ReplyData("get.hero");
             JsonData reply = Session.NewObject();
-            reply["bts"] = _int(session.hero, "bts", (int)login["hero"]["bts"]) + 1;
-            reply["price"] = _int(login, "btsp", 0);
-            if (_pay(session, "inv.bbs", reply, ("reals", (int)reply["price"], INVENTORY_CANNOT_BUY_SLOT_NOT_ENOUGHT_RESOURCES)))
+            reply[key] = _int(session.hero, key, (int)login["hero"][key]) + 1;
+            reply["price"] = _int(login, price, 0);
+            if (_pay(session, cmd, reply, ("reals", (int)reply["price"], INVENTORY_CANNOT_BUY_SLOT_NOT_ENOUGHT_RESOURCES)))
             {
-                session.hero["bts"] = reply["bts"];
-                session.Reply("inv.bbs", reply);
+                session.hero[key] = reply[key];
+                session.Reply(cmd, reply);
             }
         }
 
@@ -1148,7 +1169,7 @@ namespace GameServer
             XElement proto = _itemProto("id", _int(query, "id", 0).ToString());
             JsonData items = _inventory(session)["items"];
             JsonData price = proto == null ? null : cmd == "promo.buy" ? _presentPrice(query) : _price(proto, _lotDiscount(_int(query, "soid", 0), _int(query, "solid", 0)));
-            JsonData item = proto == null ? null : _newItem(items, proto);
+            JsonData item = proto == null ? null : _newItem(session, proto);
             if (price == null || item == null)
             {
                 session.Fail(cmd, price == null ? SHOP_CANT_BE_BOUGHT : SHOP_NO_PLACE_TO_STORE, "The item cannot be bought.");
@@ -1187,9 +1208,10 @@ namespace GameServer
         /// A new item of the prototype in the first free backpack slot, under the id after the kept
         /// items' last (the caller keeps it); null when no slot is free.
         /// </summary>
-        private JsonData _newItem(JsonData items, XElement proto)
+        private JsonData _newItem(Session session, XElement proto)
         {
-            int slot = _freeSlot(items);
+            JsonData items = _inventory(session)["items"];
+            int slot = _freeSlot(session, items);
             if (slot < 0)
                 return null;
             JsonData item = JsonMapper.ToObject("{\"lvl\":0,\"up\":0,\"upr\":0,\"bag\":0,\"hits\":0,\"achrg\":0,\"chrgId\":0}");
@@ -1204,7 +1226,7 @@ namespace GameServer
         private JsonData _keepNewItem(Session session, JsonData protoId)
         {
             JsonData items = _inventory(session)["items"];
-            JsonData item = _newItem(items, _itemProto("id", protoId.ToString()));
+            JsonData item = _newItem(session, _itemProto("id", protoId.ToString()));
             if (item != null)
                 items.Add(item);
             return item;
@@ -1213,10 +1235,10 @@ namespace GameServer
         /// <summary>The item types of items.xml in the order of their numbers (GameEnum.eItems).</summary>
         private static readonly string[] ITEM_TYPES = { "ITEM_NONE", "ITEM_WEAPON", "ITEM_CARD", "ITEM_STUDIO", "ITEM_STIMULATOR", "ITEM_PRESENT", "ITEM_PET", "ITEM_AMULET", "ITEM_CLUB", "ITEM_QUEST", "ITEM_BAG", "ITEM_PANDORA_BOX", "ITEM_CHARGE" };
 
-        /// <summary>The first backpack slot (of get.hero.json's "slots") that no kept item stands in, or -1.</summary>
-        private int _freeSlot(JsonData items)
+        /// <summary>The first backpack slot (of the hero's kept "slots", at first get.hero.json's hero's) that no kept item stands in, or -1.</summary>
+        private int _freeSlot(Session session, JsonData items)
         {
-            int slots = _int(_server.ReplyData("get.hero"), "slots", 0);
+            int slots = _int(session.hero, "slots", (int)_server.ReplyData("get.hero")["hero"]["slots"]);
             for (int slot = 0; slot < slots; slot++)
             {
                 if (_itemAt(items, slot, 0, 0) == null)
