@@ -15,7 +15,7 @@ public class BankTests
 		this.game = game;
 	}
 
-	private static void TapHudBar(GameFixture game, string bar)
+	internal static void TapHudBar(GameFixture game, string bar)
 	{
 		game.Home();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName(bar).FindDescendantByName("action_button"));

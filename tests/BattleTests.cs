@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using BattleSerializer;
 using BattleSerialiser;
@@ -25,6 +26,83 @@ public class BattleTests
 		Logic.GameData.ClearFightList();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
 		return game.Open<Gui.FindEnemyForm>(5);
+	}
+
+	/// <summary>
+	/// Wins NPC fights from the HUD's attack button until the hero has that level, as a person would:
+	/// an energy drink when the energy is short of a fight's, a license when no fight is left, OK on
+	/// each level-up.
+	/// </summary>
+	internal static void ReachLevel(GameFixture game, int level)
+	{
+		while (Logic.GameData.hero.lvl < level)
+		{
+			int before = Logic.GameData.hero.lvl;
+			WinNpcFight(game);
+			if (Logic.GameData.hero.lvl > before)
+				game.Tap(game.Open<Gui.LevelUpForm>(10).FindDescendantByName("button_ok"));
+			game.Home();
+		}
+	}
+
+	/// <summary>An NPC fight from the HUD's attack button won and left (energy and a fight bought first when short).</summary>
+	internal static void WinNpcFight(GameFixture game)
+	{
+		int exp = Logic.GameData.hero.exp;
+		if (Logic.GameData.hero.energy < Logic.BattleHandler.FIGHT_ENERGY_COST)
+			BankTests.BuyDrink(game);
+		if (Logic.GameData.hero.fights == 0)
+			BuyLicense(game);
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_attack"));
+		Gui.FindEnemyForm find = game.Open<Gui.FindEnemyForm>(5);
+		// A fought NPC stays in the kept search, its fight disabled: the find button searches anew.
+		if (!game.RunUntil(() => find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is Logic.NPCSearchData && s.CanFight) != null, 3))
+		{
+			var button = (Gui.ButtonWidget)find.FindDescendantByName("button_find");
+			Assert.True(game.RunUntil(() => button.GetState() == Gui.ButtonWidget.State.Normal, 10));
+			game.Tap(button);
+		}
+		Gui.BattleArenaForm arena = new BattleTests(game).FightFromSearch<Logic.NPCSearchData>(find, true);
+		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.exp > exp, 5));
+		game.Tap(arena.FindDescendantByName("button_exit"));
+		// A tap beside the search's widgets goes back to the map.
+		game.Tap(game.Open<Gui.FindEnemyForm>(5).FindDescendantByName("label_regionname"));
+	}
+
+	// A won fight that brings the exp to expNext raises the level: update.lup, asked once, brings the
+	// next level with its expNext and training point, which LevelUpForm shows; no more is asked.
+	[Fact]
+	public void AFightWonToExpNextRaisesTheLevelOnce()
+	{
+		Logic.HeroData hero = Logic.GameData.hero;
+		int level = hero.lvl, ups = hero.ups, expNext = hero.expNext;
+		int before = game.Logged.Count;
+		while (hero.exp < expNext)
+			WinNpcFight(game);
+		Gui.LevelUpForm form = game.Open<Gui.LevelUpForm>(10);
+		Assert.NotNull(form);
+		Assert.Equal(Common.TextManager.Singleton.ParseAndFormat("LEVEL_UP_TEXT", level + 1), ((Gui.TextWidget)form.FindDescendantByName("label_level")).Text);
+		Assert.Equal(new[] { level + 1, ups + 1 }, new[] { hero.lvl, hero.ups });
+		Assert.True(hero.expNext > hero.exp);
+		game.RunUntil(() => false, 3);
+		Assert.Single(game.Logged.Skip(before), line => line.Contains("\"c\":\"update.lup\""));
+		game.Tap(form.FindDescendantByName("button_ok"));
+		game.Home();
+	}
+
+	/// <summary>A fight license (id 4) bought from the license shop of the HUD's fights bar.</summary>
+	private static void BuyLicense(GameFixture game)
+	{
+		int fights = Logic.GameData.hero.fights;
+		BankTests.TapHudBar(game, "fights_bar");
+		Gui.LicenseShopForm shop = game.Open<Gui.LicenseShopForm>(5);
+		Gui.LicenseSlotWidget license = null;
+		Assert.True(game.RunUntil(() => (license = shop.FindDescendant<Gui.LicenseSlotWidget>(s => s.Proto != null && s.Proto.id == 4)) != null, 5));
+		game.Tap(license.buyButton);
+		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.fights > fights, 5));
+		game.Home();
 	}
 
 	private Gui.BattleArenaForm FightFromSearch<T>(Gui.FindEnemyForm find, bool toEnd)

@@ -167,6 +167,23 @@ public class MiniGameTests
 		game.RunUntil(Count, 0.1);
 	}
 
+	// The music box opens from level 5: below it the HUD's button says so, and the levels fights win open it.
+	[Fact]
+	public void MusBoxOpensOnceFightsRaiseTheLevelToFive()
+	{
+		game.Home();
+		if (Logic.GameData.hero.lvl < Logic.HeroData.MINIGAME_REQUIRED_LEVEL)
+		{
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_musbox"));
+			Assert.Equal("The music box opens at level 5.", MailTests.Texts(game.Open<Gui.MessageForm>(5), "label_text").Single());
+			game.Home();
+		}
+		BattleTests.ReachLevel(game, Logic.HeroData.MINIGAME_REQUIRED_LEVEL);
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_musbox"));
+		Assert.NotNull(game.Open<Gui.MusBoxForm>(5));
+		game.Home();
+	}
+
 	[Fact]
 	public void MusBoxGamePlayedToItsEndShowsItsPrizeAndTheShopSellsAndExchangesTheTokens()
 	{

@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites and shares, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites and shares, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -405,6 +405,11 @@ namespace GameServer
                     money["tm"] = Now();
                     session.Reply(cmd, money);
                     break;
+                case "update.lup":
+                    // Once the hero's exp reaches expNext, the next level (update.lup.json's table): its
+                    // expNext and its training points.
+                    session.Reply(cmd, _levelUp(session));
+                    break;
                 case "update.toxic":
                     // The hero's toxicity as the last hero changes left it, with the reply file's time.
                     JsonData toxic = _server.ReplyData(cmd);
@@ -810,8 +815,13 @@ namespace GameServer
                 if (kept.ContainsKey(key))
                     hero[key] = kept[key];
             }
-            // The hero changes build on the header sent at the first login (the kept hero's level and toxicity among it).
-            if (header == null) kept["header"] = hero;
+            // The hero changes build on the header sent at the first login (the kept hero's level and toxicity among it,
+            // and that level's expNext).
+            if (header == null)
+            {
+                hero["expNext"] = _level((int)hero["lvl"])["expNext"];
+                kept["header"] = hero;
+            }
             // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
             if ((bool)reply["login"] && _int(kept, "llt", 0) != _today())
                 reply["offntf"] = JsonMapper.ToObject("[" + _dailyReward(kept).ToJson() + "]");
@@ -1586,6 +1596,28 @@ namespace GameServer
                 }
             }
             return reward;
+        }
+
+        /// <summary>The level's row of update.lup.json's table (its expNext and training points), the last one past its end.</summary>
+        private JsonData _level(int level)
+        {
+            JsonData levels = _server.ReplyData("update.lup")["levels"];
+            return levels[Math.Clamp(level, 1, levels.Count) - 1];
+        }
+
+        /// <summary>
+        /// The hero change of the next level, its expNext and its training points added, once the hero's
+        /// exp has reached expNext (else the header as it is).
+        /// </summary>
+        private JsonData _levelUp(Session session)
+        {
+            JsonData header = session.KeptHeader;
+            if ((int)header["exp"] < (int)header["expNext"])
+                return _change(session, Session.NewObject());
+            JsonData next = _level((int)header["lvl"] + 1);
+            JsonData reply = _change(session, Session.NewObject(), ("lvl", 1), ("ups", (int)next["ups"]));
+            reply["_n"][0]["header"]["expNext"] = next["expNext"];
+            return reply;
         }
 
         /// <summary>
