@@ -96,6 +96,42 @@ public class TrainingTests
 		}
 	}
 
+	// Master 2 picked: its program seen, then the change paid for the rubies train.programs gives; the masters'
+	// screen names it the hero's master when it opens again. Master 1 is taken back the same way.
+	[Fact]
+	public void AnotherMasterIsTakenForTheChangeCost()
+	{
+		if (Logic.GameData.hero.ups == 0)
+			BattleTests.ReachLevel(game, Logic.GameData.hero.lvl + 1);
+		BankTests.StarsFor(game, 5);
+		try
+		{
+			TakeMaster(2);
+			var title = (Gui.TextWidget)Gui.TrainingForm.WidgetFindHelper.findTagNameChild("trainer2_on", "label_title", OpenFromCity<Gui.TrainingForm>("btn_masters").FindDescendantByName("switch_portraits"));
+			Assert.True(game.RunUntil(() => title.Text.StartsWith("Master of voice") && title.Text.Contains("(your master)"), 5));
+		}
+		finally
+		{
+			if (Logic.GameData.currentMasterID != 1)
+				TakeMaster(1);
+			game.Home();
+		}
+	}
+
+	/// <summary>The master of that id picked on the masters' screen, its program seen if none is, and the change paid.</summary>
+	private void TakeMaster(int id)
+	{
+		Gui.TrainingForm form = OpenFromCity<Gui.TrainingForm>("btn_masters");
+		game.Tap(form.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "Master" + id));
+		var button = (Gui.ButtonWidget)form.FindDescendantByName("button_center");
+		if (Logic.GameData.getMaster(id).program == null)
+			game.Tap(button);
+		Assert.True(game.RunUntil(() => button.Text.StartsWith("Change master for <font=tahoma_bold_14_border_smooth>10<"), 5));
+		int reals = Logic.GameData.hero.reals;
+		game.Tap(button);
+		Assert.True(game.RunUntil(() => Logic.GameData.currentMasterID == id && Logic.GameData.hero.reals == reals - 10, 5));
+	}
+
 	// The style is changed from the masters' screen: the offer, the style screen, the server's
 	// price agreed to; the hero the server sends again has the new style. The style is changed
 	// back the same way.
@@ -208,10 +244,11 @@ public class TrainingTests
 	}
 
 	// The hero's broken item put on the upgrade slot gets the server's repair price; the free
-	// master repairs it for money.
+	// master repairs it for money. The sure master's upgrade then sends it back whole.
 	[Fact]
-	public void LaboratoryRepairsABrokenItem()
+	public void LaboratoryRepairsABrokenItemWhichStaysRepairedAfterTheSureUpgrade()
 	{
+		BankTests.StarsFor(game, 4);
 		Gui.LabForm lab = OpenFromCity<Gui.LabForm>("btn_laboratory");
 		Gui.Widget upgrade = lab.FindDescendantByName("upgrade_slot");
 		Logic.Item item = Logic.GameData.hero.findItem(2003);
@@ -221,6 +258,11 @@ public class TrainingTests
 		Assert.True(game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master1_price1")).Text.StartsWith("30 "), 5));
 		game.Tap(lab.FindDescendantByName("button_master1"));
 		Assert.True(game.RunUntil(() => !item.br, 10));
+		int level = item.lvl;
+		Assert.True(game.RunUntil(() => ((Gui.TextWidget)lab.FindDescendantByName("label_master2_price4")).Text.StartsWith("60 "), 5));
+		game.Tap(lab.FindDescendantByName("button_master2"));
+		Assert.True(game.RunUntil(() => item.lvl == level + 1, 10));
+		Assert.False(item.br);
 		game.Home();
 	}
 

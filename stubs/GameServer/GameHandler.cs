@@ -564,6 +564,22 @@ namespace GameServer
                     look["levelUpData"] = JsonMapper.ToObject(program.ToJson());
                     session.Reply(cmd, cmd == "train.refresh" ? _charge(session, look, "reals", (int)_server.ReplyData("train.programs")["refreshCost"]) : look);
                     break;
+                case "train.programs":
+                    // The reply file's programs and prices, for the hero's kept master.
+                    JsonData programs = _server.ReplyData(cmd);
+                    programs["masterId"] = _int(session.hero, "master", (int)programs["masterId"]);
+                    session.Reply(cmd, programs);
+                    break;
+                case "train.change":
+                    // The hero takes the master asked, for train.programs.json's change cost in rubies, and keeps it.
+                    JsonData newMaster = Session.NewObject();
+                    newMaster["masterId"] = _int(query, "master", 1);
+                    if (_pay(session, cmd, newMaster, ("reals", (int)_server.ReplyData("train.programs")["changeCost"], UPDATE_NOT_ENOUGH_REALS)))
+                    {
+                        session.hero["master"] = newMaster["masterId"];
+                        session.Reply(cmd, newMaster);
+                    }
+                    break;
                 case "train.apply":
                     // The hero trains with the asked master's program for a training point (the program's
                     // stats added) and keeps the program for a rollback.
@@ -632,6 +648,8 @@ namespace GameServer
                         break;
                     }
                     _list(session.hero, "repaired").Add(repairId);
+                    // The kept item is whole again: the sure master's upgrade sends it so.
+                    _keptItem(session, repairId)["br"] = false;
                     JsonData repaired = Session.NewObject();
                     repaired["id"] = repairId;
                     JsonData stars = Session.Get(query, "stars");
