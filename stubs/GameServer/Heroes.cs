@@ -1,4 +1,4 @@
-// Stands in for the game server's hero storage: heroes kept by login name, in memory and in heroes.json when a data folder is set.
+// Stands in for the game server's hero storage: heroes kept by login name (and found by id), in memory and in heroes.json when a data folder is set.
 using System;
 using System.Collections.Generic;
 using System.IO;
