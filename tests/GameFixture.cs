@@ -149,7 +149,28 @@ public class GameFixture : IDisposable
 	public void Tap(Gui.Widget widget)
 	{
 		Settle();
-		Geom2d.Vector at = (widget.ScreenRect.Center * Gui.GuiSystem.Scale + Gui.GuiSystem.Translation) * GuiScreenInfo.AvRatio();
+		Click(widget.ScreenRect.Center);
+	}
+
+	/// <summary>A click on the text's first link of that kind ("hero_id": a hero's name), where it is drawn.</summary>
+	public void TapLink(Gui.TextWidget text, string kind)
+	{
+		Settle();
+		Geom2d.Rect rect = text.ScreenRect;
+		for (float y = rect.Y + 2; y < rect.Y + rect.Height; y += 4)
+			for (float x = rect.X + 2; x < rect.X + rect.Width; x += 4)
+				if (text.GetHint(new Geom2d.Vector(x, y), kind) > 0)
+				{
+					Click(new Geom2d.Vector(x, y));
+					return;
+				}
+		Assert.Fail("The text has no link of " + kind + ".");
+	}
+
+	/// <summary>A click of the mouse on the point of the screen (in the GUI's units), through the GUI's input module.</summary>
+	private void Click(Geom2d.Vector screen)
+	{
+		Geom2d.Vector at = (screen * Gui.GuiSystem.Scale + Gui.GuiSystem.Translation) * GuiScreenInfo.AvRatio();
 		Input.mousePosition = new Vector3(at.x, GuiScreenInfo.Height - at.y, 0);
 		Input.SetMouseButton(0, true);
 		PlayerLoop.RunFrame();

@@ -256,6 +256,26 @@ public class StudioTests
 		game.Home();
 	}
 
+	// From level 10 another hero's studio (Rocky's, from his name in his letter) offers a VIP gift: Give takes
+	// vip_donate's 10 rubies, and the message shows its 30 days and their end.
+	[Fact]
+	public void AnotherHerosStudioGivesHimVipForItsPrice()
+	{
+		BattleTests.ReachLevel(game, 10);
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+		Gui.NotepadForm notepad = game.Open<Gui.NotepadForm>(5);
+		game.Tap(System.Linq.Enumerable.First(MailTests.W<Gui.ButtonGroupWidget>(notepad, "button_tabs").Buttons, b => b.Tag == "all"));
+		game.TapLink(Find<Gui.TextWidget>(notepad, t => t.Visible && t.Name == "label_mail_desc" && t.Text.Contains("Rocky")), "hero_id");
+		Gui.StudioForm studio = game.Open<Gui.StudioForm>(10);
+		game.Tap(Find<Gui.Studio.ActionsPanel.DonateVipWidget>(studio, w => w.GetHeroData() != null));
+		int reals = Logic.GameData.hero.reals;
+		game.Tap(game.Open<Gui.DonateVipForm>(5).FindDescendantByName("donate"));
+		Gui.MessageForm given = game.Open<Gui.MessageForm>(5);
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.reals == reals - 10, 5));
+		Assert.Equal("You gave <b>Rocky</b> VIP for <b>30</b> days, until <b>" + System.DateTime.UtcNow.AddDays(30).ToString("dd.MM.yyyy") + "</b>.", Assert.Single(MailTests.Texts(given, "label_text")));
+		game.Home();
+	}
+
 	[Fact]
 	public void RivalsStudioAttacksTheHero()
 	{

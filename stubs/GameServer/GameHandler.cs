@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites and shares, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites and shares, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -421,6 +421,15 @@ namespace GameServer
                     break;
                 case "club.buy":
                     _clubBuy(session, query);
+                    break;
+                case "club.vip":
+                    // A VIP gift (items.xml's vip_donate) to the hero asked, for its price: its days run from now.
+                    XElement gift = _itemProto("shortName", "vip_donate");
+                    JsonData donated = Session.NewObject();
+                    donated["heroId"] = _int(query, "heroId", 0);
+                    donated["until"] = Now() + (int)gift.Attribute("value") * 86400000L;
+                    if (_pay(session, cmd, donated, _costs(_price(gift, 0), CLUB_INSUFFICIENT_MONEY, CLUB_INSUFFICIENT_STARS, CLUB_INSUFFICIENT_REALS)))
+                        session.Reply(cmd, donated);
                     break;
                 case "update.exchange":
                     _exchange(session, query);
