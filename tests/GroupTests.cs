@@ -49,6 +49,8 @@ public class GroupTests
 	private void OpenFromRating(RatingForm rating, string band)
 	{
 		Widget row = null;
+		// The list is drawn again when the server's rating comes: the row is taken after.
+		game.Settle();
 		Assert.True(game.RunUntil(() => (row = rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains(band)))) != null));
 		game.Tap(row.FindDescendantByName("touch_area"));
 		Assert.True(game.RunUntil(() => MailTests.Texts(rating, "label_groupname").Contains(band)));
@@ -158,6 +160,19 @@ public class GroupTests
 		Assert.True(game.RunUntil(() => GameData.hero.grId == 0));
 	}
 
+	/// <summary>From the band button's join, the band's page from the bands' rating, and a letter to its leader.</summary>
+	private void AskToJoin(string band)
+	{
+		game.Tap(OpenBandScreen<GroupNewForm>().FindDescendantByName("button_join"));
+		OpenFromRating(game.Open<RatingForm>(), band);
+		GroupForm page = game.Open<GroupForm>();
+		Assert.True(game.RunUntil(() => MailTests.Texts(page, "label_group_name_caption").SequenceEqual(new[] { band })));
+		game.Tap(page.FindDescendantByName("button_join"));
+		NewMailForm letter = game.Open<NewMailForm>();
+		game.Type(MailTests.W<EditBoxWidget>(letter, "editbox_message"), "I play drums.");
+		game.Tap(letter.FindDescendantByName("button_send"));
+	}
+
 	[Fact]
 	public void HeroAsksToJoinFromTheBandsRatingAndTheLeaderAcceptsARequest()
 	{
@@ -165,17 +180,9 @@ public class GroupTests
 		System.Action restore = Raise(4, 0);
 		try
 		{
-			game.Tap(OpenBandScreen<GroupNewForm>().FindDescendantByName("button_join"));
-			OpenFromRating(game.Open<RatingForm>(), "The Rivals");
-			GroupForm band = game.Open<GroupForm>();
-			Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "The Rivals" })));
-			game.Tap(band.FindDescendantByName("button_join"));
-			NewMailForm letter = game.Open<NewMailForm>();
-			game.Type(MailTests.W<EditBoxWidget>(letter, "editbox_message"), "I play drums.");
-			game.Tap(letter.FindDescendantByName("button_send"));
+			AskToJoin("The Rivals");
 			GameServer.Session session = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone);
-			Assert.True(game.RunUntil(() => session.hero.ContainsKey("band_requests") && session.hero["band_requests"].Count == 1));
-			Assert.Equal(3002, (int)session.hero["band_requests"][0]["band"]);
+			Assert.True(game.RunUntil(() => session.hero.ContainsKey("band_requests") && session.hero["band_requests"].Cast<JsonData>().Any(request => (int)request["band"] == 3002)));
 		}
 		finally
 		{
@@ -244,6 +251,28 @@ public class GroupTests
 			game.Tap(form.FindDescendantByName("combo_ranks").FindDescendantByName("button_open"));
 			Assert.True(game.RunUntil(() => MailTests.Texts(form.FindDescendantByName("combo_ranks"), "text_slot").Contains("Veteran")));
 			Assert.DoesNotContain(MailTests.Texts(form.FindDescendantByName("combo_ranks"), "text_slot"), t => t.Contains("Leader"));
+		}
+		finally
+		{
+			SetBand(game, false);
+		}
+	}
+
+	// A band joined by play (asked from level 4, its leader accepting) lists each member's status: the hero,
+	// who has a session, online; Rocky, who has none, offline for a while.
+	[Fact]
+	public void MembersTabShowsWhoIsOnline()
+	{
+		BattleTests.ReachLevel(game, 4);
+		SetBand(game, false);
+		AskToJoin("The Roadies");
+		SetBand(game, true);
+		try
+		{
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Tab(form, "members");
+			System.Func<string, string> status = name => form.SelectDescendantsByType<MemberItemWidget>().Where(row => row.Visible && MailTests.Texts(row, "label_name").Any(t => t.Contains(name))).Select(row => MailTests.Texts(row, "label_status").Single()).FirstOrDefault();
+			Assert.True(game.RunUntil(() => status("Player") == "Online" && status("Rocky")?.EndsWith(" ago") == true));
 		}
 		finally
 		{

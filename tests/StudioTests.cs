@@ -235,6 +235,8 @@ public class StudioTests
 		game.Tap(System.Linq.Enumerable.First(MailTests.W<Gui.ButtonGroupWidget>(notepad, "button_tabs").Buttons, b => b.Tag == "fnds"));
 		Gui.NotepadItemWidget rival = Find<Gui.NotepadItemWidget>(notepad, row => row.Visible && System.Array.Exists(MailTests.Texts(row, "label_friend_name"), name => name.Contains("Rival")));
 		Assert.Equal(new[] { "Plays bass" }, MailTests.Texts(rival, "label_friend_desc"));
+		// The rival has no session: offline for a while.
+		Assert.True(game.RunUntil(() => System.Linq.Enumerable.Single(MailTests.Texts(rival, "label_friend_status")).EndsWith(" ago"), 5));
 		friends = Logic.GameData.getFriendsCount();
 		game.Tap(rival.FindDescendantByName("button_friend_delete"));
 		// The notepad asks for the list again: the server's has the rival no more.

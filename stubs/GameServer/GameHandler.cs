@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites and shares, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -209,6 +209,23 @@ namespace GameServer
                         times["statuses"].Add(status);
                     }
                     session.Reply(cmd, times);
+                    break;
+                case "get.gonst":
+                    // The asking screen's tag comes back; each hero asked is online (0) while a session has it,
+                    // else offline for the seconds since the stand-in started (it keeps no hero's last session).
+                    JsonData onlines = Session.NewObject();
+                    onlines["req"] = Session.Get(query, "req");
+                    onlines["status"] = new JsonData();
+                    onlines["status"].SetJsonType(JsonType.Array);
+                    JsonData statusAsked = Session.Get(query, "heroes");
+                    for (int i = 0; statusAsked != null && statusAsked.IsArray && i < statusAsked.Count; i++)
+                    {
+                        JsonData online = Session.NewObject();
+                        online["id"] = statusAsked[i];
+                        online["online"] = _server.Sessions().Any(other => other.zone == _server.options.Zone && other.login != null && other.hero != null && (int)other.hero["id"] == (int)statusAsked[i]) ? 0 : (int)Math.Max(1, (Now() - _started) / 1000);
+                        onlines["status"].Add(online);
+                    }
+                    session.Reply(cmd, onlines);
                     break;
                 case "achv.claim":
                     // The reply file's reward (for the achievement asked) is added to the hero's money and stars.
@@ -741,6 +758,9 @@ namespace GameServer
 
         /// <summary>How far the stand-in's clock is moved from the machine's, in ms (a test moves it; the client's clock stays).</summary>
         public static long Moved;
+
+        /// <summary>When the stand-in started, on its clock (unix ms).</summary>
+        private readonly long _started = Now();
 
         /// <summary>The stand-in's clock: the machine's, moved by Moved (unix ms).</summary>
         public static long Now()
