@@ -66,7 +66,22 @@ public class ProfileTests
 		Assert.Equal(1, Logic.GameData.invitesData.userInvites.lastRewardFriendCount);
 		game.Tap(invites.FindDescendantByName("button_invite"));
 		Assert.NotNull(game.Open<Gui.SnLoginForm>(5));
+		// The rewarded friend counts no more among the confirmed ones after a new login: no second Take.
+		game.Restart();
 		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("yacht"));
+		Assert.Equal("progress", ((Gui.SwitchWidget)game.Open<Gui.InviteFriendsForm>(5).FindDescendantByName("switch_progress_button")).ActiveTag);
+		game.Home();
+	}
+
+	/// <summary>The network's friends to invite, from the yacht's Invite and the network's button (Google+ signs in by itself).</summary>
+	private Gui.AddInvitesForm AddInvites()
+	{
+		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("yacht"));
+		game.Tap(game.Open<Gui.InviteFriendsForm>(5).FindDescendantByName("button_invite"));
+		game.Tap(game.Open<Gui.SnLoginForm>(5).FindDescendant<Gui.ButtonWidget>(b => b.Name == "connect" && b.Text == "Google+"));
+		return game.Open<Gui.AddInvitesForm>(5);
 	}
 
 	[Fact]
@@ -120,8 +135,10 @@ public class ProfileTests
 		Assert.Equal(items, hero.items.Select(item => item.id).OrderBy(id => id));
 		game.Home();
 	}
+	// The network's login has a hero once one is kept under it, and the test is the only one to keep it there:
+	// signing up with it again, the last step, opens the conflict form, in which the guest stays.
 	[Fact]
-	public void KeepingTheHeroThroughGooglePlusComesBackToItAndInviteListsTheNetworksFriends()
+	public void KeepingTheHeroThroughGooglePlusComesBackToItWhoseInvitesGoOutAndASecondSignUpFindsItThere()
 	{
 		game.Home();
 		int hero = Logic.GameData.hero.id;
@@ -135,14 +152,20 @@ public class ProfileTests
 		Assert.IsType<GooglePlusSocialApi>(GameCore.MainSocialApi);
 		try
 		{
-			game.Home();
-			game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("yacht"));
-			game.Tap(game.Open<Gui.InviteFriendsForm>(5).FindDescendantByName("button_invite"));
-			game.Tap(game.Open<Gui.SnLoginForm>(5).FindDescendant<Gui.ButtonWidget>(b => b.Name == "connect" && b.Text == "Google+"));
-			Gui.AddInvitesForm form = game.Open<Gui.AddInvitesForm>(5);
+			Gui.AddInvitesForm form = AddInvites();
 			Assert.NotEmpty(form.SelectDescendantsByType<Gui.AddInvitesFriendSlotWidget>());
+			int offered = form.SelectDescendantsByType<Gui.AddInvitesFriendSlotWidget>().Count();
 			game.Tap(form.FindDescendantByName("check_all"));
 			Assert.True(form.SelectDescendantsByType<Gui.AddInvitesFriendSlotWidget>().All(slot => slot.IsChecked()));
+			// The invite (the editor's network sends the first friend's alone) logs no exception; the friend
+			// invited waits for his confirmation, and the next list offers him no more.
+			Assert.Null(game.ExceptionLogged(() =>
+			{
+				game.Tap(form.FindDescendantByName("button_invite"));
+				Assert.True(game.RunUntil(() => form.GetAge() == Gui.Widget.Age.Destroyed, 5));
+				game.Settle();
+			}));
+			Assert.Equal(offered - 1, AddInvites().SelectDescendantsByType<Gui.AddInvitesFriendSlotWidget>().Count());
 		}
 		finally
 		{
@@ -153,5 +176,15 @@ public class ProfileTests
 			Assert.True(game.RunUntil(() => GameCore.MainSocialApi is GuestSocialApi && Gui.Map.MapForm.Get() != null && Logic.GameData.hero.id == hero, 30));
 			game.Home();
 		}
+		// The network's login has the hero now: the conflict form offers it, under its name and level,
+		// beside the guest's, which the player keeps.
+		game.Tap(OpenProfile().FindDescendantByName("SignUpButton"));
+		game.Tap(game.Open<Gui.MigrateDialogForm>(5).FindDescendantByName("button_g+"));
+		Gui.MigrateConflictForm conflict = game.Open<Gui.MigrateConflictForm>(10);
+		Assert.Equal("<size=+2>Player</size> (level " + Logic.GameData.hero.lvl + ")", ((Gui.ButtonWidget)conflict.FindDescendantByName("button_right")).Text);
+		game.Tap(conflict.FindDescendantByName("button_left"));
+		Assert.True(game.RunUntil(() => conflict.GetAge() == Gui.Widget.Age.Destroyed, 5));
+		Assert.IsType<GuestSocialApi>(GameCore.MainSocialApi);
+		game.Home();
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -89,6 +89,18 @@ namespace GameServer
                     // The player keeps the hero under the social network's login ("code") it signed in with.
                     _server.heroes.Link((string)Session.Get(query, "code"), session.hero);
                     session.Reply(cmd, Session.NewObject());
+                    break;
+                case "get.plex":
+                    // Whether a hero is kept under the login asked (a social network's), with its name and level.
+                    JsonData owner = _server.heroes.Get((string)Session.Get(query, "login") ?? "");
+                    JsonData exists = Session.NewObject();
+                    exists["exist"] = owner != null;
+                    if (owner != null)
+                    {
+                        exists["name"] = owner["name"];
+                        exists["lvl"] = _int(Session.Get(owner, "header") ?? owner, "lvl", 1);
+                    }
+                    session.Reply(cmd, exists);
                     break;
                 case "map.map":
                     session.Reply(cmd, _map(query));
@@ -252,13 +264,16 @@ namespace GameServer
                 case "get.sn_gif":
                 case "get.sn_grfi":
                     // The invites' rewards (get.sn_gif) with the last one the hero took; the next that
-                    // the confirmed friends reach is taken (types 1 money, 2 stars, 3 rubies).
+                    // the confirmed friends reach is taken (types 1 money, 2 stars, 3 rubies). As the
+                    // client counts them, the friends rewarded ("lr") leave the confirmed ones ("c").
                     JsonData invites = _server.ReplyData("get.sn_gif");
                     invites["lr"] = _int(session.hero, "invites_lr", (int)invites["lr"]);
+                    invites["w"] = _invited(session, "w");
+                    invites["c"] = _invited(session, "c");
                     JsonData due = null;
                     foreach (JsonData tier in invites["rp"])
                     {
-                        if (due == null && (int)tier["fc"] > (int)invites["lr"] && (int)tier["fc"] <= invites["c"].Count)
+                        if (due == null && (int)tier["fc"] > (int)invites["lr"] && (int)tier["fc"] <= invites["c"].Count + (int)invites["lr"])
                             due = tier;
                     }
                     if (cmd == "get.sn_gif")
@@ -267,11 +282,33 @@ namespace GameServer
                         session.Fail(cmd, -1, "No invites reward is due.");
                     else
                     {
+                        JsonData unrewarded = new JsonData();
+                        unrewarded.SetJsonType(JsonType.Array);
+                        for (int i = (int)due["fc"] - (int)invites["lr"]; i < invites["c"].Count; i++)
+                            unrewarded.Add(invites["c"][i]);
+                        session.hero["invites_c"] = unrewarded;
                         session.hero["invites_lr"] = due["fc"];
                         JsonData inviteReward = Session.NewObject();
                         inviteReward[new string[] { "item", "money", "stars", "reals" }[(int)due["rt"]]] = due["c"];
                         session.Reply(cmd, _reward(session, due, inviteReward));
                     }
+                    break;
+                case "get.sn_tif":
+                    // The friends invited on a network wait for their confirmation, each named as get.sn_gif
+                    // names them: the network's letters in get.sn_gc's "asn" (e.g. "gp" of "gp3") and its id.
+                    List<string> invited = new List<string>();
+                    JsonData networks = Session.Get(query, "data");
+                    for (int i = 0; networks != null && networks.IsArray && i < networks.Count; i++)
+                    {
+                        string network = _server.ReplyData("get.sn_gc")["asn"].Cast<JsonData>().Select(sn => (string)sn).FirstOrDefault(sn => Regex.Replace(sn, "^[A-Za-z]+", "") == networks[i]["sn"].ToString()) ?? "";
+                        foreach (JsonData friend in networks[i]["list"])
+                            invited.Add(Regex.Replace(network, "[0-9]+$", "") + (string)friend);
+                    }
+                    foreach (string friend in invited)
+                        _invited(session, "w").Add(friend);
+                    JsonData sentInvites = Session.NewObject();
+                    sentInvites["ids"] = string.Join(", ", invited);
+                    session.Reply(cmd, sentInvites);
                     break;
                 case "mrlt.info":
                     // The wheel of the reply file as the hero's last spin left it.
@@ -1778,6 +1815,14 @@ namespace GameServer
             if (!session.hero.ContainsKey(list))
                 session.hero[list] = _server.ReplyData(list)["msgs"];
             return session.hero[list];
+        }
+
+        /// <summary>The hero's kept list of get.sn_gif ("w" the friends invited, "c" those confirmed and not yet rewarded), at first the reply file's.</summary>
+        private JsonData _invited(Session session, string list)
+        {
+            if (!session.hero.ContainsKey("invites_" + list))
+                session.hero["invites_" + list] = _server.ReplyData("get.sn_gif")[list];
+            return session.hero["invites_" + list];
         }
 
         /// <summary>Where another hero's fields come from in the replies that name it.</summary>
