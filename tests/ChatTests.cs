@@ -88,6 +88,18 @@ public class ChatTests
 		}
 	}
 
+	// A private message to a name no hero has is refused: the chat shows the client's line for it, not the message.
+	[Fact]
+	public void PrivateMessageToANameNoHeroHasIsRefused()
+	{
+		Gui.ChatForm form = OpenChat();
+		game.Type((Gui.EditBoxWidget)form.FindDescendantByName("_editbox"), "/p Nobodyhere: hello");
+		game.Tap(form.FindDescendantByName("button_send"));
+		Assert.True(game.RunUntil(() => Shows<Gui.ChatMessageWidget>(form, "This player is offline."), 10));
+		Assert.False(Shows<Gui.ChatMessageWidget>(form, "> Nobodyhere</b>"));
+		game.Home();
+	}
+
 	[Fact]
 	public void ALinesMenuPutsItsAuthorOnTheBlackListAndLeavesTheChatOpen()
 	{

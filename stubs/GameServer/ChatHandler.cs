@@ -1,4 +1,4 @@
-// Stands in for the game server's chat zone ("Chat", extension "ChatHandler"): token login, rooms, history, public and private messages.
+// Stands in for the game server's chat zone ("Chat", extension "ChatHandler"): token login, rooms, history, public and private messages (one to a name no hero has refused).
 using System.Collections.Generic;
 using LitJson;
 
@@ -81,7 +81,11 @@ namespace GameServer
                     _publish(session, query);
                     break;
                 case "chat.privMsg":
-                    _private(session, query);
+                    // A message to a name no hero has is refused, as a letter to it is (mail.mmsg).
+                    if (_server.game.HeroNamed((string)Session.Get(query, "to") ?? string.Empty))
+                        _private(session, query);
+                    else
+                        session.Fail(cmd, GameHandler.INVALID_HERO, "No hero has that name.");
                     break;
                 default:
                     session.Reply(cmd, _server.ReplyData(cmd));

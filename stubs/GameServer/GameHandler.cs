@@ -468,7 +468,7 @@ namespace GameServer
                 case "mail.mmsg":
                     // A letter goes to the hero of the id asked, or to a hero of the name typed that the stand-in knows.
                     JsonData addressee = Session.Get(query, "name");
-                    if (_int(query, "hid", 0) > 0 || addressee != null && addressee.IsString && _heroNamed((string)addressee))
+                    if (_int(query, "hid", 0) > 0 || addressee != null && addressee.IsString && HeroNamed((string)addressee))
                         session.Reply(cmd, Session.NewObject());
                     else
                         session.Fail(cmd, INVALID_HERO, "No hero has that name.");
@@ -1857,7 +1857,7 @@ namespace GameServer
         }
 
         /// <summary>Whether a kept hero has the name, or a hero the replies name (_namedHeroes).</summary>
-        private bool _heroNamed(string name)
+        internal bool HeroNamed(string name)
         {
             return _server.heroes.NameTaken(name) || _namedHeroes().Any(entry => string.Equals((string)_heroName(entry), name, StringComparison.OrdinalIgnoreCase));
         }
