@@ -70,9 +70,18 @@ public class GroupTests
 	public void BandButtonWithoutBandOffersToFoundOneFromLevelSeven()
 	{
 		SetBand(game, false);
-		GroupNewForm form = OpenBandScreen<GroupNewForm>();
-		game.Tap(form.FindDescendantByName("button_create"));
-		Assert.Equal("A band can be founded from level 7.", MailTests.Texts(game.Open<MessageForm>(), "label_text").Single());
+		// Below level 7 (other tests' fights may have raised the hero's).
+		System.Action restore = Raise(6, GameData.hero.stars);
+		try
+		{
+			GroupNewForm form = OpenBandScreen<GroupNewForm>();
+			game.Tap(form.FindDescendantByName("button_create"));
+			Assert.Equal("A band can be founded from level 7.", MailTests.Texts(game.Open<MessageForm>(), "label_text").Single());
+		}
+		finally
+		{
+			restore();
+		}
 	}
 
 	[Fact]
@@ -398,10 +407,19 @@ public class GroupTests
 	{
 		SetBand(game, false);
 		game.Home();
-		GroupForm form = GroupForm.Spawn(3002);
-		Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_group_name_caption").SequenceEqual(new[] { "The Rivals" })));
-		game.Tap(form.FindDescendantByName("button_join"));
-		Assert.Equal("You can join a band from level 4.", MailTests.Texts(game.Open<MessageForm>(), "label_text").Single());
+		// Below level 4 (other tests' fights may have raised the hero's).
+		System.Action restore = Raise(3, GameData.hero.stars);
+		try
+		{
+			GroupForm form = GroupForm.Spawn(3002);
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_group_name_caption").SequenceEqual(new[] { "The Rivals" })));
+			game.Tap(form.FindDescendantByName("button_join"));
+			Assert.Equal("You can join a band from level 4.", MailTests.Texts(game.Open<MessageForm>(), "label_text").Single());
+		}
+		finally
+		{
+			restore();
+		}
 	}
 
 	// The clubs' prices and times are group_clubs.xml's: the garage's 200 war coins are more than the hero's,
