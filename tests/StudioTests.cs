@@ -147,7 +147,10 @@ public class StudioTests
 		try
 		{
 			BuyBackpackSlot();
-			Assert.Equal("Not enough money for a slot.", MailTests.Texts(game.Open<Gui.MessageForm>(5), "label_text")[0]);
+			// The refusal, once the purchase's own form has closed.
+			Gui.Form refused = null;
+			Assert.True(game.RunUntil(() => (refused = Gui.Form.Query(f => f is Gui.MessageForm && !(f is Gui.MessageForm_CurrencyBalance))) != null, 5));
+			Assert.Equal("Not enough money for a slot.", MailTests.Texts(refused, "label_text")[0]);
 			Assert.Equal(slots + 1, hero.slots);
 		}
 		finally
