@@ -112,7 +112,13 @@ public class GameFixture : IDisposable
 		if (loggedIn == Logic.GameData.hero)
 			return;
 		loggedIn = Logic.GameData.hero;
-		RunUntil(() => Gui.DailyRewardForm._oneSecondPassed == null && Gui.Form.Query(form => form is Gui.HotNewsForm) != null, 5);
+		// The levels the hero reached while the map was away (a prize's exp) show their forms once it is up; the
+		// news wait for them to close.
+		RunUntil(() =>
+		{
+			(Gui.Form.Query(form => form is Gui.LevelUpForm && form.GetAge() == Gui.Widget.Age.Constructed) as Gui.LevelUpForm)?.Destroy();
+			return Gui.DailyRewardForm._oneSecondPassed == null && Gui.Form.Query(form => form is Gui.HotNewsForm) != null;
+		}, 5);
 	}
 
 	/// <summary>Runs frames until done holds or the time is up; says whether it holds.</summary>
