@@ -19,8 +19,10 @@ public class BattleTests
 	/// <summary>The enemy search from the HUD's attack button, with the hero ready to fight.</summary>
 	internal static Gui.FindEnemyForm OpenEnemySearch(GameFixture game)
 	{
-		// An energy drink gives the hero a fight's energy, as the server keeps it.
+		// An energy drink gives the hero a fight's energy, as the server keeps it, and a license a fight when none is left.
 		BankTests.BuyDrink(game);
+		if (Logic.GameData.hero.fights == 0)
+			BuyLicense(game);
 		// Other tests' fights set the hero's rest time and mark the kept search's enemies as fought.
 		Logic.GameData.hero.atm = 0;
 		Logic.GameData.ClearFightList();

@@ -68,6 +68,8 @@ public class GameFixture : IDisposable
 	{
 		// A wait form closed under a pending query keeps the query waiting, and 10 s on its timeout
 		// message takes every touch: let the replies in first, and drop what still waits below.
+		// A level the exp has reached is asked for on the next second's tick; its form is closed with the others.
+		RunUntil(() => Logic.GameData.hero.exp < Logic.GameData.hero.expNext, 3);
 		RunUntil(() => Gui.WaitForm.getWaitingRequests().Length == 0, 5);
 		MeetLogin();
 		// A second round closes what opened as the others closed (the push prompt waits for no dialog).
