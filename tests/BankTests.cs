@@ -67,7 +67,7 @@ public class BankTests
 	}
 
 	// A person's drag on the widget by the offset (GUI points): pressed, moved in steps, held still, released.
-	private void Drag(Widget widget, Geom2d.Vector by)
+	internal static void Drag(GameFixture game, Widget widget, Geom2d.Vector by)
 	{
 		game.Settle();
 		Geom2d.Vector start = widget.ScreenRect.Center;
@@ -80,7 +80,7 @@ public class BankTests
 		Mouse(start + by, false);
 	}
 
-	private void Mouse(Geom2d.Vector point, bool down)
+	private static void Mouse(Geom2d.Vector point, bool down)
 	{
 		Geom2d.Vector at = (point * GuiSystem.Scale + GuiSystem.Translation) * GuiScreenInfo.AvRatio();
 		UnityEngine.Input.mousePosition = new UnityEngine.Vector3(at.x, GuiScreenInfo.Height - at.y, 0);
@@ -97,7 +97,7 @@ public class BankTests
 		ExchangeForm exchange = game.Open<ExchangeForm>(5);
 		ButtonWidget ok = (ButtonWidget)exchange.FindDescendantByName("button_ok");
 		Assert.True(game.RunUntil(() => ok.GetState() == ButtonWidget.State.Normal, 5));
-		Drag(exchange.FindDescendantByName("number_picker"), new Geom2d.Vector(0, -64));
+		Drag(game, exchange.FindDescendantByName("number_picker"), new Geom2d.Vector(0, -64));
 		Assert.True(game.RunUntil(() => ((TextWidget)exchange.FindDescendantByName("receive_value")).Text.Contains("20"), 5));
 		game.Tap(ok);
 		Assert.True(game.RunUntil(() => GameData.hero.stars == stars + 20 && GameData.hero.reals == reals - 2, 5));

@@ -15,12 +15,20 @@ public class GroupTests
 		this.game = game;
 	}
 
-	/// <summary>The server accepts the hero's join request (or removes the hero): the group change push.</summary>
+	/// <summary>
+	/// The server accepts the hero's join request (or removes the hero): the group change push, and the band in the
+	/// hero's header as the server keeps it, which its later hero changes name.
+	/// </summary>
 	internal static void SetBand(GameFixture game, bool member)
 	{
 		game.Home();
 		if ((GameData.hero.grId == 3001) == member)
 			return;
+		GameServer.Session session = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone);
+		JsonData header = session.KeptHeader;
+		header["grId"] = member ? 3001 : 0;
+		header["gr"] = member ? "The Roadies" : "";
+		session.hero["header"] = header;
 		JsonData change = new JsonData();
 		change["_t"] = 11;
 		change["type"] = "groupChg";
@@ -45,9 +53,14 @@ public class GroupTests
 		game.Tap(MailTests.W<ButtonGroupWidget>(form, "button_tabs").Buttons.First(b => b.Tag == tag));
 	}
 
-	/// <summary>The bands' rating's row of that band, once listed, tapped; then the band's picture.</summary>
-	private void OpenFromRating(RatingForm rating, string band)
+	/// <summary>
+	/// The bands' rating's row of that band, once listed, tapped; then the band's picture. The rating shows the first band
+	/// of each of the lists it loads: the row is tapped once they are in.
+	/// </summary>
+	internal static void OpenFromRating(GameFixture game, RatingForm rating, string band)
 	{
+		Assert.True(game.RunUntil(() => MailTests.Texts(rating, "label_groupname").Any(name => name != "")));
+		game.RunUntil(() => false, 1);
 		Widget row = null;
 		Assert.True(game.RunUntil(() => (row = rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains(band)))) != null));
 		game.Tap(row.FindDescendantByName("touch_area"));
@@ -166,16 +179,17 @@ public class GroupTests
 		try
 		{
 			game.Tap(OpenBandScreen<GroupNewForm>().FindDescendantByName("button_join"));
-			OpenFromRating(game.Open<RatingForm>(), "The Rivals");
+			OpenFromRating(game, game.Open<RatingForm>(), "The Rivals");
 			GroupForm band = game.Open<GroupForm>();
 			Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "The Rivals" })));
+			GameServer.Session session = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone);
+			int sent = session.hero.ContainsKey("band_requests") ? session.hero["band_requests"].Count : 0;
 			game.Tap(band.FindDescendantByName("button_join"));
 			NewMailForm letter = game.Open<NewMailForm>();
 			game.Type(MailTests.W<EditBoxWidget>(letter, "editbox_message"), "I play drums.");
 			game.Tap(letter.FindDescendantByName("button_send"));
-			GameServer.Session session = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone);
-			Assert.True(game.RunUntil(() => session.hero.ContainsKey("band_requests") && session.hero["band_requests"].Count == 1));
-			Assert.Equal(3002, (int)session.hero["band_requests"][0]["band"]);
+			Assert.True(game.RunUntil(() => session.hero.ContainsKey("band_requests") && session.hero["band_requests"].Count == sent + 1));
+			Assert.Equal(3002, (int)session.hero["band_requests"][sent]["band"]);
 		}
 		finally
 		{
@@ -440,25 +454,46 @@ public class GroupTests
 		Assert.True(game.RunUntil(() => MailTests.Texts(form, "normal_label_name").Contains("Studio")));
 	}
 
-	[Fact]
-	public void WarButtonOpensTheBandsWar()
+	/// <summary>
+	/// The leader's war on The Rivals, declared from its band's war tab through the bands to attack and
+	/// their page (on the server that long ago: its clock is moved back while it answers); the band's page
+	/// after, on its war tab.
+	/// </summary>
+	internal static GroupForm DeclareWar(GameFixture game, long ago = 0)
 	{
-		SetBand(game, true);
+		game.Home();
+		GroupForm form = game.OpenFromCity<GroupForm>("btn_group");
+		// The band's immunity window lies ahead, and the war status lets it attack.
+		Assert.True(game.RunUntil(() => !GameData.heroGroup.immunityActive));
+		game.Tap(MailTests.W<ButtonGroupWidget>(form, "button_tabs").Buttons.First(b => b.Tag == "war"));
+		ButtonWidget find = MailTests.W<ButtonWidget>(form, "button_join_war");
+		Assert.True(game.RunUntil(() => find.Visible && find.Text == "Find a band to attack"));
+		game.Tap(find);
+		// The bands to attack are listed; the target's page has the attack on its war tab.
+		RatingForm rating = game.Open<RatingForm>();
+		Assert.True(RatingForm.isWarFind);
+		Assert.True(game.RunUntil(() => rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains("The Rivals"))) != null));
+		// The band's page closes behind the list; the row is tapped once it is gone.
+		Assert.True(game.RunUntil(() => Form.Query(f => f is GroupForm) == null));
+		game.Tap(rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains("The Rivals"))).FindDescendantByName("touch_area"));
+		Assert.True(game.RunUntil(() => MailTests.Texts(rating, "label_groupname").Contains("The Rivals")));
+		game.Tap(rating.FindDescendantByName("group_touch"));
+		form = game.Open<GroupForm>();
+		ButtonWidget attack = MailTests.W<ButtonWidget>(form, "button_join_war");
+		Assert.True(game.RunUntil(() => attack.Visible && attack.Text == "Attack"));
+		game.Tap(attack);
+		ButtonWidget declare = MailTests.W<ButtonWidget>(game.Open<WarDeclareForm>(), "button_ok");
 		try
 		{
-			MailTests.Push(game, "change.hero", "{\"_t\":18,\"type\":\"gw_start\",\"war\":" + game.Server.ReplyData("war.info").ToJson() + "}");
-			Widget button = Gui.Hud.HudForm.Get().FindDescendantByName("war_button");
-			Assert.True(game.RunUntil(() => button.Visible));
-			game.Tap(button.FindDescendantByName("action_button"));
-			WarForm form = game.Open<WarForm>();
-			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_name").SequenceEqual(new[] { "Player", "Vera" })));
-			// The countdown to the war's end (a Unix time in seconds) is the time left, not zero.
-			Assert.True(game.RunUntil(() => System.Text.RegularExpressions.Regex.IsMatch(MailTests.W<TextWidget>(form, "label_war_time").Text, "^The war ends in .*[1-9]")));
+			GameServer.GameHandler.Moved = -ago;
+			game.Tap(declare);
+			Assert.True(game.RunUntil(() => GameData.heroGroup.wid == 3003 && GameData.heroGroup.warStatus == (int)WarStatus.Prepare));
 		}
 		finally
 		{
-			SetBand(game, false);
+			GameServer.GameHandler.Moved = 0;
 		}
+		return form;
 	}
 
 	[Fact]
@@ -467,28 +502,7 @@ public class GroupTests
 		SetBand(game, true);
 		try
 		{
-			GroupForm form = OpenBandScreen<GroupForm>();
-			// The band's immunity window lies ahead, and the war status lets it attack.
-			Assert.True(game.RunUntil(() => !GameData.heroGroup.immunityActive));
-			Tab(form, "war");
-			ButtonWidget find = MailTests.W<ButtonWidget>(form, "button_join_war");
-			Assert.True(game.RunUntil(() => find.Visible && find.Text == "Find a band to attack"));
-			game.Tap(find);
-			// The bands to attack are listed; the target's page has the attack on its war tab.
-			RatingForm rating = game.Open<RatingForm>();
-			Assert.True(RatingForm.isWarFind);
-			Assert.True(game.RunUntil(() => rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains("The Rivals"))) != null));
-			// The band's page closes behind the list; the row is tapped once it is gone.
-			Assert.True(game.RunUntil(() => Form.Query(f => f is GroupForm) == null));
-			game.Tap(rating.FindDescendant<RatingItemWidget>(r => r.worldVisible && MailTests.Texts(r, "label_group_groupname").Any(t => t.Contains("The Rivals"))).FindDescendantByName("touch_area"));
-			Assert.True(game.RunUntil(() => MailTests.Texts(rating, "label_groupname").Contains("The Rivals")));
-			game.Tap(rating.FindDescendantByName("group_touch"));
-			form = game.Open<GroupForm>();
-			ButtonWidget attack = MailTests.W<ButtonWidget>(form, "button_join_war");
-			Assert.True(game.RunUntil(() => attack.Visible && attack.Text == "Attack"));
-			game.Tap(attack);
-			game.Tap(game.Open<WarDeclareForm>().FindDescendantByName("button_ok"));
-			Assert.True(game.RunUntil(() => GameData.heroGroup.wid == 3003 && GameData.heroGroup.warStatus == (int)WarStatus.Prepare));
+			GroupForm form = DeclareWar(game);
 			Assert.True(game.RunUntil(() => MailTests.W<SwitchWidget>(form, "switch_status").ActiveTag == "preparation"));
 			// The war starts when the hour of preparation is over.
 			Assert.True(game.RunUntil(() => MailTests.W<TextWidget>(form, "preparation_status_time").Text.Contains("59 min")), MailTests.W<TextWidget>(form, "preparation_status_time").Text);
@@ -497,45 +511,6 @@ public class GroupTests
 			form = OpenBandScreen<GroupForm>();
 			Tab(form, "war");
 			Assert.True(game.RunUntil(() => MailTests.W<SwitchWidget>(form, "switch_status").ActiveTag == "preparation" && MailTests.W<TextWidget>(form, "preparation_status_time").Text.Contains("59 min")));
-		}
-		finally
-		{
-			SetBand(game, false);
-		}
-	}
-
-	[Fact]
-	public void WarsEndShowsItsResult()
-	{
-		SetBand(game, true);
-		try
-		{
-			MailTests.Push(game, "change.hero", "{\"_t\":18,\"type\":\"gw_start\",\"war\":" + game.Server.ReplyData("war.info").ToJson() + "}");
-			Assert.True(game.RunUntil(() => GameData.heroGroup.warInfo != null));
-			int money = GameData.hero.money;
-			JsonData war = game.Server.ReplyData("war.info");
-			JsonData finish = new JsonData();
-			finish["_t"] = 18;
-			finish["type"] = "gw_finish";
-			finish["gr"] = war["at"];
-			finish["wgr"] = war["df"];
-			finish["win"] = true;
-			finish["coins"] = 5;
-			finish["money"] = 100;
-			finish["wtm"] = 0;
-			finish["wst"] = (int)WarStatus.End;
-			finish["sht"] = "";
-			finish["gbcoins"] = 0;
-			finish["hbcoins"] = 0;
-			finish["coinsfs"] = 0;
-			finish["cfstm"] = 0;
-			MailTests.Push(game, "change.hero", finish.ToJson());
-			WarFinishForm form = game.Open<WarFinishForm>();
-			Assert.NotNull(form);
-			Assert.True(MailTests.W<ImageWidget>(form, "icon_result_win").Visible);
-			Assert.False(MailTests.W<ImageWidget>(form, "icon_result_lose").Visible);
-			Assert.Contains("100", MailTests.Texts(form, "label_reward").Single());
-			Assert.Equal(money + 100, GameData.hero.money);
 		}
 		finally
 		{

@@ -1,4 +1,4 @@
-// Stands in for the game server's band (group), band club and concert queries that need more than a kept reply: the bands the session's hero sees (founded, joined, disbanded, handed over, left, ranks made, changed, removed and set, the board's posts) kept in the hero, the bands' rating, join requests, the war status and a war declared, the clubs unlocked and played, and the concerts the hero signed up for.
+// Stands in for the game server's band (group), band club and concert queries that need more than a kept reply: the bands the session's hero sees (founded, joined, disbanded, handed over, left, ranks made, changed, removed and set, the board's posts) kept in the hero, the bands' rating, join requests, the war status and a war declared by the hero's band on the band asked, on its course at the stand-in's clock (preparation, war, its end with its result, the rest after it) with its fights, boosts and supports, the band's immunity hours, the rest shortened for rubies, the war coins for sale and a share's token, the clubs unlocked and played, and the concerts the hero signed up for.
 using System;
 using System.Collections;
 using System.Linq;
@@ -25,6 +25,23 @@ namespace GameServer
 
         /// <summary>Stars the founding of a band costs (GroupCreationForm's price).</summary>
         private const int CREATE_COST = 600;
+        /// <summary>A war's and a band's war states (WarInfoData's): preparation, war, the rest after it, finished.</summary>
+        private const int WAR_PREPARE = 2;
+        private const int WAR_ACTIVE = 3;
+        private const int WAR_REST = 4;
+        private const int WAR_FINISHED = 6;
+        /// <summary>Rubies a payment into the band's rest balance is (WarStatusWidget's RAGE_COST), and the balance that ends the rest (its WAR_COOLDOWN).</summary>
+        private const int RAGE_COST = 10;
+        private const int WAR_COOLDOWN = 300;
+        /// <summary>Rubies a change of the band's immunity hours costs after the free one (WarImmunityForm's).</summary>
+        private const int IMMUNITY_PRICE = 99;
+        /// <summary>The time (unix ms) from which a change of the immunity hours would be free again: none after the free one.</summary>
+        private const long IMMUNITY_NEVER_FREE = 253402300799000L;
+        private const int UPDATE_NOT_ENOUGH_STARS = 806;
+        private const int WAR_ERROR = 2900;
+        private const int WAR_NOT_IN_COOLDOWN = 2912;
+        private const int WAR_NOT_ENOUGH_COINS_FOR_SALE = 2917;
+        private const int WAR_NOT_ENOUGH_REALS = 2919;
 
         private readonly Server _server;
         private readonly Func<Session, JsonData, JsonData> _heroChanges;
@@ -196,29 +213,59 @@ namespace GameServer
                     session.Reply(cmd, unlockedClubs);
                     break;
                 case "war.start":
-                    // The war declared starts when its preparation is over and lasts as long as the reply file's;
-                    // the band the hero is in keeps it in its preparation (war status 2).
+                    // The war the hero's band declares on the band asked (the sides and their members as the
+                    // bands are kept) starts when its preparation is over and lasts as long as the reply file's;
+                    // the band keeps it in its preparation (war status 2), the hero the war on its course (WarCourse).
                     JsonData war = _server.ReplyData(cmd);
                     int length = (int)war["end"] - (int)war["start"];
                     war["start"] = (int)(GameHandler.Now() / 1000) + WAR_STATUS_PERIOD;
                     war["end"] = (int)war["start"] + length;
                     JsonData declaring = _band(session, (int)session.hero["id"]);
+                    _side(war, "at", "attackers", declaring);
+                    _side(war, "df", "defenders", Session.Get(Bands(session), _int(query, "groupId", 0).ToString()));
                     if (declaring != null)
                     {
                         declaring["wid"] = war["id"];
                         declaring["wgid"] = war["df"]["id"];
                         declaring["wst"] = 2;
                         declaring["wtm"] = war["start"];
+                        session.hero["war"] = _copy(war);
                     }
                     session.Reply(cmd, war);
                     break;
                 case "group.wst":
                     // The band the hero is in keeps its war status until the next change of the schedule.
+                    JsonData warSteps = WarCourse(session);
                     JsonData own = _band(session, (int)session.hero["id"]);
                     JsonData status = Session.NewObject();
                     status["wst"] = own != null && own.ContainsKey("wst") ? own["wst"] : 1;
                     status["wtm"] = _int(own, "wid", 0) != 0 ? own["wtm"] : (int)(GameHandler.Now() / 1000) + WAR_STATUS_PERIOD;
-                    session.Reply(cmd, status);
+                    session.Reply(cmd, _steps(status, warSteps));
+                    break;
+                case "war.info":
+                    // The war the hero's band keeps, on its course; another the reply file's.
+                    JsonData infoSteps = WarCourse(session);
+                    JsonData keptWar = Session.Get(session.hero, "war");
+                    bool ours = keptWar != null && (int)keptWar["id"] == _int(query, "warId", 0);
+                    session.Reply(cmd, _steps(ours ? _copy(keptWar) : _server.ReplyData(cmd), infoSteps));
+                    break;
+                case "war.buy":
+                case "war.buyMember":
+                    _warBuy(session, cmd, query);
+                    break;
+                case "war.immunity":
+                    _immunity(session, query);
+                    break;
+                case "war.coolpay":
+                case "war.cooldown":
+                    _rest(session, cmd);
+                    break;
+                case "war.buyCoins":
+                    _buyCoins(session, _int(query, "coins", 0));
+                    break;
+                case "get.produce_token":
+                    // The share of a won war or a concert's result: a token as a club's reward makes one, with the share's reward.
+                    session.Reply(cmd, _shareToken("war"));
                     break;
                 case "rate.list":
                     // The bands' ratings ("gf", "ge") list the bands, the others the heroes.
@@ -592,6 +639,338 @@ namespace GameServer
             if (!session.hero.ContainsKey("club_cooldowns"))
                 session.hero["club_cooldowns"] = _array();
             return session.hero["club_cooldowns"];
+        }
+
+        /// <summary>
+        /// The war of the hero's band on its course at the stand-in's clock, from the step it was kept at:
+        /// active once its start passes (gw_active), finished at its end (_finish), and the band free for
+        /// war again once its rest is over. The changes of the steps taken, for an answer's "_n".
+        /// </summary>
+        public JsonData WarCourse(Session session)
+        {
+            JsonData steps = _array();
+            JsonData band = _band(session, (int)session.hero["id"]);
+            JsonData war = Session.Get(session.hero, "war");
+            if (band == null || war == null || _int(band, "wid", 0) != (int)war["id"])
+                return steps;
+            int now = (int)(GameHandler.Now() / 1000);
+            if ((int)war["st"] == WAR_PREPARE && now >= (int)war["start"])
+            {
+                war["st"] = WAR_ACTIVE;
+                band["wst"] = WAR_ACTIVE;
+                band["wtm"] = (int)war["end"];
+                steps.Add(JsonMapper.ToObject("{\"_t\":37,\"type\":\"gw_active\"}"));
+            }
+            if ((int)war["st"] == WAR_ACTIVE && now >= (int)war["end"])
+                steps.Add(_finish(session, band, war));
+            if (_int(band, "wst", 1) == WAR_REST && now >= (int)band["wtm"])
+            {
+                band["wst"] = 1;
+                foreach (string key in new[] { "wid", "wgid", "wtm", "watm", "wdtm" })
+                    band[key] = 0;
+            }
+            return steps;
+        }
+
+        /// <summary>
+        /// A hero's fight against a member of the other side in the war of the hero's band counts for the
+        /// war while it is on: the loser loses a coin, the winner takes it (loot), and a coin of the loser's
+        /// side goes to the winner's. The fight's reply gets the war's steps and its change (gw_fight) with
+        /// both sides' coins.
+        /// </summary>
+        public void WarFight(Session session, int target, bool won, JsonData reply)
+        {
+            JsonData steps = WarCourse(session);
+            JsonData band = _band(session, (int)session.hero["id"]);
+            JsonData war = Session.Get(session.hero, "war");
+            bool attacker = war != null && band != null && (int)war["at"]["id"] == (int)band["id"];
+            JsonData hero = war != null ? _fighter(war[attacker ? "attackers" : "defenders"], (int)session.hero["id"]) : null;
+            JsonData enemy = war != null ? _fighter(war[attacker ? "defenders" : "attackers"], target) : null;
+            if (hero != null && enemy != null && (int)war["st"] == WAR_ACTIVE && _int(band, "wid", 0) == (int)war["id"])
+            {
+                JsonData winner = won ? hero : enemy, loser = won ? enemy : hero;
+                winner["loot"] = (int)winner["loot"] + 1;
+                loser["lost"] = (int)loser["lost"] + 1;
+                JsonData gaining = war[won == attacker ? "at" : "df"], losing = war[won == attacker ? "df" : "at"];
+                gaining["coins"] = (int)gaining["coins"] + 1;
+                losing["coins"] = Math.Max(0, (int)losing["coins"] - 1);
+                JsonData fight = JsonMapper.ToObject("{\"_t\":16,\"type\":\"gw_fight\"}");
+                fight["at"] = _copy(hero);
+                fight["df"] = _copy(enemy);
+                fight["atc"] = (int)war["at"]["coins"];
+                fight["dfc"] = (int)war["df"]["coins"];
+                fight["win"] = won;
+                fight["bid"] = Session.Get(reply, "bid") ?? 0;
+                steps.Add(fight);
+            }
+            foreach (JsonData step in steps)
+                reply["_n"].Add(step);
+        }
+
+        /// <summary>
+        /// The war at its end: the side with more coins wins, the defender on a tie. The hero gets the coins it
+        /// took (its loot, up to its side's number of members) and, a winner, the war's bonus (bn) and a share
+        /// of the win (the client adds the coins from the finish, gw_finish, and the hero keeps them); the coins
+        /// its side did not win are for sale, a ruby a coin, while the band rests after the war, as long as it
+        /// prepared it.
+        /// </summary>
+        private JsonData _finish(Session session, JsonData band, JsonData war)
+        {
+            bool attacker = (int)war["at"]["id"] == (int)band["id"];
+            JsonData ours = war[attacker ? "at" : "df"], theirs = war[attacker ? "df" : "at"];
+            bool won = (int)ours["coins"] > (int)theirs["coins"] || (int)ours["coins"] == (int)theirs["coins"] && !attacker;
+            int rest = (int)war["end"] + WAR_STATUS_PERIOD;
+            war["st"] = WAR_FINISHED;
+            war["rs"] = won == attacker ? 1 : -1;
+            war["coinsfs"] = (int)ours["coinsMax"] - (int)ours["coins"];
+            war["cfstm"] = rest;
+            band["wst"] = WAR_REST;
+            band["wcld"] = 0;
+            foreach (string key in new[] { "wtm", "watm", "wdtm" })
+                band[key] = rest;
+            JsonData fought = Session.NewObject();
+            fought["id"] = (int)war["id"];
+            fought["tm"] = (int)war["start"];
+            fought["atid"] = (int)war["at"]["id"];
+            fought["dfid"] = (int)war["df"]["id"];
+            fought["atn"] = (string)war["at"]["n"];
+            fought["dfn"] = (string)war["df"]["n"];
+            fought["rs"] = (int)war["rs"];
+            band["whst"] = Session.Get(band, "whst") ?? _array();
+            band["whst"].Add(fought);
+            JsonData members = war[attacker ? "attackers" : "defenders"];
+            int loot = Math.Min(_int(_fighter(members, (int)session.hero["id"]), "loot", 0), members.Count);
+            JsonData finish = JsonMapper.ToObject("{\"_t\":20,\"type\":\"gw_finish\",\"money\":0,\"hbcoins\":0,\"sht\":\"\"}");
+            finish["gr"] = _copy(ours);
+            finish["wgr"] = _copy(theirs);
+            finish["win"] = won;
+            finish["gbcoins"] = won ? (int)war["bn"] : 0;
+            finish["coins"] = loot + (int)finish["gbcoins"];
+            finish["wtm"] = rest;
+            finish["wst"] = WAR_REST;
+            finish["coinsfs"] = (int)war["coinsfs"];
+            finish["cfstm"] = rest;
+            if (won)
+            {
+                finish["sht"] = Guid.NewGuid().ToString("N");
+                finish["shr"] = _server.ReplyData("get.share_reward");
+            }
+            JsonData paid = Session.NewObject();
+            paid["_n"] = _array();
+            paid["_n"].Add(_headerChange("wcoins", (int)session.KeptHeader["wcoins"] + (int)finish["coins"]));
+            _heroChanges(session, paid);
+            return finish;
+        }
+
+        /// <summary>
+        /// The war's side ("at", "df") and its members ("attackers", "defenders") as the band is kept: its
+        /// id, name and emblem, each member as the reply file's first with the member's id, name, style, sex
+        /// and level. Without a band the reply file's stay.
+        /// </summary>
+        private static void _side(JsonData war, string side, string members, JsonData band)
+        {
+            if (band == null)
+                return;
+            war[side]["id"] = (int)band["id"];
+            war[side]["n"] = (string)band["name"];
+            war[side]["em"] = _copy(band["emblem"]);
+            JsonData fighters = _array();
+            foreach (JsonData member in band["members"])
+            {
+                JsonData fighter = _copy(war[members][0]);
+                fighter["id"] = (int)member["id"];
+                fighter["name"] = (string)member["n"];
+                fighter["classID"] = (int)member["c"];
+                fighter["sex"] = (int)member["sex"];
+                fighter["lvl"] = (int)member["l"];
+                fighters.Add(fighter);
+            }
+            war[members] = fighters;
+        }
+
+        /// <summary>
+        /// A war buff of items.xml bought for its stars in the war of the hero's band while it is on: the
+        /// hero's own (war.buy, the item asked: war_attack or war_defend) or a member's support (war.buyMember:
+        /// war_defend for the member asked). It lasts the item's duration: the member's bonus time in the war
+        /// (gw_buy), and the hero's own as its buff.
+        /// </summary>
+        private void _warBuy(Session session, string cmd, JsonData query)
+        {
+            bool support = cmd == "war.buyMember";
+            XElement item = support ? _server.Prototypes("items").Elements().FirstOrDefault(proto => (string)proto.Attribute("shortName") == "war_defend") : _server.Prototype("items", _int(query, "item", 0));
+            JsonData band = _band(session, (int)session.hero["id"]);
+            JsonData war = Session.Get(session.hero, "war");
+            bool attacker = war != null && band != null && (int)war["at"]["id"] == (int)band["id"];
+            JsonData member = war != null && (int)war["st"] == WAR_ACTIVE ? _fighter(war[attacker ? "attackers" : "defenders"], support ? _int(query, "t", 0) : (int)session.hero["id"]) : null;
+            if (item == null || member == null)
+            {
+                session.Fail(cmd, WAR_ERROR, "No such buff or war member.");
+                return;
+            }
+            string bonus = (string)item.Attribute("shortName") == "war_attack" ? "abtm" : "dbtm";
+            long end = GameHandler.Now() + 1000L * ((int?)item.Attribute("duration") ?? 0);
+            JsonData bought = Session.NewObject();
+            JsonData buffs = _array();
+            foreach (JsonData kept in Session.Get(session.hero, "war_buffs") ?? _array())
+            {
+                if ((int)kept["tm"] > GameHandler.Now() / 1000 && (support || (int)kept["protoId"] != (int)item.Attribute("id")))
+                    buffs.Add(kept);
+            }
+            if (!support)
+            {
+                JsonData buff = Session.NewObject();
+                buff["protoId"] = (int)item.Attribute("id");
+                buff["tm"] = (int)(end / 1000);
+                buffs.Add(buff);
+                // The hero change names the hero's buffs (ChangedData.BUFFS_CHANGED) beside its header.
+                JsonData change = _headerChange("stars", 0);
+                change["flags"] = 17;
+                change["buff"] = Session.NewObject();
+                change["buff"]["buffs"] = _copy(buffs);
+                bought["_n"] = _array();
+                bought["_n"].Add(change);
+            }
+            if (!_pay(session, cmd, bought, ("stars", (int?)item.Attribute("stars") ?? 0, UPDATE_NOT_ENOUGH_STARS)))
+                return;
+            session.hero["war_buffs"] = buffs;
+            member[bonus] = end;
+            JsonData buy = JsonMapper.ToObject("{\"_t\":22,\"type\":\"gw_buy\"}");
+            foreach (string key in new[] { "id", "atm", "dtm", "abtm", "dbtm" })
+                buy[key] = member[key];
+            buy["buff"] = (int)item.Attribute("id");
+            buy["buyerId"] = (int)session.hero["id"];
+            bought["_n"].Add(buy);
+            session.Reply(cmd, bought);
+        }
+
+        /// <summary>
+        /// The band's daily immunity at the hours asked (the asker's, "hst" to "hend", in its time zone "tmz"),
+        /// from today on: the first choice free, each one after for IMMUNITY_PRICE rubies. group.info answers
+        /// the hours kept from then on.
+        /// </summary>
+        private void _immunity(Session session, JsonData query)
+        {
+            JsonData band = _band(session, (int)session.hero["id"]);
+            JsonData immunity = Session.NewObject();
+            if (band == null)
+            {
+                session.Fail("war.immunity", WAR_ERROR, "No band.");
+                return;
+            }
+            if (band.ContainsKey("wimmfree") && !_pay(session, "war.immunity", immunity, ("reals", IMMUNITY_PRICE, WAR_NOT_ENOUGH_REALS)))
+                return;
+            int start = _int(query, "hst", 0);
+            long from = GameHandler.Now() / 86400000L * 86400000L + ((start - _int(query, "tmz", 0)) % 24 + 24) % 24 * 3600000L;
+            long[] times = { from, from + ((_int(query, "hend", 0) - start) % 24 + 24) % 24 * 3600000L, 0, IMMUNITY_NEVER_FREE };
+            string[] keys = { "wimmst", "wimmend", "wimmnext", "wimmfree" };
+            for (int i = 0; i < keys.Length; i++)
+            {
+                immunity[keys[i]] = times[i];
+                band[keys[i]] = times[i];
+            }
+            session.Reply("war.immunity", immunity);
+        }
+
+        /// <summary>
+        /// The band's rest after its war: war.coolpay puts RAGE_COST of the hero's rubies into the band's
+        /// balance and shortens the rest by that part of WAR_COOLDOWN; war.cooldown, once the balance is full,
+        /// ends the rest now and empties it. Both answer the balance and the rest's end (also as gw_cooldown).
+        /// </summary>
+        private void _rest(Session session, string cmd)
+        {
+            JsonData band = _band(session, (int)session.hero["id"]);
+            bool pay = cmd == "war.coolpay";
+            int balance = _int(band, "wcld", 0);
+            if (_int(band, "wst", 1) != WAR_REST || pay == balance >= WAR_COOLDOWN)
+            {
+                session.Fail(cmd, WAR_NOT_IN_COOLDOWN, "The band does not rest, or its balance is not for this.");
+                return;
+            }
+            JsonData rest = Session.NewObject();
+            rest["_n"] = _array();
+            if (pay && !_pay(session, cmd, rest, ("reals", RAGE_COST, WAR_NOT_ENOUGH_REALS)))
+                return;
+            int end = pay ? (int)band["wtm"] - WAR_STATUS_PERIOD * RAGE_COST / WAR_COOLDOWN : (int)(GameHandler.Now() / 1000);
+            band["wcld"] = pay ? balance + RAGE_COST : 0;
+            foreach (string key in new[] { "wtm", "watm", "wdtm" })
+                band[key] = end;
+            JsonData cooled = JsonMapper.ToObject("{\"_t\":19,\"type\":\"gw_cooldown\"}");
+            foreach (JsonData answer in new[] { cooled, rest })
+            {
+                answer["grReals"] = (int)band["wcld"];
+                answer["tm"] = end;
+            }
+            rest["memReals"] = (int)session.KeptHeader["reals"];
+            rest["_n"].Add(cooled);
+            session.Reply(cmd, rest);
+        }
+
+        /// <summary>The war coins asked of those the hero's last war left for sale, a ruby a coin, until the sale's end.</summary>
+        private void _buyCoins(Session session, int coins)
+        {
+            JsonData war = Session.Get(session.hero, "war");
+            int left = war != null && war.ContainsKey("coinsfs") && GameHandler.Now() / 1000 < (int)war["cfstm"] ? (int)war["coinsfs"] : 0;
+            if (coins <= 0 || coins > left)
+            {
+                session.Fail("war.buyCoins", WAR_NOT_ENOUGH_COINS_FOR_SALE, "Not so many war coins for sale.");
+                return;
+            }
+            JsonData bought = Session.NewObject();
+            bought["_n"] = _array();
+            bought["_n"].Add(_headerChange("wcoins", (int)session.KeptHeader["wcoins"] + coins));
+            if (!_pay(session, "war.buyCoins", bought, ("reals", coins, WAR_NOT_ENOUGH_REALS)))
+                return;
+            war["coinsfs"] = left - coins;
+            bought["coinsfs"] = left - coins;
+            bought["cfstm"] = (int)war["cfstm"];
+            session.Reply("war.buyCoins", bought);
+        }
+
+        /// <summary>A sharing token of a new id, as gclub.reward makes one, with the share's reward (get.share_reward.json's) on it, as the client reads it.</summary>
+        private JsonData _shareToken(string type)
+        {
+            JsonData token = _server.ReplyData("get.share_reward");
+            token["_t"] = 5;
+            token["type"] = "stoken";
+            token["tid"] = Guid.NewGuid().ToString("N");
+            token["stt"] = type;
+            token["stv"] = 0;
+            return token;
+        }
+
+        /// <summary>The fighter of that id among a war's side's members, or null.</summary>
+        private static JsonData _fighter(JsonData fighters, int heroId)
+        {
+            foreach (JsonData fighter in fighters)
+            {
+                if ((int)fighter["id"] == heroId)
+                    return fighter;
+            }
+            return null;
+        }
+
+        /// <summary>The reply with the war's steps (WarCourse) as its changes.</summary>
+        private static JsonData _steps(JsonData reply, JsonData steps)
+        {
+            if (steps.Count > 0)
+                reply["_n"] = steps;
+            return reply;
+        }
+
+        /// <summary>A hero change of one header value.</summary>
+        private static JsonData _headerChange(string key, int value)
+        {
+            JsonData change = JsonMapper.ToObject("{\"_t\":1,\"type\":\"hero\",\"flags\":1,\"header\":{}}");
+            change["header"][key] = value;
+            return change;
+        }
+
+        /// <summary>A copy of the data, through a writer: ToJson() would keep the text of its first call on the data.</summary>
+        private static JsonData _copy(JsonData data)
+        {
+            JsonWriter writer = new JsonWriter();
+            data.ToJson(writer);
+            return JsonMapper.ToObject(writer.ToString());
         }
 
         /// <summary>The header of the reply's hero change.</summary>

@@ -134,7 +134,11 @@ namespace GameServer
                     {
                         if (cmd == "battle.hero_start")
                             _heroFight(fight, record, _int(query, "t", 0), fightEnergy);
-                        session.Reply(cmd, _reward(session, fight, _fightReward(session, record), ("fights", -1), ("energy", -fightEnergy), ("stars", -fightStars)));
+                        JsonData fought = _reward(session, fight, _fightReward(session, record), ("fights", -1), ("energy", -fightEnergy), ("stars", -fightStars));
+                        // Against a member of the band at war with the hero's it counts for the war, won when the record rewards the hero.
+                        if (cmd == "battle.hero_start")
+                            _bands.WarFight(session, _int(query, "t", 0), _fightReward(session, record).Count > 0, fought);
+                        session.Reply(cmd, fought);
                     }
                     break;
                 case "bquest.start":
@@ -177,18 +181,22 @@ namespace GameServer
                 case "group.info":
                     // The kept bands (at first the reply file's), one per id; the query asks for one. They are
                     // copied through a writer: ToJson() keeps the text of its first call on the outer object,
-                    // which members and ranks changed since would not be in.
+                    // which members and ranks changed since would not be in. The war of the hero's band goes on first.
+                    JsonData warSteps = _bands.WarCourse(session);
                     JsonWriter copy = new JsonWriter();
                     _bands.Bands(session).ToJson(copy);
                     JsonData groups = JsonMapper.ToObject(copy.ToString());
                     string groupId = Convert.ToString(Session.Get(query, "group"));
                     JsonData band = groups.ContainsKey(groupId) ? groups[groupId] : Session.NewObject();
-                    // The band's daily war immunity (an hour's window) starts twelve hours after the asking hour.
-                    if (band.ContainsKey("id"))
+                    // The band's daily war immunity (an hour's window), until the band chooses its hours, starts twelve
+                    // hours after the asking hour.
+                    if (band.ContainsKey("id") && !band.ContainsKey("wimmst"))
                     {
                         band["wimmst"] = Now() + 12 * 3600000L;
                         band["wimmend"] = Now() + 13 * 3600000L;
                     }
+                    if (warSteps.Count > 0)
+                        band["_n"] = warSteps;
                     session.Reply(cmd, band);
                     break;
                 case "get.atm":

@@ -569,7 +569,7 @@ namespace Logic
 
 		/// <summary>
 		/// Adds only the shared-message money and stars. The lists are shared with the source, not
-		/// copied. When rewardData is null the result is a new, empty reward.
+		/// copied. When rewardData is null the result holds the shared-message money and stars alone.
 		/// </summary>
 		internal static RewardData CombineReward(RewardData rewardData, SharedMessageRewardProtocolModel sharedMessageRewardProtocolModel)
 		{
@@ -579,10 +579,12 @@ namespace Logic
 			}
 
 			RewardData newData = new RewardData();
+			newData.money = sharedMessageRewardProtocolModel.money.GetValueOrDefault();
+			newData.stars = sharedMessageRewardProtocolModel.stars.GetValueOrDefault();
 			if (rewardData != null)
 			{
-				newData.money = rewardData.money + sharedMessageRewardProtocolModel.money.GetValueOrDefault();
-				newData.stars = rewardData.stars + sharedMessageRewardProtocolModel.stars.GetValueOrDefault();
+				newData.money += rewardData.money;
+				newData.stars += rewardData.stars;
 				newData.exp = rewardData.exp;
 				newData.fame = rewardData.fame;
 				newData.sp = rewardData.sp;
