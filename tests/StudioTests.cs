@@ -235,6 +235,8 @@ public class StudioTests
 		game.Tap(System.Linq.Enumerable.First(MailTests.W<Gui.ButtonGroupWidget>(notepad, "button_tabs").Buttons, b => b.Tag == "fnds"));
 		Gui.NotepadItemWidget rival = Find<Gui.NotepadItemWidget>(notepad, row => row.Visible && System.Array.Exists(MailTests.Texts(row, "label_friend_name"), name => name.Contains("Rival")));
 		Assert.Equal(new[] { "Plays bass" }, MailTests.Texts(rival, "label_friend_desc"));
+		// The rival has no session: offline for a while.
+		Assert.True(game.RunUntil(() => System.Linq.Enumerable.Single(MailTests.Texts(rival, "label_friend_status")).EndsWith(" ago"), 5));
 		friends = Logic.GameData.getFriendsCount();
 		game.Tap(rival.FindDescendantByName("button_friend_delete"));
 		// The notepad asks for the list again: the server's has the rival no more.
@@ -253,6 +255,26 @@ public class StudioTests
 		game.Tap(mail);
 		Gui.NewMailForm form = game.Open<Gui.NewMailForm>(5);
 		Assert.Equal("Rival", ((Gui.EditBoxWidget)form.FindDescendantByName("editbox_addressee")).EditWidget.Text);
+		game.Home();
+	}
+
+	// From level 10 another hero's studio (Rocky's, from his name in his letter) offers a VIP gift: Give takes
+	// vip_donate's 10 rubies, and the message shows its 30 days and their end.
+	[Fact]
+	public void AnotherHerosStudioGivesHimVipForItsPrice()
+	{
+		BattleTests.ReachLevel(game, 10);
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+		Gui.NotepadForm notepad = game.Open<Gui.NotepadForm>(5);
+		game.Tap(System.Linq.Enumerable.First(MailTests.W<Gui.ButtonGroupWidget>(notepad, "button_tabs").Buttons, b => b.Tag == "all"));
+		game.TapLink(Find<Gui.TextWidget>(notepad, t => t.Visible && t.Name == "label_mail_desc" && t.Text.Contains("Rocky")), "hero_id");
+		Gui.StudioForm studio = game.Open<Gui.StudioForm>(10);
+		game.Tap(Find<Gui.Studio.ActionsPanel.DonateVipWidget>(studio, w => w.GetHeroData() != null));
+		int reals = Logic.GameData.hero.reals;
+		game.Tap(game.Open<Gui.DonateVipForm>(5).FindDescendantByName("donate"));
+		Gui.MessageForm given = game.Open<Gui.MessageForm>(5);
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.reals == reals - 10, 5));
+		Assert.Equal("You gave <b>Rocky</b> VIP for <b>30</b> days, until <b>" + System.DateTime.UtcNow.AddDays(30).ToString("dd.MM.yyyy") + "</b>.", Assert.Single(MailTests.Texts(given, "label_text")));
 		game.Home();
 	}
 

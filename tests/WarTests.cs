@@ -20,22 +20,14 @@ public class WarTests
 	}
 
 	/// <summary>
-	/// The hero in The Roadies at peace: from level 4, reached by fights, its join request typed from the bands'
-	/// rating and accepted (GroupTests' acceptance); a war the band still keeps from before runs out (Peace).
+	/// The hero in The Roadies at peace: joined by play (asked from level 4, its leader accepting, as GroupTests
+	/// joins); a war the band still keeps from before runs out (Peace).
 	/// </summary>
 	private void Join()
 	{
-		GroupTests.SetBand(game, false);
 		BattleTests.ReachLevel(game, 4);
-		game.Tap(game.OpenFromCity<GroupNewForm>("btn_group").FindDescendantByName("button_join"));
-		GroupTests.OpenFromRating(game, game.Open<RatingForm>(), "The Roadies");
-		GroupForm band = game.Open<GroupForm>();
-		Assert.True(game.RunUntil(() => MailTests.Texts(band, "label_group_name_caption").SequenceEqual(new[] { "The Roadies" })));
-		game.Tap(band.FindDescendantByName("button_join"));
-		NewMailForm letter = game.Open<NewMailForm>();
-		game.Type(MailTests.W<EditBoxWidget>(letter, "editbox_message"), "I play keys.");
-		game.Tap(letter.FindDescendantByName("button_send"));
-		Assert.True(game.RunUntil(() => Form.Query(f => f is NewMailForm) == null));
+		GroupTests.SetBand(game, false);
+		GroupTests.AskToJoin(game, "The Roadies");
 		GroupTests.SetBand(game, true);
 		Peace();
 	}

@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login, get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases, the star exchange, the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites and shares, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -89,6 +89,18 @@ namespace GameServer
                     // The player keeps the hero under the social network's login ("code") it signed in with.
                     _server.heroes.Link((string)Session.Get(query, "code"), session.hero);
                     session.Reply(cmd, Session.NewObject());
+                    break;
+                case "get.plex":
+                    // Whether a hero is kept under the login asked (a social network's), with its name and level.
+                    JsonData owner = _server.heroes.Get((string)Session.Get(query, "login") ?? "");
+                    JsonData exists = Session.NewObject();
+                    exists["exist"] = owner != null;
+                    if (owner != null)
+                    {
+                        exists["name"] = owner["name"];
+                        exists["lvl"] = _int(Session.Get(owner, "header") ?? owner, "lvl", 1);
+                    }
+                    session.Reply(cmd, exists);
                     break;
                 case "map.map":
                     session.Reply(cmd, _map(query));
@@ -218,6 +230,23 @@ namespace GameServer
                     }
                     session.Reply(cmd, times);
                     break;
+                case "get.gonst":
+                    // The asking screen's tag comes back; each hero asked is online (0) while a session has it,
+                    // else offline for the seconds since the stand-in started (it keeps no hero's last session).
+                    JsonData onlines = Session.NewObject();
+                    onlines["req"] = Session.Get(query, "req");
+                    onlines["status"] = new JsonData();
+                    onlines["status"].SetJsonType(JsonType.Array);
+                    JsonData statusAsked = Session.Get(query, "heroes");
+                    for (int i = 0; statusAsked != null && statusAsked.IsArray && i < statusAsked.Count; i++)
+                    {
+                        JsonData online = Session.NewObject();
+                        online["id"] = statusAsked[i];
+                        online["online"] = _server.Sessions().Any(other => other.zone == _server.options.Zone && other.login != null && other.hero != null && (int)other.hero["id"] == (int)statusAsked[i]) ? 0 : (int)Math.Max(1, (Now() - _started) / 1000);
+                        onlines["status"].Add(online);
+                    }
+                    session.Reply(cmd, onlines);
+                    break;
                 case "achv.claim":
                     // The reply file's reward (for the achievement asked) is added to the hero's money and stars.
                     JsonData paid = _server.ReplyData(cmd);
@@ -243,13 +272,16 @@ namespace GameServer
                 case "get.sn_gif":
                 case "get.sn_grfi":
                     // The invites' rewards (get.sn_gif) with the last one the hero took; the next that
-                    // the confirmed friends reach is taken (types 1 money, 2 stars, 3 rubies).
+                    // the confirmed friends reach is taken (types 1 money, 2 stars, 3 rubies). As the
+                    // client counts them, the friends rewarded ("lr") leave the confirmed ones ("c").
                     JsonData invites = _server.ReplyData("get.sn_gif");
                     invites["lr"] = _int(session.hero, "invites_lr", (int)invites["lr"]);
+                    invites["w"] = _invited(session, "w");
+                    invites["c"] = _invited(session, "c");
                     JsonData due = null;
                     foreach (JsonData tier in invites["rp"])
                     {
-                        if (due == null && (int)tier["fc"] > (int)invites["lr"] && (int)tier["fc"] <= invites["c"].Count)
+                        if (due == null && (int)tier["fc"] > (int)invites["lr"] && (int)tier["fc"] <= invites["c"].Count + (int)invites["lr"])
                             due = tier;
                     }
                     if (cmd == "get.sn_gif")
@@ -258,11 +290,33 @@ namespace GameServer
                         session.Fail(cmd, -1, "No invites reward is due.");
                     else
                     {
+                        JsonData unrewarded = new JsonData();
+                        unrewarded.SetJsonType(JsonType.Array);
+                        for (int i = (int)due["fc"] - (int)invites["lr"]; i < invites["c"].Count; i++)
+                            unrewarded.Add(invites["c"][i]);
+                        session.hero["invites_c"] = unrewarded;
                         session.hero["invites_lr"] = due["fc"];
                         JsonData inviteReward = Session.NewObject();
                         inviteReward[new string[] { "item", "money", "stars", "reals" }[(int)due["rt"]]] = due["c"];
                         session.Reply(cmd, _reward(session, due, inviteReward));
                     }
+                    break;
+                case "get.sn_tif":
+                    // The friends invited on a network wait for their confirmation, each named as get.sn_gif
+                    // names them: the network's letters in get.sn_gc's "asn" (e.g. "gp" of "gp3") and its id.
+                    List<string> invited = new List<string>();
+                    JsonData networks = Session.Get(query, "data");
+                    for (int i = 0; networks != null && networks.IsArray && i < networks.Count; i++)
+                    {
+                        string network = _server.ReplyData("get.sn_gc")["asn"].Cast<JsonData>().Select(sn => (string)sn).FirstOrDefault(sn => Regex.Replace(sn, "^[A-Za-z]+", "") == networks[i]["sn"].ToString()) ?? "";
+                        foreach (JsonData friend in networks[i]["list"])
+                            invited.Add(Regex.Replace(network, "[0-9]+$", "") + (string)friend);
+                    }
+                    foreach (string friend in invited)
+                        _invited(session, "w").Add(friend);
+                    JsonData sentInvites = Session.NewObject();
+                    sentInvites["ids"] = string.Join(", ", invited);
+                    session.Reply(cmd, sentInvites);
                     break;
                 case "mrlt.info":
                     // The wheel of the reply file as the hero's last spin left it.
@@ -413,6 +467,11 @@ namespace GameServer
                     money["tm"] = Now();
                     session.Reply(cmd, money);
                     break;
+                case "update.lup":
+                    // Once the hero's exp reaches expNext, the next level (update.lup.json's table): its
+                    // expNext and its training points.
+                    session.Reply(cmd, _levelUp(session));
+                    break;
                 case "update.toxic":
                     // The hero's toxicity as the last hero changes left it, with the reply file's time.
                     JsonData toxic = _server.ReplyData(cmd);
@@ -422,13 +481,22 @@ namespace GameServer
                 case "mail.mmsg":
                     // A letter goes to the hero of the id asked, or to a hero of the name typed that the stand-in knows.
                     JsonData addressee = Session.Get(query, "name");
-                    if (_int(query, "hid", 0) > 0 || addressee != null && addressee.IsString && _heroNamed((string)addressee))
+                    if (_int(query, "hid", 0) > 0 || addressee != null && addressee.IsString && HeroNamed((string)addressee))
                         session.Reply(cmd, Session.NewObject());
                     else
                         session.Fail(cmd, INVALID_HERO, "No hero has that name.");
                     break;
                 case "club.buy":
                     _clubBuy(session, query);
+                    break;
+                case "club.vip":
+                    // A VIP gift (items.xml's vip_donate) to the hero asked, for its price: its days run from now.
+                    XElement gift = _itemProto("shortName", "vip_donate");
+                    JsonData donated = Session.NewObject();
+                    donated["heroId"] = _int(query, "heroId", 0);
+                    donated["until"] = Now() + (int)gift.Attribute("value") * 86400000L;
+                    if (_pay(session, cmd, donated, _costs(_price(gift, 0), CLUB_INSUFFICIENT_MONEY, CLUB_INSUFFICIENT_STARS, CLUB_INSUFFICIENT_REALS)))
+                        session.Reply(cmd, donated);
                     break;
                 case "update.exchange":
                     _exchange(session, query);
@@ -741,6 +809,9 @@ namespace GameServer
         /// <summary>How far the stand-in's clock is moved from the machine's, in ms (a test moves it; the client's clock stays).</summary>
         public static long Moved;
 
+        /// <summary>When the stand-in started, on its clock (unix ms).</summary>
+        private readonly long _started = Now();
+
         /// <summary>The stand-in's clock: the machine's, moved by Moved (unix ms).</summary>
         public static long Now()
         {
@@ -818,8 +889,13 @@ namespace GameServer
                 if (kept.ContainsKey(key))
                     hero[key] = kept[key];
             }
-            // The hero changes build on the header sent at the first login (the kept hero's level and toxicity among it).
-            if (header == null) kept["header"] = hero;
+            // The hero changes build on the header sent at the first login (the kept hero's level and toxicity among it,
+            // and that level's expNext).
+            if (header == null)
+            {
+                hero["expNext"] = _level((int)hero["lvl"])["expNext"];
+                kept["header"] = hero;
+            }
             // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
             if ((bool)reply["login"] && _int(kept, "llt", 0) != _today())
                 reply["offntf"] = JsonMapper.ToObject("[" + _dailyReward(kept).ToJson() + "]");
@@ -1596,6 +1672,28 @@ namespace GameServer
             return reward;
         }
 
+        /// <summary>The level's row of update.lup.json's table (its expNext and training points), the last one past its end.</summary>
+        private JsonData _level(int level)
+        {
+            JsonData levels = _server.ReplyData("update.lup")["levels"];
+            return levels[Math.Clamp(level, 1, levels.Count) - 1];
+        }
+
+        /// <summary>
+        /// The hero change of the next level, its expNext and its training points added, once the hero's
+        /// exp has reached expNext (else the header as it is).
+        /// </summary>
+        private JsonData _levelUp(Session session)
+        {
+            JsonData header = session.KeptHeader;
+            if ((int)header["exp"] < (int)header["expNext"])
+                return _change(session, Session.NewObject());
+            JsonData next = _level((int)header["lvl"] + 1);
+            JsonData reply = _change(session, Session.NewObject(), ("lvl", 1), ("ups", (int)next["ups"]));
+            reply["_n"][0]["header"]["expNext"] = next["expNext"];
+            return reply;
+        }
+
         /// <summary>
         /// The reply with the hero change that adds each amount (a negative one takes) to the hero's
         /// header value, none below 0.
@@ -1759,6 +1857,14 @@ namespace GameServer
             return session.hero[list];
         }
 
+        /// <summary>The hero's kept list of get.sn_gif ("w" the friends invited, "c" those confirmed and not yet rewarded), at first the reply file's.</summary>
+        private JsonData _invited(Session session, string list)
+        {
+            if (!session.hero.ContainsKey("invites_" + list))
+                session.hero["invites_" + list] = _server.ReplyData("get.sn_gif")[list];
+            return session.hero["invites_" + list];
+        }
+
         /// <summary>Where another hero's fields come from in the replies that name it.</summary>
         private static readonly Dictionary<string, string> OTHER_HERO_FIELDS = new Dictionary<string, string>
         {
@@ -1791,7 +1897,7 @@ namespace GameServer
         }
 
         /// <summary>Whether a kept hero has the name, or a hero the replies name (_namedHeroes).</summary>
-        private bool _heroNamed(string name)
+        internal bool HeroNamed(string name)
         {
             return _server.heroes.NameTaken(name) || _namedHeroes().Any(entry => string.Equals((string)_heroName(entry), name, StringComparison.OrdinalIgnoreCase));
         }
