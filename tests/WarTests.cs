@@ -61,12 +61,6 @@ public class WarTests
 		game.Home();
 	}
 
-	/// <summary>The war on The Rivals declared that long ago on the stand-in's clock (its preparation is an hour, its war war.start.json's day).</summary>
-	private void Declare(long ago)
-	{
-		GroupTests.DeclareWar(game, ago);
-	}
-
 	/// <summary>The war screen from the HUD's war button, the war on.</summary>
 	private WarForm War()
 	{
@@ -83,7 +77,7 @@ public class WarTests
 	/// </summary>
 	private WarFinishForm Finish()
 	{
-		Declare(HOUR + DAY + MINUTE);
+		GroupTests.DeclareWar(game, HOUR + DAY + MINUTE);
 		if (!game.RunUntil(() => GameData.heroGroup.warStatus == (int)WarStatus.End, 5))
 		{
 			game.Home();
@@ -98,7 +92,7 @@ public class WarTests
 		GroupTests.SetBand(game, false);
 	}
 
-	// Declared, the war prepares for an hour (here declared an hour less 5 s ago); once its start passes the band's page
+	// Declared (an hour less 5 s ago on the stand-in's clock), the war prepares for an hour; once its start passes the band's page
 	// finds it on (gw_active), and the HUD's war button opens it: the hero's band's members against the band asked's,
 	// the war's day ahead. Past its end (a day on on the stand-in's clock) it is over (gw_finish): The Roadies, 12 coins
 	// to 7, win, and the hero, who took none, gets the war's bonus of 4 war coins.
@@ -108,7 +102,8 @@ public class WarTests
 		Join();
 		try
 		{
-			Declare(HOUR - 5000);
+			GroupForm form = GroupTests.DeclareWar(game, HOUR - 5000);
+			Assert.True(game.RunUntil(() => MailTests.W<SwitchWidget>(form, "switch_status").ActiveTag == "preparation"));
 			Assert.True(game.RunUntil(() => GameCore.LogicSession.serverTimeL > GameData.heroGroup.wtm * 1000L + 1000));
 			WarTab("war");
 			WarForm war = War();
@@ -137,7 +132,7 @@ public class WarTests
 		try
 		{
 			BankTests.BuyDrink(game);
-			Declare(HOUR + MINUTE);
+			GroupTests.DeclareWar(game, HOUR + MINUTE);
 			WarTab("war");
 			WarForm war = War();
 			WarInfoData info = GameData.heroGroup.warInfo;
@@ -172,7 +167,7 @@ public class WarTests
 		{
 			BankTests.StarsFor(game, 60);
 			int stars = GameData.hero.stars;
-			Declare(HOUR + MINUTE);
+			GroupTests.DeclareWar(game, HOUR + MINUTE);
 			WarTab("war");
 			WarForm war = War();
 			game.Tap(war.FindDescendantByName("button_buy_attack"));

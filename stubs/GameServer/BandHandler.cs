@@ -265,7 +265,7 @@ namespace GameServer
                     break;
                 case "get.produce_token":
                     // The share of a won war or a concert's result: a token as a club's reward makes one, with the share's reward.
-                    session.Reply(cmd, _shareToken("war"));
+                    session.Reply(cmd, _shareToken());
                     break;
                 case "rate.list":
                     // The bands' ratings ("gf", "ge") list the bands, the others the heroes.
@@ -927,13 +927,13 @@ namespace GameServer
         }
 
         /// <summary>A sharing token of a new id, as gclub.reward makes one, with the share's reward (get.share_reward.json's) on it, as the client reads it.</summary>
-        private JsonData _shareToken(string type)
+        private JsonData _shareToken()
         {
             JsonData token = _server.ReplyData("get.share_reward");
             token["_t"] = 5;
             token["type"] = "stoken";
             token["tid"] = Guid.NewGuid().ToString("N");
-            token["stt"] = type;
+            token["stt"] = "share";
             token["stv"] = 0;
             return token;
         }
