@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves, the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the lab's upgrades, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.header (a VIP account over once its end has passed), the hero's description, get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves (items thrown away, backpack slots bought), the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the masters (a change of master at its price), the lab's upgrades and repairs, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +23,7 @@ namespace GameServer
         public const int CLUB_INSUFFICIENT_REALS = 1810;
         public const int CLUB_INSUFFICIENT_MONEY = 1811;
         public const int INVENTORY_CANNOT_MOVE = 710;
+        public const int INVENTORY_CANNOT_DROP = 708;
         public const int INVENTORY_CANNOT_BUY_SLOT_NOT_ENOUGHT_RESOURCES = 714;
         private const int EQUIP_SLOTS = 7;
         /// <summary>Seconds between the map's changes of hands, which fall on the full period.</summary>
@@ -71,6 +72,28 @@ namespace GameServer
                     JsonData token = Session.NewObject();
                     token["chtkn"] = session.chatToken;
                     session.Reply(cmd, token);
+                    break;
+                case "get.header":
+                    // The hero's kept header under its id; a VIP account whose end (acu, unix seconds) has passed is over.
+                    JsonData ownHeader = session.KeptHeader, sentHeader = Session.NewObject();
+                    if ((bool)ownHeader["acc"] && (int)ownHeader["acu"] * 1000L <= Now())
+                        ownHeader["acc"] = false;
+                    foreach (string key in ownHeader.Keys)
+                        sentHeader[key] = ownHeader[key];
+                    sentHeader["id"] = session.hero["id"];
+                    session.Reply(cmd, sentHeader);
+                    break;
+                case "update.chg_dsc":
+                    // The hero keeps the description typed in its studio.
+                    session.hero["desc"] = Session.Get(query, "desc") ?? "";
+                    session.Reply(cmd, Session.NewObject());
+                    break;
+                case "get.hero_desc":
+                    // The description kept with the hero asked; a hero the stand-in does not keep has none.
+                    JsonData described = Session.NewObject();
+                    described["id"] = _int(query, "hid", (int)session.hero["id"]);
+                    described["desc"] = Session.Get(_server.heroes.ById((int)described["id"]), "desc") ?? "";
+                    session.Reply(cmd, described);
                     break;
                 case "create.chkhn":
                     string name = (string)Session.Get(query, "name");
@@ -508,7 +531,23 @@ namespace GameServer
                     _moveItem(session, query);
                     break;
                 case "inv.bbs":
-                    _buyBattleSlot(session);
+                    _buySlot(session, cmd, "bts", "btsp");
+                    break;
+                case "inv.buyslot":
+                    _buySlot(session, cmd, "slots", "slotp");
+                    break;
+                case "inv.drop":
+                    // The hero's kept item asked is thrown away.
+                    JsonData dropped = _keptItem(session, _int(query, "id", 0));
+                    if (dropped == null)
+                    {
+                        session.Fail(cmd, INVENTORY_CANNOT_DROP, "No such item.");
+                        break;
+                    }
+                    _inventory(session)["items"].Remove(dropped);
+                    JsonData thrown = Session.NewObject();
+                    thrown["id"] = dropped["id"];
+                    session.Reply(cmd, thrown);
                     break;
                 case "inv.use":
                     // The item asked is used up: the hero's kept item (its prototype named) leaves the inventory.
@@ -596,6 +635,22 @@ namespace GameServer
                     look["levelUpData"] = JsonMapper.ToObject(program.ToJson());
                     session.Reply(cmd, cmd == "train.refresh" ? _charge(session, look, "reals", (int)_server.ReplyData("train.programs")["refreshCost"]) : look);
                     break;
+                case "train.programs":
+                    // The reply file's programs and prices, for the hero's kept master.
+                    JsonData programs = _server.ReplyData(cmd);
+                    programs["masterId"] = _int(session.hero, "master", (int)programs["masterId"]);
+                    session.Reply(cmd, programs);
+                    break;
+                case "train.change":
+                    // The hero takes the master asked, for train.programs.json's change cost in rubies, and keeps it.
+                    JsonData newMaster = Session.NewObject();
+                    newMaster["masterId"] = _int(query, "master", 1);
+                    if (_pay(session, cmd, newMaster, ("reals", (int)_server.ReplyData("train.programs")["changeCost"], UPDATE_NOT_ENOUGH_REALS)))
+                    {
+                        session.hero["master"] = newMaster["masterId"];
+                        session.Reply(cmd, newMaster);
+                    }
+                    break;
                 case "train.apply":
                     // The hero trains with the asked master's program for a training point (the program's
                     // stats added) and keeps the program for a rollback.
@@ -664,6 +719,8 @@ namespace GameServer
                         break;
                     }
                     _list(session.hero, "repaired").Add(repairId);
+                    // The kept item is whole again: the sure master's upgrade sends it so.
+                    _keptItem(session, repairId)["br"] = false;
                     JsonData repaired = Session.NewObject();
                     repaired["id"] = repairId;
                     JsonData stars = Session.Get(query, "stars");
@@ -889,6 +946,9 @@ namespace GameServer
                 if (kept.ContainsKey(key))
                     hero[key] = kept[key];
             }
+            // The backpack slots the hero bought.
+            if (kept.ContainsKey("slots"))
+                hero["slots"] = kept["slots"];
             // The hero changes build on the header sent at the first login (the kept hero's level and toxicity among it,
             // and that level's expNext).
             if (header == null)
@@ -1182,19 +1242,20 @@ namespace GameServer
         }
 
         /// <summary>
-        /// One battle slot more than the hero keeps (at first get.hero.json's "bts") for get.hero.json's
-        /// battle slot price (btsp), taken from the rubies of the hero's kept header.
+        /// One slot more than the hero keeps under the key (battle slots "bts", backpack slots "slots";
+        /// at first get.hero.json's hero's) for get.hero.json's price of such a slot (btsp, slotp), taken
+        /// from the rubies of the hero's kept header.
         /// </summary>
-        private void _buyBattleSlot(Session session)
+        private void _buySlot(Session session, string cmd, string key, string price)
         {
             JsonData login = _server.ReplyData("get.hero");
             JsonData reply = Session.NewObject();
-            reply["bts"] = _int(session.hero, "bts", (int)login["hero"]["bts"]) + 1;
-            reply["price"] = _int(login, "btsp", 0);
-            if (_pay(session, "inv.bbs", reply, ("reals", (int)reply["price"], INVENTORY_CANNOT_BUY_SLOT_NOT_ENOUGHT_RESOURCES)))
+            reply[key] = _int(session.hero, key, (int)login["hero"][key]) + 1;
+            reply["price"] = _int(login, price, 0);
+            if (_pay(session, cmd, reply, ("reals", (int)reply["price"], INVENTORY_CANNOT_BUY_SLOT_NOT_ENOUGHT_RESOURCES)))
             {
-                session.hero["bts"] = reply["bts"];
-                session.Reply("inv.bbs", reply);
+                session.hero[key] = reply[key];
+                session.Reply(cmd, reply);
             }
         }
 
@@ -1210,7 +1271,7 @@ namespace GameServer
             XElement proto = _itemProto("id", _int(query, "id", 0).ToString());
             JsonData items = _inventory(session)["items"];
             JsonData price = proto == null ? null : cmd == "promo.buy" ? _presentPrice(query) : _price(proto, _lotDiscount(_int(query, "soid", 0), _int(query, "solid", 0)));
-            JsonData item = proto == null ? null : _newItem(items, proto);
+            JsonData item = proto == null ? null : _newItem(session, proto);
             if (price == null || item == null)
             {
                 session.Fail(cmd, price == null ? SHOP_CANT_BE_BOUGHT : SHOP_NO_PLACE_TO_STORE, "The item cannot be bought.");
@@ -1249,9 +1310,10 @@ namespace GameServer
         /// A new item of the prototype in the first free backpack slot, under the id after the kept
         /// items' last (the caller keeps it); null when no slot is free.
         /// </summary>
-        private JsonData _newItem(JsonData items, XElement proto)
+        private JsonData _newItem(Session session, XElement proto)
         {
-            int slot = _freeSlot(items);
+            JsonData items = _inventory(session)["items"];
+            int slot = _freeSlot(session, items);
             if (slot < 0)
                 return null;
             JsonData item = JsonMapper.ToObject("{\"lvl\":0,\"up\":0,\"upr\":0,\"bag\":0,\"hits\":0,\"achrg\":0,\"chrgId\":0}");
@@ -1266,7 +1328,7 @@ namespace GameServer
         private JsonData _keepNewItem(Session session, JsonData protoId)
         {
             JsonData items = _inventory(session)["items"];
-            JsonData item = _newItem(items, _itemProto("id", protoId.ToString()));
+            JsonData item = _newItem(session, _itemProto("id", protoId.ToString()));
             if (item != null)
                 items.Add(item);
             return item;
@@ -1275,10 +1337,10 @@ namespace GameServer
         /// <summary>The item types of items.xml in the order of their numbers (GameEnum.eItems).</summary>
         private static readonly string[] ITEM_TYPES = { "ITEM_NONE", "ITEM_WEAPON", "ITEM_CARD", "ITEM_STUDIO", "ITEM_STIMULATOR", "ITEM_PRESENT", "ITEM_PET", "ITEM_AMULET", "ITEM_CLUB", "ITEM_QUEST", "ITEM_BAG", "ITEM_PANDORA_BOX", "ITEM_CHARGE" };
 
-        /// <summary>The first backpack slot (of get.hero.json's "slots") that no kept item stands in, or -1.</summary>
-        private int _freeSlot(JsonData items)
+        /// <summary>The first backpack slot (of the hero's kept "slots", at first get.hero.json's hero's) that no kept item stands in, or -1.</summary>
+        private int _freeSlot(Session session, JsonData items)
         {
-            int slots = _int(_server.ReplyData("get.hero"), "slots", 0);
+            int slots = _int(session.hero, "slots", (int)_server.ReplyData("get.hero")["hero"]["slots"]);
             for (int slot = 0; slot < slots; slot++)
             {
                 if (_itemAt(items, slot, 0, 0) == null)

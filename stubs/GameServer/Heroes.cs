@@ -1,4 +1,4 @@
-// Stands in for the game server's hero storage: heroes kept by login name, in memory and in heroes.json when a data folder is set.
+// Stands in for the game server's hero storage: heroes kept by login name (and found by id), in memory and in heroes.json when a data folder is set.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +42,19 @@ namespace GameServer
                     if (string.Equals((string)hero["name"], name, StringComparison.OrdinalIgnoreCase)) return true;
                 }
                 return false;
+            }
+        }
+
+        /// <summary>The kept hero of that id, or null.</summary>
+        public JsonData ById(int id)
+        {
+            lock (_byLogin)
+            {
+                foreach (JsonData hero in _byLogin.Values)
+                {
+                    if ((int)hero["id"] == id) return hero;
+                }
+                return null;
             }
         }
 
