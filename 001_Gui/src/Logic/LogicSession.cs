@@ -162,18 +162,20 @@ namespace Logic
 		}
 
 		/// <summary>
-		/// Setting the clock also restarts the five-minute resync interval.
+		/// Setting the clock also restarts the five-minute resync interval and the tick.
 		/// </summary>
 		public void setServerTime ( string msec ) {
 			_serverTime = UnixTimeToDateTime ( msec );
 			_updateServerTimerValues();
 			_lastCheckUpdateTime = _serverTime;
+			_lastCheckTickTime = DateTime.MinValue;
 		}
 
 		public void setServerTime( double msec ) {
 			_serverTime = UnixTimeToDateTime( msec );
 			_updateServerTimerValues();
 			_lastCheckUpdateTime = _serverTime;
+			_lastCheckTickTime = DateTime.MinValue;
 		}
 
 		void _startInitGameData()
