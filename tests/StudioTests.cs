@@ -198,30 +198,70 @@ public class StudioTests
 		game.Home();
 	}
 
-	// The lab opens from the city at level 6: the hero's level is set in the client's model, and scf.list,
-	// sent as a level-up sends it, brings the server's filled jar (unless the jars are kept as they are).
-	private Gui.GeneticsForm OpenGenetics(bool list = true)
+	// The lab opens from the city at level 6, which won fights reach (a level-up asks for the hero's jars).
+	private Gui.GeneticsForm OpenGenetics()
 	{
 		game.Home();
-		int level = Logic.GameData.hero.lvl;
-		Logic.GameData.hero.lvl = Logic.GameData.storedHeroData.level = 6;
-		if (list)
-			Logic.StemCellsHandler.requestStemCells(Logic.GameData.hero, 0, true);
-		Assert.True(game.RunUntil(() => !list || Logic.GameData.stemCellsData.jarsProtoList.Count > 0, 5));
+		BattleTests.ReachLevel(game, 6);
 		Gui.GeneticsForm form = game.OpenFromCity<Gui.GeneticsForm>("btn_genetic");
 		game.RunUntil(() => !Logic.GameData.waitingStemCellsData, 5);
-		Logic.GameData.hero.lvl = Logic.GameData.storedHeroData.level = level;
+		game.Settle();
 		return form;
 	}
 
-	[Fact]
-	public void GeneticsCollectsTheFilledJarsForTheServersCellsAndReopens()
+	// The game left for a while and taken up again: the client takes the server's clock.
+	private void Resume()
 	{
-		int cells = Logic.GameData.hero.cells;
-		game.Tap(OpenGenetics().FindDescendantByName("collect_button"));
-		Assert.True(game.RunUntil(() => Logic.GameData.hero.cells == cells + 10, 5));
-		Assert.Null(game.ExceptionLogged(() => Assert.NotNull(OpenGenetics(false))));
-		game.Home();
+		UnityEngine.PlayerLoop.SendApplicationPause(true);
+		UnityEngine.PlayerLoop.SendApplicationPause(false);
+		game.RunUntil(() => false, 1);
+	}
+
+	// A locked flask slot is bought for the list's price and a jar fills in it, too dear to speed up for the stars
+	// the hero has; full once the stand-in's clock has passed its hour, Collect pays 10 cells for each jar the shelf
+	// shows. The next jar, a minute and a half before its end, is filled for one minute's stars.
+	[Fact]
+	public void GeneticsSlotBoughtFillsAJarInItsTimeOrForItsStarsAndCollectPaysTheJarsShown()
+	{
+		Logic.StemCellsData cells = Logic.GameData.stemCellsData;
+		Logic.HeroData hero = Logic.GameData.hero;
+		System.Func<Gui.GeneticsShelfWidget> shelf = () => Gui.GeneticsForm.Get().FindDescendantByType<Gui.GeneticsShelfWidget>();
+		System.Func<bool> filling = () => Gui.GeneticsForm.Get().FindDescendantByType<Gui.GeneticsDeviceWidget>().Stage == Gui.GeneticsDeviceWidget.States.IN_PROGRESS;
+		BattleTests.ReachLevel(game, 6);
+		Assert.True(game.RunUntil(() => cells.ap > 0, 5));
+		BankTests.StarsFor(game, cells.ap);
+		try
+		{
+			Gui.GeneticsForm lab = OpenGenetics();
+			int slots = cells.sc, price = cells.sp, reals = hero.reals, shown = shelf().ReadyFlaskCount;
+			game.Tap(Find<Gui.LockedFlaskWidget>(lab, f => true));
+			game.Tap(game.Open<Gui.MessageForm_CurrencyBalance>(5).FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => cells.sc == slots + 1 && hero.reals == reals - price, 5));
+			Assert.True(game.RunUntil(filling, 10));
+			int stars = hero.stars;
+			game.Tap(lab.FindDescendantByName("button_accel"));
+			Assert.NotNull(game.Open<Gui.MessageForm>(5));
+			Assert.Equal(stars, hero.stars);
+			lab = OpenGenetics();
+			GameServer.GameHandler.Moved = (cells.ft + 5) * 1000L - GameServer.GameHandler.Now();
+			Resume();
+			Assert.True(game.RunUntil(() => shelf().ReadyFlaskCount == shown + 1, 10));
+			int stemCells = hero.cells;
+			game.Tap(lab.FindDescendantByName("collect_button"));
+			Assert.True(game.RunUntil(() => hero.cells == stemCells + 10 * (shown + 1) && shelf().ReadyFlaskCount == 0, 5));
+			Assert.True(game.RunUntil(filling, 10));
+			GameServer.GameHandler.Moved += cells.ft * 1000L - 90000 - GameServer.GameHandler.Now();
+			Resume();
+			game.Tap(lab.FindDescendantByName("button_accel"));
+			Assert.True(game.RunUntil(() => hero.stars == stars - cells.ap && shelf().ReadyFlaskCount == 1, 10));
+			Assert.Null(game.ExceptionLogged(() => Assert.NotNull(OpenGenetics())));
+		}
+		finally
+		{
+			GameServer.GameHandler.Moved = 0;
+			Resume();
+			game.Home();
+		}
 	}
 
 	// The genetics shop sells its 50 stem cells for 5 rubies (items.xml).
@@ -240,19 +280,6 @@ public class StudioTests
 			game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => Logic.GameData.hero.cells == stemCells + 50 && Logic.GameData.hero.reals == reals - 5, 5));
 		}));
-		game.Home();
-	}
-
-	// A locked flask slot is bought for the slot price the server's list gave.
-	[Fact]
-	public void GeneticsSellsAFlaskSlotForReals()
-	{
-		Logic.StemCellsData cells = Logic.GameData.stemCellsData;
-		Gui.GeneticsForm lab = OpenGenetics();
-		int slots = cells.sc, price = cells.sp, reals = Logic.GameData.hero.reals;
-		game.Tap(Find<Gui.LockedFlaskWidget>(lab, f => true));
-		game.Tap(game.Open<Gui.MessageForm_CurrencyBalance>(5).FindDescendantByName("button_ok"));
-		Assert.True(game.RunUntil(() => cells.sc == slots + 1 && Logic.GameData.hero.reals == reals - price, 5));
 		game.Home();
 	}
 

@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.header (a VIP account over once its end has passed), the hero's description, get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves (items thrown away, backpack slots bought), the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the masters (a change of master at its price), the lab's upgrades and repairs, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.header (a VIP account over once its end has passed), the hero's description, get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves (items thrown away, backpack slots bought), the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the masters (a change of master at its price), the lab's upgrades and repairs, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the hero's genetics jars, the match-3 token shop, and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -370,11 +370,9 @@ namespace GameServer
                     break;
                 case "scf.list":
                 case "scf.sbuy":
-                    // The jars with the hero's kept flask slots (at first the list's); a slot bought costs
-                    // the list's slot price in rubies.
-                    JsonData jars = _server.ReplyData("scf.list");
-                    jars["sc"] = session.hero["scf_slots"] = _int(session.hero, "scf_slots", (int)jars["sc"]) + (cmd == "scf.sbuy" ? 1 : 0);
-                    session.Reply(cmd, cmd == "scf.sbuy" ? _charge(session, jars, "reals", (int)jars["sp"]) : jars);
+                case "scf.coll":
+                case "scf.acc":
+                    _jars(session, cmd);
                     break;
                 case "note.enemies":
                 case "note.friends":
@@ -585,15 +583,6 @@ namespace GameServer
                     JsonData found = _server.ReplyData(cmd);
                     if (!_flag(query, "m") || _pay(session, cmd, found, ("money", (int)session.KeptHeader["lvl"], BATTLE_NOT_ENOUGH_MONEY)))
                         session.Reply(cmd, found);
-                    break;
-                case "scf.coll":
-                    // The jars of scf.list are collected for their cells (10 a jar, as stemcelljars.xml
-                    // says); the next jar, which the reply lists, fills in its hour from now.
-                    JsonData collected = _server.ReplyData(cmd);
-                    collected["ft"] = Now() / 1000 + 3600;
-                    collected["sc"] = _int(session.hero, "scf_slots", (int)collected["sc"]);
-                    collected["_n"] = _change(session, Session.NewObject(), ("stcl", 10 * _server.ReplyData("scf.list")["list"].Count))["_n"];
-                    session.Reply(cmd, collected);
                     break;
                 case "update.flist":
                 case "update.fbuy":
@@ -1181,6 +1170,8 @@ namespace GameServer
             return costs;
         }
 
+        private const int UNKNOWN = 1;
+        private const int NOT_ENOUGH_STARS = 102;
         private const int NOT_ENOUGH_REALS = 103;
         private const int BATTLE_NOT_ENOUGH_MONEY = 521;
         private const int BATTLE_NOT_ENOUGH_STARS = 525;
@@ -1769,6 +1760,62 @@ namespace GameServer
             reply["_n"] = new JsonData();
             reply["_n"].Add(change);
             return _heroChanges(session, reply);
+        }
+
+        /// <summary>
+        /// The hero's jars: its kept flask slots (at first scf.list.json's), its full jars (at first the list's) and the
+        /// end of the one filling (scf_ft, unix seconds; 0 while every slot holds a full jar). A jar of stemcelljars.xml
+        /// fills in its fillTime while a slot is free, the next one from its end. The list names the full jars and the
+        /// filling one last, ft its end. A slot is bought for the list's price in rubies (scf.sbuy); the full jars are
+        /// collected for their cells (scf.coll); the filling one is filled at once (scf.acc) for the list's stars a
+        /// minute left (at least one).
+        /// </summary>
+        private void _jars(Session session, string cmd)
+        {
+            JsonData jars = _server.ReplyData("scf.list");
+            XElement jar = _server.Prototypes("stemcelljars").Elements().First();
+            int fill = (int)jar.Attribute("fillTime"), now = (int)(Now() / 1000);
+            int slots = _int(session.hero, "scf_slots", (int)jars["sc"]), full = _int(session.hero, "scf_full", jars["list"].Count);
+            int ft = _filled(ref full, slots, _int(session.hero, "scf_ft", 0), fill, now);
+            JsonData reply = Session.NewObject();
+            if (cmd == "scf.sbuy" && !_pay(session, cmd, reply, ("reals", (int)jars["sp"], NOT_ENOUGH_REALS)))
+                return;
+            if (cmd == "scf.acc" && (ft == 0 || !_pay(session, cmd, reply, ("stars", (int)jars["ap"] * Math.Max(1, (int)((ft * 1000L - Now()) / 60000)), NOT_ENOUGH_STARS))))
+            {
+                if (ft == 0)
+                    session.Fail(cmd, UNKNOWN, "No jar is filling.");
+                return;
+            }
+            if (cmd == "scf.coll")
+            {
+                _change(session, reply, ("stcl", full * (int)jar.Attribute("stemCellsCount")));
+                full = 0;
+            }
+            slots += cmd == "scf.sbuy" ? 1 : 0;
+            ft = _filled(ref full, slots, cmd == "scf.acc" ? now : ft, fill, now);
+            session.hero["scf_slots"] = jars["sc"] = slots;
+            session.hero["scf_full"] = full;
+            session.hero["scf_ft"] = jars["ft"] = ft;
+            jars["list"] = new JsonData();
+            jars["list"].SetJsonType(JsonType.Array);
+            for (int i = 0; i < full + (ft != 0 ? 1 : 0); i++)
+                jars["list"].Add((int)jar.Attribute("id"));
+            if (reply.ContainsKey("_n"))
+                jars["_n"] = reply["_n"];
+            session.Reply(cmd, jars);
+        }
+
+        /// <summary>The end of the jar filling at now (0 if none), the full jars counted up to now: a jar fills while a slot is free.</summary>
+        private static int _filled(ref int full, int slots, int ft, int fill, int now)
+        {
+            if (ft == 0 && full < slots)
+                ft = now + fill;
+            while (ft != 0 && ft <= now)
+            {
+                full++;
+                ft = full < slots ? ft + fill : 0;
+            }
+            return ft;
         }
 
         /// <summary>Whether the hero's item is broken in get.hero.json and not repaired since.</summary>
