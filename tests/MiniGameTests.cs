@@ -184,56 +184,89 @@ public class MiniGameTests
 		game.Home();
 	}
 
-	[Fact]
-	public void MusBoxGamePlayedToItsEndShowsItsPrizeAndTheShopSellsAndExchangesTheTokens()
+	/// <summary>The board's token types, row by row.</summary>
+	private static string Tokens(IMiniGameBoard board)
+	{
+		int[] none = { -9, -9 };
+		return string.Concat(Enumerable.Range(0, 64).Select(i => (char)('a' + (int)At(board, i % 8, i / 8, none, none))));
+	}
+
+	/// <summary>
+	/// A music-box game opened from the HUD and played to its end (each move raises a row of blockers, turnsToBlock 1,
+	/// until the board runs out of moves): its first board, the super score the bar started at and the game's own.
+	/// </summary>
+	private Gui.MusBoxForm Play(out string tokens, out int started, out int scored)
 	{
 		game.Home();
-		int level = Logic.GameData.hero.lvl;
-		Logic.GameData.hero.lvl = Logic.HeroData.MINIGAME_REQUIRED_LEVEL;
-		try
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_musbox"));
+		Gui.MusBoxForm form = game.Open<Gui.MusBoxForm>(5);
+		IMiniGameBoard board = ((Gui.MinigameBoardWidget)form.FindDescendantByName("minigameboard")).GameBoard;
+		Gui.Widget area = form.FindDescendantByName("anim_area"), lockFill = form.FindDescendantByName("locking_fill");
+		int[][] swap;
+		Assert.True(game.RunUntil(() => Gui.MusBoxForm.IsGameInProcess && board.TokenAt(7, 7) != null && !board.IsAnythingInAction, 10));
+		tokens = Tokens(board);
+		started = Gui.MusBoxForm.superscore;
+		// A swap ends the token's selection, whatever frame its animation is at.
+		Assert.Null(game.ExceptionLogged(() =>
 		{
-			int owned = Logic.GameData.hero.items.Count(item => item.protoId == 2001);
-			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_musbox"));
-			Gui.MusBoxForm form = game.Open<Gui.MusBoxForm>(5);
-			IMiniGameBoard board = ((Gui.MinigameBoardWidget)form.FindDescendantByName("minigameboard")).GameBoard;
-			Gui.Widget area = form.FindDescendantByName("anim_area"), lockFill = form.FindDescendantByName("locking_fill");
-			int[][] swap;
-			Assert.True(game.RunUntil(() => Gui.MusBoxForm.IsGameInProcess, 10));
-			// Each move raises a row of blockers (turnsToBlock 1): the board runs out of moves and the game finishes.
-			// A swap ends the token's selection, whatever frame its animation is at.
-			Assert.Null(game.ExceptionLogged(() =>
+			for (int move = 0; move < 16; move++)
 			{
-				for (int move = 0; move < 16; move++)
-				{
-					Assert.True(game.RunUntil(() => Count() || !Gui.MusBoxForm.IsGameInProcess || board.TokenAt(7, 7) != null && !lockFill.ConsumeTouches && !board.IsAnythingInAction, 10));
-					if (!Gui.MusBoxForm.IsGameInProcess || (swap = FindMatchingSwap(board)) == null)
-						break;
-					TapCell(area, swap[0][0], swap[0][1]);
-					TapCell(area, swap[1][0], swap[1][1]);
-					Assert.True(move > 0 || game.RunUntil(() => Gui.MusBoxForm.coins > 0, 5));
-				}
-			}));
-			// m3.fnsh sent the game's history and the tokens the board counted; its reply pays them.
-			Assert.True(game.RunUntil(() => Count() || !Gui.MusBoxForm.IsGameInProcess, 15));
-			Assert.True(counted > 20);
-			Assert.Equal(counted, Gui.MusBoxForm.coins);
-			// The item the game won (drumsticks) shows in the prize form, then the shop list it asks for comes in.
-			game.Tap(game.Open<Gui.MusBoxPrizeForm>(10).FindDescendantByName("button_ok"));
-			Assert.Equal(owned + 1, Logic.GameData.hero.items.Count(item => item.protoId == 2001));
-			Assert.True(game.RunUntil(() => Gui.WaitForm.getWaitingRequests().Length == 0 && form.FindDescendantByName("musboxshop").Visible, 5));
-			// The shop's item for 20 of the tokens: m3.buy takes them and gives the hero the item.
-			owned++;
-			game.Tap(form.FindDescendant<Gui.MusBoxShopSlotWidget>(slot => slot.Proto != null).buyButton);
-			game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
-			Assert.True(game.RunUntil(() => Gui.MusBoxForm.coins == counted - 20 && Logic.GameData.hero.items.Count(item => item.protoId == 2001) == owned + 1, 5));
-			// Leaving the shop exchanges the tokens left at the rate m3.fnsh offered (50 money for 25).
-			int money = Logic.GameData.hero.money;
-			game.Tap(form.FindDescendantByName("button_exit"));
-			Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + (counted - 20) * 2, 5));
-		}
-		finally
+				Assert.True(game.RunUntil(() => Count() || !Gui.MusBoxForm.IsGameInProcess || board.TokenAt(7, 7) != null && !lockFill.ConsumeTouches && !board.IsAnythingInAction, 10));
+				if (!Gui.MusBoxForm.IsGameInProcess || (swap = FindMatchingSwap(board)) == null)
+					break;
+				TapCell(area, swap[0][0], swap[0][1]);
+				TapCell(area, swap[1][0], swap[1][1]);
+				Assert.True(move > 0 || game.RunUntil(() => Gui.MusBoxForm.coins > 0, 5));
+			}
+		}));
+		// m3.fnsh sent the game's history, the tokens and the super score the board counted.
+		Assert.True(game.RunUntil(() => Count() || !Gui.MusBoxForm.IsGameInProcess, 15));
+		scored = Gui.MusBoxForm.currentSuperscore;
+		return form;
+	}
+
+	// Each game starts on a new board, at the super score the games before left; the bar full, the game shows the
+	// super prize (drumsticks) and starts over. The shop sells for the tokens and exchanges those left; a combo's
+	// steps find their sounds.
+	[Fact]
+	public void MusBoxGamesStartOnNewBoardsAndFillTheSuperPrizeBarAndTheShopSellsAndExchangesTheTokens()
+	{
+		BattleTests.ReachLevel(game, Logic.HeroData.MINIGAME_REQUIRED_LEVEL);
+		int logged = game.Logged.Count, owned = Logic.GameData.hero.items.Count(item => item.protoId == 2001), score = -1;
+		string last = null;
+		Gui.MusBoxForm form;
+		for (int played = 0; ; played++)
 		{
-			Logic.GameData.hero.lvl = level;
+			Assert.True(played < 15, "The super prize bar is not full after " + played + " games.");
+			form = Play(out string tokens, out int started, out int scored);
+			Assert.NotEqual(last, tokens);
+			Assert.True(score < 0 || started == score, started + " after " + score);
+			last = tokens;
+			score = started + scored;
+			// The shop list comes in after the game's prize form, if any.
+			Assert.True(game.RunUntil(() => Gui.WaitForm.getWaitingRequests().Length == 0 && form.FindDescendantByName("musboxshop").Visible, 10));
+			Gui.MusBoxPrizeForm prize = (Gui.MusBoxPrizeForm)Gui.Form.Query(f => f is Gui.MusBoxPrizeForm);
+			Assert.Equal(score >= Gui.MusBoxConfig.superprizeAmount, prize != null);
+			if (prize != null)
+			{
+				game.Tap(prize.FindDescendantByName("button_ok"));
+				break;
+			}
 		}
+		Assert.Equal(0, Gui.MusBoxForm.superscore);
+		Assert.Equal(owned + 1, Logic.GameData.hero.items.Count(item => item.protoId == 2001));
+		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("Failed to get Resource"));
+		Assert.True(counted > 20);
+		Assert.Equal(counted, Gui.MusBoxForm.coins);
+		// The shop's item for 20 of the tokens: m3.buy takes them and gives the hero the item.
+		owned++;
+		game.Tap(form.FindDescendant<Gui.MusBoxShopSlotWidget>(slot => slot.Proto != null).buyButton);
+		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Gui.MusBoxForm.coins == counted - 20 && Logic.GameData.hero.items.Count(item => item.protoId == 2001) == owned + 1, 5));
+		// Leaving the shop exchanges the tokens left at the rate m3.fnsh offered (50 money for 25).
+		int money = Logic.GameData.hero.money;
+		game.Tap(form.FindDescendantByName("button_exit"));
+		Assert.True(game.RunUntil(() => Logic.GameData.hero.money == money + (counted - 20) * 2, 5));
+		game.Home();
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.header (a VIP account over once its end has passed), the hero's description, get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves (items thrown away, backpack slots bought), the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the masters (a change of master at its price), the lab's upgrades and repairs, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the hero's genetics jars, the match-3 token shop, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.header (a VIP account over once its end has passed), the hero's description, get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves (items thrown away, backpack slots bought), the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the masters (a change of master at its price), the lab's upgrades and repairs, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the hero's genetics jars, the match-3 games (a new board each, the super score kept to its prize), the match-3 token shop, and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -745,15 +745,30 @@ namespace GameServer
                     prize["_n"].Add(_change(session, Session.NewObject(), ("money", (int)prize["money"]))["_n"][0]);
                     session.Reply(cmd, prize);
                     break;
+                case "m3.strt":
+                    // The hero's kept super score, and a new board each game: the seed after the hero's last one
+                    // (at first m3.strt.json's).
+                    JsonData m3Start = _server.ReplyData(cmd);
+                    m3Start["score"] = _int(session.hero, "m3super", (int)m3Start["score"]);
+                    m3Start["seed"] = session.hero["m3seed"] = _int(session.hero, "m3seed", (int)m3Start["seed"]) + 1;
+                    session.Reply(cmd, m3Start);
+                    break;
                 case "m3.fnsh":
                     // The tokens and score the board counted; the tokens stay the hero's until the shop or the exchange
-                    // takes them, at the rate of m3.fnsh.json ("exchange" for its "coins"); the won item is kept.
+                    // takes them, at the rate of m3.fnsh.json ("exchange" for its "coins"). The board's super score
+                    // adds to the hero's; once it reaches m3.cfg.json's superPrizeAmount the hero wins the item, the
+                    // super prize, and the score starts over.
                     JsonData m3Game = _server.ReplyData(cmd);
                     int m3Counted = _int(query, "coins", 0);
                     m3Game["exchange"] = _m3Money(m3Counted);
                     session.hero["m3tokens"] = m3Game["coins"] = m3Counted;
-                    m3Game["score"] = _int(query, "score", 0);
-                    m3Game["item"] = _keepNewItem(session, m3Game["item"]["protoId"]);
+                    int m3Super = _int(session.hero, "m3super", 0) + _int(query, "score", 0), m3Prize = (int)_server.ReplyData("m3.cfg")["main"]["superPrizeAmount"];
+                    m3Game["score"] = Math.Min(m3Super, m3Prize);
+                    session.hero["m3super"] = m3Super < m3Prize ? m3Super : 0;
+                    if (m3Super < m3Prize)
+                        m3Game.Remove("item");
+                    else
+                        m3Game["item"] = _keepNewItem(session, m3Game["item"]["protoId"]);
                     session.Reply(cmd, m3Game);
                     break;
                 case "m3.exch":
