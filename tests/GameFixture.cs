@@ -176,7 +176,7 @@ public class GameFixture : IDisposable
 	}
 
 	/// <summary>A click of the mouse on the point of the screen (in the GUI's units), through the GUI's input module.</summary>
-	private void Click(Geom2d.Vector screen)
+	public void Click(Geom2d.Vector screen)
 	{
 		Geom2d.Vector at = (screen * Gui.GuiSystem.Scale + Gui.GuiSystem.Translation) * GuiScreenInfo.AvRatio();
 		Input.mousePosition = new Vector3(at.x, GuiScreenInfo.Height - at.y, 0);

@@ -20,7 +20,8 @@ public class MapTests
 		return MailTests.W<TextWidget>(Gui.Hud.HudForm.Get().FindDescendantByName(name), "value_label").Text;
 	}
 
-	// Region 2, tapped on the map, gets its fight button, which opens its info with the images it shows all there.
+	// Region 2, tapped on the map, gets its fight button, which opens its info with the images it shows all there;
+	// region 2 is also picked by a tap on the map beside where the closed rules stood, under the HUD's offers.
 	[Fact]
 	public void FightButtonOfTheCurrentRegionOpensTheRegionsInfo()
 	{
@@ -41,11 +42,24 @@ public class MapTests
 		Assert.Equal("Held by: none", MailTests.W<TextWidget>(form, "owner_group_name").Text);
 		Assert.Equal("Next band reward: +1 stars for 1 d", MailTests.W<TextWidget>(form, "label_group_reward").Text);
 		Assert.StartsWith("Reward for the best heroes: 50 ", MailTests.W<TextWidget>(form, "label_reward_stars").Text);
-		// The map rules open on their first page.
+		// The map rules open on their first page; a tap beside them, on the map left of them, closes them.
 		game.Tap(form.FindDescendantByName("button_info"));
 		RulesFormBase rules = game.Open<RulesFormBase>(5);
 		Assert.Equal(Common.TextManager.Singleton.GetText("MAP_RULES_PAGE_1"), ((TextWidget)MailTests.W<SwitchWidget>(rules, "pages_switch").FirstActiveChild).Text);
+		Geom2d.Vector beside = new Geom2d.Vector(100, 240);
+		Assert.False(rules.FindDescendantByName("form_anchor").ScreenRect.Contains(beside));
+		game.Settle();
+		game.Click(beside);
+		Assert.True(game.RunUntil(() => Gui.Form.Query(f => f is RulesFormBase) == null, 5));
 		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("fight_socket_1"));
+		Assert.True(game.RunUntil(() => Logic.GameData.curFightRegion.RegionId == 1, 5));
+		// The same tap on the map, under the HUD's two special offers (soff.list), picks region 2: an offer's widget
+		// is no bigger than its button.
+		Assert.Equal(2, Gui.Hud.HudForm.Get().SelectDescendants<Gui.Hud.SpecialOfferButtonWidget>(b => b.Visible).Count);
+		game.Settle();
+		game.Click(beside);
+		Assert.True(game.RunUntil(() => Logic.GameData.curFightRegion.RegionId == 2, 5));
 		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("fight_socket_1"));
 		Assert.True(game.RunUntil(() => Logic.GameData.curFightRegion.RegionId == 1, 5));
 	}
