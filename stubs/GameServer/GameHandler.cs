@@ -1795,12 +1795,13 @@ namespace GameServer
             JsonData reply = Session.NewObject();
             if (cmd == "scf.sbuy" && !_pay(session, cmd, reply, ("reals", (int)jars["sp"], NOT_ENOUGH_REALS)))
                 return;
-            if (cmd == "scf.acc" && (ft == 0 || !_pay(session, cmd, reply, ("stars", (int)jars["ap"] * Math.Max(1, (int)((ft * 1000L - Now()) / 60000)), NOT_ENOUGH_STARS))))
+            if (cmd == "scf.acc" && ft == 0)
             {
-                if (ft == 0)
-                    session.Fail(cmd, UNKNOWN, "No jar is filling.");
+                session.Fail(cmd, UNKNOWN, "No jar is filling.");
                 return;
             }
+            if (cmd == "scf.acc" && !_pay(session, cmd, reply, ("stars", (int)jars["ap"] * Math.Max(1, (int)((ft * 1000L - Now()) / 60000)), NOT_ENOUGH_STARS)))
+                return;
             if (cmd == "scf.coll")
             {
                 _change(session, reply, ("stcl", full * (int)jar.Attribute("stemCellsCount")));
