@@ -595,6 +595,22 @@ namespace GameServer
                     collected["_n"] = _change(session, Session.NewObject(), ("stcl", 10 * _server.ReplyData("scf.list")["list"].Count))["_n"];
                     session.Reply(cmd, collected);
                     break;
+                case "get.ticket":
+                case "update.tickets":
+                    // The free ticket, once a day: offered (get.ticket) until the day's is taken; Take (update.tickets)
+                    // gives it as a ticket, and the next comes at the next day's start (the header's trtm).
+                    JsonData free = Session.NewObject();
+                    free["ticket"] = _int(session.hero, "ftd", -1) != _today();
+                    if (cmd == "update.tickets" && (bool)free["ticket"])
+                    {
+                        session.hero["ftd"] = _today();
+                        JsonData taken = _changedHeader(free);
+                        taken["cts"] = (int)session.KeptHeader["cts"] + 1;
+                        taken["trtm"] = _freeTicketTime(session.hero);
+                        _heroChanges(session, free);
+                    }
+                    session.Reply(cmd, free);
+                    break;
                 case "update.flist":
                 case "update.fbuy":
                 case "update.frf":
@@ -956,6 +972,8 @@ namespace GameServer
                 hero["expNext"] = _level((int)hero["lvl"])["expNext"];
                 kept["header"] = hero;
             }
+            // The next free ticket's time, kept with the header that the hero changes send.
+            hero["trtm"] = session.KeptHeader["trtm"] = _freeTicketTime(kept);
             // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
             if ((bool)reply["login"] && _int(kept, "llt", 0) != _today())
                 reply["offntf"] = JsonMapper.ToObject("[" + _dailyReward(kept).ToJson() + "]");
@@ -1656,6 +1674,12 @@ namespace GameServer
         private static int _today()
         {
             return (int)(Now() / 86400000);
+        }
+
+        /// <summary>When the hero's next free ticket is offered (unix seconds): now, or the next day's start once the day's is taken.</summary>
+        private static int _freeTicketTime(JsonData hero)
+        {
+            return _int(hero, "ftd", -1) == _today() ? (_today() + 1) * 86400 : (int)(Now() / 1000);
         }
 
         /// <summary>
