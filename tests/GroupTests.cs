@@ -463,6 +463,14 @@ public class GroupTests
 	[Fact]
 	public void ClubsTakeTheirPricesForAnUnlockAndAShow()
 	{
+		// The share is offered from level 4; the day's first share (a post's link opened) took the day's best reward, as the next login learns.
+		BattleTests.ReachLevel(game, 4);
+		game.Home();
+		Common.Platform.OnHandleOpenURL("http://share.invalid/?t=token", "fb");
+		Common.Platform.SendWallPostURL(GameData.hero.id);
+		SharingRewardForm shared = game.Open<SharingRewardForm>(5);
+		Assert.True(game.RunUntil(() => !shared.FindDescendantByName("fail").Visible, 5));
+		game.Restart();
 		game.Home();
 		GroupClubForm form = game.OpenFromCity<GroupClubForm>("btn_clubs");
 		GroupClubSlotWidget garage = null, studio = null;
@@ -484,8 +492,10 @@ public class GroupTests
 		int money = GameData.hero.money, logged = game.Logged.Count;
 		game.Tap(reward);
 		Assert.True(game.RunUntil(() => GameData.hero.clubId == 0 && GameData.hero.money == money + 50));
-		Assert.NotNull(game.Open<PresentForm>());
+		PresentForm present = game.Open<PresentForm>();
 		Assert.NotNull(Social.PublishUtil.GetToken("club"));
+		// The share's reward (get.share_reward.json's 10 money and a star, the day's best being taken) is on the screen.
+		Assert.True(game.RunUntil(() => MailTests.Texts(present, "label_reward_sharing").Any(t => t.StartsWith("10<"))));
 		Assert.Empty(game.Logged.Skip(logged).Where(line => line.StartsWith("Error") || line.StartsWith("Exception")));
 
 		// The club stays unlocked when the clubs open again.

@@ -307,10 +307,12 @@ namespace GameServer
                     break;
                 case "gclub.reward":
                     // The club the hero played gives the reply file's prize and closes; its sharing token
-                    // (a new id) pays what a share pays.
+                    // (a new id) pays what a share pays, its reward's fields on the token itself (inline, as the client reads them).
                     JsonData reward = _server.ReplyData(cmd);
                     reward["_n"][1]["tid"] = Guid.NewGuid().ToString("N");
-                    reward["_n"][1]["reward"] = _server.ReplyData("get.share_reward");
+                    JsonData share = _server.ReplyData("get.share_reward");
+                    foreach (string key in share.Keys)
+                        reward["_n"][1][key] = share[key];
                     reward["clubId"] = session.hero.ContainsKey("clubId") ? session.hero["clubId"] : 0;
                     JsonData before = session.KeptHeader;
                     _header(reward)["money"] = (int)before["money"] + (int)reward["money"];
