@@ -567,4 +567,90 @@ public class GroupTests
 			SetBand(game, false);
 		}
 	}
+
+	/// <summary>Region 2's info, from its fight button on the map.</summary>
+	private RegionInfoForm OpenRegionTwo()
+	{
+		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("fight_socket_2"));
+		Gui.Map.FightButtonWidget button = null;
+		Assert.True(game.RunUntil(() => (button = Gui.Map.FightButtonSocket.GetActiveFightButton()) != null && GameData.curFightRegion.RegionId == 2, 5));
+		game.Tap(button.Fight);
+		return game.Open<RegionInfoForm>(5);
+	}
+
+	/// <summary>Region 1 the current one again (the HUD's fights are there), as MapTests leaves it.</summary>
+	private void BackToRegionOne()
+	{
+		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("fight_socket_1"));
+		Assert.True(game.RunUntil(() => GameData.curFightRegion.RegionId == 1, 5));
+	}
+
+	// A hero with no band has no flag to put on a region; the leader of a band founded puts it on region 2 from
+	// its info ("Put the flag"): the map shows it there (not on region 1), and the info offers it no more.
+	[Fact]
+	public void ALeadersFlagPutOnRegionTwoShowsOnTheMap()
+	{
+		Assert.False(MailTests.W<ButtonWidget>(OpenRegionTwo(), "button_flag").worldVisible);
+		BackToRegionOne();
+		int founded = 0;
+		try
+		{
+			founded = Found(game, "Flag-Bearers");
+			RegionInfoForm info = OpenRegionTwo();
+			ButtonWidget put = MailTests.W<ButtonWidget>(info, "button_flag");
+			Assert.True(game.RunUntil(() => put.worldVisible, 5));
+			game.Tap(put);
+			MessageForm question = game.Open<MessageForm>(5);
+			Assert.Equal("Put your band's flag on this region?", MailTests.Texts(question, "label_text").Single());
+			game.Tap(question.FindDescendantByName("button_ok"));
+			Widget map = Gui.Map.MapForm.Get();
+			Assert.True(game.RunUntil(() => map.FindDescendantByName("flag_socket_2").ChildCount > 0, 5));
+			Assert.Equal(0, map.FindDescendantByName("flag_socket_1").ChildCount);
+			Assert.False(MailTests.W<ButtonWidget>(OpenRegionTwo(), "button_flag").worldVisible);
+		}
+		finally
+		{
+			BackToRegionOne();
+			if (founded != 0 && GameData.hero.grId == founded)
+				Disband(game);
+		}
+	}
+
+	// The founded band's manage tab offers five places more for the band's price (group.create.json's 1000 stars):
+	// with too few stars Extend is refused, with them it takes the price and the members tab counts five places more.
+	[Fact]
+	public void ExtendTakesTheBandsPriceForFivePlacesMore()
+	{
+		int founded = 0;
+		try
+		{
+			founded = Found(game, "Roomies");
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Tab(form, "manage");
+			ButtonWidget extend = MailTests.W<ButtonWidget>(form, "button_extend");
+			Assert.True(game.RunUntil(() => extend.GetState() == ButtonWidget.State.Normal && extend.Text.StartsWith("More places 1000"), 5));
+			Assert.True(GameData.hero.stars < 1000);
+			game.Tap(extend);
+			Assert.Equal("Not enough stars for more places.", MailTests.Texts(game.Open<MessageForm>(5), "label_text").Single());
+
+			BankTests.StarsFor(game, 1000);
+			int stars = GameData.hero.stars;
+			form = OpenBandScreen<GroupForm>();
+			Tab(form, "manage");
+			game.Tap(MailTests.W<ButtonWidget>(form, "button_extend"));
+			MessageForm question = game.Open<MessageForm>(5);
+			Assert.StartsWith("Make room for 25 members for 1000", MailTests.Texts(question, "label_text").Single());
+			game.Tap(question.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => GameData.heroGroup.szm == 25 && GameData.hero.stars == stars - 1000, 5));
+			Tab(form, "members");
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_members").Contains("Members: 1/25"), 5));
+		}
+		finally
+		{
+			if (founded != 0 && GameData.hero.grId == founded)
+				Disband(game);
+		}
+	}
 }

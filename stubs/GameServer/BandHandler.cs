@@ -14,6 +14,8 @@ namespace GameServer
         public const int GROUP_NO_REQUEST = 917;
         public const int GROUP_MOD_FAILED = 912;
         public const int GROUP_NO_MEMBER = 914;
+        public const int GROUP_NOT_ENOUGH_STARS = 929;
+        public const int GROUP_NOT_ENOUGH_REALS = 931;
         public const int CONCERT_NO_CONCERT = 1004;
         public const int CONCERT_HERO_HAS_NO_TICKETS = 1006;
         public const int GROUP_CLUB_NOT_ENOUGH_WAR_COINS = 3001;
@@ -23,6 +25,10 @@ namespace GameServer
         /// <summary>Seconds from a war status answer to the next change of the band's war schedule.</summary>
         private const int WAR_STATUS_PERIOD = 3600;
 
+        /// <summary>Seconds between the map's changes of hands (GameHandler's), when a band's flag on a region ends.</summary>
+        private const int REGION_PERIOD = 3600;
+        /// <summary>Places an extension adds to a band (GroupTabManageWidget's question: five above szm).</summary>
+        private const int EXTEND_PLACES = 5;
         /// <summary>Stars the founding of a band costs (GroupCreationForm's price).</summary>
         private const int CREATE_COST = 600;
         /// <summary>A war's and a band's war states (WarInfoData's): preparation, war, the rest after it, finished.</summary>
@@ -318,6 +324,50 @@ namespace GameServer
                     _header(reward)["money"] = (int)before["money"] + (int)reward["money"];
                     session.hero["clubId"] = 0;
                     session.Reply(cmd, _heroChanges(session, reward));
+                    break;
+                case "group.attackMap":
+                    // The band's flag on the region asked, kept on the band until the map's next change of hands (the full hour, as map.map's "tm").
+                    JsonData flagged = _band(session, (int)session.hero["id"]);
+                    if (flagged == null)
+                    {
+                        session.Fail(cmd, GROUP_NO_MEMBER, "No band.");
+                        break;
+                    }
+                    flagged["mapid"] = _int(query, "rid", 0);
+                    flagged["mapls"] = (int)(GameHandler.Now() / 1000 / REGION_PERIOD + 1) * REGION_PERIOD;
+                    // The band's flag change (ChangedHandler's "grFlag").
+                    JsonData put = Session.NewObject();
+                    put["type"] = "grFlag";
+                    put["mapid"] = flagged["mapid"];
+                    put["mapls"] = flagged["mapls"];
+                    JsonData flag = _copy(put);
+                    flag["_t"] = 14;
+                    put["_n"] = _array();
+                    put["_n"].Add(flag);
+                    session.Reply(cmd, put);
+                    break;
+                case "group.extend":
+                    // The band the hero leads gets EXTEND_PLACES more places for its price (its stars or rubies), which stays the next one:
+                    // the hero's payment and the band's extension change.
+                    JsonData extended = _band(session, (int)session.hero["id"]);
+                    if (extended == null || _int(extended, "ldrId", 0) != (int)session.hero["id"])
+                    {
+                        session.Fail(cmd, GROUP_NO_MEMBER, "No band led.");
+                        break;
+                    }
+                    JsonData more = Session.NewObject();
+                    more["type"] = "groupExt";
+                    more["stars"] = _int(extended, "stars", 0);
+                    more["reals"] = _int(extended, "reals", 0);
+                    more["sz"] = (int)extended["szm"] + EXTEND_PLACES;
+                    // The band's extension change (ChangedHandler's "groupExt"), after the hero's.
+                    JsonData grown = _copy(more);
+                    grown["_t"] = 13;
+                    if (!_pay(session, cmd, more, ("stars", (int)more["stars"], GROUP_NOT_ENOUGH_STARS), ("reals", (int)more["reals"], GROUP_NOT_ENOUGH_REALS)))
+                        break;
+                    extended["szm"] = more["sz"];
+                    more["_n"].Add(grown);
+                    session.Reply(cmd, more);
                     break;
                 case "concert.add":
                 case "concert.deq":
