@@ -459,7 +459,7 @@ public class GroupTests
 	}
 
 	// The clubs' prices and times are group_clubs.xml's: the garage's 200 war coins are more than the hero's,
-	// the studio opens for 50 for a week, and its show takes 10.
+	// the studio opens for 50 for a week, and its show takes 10; its reward screen shows the share's reward.
 	[Fact]
 	public void ClubsTakeTheirPricesForAnUnlockAndAShow()
 	{
