@@ -141,37 +141,35 @@ public class GroupTests
 		{
 			restore();
 			if (founded != 0 && GameData.hero.grId == founded)
-				Disband();
+				Disband(game);
 		}
 	}
 
-	/// <summary>The hero founds a band of that name from the band button, at level 7 with the founding's stars; its id.</summary>
-	private int Found(string name)
+	/// <summary>
+	/// The hero founds a band of that name from the band button, at level 7 reached by fights and with the
+	/// founding's stars, exchanged for rubies if short; its id.
+	/// </summary>
+	internal static int Found(GameFixture game, string name)
 	{
-		GroupNewForm start = OpenBandScreen<GroupNewForm>();
-		System.Action restore = Raise(7, 600);
-		try
-		{
-			game.Tap(start.FindDescendantByName("button_create"));
-			GroupCreationForm form = game.Open<GroupCreationForm>();
-			TextWidget status = MailTests.W<TextWidget>(form, "label_status");
-			game.Type(MailTests.W<EditBoxWidget>(form, "editbox_group_name"), name);
-			Assert.True(game.RunUntil(() => status.TextId == "GROUP_NAME_STATUS_AVAILABLE"));
-			game.Tap(form.FindDescendantByName("button_action"));
-			Assert.True(game.RunUntil(() => GameData.hero.gr == name));
-			return GameData.hero.grId;
-		}
-		finally
-		{
-			restore();
-		}
+		BattleTests.ReachLevel(game, 7);
+		BankTests.StarsFor(game, 600);
+		game.Home();
+		game.Tap(game.OpenFromCity<GroupNewForm>("btn_group").FindDescendantByName("button_create"));
+		GroupCreationForm form = game.Open<GroupCreationForm>();
+		TextWidget status = MailTests.W<TextWidget>(form, "label_status");
+		game.Type(MailTests.W<EditBoxWidget>(form, "editbox_group_name"), name);
+		Assert.True(game.RunUntil(() => status.TextId == "GROUP_NAME_STATUS_AVAILABLE"));
+		game.Tap(form.FindDescendantByName("button_action"));
+		Assert.True(game.RunUntil(() => GameData.hero.gr == name));
+		return GameData.hero.grId;
 	}
 
 	/// <summary>The leader of a band of one disbands it from its manage tab.</summary>
-	private void Disband()
+	internal static void Disband(GameFixture game)
 	{
-		GroupForm form = OpenBandScreen<GroupForm>();
-		Tab(form, "manage");
+		game.Home();
+		GroupForm form = game.OpenFromCity<GroupForm>("btn_group");
+		game.Tap(MailTests.W<ButtonGroupWidget>(form, "button_tabs").Buttons.First(b => b.Tag == "manage"));
 		game.Tap(form.FindDescendantByName("button_leave"));
 		game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
 		Assert.True(game.RunUntil(() => GameData.hero.grId == 0));
@@ -398,10 +396,10 @@ public class GroupTests
 	public void DisbandedBandsNameIsFreeAgainAndAMemberWhoLeavesIsGone()
 	{
 		SetBand(game, false);
-		Found("The Crew");
-		Disband();
+		Found(game, "The Crew");
+		Disband(game);
 		Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm && MailTests.Texts(f, "label_text").Contains("The band <b>The Crew</b> is disbanded.")) != null));
-		int crew = Found("The Crew");
+		int crew = Found(game, "The Crew");
 
 		// Melody's request accepted, the band is handed over to her.
 		GroupForm form = OpenBandScreen<GroupForm>();
@@ -461,10 +459,18 @@ public class GroupTests
 	}
 
 	// The clubs' prices and times are group_clubs.xml's: the garage's 200 war coins are more than the hero's,
-	// the studio opens for 50 for a week, and its show takes 10.
+	// the studio opens for 50 for a week, and its show takes 10; its reward screen shows the share's reward.
 	[Fact]
 	public void ClubsTakeTheirPricesForAnUnlockAndAShow()
 	{
+		// The share is offered from level 4; the day's first share (a post's link opened) took the day's best reward, as the next login learns.
+		BattleTests.ReachLevel(game, 4);
+		game.Home();
+		Common.Platform.OnHandleOpenURL("http://share.invalid/?t=token", "fb");
+		Common.Platform.SendWallPostURL(GameData.hero.id);
+		SharingRewardForm shared = game.Open<SharingRewardForm>(5);
+		Assert.True(game.RunUntil(() => !shared.FindDescendantByName("fail").Visible, 5));
+		game.Restart();
 		game.Home();
 		GroupClubForm form = game.OpenFromCity<GroupClubForm>("btn_clubs");
 		GroupClubSlotWidget garage = null, studio = null;
@@ -486,8 +492,10 @@ public class GroupTests
 		int money = GameData.hero.money, logged = game.Logged.Count;
 		game.Tap(reward);
 		Assert.True(game.RunUntil(() => GameData.hero.clubId == 0 && GameData.hero.money == money + 50));
-		Assert.NotNull(game.Open<PresentForm>());
+		PresentForm present = game.Open<PresentForm>();
 		Assert.NotNull(Social.PublishUtil.GetToken("club"));
+		// The share's reward (get.share_reward.json's 10 money and a star, the day's best being taken) is on the screen.
+		Assert.True(game.RunUntil(() => MailTests.Texts(present, "label_reward_sharing").Any(t => t.StartsWith("10<"))));
 		Assert.Empty(game.Logged.Skip(logged).Where(line => line.StartsWith("Error") || line.StartsWith("Exception")));
 
 		// The club stays unlocked when the clubs open again.
@@ -557,6 +565,92 @@ public class GroupTests
 		finally
 		{
 			SetBand(game, false);
+		}
+	}
+
+	/// <summary>Region 2's info, from its fight button on the map.</summary>
+	private RegionInfoForm OpenRegionTwo()
+	{
+		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("fight_socket_2"));
+		Gui.Map.FightButtonWidget button = null;
+		Assert.True(game.RunUntil(() => (button = Gui.Map.FightButtonSocket.GetActiveFightButton()) != null && GameData.curFightRegion.RegionId == 2, 5));
+		game.Tap(button.Fight);
+		return game.Open<RegionInfoForm>(5);
+	}
+
+	/// <summary>Region 1 the current one again (the HUD's fights are there), as MapTests leaves it.</summary>
+	private void BackToRegionOne()
+	{
+		game.Home();
+		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("fight_socket_1"));
+		Assert.True(game.RunUntil(() => GameData.curFightRegion.RegionId == 1, 5));
+	}
+
+	// A hero with no band has no flag to put on a region; the leader of a band founded puts it on region 2 from
+	// its info ("Put the flag"): the map shows it there (not on region 1), and the info offers it no more.
+	[Fact]
+	public void ALeadersFlagPutOnRegionTwoShowsOnTheMap()
+	{
+		Assert.False(MailTests.W<ButtonWidget>(OpenRegionTwo(), "button_flag").worldVisible);
+		BackToRegionOne();
+		int founded = 0;
+		try
+		{
+			founded = Found(game, "Flag-Bearers");
+			RegionInfoForm info = OpenRegionTwo();
+			ButtonWidget put = MailTests.W<ButtonWidget>(info, "button_flag");
+			Assert.True(game.RunUntil(() => put.worldVisible, 5));
+			game.Tap(put);
+			MessageForm question = game.Open<MessageForm>(5);
+			Assert.Equal("Put your band's flag on this region?", MailTests.Texts(question, "label_text").Single());
+			game.Tap(question.FindDescendantByName("button_ok"));
+			Widget map = Gui.Map.MapForm.Get();
+			Assert.True(game.RunUntil(() => map.FindDescendantByName("flag_socket_2").ChildCount > 0, 5));
+			Assert.Equal(0, map.FindDescendantByName("flag_socket_1").ChildCount);
+			Assert.False(MailTests.W<ButtonWidget>(OpenRegionTwo(), "button_flag").worldVisible);
+		}
+		finally
+		{
+			BackToRegionOne();
+			if (founded != 0 && GameData.hero.grId == founded)
+				Disband(game);
+		}
+	}
+
+	// The founded band's manage tab offers five places more for the band's price (group.create.json's 1000 stars):
+	// with too few stars Extend is refused, with them it takes the price and the members tab counts five places more.
+	[Fact]
+	public void ExtendTakesTheBandsPriceForFivePlacesMore()
+	{
+		int founded = 0;
+		try
+		{
+			founded = Found(game, "Roomies");
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Tab(form, "manage");
+			ButtonWidget extend = MailTests.W<ButtonWidget>(form, "button_extend");
+			Assert.True(game.RunUntil(() => extend.GetState() == ButtonWidget.State.Normal && extend.Text.StartsWith("More places 1000"), 5));
+			Assert.True(GameData.hero.stars < 1000);
+			game.Tap(extend);
+			Assert.Equal("Not enough stars for more places.", MailTests.Texts(game.Open<MessageForm>(5), "label_text").Single());
+
+			BankTests.StarsFor(game, 1000);
+			int stars = GameData.hero.stars;
+			form = OpenBandScreen<GroupForm>();
+			Tab(form, "manage");
+			game.Tap(MailTests.W<ButtonWidget>(form, "button_extend"));
+			MessageForm question = game.Open<MessageForm>(5);
+			Assert.StartsWith("Make room for 25 members for 1000", MailTests.Texts(question, "label_text").Single());
+			game.Tap(question.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => GameData.heroGroup.szm == 25 && GameData.hero.stars == stars - 1000, 5));
+			Tab(form, "members");
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_members").Contains("Members: 1/25"), 5));
+		}
+		finally
+		{
+			if (founded != 0 && GameData.hero.grId == founded)
+				Disband(game);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.header (a VIP account over once its end has passed), the hero's description, get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves (items thrown away, backpack slots bought), the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the masters (a change of master at its price), the lab's upgrades and repairs, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the hero's genetics jars, the match-3 games (a new board each, the super score kept to its prize), the match-3 token shop, and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.header (a VIP account over once its end has passed), the hero's description, get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves (items thrown away, backpack slots bought), the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the masters (a change of master at its price), the lab's upgrades and repairs, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the hero's genetics jars, the match-3 games (a new board each, the super score kept to its prize), the match-3 token shop, the day's free ticket, and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -584,6 +584,22 @@ namespace GameServer
                     if (!_flag(query, "m") || _pay(session, cmd, found, ("money", (int)session.KeptHeader["lvl"], BATTLE_NOT_ENOUGH_MONEY)))
                         session.Reply(cmd, found);
                     break;
+                case "get.ticket":
+                case "update.tickets":
+                    // The free ticket, once a day: offered (get.ticket) until the day's is taken; Take (update.tickets)
+                    // gives it as a ticket, and the next comes at the next day's start (the header's trtm).
+                    JsonData free = Session.NewObject();
+                    free["ticket"] = _int(session.hero, "ftd", -1) != _today();
+                    if (cmd == "update.tickets" && (bool)free["ticket"])
+                    {
+                        session.hero["ftd"] = _today();
+                        JsonData taken = _changedHeader(free);
+                        taken["cts"] = (int)session.KeptHeader["cts"] + 1;
+                        taken["trtm"] = _freeTicketTime(session.hero);
+                        _heroChanges(session, free);
+                    }
+                    session.Reply(cmd, free);
+                    break;
                 case "update.flist":
                 case "update.fbuy":
                 case "update.frf":
@@ -960,6 +976,8 @@ namespace GameServer
                 hero["expNext"] = _level((int)hero["lvl"])["expNext"];
                 kept["header"] = hero;
             }
+            // The next free ticket's time, kept with the header that the hero changes send.
+            hero["trtm"] = session.KeptHeader["trtm"] = _freeTicketTime(kept);
             // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
             if ((bool)reply["login"] && _int(kept, "llt", 0) != _today())
                 reply["offntf"] = JsonMapper.ToObject("[" + _dailyReward(kept).ToJson() + "]");
@@ -1662,6 +1680,12 @@ namespace GameServer
         private static int _today()
         {
             return (int)(Now() / 86400000);
+        }
+
+        /// <summary>When the hero's next free ticket is offered (unix seconds): now, or the next day's start once the day's is taken.</summary>
+        private static int _freeTicketTime(JsonData hero)
+        {
+            return _int(hero, "ftd", -1) == _today() ? (_today() + 1) * 86400 : (int)(Now() / 1000);
         }
 
         /// <summary>
