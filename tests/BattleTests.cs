@@ -50,6 +50,7 @@ public class BattleTests
 	/// <summary>An NPC fight from the HUD's attack button won and left (energy and a fight bought first when short).</summary>
 	internal static void WinNpcFight(GameFixture game)
 	{
+		game.Home();
 		int exp = Logic.GameData.hero.exp;
 		if (Logic.GameData.hero.energy < Logic.BattleHandler.FIGHT_ENERGY_COST)
 			BankTests.BuyDrink(game);

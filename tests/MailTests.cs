@@ -160,9 +160,21 @@ public class MailTests
 	public void RevengeLetterFightsItsSenderForTheStarsShown()
 	{
 		GroupTests.SetBand(game, true);
-		Assert.True(GameData.hero.stars < 80);
-		game.Tap(Revenge().FindDescendantByName("button_revenge"));
-		Assert.Equal("Not enough stars.", Texts(game.Open<MessageForm>(), "label_text").Single());
+		// Fewer stars on the server, which a new login brings; the kept stars back after.
+		LitJson.JsonData kept = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone).KeptHeader;
+		int had = (int)kept["stars"];
+		kept["stars"] = 79;
+		try
+		{
+			game.Restart();
+			game.Tap(Revenge().FindDescendantByName("button_revenge"));
+			Assert.Equal("Not enough stars.", Texts(game.Open<MessageForm>(), "label_text").Single());
+		}
+		finally
+		{
+			kept["stars"] = had;
+			game.Restart();
+		}
 
 		BankTests.StarsFor(game, 80);
 		BankTests.BuyDrink(game);

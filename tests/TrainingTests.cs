@@ -20,14 +20,15 @@ public class TrainingTests
 		return form;
 	}
 
-	// With a training point (given here, taken back after), the program of the hero's master
-	// is applied: the result form shows the master, the masters' programs are cleared and the
+	// With a training point (a level's, reached by play when none is left), the program of the hero's master
+	// is applied: the result form shows the master, the masters' programs are cleared, the point is spent and the
 	// hero's stats rise by the program's.
 	[Fact]
 	public void MastersTrainTheHeroWithTheProgramOfTheMasterTheServerNames()
 	{
+		if (Logic.GameData.hero.ups == 0)
+			BattleTests.ReachLevel(game, Logic.GameData.hero.lvl + 1);
 		int ups = Logic.GameData.hero.ups;
-		Logic.GameData.hero.ups = 1;
 		try
 		{
 			Gui.TrainingForm form = OpenFromCity<Gui.TrainingForm>("btn_masters");
@@ -42,13 +43,12 @@ public class TrainingTests
 			Assert.NotNull(result);
 			Assert.StartsWith("Master of rhythm", ((Gui.TextWidget)result.FindDescendantByName("label_master")).Text);
 			Assert.Null(Logic.GameData.getMaster(1).program);
-			Assert.True(game.RunUntil(() => hero.ups == 0 && hero.getStrength() == strength + program.getStrength() && hero.getDexterity() == dexterity + program.getDexterity()
+			Assert.True(game.RunUntil(() => hero.ups == ups - 1 && hero.getStrength() == strength + program.getStrength() && hero.getDexterity() == dexterity + program.getDexterity()
 				&& hero.getVitality() == vitality + program.getVitality() && hero.getTalent() == talent + program.getTalent(), 5));
 			game.Tap(result.FindDescendantByName("button_ok"));
 		}
 		finally
 		{
-			Logic.GameData.hero.ups = ups;
 			game.Home();
 		}
 	}

@@ -202,12 +202,14 @@ public class WarTests
 	[Fact]
 	public void TheBandsImmunityHoursAreKeptFreeOnceThenForRubies()
 	{
+		// Fewer than the 99 rubies on the server, which a new login brings; the kept rubies back after.
+		LitJson.JsonData kept = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone).KeptHeader;
+		int had = (int)kept["reals"];
+		kept["reals"] = 98;
+		game.Restart();
 		Join();
 		try
 		{
-			// Fewer than the 99 rubies (a new hero has 100).
-			while (GameData.hero.reals >= 99)
-				BankTests.StarsFor(game, GameData.hero.stars + 1);
 			GroupForm form = WarTab("ready");
 			game.Tap(form.FindDescendantByName("button_edit_permission"));
 			WarImmunityForm immunity = game.Open<WarImmunityForm>();
@@ -218,8 +220,8 @@ public class WarTests
 			game.Tap(immunity.FindDescendantByName("button_ok"));
 
 			form = WarTab("ready");
-			TextWidget kept = MailTests.W<TextWidget>(form, "label_time_permission");
-			Assert.True(game.RunUntil(() => Hours(kept.Text).SequenceEqual(hours)), kept.Text);
+			TextWidget shown = MailTests.W<TextWidget>(form, "label_time_permission");
+			Assert.True(game.RunUntil(() => Hours(shown.Text).SequenceEqual(hours)), shown.Text);
 			game.Tap(form.FindDescendantByName("button_edit_permission"));
 			immunity = game.Open<WarImmunityForm>();
 			Assert.StartsWith("Set for 99", MailTests.W<ButtonWidget>(immunity, "button_ok").Text);
@@ -234,6 +236,8 @@ public class WarTests
 		finally
 		{
 			Leave();
+			kept["reals"] = had;
+			game.Restart();
 		}
 	}
 
