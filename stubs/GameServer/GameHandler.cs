@@ -173,6 +173,9 @@ namespace GameServer
                         // Against a member of the band at war with the hero's it counts for the war, won when the record rewards the hero.
                         if (cmd == "battle.hero_start")
                             _bands.WarFight(session, _int(query, "t", 0), _fightReward(session, record).Count > 0, fought);
+                        // A won fight's loot (its money) counts for the loot event.
+                        if (_fightReward(session, record).Count > 0)
+                            fought["_n"].Add(_lootScore(session, (int)_fightReward(session, record)["money"]));
                         session.Reply(cmd, fought);
                     }
                     break;
@@ -564,6 +567,42 @@ namespace GameServer
                 case "shop.buy":
                 case "promo.buy":
                     _shopBuy(session, cmd, query);
+                    break;
+                // Promo events: the running events of promo.status.json (the rated ones of promo.rtlist.json), the hero's
+                // place and the rank rewards, the event's daily reward and the items of an event that has them.
+                case "promo.status":
+                    session.Reply(cmd, _promoEvents("promo.status"));
+                    break;
+                case "promo.rtrank":
+                    // The hero's place by its loot among the kept heroes; the rank rewards when the client has none.
+                    JsonData ranked = _server.ReplyData(cmd);
+                    ranked["rank"] = _lootScore(session, 0)["rank"];
+                    if (!_set(query, "rewards"))
+                        ranked.Remove("rewards");
+                    session.Reply(cmd, ranked);
+                    break;
+                case "promo.drwd":
+                    // Once a day, the reward of the hero's day of the event's chain (promo.drwd.json) reaches the hero.
+                    JsonData eventDaily = _server.ReplyData(cmd);
+                    if (_int(session.hero, "drwd_day", 0) == _today())
+                    {
+                        session.Reply(cmd, Session.NewObject());
+                        break;
+                    }
+                    eventDaily["lvl"] = Math.Min(_int(session.hero, "drwd_lvl", 1), eventDaily["rewards"].Count);
+                    session.hero["drwd_day"] = _today();
+                    session.hero["drwd_lvl"] = (int)eventDaily["lvl"] + 1;
+                    session.Reply(cmd, _reward(session, eventDaily, eventDaily["rewards"][(int)eventDaily["lvl"] - 1]));
+                    break;
+                case "promo.items":
+                    // The reply file's items while an event of promo.status.json has items, else none.
+                    JsonData promoItems = _server.ReplyData(cmd);
+                    if (!_server.ReplyData("promo.status")["list"].Cast<JsonData>().Any(promo => _set(promo, "items")))
+                    {
+                        promoItems["items"] = new JsonData();
+                        promoItems["items"].SetJsonType(JsonType.Array);
+                    }
+                    session.Reply(cmd, promoItems);
                     break;
                 case "shop.sp":
                 case "shop.sell":
@@ -959,6 +998,15 @@ namespace GameServer
             // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
             if ((bool)reply["login"] && _int(kept, "llt", 0) != _today())
                 reply["offntf"] = JsonMapper.ToObject("[" + _dailyReward(kept).ToJson() + "]");
+            // The login's running promo events, the rated ones and the hero's score in the loot event.
+            if ((bool)reply["login"])
+            {
+                reply["prmlst"] = _promoEvents("promo.status")["list"];
+                reply["prmrt"] = _promoEvents("promo.rtlist")["list"];
+                if (!reply.ContainsKey("offntf"))
+                    reply["offntf"] = JsonMapper.ToObject("[]");
+                reply["offntf"].Add(_lootScore(session, 0));
+            }
             // The items as the hero last moved them.
             if (kept.ContainsKey("items"))
                 reply["items"] = kept["items"];
@@ -1304,6 +1352,40 @@ namespace GameServer
                     price = _set(query, "alt") ? listed["altp"] : listed;
             }
             return price;
+        }
+
+        /// <summary>The events of the reply file (promo.status.json, promo.rtlist.json), running from a day before now to three days after.</summary>
+        private JsonData _promoEvents(string file)
+        {
+            JsonData events = _server.ReplyData(file);
+            foreach (JsonData promo in events["list"])
+            {
+                promo["start"] = Now() - 86400000L;
+                promo["etm"] = Now() + 3 * 86400000L;
+            }
+            return events;
+        }
+
+        /// <summary>
+        /// The loot event's score change (evsc.json) once the hero's kept loot has risen by the loot (a won fight's
+        /// money): the score, its progress to the next hundred (prgmax), the hero's level range of promo.rtlist.json
+        /// and the hero's place among the kept heroes by their loot.
+        /// </summary>
+        private JsonData _lootScore(Session session, int loot)
+        {
+            JsonData score = _server.ReplyData("evsc");
+            int total = _int(session.hero, "loot", 0) + loot;
+            session.hero["loot"] = total;
+            score["score"] = total;
+            score["prg"] = total % (int)score["prgmax"];
+            score["rank"] = 1 + _server.heroes.Count(hero => _int(hero, "loot", 0) > total);
+            int level = (int)session.KeptHeader["lvl"];
+            foreach (JsonData range in _server.ReplyData("promo.rtlist")["list"][0]["ranges"])
+            {
+                if ((int)range["min"] <= level && level <= (int)range["max"])
+                    score["range"] = range["name"];
+            }
+            return score;
         }
 
         /// <summary>

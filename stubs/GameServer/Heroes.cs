@@ -58,6 +58,20 @@ namespace GameServer
             }
         }
 
+        /// <summary>How many kept heroes are so.</summary>
+        public int Count(Func<JsonData, bool> which)
+        {
+            lock (_byLogin)
+            {
+                int count = 0;
+                foreach (JsonData hero in _byLogin.Values)
+                {
+                    if (which(hero)) count++;
+                }
+                return count;
+            }
+        }
+
         /// <summary>
         /// Keeps the hero under the login with the next free id and returns it.
         /// </summary>
