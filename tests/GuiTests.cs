@@ -72,7 +72,6 @@ public class GuiTests
 		game.Tap(Gui.Map.MapForm.Get().FindDescendantByName("zeppelin").FindDescendantByName("zeppelinButton"));
 		AssertFilled<Gui.ConcertsForm>("Band concert");
 		game.Home();
-		game.Server.Push("promo.status", "{\"list\":[{\"id\":6001,\"label\":\"winter_sale_01\",\"presents\":true,\"start\":0,\"etm\":4000000000000}]}");
 		Gui.Widget winter = Gui.Hud.HudForm.Get().FindDescendantByName("promo_winter");
 		Assert.True(game.RunUntil(() => winter.Visible, 5));
 		game.Tap(winter);

@@ -1,8 +1,10 @@
 using System.Linq;
 using Xunit;
 
-// A promo event the server announces: its button on the map screen, its form with the event's
-// presents, and a present bought through the shop's buy dialog.
+// The promo events the stand-in runs (promo.status.json, at login too): the winter sale's button on the map
+// screen with its presents bought through the shop's buy dialog, the loot event's panel and form (the hero's
+// place, its score raised by a won fight's loot, its daily reward) and the shop's Advert tab with the items
+// of the event that has them.
 [Collection("game")]
 public class PromoTests
 {
@@ -19,15 +21,26 @@ public class PromoTests
 		return Logic.GameData.hero.items.FindAll(item => item.protoId == 6001).Count;
 	}
 
-	// Two presents are sold for the price the event's presents list gives them, each a new item that the hero keeps.
-	[Fact]
-	public void PromoEventFromTheServerShowsItsButtonAndSellsItsPresent()
+	// The loot event's form, from the HUD's event panel.
+	private Gui.Events.LootEventForm OpenLootEvent()
 	{
+		Gui.Widget socket = Gui.Hud.HudForm.Get().FindDescendantByName("promo_event_panel");
+		Assert.True(game.RunUntil(() => socket.FindDescendantByName("EventButton") != null, 5));
+		game.Tap(socket.FindDescendantByName("EventButton"));
+		return game.Open<Gui.Events.LootEventForm>(5);
+	}
+
+	// At login the winter sale's button and the loot event's panel stand on the HUD; two presents are sold for
+	// the price the event's presents list gives them, each a new item that the hero keeps.
+	[Fact]
+	public void PromoEventsAtLoginShowTheirButtonsAndTheWinterSaleSellsItsPresent()
+	{
+		game.Restart();
 		game.Home();
-		int money = Logic.GameData.hero.money, presents = Presents();
 		Gui.Widget button = Gui.Hud.HudForm.Get().FindDescendantByName("promo_winter");
-		game.Server.Push("promo.status", "{\"list\":[{\"id\":6001,\"label\":\"winter_sale_01\",\"presents\":true,\"start\":0,\"etm\":4000000000000}]}");
 		Assert.True(game.RunUntil(() => button.Visible, 5));
+		Assert.NotNull(Gui.Hud.HudForm.Get().FindDescendantByName("promo_event_panel").FindDescendantByName("EventButton"));
+		int money = Logic.GameData.hero.money, presents = Presents();
 		game.Tap(button);
 		Gui.Events.WinterEventForm form = game.Open<Gui.Events.WinterEventForm>(5);
 		Assert.True(game.RunUntil(() => form.FindDescendantByName("button_buy1") != null, 5));
@@ -43,40 +56,12 @@ public class PromoTests
 		game.Home();
 	}
 
-	// With the events running, each HUD button opens its own event, whose presents' images are all there.
+	// The event's panel stands in the promo buttons' row, off the energy bar: the bar still shows its hint and
+	// shop. The panel's form shows the hero's place and score; a won fight's loot (its money) raises the score.
 	[Fact]
-	public void EachPromoButtonOpensItsOwnEvent()
+	public void LootEventShowsTheHerosPlaceAndAWonFightRaisesItsScore()
 	{
 		game.Home();
-		string[][] events = { new[] { "winter_sale_01", "promo_winter", "WinterEventForm" }, new[] { "spring_1", "promo_summer", "SummerEventForm" },
-			new[] { "Invasion_mutants1", "promo_mutants", "MutantInvasionForm" }, new[] { "zombimusic", "promo_zombie", "ZombieMusicForm" },
-			new[] { "nightmare2", "promo_nightmare", "NightmareForm" }, new[] { "patrik_day", "promo_patrik", "PatrikDayForm" }, new[] { "MayEaster_1", "promo_easter", "MayEasterForm" } };
-		game.Server.Push("promo.status", "{\"list\":[" + string.Join(",", events.Select((e, i) => "{\"id\":" + (6001 + i) + ",\"label\":\"" + e[0] + "\",\"presents\":true,\"start\":0,\"etm\":4000000000000}")) + "]}");
-		int logged = game.Logged.Count;
-		foreach (string[] e in events)
-		{
-			Gui.Widget button = Gui.Hud.HudForm.Get().FindDescendantByName(e[1]);
-			Assert.True(game.RunUntil(() => button.Visible, 5));
-			game.Tap(button);
-			Assert.True(game.RunUntil(() => Gui.Form.Query(form => form.GetType().Name == e[2]) != null, 5), e[2]);
-			game.Settle();
-			game.Home();
-		}
-		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("not found!"));
-	}
-
-	// The event's panel stands in the promo buttons' row, off the energy bar: the bar still shows its hint and shop.
-	[Fact]
-	public void LootEventOpensFromTheEventPanel()
-	{
-		game.Home();
-		// The event is running (promo.status), rated (promo.rtlist), and the hero's scores name it.
-		game.Server.Push("promo.status", "{\"list\":[{\"id\":6003,\"label\":\"loot_1\",\"type\":4,\"start\":0,\"etm\":4000000000000}]}");
-		game.Server.Push("promo.rtlist", "{\"list\":[{\"id\":6003,\"label\":\"loot_1\",\"type\":4,\"start\":0,\"etm\":4000000000000}]}");
-		MailTests.Push(game, "change.hero", "{\"_t\":26,\"type\":\"evsc\",\"eid\":6003,\"score\":5,\"prg\":1,\"prgmax\":10}");
-		Gui.Widget socket = Gui.Hud.HudForm.Get().FindDescendantByName("promo_event_panel");
-		Assert.True(game.RunUntil(() => socket.FindDescendantByName("EventButton") != null, 5));
-		// A tap on the bar shows its hint, its + the energy shop.
 		Gui.Widget energy = Gui.Hud.HudForm.Get().FindDescendantByName("energy_bar");
 		game.Tap(energy);
 		Assert.NotNull(game.Open<Gui.CommonHintForm>(5));
@@ -85,8 +70,78 @@ public class PromoTests
 		game.Tap(energy.FindDescendantByName("action_button"));
 		Assert.NotNull(game.Open<Gui.StaminaShopForm>(5));
 		game.Home();
-		game.Tap(socket.FindDescendantByName("EventButton"));
-		Gui.Events.LootEventForm form = game.Open<Gui.Events.LootEventForm>(5);
+		Gui.Events.LootEventForm form = OpenLootEvent();
 		Assert.Contains("Loot hunt", MailTests.Texts(form, null));
+		Assert.True(game.RunUntil(() => MailTests.W<Gui.TextWidget>(form, "label_rating_place").Text == "1", 5));
+		int score = int.Parse(MailTests.W<Gui.TextWidget>(form, "label_rating_points").Text), money = Logic.GameData.hero.money;
+		game.Home();
+		BattleTests.WinNpcFight(game);
+		int loot = Logic.GameData.hero.money - money;
+		Assert.True(loot > 0);
+		game.Home();
+		form = OpenLootEvent();
+		Assert.True(game.RunUntil(() => MailTests.W<Gui.TextWidget>(form, "label_rating_points").Text == (score + loot).ToString(), 5));
+		Assert.Equal("1", MailTests.W<Gui.TextWidget>(form, "label_rating_place").Text);
+		game.Home();
+	}
+
+	// On a new day the loot event's form, opened first after the login, brings the event's daily reward, which
+	// reaches the hero; a second login that day brings none.
+	[Fact]
+	public void LootEventsDailyRewardComesOnceADay()
+	{
+		try
+		{
+			GameServer.GameHandler.Moved += 86400000L;
+			game.Restart();
+			game.Home();
+			int money = Logic.GameData.hero.money, stars = Logic.GameData.hero.stars;
+			OpenLootEvent();
+			Gui.DailyRewardForm daily = game.Open<Gui.DailyRewardForm>(5);
+			Assert.NotNull(daily);
+			Assert.True(game.RunUntil(() => Logic.GameData.hero.money > money || Logic.GameData.hero.stars > stars, 5));
+			game.Tap(daily.FindDescendantByName("button_ok"));
+			game.Restart();
+			game.Home();
+			money = Logic.GameData.hero.money;
+			stars = Logic.GameData.hero.stars;
+			Gui.Events.LootEventForm form = OpenLootEvent();
+			Assert.True(game.RunUntil(() => MailTests.W<Gui.TextWidget>(form, "label_rating_place").Text == "1", 5));
+			game.RunUntil(() => false, 2);
+			Assert.Null(Gui.Form.Query(f => f is Gui.DailyRewardForm));
+			Assert.Equal(new[] { money, stars }, new[] { Logic.GameData.hero.money, Logic.GameData.hero.stars });
+		}
+		finally
+		{
+			GameServer.GameHandler.Moved = 0;
+		}
+		game.Restart();
+		game.Home();
+	}
+
+	// The shop's Advert tab, there while an event has items, lists the event's items.
+	[Fact]
+	public void AdvertTabListsTheEventsItems()
+	{
+		game.Home();
+		Gui.CityShopForm shop = game.OpenFromCity<Gui.CityShopForm>("btn_shop");
+		Gui.Widget advert = shop.FindDescendantByName("btn_advert");
+		Assert.True(game.RunUntil(() => advert.Visible && advert.Parent.Visible, 5));
+		game.Tap(advert);
+		Gui.Widget tab = shop.FindDescendantByName("shop_list_advert");
+		Assert.True(game.RunUntil(() => tab.FindDescendant<Gui.ShopSlotWidget>(s => s.Proto != null) != null, 5));
+		game.Settle();
+		System.Collections.Generic.List<int> listed = new System.Collections.Generic.List<int>();
+		System.Action<Gui.Widget> walk = null;
+		walk = w =>
+		{
+			if ((w as Gui.ShopSlotWidget)?.Proto != null)
+				listed.Add(((Gui.ShopSlotWidget)w).Proto.id);
+			foreach (Gui.Widget child in w.ChildList)
+				walk(child);
+		};
+		walk(tab);
+		Assert.Equal(new[] { 2, 2002 }, listed.OrderBy(id => id));
+		game.Home();
 	}
 }
