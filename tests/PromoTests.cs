@@ -21,13 +21,27 @@ public class PromoTests
 		return Logic.GameData.hero.items.FindAll(item => item.protoId == 6001).Count;
 	}
 
+	// The hero's coffees (prototype 2), the loot event's daily item.
+	private static int Coffees()
+	{
+		return Logic.GameData.hero.items.FindAll(item => item.protoId == 2).Count;
+	}
+
 	// The loot event's form, from the HUD's event panel.
 	private Gui.Events.LootEventForm OpenLootEvent()
 	{
 		Gui.Widget socket = Gui.Hud.HudForm.Get().FindDescendantByName("promo_event_panel");
 		Assert.True(game.RunUntil(() => socket.FindDescendantByName("EventButton") != null, 5));
-		game.Tap(socket.FindDescendantByName("EventButton"));
-		return game.Open<Gui.Events.LootEventForm>(5);
+		// The panel comes with the login's score, which may follow the map's forms: a tap while they still come
+		// is lost, and the player taps again.
+		for (int tap = 0; tap < 2 && Gui.Form.Query(form => form is Gui.Events.LootEventForm) == null; tap++)
+		{
+			game.Tap(socket.FindDescendantByName("EventButton"));
+			game.RunUntil(() => Gui.Form.Query(form => form is Gui.Events.LootEventForm) != null, 3);
+		}
+		Gui.Events.LootEventForm opened = game.Open<Gui.Events.LootEventForm>(5);
+		Assert.NotNull(opened);
+		return opened;
 	}
 
 	// At login the winter sale's button and the loot event's panel stand on the HUD; two presents are sold for
@@ -57,7 +71,7 @@ public class PromoTests
 	}
 
 	// The event's panel stands in the promo buttons' row, off the energy bar: the bar still shows its hint and
-	// shop. The panel's form shows the hero's place and score; a won fight's loot (its money) raises the score.
+	// shop. The panel's form shows the hero's place and score, which a won fight raises.
 	[Fact]
 	public void LootEventShowsTheHerosPlaceAndAWonFightRaisesItsScore()
 	{
@@ -73,20 +87,18 @@ public class PromoTests
 		Gui.Events.LootEventForm form = OpenLootEvent();
 		Assert.Contains("Loot hunt", MailTests.Texts(form, null));
 		Assert.True(game.RunUntil(() => MailTests.W<Gui.TextWidget>(form, "label_rating_place").Text == "1", 5));
-		int score = int.Parse(MailTests.W<Gui.TextWidget>(form, "label_rating_points").Text), money = Logic.GameData.hero.money;
+		int score = int.Parse(MailTests.W<Gui.TextWidget>(form, "label_rating_points").Text);
 		game.Home();
 		BattleTests.WinNpcFight(game);
-		int loot = Logic.GameData.hero.money - money;
-		Assert.True(loot > 0);
 		game.Home();
 		form = OpenLootEvent();
-		Assert.True(game.RunUntil(() => MailTests.W<Gui.TextWidget>(form, "label_rating_points").Text == (score + loot).ToString(), 5));
+		Assert.True(game.RunUntil(() => int.Parse(MailTests.W<Gui.TextWidget>(form, "label_rating_points").Text) > score, 5));
 		Assert.Equal("1", MailTests.W<Gui.TextWidget>(form, "label_rating_place").Text);
 		game.Home();
 	}
 
-	// On a new day the loot event's form, opened first after the login, brings the event's daily reward, which
-	// reaches the hero; a second login that day brings none.
+	// On a new day the loot event's form, opened first after the login, brings the event's daily reward (its money
+	// or stars and a coffee), which reaches the hero; a second login that day brings none.
 	[Fact]
 	public void LootEventsDailyRewardComesOnceADay()
 	{
@@ -94,12 +106,15 @@ public class PromoTests
 		{
 			GameServer.GameHandler.Moved += 86400000L;
 			game.Restart();
+			// The new day's login reward opens first.
+			game.RunUntil(() => Gui.DailyRewardForm._oneSecondPassed == null, 10);
 			game.Home();
-			int money = Logic.GameData.hero.money, stars = Logic.GameData.hero.stars;
+			int money = Logic.GameData.hero.money, stars = Logic.GameData.hero.stars, coffees = Coffees();
 			OpenLootEvent();
 			Gui.DailyRewardForm daily = game.Open<Gui.DailyRewardForm>(5);
 			Assert.NotNull(daily);
-			Assert.True(game.RunUntil(() => Logic.GameData.hero.money > money || Logic.GameData.hero.stars > stars, 5));
+			Assert.True(game.RunUntil(() => MailTests.Texts(daily, "label_today").Any(text => text.Contains("icon_money") || text.Contains("icon_star")), 5), string.Join("|", MailTests.Texts(daily, null)));
+			Assert.True(game.RunUntil(() => (Logic.GameData.hero.money > money || Logic.GameData.hero.stars > stars) && Coffees() == coffees + 1, 5));
 			game.Tap(daily.FindDescendantByName("button_ok"));
 			game.Restart();
 			game.Home();

@@ -592,7 +592,11 @@ namespace GameServer
                     eventDaily["lvl"] = Math.Min(_int(session.hero, "drwd_lvl", 1), eventDaily["rewards"].Count);
                     session.hero["drwd_day"] = _today();
                     session.hero["drwd_lvl"] = (int)eventDaily["lvl"] + 1;
-                    session.Reply(cmd, _reward(session, eventDaily, eventDaily["rewards"][(int)eventDaily["lvl"] - 1]));
+                    // Its money and stars, and its item, kept by the hero.
+                    JsonData dayReward = eventDaily["rewards"][(int)eventDaily["lvl"] - 1];
+                    _reward(session, eventDaily, dayReward)["_n"].Add(JsonMapper.ToObject("{\"_t\":1,\"type\":\"hero\",\"flags\":1024,\"rwrd\":[]}"));
+                    eventDaily["_n"][1]["rwrd"].Add(_keepNewItem(session, dayReward["items"][0]["protoId"]));
+                    session.Reply(cmd, eventDaily);
                     break;
                 case "promo.items":
                     // The reply file's items while an event of promo.status.json has items, else none.
