@@ -134,9 +134,9 @@ public class PromoTests
 		game.Home();
 	}
 
-	// The shop's Advert tab, there while an event has items, lists the event's items.
+	// The shop's Advert tab, there while an event has items, lists the event's items, which it sells.
 	[Fact]
-	public void AdvertTabListsTheEventsItems()
+	public void AdvertTabListsAndSellsTheEventsItems()
 	{
 		game.Home();
 		Gui.CityShopForm shop = game.OpenFromCity<Gui.CityShopForm>("btn_shop");
@@ -157,6 +157,12 @@ public class PromoTests
 		};
 		walk(tab);
 		Assert.Equal(new[] { 2, 2002 }, listed.OrderBy(id => id));
+		// The tambourine bought there for its price, a new item of the hero's.
+		Logic.HeroData hero = Logic.GameData.hero;
+		int money = hero.money, tambourines = hero.items.FindAll(item => item.protoId == 2002).Count;
+		game.Tap(tab.FindDescendant<Gui.ShopSlotWidget>(slot => slot.Proto != null && slot.Proto.id == 2002).buyButton);
+		game.Tap(game.Open<Gui.ShopBuyMessageForm>(5).FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => hero.items.FindAll(item => item.protoId == 2002).Count == tambourines + 1 && hero.money == money - 40, 5));
 		game.Home();
 	}
 }

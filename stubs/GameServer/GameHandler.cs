@@ -1,4 +1,4 @@
-// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.header (a VIP account over once its end has passed), the hero's description, get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves (items thrown away, backpack slots bought), the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the masters (a change of master at its price), the lab's upgrades and repairs, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, the running promo events (promo.status.json: the loot event's place, daily reward and score from won fights, an event's shop items), and replies kept as data.
+// Stands in for the game server's "GameHandler" extension (the bands' queries in BandHandler.cs): login/enter, hero creation, the hero kept under a social network's login (and whether a login has one), get.hero (the hero's header and items as its last changes left them; another hero as the other replies name it), get.header (a VIP account over once its end has passed), the hero's description, get.stm, the map's change times, purchases and charges as hero changes, at the prices and with the effects of the client's data (Resources/data) and the shared config, the club's purchases and VIP gifts, the star exchange, the level-up (update.lup.json's table), the hero's inventory and its moves (items thrown away, backpack slots bought), the hero's tutorial and conversion bits, the running text quest, fights against the hero asked (a revenge at its price), the rewards of fights (from their records), the masters (a change of master at its price), the lab's upgrades and repairs, letters to known heroes, quests, the roulette, invites (sent, confirmed and rewarded) and shares, the heroes' online statuses, the day's login reward, the kept notepad lists, the special offers' counters, the match-3 token shop, the running promo events (promo.status.json: the loot event's place, daily reward and score from won fights, an event's shop items and their sale), and replies kept as data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -1346,7 +1346,7 @@ namespace GameServer
             }
         }
 
-        /// <summary>The price of the present asked in promo.presents.json (its "altp" when asked), or null when none is sold.</summary>
+        /// <summary>The price of the present asked in promo.presents.json (its "altp" when asked), or of an event's item of promo.items.json (its items.xml price), or null when none is sold.</summary>
         private JsonData _presentPrice(JsonData query)
         {
             JsonData price = null;
@@ -1354,6 +1354,11 @@ namespace GameServer
             {
                 if ((int)listed["id"] == _int(query, "id", 0))
                     price = _set(query, "alt") ? listed["altp"] : listed;
+            }
+            foreach (JsonData listed in _server.ReplyData("promo.items")["items"])
+            {
+                if (price == null && (int)listed["id"] == _int(query, "id", 0))
+                    price = _price(_itemProto("id", listed["id"].ToString()), 0);
             }
             return price;
         }
