@@ -104,7 +104,7 @@ public class PromoTests
 	{
 		try
 		{
-			GameServer.GameHandler.Moved += 86400000L;
+			GameServer.GameHandler.Moved = 86400000L;
 			game.Restart();
 			// The new day's login reward opens first.
 			game.RunUntil(() => Gui.DailyRewardForm._oneSecondPassed == null, 10);
@@ -113,7 +113,7 @@ public class PromoTests
 			OpenLootEvent();
 			Gui.DailyRewardForm daily = game.Open<Gui.DailyRewardForm>(5);
 			Assert.NotNull(daily);
-			Assert.True(game.RunUntil(() => MailTests.Texts(daily, "label_today").Any(text => text.Contains("icon_money") || text.Contains("icon_star")), 5), string.Join("|", MailTests.Texts(daily, null)));
+			Assert.True(game.RunUntil(() => MailTests.Texts(daily, "label_today").Any(text => text.Contains("icon_money") || text.Contains("icon_star")), 5));
 			Assert.True(game.RunUntil(() => (Logic.GameData.hero.money > money || Logic.GameData.hero.stars > stars) && Coffees() == coffees + 1, 5));
 			game.Tap(daily.FindDescendantByName("button_ok"));
 			game.Restart();
