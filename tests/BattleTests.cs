@@ -95,7 +95,7 @@ public class BattleTests
 	}
 
 	/// <summary>A fight license (id 4) bought from the license shop of the HUD's fights bar.</summary>
-	private static void BuyLicense(GameFixture game)
+	internal static void BuyLicense(GameFixture game)
 	{
 		int fights = Logic.GameData.hero.fights;
 		BankTests.TapHudBar(game, "fights_bar");

@@ -100,6 +100,9 @@ public class MapTests
 	[Fact]
 	public void HudShowsMoneyEnergyAndFightsAndTheMoneyAPurchaseLeaves()
 	{
+		// With no fight left the fights bar counts down to the next: a license first.
+		if (Logic.GameData.hero.fights == 0)
+			BattleTests.BuyLicense(game);
 		game.Home();
 		ShopTests.Buy(game, game.OpenFromCity<Gui.CityShopForm>("btn_shop"), 2001, 30);
 		game.Home();
