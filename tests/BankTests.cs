@@ -21,15 +21,19 @@ public class BankTests
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName(bar).FindDescendantByName("action_button"));
 	}
 
-	/// <summary>Rubies exchanged for stars, the wheel's one ruby at a time, until the hero has that many stars.</summary>
+	/// <summary>Rubies exchanged for stars until the hero has that many stars: the wheel turned up to the rubies short, four rows a drag.</summary>
 	internal static void StarsFor(GameFixture game, int stars)
 	{
 		while (GameData.hero.stars < stars)
 		{
 			int had = GameData.hero.stars;
 			TapHudBar(game, "stars_bar");
-			ButtonWidget ok = (ButtonWidget)game.Open<ExchangeForm>(5).FindDescendantByName("button_ok");
+			ExchangeForm exchange = game.Open<ExchangeForm>(5);
+			ButtonWidget ok = (ButtonWidget)exchange.FindDescendantByName("button_ok");
 			Assert.True(game.RunUntil(() => ok.GetState() == ButtonWidget.State.Normal, 5));
+			int rate = GameData.exchangeCurs.starsForRubin;
+			for (int rows = (stars - had + rate - 1) / rate - 1; rows > 0; rows -= 4)
+				Drag(game, exchange.FindDescendantByName("number_picker"), new Geom2d.Vector(0, -64 * System.Math.Min(rows, 4)));
 			game.Tap(ok);
 			Assert.True(game.RunUntil(() => GameData.hero.stars > had, 5));
 		}

@@ -141,37 +141,35 @@ public class GroupTests
 		{
 			restore();
 			if (founded != 0 && GameData.hero.grId == founded)
-				Disband();
+				Disband(game);
 		}
 	}
 
-	/// <summary>The hero founds a band of that name from the band button, at level 7 with the founding's stars; its id.</summary>
-	private int Found(string name)
+	/// <summary>
+	/// The hero founds a band of that name from the band button, at level 7 reached by fights and with the
+	/// founding's stars, exchanged for rubies if short; its id.
+	/// </summary>
+	internal static int Found(GameFixture game, string name)
 	{
-		GroupNewForm start = OpenBandScreen<GroupNewForm>();
-		System.Action restore = Raise(7, 600);
-		try
-		{
-			game.Tap(start.FindDescendantByName("button_create"));
-			GroupCreationForm form = game.Open<GroupCreationForm>();
-			TextWidget status = MailTests.W<TextWidget>(form, "label_status");
-			game.Type(MailTests.W<EditBoxWidget>(form, "editbox_group_name"), name);
-			Assert.True(game.RunUntil(() => status.TextId == "GROUP_NAME_STATUS_AVAILABLE"));
-			game.Tap(form.FindDescendantByName("button_action"));
-			Assert.True(game.RunUntil(() => GameData.hero.gr == name));
-			return GameData.hero.grId;
-		}
-		finally
-		{
-			restore();
-		}
+		BattleTests.ReachLevel(game, 7);
+		BankTests.StarsFor(game, 600);
+		game.Home();
+		game.Tap(game.OpenFromCity<GroupNewForm>("btn_group").FindDescendantByName("button_create"));
+		GroupCreationForm form = game.Open<GroupCreationForm>();
+		TextWidget status = MailTests.W<TextWidget>(form, "label_status");
+		game.Type(MailTests.W<EditBoxWidget>(form, "editbox_group_name"), name);
+		Assert.True(game.RunUntil(() => status.TextId == "GROUP_NAME_STATUS_AVAILABLE"));
+		game.Tap(form.FindDescendantByName("button_action"));
+		Assert.True(game.RunUntil(() => GameData.hero.gr == name));
+		return GameData.hero.grId;
 	}
 
 	/// <summary>The leader of a band of one disbands it from its manage tab.</summary>
-	private void Disband()
+	internal static void Disband(GameFixture game)
 	{
-		GroupForm form = OpenBandScreen<GroupForm>();
-		Tab(form, "manage");
+		game.Home();
+		GroupForm form = game.OpenFromCity<GroupForm>("btn_group");
+		game.Tap(MailTests.W<ButtonGroupWidget>(form, "button_tabs").Buttons.First(b => b.Tag == "manage"));
 		game.Tap(form.FindDescendantByName("button_leave"));
 		game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
 		Assert.True(game.RunUntil(() => GameData.hero.grId == 0));
@@ -398,10 +396,10 @@ public class GroupTests
 	public void DisbandedBandsNameIsFreeAgainAndAMemberWhoLeavesIsGone()
 	{
 		SetBand(game, false);
-		Found("The Crew");
-		Disband();
+		Found(game, "The Crew");
+		Disband(game);
 		Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm && MailTests.Texts(f, "label_text").Contains("The band <b>The Crew</b> is disbanded.")) != null));
-		int crew = Found("The Crew");
+		int crew = Found(game, "The Crew");
 
 		// Melody's request accepted, the band is handed over to her.
 		GroupForm form = OpenBandScreen<GroupForm>();
