@@ -164,14 +164,21 @@ public class GroupTests
 		return GameData.hero.grId;
 	}
 
-	/// <summary>The leader of a band of one disbands it from its manage tab.</summary>
+	/// <summary>The leader disbands the band from its manage tab (a band with other members asks once more).</summary>
 	internal static void Disband(GameFixture game)
 	{
 		game.Home();
 		GroupForm form = game.OpenFromCity<GroupForm>("btn_group");
 		game.Tap(MailTests.W<ButtonGroupWidget>(form, "button_tabs").Buttons.First(b => b.Tag == "manage"));
 		game.Tap(form.FindDescendantByName("button_leave"));
-		game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
+		MessageForm warning = game.Open<MessageForm>();
+		game.Tap(warning.FindDescendantByName("button_ok"));
+		if (form.group().members?.Count > 1)
+		{
+			Form again = null;
+			Assert.True(game.RunUntil(() => (again = Form.Query(f => f is MessageForm && f != warning)) != null));
+			game.Tap(again.FindDescendantByName("button_ok"));
+		}
 		Assert.True(game.RunUntil(() => GameData.hero.grId == 0));
 	}
 
@@ -438,6 +445,198 @@ public class GroupTests
 		game.Home();
 	}
 
+	/// <summary>The join request with that message, waiting on the manage tab of the band the hero leads, accepted.</summary>
+	private void Accept(string message)
+	{
+		GroupForm form = OpenBandScreen<GroupForm>();
+		Tab(form, "manage");
+		JoinItemWidget request = null;
+		Assert.True(game.RunUntil(() => (request = form.FindDescendant<JoinItemWidget>(item => MailTests.Texts(item, "label_msg").Contains(message))) != null));
+		int size = GameData.heroGroup.sz;
+		game.Tap(request.FindDescendantByName("button_join"));
+		// A low-level hero's acceptance is confirmed.
+		MessageForm confirm = game.Open<MessageForm>(2);
+		if (confirm != null && GameData.heroGroup.sz == size)
+			game.Tap(confirm.FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => GameData.heroGroup.sz == size + 1));
+	}
+
+	/// <summary>The rank form of the member of that name, from the members tab of the band's page.</summary>
+	private EditRankForm EditMember(string name)
+	{
+		GroupForm form = OpenBandScreen<GroupForm>();
+		Tab(form, "members");
+		Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_name").Any(t => t.Contains(name))));
+		// The list is drawn again as the members' statuses come in: the row is taken after.
+		game.RunUntil(() => false, 1);
+		Widget row = form.FindDescendant<MemberItemWidget>(r => r.Visible && MailTests.Texts(r, "label_name").Any(t => t.Contains(name)));
+		game.Tap(row.FindDescendantByName("touch_area"));
+		Assert.True(game.RunUntil(() => row.FindDescendantByName("button_edit").Visible));
+		game.Tap(row.FindDescendantByName("button_edit"));
+		return game.Open<EditRankForm>();
+	}
+
+	// After a new login the band the hero founded comes with the login: the rank form lists its rank and Leader
+	// and sets the rank chosen, and the war tab names both sides of its war; a band disbanded before does not.
+	[Fact]
+	public void ANewLoginBringsTheFoundedBandWithItsRanksAndItsWar()
+	{
+		int band = Found(game, "The Loggers");
+		try
+		{
+			Accept("I sing.");
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Tab(form, "manage");
+			game.Tap(form.FindDescendantByName("button_add_rank"));
+			NewRankForm add = game.Open<NewRankForm>();
+			game.Type(MailTests.W<EditBoxWidget>(add, "editbox_rank"), "Drummer");
+			game.Tap(add.FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => GameData.heroGroup.ranks.Any(r => r.name == "Drummer")));
+			DeclareWar(game);
+
+			game.Restart();
+			EditRankForm edit = EditMember("Melody");
+			game.Tap(edit.FindDescendantByName("button_open"));
+			Assert.Single(MailTests.Texts(edit, "text_slot"), t => t.Contains("Drummer"));
+			Assert.Single(MailTests.Texts(edit, "text_slot"), t => t.Contains("Leader"));
+			game.Tap(edit.FindDescendant<ComboBoxItemWidget>(i => i.worldVisible && MailTests.Texts(i, "text_slot").Any(t => t.Contains("Drummer"))));
+			game.Tap(edit.FindDescendantByName("button_ok"));
+			int drummer = GameData.heroGroup.ranks.First(r => r.name == "Drummer").id;
+			Assert.True(game.RunUntil(() => GameData.heroGroup.members.First(m => m.n == "Melody").rid == drummer));
+			form = OpenBandScreen<GroupForm>();
+			Tab(form, "war");
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "name").Any(t => t.Contains("The Loggers")) && MailTests.Texts(form, "name").Any(t => t.Contains("The Rivals"))), string.Join(", ", MailTests.Texts(form, "name")));
+
+			Disband(game);
+			game.Restart();
+			Assert.NotNull(OpenBandScreen<GroupNewForm>());
+			Assert.Equal(0, GameData.heroGroup.id);
+		}
+		finally
+		{
+			if (GameData.hero.grId == band)
+				Disband(game);
+		}
+	}
+
+	// The war a founded band declares has it as the attacker and the band asked as the defender, on both bands'
+	// war tabs; the band asked offers no second attack.
+	[Fact]
+	public void AWarDeclaredByAFoundedBandNamesItAndTheBandAsked()
+	{
+		int band = Found(game, "The Attackers");
+		try
+		{
+			GroupForm rivals = DeclareWar(game);
+			Assert.Equal(band, GameData.heroGroup.warInfo.attackerInfo.id);
+			Assert.Equal("The Rivals", GameData.heroGroup.warInfo.defenderInfo.name);
+			Assert.True(game.RunUntil(() => !MailTests.W<ButtonWidget>(rivals, "button_join_war").Visible));
+			Assert.True(game.RunUntil(() => MailTests.Texts(rivals, "name").Any(t => t.Contains("The Attackers")) && MailTests.Texts(rivals, "name").Any(t => t.Contains("The Rivals")), 5), string.Join(", ", MailTests.Texts(rivals, "name")) + MailTests.W<SwitchWidget>(rivals, "switch_status").ActiveTag);
+
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Tab(form, "war");
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "name").Any(t => t.Contains("The Attackers")) && MailTests.Texts(form, "name").Any(t => t.Contains("The Rivals"))));
+		}
+		finally
+		{
+			if (GameData.hero.grId == band)
+				Disband(game);
+		}
+	}
+
+	/// <summary>The band's edit form from its page, a description typed and another colour of the emblem's front taken, sent; that colour.</summary>
+	private int Modify(string description)
+	{
+		game.Tap(OpenBandScreen<GroupForm>().FindDescendantByName("button_join"));
+		GroupCreationForm edit = game.Open<GroupCreationForm>();
+		game.Tap(edit.FindDescendantByName("edit_group_description"));
+		UnityEngine.Input.TypeKeys(description);
+		int color = GameData.getEmblem(GameData.heroGroup.id).frc;
+		EmblemItemWidget item = null;
+		Assert.True(game.RunUntil(() => (item = edit.FindDescendantByName("downstack").SelectDescendantsByType<EmblemItemWidget>().FirstOrDefault(i => i.worldVisible && i.getData() is EmblemItemData data && data.index != color)) != null));
+		game.Tap(item.FindDescendantByName("area"));
+		game.Tap(edit.FindDescendantByName("button_action"));
+		game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
+		return ((EmblemItemData)item.getData()).index;
+	}
+
+	// The leader's new description and emblem are the band's after a new login; the emblem takes its 20 rubies
+	// once (a star exchange after takes one more), and with too few rubies on the server it is refused.
+	[Fact]
+	public void AnEditedDescriptionAndEmblemAreKeptAndTheEmblemIsPaidOnce()
+	{
+		int band = Found(game, "The Painters");
+		try
+		{
+			int reals = GameData.hero.reals;
+			int color = Modify("Loud and proud.");
+			Assert.True(game.RunUntil(() => GameData.hero.reals == reals - 20));
+			BankTests.StarsFor(game, GameData.hero.stars + 1);
+			Assert.Equal(reals - 21, GameData.hero.reals);
+
+			game.Restart();
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_description").SequenceEqual(new[] { "Loud and proud." })));
+			Assert.Equal(color, GameData.getEmblem(band).frc);
+
+			// The server's rubies fewer than the price: the new emblem is refused and nothing is taken.
+			GameServer.Session session = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone);
+			JsonData header = session.KeptHeader;
+			int kept = (int)header["reals"];
+			header["reals"] = 10;
+			try
+			{
+				Modify("");
+				Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm && MailTests.Texts(f, "label_text").Contains("Not enough rubies.")) != null));
+				Assert.Equal(reals - 21, GameData.hero.reals);
+				Assert.Equal(color, GameData.getEmblem(band).frc);
+			}
+			finally
+			{
+				header["reals"] = kept;
+			}
+		}
+		finally
+		{
+			if (GameData.hero.grId == band)
+				Disband(game);
+		}
+	}
+
+	// The leader removes a member from the rank form: the member is gone when the band's page opens again. A hero
+	// the server no longer has in the band (gone meanwhile) is refused.
+	[Fact]
+	public void ARemovedMemberIsGoneAndOneNotInTheBandIsRefused()
+	{
+		int band = Found(game, "The Movers");
+		try
+		{
+			Accept("I sing.");
+			Accept("Let me play bass.");
+			EditRankForm edit = EditMember("Melody");
+			game.Tap(edit.FindDescendantByName("button_name"));
+			game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
+			GroupForm form = OpenBandScreen<GroupForm>();
+			Tab(form, "members");
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_name").Any(t => t.Contains("Mick"))));
+			Assert.DoesNotContain(MailTests.Texts(form, "label_name"), t => t.Contains("Melody"));
+
+			// Mick leaves the band on the server while his rank form is open: his removal is refused.
+			edit = EditMember("Mick");
+			GameServer.Session session = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone);
+			JsonData members = session.hero["bands"][band.ToString()]["members"];
+			((System.Collections.IList)members).Remove(members.Cast<JsonData>().First(m => (string)m["n"] == "Mick"));
+			game.Tap(edit.FindDescendantByName("button_name"));
+			game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
+			Assert.True(game.RunUntil(() => Form.Query(f => f is MessageForm && MailTests.Texts(f, "label_text").Contains("There is no such member.")) != null));
+		}
+		finally
+		{
+			if (GameData.hero.grId == band)
+				Disband(game);
+		}
+	}
+
 	[Fact]
 	public void OtherBandPageAsksForLevelFourToJoin()
 	{
@@ -522,7 +721,10 @@ public class GroupTests
 		ButtonWidget attack = MailTests.W<ButtonWidget>(form, "button_join_war");
 		Assert.True(game.RunUntil(() => attack.Visible && attack.Text == "Attack"));
 		game.Tap(attack);
-		ButtonWidget declare = MailTests.W<ButtonWidget>(game.Open<WarDeclareForm>(), "button_ok");
+		WarDeclareForm declaration = game.Open<WarDeclareForm>();
+		// The declaration names the hero's band and the band asked.
+		Assert.True(game.RunUntil(() => MailTests.Texts(declaration, "name").Zip(new[] { GameData.heroGroup.name, "The Rivals" }, (text, band) => text.Contains(">" + band + "<")).Count(named => named) == 2), string.Join(", ", MailTests.Texts(declaration, "name")));
+		ButtonWidget declare = MailTests.W<ButtonWidget>(declaration, "button_ok");
 		try
 		{
 			GameServer.GameHandler.Moved = -ago;

@@ -14,6 +14,7 @@ namespace GameServer
         public const int GROUP_NO_REQUEST = 917;
         public const int GROUP_MOD_FAILED = 912;
         public const int GROUP_NO_MEMBER = 914;
+        public const int GROUP_NOT_ENOUGH_REALS = 931;
         public const int CONCERT_NO_CONCERT = 1004;
         public const int CONCERT_HERO_HAS_NO_TICKETS = 1006;
         public const int GROUP_CLUB_NOT_ENOUGH_WAR_COINS = 3001;
@@ -25,6 +26,8 @@ namespace GameServer
 
         /// <summary>Stars the founding of a band costs (GroupCreationForm's price).</summary>
         private const int CREATE_COST = 600;
+        /// <summary>Rubies a new emblem of the band costs (GroupCreationForm's MODIFY_EMBLEM_REALS_COST).</summary>
+        private const int MODIFY_EMBLEM_PRICE = 20;
         /// <summary>A war's and a band's war states (WarInfoData's): preparation, war, the rest after it, finished.</summary>
         private const int WAR_PREPARE = 2;
         private const int WAR_ACTIVE = 3;
@@ -175,6 +178,25 @@ namespace GameServer
                     set["rid"] = rankId;
                     session.Reply(cmd, set);
                     break;
+                case "group.modify":
+                    _modify(session, query);
+                    break;
+                case "group.remove":
+                    // The member asked leaves the band the hero leads; a hero not in it is refused.
+                    JsonData removing = _band(session, (int)session.hero["id"]);
+                    JsonData removed = _member(removing, _int(query, "id", 0));
+                    if (removed == null)
+                    {
+                        session.Fail(cmd, GROUP_NO_MEMBER, "No such member.");
+                        break;
+                    }
+                    ((IList)removing["members"]).Remove(removed);
+                    removing["sz"] = removing["members"].Count;
+                    JsonData dropped = Session.NewObject();
+                    dropped["grId"] = removing["id"];
+                    dropped["hid"] = removed["id"];
+                    session.Reply(cmd, dropped);
+                    break;
                 case "group.new_rank":
                 case "group.chg_rank":
                 case "group.rem_rank":
@@ -211,6 +233,13 @@ namespace GameServer
                     JsonData unlockedClubs = Session.NewObject();
                     unlockedClubs["list"] = _clubs(session);
                     session.Reply(cmd, unlockedClubs);
+                    break;
+                case "war.check":
+                    // The sides of the war the hero's band would declare on the band asked, as war.start names them.
+                    JsonData checkedWar = _server.ReplyData(cmd);
+                    _side(checkedWar, "at", "attackers", _band(session, (int)session.hero["id"]));
+                    _side(checkedWar, "df", "defenders", Session.Get(Bands(session), _int(query, "groupId", 0).ToString()));
+                    session.Reply(cmd, checkedWar);
                     break;
                 case "war.start":
                     // The war the hero's band declares on the band asked (the sides and their members as the
@@ -472,9 +501,8 @@ namespace GameServer
                 session.Fail(cmd, GROUP_NO_REQUEST, "No such request.");
                 return;
             }
-            if (!session.hero.ContainsKey("band_answered"))
-                session.hero["band_answered"] = _array();
-            session.hero["band_answered"].Add(requestId);
+            band["answered"] = Session.Get(band, "answered") ?? _array();
+            band["answered"].Add(requestId);
             if (cmd == "group.app_join")
             {
                 JsonData member = JsonMapper.ToObject(band["members"][band["members"].Count - 1].ToJson());
@@ -538,6 +566,75 @@ namespace GameServer
             session.Reply(cmd, reply);
         }
 
+        /// <summary>
+        /// The band's description kept as sent, and its emblem when one is sent (fr, bg, color1, color2 not -1)
+        /// for MODIFY_EMBLEM_PRICE rubies, too few refused. The client takes the price it is answered ("reals")
+        /// itself, so the kept header follows without a hero change.
+        /// </summary>
+        private void _modify(Session session, JsonData query)
+        {
+            JsonData band = _band(session, (int)session.hero["id"]);
+            if (band == null)
+            {
+                session.Fail("group.modify", GROUP_MOD_FAILED, "No band.");
+                return;
+            }
+            JsonData header = session.KeptHeader;
+            bool emblem = _int(query, "fr", -1) != -1;
+            if (emblem && (int)header["reals"] < MODIFY_EMBLEM_PRICE)
+            {
+                session.Fail("group.modify", GROUP_NOT_ENOUGH_REALS, "Not enough reals.");
+                return;
+            }
+            if (Session.Get(query, "desc") != null)
+                band["desc"] = query["desc"];
+            JsonData modified = Session.NewObject();
+            modified["reals"] = 0;
+            if (emblem)
+            {
+                band["emblem"]["fr"] = _int(query, "fr", 0);
+                band["emblem"]["bg"] = _int(query, "bg", 0);
+                band["emblem"]["frc"] = _int(query, "color1", 0);
+                band["emblem"]["bgc"] = _int(query, "color2", 0);
+                header["reals"] = (int)header["reals"] - MODIFY_EMBLEM_PRICE;
+                session.hero["header"] = header;
+                modified["reals"] = MODIFY_EMBLEM_PRICE;
+            }
+            session.Reply("group.modify", modified);
+        }
+
+        /// <summary>The kept band of that id as group.info answers it (an empty object for none), a copy.</summary>
+        public JsonData Info(Session session, string groupId)
+        {
+            // Copied through a writer: ToJson() keeps the text of its first call on the outer object,
+            // which members and ranks changed since would not be in.
+            JsonData groups = _copy(Bands(session));
+            JsonData band = groups.ContainsKey(groupId) ? groups[groupId] : Session.NewObject();
+            // The band's daily war immunity (an hour's window), until the band chooses its hours, starts twelve
+            // hours after the asking hour.
+            if (band.ContainsKey("id") && !band.ContainsKey("wimmst"))
+            {
+                band["wimmst"] = GameHandler.Now() + 12 * 3600000L;
+                band["wimmend"] = GameHandler.Now() + 13 * 3600000L;
+            }
+            return band;
+        }
+
+        /// <summary>The hero's band (its header's) and the war the band keeps, as group.info and war.info answer them, on get.hero's reply.</summary>
+        public void Login(Session session, JsonData reply)
+        {
+            int id = _int(session.KeptHeader, "grId", 0);
+            JsonData band = Session.Get(Bands(session), id.ToString());
+            if (id == 0 || band == null)
+                return;
+            // The login's block names the band's id beside it (grId), which the client takes for the hero's band.
+            reply["group"] = Info(session, id.ToString());
+            reply["group"]["grId"] = id;
+            JsonData war = Session.Get(session.hero, "war");
+            if (war != null && _int(band, "wid", 0) == (int)war["id"])
+                reply["war"] = _copy(war);
+        }
+
         /// <summary>A post of the hero on the board of its band: a topic (bb_msg), an answer to the post asked (bb_c_msg), or the post asked deleted with its answers (bb_d_msg).</summary>
         private void _post(Session session, string cmd, JsonData query)
         {
@@ -576,11 +673,10 @@ namespace GameServer
             return band["board"];
         }
 
-        private static bool _answered(Session session, int requestId)
+        /// <summary>Whether the band the hero leads answered the request: each band gets the kept requests, and answers each once.</summary>
+        private bool _answered(Session session, int requestId)
         {
-            if (!session.hero.ContainsKey("band_answered"))
-                return false;
-            foreach (JsonData id in session.hero["band_answered"])
+            foreach (JsonData id in Session.Get(_band(session, (int)session.hero["id"]), "answered") ?? _array())
             {
                 if ((int)id == requestId)
                     return true;
@@ -774,6 +870,8 @@ namespace GameServer
             war[side]["id"] = (int)band["id"];
             war[side]["n"] = (string)band["name"];
             war[side]["em"] = _copy(band["emblem"]);
+            if (!war.ContainsKey(members))
+                return;
             JsonData fighters = _array();
             foreach (JsonData member in band["members"])
             {

@@ -214,22 +214,10 @@ namespace GameServer
                     session.Reply(cmd, concerts);
                     break;
                 case "group.info":
-                    // The kept bands (at first the reply file's), one per id; the query asks for one. They are
-                    // copied through a writer: ToJson() keeps the text of its first call on the outer object,
-                    // which members and ranks changed since would not be in. The war of the hero's band goes on first.
+                    // The kept bands (at first the reply file's), one per id; the query asks for one. The war of
+                    // the hero's band goes on first.
                     JsonData warSteps = _bands.WarCourse(session);
-                    JsonWriter copy = new JsonWriter();
-                    _bands.Bands(session).ToJson(copy);
-                    JsonData groups = JsonMapper.ToObject(copy.ToString());
-                    string groupId = Convert.ToString(Session.Get(query, "group"));
-                    JsonData band = groups.ContainsKey(groupId) ? groups[groupId] : Session.NewObject();
-                    // The band's daily war immunity (an hour's window), until the band chooses its hours, starts twelve
-                    // hours after the asking hour.
-                    if (band.ContainsKey("id") && !band.ContainsKey("wimmst"))
-                    {
-                        band["wimmst"] = Now() + 12 * 3600000L;
-                        band["wimmend"] = Now() + 13 * 3600000L;
-                    }
+                    JsonData band = _bands.Info(session, Convert.ToString(Session.Get(query, "group")));
                     if (warSteps.Count > 0)
                         band["_n"] = warSteps;
                     session.Reply(cmd, band);
@@ -959,6 +947,8 @@ namespace GameServer
             // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
             if ((bool)reply["login"] && _int(kept, "llt", 0) != _today())
                 reply["offntf"] = JsonMapper.ToObject("[" + _dailyReward(kept).ToJson() + "]");
+            // The hero's band and its war.
+            _bands.Login(session, reply);
             // The items as the hero last moved them.
             if (kept.ContainsKey("items"))
                 reply["items"] = kept["items"];
