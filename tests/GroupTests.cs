@@ -221,6 +221,16 @@ public class GroupTests
 			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_msg").Contains("Let me play bass.")));
 			Assert.True(game.RunUntil(() => MailTests.W<ButtonWidget>(form, "button_leave").Text == "Disband"));
 			int size = GameData.heroGroup.sz;
+			// Melody's request (each band gets the kept ones) waits above Mick's, his below the requests' area: it is
+			// declined first, its notice closed.
+			JoinItemWidget melody = form.FindDescendant<JoinItemWidget>(item => MailTests.Texts(item, "label_msg").Contains("I sing."));
+			if (melody != null)
+			{
+				game.Tap(melody.FindDescendantByName("button_cancel"));
+				game.Tap(game.Open<MessageForm>().FindDescendantByName("button_ok"));
+				Assert.True(game.RunUntil(() => !MailTests.Texts(form, "label_msg").Contains("I sing.")));
+				game.RunUntil(() => false, 1);
+			}
 			JoinItemWidget request = form.FindDescendant<JoinItemWidget>(item => MailTests.Texts(item, "label_msg").Contains("Let me play bass."));
 			// The request's day, not the epoch's.
 			Assert.Contains("11.2023", MailTests.Texts(request, "label_name").Single());
@@ -531,7 +541,7 @@ public class GroupTests
 			Assert.Equal(band, GameData.heroGroup.warInfo.attackerInfo.id);
 			Assert.Equal("The Rivals", GameData.heroGroup.warInfo.defenderInfo.name);
 			Assert.True(game.RunUntil(() => !MailTests.W<ButtonWidget>(rivals, "button_join_war").Visible));
-			Assert.True(game.RunUntil(() => MailTests.Texts(rivals, "name").Any(t => t.Contains("The Attackers")) && MailTests.Texts(rivals, "name").Any(t => t.Contains("The Rivals")), 5), string.Join(", ", MailTests.Texts(rivals, "name")) + MailTests.W<SwitchWidget>(rivals, "switch_status").ActiveTag);
+			Assert.True(game.RunUntil(() => MailTests.Texts(rivals, "name").Any(t => t.Contains("The Attackers")) && MailTests.Texts(rivals, "name").Any(t => t.Contains("The Rivals"))));
 
 			GroupForm form = OpenBandScreen<GroupForm>();
 			Tab(form, "war");
@@ -569,14 +579,14 @@ public class GroupTests
 		try
 		{
 			int reals = GameData.hero.reals;
-			int color = Modify("Loud and proud.");
+			int color = Modify("We rock the town.");
 			Assert.True(game.RunUntil(() => GameData.hero.reals == reals - 20));
 			BankTests.StarsFor(game, GameData.hero.stars + 1);
 			Assert.Equal(reals - 21, GameData.hero.reals);
 
 			game.Restart();
 			GroupForm form = OpenBandScreen<GroupForm>();
-			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_description").SequenceEqual(new[] { "Loud and proud." })));
+			Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_description").SequenceEqual(new[] { "We rock the town." })));
 			Assert.Equal(color, GameData.getEmblem(band).frc);
 
 			// The server's rubies fewer than the price: the new emblem is refused and nothing is taken.
