@@ -15,6 +15,24 @@ public class MapTests
 	}
 
 	/// <summary>The text the HUD's bar of that name shows.</summary>
+	/// <summary>
+	/// The map pinched out as far as it goes, as the host pinches: the right mouse button dragged down from the map's
+	/// middle. The quests show on a map zoomed out (MapForm), and a fight from the HUD zooms it in on its fight button.
+	/// </summary>
+	internal static void PinchOut(GameFixture game)
+	{
+		game.Home();
+		UnityEngine.Vector3 middle = new UnityEngine.Vector3(GuiScreenInfo.Width / 2f, GuiScreenInfo.Height / 2f, 0);
+		for (int step = 0; step <= 20; step++)
+		{
+			UnityEngine.Input.mousePosition = middle - new UnityEngine.Vector3(0, step * GuiScreenInfo.Height / 40f, 0);
+			UnityEngine.Input.SetMouseButton(1, true);
+			UnityEngine.PlayerLoop.RunFrame();
+		}
+		UnityEngine.Input.SetMouseButton(1, false);
+		game.Settle();
+	}
+
 	private static string Bar(string name)
 	{
 		return MailTests.W<TextWidget>(Gui.Hud.HudForm.Get().FindDescendantByName(name), "value_label").Text;

@@ -137,7 +137,7 @@ public class QuestTests
 	[Fact]
 	public void StartedTextQuestRunsUntilCancelled()
 	{
-		game.Home();
+		MapTests.PinchOut(game);
 		TapTextQuest();
 		game.Tap(game.Open<Gui.TextQuestStartForm>(5).FindDescendantByName("button_start"));
 		Assert.True(game.RunUntil(() => TextQuest() != null && TextQuest().isInProgress(), 5));

@@ -177,7 +177,7 @@ public class TrainingTests
 
 	private Gui.BattleQuestForm OpenBattleQuest()
 	{
-		game.Home();
+		MapTests.PinchOut(game);
 		Gui.Map.QuestIconWidget icon = null;
 		Assert.True(game.RunUntil(() => (icon = Gui.Map.MapForm.Get().FindDescendant<Gui.Map.BattleQuestWidget>(w => true)?.FindDescendant<Gui.Map.QuestIconWidget>(i => true)) != null, 5));
 		game.Tap(icon);
