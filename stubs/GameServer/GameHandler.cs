@@ -169,13 +169,14 @@ namespace GameServer
                     {
                         if (cmd == "battle.hero_start")
                             _heroFight(fight, record, _int(query, "t", 0), fightEnergy);
-                        JsonData fought = _reward(session, fight, _fightReward(session, record), ("fights", -1), ("energy", -fightEnergy), ("stars", -fightStars));
+                        JsonData fightReward = _fightReward(session, record);
+                        JsonData fought = _reward(session, fight, fightReward, ("fights", -1), ("energy", -fightEnergy), ("stars", -fightStars));
                         // Against a member of the band at war with the hero's it counts for the war, won when the record rewards the hero.
                         if (cmd == "battle.hero_start")
-                            _bands.WarFight(session, _int(query, "t", 0), _fightReward(session, record).Count > 0, fought);
+                            _bands.WarFight(session, _int(query, "t", 0), fightReward.Count > 0, fought);
                         // A won fight's loot (its money) counts for the loot event.
-                        if (_fightReward(session, record).Count > 0)
-                            fought["_n"].Add(_lootScore(session, (int)_fightReward(session, record)["money"]));
+                        if (fightReward.Count > 0)
+                            fought["_n"].Add(_lootScore(session, (int)fightReward["money"]));
                         session.Reply(cmd, fought);
                     }
                     break;
