@@ -158,6 +158,51 @@ public class BattleTests
 		Leave(arena);
 	}
 
+	// A hero made with a new name fights in its own name and look: its won NPC fights pay it the money and
+	// exp the win screen shows and raise its level. The kept hero is played again after.
+	[Fact]
+	public void ANewHeroWinsNpcFightsInItsOwnNameAndLevelsUpByThem()
+	{
+		game.Home();
+		game.Command("name Rocker2");
+		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
+		Gui.SelectStyleForm style = game.Open<Gui.SelectStyleForm>(30);
+		game.Settle();
+		game.Tap(style.FindDescendantByName("urban_area"));
+		game.Tap(style.FindDescendantByName("button_start"));
+		Gui.CreateHeroForm form = game.Open<Gui.CreateHeroForm>();
+		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Rocker2";
+		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
+		Assert.True(game.RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));
+		game.Tap(ok);
+		try
+		{
+			Assert.True(game.RunUntil(() => Logic.GameData.hero.name == "Rocker2", 30));
+			Logic.HeroData hero = Logic.GameData.hero;
+			Gui.FindEnemyForm find = OpenEnemySearch(game);
+			int exp = hero.exp, money = hero.money;
+			Gui.BattleArenaForm arena = FightFromSearch<Logic.NPCSearchData>(find, false);
+			Gui.TeamViewWidget left = arena.FindDescendantByName("stats1").FindDescendant<Gui.TeamViewWidget>(view => true);
+			Assert.True(game.RunUntil(() => left.username.Text == "Rocker2" && left.hero_port.battleUnit != null, 10));
+			var own = (HeroSerializer)left.hero_port.battleUnit.getSerializer();
+			Assert.True(hero.isSameLook(own.Sex, own.ClassID, own.Equip, own.Colors));
+			game.Tap(arena.FindDescendantByName("button_end"));
+			Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
+			Assert.Equal("Rocker2!", ((Gui.TextWidget)arena.FindDescendantByName("win_message_username")).Text);
+			Assert.True(game.RunUntil(() => hero.exp > exp && hero.money > money, 5));
+			string shown = ((Gui.TextWidget)arena.FindDescendantByName("win_reward_text")).Text;
+			Assert.StartsWith(hero.money - money + "<nbsp0><image=textures/common/icons/icon_money_big", shown);
+			Assert.Contains(" " + (hero.exp - exp) + "<nbsp0><image=textures/common/icons/icon_xp_big", shown);
+			Leave(arena);
+			ReachLevel(game, 2);
+		}
+		finally
+		{
+			game.Home();
+			game.Restart();
+		}
+	}
+
 	[Fact]
 	public void LostFightAgainstAHeroShowsTheFailInfo()
 	{

@@ -157,7 +157,7 @@ namespace GameServer
                     // A fight takes a fight and the energy the client asks of it (BattleHandler.FIGHT_ENERGY_COST), a
                     // revenge from a letter ("sr") the stars and energy its form shows (the shared config's RE_START_PRICE
                     // and RE_ENERGY_COST, with RE_START_KOEF and RE_ENERGY_KOEF for each member more); it pays the
-                    // reward its record shows the hero. A hero's fight is against the hero asked.
+                    // reward its record shows the hero, whose side the record's is. A hero's fight is against the hero asked.
                     JsonData fight = _server.ReplyData(cmd);
                     BattleSerializer.BattleSerializer record = _record(fight);
                     int more = _set(query, "sr") ? Session.Get(query, "revenge").Count - 1 : -1;
@@ -167,8 +167,7 @@ namespace GameServer
                         session.Fail(cmd, BATTLE_NOT_ENOUGH_STARS, "Not enough stars.");
                     else
                     {
-                        if (cmd == "battle.hero_start")
-                            _heroFight(fight, record, _int(query, "t", 0), fightEnergy);
+                        _heroFight(session, fight, record, cmd == "battle.hero_start" ? _int(query, "t", 0) : 0, fightEnergy);
                         JsonData fightReward = _fightReward(session, record);
                         JsonData fought = _reward(session, fight, fightReward, ("fights", -1), ("energy", -fightEnergy), ("stars", -fightStars));
                         // Against a member of the band at war with the hero's it counts for the war, won when the record rewards the hero.
@@ -183,6 +182,7 @@ namespace GameServer
                 case "bquest.start":
                     // The quest's fight (the kept record is a win) takes the quest's energy (bquests.xml) and pays the quest's reward.
                     JsonData questFight = _server.ReplyData(cmd);
+                    _heroFight(session, questFight, _record(questFight), 0, 0);
                     session.hero["bquest_anger"] = 30;
                     // As the quest form counts it: a share of the hero's most energy, else the quest's energy, at least one.
                     XElement quest = _server.Prototype("bquests", _int(query, "id", 0));
@@ -1804,28 +1804,38 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The fight's reply against the hero asked, for that energy: the record's defending hero becomes
-        /// the hero asked, as the other replies name it (id, name, level, look); the battle server keeps
-        /// the record under a new id, which the reply takes.
+        /// The fight's reply with its record's own hero (the left team's) the session's hero, and in a fight
+        /// against a hero (an id given) the defending hero the hero asked, for that energy, as the other
+        /// replies name it; the battle server keeps the record under a new id, which the reply takes.
         /// </summary>
-        private void _heroFight(JsonData fight, BattleSerializer.BattleSerializer battle, int id, int energy)
+        private void _heroFight(Session session, JsonData fight, BattleSerializer.BattleSerializer battle, int id, int energy)
         {
-            JsonData other = _otherHero(_server.ReplyData("get.hero")["hero"], id);
-            foreach (BattleSerializer.HeroSerializer hero in battle.teams[BattleSerializer.BattleSerializer.TEAM_RIGHT].OfType<BattleSerializer.HeroSerializer>())
+            _side(battle.teams[BattleSerializer.BattleSerializer.TEAM_LEFT], (int)session.hero["id"], session.hero, (int)session.KeptHeader["lvl"]);
+            if (id != 0)
             {
-                hero.Hid = id;
-                hero.Name = (string)other["name"];
-                hero.Lvl = (int)other["lvl"];
-                hero.Sex = (int)other["sex"];
-                hero.ClassID = (int)other["classID"];
-                hero.Equip = other["equip"].Cast<JsonData>().Select(part => (short)(int)part).ToArray();
-                hero.Colors = other["colors"].Cast<JsonData>().Select(colour => (byte)(int)colour).ToArray();
+                JsonData other = _otherHero(_server.ReplyData("get.hero")["hero"], id);
+                _side(battle.teams[BattleSerializer.BattleSerializer.TEAM_RIGHT], id, other, (int)other["lvl"]);
+                fight["hid"] = id;
+                fight["energy"] = energy;
             }
             BattleSerializer.ObjectOutput output = new BattleSerializer.ObjectOutput();
             battle.writeExternal(output);
-            fight["hid"] = id;
-            fight["energy"] = energy;
             fight["bid"] = _server.KeepRecord(output.getRawData());
+        }
+
+        /// <summary>The team's heroes made the hero of that id and level (its name and look: sex, style, equip, colors).</summary>
+        private static void _side(List<BattleSerializer.UnitSerializer> team, int id, JsonData look, int level)
+        {
+            foreach (BattleSerializer.HeroSerializer hero in team.OfType<BattleSerializer.HeroSerializer>())
+            {
+                hero.Hid = id;
+                hero.Name = (string)look["name"];
+                hero.Lvl = level;
+                hero.Sex = (int)look["sex"];
+                hero.ClassID = (int)look["classID"];
+                hero.Equip = look["equip"].Cast<JsonData>().Select(part => (short)(int)part).ToArray();
+                hero.Colors = look["colors"].Cast<JsonData>().Select(colour => (byte)(int)colour).ToArray();
+            }
         }
 
         /// <summary>
