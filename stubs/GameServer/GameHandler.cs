@@ -157,7 +157,7 @@ namespace GameServer
                     // A fight takes a fight and the energy the client asks of it (BattleHandler.FIGHT_ENERGY_COST), a
                     // revenge from a letter ("sr") the stars and energy its form shows (the shared config's RE_START_PRICE
                     // and RE_ENERGY_COST, with RE_START_KOEF and RE_ENERGY_KOEF for each member more); it pays the
-                    // reward its record shows the hero, whose side the record's is. A hero's fight is against the hero asked.
+                    // reward its record shows the hero, on the record's own side. A hero's fight is against the hero asked.
                     JsonData fight = _server.ReplyData(cmd);
                     BattleSerializer.BattleSerializer record = _record(fight);
                     int more = _set(query, "sr") ? Session.Get(query, "revenge").Count - 1 : -1;
