@@ -98,7 +98,8 @@ public class PromoTests
 	}
 
 	// On a new day the loot event's form, opened first after the login, brings the event's daily reward (its money
-	// or stars and a coffee), which reaches the hero; a second login that day brings none.
+	// or stars and a coffee), which reaches the hero; the reward's form opens with no exception and shows the coffee
+	// today and on each day to come. A second login that day brings none.
 	[Fact]
 	public void LootEventsDailyRewardComesOnceADay()
 	{
@@ -110,10 +111,18 @@ public class PromoTests
 			game.RunUntil(() => Gui.DailyRewardForm._oneSecondPassed == null, 10);
 			game.Home();
 			int money = Logic.GameData.hero.money, stars = Logic.GameData.hero.stars, coffees = Coffees();
-			OpenLootEvent();
-			Gui.DailyRewardForm daily = game.Open<Gui.DailyRewardForm>(5);
+			Gui.DailyRewardForm daily = null;
+			Assert.Null(game.ExceptionLogged(() =>
+			{
+				OpenLootEvent();
+				daily = game.Open<Gui.DailyRewardForm>(5);
+			}));
 			Assert.NotNull(daily);
-			Assert.True(game.RunUntil(() => MailTests.Texts(daily, "label_today").Any(text => text.Contains("icon_money") || text.Contains("icon_star")), 5));
+			string coffee = Logic.GameData.getItemProto(2).getItemImageId();
+			Assert.True(game.RunUntil(() => MailTests.Texts(daily, "label_today").Any(text => (text.Contains("icon_money") || text.Contains("icon_star")) && text.Contains(coffee)), 5));
+			string[] days = Enumerable.Range(1, 5).Select(day => (Gui.ImageWidget)MailTests.W<Gui.Widget>(daily, "slot_" + day).FindChildByName("icon")).Where(icon => icon.Visible).Select(icon => icon.ImageId).ToArray();
+			Assert.NotEmpty(days);
+			Assert.All(days, image => Assert.Equal(coffee, image));
 			Assert.True(game.RunUntil(() => (Logic.GameData.hero.money > money || Logic.GameData.hero.stars > stars) && Coffees() == coffees + 1, 5));
 			game.Tap(daily.FindDescendantByName("button_ok"));
 			game.Restart();

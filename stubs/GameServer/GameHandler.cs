@@ -582,7 +582,7 @@ namespace GameServer
                     // Its money and stars, and its item, kept by the hero.
                     JsonData dayReward = eventDaily["rewards"][(int)eventDaily["lvl"] - 1];
                     _reward(session, eventDaily, dayReward)["_n"].Add(JsonMapper.ToObject("{\"_t\":1,\"type\":\"hero\",\"flags\":1024,\"rwrd\":[]}"));
-                    eventDaily["_n"][1]["rwrd"].Add(_keepNewItem(session, dayReward["items"][0]["protoId"]));
+                    eventDaily["_n"][1]["rwrd"].Add(_keepNewItem(session, dayReward["itms"][0]["protoId"]));
                     session.Reply(cmd, eventDaily);
                     break;
                 case "promo.items":
