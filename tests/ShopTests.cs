@@ -102,6 +102,17 @@ public class ShopTests
 		game.Home();
 	}
 
+	// The weapons tab lists the golden microphone with its image: no image the tab shows is missing.
+	[Fact]
+	public void TheWeaponsTabListsTheMicrophoneWithItsImage()
+	{
+		int logged = game.Logged.Count;
+		Weapon(game, OpenFromCity<Gui.CityShopForm>("btn_shop"), 2020);
+		game.RunUntil(() => false, 1);
+		Assert.DoesNotContain(game.Logged.Skip(logged), line => line.Contains("not found!"));
+		game.Home();
+	}
+
 	private Gui.StudioForm OpenStudio()
 	{
 		game.Home();
