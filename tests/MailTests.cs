@@ -113,16 +113,32 @@ public class MailTests
 				session.Reply(cmd, LitJson.JsonMapper.ToObject(json));
 	}
 
+	// An important letter unread (the kept hero's mark of it read lowered, as a new hero has none) is offered by the
+	// HUD's notepad button after a login and shown; once read, the button opens the notepad, after a new login too.
 	[Fact]
-	public void ImportantLetterOpensFromTheNotepadButtonAndIsMarkedRead()
+	public void ImportantLetterIsOfferedByTheNotepadButtonWhileUnread()
 	{
+		LitJson.JsonData hero = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone).hero;
+		hero.Remove("iml_read");
+		try
+		{
+			game.Restart();
+			game.Home();
+			Assert.True(game.RunUntil(() => GameData.importantMailCount == 1));
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+			ImportantMailForm form = game.Open<ImportantMailForm>();
+			Assert.True(game.RunUntil(() => Texts(form, "label_message").Any(t => t.EndsWith("Tour news: A new tour starts today."))));
+			Assert.True(game.RunUntil(() => GameData.importantMailCount == 0));
+			game.Restart();
+			game.Home();
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+			Assert.NotNull(game.Open<NotepadForm>());
+		}
+		finally
+		{
+			hero["iml_read"] = 1;
+		}
 		game.Home();
-		Push(game, "mail.imc", "{\"total\": 1}");
-		Assert.True(game.RunUntil(() => GameData.importantMailCount == 1));
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
-		ImportantMailForm form = game.Open<ImportantMailForm>();
-		Assert.True(game.RunUntil(() => Texts(form, "label_message").Any(t => t.EndsWith("Tour news: A new tour starts today."))));
-		Assert.True(game.RunUntil(() => GameData.importantMailCount == 0));
 	}
 
 	[Fact]

@@ -499,6 +499,22 @@ namespace GameServer
                     else
                         session.Fail(cmd, INVALID_HERO, "No hero has that name.");
                     break;
+                case "mail.iml":
+                case "mail.imc":
+                    // The important letters of mail.iml.json that the hero has not read (the first ones are read first), and their count.
+                    JsonData unread = _server.ReplyData("mail.iml");
+                    for (int read = _int(session.hero, "iml_read", 0); read > 0 && unread["list"].Count > 0; read--)
+                        unread["list"].Remove(unread["list"][0]);
+                    unread["count"] = unread["list"].Count;
+                    JsonData unreadCount = _server.ReplyData("mail.imc");
+                    unreadCount["total"] = unread["count"];
+                    session.Reply(cmd, cmd == "mail.iml" ? unread : unreadCount);
+                    break;
+                case "mail.imp":
+                    // An important letter read: the first unread one stays read.
+                    session.hero["iml_read"] = _int(session.hero, "iml_read", 0) + 1;
+                    session.Reply(cmd, Session.NewObject());
+                    break;
                 case "club.buy":
                     _clubBuy(session, query);
                     break;
