@@ -131,6 +131,52 @@ public class MapTests
 		Assert.Equal(hero.fights + "/" + hero.ftmx, Bar("fights_bar"));
 	}
 
+	// After fights the energy and fights come back one a period: the game left and resumed when the next is due on
+	// the server's clock brings it to its bar; a new login keeps them, and the energy hint counts down to the next.
+	[Fact]
+	public void EnergyAndFightsComeBackOneAPeriodAndStayAfterALogin()
+	{
+		Logic.HeroData hero = Logic.GameData.hero;
+		Logic.NotificationData hints = Logic.GameData.notificationData;
+		while (hero.energy >= hero.max_enrg || hero.fights >= hero.ftmx)
+			BattleTests.WinNpcFight(game);
+		// The energy hint counts down to the next one.
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("energy_bar").FindDescendantByName("hint_area_tap"));
+		CommonHintForm hint = game.Open<CommonHintForm>(5);
+		System.Func<string> countdown = () => MailTests.Texts(hint, null).Single(text => text.Contains("+1"));
+		string first = countdown();
+		Assert.Contains(" min ", first);
+		Assert.True(game.RunUntil(() => countdown() != first, 3));
+		game.Home();
+		try
+		{
+			int energy = hero.energy;
+			LeaveUntil(hints.restoreEnergyTime + hints.restoreEnergyPeriod);
+			Assert.True(game.RunUntil(() => Bar("energy_bar") == energy + 1 + "/" + hero.max_enrg, 5));
+			int fights = hero.fights;
+			LeaveUntil(hints.restoreFightsTime + hints.restoreFightsPeriod);
+			Assert.True(game.RunUntil(() => Bar("fights_bar") == fights + 1 + "/" + hero.ftmx, 5));
+			string[] bars = { Bar("energy_bar"), Bar("fights_bar") };
+			game.Restart();
+			game.Home();
+			Assert.Equal(bars, new[] { Bar("energy_bar"), Bar("fights_bar") });
+		}
+		finally
+		{
+			GameServer.GameHandler.Moved = 0;
+		}
+		game.Restart();
+		game.Home();
+	}
+
+	/// <summary>The game left until that time on the server's clock (unix seconds, the stand-in's clock moved there) and resumed.</summary>
+	private static void LeaveUntil(long time)
+	{
+		GameServer.GameHandler.Moved += time * 1000L - GameServer.GameHandler.Now();
+		UnityEngine.PlayerLoop.SendApplicationPause(true);
+		UnityEngine.PlayerLoop.SendApplicationPause(false);
+	}
+
 	// Each HUD bar's hint opens on a tap, with the images it shows all there.
 	[Fact]
 	public void EachBarsHintOpensWithItsImages()

@@ -57,16 +57,21 @@ namespace GameServer
 
         public void Query(Session session, string cmd, JsonData query)
         {
+            // The energy and fights that came back over time first.
+            if (session.hero != null)
+                _restore(session);
             switch (cmd)
             {
                 case "get.hero":
                     _getHero(session, query);
                     break;
                 case "get.stm":
-                case "get.grh":
                     JsonData time = Session.NewObject();
                     time["tm"] = Now();
                     session.Reply(cmd, time);
+                    break;
+                case "get.grh":
+                    session.Reply(cmd, _restore(session));
                     break;
                 case "get.gchtkn":
                     JsonData token = Session.NewObject();
@@ -1010,6 +1015,7 @@ namespace GameServer
             }
             // The next free ticket's time, kept with the header that the hero changes send.
             hero["trtm"] = session.KeptHeader["trtm"] = _freeTicketTime(kept);
+            reply["rhnt"] = _restore(session);
             // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
             if ((bool)reply["login"] && _int(kept, "llt", 0) != _today())
                 reply["offntf"] = JsonMapper.ToObject("[" + _dailyReward(kept).ToJson() + "]");
@@ -1151,8 +1157,31 @@ namespace GameServer
                     whole[key] = header[key];
                 whole["id"] = session.hero["id"];
                 change["header"] = session.hero["header"] = whole;
+                change["rgh"] = _restore(session);
             }
             return reply;
+        }
+
+        /// <summary>The header's values that come back over time, each with its most and the keys of its restore time and period.</summary>
+        private static readonly (string value, string most, string time, string period)[] RESTORED = { ("energy", "max_enrg", "ret", "rep"), ("fights", "ftmx", "rft", "rfp") };
+
+        /// <summary>
+        /// The hero's restore hints: get.grh.json's periods with the stand-in's time and each value's restore time (unix
+        /// seconds, 0 at its most), kept with the hero. A value under its most comes back by one a period from its restore
+        /// time, which starts when it goes under; the hero's header keeps what came back.
+        /// </summary>
+        private JsonData _restore(Session session)
+        {
+            JsonData hints = _server.ReplyData("get.grh"), header = session.KeptHeader;
+            hints["tm"] = Now();
+            foreach ((string value, string most, string time, string period) in RESTORED)
+            {
+                int left = (int)header[most] - (int)header[value], from = _int(session.hero, time, 0) != 0 ? (int)session.hero[time] : (int)(Now() / 1000);
+                int back = left > 0 ? Math.Min(left, Math.Max(0, (int)(Now() / 1000 - from) / (int)hints[period])) : 0;
+                header[value] = (int)header[value] + back;
+                hints[time] = session.hero[time] = left > back ? from + back * (int)hints[period] : 0;
+            }
+            return hints;
         }
 
         /// <summary>
