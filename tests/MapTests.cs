@@ -141,6 +141,7 @@ public class MapTests
 		while (hero.energy >= hero.max_enrg || hero.fights >= hero.ftmx)
 			BattleTests.WinNpcFight(game);
 		// The energy hint counts down to the next one.
+		game.Home();
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("energy_bar").FindDescendantByName("hint_area_tap"));
 		CommonHintForm hint = game.Open<CommonHintForm>(5);
 		System.Func<string> countdown = () => MailTests.Texts(hint, null).Single(text => text.Contains("+1"));
