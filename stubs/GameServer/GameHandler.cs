@@ -1015,6 +1015,7 @@ namespace GameServer
             }
             // The next free ticket's time, kept with the header that the hero changes send.
             hero["trtm"] = session.KeptHeader["trtm"] = _freeTicketTime(kept);
+            // The energy's and fights' restore times and periods.
             reply["rhnt"] = _restore(session);
             // The login offers the day's login reward (at the hero's day of the chain) until it is taken.
             if ((bool)reply["login"] && _int(kept, "llt", 0) != _today())
