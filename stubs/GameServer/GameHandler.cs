@@ -503,13 +503,19 @@ namespace GameServer
                     _clubBuy(session, query);
                     break;
                 case "club.vip":
-                    // A VIP gift (items.xml's vip_donate) to the hero asked, for its price: its days run from now.
+                    // A VIP gift (items.xml's vip_donate) to the hero asked, for its price: its days run from the end of
+                    // that hero's VIP the hero gave last (kept with the hero), else from now.
                     XElement gift = _itemProto("shortName", "vip_donate");
                     JsonData donated = Session.NewObject();
-                    donated["heroId"] = _int(query, "heroId", 0);
-                    donated["until"] = Now() + (int)gift.Attribute("value") * 86400000L;
+                    int gifted = _int(query, "heroId", 0);
+                    JsonData givenUntil = Session.Get(session.hero, "vip" + gifted);
+                    donated["heroId"] = gifted;
+                    donated["until"] = Math.Max(Now(), givenUntil == null ? 0 : (long)givenUntil) + (int)gift.Attribute("value") * 86400000L;
                     if (_pay(session, cmd, donated, _costs(_price(gift, 0), CLUB_INSUFFICIENT_MONEY, CLUB_INSUFFICIENT_STARS, CLUB_INSUFFICIENT_REALS)))
+                    {
+                        session.hero["vip" + gifted] = donated["until"];
                         session.Reply(cmd, donated);
+                    }
                     break;
                 case "update.exchange":
                     _exchange(session, query);
@@ -664,13 +670,18 @@ namespace GameServer
                     break;
                 case "train.look":
                 case "train.refresh":
-                    // The asked master's program: the kept one to look at, a new one (paid in rubies) on refresh.
+                    // The asked master's program: the kept one to look at (another master's for the look cost in stars),
+                    // a new one (paid in rubies) on refresh.
                     int master = _int(query, "master", 1);
-                    JsonData program = cmd == "train.refresh" ? _newProgram(master) : _program(session, master);
+                    JsonData program = cmd == "train.refresh" ? _newProgram(master) : _program(session, master), trainPrices = _server.ReplyData("train.programs");
                     session.hero["program" + master] = program;
                     JsonData look = Session.NewObject();
                     look["levelUpData"] = JsonMapper.ToObject(program.ToJson());
-                    session.Reply(cmd, cmd == "train.refresh" ? _charge(session, look, "reals", (int)_server.ReplyData("train.programs")["refreshCost"]) : look);
+                    if (cmd == "train.refresh")
+                        look = _charge(session, look, "reals", (int)trainPrices["refreshCost"]);
+                    else if (master != _int(session.hero, "master", (int)trainPrices["masterId"]))
+                        look = _charge(session, look, "stars", (int)trainPrices["lookCost"]);
+                    session.Reply(cmd, look);
                     break;
                 case "train.programs":
                     // The reply file's programs and prices, for the hero's kept master.
@@ -1956,24 +1967,32 @@ namespace GameServer
             return false;
         }
 
-        /// <summary>The master's kept program, else the reply file train.programs.json's for that master.</summary>
+        /// <summary>The master's kept program, else the reply file train.programs.json's for that master and one of its abilities.</summary>
         private JsonData _program(Session session, int master)
         {
             JsonData program = Session.Get(session.hero, "program" + master);
             if (program != null)
                 return program;
             program = _server.ReplyData("train.programs")["trains"][0];
+            program["protoId"] = _masterAbility(master);
             program["masterId"] = master;
             return program;
         }
 
-        /// <summary>A new program of the master: each stat 1 to max, for the ability of the reply file's program.</summary>
+        /// <summary>One of the master's abilities in masters.xml, at random.</summary>
+        private int _masterAbility(int master)
+        {
+            XElement[] abilities = _server.Prototype("masters", master).Elements("Ability").ToArray();
+            return (int)abilities[Random.Shared.Next(abilities.Length)].Attribute("id");
+        }
+
+        /// <summary>A new program of the master: each stat 1 to max, for one of the master's abilities.</summary>
         private JsonData _newProgram(int master)
         {
             JsonData program = Session.NewObject();
             foreach (string stat in STATS)
                 program[stat] = Random.Shared.Next(1, 4);
-            program["protoId"] = _server.ReplyData("train.programs")["trains"][0]["protoId"];
+            program["protoId"] = _masterAbility(master);
             program["masterId"] = master;
             program["max"] = 3;
             return program;
@@ -2105,14 +2124,15 @@ namespace GameServer
         };
 
         /// <summary>
-        /// Another hero (get.hero.json's hero given) as the stand-in's replies name it (the enemy search,
-        /// ratings, notepad, mail, bands, map tops, war, concerts): each field from the first named
-        /// entry of that hero ("hid", else "id") that has it.
+        /// Another hero (get.hero.json's hero given) as the stand-in keeps it (its kept header, then the kept
+        /// hero) and its replies name it (the enemy search, ratings, notepad, mail, bands, map tops, war,
+        /// concerts): each field from the first of these entries of that hero ("hid", else "id") that has it.
         /// </summary>
         private JsonData _otherHero(JsonData hero, int id)
         {
             HashSet<string> set = new HashSet<string>();
-            foreach (JsonData entry in _namedHeroes().Where(entry => (int)_heroKey(entry) == id))
+            JsonData kept = _server.heroes.ById(id);
+            foreach (JsonData entry in new[] { Session.Get(kept, "header"), kept }.Where(entry => entry != null).Concat(_namedHeroes().Where(entry => (int)_heroKey(entry) == id)))
             {
                 foreach (string field in entry.Keys)
                 {
