@@ -118,6 +118,44 @@ public class TrainingTests
 		}
 	}
 
+	// Master 2's program is seen for train.programs' 5 stars (refused with 4, which a new login brings from the
+	// server) and trains his ability, scream.
+	[Fact]
+	public void AnotherMastersProgramCostsItsStarsAndTrainsHisAbility()
+	{
+		if (Logic.GameData.hero.ups == 0)
+			BattleTests.ReachLevel(game, Logic.GameData.hero.lvl + 1);
+		LitJson.JsonData kept = game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone).KeptHeader;
+		int had = (int)kept["stars"];
+		kept["stars"] = 4;
+		try
+		{
+			game.Restart();
+			LookAtMaster(2);
+			Assert.Equal("Not enough stars.", MailTests.Texts(game.Open<Gui.MessageForm>(5), "label_text").Single());
+		}
+		finally
+		{
+			kept["stars"] = had;
+			game.Restart();
+		}
+		BankTests.StarsFor(game, 5);
+		int stars = Logic.GameData.hero.stars;
+		Gui.TrainingForm form = LookAtMaster(2);
+		Assert.True(game.RunUntil(() => Logic.GameData.getMaster(2).program != null && Logic.GameData.hero.stars == stars - 5, 5));
+		Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_ability_name").SequenceEqual(new[] { "Scream" }), 5));
+		game.Home();
+	}
+
+	/// <summary>The master of that id picked on the masters' screen and his program asked for.</summary>
+	private Gui.TrainingForm LookAtMaster(int id)
+	{
+		Gui.TrainingForm form = OpenFromCity<Gui.TrainingForm>("btn_masters");
+		game.Tap(form.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "Master" + id));
+		game.Tap(form.FindDescendantByName("button_center"));
+		return form;
+	}
+
 	/// <summary>The master of that id picked on the masters' screen, its program seen if none is, and the change paid.</summary>
 	private void TakeMaster(int id)
 	{
