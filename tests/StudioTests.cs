@@ -337,7 +337,7 @@ public class StudioTests
 	}
 
 	// From level 10 another hero's studio (Rocky's, from his name in his letter) offers a VIP gift: Give takes
-	// vip_donate's 10 rubies, and the message shows its 30 days and their end.
+	// vip_donate's 10 rubies, and the message shows its 30 days and their end; a second gift ends 30 days later.
 	[Fact]
 	public void AnotherHerosStudioGivesHimVipForItsPrice()
 	{
@@ -353,6 +353,11 @@ public class StudioTests
 		Gui.MessageForm given = game.Open<Gui.MessageForm>(5);
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.reals == reals - 10, 5));
 		Assert.Equal("You gave <b>Rocky</b> VIP for <b>30</b> days, until <b>" + System.DateTime.UtcNow.AddDays(30).ToString("dd.MM.yyyy") + "</b>.", Assert.Single(MailTests.Texts(given, "label_text")));
+		game.Tap(given.FindDescendantByName("button_ok"));
+		Assert.True(game.RunUntil(() => Gui.Form.Query(f => f is Gui.MessageForm || f is Gui.DonateVipForm) == null, 5));
+		game.Tap(Find<Gui.Studio.ActionsPanel.DonateVipWidget>(studio, w => w.GetHeroData() != null));
+		game.Tap(game.Open<Gui.DonateVipForm>(5).FindDescendantByName("donate"));
+		Assert.EndsWith(" until <b>" + System.DateTime.UtcNow.AddDays(60).ToString("dd.MM.yyyy") + "</b>.", Assert.Single(MailTests.Texts(game.Open<Gui.MessageForm>(5), "label_text")));
 		game.Home();
 	}
 
