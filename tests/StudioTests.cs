@@ -361,6 +361,50 @@ public class StudioTests
 		game.Home();
 	}
 
+	// A hero the stand-in keeps has his own level for another: a new hero ticks Player (his studio from the rating)
+	// as a friend, and the notepad's friends show Player's level.
+	[Fact]
+	public void AnotherHeroSeesTheKeptHerosOwnLevel()
+	{
+		game.Home();
+		int level = Logic.GameData.hero.lvl;
+		game.Command("name Viewer");
+		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
+		game.Tap(game.Open<Gui.SelectStyleForm>(30).FindDescendantByName("button_start"));
+		Gui.CreateHeroForm form = game.Open<Gui.CreateHeroForm>();
+		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Viewer";
+		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
+		Assert.True(game.RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));
+		game.Tap(ok);
+		try
+		{
+			Assert.True(game.RunUntil(() => Logic.GameData.hero?.name == "Viewer", 30));
+			game.Home();
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_rating"));
+			Gui.RatingForm rating = game.Open<Gui.RatingForm>(5);
+			Gui.RatingItemWidget row = null;
+			game.Settle();
+			Assert.True(game.RunUntil(() => (row = rating.FindDescendant<Gui.RatingItemWidget>(r => r.worldVisible && System.Array.Exists(MailTests.Texts(r, "label_username"), t => t.Contains(">Player<")))) != null, 5));
+			game.Tap(row.FindDescendantByName("touch_area"));
+			game.Tap(rating.FindDescendantByName("hero_touch"));
+			game.Tap(Find<Gui.Studio.ActionsPanel.AddNoteWidget>(game.Open<Gui.StudioForm>(10), w => w.GetHeroData() != null));
+			Gui.AddNotepadForm add = game.Open<Gui.AddNotepadForm>(5);
+			game.Tap(add.FindDescendantByName("checkbox_friend"));
+			game.Tap(add.FindDescendantByName("button_add"));
+			game.Home();
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+			Gui.NotepadForm notepad = game.Open<Gui.NotepadForm>(5);
+			game.Tap(System.Linq.Enumerable.First(MailTests.W<Gui.ButtonGroupWidget>(notepad, "button_tabs").Buttons, b => b.Tag == "fnds"));
+			Gui.NotepadItemWidget player = Find<Gui.NotepadItemWidget>(notepad, r => r.Visible && System.Array.Exists(MailTests.Texts(r, "label_friend_name"), name => name.Contains("Player")));
+			Assert.Equal(new[] { level.ToString() }, MailTests.Texts(player, "label_friend_level"));
+		}
+		finally
+		{
+			game.Home();
+			game.Restart();
+		}
+	}
+
 	[Fact]
 	public void RivalsStudioAttacksTheHero()
 	{
