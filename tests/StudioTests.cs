@@ -391,6 +391,10 @@ public class StudioTests
 			Gui.AddNotepadForm add = game.Open<Gui.AddNotepadForm>(5);
 			game.Tap(add.FindDescendantByName("checkbox_friend"));
 			game.Tap(add.FindDescendantByName("button_add"));
+			// The new hero's notepad button offers its important letter first.
+			game.Home();
+			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+			Assert.NotNull(game.Open<Gui.ImportantMailForm>(5));
 			game.Home();
 			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
 			Gui.NotepadForm notepad = game.Open<Gui.NotepadForm>(5);
