@@ -163,18 +163,7 @@ public class BattleTests
 	[Fact]
 	public void ANewHeroWinsNpcFightsInItsOwnNameAndLevelsUpByThem()
 	{
-		game.Home();
-		game.Command("name Rocker2");
-		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
-		Gui.SelectStyleForm style = game.Open<Gui.SelectStyleForm>(30);
-		game.Settle();
-		game.Tap(style.FindDescendantByName("urban_area"));
-		game.Tap(style.FindDescendantByName("button_start"));
-		Gui.CreateHeroForm form = game.Open<Gui.CreateHeroForm>();
-		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Rocker2";
-		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
-		Assert.True(game.RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));
-		game.Tap(ok);
+		game.NewHero("Rocker2", "urban_area");
 		try
 		{
 			Assert.True(game.RunUntil(() => Logic.GameData.hero.name == "Rocker2", 30));

@@ -106,6 +106,29 @@ public class GameFixture : IDisposable
 	}
 
 	/// <summary>
+	/// The game started for a new hero of that name (the console's name command, then PLAY), through the style
+	/// screen (the style's area tapped, when one is named) and the name screen, up to the name screen's OK.
+	/// </summary>
+	public void NewHero(string name, string styleArea = null)
+	{
+		Home();
+		Command("name " + name);
+		Tap(Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
+		Gui.SelectStyleForm style = Open<Gui.SelectStyleForm>(30);
+		if (styleArea != null)
+		{
+			Settle();
+			Tap(style.FindDescendantByName(styleArea));
+		}
+		Tap(style.FindDescendantByName("button_start"));
+		Gui.CreateHeroForm form = Open<Gui.CreateHeroForm>();
+		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = name;
+		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
+		Assert.True(RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));
+		Tap(ok);
+	}
+
+	/// <summary>
 	/// Once a login's map is up and its main tutorial passed, what waits for that opens within a few seconds:
 	/// the push messages prompt, the daily reward (when offered) and the hot news. Waits for them once a login.
 	/// </summary>

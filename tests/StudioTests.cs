@@ -368,14 +368,7 @@ public class StudioTests
 	{
 		game.Home();
 		int level = Logic.GameData.hero.lvl;
-		game.Command("name Viewer");
-		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
-		game.Tap(game.Open<Gui.SelectStyleForm>(30).FindDescendantByName("button_start"));
-		Gui.CreateHeroForm form = game.Open<Gui.CreateHeroForm>();
-		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Viewer";
-		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
-		Assert.True(game.RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));
-		game.Tap(ok);
+		game.NewHero("Viewer");
 		try
 		{
 			Assert.True(game.RunUntil(() => Logic.GameData.hero?.name == "Viewer", 30));

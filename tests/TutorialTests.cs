@@ -14,16 +14,7 @@ public class TutorialTests
 	[Fact]
 	public void NewHeroGoesThroughTheMainTutorialToItsCompletion()
 	{
-		game.Home();
-		game.Command("name Learner");
-		game.Tap(game.Open<Gui.LoginForm>(30).FindDescendantByName("button_login"));
-		Gui.SelectStyleForm style = game.Open<Gui.SelectStyleForm>(30);
-		game.Tap(style.FindDescendantByName("button_start"));
-		Gui.CreateHeroForm form = game.Open<Gui.CreateHeroForm>();
-		MailTests.W<Gui.EditBoxWidget>(form, "name_edit").EditWidget.Text = "Learner";
-		Gui.ButtonWidget ok = MailTests.W<Gui.ButtonWidget>(form, "button_ok");
-		Assert.True(game.RunUntil(() => ok.GetState() == Gui.ButtonWidget.State.Normal));
-		game.Tap(ok);
+		game.NewHero("Learner");
 		try
 		{
 			// The map screen starts the group: its first message, then the last, which sends update.tf and lets

@@ -58,8 +58,7 @@ namespace GameServer
         public void Query(Session session, string cmd, JsonData query)
         {
             // The energy and fights that came back over time first.
-            if (session.hero != null)
-                _restore(session);
+            JsonData restored = session.hero != null ? _restore(session) : null;
             switch (cmd)
             {
                 case "get.hero":
@@ -71,7 +70,7 @@ namespace GameServer
                     session.Reply(cmd, time);
                     break;
                 case "get.grh":
-                    session.Reply(cmd, _restore(session));
+                    session.Reply(cmd, restored);
                     break;
                 case "get.gchtkn":
                     JsonData token = Session.NewObject();
