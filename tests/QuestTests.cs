@@ -15,7 +15,7 @@ public class QuestTests
 	[Fact]
 	public void RatingButtonShowsTheServersList()
 	{
-		game.Home();
+		BattleTests.ReachLevel(game, Logic.GameData.hero.lvl + 1);
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_rating"));
 		Gui.RatingForm form = game.Open<Gui.RatingForm>(5);
 		Assert.True(game.RunUntil(() => form.FindDescendant<Gui.RatingItemWidget>(r => r.Visible && ((Gui.TextWidget)r.FindDescendantByName("label_username")).Text.Contains(">Rocker<")) != null, 5));
@@ -24,6 +24,9 @@ public class QuestTests
 		game.Tap(form.FindDescendantByName("button_search"));
 		Assert.True(game.RunUntil(() => System.Array.Exists(MailTests.Texts(form, "label_username"), t => t.Contains(">Player<"))
 			&& !System.Array.Exists(MailTests.Texts(form, "label_username"), t => t.Contains("Rocker")), 5));
+		// The hero raised by fights is found at his own level and glory (no fight gives glory).
+		Gui.RatingItemWidget player = form.FindDescendant<Gui.RatingItemWidget>(r => r.Visible && MailTests.Texts(r, "label_username").Any(t => t.Contains(">Player<")));
+		Assert.Equal(new[] { Logic.GameData.hero.lvl.ToString(), "0" }, MailTests.Texts(player, "label_level").Concat(MailTests.Texts(player, "label_glory")));
 		game.Home();
 	}
 

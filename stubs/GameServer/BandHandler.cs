@@ -301,12 +301,6 @@ namespace GameServer
                     // The share of a won war or a concert's result: a token as a club's reward makes one, with the share's reward.
                     session.Reply(cmd, _shareToken());
                     break;
-                case "rate.list":
-                    // The bands' ratings ("gf", "ge") list the bands, the others the heroes.
-                    string type = (string)Session.Get(query, "type") ?? "";
-                    JsonData rating = _server.ReplyData(type.StartsWith("g") ? cmd + ".g" : cmd);
-                    session.Reply(cmd, rating);
-                    break;
                 case "gclub.unlock":
                     // For the club's price in war coins, or in rubies when asked (group_clubs.xml), it opens for the club's time.
                     int unlocked = _int(query, "clubId", 0);

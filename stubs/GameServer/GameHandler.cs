@@ -407,10 +407,13 @@ namespace GameServer
                     session.hero[noteList] = left;
                     session.Reply(cmd, gone);
                     break;
+                case "rate.list":
+                    session.Reply(cmd, _rating(query));
+                    break;
                 case "rate.find":
                     // The rating's rows (as rate.list lists them for the type asked) whose name holds the name asked.
                     string searched = (string)Session.Get(query, "name") ?? "";
-                    JsonData rated = _server.ReplyData(((string)Session.Get(query, "type") ?? "").StartsWith("g") ? "rate.list.g" : "rate.list");
+                    JsonData rated = _rating(query);
                     JsonData rows = new JsonData();
                     rows.SetJsonType(JsonType.Array);
                     foreach (JsonData row in rated["list"])
@@ -2200,6 +2203,25 @@ namespace GameServer
                 }
             }
             return hero;
+        }
+
+        /// <summary>
+        /// The rating of the type asked: the bands' ("gf", "ge") list the bands, the others the heroes, a kept
+        /// hero's row with his level and glory as _otherHero has them.
+        /// </summary>
+        private JsonData _rating(JsonData query)
+        {
+            bool bands = ((string)Session.Get(query, "type") ?? "").StartsWith("g");
+            JsonData rating = _server.ReplyData(bands ? "rate.list.g" : "rate.list");
+            foreach (JsonData row in rating["list"])
+            {
+                if (bands || _server.heroes.ById((int)row["id"]) == null)
+                    continue;
+                JsonData kept = _otherHero(_server.ReplyData("get.hero")["hero"], (int)row["id"]);
+                row["lvl"] = kept["lvl"];
+                row["fame"] = kept["fame"];
+            }
+            return rating;
         }
 
         /// <summary>Whether a kept hero has the name, or a hero the replies name (_namedHeroes).</summary>
