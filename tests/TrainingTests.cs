@@ -21,14 +21,15 @@ public class TrainingTests
 	}
 
 	// With a training point (a level's, reached by play when none is left), the program of the hero's master
-	// is applied: the result form shows the master, the masters' programs are cleared, the point is spent and the
-	// hero's stats rise by the program's.
+	// is applied: the result form shows the master and the program's ability (kick) a level up, the masters'
+	// programs are cleared, the point is spent and the hero's stats rise by the program's; after a new login
+	// the studio shows the ability at that level.
 	[Fact]
 	public void MastersTrainTheHeroWithTheProgramOfTheMasterTheServerNames()
 	{
 		if (Logic.GameData.hero.ups == 0)
 			BattleTests.ReachLevel(game, Logic.GameData.hero.lvl + 1);
-		int ups = Logic.GameData.hero.ups;
+		int ups = Logic.GameData.hero.ups, kick = Logic.GameData.getAbilityLevel(1, -1);
 		try
 		{
 			Gui.TrainingForm form = OpenFromCity<Gui.TrainingForm>("btn_masters");
@@ -42,10 +43,13 @@ public class TrainingTests
 			Gui.TrainingResultForm result = game.Open<Gui.TrainingResultForm>(5);
 			Assert.NotNull(result);
 			Assert.StartsWith("Master of rhythm", ((Gui.TextWidget)result.FindDescendantByName("label_master")).Text);
+			Assert.True(game.RunUntil(() => MailTests.Texts(result, "label_ability_level").SequenceEqual(new[] { "Level " + (kick + 1) }), 5));
 			Assert.Null(Logic.GameData.getMaster(1).program);
 			Assert.True(game.RunUntil(() => hero.ups == ups - 1 && hero.getStrength() == strength + program.getStrength() && hero.getDexterity() == dexterity + program.getDexterity()
 				&& hero.getVitality() == vitality + program.getVitality() && hero.getTalent() == talent + program.getTalent(), 5));
 			game.Tap(result.FindDescendantByName("button_ok"));
+			game.Restart();
+			StudioShowsKick(kick + 1);
 		}
 		finally
 		{
@@ -53,14 +57,14 @@ public class TrainingTests
 		}
 	}
 
-	// "New program" buys the master a new program; the training taken with it is rolled back
-	// (offered from level 5). The hero's rubies and training point are set for each paid step.
+	// "New program" buys the master a new program; the training taken with it (its ability a level up) is rolled
+	// back (offered from level 5) with its ability's level. The hero's rubies and training point are set for each paid step.
 	[Fact]
 	public void NewProgramIsOfferedAndTheTrainingRolledBack()
 	{
 		game.Home();
 		Logic.HeroData hero = Logic.GameData.hero;
-		int ups = hero.ups, lvl = hero.lvl;
+		int ups = hero.ups, lvl = hero.lvl, kick = Logic.GameData.getAbilityLevel(1, -1);
 		hero.ups = 1;
 		try
 		{
@@ -76,7 +80,9 @@ public class TrainingTests
 			hero.notify();
 			Assert.True(game.RunUntil(() => buttons.ActiveTag == "Two", 5));
 			game.Tap(form.FindDescendantByName("button_right"));
-			game.Tap(game.Open<Gui.TrainingResultForm>(5).FindDescendantByName("button_ok"));
+			Gui.TrainingResultForm result = game.Open<Gui.TrainingResultForm>(5);
+			Assert.True(game.RunUntil(() => MailTests.Texts(result, "label_ability_level").SequenceEqual(new[] { "Level " + (kick + 1) }), 5));
+			game.Tap(result.FindDescendantByName("button_ok"));
 			// The training's header brought the server's level too.
 			hero.lvl = Logic.GameData.storedHeroData.level = 5;
 			hero.notify();
@@ -87,6 +93,7 @@ public class TrainingTests
 			Assert.NotNull(rollback.FindDescendantByType<Gui.TrainingProgramWidget>());
 			game.Tap(rollback.FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => !retry.Visible, 5));
+			StudioShowsKick(kick);
 		}
 		finally
 		{
@@ -144,6 +151,21 @@ public class TrainingTests
 		Gui.TrainingForm form = LookAtMaster(2);
 		Assert.True(game.RunUntil(() => Logic.GameData.getMaster(2).program != null && Logic.GameData.hero.stars == stars - 5, 5));
 		Assert.True(game.RunUntil(() => MailTests.Texts(form, "label_ability_name").SequenceEqual(new[] { "Scream" }), 5));
+		game.Home();
+	}
+
+	/// <summary>The studio opened from the map: its slot of the master's ability, kick, shows that level (none while unlearned).</summary>
+	private void StudioShowsKick(int level)
+	{
+		game.Home();
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_studio"));
+		Gui.StudioForm studio = game.Open<Gui.StudioForm>(5);
+		game.Settle();
+		Assert.True(game.RunUntil(() =>
+		{
+			Gui.AbilitySlotWidget slot = studio.FindDescendant<Gui.AbilitySlotWidget>(s => s.getData() is Logic.Ability a && a.protoId == 1);
+			return level == 0 ? slot == null : slot != null && MailTests.Texts(slot, "ability_lvl").SequenceEqual(new[] { level.ToString() });
+		}, 10));
 		game.Home();
 	}
 

@@ -1071,9 +1071,8 @@ namespace GameServer
                 foreach (string stat in STATS)
                     stats[stat] = kept[stat];
             }
-            // The ability and item the hero was created with (create.rnd's "aid" and "iid").
-            if (kept.ContainsKey("aid"))
-                reply["abilities"].Add(JsonMapper.ToObject("{\"protoId\":" + kept["aid"].ToJson() + ",\"lvl\":1}"));
+            // The abilities the hero keeps (the one it was created with, create.rnd's "aid", and those trained) and the item it was created with ("iid").
+            reply["abilities"] = _abilities(session);
             if (kept.ContainsKey("iid"))
                 reply["items"].Add(JsonMapper.ToObject("{\"type\":1,\"id\":" + (100000 + (int)kept["iid"]) + ",\"protoId\":" + kept["iid"].ToJson() + ",\"lvl\":0,\"slot\":0,\"bag\":0}"));
             session.Reply("get.hero", reply);
@@ -1724,6 +1723,8 @@ namespace GameServer
         private const int ChangedInventory = 4;
         /// <summary>The hero change flag of the body, the stats (ChangedData.BODY_CHANGED).</summary>
         private const int ChangedBody = 32;
+        /// <summary>The hero change flag of the abilities (ChangedData.ABILITIES_CHANGED).</summary>
+        private const int ChangedAbilities = 8;
 
         /// <summary>
         /// The hero's inventory in the shape of InventoryListResponseProtocolModel: the items the
@@ -2053,10 +2054,24 @@ namespace GameServer
             return program;
         }
 
+        /// <summary>The hero's kept abilities (protoId and lvl, as get.hero answers them), at first the one it was created with.</summary>
+        private JsonData _abilities(Session session)
+        {
+            if (!session.hero.ContainsKey("abilities"))
+            {
+                session.hero["abilities"] = new JsonData();
+                session.hero["abilities"].SetJsonType(JsonType.Array);
+                if (session.hero.ContainsKey("aid"))
+                    session.hero["abilities"].Add(JsonMapper.ToObject("{\"protoId\":" + session.hero["aid"].ToJson() + ",\"lvl\":1}"));
+            }
+            return session.hero["abilities"];
+        }
+
         /// <summary>
         /// The reply with the body change (flag 32) of the programs trained (sign 1) or taken back (-1)
         /// added to its first hero change: their stats added to the hero's, which keeps them; base and
-        /// actual alike, as get.hero answers them.
+        /// actual alike, as get.hero answers them. A program's ability (its protoId) goes one level up
+        /// (learned at 1) or back (unlearned at 0), kept with the hero and sent as the abilities change (flag 8).
         /// </summary>
         private JsonData _train(Session session, JsonData reply, JsonData programs, int sign)
         {
@@ -2072,6 +2087,22 @@ namespace GameServer
             JsonData change = reply["_n"][0];
             change["flags"] = (int)change["flags"] | ChangedBody;
             change["body"] = body;
+            foreach (JsonData program in programs)
+            {
+                if (Session.Get(program, "protoId") == null)
+                    continue;
+                JsonData abilities = _abilities(session);
+                JsonData ability = abilities.Cast<JsonData>().FirstOrDefault(a => (int)a["protoId"] == (int)program["protoId"]);
+                if (ability == null)
+                    abilities.Add(ability = JsonMapper.ToObject("{\"protoId\":" + program["protoId"].ToJson() + ",\"lvl\":0}"));
+                ability["lvl"] = (int)ability["lvl"] + sign;
+                if ((int)ability["lvl"] <= 0)
+                    ((System.Collections.IList)abilities).Remove(ability);
+                change["flags"] = (int)change["flags"] | ChangedAbilities;
+                change["abil"] = Session.NewObject();
+                change["abil"]["abilities"] = abilities;
+                change["abil"]["hid"] = session.hero["id"];
+            }
             return reply;
         }
 
