@@ -75,6 +75,34 @@ public class MailTests
 		game.Settle();
 	}
 
+	// Taps on the add form's name and background stay on it: Rocky's studio (from his letter) stays under it,
+	// and Rocky, ticked there, is added as a friend.
+	[Fact]
+	public void AddFormTakesTheTapsOnItsArea()
+	{
+		NotepadForm notepad = OpenTab("all");
+		Assert.True(game.RunUntil(() => Texts(notepad, "label_mail_desc").Any(t => t.Contains("Rocky"))));
+		game.TapLink(notepad.FindDescendant<TextWidget>(t => t.Visible && t.Name == "label_mail_desc" && t.Text.Contains("Rocky")), "hero_id");
+		StudioForm studio = game.Open<StudioForm>(10);
+		Widget note = null;
+		Assert.True(game.RunUntil(() => (note = studio.FindDescendant<Gui.Studio.ActionsPanel.AddNoteWidget>(w => w.GetHeroData() != null)) != null));
+		game.Tap(note);
+		AddNotepadForm add = game.Open<AddNotepadForm>(5);
+		Widget name = add.FindDescendantByName("label_name");
+		game.Click(name.ScreenRect.Center);
+		// The background left of the add button, clear of the form's other widgets.
+		Geom2d.Rect area = name.Parent.ScreenRect;
+		game.Click(new Geom2d.Vector(area.X + area.Width / 8, area.Y + area.Height * 9 / 10));
+		game.Settle();
+		Assert.Same(studio, MainForm.Current);
+		Assert.Same(add, Form.Query(f => f is AddNotepadForm || f is MainForm));
+		int friends = GameData.getFriendsCount();
+		game.Tap(add.FindDescendantByName("checkbox_friend"));
+		game.Tap(add.FindDescendantByName("button_add"));
+		Assert.True(game.RunUntil(() => GameData.getFriendsCount() == friends + 1, 5));
+		game.Home();
+	}
+
 	private NewMailForm NewLetter(string addressee)
 	{
 		game.Tap(OpenTab("all").FindDescendantByName("button_mail_create"));
