@@ -148,7 +148,13 @@ public class BattleTests
 	{
 		Gui.FindEnemyForm find = OpenEnemySearch(game);
 		int exp = Logic.GameData.hero.exp, money = Logic.GameData.hero.money, energy = Logic.GameData.hero.energy;
+		// The fight screen names the NPC on its side as the search lists it.
+		Gui.ButtonWidget listed = null;
+		Assert.True(game.RunUntil(() => (listed = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is Logic.NPCSearchData)?.FindDescendantByName("username_btn") as Gui.ButtonWidget)?.Text.Length > 0, 10));
+		string name = listed.Text;
 		Gui.BattleArenaForm arena = FightFromSearch<Logic.NPCSearchData>(find, true);
+		Gui.TeamViewWidget right = arena.FindDescendantByName("stats2").FindDescendant<Gui.TeamViewWidget>(view => true);
+		Assert.True(game.RunUntil(() => right.username.Text == name, 10));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.energy == energy - 2, 5));
 		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
 		Assert.Equal("Player!", ((Gui.TextWidget)arena.FindDescendantByName("win_message_username")).Text);

@@ -161,9 +161,12 @@ namespace GameServer
                     // A fight takes a fight and the energy the client asks of it (BattleHandler.FIGHT_ENERGY_COST), a
                     // revenge from a letter ("sr") the stars and energy its form shows (the shared config's RE_START_PRICE
                     // and RE_ENERGY_COST, with RE_START_KOEF and RE_ENERGY_KOEF for each member more); it pays the
-                    // reward its record shows the hero, on the record's own side. A hero's fight is against the hero asked.
+                    // reward its record shows the hero, on the record's own side. A hero's fight is against the hero asked,
+                    // an NPC's against the NPC the search lists by the number asked ("npc").
                     JsonData fight = _server.ReplyData(cmd);
                     BattleSerializer.BattleSerializer record = _record(fight);
+                    if (cmd == "battle.npc_start")
+                        _npcSide(record.teams[BattleSerializer.BattleSerializer.TEAM_RIGHT], _server.ReplyData("battle.find")["npcs"].Cast<JsonData>().First(npc => (int)npc["num"] == _int(query, "npc", 0)));
                     int more = _set(query, "sr") ? Session.Get(query, "revenge").Count - 1 : -1;
                     int fightStars = more < 0 ? 0 : _server.SharedSetting("RE_START_PRICE") + more * _server.SharedSetting("RE_START_KOEF");
                     int fightEnergy = more < 0 ? Logic.BattleHandler.FIGHT_ENERGY_COST : _server.SharedSetting("RE_ENERGY_COST") + more * _server.SharedSetting("RE_ENERGY_KOEF");
@@ -1891,6 +1894,18 @@ namespace GameServer
                 hero.ClassID = (int)look["classID"];
                 hero.Equip = look["equip"].Cast<JsonData>().Select(part => (short)(int)part).ToArray();
                 hero.Colors = look["colors"].Cast<JsonData>().Select(colour => (byte)(int)colour).ToArray();
+            }
+        }
+
+        /// <summary>The team's NPCs made the NPC the search lists: its prototype (its name), name id and look (equipId, eqsd).</summary>
+        private static void _npcSide(List<BattleSerializer.UnitSerializer> team, JsonData listed)
+        {
+            foreach (BattleSerializer.NPCSerializer npc in team.OfType<BattleSerializer.NPCSerializer>())
+            {
+                npc.ProtoId = (int)listed["id"];
+                npc.NameId = _int(listed, "nid", 0);
+                npc.EquipId = _int(listed, "equipId", 0);
+                npc.EquipSeed = _int(listed, "eqsd", 0);
             }
         }
 
