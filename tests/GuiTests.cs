@@ -53,7 +53,10 @@ public class GuiTests
 		// The HUD's bars (their "+" buttons), a new letter (its close button).
 		Assert.Empty(Unfilled(Gui.Hud.HudForm.Get()));
 		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
-		game.Tap(game.Open<Gui.NotepadForm>().FindDescendantByName("button_mail_create"));
+		// The notepad opens on the tab it was left at: the letters' tab holds the new letter's button.
+		Gui.NotepadForm notepad = game.Open<Gui.NotepadForm>();
+		game.Tap(MailTests.W<Gui.ButtonGroupWidget>(notepad, "button_tabs").Buttons.First(b => b.Tag == "all"));
+		game.Tap(notepad.FindDescendantByName("button_mail_create"));
 		AssertFilled<Gui.NewMailForm>("Send");
 		// A master's ability: its hint's description.
 		game.Home();
