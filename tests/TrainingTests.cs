@@ -58,14 +58,13 @@ public class TrainingTests
 	}
 
 	// "New program" buys the master a new program; the training taken with it (its ability a level up) is rolled
-	// back (offered from level 5) with its ability's level. The hero's rubies and training point are set for each paid step.
+	// back (offered from level 5, reached by won fights with a training point) with its ability's level.
 	[Fact]
 	public void NewProgramIsOfferedAndTheTrainingRolledBack()
 	{
-		game.Home();
 		Logic.HeroData hero = Logic.GameData.hero;
-		int ups = hero.ups, lvl = hero.lvl, kick = Logic.GameData.getAbilityLevel(1, -1);
-		hero.ups = 1;
+		BattleTests.ReachLevel(game, hero.ups == 0 ? System.Math.Max(5, hero.lvl + 1) : 5);
+		int kick = Logic.GameData.getAbilityLevel(1, -1);
 		try
 		{
 			Gui.TrainingForm form = game.OpenFromCity<Gui.TrainingForm>("btn_masters");
@@ -75,17 +74,11 @@ public class TrainingTests
 			Logic.TrainProgramData offered = master.program;
 			game.Tap(form.FindDescendantByName("button_left"));
 			Assert.True(game.RunUntil(() => master.program != offered && master.program != null, 5));
-			// The paid refresh brought the server's header, training points too.
-			hero.ups = 1;
-			hero.notify();
 			Assert.True(game.RunUntil(() => buttons.ActiveTag == "Two", 5));
 			game.Tap(form.FindDescendantByName("button_right"));
 			Gui.TrainingResultForm result = game.Open<Gui.TrainingResultForm>(5);
 			Assert.True(game.RunUntil(() => MailTests.Texts(result, "label_ability_level").SequenceEqual(new[] { "Level " + (kick + 1) }), 5));
 			game.Tap(result.FindDescendantByName("button_ok"));
-			// The training's header brought the server's level too.
-			hero.lvl = Logic.GameData.storedHeroData.level = 5;
-			hero.notify();
 			Gui.Widget retry = form.FindDescendantByName("retry_widget");
 			Assert.True(game.RunUntil(() => retry.Visible, 5));
 			game.Tap(form.FindDescendantByName("button_retry"));
@@ -97,8 +90,6 @@ public class TrainingTests
 		}
 		finally
 		{
-			hero.ups = ups;
-			hero.lvl = Logic.GameData.storedHeroData.level = lvl;
 			game.Home();
 		}
 	}
