@@ -166,6 +166,14 @@ public class GameFixture : IDisposable
 		return (T)Gui.Form.Query(form => form is T);
 	}
 
+	/// <summary>The studio opened by the HUD's button from the map.</summary>
+	public Gui.StudioForm OpenStudio()
+	{
+		Home();
+		Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_studio"));
+		return Open<Gui.StudioForm>(5);
+	}
+
 	/// <summary>The form that a button of the city menu opens, the menu opened by the HUD's city button.</summary>
 	public T OpenFromCity<T>(string button) where T : Gui.Form
 	{

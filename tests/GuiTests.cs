@@ -109,9 +109,7 @@ public class GuiTests
 		Logic.GameData.hero.abilities.Add(ability);
 		try
 		{
-			game.Home();
-			game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_studio"));
-			Gui.StudioForm studio = game.Open<Gui.StudioForm>(5);
+			Gui.StudioForm studio = game.OpenStudio();
 			Gui.AbilitySlotWidget slot = null;
 			Assert.True(game.RunUntil(() => (slot = studio.FindDescendant<Gui.AbilitySlotWidget>(a => a.getData() == ability)) != null, 10));
 			game.Tap(slot);

@@ -99,10 +99,8 @@ public class MapTests
 		{
 			for (int i = 0; i < 2 && !got && !failed; i++)
 			{
-				game.Home();
-				game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_studio"));
 				// A tap beside the studio's widgets steps back to the map.
-				game.Tap(game.Open<Gui.StudioForm>(5).FindDescendantByName("hero_area"));
+				game.Tap(game.OpenStudio().FindDescendantByName("hero_area"));
 				game.RunUntil(() => got || failed, 5);
 			}
 			Assert.False(failed);

@@ -113,20 +113,13 @@ public class ShopTests
 		game.Home();
 	}
 
-	private Gui.StudioForm OpenStudio()
-	{
-		game.Home();
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_studio"));
-		return game.Open<Gui.StudioForm>(5);
-	}
-
 	// The studio asks for the hero's toxicity (the reply sets the next asking time, 2000000000) and shows
 	// the kept hero's own (50). The coffee costs money;
 	// the server's use result leaves the hero no toxicity.
 	[Fact]
 	public void StudioShowsTheHerosToxicityWhichCoffeeFromTheBarLowersAndMakesNoVip()
 	{
-		Gui.StudioForm studio = OpenStudio();
+		Gui.StudioForm studio = game.OpenStudio();
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.txtm == 2000000000 && ((Gui.TextWidget)studio.FindDescendantByName("label_toxic")).Text == "50%", 5));
 		bool vip = Logic.GameData.hero.hasVipAccount();
 		int reals = Logic.GameData.hero.reals;
@@ -145,7 +138,7 @@ public class ShopTests
 	public void TheBarsToxicityHintLeavesTheBarOpen()
 	{
 		game.Restart();
-		game.Tap(OpenStudio().FindDescendantByName("buffs_btn"));
+		game.Tap(game.OpenStudio().FindDescendantByName("buffs_btn"));
 		Gui.BuffShopForm bar = game.Open<Gui.BuffShopForm>(5);
 		// The hint lists the stats' hints that the new login gave.
 		Assert.Null(game.ExceptionLogged(() => game.Tap(bar.FindDescendantByName("immunity_touch"))));
@@ -169,7 +162,7 @@ public class ShopTests
 	{
 		Logic.Item sticks = Buy(game, OpenFromCity<Gui.CityShopForm>("btn_shop"), 2001, 30);
 		int slot = sticks.slot;
-		Gui.StudioForm studio = OpenStudio();
+		Gui.StudioForm studio = game.OpenStudio();
 		int logged = game.Logged.Count;
 		game.Tap(Slot(studio, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BACKPACK, slot));
 		game.Tap(Slot(studio, Logic.GameEnum.eInventoryType.INVENTORY_TYPE_BATTLE, 2));

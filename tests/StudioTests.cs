@@ -39,15 +39,8 @@ public class StudioTests
 	// Taps the item in the studio's inventory and the button of the use form that opens.
 	private void TapItem(int id, string button)
 	{
-		game.Tap(Find<Gui.ItemSlotWidget>(OpenStudio(), s => s.Item != null && s.Item.id == id));
+		game.Tap(Find<Gui.ItemSlotWidget>(game.OpenStudio(), s => s.Item != null && s.Item.id == id));
 		game.Tap(game.Open<Gui.InventoryUseButton>(5).FindDescendantByName(button));
-	}
-
-	private Gui.StudioForm OpenStudio()
-	{
-		game.Home();
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_studio"));
-		return game.Open<Gui.StudioForm>(5);
 	}
 
 	// The tapped stat gets a point (and the hero one dexterity more) for the point's price; the hero keeps it.
@@ -56,7 +49,7 @@ public class StudioTests
 	{
 		// The studio's and the gym's stat bars show the stats' names.
 		string[] stats = { "Strength", "Dexterity", "Talent", "Vitality" };
-		Gui.StudioForm studio = OpenStudio();
+		Gui.StudioForm studio = game.OpenStudio();
 		Assert.Equal(stats, MailTests.Texts(studio.FindDescendantByType<Gui.HeroAttributesWidget>(), "label"));
 		game.Tap(studio.FindDescendantByName("button_training"));
 		Gui.GymForm gym = game.Open<Gui.GymForm>(5);
@@ -81,7 +74,7 @@ public class StudioTests
 	[Fact]
 	public void BuffShopListsTheClubsStimulators()
 	{
-		game.Tap(OpenStudio().FindDescendantByName("buffs_btn"));
+		game.Tap(game.OpenStudio().FindDescendantByName("buffs_btn"));
 		Gui.BuffShopForm shop = game.Open<Gui.BuffShopForm>(5);
 		Assert.True(game.RunUntil(() => shop.FindDescendant<Gui.ShopSlotWidget>(s => s.Proto != null && s.Proto.id == 2) != null, 5));
 		game.Home();
@@ -126,7 +119,7 @@ public class StudioTests
 		for (int bought = 0; bought < 2; bought++)
 		{
 			int slots = Logic.GameData.hero.bts, reals = Logic.GameData.hero.reals;
-			game.Tap(Find<Gui.InventoryAddSlotButton>(OpenStudio(), b => true));
+			game.Tap(Find<Gui.InventoryAddSlotButton>(game.OpenStudio(), b => true));
 			game.Tap(game.Open<Gui.MessageForm_CurrencyBalance>(5).FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => Logic.GameData.hero.bts == slots + 1 && Logic.GameData.hero.reals == reals - 10, 5));
 		}
@@ -162,7 +155,7 @@ public class StudioTests
 
 	private void BuyBackpackSlot()
 	{
-		Gui.StudioForm studio = OpenStudio();
+		Gui.StudioForm studio = game.OpenStudio();
 		BankTests.Drag(game, studio.FindDescendantByName("scroll_iventory"), new Geom2d.Vector(0, 240));
 		game.Tap(Find<Gui.InventoryAddSlotButton>(studio, b => b.Parent.Name == "backpack_slots"));
 		game.Tap(game.Open<Gui.MessageForm_CurrencyBalance>(5).FindDescendantByName("button_ok"));
@@ -172,12 +165,12 @@ public class StudioTests
 	[Fact]
 	public void DescriptionTypedInTheStudioIsThereAfterANewLogin()
 	{
-		Gui.StudioForm studio = OpenStudio();
+		Gui.StudioForm studio = game.OpenStudio();
 		game.Tap(studio.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "info"));
 		game.Type((Gui.EditBoxWidget)studio.FindDescendantByName("label_info"), "Bass since 1999");
 		game.Tap(studio.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "inventory"));
 		game.Restart();
-		studio = OpenStudio();
+		studio = game.OpenStudio();
 		game.Tap(studio.FindDescendant<Gui.ButtonWidget>(b => b.Tag == "info"));
 		var box = (Gui.EditBoxWidget)studio.FindDescendantByName("label_info");
 		Assert.True(game.RunUntil(() => box.EditWidget.Text == "Bass since 1999", 5));
@@ -189,7 +182,7 @@ public class StudioTests
 	{
 		Logic.Ability ability = new Logic.Ability { protoId = 5010, lvl = 1 };
 		Logic.GameData.hero.abilities.Add(ability);
-		game.Tap(Find<Gui.AbilitySlotWidget>(OpenStudio(), a => a.getData() == ability));
+		game.Tap(Find<Gui.AbilitySlotWidget>(game.OpenStudio(), a => a.getData() == ability));
 		Gui.AbilityHintForm hint = game.Open<Gui.AbilityHintForm>(5);
 		Assert.True(game.RunUntil(() => ability.HintData != null && ability.HintData.hintsInited(), 5));
 		// The form is rebuilt on the ability's change and shows the server's damage.

@@ -148,9 +148,7 @@ public class TrainingTests
 	/// <summary>The studio opened from the map: its slot of the master's ability, kick, shows that level (none while unlearned).</summary>
 	private void StudioShowsKick(int level)
 	{
-		game.Home();
-		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_studio"));
-		Gui.StudioForm studio = game.Open<Gui.StudioForm>(5);
+		Gui.StudioForm studio = game.OpenStudio();
 		game.Settle();
 		Assert.True(game.RunUntil(() =>
 		{
