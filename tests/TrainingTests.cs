@@ -58,7 +58,8 @@ public class TrainingTests
 	}
 
 	// "New program" buys the master a new program; the training taken with it (its ability a level up) is rolled
-	// back (offered from level 5, reached by won fights with a training point) with its ability's level.
+	// back (offered from level 5, reached by won fights with a training point; the dialog names its ability) with its
+	// ability's level.
 	[Fact]
 	public void NewProgramIsOfferedAndTheTrainingRolledBack()
 	{
@@ -83,7 +84,7 @@ public class TrainingTests
 			Assert.True(game.RunUntil(() => retry.Visible, 5));
 			game.Tap(form.FindDescendantByName("button_retry"));
 			Gui.TrainingRollbackForm rollback = game.Open<Gui.TrainingRollbackForm>(5);
-			Assert.NotNull(rollback.FindDescendantByType<Gui.TrainingProgramWidget>());
+			Assert.True(game.RunUntil(() => MailTests.Texts(rollback, "label_ability_name").Contains("Kick"), 5));
 			game.Tap(rollback.FindDescendantByName("button_ok"));
 			Assert.True(game.RunUntil(() => !retry.Visible, 5));
 			StudioShowsKick(kick);

@@ -58,6 +58,7 @@ namespace Gui
 				{
 					var widget = Widget.Spawn<TrainingProgramWidget>();
 					widget.SetProgram(program, false);
+					widget.ShowFinished();
 					widget.AttachTo(_programs);
 				}
 			}
