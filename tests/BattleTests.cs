@@ -153,7 +153,7 @@ public class BattleTests
 		Assert.True(game.RunUntil(() => (listed = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is Logic.NPCSearchData)?.FindDescendantByName("username_btn") as Gui.ButtonWidget)?.Text.Length > 0, 10));
 		string name = listed.Text;
 		Gui.BattleArenaForm arena = FightFromSearch<Logic.NPCSearchData>(find, true);
-		Gui.TeamViewWidget right = arena.FindDescendantByName("stats2").FindDescendant<Gui.TeamViewWidget>(view => true);
+		Gui.TeamViewWidget right = arena.FindDescendantByName("stats2").FindDescendantByType<Gui.TeamViewWidget>();
 		Assert.True(game.RunUntil(() => right.username.Text == name, 10));
 		Assert.True(game.RunUntil(() => Logic.GameData.hero.energy == energy - 2, 5));
 		Assert.True(game.RunUntil(() => arena.FindDescendantByName("win_message").Visible, 20));
