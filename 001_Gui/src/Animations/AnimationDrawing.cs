@@ -308,6 +308,13 @@ namespace Animations
             uv.Add(new Vector2(rect.pt11.x, 1 - rect.pt11.y));
             uv.Add(new Vector2(rect.pt00.x, 1 - rect.pt11.y));
 			
+			// Neutral colour entries, one per quad vertex, keep the parallel lists aligned.
+			for (int i = 0; i < 4; ++i)
+			{
+				colorScale.Add(Color.white);
+				colorShift.Add(Vector4.zero);
+			}
+			
 			// src has already been dereferenced above, so a null src fails before this check is
 			// reached.
 			texture = src != null ? src.AddRef() : null;
@@ -773,9 +780,9 @@ namespace Animations
 					tex.Release();
 				}
 			}
-			// The rect lists are dropped but the bundle entries stay, so a second call releases
-			// the same providers again.
+			// The rect lists and the bundle entries are both dropped.
 			vTextureMap.Clear();
+			vTextureResource.Clear();
 		}
 	}
 }
