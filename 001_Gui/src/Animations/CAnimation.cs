@@ -482,10 +482,10 @@ namespace Animations
                     else
                     {
                         // Replacing the whole root takes over the donor's tree, and the donor is
-                        // then cleared, so its symbols are released as well. If either side clips,
+                        // then cleared without releasing the symbols this instance now holds. If either side clips,
                         // the call has already been refused above, so CopyFrom here always copies.
                         CopyFrom(animation);
-                        animation.Clear();
+                        animation.Clear(false);
                     }
                     return true;
                 }
@@ -557,7 +557,7 @@ namespace Animations
                 	if(child == mRoot)
                 	{
 						tmp.CopyFrom(this);
-						Clear();
+						Clear(!tmp.IsValid);
 						return tmp;
                 	} else {
 	                    child.DeattachMe();
