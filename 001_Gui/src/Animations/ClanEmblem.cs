@@ -2,6 +2,7 @@ using Geom2d;
 using Logic;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace Animations
@@ -232,7 +233,7 @@ namespace Animations
                 {
                     var pal = p[2 + no * n + c];
                     var colors = pal.Split(';');
-                    res[c][no] = new Color(Convert.ToSingle(colors[0]), Convert.ToSingle(colors[1]), Convert.ToSingle(colors[2]));
+                    res[c][no] = new Color(Convert.ToSingle(colors[0], CultureInfo.InvariantCulture), Convert.ToSingle(colors[1], CultureInfo.InvariantCulture), Convert.ToSingle(colors[2], CultureInfo.InvariantCulture));
                 }
             }
             return res;
