@@ -90,6 +90,7 @@ namespace Animations
 
 			lock (mLocker)
 			{
+				Init();
 				// The single shared emblem is reconfigured on each call, so every setter-then-read
 				// sequence stays inside the lock.
 				mEmblem.Style = style;
@@ -104,6 +105,7 @@ namespace Animations
 
 			lock (mLocker)
 			{
+				Init();
 				mEmblem.Style = style;
 				mEmblem.SetPattern(isFront, patternId);
 			
@@ -123,6 +125,7 @@ namespace Animations
 
 			lock (mLocker)
 			{
+				Init();
 				mEmblem.Style = style;
 				mEmblem.CurRenderMode = isFront ? ClanEmblem.RenderMode.Front : ClanEmblem.RenderMode.Back;
 
@@ -159,6 +162,7 @@ namespace Animations
 
 			lock (mLocker)
 			{
+				Init();
 				UpdateViewRect(renderSize);
 
 				mEmblem.Style = style;
@@ -201,6 +205,7 @@ namespace Animations
 
 			lock (mLocker)
 			{
+				Init();
 				UpdateViewRect(renderSize);
 
 				SetupEmblemParams(style, frontId, backId, frontColor, backColor);
@@ -227,6 +232,7 @@ namespace Animations
 
 				lock (mLocker)
 				{
+					Init();
 					UpdateViewRect(renderSize);
 
 					SetupEmblemParams(snapshot.Style, snapshot.FrontId, snapshot.BackId, snapshot.FrontColor, snapshot.BackColor);
@@ -247,6 +253,7 @@ namespace Animations
 			
 			lock (mLocker)
 			{
+				Init();
 				// Raw images render at exactly the requested size, with no oversizing.
 				UpdateViewRect(imageSize);
 
@@ -263,6 +270,7 @@ namespace Animations
 			
 			lock (mLocker)
 			{
+				Init();
 				UpdateViewRect(dstImage.PixelRect.Size);
 
 				SetupEmblemParams(style, frontId, backId, frontColor, backColor);
