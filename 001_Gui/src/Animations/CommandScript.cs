@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using System.Text;
+using System.Globalization;
 
 namespace Animations
 {
@@ -137,8 +138,9 @@ namespace Animations
 					// up. For "this.~.head" the steps are parent, then active child "head".
 					for (int i = 1, count = vPath.Length; i < count; ++i)
  					{
-						// Assumes the current symbol is non-null; a failed child lookup earlier in
-						// the path makes this throw.
+						// A failed child lookup earlier in the path ends the walk with null.
+						if (symbol == null)
+							return null;
 						if (vPath[i] == "~")
 							symbol = symbol.mParent;
 						else
@@ -186,8 +188,8 @@ namespace Animations
 
 				bool optionsSuccess = ProcessParams(vParams);
 
-				// A null bag makes ApplyTo and Serialize throw on mParams[0], so unsupported names
-				// or arities must not reach them.
+				// A null bag marks unsupported names or arities; ApplyTo and Serialize then skip
+				// the command.
 				if (optionsSuccess == false)
 					mParams = null;
 			}
@@ -260,6 +262,8 @@ namespace Animations
 			
 			public override void ApplyTo(Context context)
 			{
+				if (mParams == null)
+					return;
 				// A path that resolves to null skips the command silently.
 				Symbol symbol = (mParams[0] as TargetPath).Resolve(context.pThis);
 				if (symbol != null)
@@ -292,6 +296,8 @@ namespace Animations
 
 			public override void Serialize(XmlWriter xml)
 			{
+				if (mParams == null)
+					return;
 				xml.WriteStartElement("function");
 
 				xml.WriteAttributeString("name", mName);
@@ -518,7 +524,7 @@ namespace Animations
 					case "playEyes":
 						mParams.Add("event_playEyes");
 						// The parsed number is optional; if param2 is not an int nothing is
-						// appended and Serialize reads past the end.
+						// appended and Serialize writes no param2.
 						if (int.TryParse(vParams[1], out iVal)) mParams.Add(iVal);
 						break;
 					case "stopEyes":
@@ -549,10 +555,12 @@ namespace Animations
 				case "playEyes":
 					// Index 2 is the parsed value; index 1 is the injected event name, which is
 					// not written.
-					xml.WriteAttributeString("param2", mParams[2].ToString());
+					if (mParams.Count > 2)
+						xml.WriteAttributeString("param2", mParams[2].ToString());
 					break;
 				case "stopEyes":
-					xml.WriteAttributeString("param2", mParams[2].ToString());
+					if (mParams.Count > 2)
+						xml.WriteAttributeString("param2", mParams[2].ToString());
 					break;
 				case "notify":
 					xml.WriteAttributeString("param2", mParams[1].ToString());	
@@ -560,7 +568,8 @@ namespace Animations
 						xml.WriteAttributeString("param"+(i+1), mParams[i].ToString());
 					break;
 				case "handOpen":
-					xml.WriteAttributeString("param2", mParams[2].ToString());
+					if (mParams.Count > 2)
+						xml.WriteAttributeString("param2", mParams[2].ToString());
 					break;
 				}
 			}
@@ -592,7 +601,7 @@ namespace Animations
 				{
 					float v = 0;
 					// An unparsable value silently becomes 0.
-					float.TryParse(vParams[1], out v);
+					float.TryParse(vParams[1], NumberStyles.Float, CultureInfo.InvariantCulture, out v);
 					mParams.Add(v);
 
 					return true;
@@ -603,7 +612,7 @@ namespace Animations
 
 			protected override void _Serialize(XmlWriter xml)
 			{
-				xml.WriteAttributeString("param2", ((float)mParams[1]).ToString());	
+				xml.WriteAttributeString("param2", ((float)mParams[1]).ToString(CultureInfo.InvariantCulture));	
 			}
 		}
 
@@ -621,7 +630,7 @@ namespace Animations
 			public IfProb(XmlReader xml)
 			{
 				// A missing or bad value leaves the probability at 0.
-				bool parsed = float.TryParse(xml.GetAttribute("value"), out mProbability);
+				bool parsed = float.TryParse(xml.GetAttribute("value"), NumberStyles.Float, CultureInfo.InvariantCulture, out mProbability);
 
 				int depth = xml.Depth;
 				// Scans forward to the first "then" element without a depth limit.
@@ -671,7 +680,7 @@ namespace Animations
 			public override void Serialize(XmlWriter xml)
 			{
 				xml.WriteStartElement("if_prob");
-				xml.WriteAttributeString("value", mProbability.ToString());
+				xml.WriteAttributeString("value", mProbability.ToString(CultureInfo.InvariantCulture));
 
 				if (mThen != null)
 				{
