@@ -645,7 +645,7 @@ namespace Animations
 			{
 				if (mFreezeEffect != null)
 				{
-					var root = mFreezeEffect.Root.GetChild("anims");
+					var root = mFreezeEffect.Root.GetChild("anim");
 					return root;
 				}
 				else
@@ -721,7 +721,7 @@ namespace Animations
 
 		public void ForceFieldEffectAnimate()
 		{
-			if (ForceFieldEffect && mAnimation.Root == mForceFieldEffect.Root)
+			if (ForceFieldEffect && mAnimation.Root == mForceFieldEffect.Root.Parent)
 			{
 				mForceFieldEffect.Root.CurLabel = "damage";
 				mForceFieldEffect.Root.Play(1, false);
