@@ -296,8 +296,8 @@ namespace Animations
 
         /// <summary>
         /// Changing the gender rebuilds the whole figure from the other body set with the same
-        /// actions. The clothes, weapon and action names are kept because ResetData does not clear
-        /// them.
+        /// actions. The clothes and action names are kept because ResetData does not clear them;
+        /// the weapon name, which it clears, is put back.
         /// </summary>
         public bool IsMale
         {
@@ -307,11 +307,13 @@ namespace Animations
                 if (mIsMale != value)
                 {
                     bool constructed = IsConstructed;
+                    string weaponName = mWeaponName;
 
                     if (constructed)
                         Deconstruct();
 
                     mIsMale = value;
+                    mWeaponName = weaponName;
 
                     if (constructed)
                         Construct(mUsedActions);
