@@ -160,7 +160,7 @@ namespace Animations
 			Vector2 maskLBK = new Vector2((textRect.Width - oneTexel.x) / sizeK.x, (textRect.Height - oneTexel.y) / sizeK.y);
 			Vector2 maskPosShift = new Vector2(textRect.pt00.x - maskLBK.x * maskClampLB.x, 1.0f - textRect.pt11.y - maskLBK.y * maskClampLB.y);
 			
-			maskPosShift.x += 2 * oneTexel.x * 0.5f;
+			maskPosShift.x += oneTexel.x * 0.5f;
 			maskPosShift.y += oneTexel.y * 0.5f;
 
 			// On APIs whose projection flips y, mirror the scale and the clamp bounds to match.
