@@ -22,6 +22,15 @@ namespace Animations
 
             mArenaName = null;
 
+            foreach (var sd in sounds)
+            {
+                sd.Play(false);
+            }
+            sounds.Clear();
+            loopSound.Play(false);
+            loopSound = new SoundData(string.Empty);
+            currentSound = null;
+
             return base.Deconstruct();
         }
 
@@ -301,10 +310,11 @@ namespace Animations
             {
             }
 
-            // Only one looping sound is kept; a later looping entry replaces the earlier one
-            // without stopping it.
+            // Only one looping sound is kept; a later looping entry stops and replaces the earlier
+            // one.
             if (sd.loop)
             {
+                loopSound.Play(false);
                 loopSound = sd;
                 if (playSound)
                 {
