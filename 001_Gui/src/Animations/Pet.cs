@@ -126,8 +126,9 @@ namespace Animations
                 mHpBar.Root.Visible = true;
 
                 // update info
-                ((Transform2ReplaceModifier)
-                    mHpBar.Root.CurTransformModifier).Transform1 = ScaleFlipTransform();
+                Transform2ReplaceModifier modifier = mHpBar.Root.CurTransformModifier as Transform2ReplaceModifier;
+                if (modifier != null)
+                    modifier.Transform1 = ScaleFlipTransform();
             }
         }
 
@@ -175,8 +176,9 @@ namespace Animations
 
                 mHpBar.Root.CurrentFrame = 1 + (int)(mHpBar.Root.TotalFrames * chp);
 
-                ((Transform2ReplaceModifier)
-                    mHpBar.Root.CurTransformModifier).Transform1 = ScaleFlipTransform();
+                Transform2ReplaceModifier modifier = mHpBar.Root.CurTransformModifier as Transform2ReplaceModifier;
+                if (modifier != null)
+                    modifier.Transform1 = ScaleFlipTransform();
             }
         }
 
