@@ -195,6 +195,7 @@ public class RenderManager
 	
 	public int RenderOffscreenJobs()
 	{
+		lock (mJobsLocker) {
 		mOffscreenJobs.Sort(delegate(Job l, Job r) 
 		{
 			// Class Two jobs sort after all Zero and One jobs, then by indirection, then by
@@ -209,7 +210,7 @@ public class RenderManager
 			var nL = l.jobTarget.Texture.GetNativeTexturePtr();
 			var nR = r.jobTarget.Texture.GetNativeTexturePtr();
 			if (nL == nR) return 0;
-			return nL.ToInt32() < nR.ToInt32() ? -1 : +1;
+			return nL.ToInt64() < nR.ToInt64() ? -1 : +1;
 		});
 		int i = 0;
 		for(int count = mOffscreenJobs.Count; i < count; ++i)
@@ -265,19 +266,22 @@ public class RenderManager
 			GL.PopMatrix();
 		}
 		if (curRT != null) {UnityEngine.Graphics.SetRenderTarget(null); curRT = null;}
-		// The lists are reset, but jobs with no geometry, such as clear jobs, are not returned to
-		// the pool by DrawJob.
+		// The lists are reset; DrawJob has already returned every job, including clear jobs, to
+		// the pool.
 		ClearJobsList(mOffscreenJobs);
 		return i;
+		}
 	}
 	
 	public int RenderOnscreenJobs()
 	{
+		lock (mJobsLocker) {
 		int count = mOnscreenJobs.Count;
-		// Only runs on the render thread; this path takes no lock on the list.
+		// Only runs on the render thread; the list is locked while it is drawn.
 		if (count > 0) for(int i = 0; i < count; ++i) DrawJob(mOnscreenJobs[i]);
 		ClearJobsList(mOnscreenJobs);
 		return count;
+		}
 	}
 	
 	
@@ -298,9 +302,9 @@ public class RenderManager
 		// Successful draws release the job with wasRendered true and return it to the pool.
 		if (job.geometry != null) {
 			job.geometry.Draw(Color.white, job.jobTarget); 
-			job.Clear(true);
-			ObjectsPool<Job>.Instance.Free(job);
 		}
+		job.Clear(true);
+		ObjectsPool<Job>.Instance.Free(job);
 	}
 	
 	
