@@ -84,7 +84,8 @@ public struct SearchPath
 				// In pattern mode a mismatch restarts from the first segment and the walk keeps
 				// going.
 				Reset();
-				return Progress.InProgress;
+				if (name != CurName)
+					return Progress.InProgress;
 			}
 		}
 		++mPos;
