@@ -47,6 +47,7 @@ namespace Animations
 
             mCurrentBarId = -1;
             mDropDownStage = true;
+            mTextInitialized = false;
 
             const string eventPath = "anim";
 
