@@ -690,7 +690,7 @@ namespace Animations
         /// </summary>
         private  void _getFullName(System.Text.StringBuilder builder)
         {
-            if(mParent.mParent != null)
+            if(mParent != null && mParent.mParent != null)
             {
                 mParent._getFullName(builder);
                 if(builder.Length != 0)
@@ -1496,8 +1496,8 @@ namespace Animations
                     symbol.mLayersToRender[i] = mLayersToRender[i];
                 }
             }
-            mBackLayersToRender = null;
-            mTopLayersToRender = null;
+            symbol.mBackLayersToRender = null;
+            symbol.mTopLayersToRender = null;
         }
 
         #endregion		
@@ -2077,7 +2077,7 @@ namespace Animations
         /// </summary>
         private bool AmISimpleShape()
         {
-            return (TotalFrames == 1 && mChildren.Count == 0 && (mCommands == null || mCommands[0] == null) &&
+            return (TotalFrames == 1 && mChildren.Count == 0 && (mCommands == null || mCommands[1] == null) &&
                     (Name.StartsWith("instance") || Name.StartsWith("@")) &&
                     (CurColorModifier == null && CurTransparencyModifier == null && CurTransformModifier == null));
         }
