@@ -279,9 +279,11 @@ namespace Battle {
 			IEventDispatcher efx = this.owner.HeroObject.NetEffectEventDispatcher;
 			if(efx != null) {
 				// Buff removal in base._doAction is put off until the net effect finishes. With no
-				// dispatcher, the buff is never removed.
+				// dispatcher, the buff is removed at once.
 				this.waitComplete(efx, GameEvent.ABILITY_EFFECT_COMPLETE);
 				efx.addEventListener(GameEvent.ABILITY_EFFECT_COMPLETE, onEffectFinished);
+			} else {
+				base._doAction();
 			}
 		}
 		private bool onEffectFinished(Event evt) {
@@ -438,6 +440,18 @@ namespace Battle {
 				}
 			}
 			return true;
+		}
+		public override bool onEnd() {
+			if(owner != null && owner.HeroObject != null) {
+				owner.HeroObject.removeEventListener(GameEvent.HERO_ON_LABEL, _doLabel);
+			}
+			return base.onEnd();
+		}
+		public override void clear() {
+			if(owner != null && owner.HeroObject != null) {
+				owner.HeroObject.removeEventListener(GameEvent.HERO_ON_LABEL, _doLabel);
+			}
+			base.clear();
 		}
 		private void initMultiActs(BattleSerializer.HitSerializer hit) {
 			LabelsList labels = owner.HeroObject.Labels;
