@@ -45,9 +45,8 @@ namespace Battle
 
                     if (fastView)
                     {
-                        // In fast view the other units' changes are applied through the owner, not
-                        // through each unit.
-                        owner.applyChanges(otherCh, fastView);
+                        // In fast view the other units' changes are applied directly to each unit.
+                        target.applyChanges(otherCh, fastView);
                     }
                     else
                     {
