@@ -641,6 +641,8 @@ public class BattleDataProvider
 		while (ApplyNextCommand(true, null))
 		{
 			CompleteCommand();
+			if (!IsCurCommandCompleted)
+				return false;
 		}
 
 		return true;
@@ -656,10 +658,10 @@ public class BattleDataProvider
 			&& mCurCommandId == mNextSplitId - 1
 			&& mState == State.Controllable)
 		{
-			int choice = ((IBattleProviderControl)this).NextChoice;
+			int choiceIndex = ((IBattleProviderControl)this).NextChoice;
 			// NextChoice is an index into splitData; the server expects that entry's choiceId. The
-			// same value indexes splitData again when the chosen commands are appended.
-			choice = mCurSplitData.splitData[choice].choiceId;
+			// index is used again when the chosen commands are appended.
+			int choice = mCurSplitData.splitData[choiceIndex].choiceId;
 
 			var step = new ProtocolModels.BattleNextStepRequestProtocolModel();
 			step.choiceId = (sbyte)choice;
@@ -679,7 +681,7 @@ public class BattleDataProvider
 
 			RefreshChoices();
 
-			mCommands.AddRange(mCurSplitData.splitData[choice].commands);
+			mCommands.AddRange(mCurSplitData.splitData[choiceIndex].commands);
 
 			// The defaults match the server's automatic result only when the full-auto choice was
 			// taken; otherwise a later force finish must not replay them.
