@@ -808,6 +808,8 @@ namespace Battle
 				ct.Scale = new UnityEngine.Color(0, 1, 0, a);
 			else if (isDirty)
 				ct.Scale = new UnityEngine.Color(0.5f, 0, 1, a);
+			else if (isGhost)
+				ct.Scale = new UnityEngine.Color(1, 1, 1, a);
 
 			clip.HeroObject.ApplyColorEffect(ct, force ? 0 : 0.5f);
 		}
