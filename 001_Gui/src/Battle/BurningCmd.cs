@@ -19,7 +19,7 @@ namespace Battle
 				if(eff_dispatcher != null)
 				{
 					// The hurt action is held until the effect shoots.
-					hurt.waitComplete(hurtEffect, GameEvent.ACTION_SHOOT);
+					hurt.waitComplete(eff_dispatcher, GameEvent.EFFECT_SHOOT);
 				}
 			}
         }
