@@ -47,6 +47,24 @@ namespace Battle
             return false;
         }
 
+        public override bool onEnd()
+        {
+            if (owner != null && owner.clip != null)
+            {
+                owner.HeroObject.removeEventListener(GameEvent.HERO_ON_LABEL, _onAnimEvent);
+            }
+            return base.onEnd();
+        }
+
+        public override void clear()
+        {
+            if (owner != null && owner.clip != null)
+            {
+                owner.HeroObject.removeEventListener(GameEvent.HERO_ON_LABEL, _onAnimEvent);
+            }
+            base.clear();
+        }
+
         void _onShake()
         {
             command.battle.battleArena.shake(null);
