@@ -203,8 +203,8 @@ namespace Battle
         {
             _buffs   = new Dictionary<int, BattleBuffWidget>();
             _effects = new List<BattleBuffWidget>();
-            // A unit with no buffs also skips its passive item effects.
-            if (_battleUnit == null || _battleUnit.buffs.Count == 0)
+            // Without a unit there are no buffs or passive item effects to show.
+            if (_battleUnit == null)
                 return;
 
             foreach (BattleSerializer.BuffSerializer buff in _battleUnit.buffs)
@@ -345,7 +345,7 @@ namespace Battle
                     if (!found)
                     {
                         // add effect
-                        BattleBuffWidget cell = _buffSlots.addCell();
+                        BattleBuffWidget cell = _buffSlots != null ? _buffSlots.addCell() : null;
                         if (cell != null)
                         {
                             cell.initEffect(id);
