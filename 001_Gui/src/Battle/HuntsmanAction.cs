@@ -44,8 +44,8 @@ namespace Battle
 
         bool onEffectFinished( Event evt )
         {
-            // This clears the stun on the owner, not on the target stunned in onAct.
-            owner.Stun(false);
+            // This clears the stun on the target stunned in onAct.
+            command.target.Stun(false);
             return true;
         }
     }
