@@ -108,6 +108,10 @@ namespace Battle
           foreach (var id in myCmdData.pets)
           {
             BattleUnit pet = battle.getUnit(id);
+            if (pet == null)
+            {
+              continue;
+            }
             battle.battleArena.dettachUnit(pet);
             pet.clearActions();
             pet.clearWaitUnits();
