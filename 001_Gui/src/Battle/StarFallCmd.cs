@@ -31,7 +31,7 @@ namespace Battle
             
             cmdData.findChanges(target.Id);
 
-            if (base.init(fastView))
+            if (base.init(fastView) && unit != null)
             {
                 //add idle for start action
                 UnitAction last = actions.Count > 0 ? actions[actions.Count - 1] : null;
