@@ -78,10 +78,10 @@ namespace Battle
           // in.
           if (pet.clip.IsAnimExist(anim))
           {
-            UnitAction act = UnitAction.createAction(target, null, anim);
+            UnitAction act = UnitAction.createAction(pet, null, anim);
             if (act != null)
             {
-              target.startAction(act, true);
+              pet.startAction(act, true);
             }
           }
           else
