@@ -200,6 +200,8 @@ namespace Battle
       _clearWaiters();
       clearHandlers();
       command = null;
+      if (owner != null)
+        owner.removeEventListener(GameEvent.ANIM_CHANGE, _onAnimChange);
       owner = null;
       
       // Hands the params back to the pool, so nothing may use them after clear.
@@ -274,6 +276,8 @@ namespace Battle
       // ignored.
       if (oldAnim == animType)
       {
+        if (owner != null)
+          owner.removeEventListener(GameEvent.ANIM_CHANGE, _onAnimChange);
         dispatchEvent(new Event(GameEvent.ACTION_END));
         _onAnimEnd();
         return true;
