@@ -89,7 +89,7 @@ public class BattleTest : MonoBehaviour
   
   void Start()
   {
-    // _bInit guards against a second setup, but nothing shown sets it to true.
+    // _bInit guards against a second setup; it is set once Start has queued its tasks.
     if (_bInit) return;
     
     Input.imeCompositionMode = IMECompositionMode.On;
@@ -110,6 +110,7 @@ public class BattleTest : MonoBehaviour
         () => StartBattle(), "StartBattle"
       )
     );
+    _bInit = true;
   }
   
   static private bool _bInit = false;
