@@ -1,5 +1,6 @@
 using UnityEngine;
 using Common.Logger;
+using Logger = Common.Logger.Logger;
 
 /// <summary>
 /// Receives the native bundle-unpack result by its GameObject name, so that object is kept across
