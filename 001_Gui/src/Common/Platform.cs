@@ -134,8 +134,8 @@ namespace Common {
             questForm.setCancelText(noBtnTag);
             
             questForm.dialogResultAction += ShowQuestionDialogCallback;
-            // Closing the dialog reports false, so the callback may run twice, once with the
-            // answer and once with false.
+            // Closing the dialog reports false; the stored callback is cleared on its first
+            // use, so it runs only once.
             questForm.onClose += () => { ShowQuestionDialogCallback(false); };
             questForm.setCloseAsCancel(false);            
         }
@@ -148,8 +148,10 @@ namespace Common {
             // The form is cleared first so that a call made from inside the callback creates a new
             // dialog.
             questForm = null;
-            if (_showQuestionDialogCallback != null) {
-                _showQuestionDialogCallback(isPositiveResponse);
+            Action<bool> callback = _showQuestionDialogCallback;
+            _showQuestionDialogCallback = null;
+            if (callback != null) {
+                callback(isPositiveResponse);
             }
         }
 
