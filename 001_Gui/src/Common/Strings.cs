@@ -34,7 +34,7 @@ namespace Common
 			if(idx >= 0)
 			{
 				// если не id, то анализируем последний индекс - если есть других разделителей, то нет indx
-				if(isId(name) == false && idx == delimIdx || idx != delimIdx)
+				if(isId(name) || idx != delimIdx)
 				{
 					// For example "id:HERO|2" looks up "HERO_CS2", and "id:HERO" or "id:HERO|0"
 					// looks up plain "HERO".
