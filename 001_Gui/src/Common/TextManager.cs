@@ -43,8 +43,8 @@ namespace Common
 
 		private bool _loadReplacements()
 		{
-			// Newlines in values become "<br>" tags; applied to every loaded value.
-			mReplacement.Add("\n", "<br>");
+			// Escaped newlines ("\n" written in the file) in values become "<br>" tags; applied to every loaded value.
+			mReplacement.Add("\\n", "<br>");
 			return true;
 		}
 
