@@ -142,7 +142,7 @@ namespace Ext.MarketingStatistics
 				if(!String.IsNullOrEmpty(AppleVendorId))
 				{
 					addr += "&idfv=" + WWW.EscapeURL(AppleVendorId);
-					sig_arg += String.Format("{0};{1};{2}", sig_arg, AppleVendorId, "idfv");
+					sig_arg = String.Format("{0};{1};{2}", sig_arg, AppleVendorId, "idfv");
 				}
 
 				sig_arg += ";" + ApplicationSecret;
@@ -607,6 +607,7 @@ namespace Ext.MarketingStatistics
 
 				string sig = _MD5(sig_arg.ToString());
 				addr.AppendFormat("sig={0}", sig);
+				_worker.StartCoroutine(_sendConversionPing(addr.ToString()));
 
 				var addr_2 = new StringBuilder(GameCore.Instance.GameConfig.StatisticsBannerServer + "?");
 				hashKeys.ForEach(key => args.Remove(key));
