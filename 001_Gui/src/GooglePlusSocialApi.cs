@@ -147,7 +147,7 @@ public class GooglePlusSocialApi : SocialApi
     }
 
     /// <summary>
-    /// A failed load is dropped silently, and the pending user-data flow then never gets an answer.
+    /// A failed load is reported as a login error, so the pending user-data flow still gets an answer.
     /// Any gender other than "female" is mapped to Male.
     /// </summary>
     private void _OnPersonLoad(PersonResponse response)
@@ -162,6 +162,11 @@ public class GooglePlusSocialApi : SocialApi
             resultData.avatarUrl = response.person.image.url;
             resultData.sex = response.person.gender == "female" ? SocialUserData.Sex.Female : SocialUserData.Sex.Male;
             _OnGetMyUserDataAfterLoginCallback(resultData);
+        }
+        else
+        {
+            Log.e("Google Plus load person error: {0}", response.errorMsg);
+            OnLoginError(response.errorMsg);
         }
     }
 
