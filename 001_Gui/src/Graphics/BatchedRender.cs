@@ -672,7 +672,7 @@ namespace Graphics
                     }
                     source.vChannelIds = pVertA_Render;
                     source.renderBorderForGlyphs = ( ( theList[rect_list_index].Type & ImageRectType.RENDER_BORDER ) != 0 );
-                    rect_list_index += rect_offset;
+                    rect_list_index += rect_offset + 1;
                 }
                 else
                 {
