@@ -72,6 +72,7 @@ public class RenderTargetsManager
     {
         // Pages of lists 0 and 1 are emptied each frame, then at most one fully released shared
         // page is freed per call.
+        lock (mSharedTargets) {
         ClearTemporalTextures();
         for (int i = mSharedTargets[2].Count - 1; i >= 0; --i) {
             if (mSharedTargets[2][i].regions.IsReleased) {
@@ -80,6 +81,7 @@ public class RenderTargetsManager
                 mSharedTargets[2].RemoveAt(i);
                 break;
             }
+        }
         }
     }
 
@@ -157,12 +159,15 @@ public class RenderTargetsManager
                 }
             }
 
-            // No page had room, so a new 1024x1024 page is added; a request bigger than the page
-            // can yield a null region and fail below.
-            RectanglesList tmpSharedTextureRegions = new RectanglesList(RT_ATLAS_SIZE);
+            // No page had room, so a new 1024x1024 page is added; a request bigger than that gets
+            // a page large enough to hold it (a power of two, as the page's lines are).
+            int pageSize = RT_ATLAS_SIZE;
+            while (pageSize < Mathf.Max(width, height) + 2 * 2)
+                pageSize *= 2;
+            RectanglesList tmpSharedTextureRegions = new RectanglesList(pageSize);
             region = tmpSharedTextureRegions.Request(width + 2 * 2, height + 2 * 2);
             
-            rTexture = UnityRenderTargetPool.Instance.GetRT(RT_ATLAS_SIZE, RT_ATLAS_SIZE, (stageId < 2? "stage.atlas" + stageId: "shared.atlas"));
+            rTexture = UnityRenderTargetPool.Instance.GetRT(pageSize, pageSize, (stageId < 2? "stage.atlas" + stageId: "shared.atlas"));
             SharedRTData sdt = new SharedRTData();
             sdt.regions = tmpSharedTextureRegions;
             sdt.rTexture = rTexture;
