@@ -44,6 +44,7 @@ namespace Gui
         private bool _isEffectPlaying;
         private HintParams _hintParams;
         private AbilityHintForm _hintForm;
+        private bool _hasCustomTapHandler;
 
         /// <summary>
         /// One-shot callbacks: each is invoked once on animation completion and then cleared.
@@ -89,13 +90,14 @@ namespace Gui
         }
 
         /// <summary>
-        /// Replaces the default hint-on-tap behaviour. Clear re-adds _OnTap but does not remove
-        /// this handler, so after a Clear both run on a tap.
+        /// Replaces the default hint-on-tap behaviour. Clear does not re-add _OnTap once this
+        /// handler is set, so only this handler runs on a tap.
         /// </summary>
         public void setTapHandler(System.Action<TouchAreaWidget> handler)
         {
             if (_touchArea != null)
             {
+                _hasCustomTapHandler = true;
                 // Removing before adding keeps _OnTap from being subscribed twice.
                 _touchArea.tapped -= _OnTap;
                 _touchArea.tapped += handler;
@@ -310,7 +312,7 @@ namespace Gui
                 _abilityLvl.Visible = false;
             }
 
-            if (_touchArea != null)
+            if (_touchArea != null && !_hasCustomTapHandler)
             {
                 // Remove then add keeps exactly one _OnTap subscription however often Clear runs.
                 _touchArea.tapped -= _OnTap;
