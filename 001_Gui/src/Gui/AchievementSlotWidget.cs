@@ -244,7 +244,7 @@ namespace Gui
                         var levelImage = _levelImages[levelImageIndex];
                         // The wait form blocks input until the star effect finishes and the share
                         // dialog opens.
-                        _lockClaimState(true);
+                        _lockClaimState(levelImage != null && _view != null);
                         startStarEffect(levelImage, () =>
                             {
                                 _lockClaimState(false);
