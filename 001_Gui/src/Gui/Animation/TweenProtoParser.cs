@@ -7,6 +7,7 @@ namespace Gui.Animation
 	using Log = global::Log;
 	
 	using System;
+	using System.Globalization;
 	using System.Xml;
 	
 	using UnityEngine;
@@ -187,9 +188,9 @@ namespace Gui.Animation
 						case SET_VALUES:
 						{
 							// Values are separated by semicolons, so "1;0.5" gives {1, 0.5}.
-							// float.Parse uses the current culture, so the decimal separator
-							// depends on the locale.
-							var strValues = xmlReader.Value.Split(';').Select((s) => float.Parse(s)).ToArray();
+							// float.Parse uses the invariant culture, so the decimal separator
+							// is always a point.
+							var strValues = xmlReader.Value.Split(';').Select((s) => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
 							var floatValues = new float[strValues.Length];
 							for (int j = 0; j < floatValues.Length; ++j)
 								floatValues[j] = strValues[j];
@@ -233,7 +234,7 @@ namespace Gui.Animation
 						{
 							// Other attributes leave length at the default value of
 							// WaitTweenProto.
-							tweenProto.length = float.Parse(xmlReader.Value);
+							tweenProto.length = float.Parse(xmlReader.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						
@@ -273,7 +274,7 @@ namespace Gui.Animation
 						
 						case TWEEN_VALUES:
 						{
-							var strValues = xmlReader.Value.Split(';').Select((s) => float.Parse(s)).ToArray();
+							var strValues = xmlReader.Value.Split(';').Select((s) => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
 							var floatValues = new float[strValues.Length];
 							for (int j = 0; j < floatValues.Length; ++j)
 								floatValues[j] = strValues[j];
@@ -283,13 +284,13 @@ namespace Gui.Animation
 						
 						case TWEEN_DELAY:
 						{
-							tweenProto.delay = float.Parse(xmlReader.Value);
+							tweenProto.delay = float.Parse(xmlReader.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						
 						case TWEEN_LENGTH:
 						{
-							tweenProto.length = float.Parse(xmlReader.Value);
+							tweenProto.length = float.Parse(xmlReader.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						
