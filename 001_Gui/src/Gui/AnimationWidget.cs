@@ -204,9 +204,12 @@ public class AnimationWidget :
         if(mAnimation != null)
         {
             Animations.ISymbol anim = mAnimation.FindChild(path);
-            anim.CurLabel = label;
-            // Play takes an sbyte flag, so true becomes 1 and false becomes 0.
-            anim.Play((sbyte)(play ? 1 : 0), recursive);
+            if (anim != null)
+            {
+                anim.CurLabel = label;
+                // Play takes an sbyte flag, so true becomes 1 and false becomes 0.
+                anim.Play((sbyte)(play ? 1 : 0), recursive);
+            }
         }
     }
 
@@ -266,10 +269,12 @@ public class AnimationWidget :
             mAnimation.Update();
 
             // The progress threshold is just below 1 to allow for float rounding. The callback is
-            // not cleared here, so it fires on every update while progress stays at the end.
+            // cleared before it runs, so it fires once.
             if (mOnFinishEvent != null && mAnimation.RootProgress >= 0.99999f)
             {
-                mOnFinishEvent();
+                Action onFinish = mOnFinishEvent;
+                mOnFinishEvent = null;
+                onFinish();
             }
         }
     }
