@@ -219,7 +219,7 @@ namespace Gui
 			public Image GetImage(string theId)
 			{
 				_AtlasElement element;
-				if (!mElements.TryGetValue(theId, out element))
+				if (!mElements.TryGetValue(theId.ToLower(), out element))
 				{
 					return null;
 				}
@@ -260,13 +260,13 @@ namespace Gui
 
 			public bool ContainImage(string theId)
 			{
-				return mElements.ContainsKey(theId);
+				return mElements.ContainsKey(theId.ToLower());
 			}
 
 			/// <summary>
 			/// Fills the element table from the XML at layout and remembers texture as the atlas
-			/// texture path. Returns false only when the layout asset cannot be found; elements
-			/// from earlier loads stay in the table.
+			/// texture path. Returns false only when the layout asset cannot be found, leaving
+			/// earlier elements in place; otherwise the table is replaced.
 			/// </summary>
 			public bool Load(string layout, string texture)
 			{
@@ -283,6 +283,8 @@ namespace Gui
 					TextAsset ta = resource.Value();
 					bytes = ta.bytes;
 				}
+
+				mElements.Clear();
 
 				// The reader works on a copy of the asset bytes, so the asset can be released
 				// before parsing.
