@@ -108,6 +108,10 @@ namespace Gui
 		{
 			base._OnConstructed();
 			_setLabel();
+			if (_flip)
+			{
+				_Flip();
+			}
 		}
 
 		public void SetValues(int baseValue, int actualValue)
