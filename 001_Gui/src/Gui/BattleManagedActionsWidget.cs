@@ -196,7 +196,8 @@ namespace Gui
 		{
 			if (!_provider.IsInteractive)
 			{
-				mGrid.ActiveSlot = null;
+				if (mGrid != null)
+					mGrid.ActiveSlot = null;
 				updateSlotChoiceSelection(true);
 			}
 
@@ -243,7 +244,7 @@ namespace Gui
 			if (!_provider.IsInteractive)
 				return;
 
-			if (mGrid.ActiveSlot != null)
+			if (mGrid != null && mGrid.ActiveSlot != null)
 			{
 				int choice;
 				// The ability proto id is looked up among the provider's choices. When it is
