@@ -234,6 +234,11 @@ namespace Gui {
         void clear() {
             _firstAnswer = true;
             _battleId = 0;
+            _dialogText = string.Empty;
+            _lastResult = BattleQuestData.ResultTypes.UNKNOWN;
+            if (_lblDialog != null) {
+                _lblDialog.Text = string.Empty;
+            }
             var data = getData();
             if (data != null) {
                 data.removeEventListener(GameEvent.BATTLEQUEST_CHANGED, onQuestChange);
