@@ -26,11 +26,18 @@ namespace Gui
 			// removed when the form starts concealing.
 			_canCreateHole = false;
 			form.endAppearAction += _startCreateHole;
-			form.startConcealAction += _clearHole;
+			form.startConcealAction += _stopCreateHole;
 		}
 
 		private void _startCreateHole() {
 			_canCreateHole = true;
+		}
+
+		// Concealing also blocks the hole from being recreated. On fancy forms only
+		// endAppearAction enables it again.
+		private void _stopCreateHole() {
+			_canCreateHole = false;
+			_clearHole();
 		}
 
 		protected override void _OnDestroyed()
@@ -46,9 +53,6 @@ namespace Gui
 				Map.MapSurface.RemoveGlobalHole(_holeInfo);
 				_holeInfo = null;
 			}
-			// Clearing also blocks the hole from being recreated. On fancy forms only
-			// endAppearAction enables it again.
-			_canCreateHole = false;
 		}
 
 		public override void OnUpdateView()
