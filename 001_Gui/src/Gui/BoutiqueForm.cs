@@ -647,7 +647,10 @@ namespace Gui
 
                 // The baseline is rebuilt from the updated hero, and the pending changes are
                 // cleared.
-                _init(true);
+                if (_heroWidget != null)
+                    _init(true);
+                else
+                    resetChanges(true);
             }
 
             return true;
