@@ -80,11 +80,11 @@ namespace Gui
 
       private void _HandleImmunityTap()
       {
-         // Assumes the panel sits inside a HeroForm; the stat hints are shown only for the
-         // player's own hero, and another hero gets null.
+         // The stat hints are shown only for the player's own hero inside a HeroForm; another
+         // hero, or no HeroForm, gets null.
          HeroForm heroForm = this.FindAncestorByType<HeroForm>();
          List<CharacterData> paramsHint = null;
-         if (!heroForm.IsOther)
+         if (heroForm != null && !heroForm.IsOther)
          {
             paramsHint = GameData.heroParamsHints;
          }
