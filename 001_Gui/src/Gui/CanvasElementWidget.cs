@@ -503,7 +503,7 @@ namespace Gui
 		{
 			// Marks geometry for a full rebuild so it is recreated the next time the element is
 			// placed.
-			commitActions |= CommitAction.SpawnGeometry;
+			commitActions |= CommitAction.SpawnGeometry | CommitAction.SetTransform | CommitAction.SetColor;
 		}
 
 		/// <summary>
