@@ -107,7 +107,7 @@ namespace Gui {
 
 			float textWidth = currentText.GetTextSize().Width;
 			// Drops one character per pass until text plus ellipsis fits the width.
-			while(textWidth > Width) {
+			while(textWidth > Width && truncText.Length > 0) {
 				truncText = truncText.Substring(0, truncText.Length - 1);
 				currentText.SetText(AppendEllipsis(truncText));
 				textWidth = currentText.GetTextSize().Width;
