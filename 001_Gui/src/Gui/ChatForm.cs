@@ -353,7 +353,7 @@ public class ChatForm : Form, IFancyForm
 			if (!string.IsNullOrEmpty(msg))
 			{
 				// chat command
-				if (msg.IndexOf("/") == 0)
+				if (msg.IndexOf("/") == 0 || msg.IndexOf("\\") == 0)
 				{
 					// private send                        
 					if (Regex.IsMatch(msg, regPrivate))
