@@ -247,6 +247,7 @@ namespace Gui
             // Zeppelins are reused by index. Indices past the current count create new ones, so
             // the order of concerts must stay stable between updates.
             int concertCount = _zepps.Count - 1;
+            int zeppIndex = 0;
             for (int i = 0; i < Logic.GameData.concerts.Count; i++)
             {
                 Logic.ConcertData concert = Logic.GameData.concerts[i];
@@ -254,17 +255,21 @@ namespace Gui
                 if(concert.proto == null )
                     continue;
 
+                DateTime time = LogicSession.UnixTimeToDateTime(concert.stm * 1000d);
+                DateTime cTime = global::GameCore.LogicSession.serverTime;
+                TimeSpan relTime = time - cTime;
                 ZeppelinWidget zepp = null;
-                if (i > concertCount)
+                if (zeppIndex > concertCount)
                 {
                     zepp = (ZeppelinWidget)_time_line.SpawnChild("Concerts/Zeppelins/ZeppelinWidget" + _getZeppProtoId(concert.zeppelin));
                     _zepps.Add(zepp);
                     zepp.init(concert);
+                    zepp.X = timeToPos(relTime, time > cTime ? SCROLL_START_POS : SCROLL_START_POS + FINISH_OFFSET) - zepp.Width;
                     int pos = 0;
 
                     //height
 
-                    if ( i >> 1 << 1 == i)
+                    if ( zeppIndex >> 1 << 1 == zeppIndex)
                     {
                         //top position
                         pos = UnityEngine.Random.Range(ZEPP_TOP_POS, 130);
@@ -275,9 +280,9 @@ namespace Gui
                     }
 
                     // Проверка что ему есть место
-                    if (i > 0)
+                    if (zeppIndex > 0)
                     {
-                        Gui.ZeppelinWidget prev_zepp = _zepps[i - 1];
+                        Gui.ZeppelinWidget prev_zepp = _zepps[zeppIndex - 1];
                         // On overlap with the previous zeppelin, it is placed at the edge farther
                         // from the previous one.
                         if (zepp.X + zepp.Width > prev_zepp.X)
@@ -297,12 +302,9 @@ namespace Gui
                 }
                 else
                 {
-                    zepp = _zepps[i];
+                    zepp = _zepps[zeppIndex];
                 }
                 zepp.updateTickets(_tickets);
-                DateTime time = LogicSession.UnixTimeToDateTime(concert.stm * 1000d);
-                DateTime cTime = global::GameCore.LogicSession.serverTime;
-                TimeSpan relTime = time - cTime;
                 // Future concerts are measured from "now" and past ones from the finish zero
                 // point. The right edge of the zeppelin lands on the time position.
                 if (time > cTime)
@@ -313,6 +315,7 @@ namespace Gui
                 {
                     zepp.X = timeToPos(relTime, SCROLL_START_POS + FINISH_OFFSET) - zepp.Width;
                 }
+                zeppIndex++;
             }
 
         }
