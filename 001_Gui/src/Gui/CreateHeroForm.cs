@@ -374,6 +374,9 @@ namespace Gui {
 				// Anything other than a successful, valid reply counts as Invalid. A valid but
 				// non-unique name counts as Taken.
 				heroName_isChecking = false;
+				if (query.name != heroName) {
+					return true;
+				}
 				heroName_status = NameStatus.Invalid;
 
 				NetworkQueryEvent nqevt = evt as NetworkQueryEvent;
