@@ -259,7 +259,7 @@ namespace Gui
             List<RewardData> rewards = _data.getPromoRewards();
             // Event rewards need exactly CHAIN_SIZE entries. _currLevel must be 1 or more,
             // otherwise indexing by _currLevel - 1 goes out of range.
-            if (null == rewards || rewards.Count != DailyRewardData.CHAIN_SIZE)
+            if (null == rewards || rewards.Count != DailyRewardData.CHAIN_SIZE || _currLevel < 1)
             {
                 return;
             }
@@ -378,7 +378,7 @@ namespace Gui
 
         private void _animateCurrentDayPrize()
         {
-            if(null == _data)
+            if(null == _data || _currLevel < 1)
             {
                 return;
             }
