@@ -51,6 +51,7 @@ namespace Gui.Events
         {
             if (PromoEvent == null)
             {
+                Panel_PromoEventType = PromoEventType.TYPE_NONE;
                 DestroyPromoEventPanel();
                 return;
             }
