@@ -521,7 +521,7 @@ namespace Gui
 				// Tag syntax: '<', optional '/', name, then tag-specific values, then one
 				// character skipped as the closing '>'. The scans after '<' assume more text
 				// follows.
-				if(!bIgnoreFormat && sText[nPos] == '<')
+				if(!bIgnoreFormat && sText[nPos] == '<' && sText.IndexOf('>', nPos) >= 0)
 				{
 					++nPos;
 					while(char.IsWhiteSpace(sText[nPos]))
@@ -640,7 +640,7 @@ namespace Gui
 				
 				int nWordEnd = nPos;
 				// With formatting on, '<' ends a word so a tag may follow it without whitespace.
-				while(nWordEnd < nLength && (!char.IsWhiteSpace(sText[nWordEnd]) && (sText[nWordEnd] != '<' || bIgnoreFormat)))
+				while(nWordEnd < nLength && (!char.IsWhiteSpace(sText[nWordEnd]) && (sText[nWordEnd] != '<' || bIgnoreFormat || nWordEnd == nPos)))
 					++nWordEnd;
 				Token oWord = new WordToken(sText.Substring(nPos, nWordEnd - nPos));
 				nPos = nWordEnd;
@@ -1462,8 +1462,15 @@ namespace Gui
 				
 				public override void Parse(String sText, ref int nPos, int nLength)
 				{
-					string sValue = ParseSingleValueScheme(sText, ref nPos, nLength);
-					nLineSpacing = Convert.ToInt32(sValue);
+					try
+					{
+						string sValue = ParseSingleValueScheme(sText, ref nPos, nLength);
+						nLineSpacing = Convert.ToInt32(sValue);
+					}
+					catch(Exception)
+					{
+						Log.e("Can't parse \"line_spacing\" token at position " + nPos + " in: " + sText);
+					}
 				}
 				public override void ApplyToFormat(FormatContext context)
 				{
@@ -1576,7 +1583,7 @@ namespace Gui
 				protected void DoClone(TagImage src)
 				{
 					base.DoClone(src);
-					mImageRect = src.mImageRect.AddRef();
+					mImageRect = src.mImageRect != null ? src.mImageRect.AddRef() : null;
 					mImageSize = src.mImageSize;
 					mColor = src.mColor;
 					mOffset = src.mOffset;
@@ -1694,7 +1701,9 @@ namespace Gui
 					}
 					if(context.CanCarryOverText)
 						textBuilder.FinishWord(context);
-					// Throws when the image failed to load and mImageRect is null.
+					// An image that failed to load adds nothing.
+					if(mImageRect == null)
+						return;
 					textBuilder.AddGlyph(
 						new Line.ImagePlacer(context.GetMetadata(), mImageRect.Offset(0, 0), (int)GuiScreenInfo.RoundWidgetPos(mImageSize.height) + mOffset * 2 ),
 						new LineMetrics((int)GuiScreenInfo.RoundWidgetPos(mImageSize.width), height, ascent),
@@ -2200,8 +2209,8 @@ namespace Gui
 				}
 				public override Placer Clone()
 				{
-					// Shares the strike image without adding a reference.
-					return new WhiteSpacePlacer(metadata, width, image, resizable);
+					// Adds a strike image reference so each placer releases its own.
+					return new WhiteSpacePlacer(metadata, width, image != null ? image.AddRef() : null, resizable);
 				}
 				public override Graphics.ImageRect Place(int topLine, int baseLine, int bottomLine)
 				{
