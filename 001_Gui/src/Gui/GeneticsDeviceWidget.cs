@@ -185,6 +185,7 @@ namespace Gui
 				onReady = null;
 				sym.CurLabel = "fill";
 				sym.Play(0, false);
+				mProgress = 0.0f;
 
 				BootleProto = bottleProto;
 
