@@ -141,7 +141,7 @@ namespace Gui
         {
             var children = ChildList;
             var delta = 0;
-            for (int i = 0; i < ReadyFlaskCount; i++)
+            for (int i = 0; i < children.Count; i++)
             {
                 if (i < children.Count && (children[i] as NormalFlaskWidget) != null)
                 {
@@ -188,6 +188,15 @@ namespace Gui
                 _flasksOnShelf -= 1;
             });
             int workers = scheduledToDestroy.Count;
+            int count = 0;
+            foreach (var child in ChildList)
+            {
+                if (!(child is NormalFlaskWidget))
+                {
+                    _moveFlask(child, 0.6f, new Geom2d.Vector(_size.x * (_shelfCapacity - count - 1), 0f), true);
+                    count += 1;
+                }
+            }
 
             scheduledToDestroy.ForEach((wi) =>
             {
