@@ -126,6 +126,10 @@ namespace Gui
                 NetworkClient.SendQuery("shop.graveyard", model);
                 Destroy();
             }
+            else
+            {
+                Destroy();
+            }
         }
     }
 }
