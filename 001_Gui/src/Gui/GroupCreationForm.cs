@@ -333,7 +333,7 @@ namespace Gui
                 // Any emblem difference sends the request through the reals-cost path, even if the
                 // description also changed. In that case both changes go out together, and only
                 // after confirmation.
-                if (!emblem.equal(_emblem))
+                if (emblem != null && !emblem.equal(_emblem))
                 {
                     update = true;
 
