@@ -389,11 +389,11 @@ namespace Gui
 				return;
 			}
 
-			// Only the group listener is removed here, while the policy listener added below stays
-			// on the old group's policy.
+			// Both the group listener and the policy listener are removed from the old group here.
 			if (_curGroup != null)
 			{
 				_curGroup.removeEventListener(Logic.GameEvent.BECAME_DIRTY, _onGroupChange);
+				_curGroup.policy.removeEventListener(Logic.GameEvent.BECAME_DIRTY, _onPolicyChange);
 				_curGroup = null;
 			}
 
