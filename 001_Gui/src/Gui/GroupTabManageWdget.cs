@@ -604,7 +604,8 @@ namespace Gui
 
         void _scrollMoved(ScrollBarWidget sc)
         {
-            _scrollView.SetScrollPos(new Vector(0.0f, sc.ScrollPos));
+            if (_scrollView != null)
+                _scrollView.SetScrollPos(new Vector(0.0f, sc.ScrollPos));
         }
     }
 }
