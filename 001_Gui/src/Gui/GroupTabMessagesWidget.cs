@@ -89,7 +89,10 @@ namespace Gui
         {
             // The scroll view is created lazily in parseMessages; until then this call has no view
             // to move.
-            _scrollView.SetScrollPos(new Geom2d.Vector(0, sc.ScrollPos));
+            if (_scrollView != null)
+            {
+                _scrollView.SetScrollPos(new Geom2d.Vector(0, sc.ScrollPos));
+            }
         }
 
         /// <summary>
