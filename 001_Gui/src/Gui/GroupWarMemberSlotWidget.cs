@@ -251,6 +251,8 @@ namespace Gui
         {
             // -1 forces the next updateCoins to write the score label.
             _coinsLoot = -1;
+            _showAttackIcon = false;
+            _showDefendIcon = false;
             if (_attackIcon != null)
             {
                 _attackIcon.Visible = false;
@@ -359,6 +361,11 @@ namespace Gui
                 _fightBtn.Visible = isBattle && _warInfo.isYourWar();
             }
             
+            if (!isBattle)
+            {
+                _showAttackIcon = false;
+                _showDefendIcon = false;
+            }
             if (_attackIcon != null && !isBattle)
             {
                 _attackIcon.Visible = isBattle;
@@ -496,7 +503,7 @@ namespace Gui
                             _fightBtn.Text = String.Empty;
                         }
                     }
-                    _updateBtnRevenge(true);
+                    _updateBtnRevenge(_warInfo.status == (int)WarStatus.Battle);
                 }
             }
         }
