@@ -46,11 +46,16 @@ namespace Gui.Hud
         {
             if(_portraitArea != null)
             {
-                // Always draws the local player's portrait, even when a different hero is bound.
-                _heroLook.setLook(GameData.hero);
+                // Draws the portrait of the bound hero.
+                HeroData heroData = _HeroData();
+                if(heroData == null)
+                {
+                    return;
+                }
+                _heroLook.setLook(heroData);
                 // Old children are removed first so repeated updates do not stack portraits.
                 _portraitArea.DestroyChilds();
-                if(GameRender.customizer.unpackUnit(GameData.hero))
+                if(GameRender.customizer.unpackUnit(heroData))
                 {
                     HeroPortraitHelper.DrawHeroPortrait(_portraitArea.Size, GameRender.customizer.unitData, false).AttachTo(_portraitArea);
                 }
