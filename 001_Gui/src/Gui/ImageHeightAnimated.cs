@@ -79,11 +79,12 @@ namespace Gui
 
         private void _HandleCompleteEvent(int eventType, IBaseTween tween)
         {
-            // The callback is cleared after it runs so a later tween cannot call it a second time.
+            // The callback is cleared before it runs so a later tween cannot call it a second time.
             if (eventType == _TRIGGER_COMPLETED && (_animationComplete != null))
             {
-                _animationComplete(this);
+                var animationComplete = _animationComplete;
                 _animationComplete = null;
+                animationComplete(this);
             }
         }
 
