@@ -399,11 +399,12 @@ public sealed class InventoryWidget : AnchorWidget
 			}
 			if (items != null && items.Count > 0)
 			{
-				// A non-negative slot value is used directly as an index without a bounds check.
+				// A non-negative slot value is used directly as an index when it is in range.
 				// Otherwise the slot is looked up by item id.
 				if(item.slot >= 0)
 				{
-					result = items[(int)item.slot];
+					if (item.slot < items.Count)
+						result = items[(int)item.slot];
 				}
 				else if(item.id > 0)
 				{
@@ -623,12 +624,15 @@ public sealed class InventoryWidget : AnchorWidget
 
 	public void DestroySnapshots()
 	{
-		foreach (ItemSlotWidget itemSlot in _itemsBox)
-			itemSlot.Item = null;
-		foreach (ItemSlotWidget itemSlot in _itemsBattleBox)
-			itemSlot.Item = null;
-		foreach (ItemSlotWidget itemSlot in _itemsStudioBox)
-			itemSlot.Item = null;	
+		if (_itemsBox != null)
+			foreach (ItemSlotWidget itemSlot in _itemsBox)
+				itemSlot.Item = null;
+		if (_itemsBattleBox != null)
+			foreach (ItemSlotWidget itemSlot in _itemsBattleBox)
+				itemSlot.Item = null;
+		if (_itemsStudioBox != null)
+			foreach (ItemSlotWidget itemSlot in _itemsStudioBox)
+				itemSlot.Item = null;	
 	}
 	
 	public void highlightAll(bool highlight) 
