@@ -75,7 +75,7 @@ namespace Gui
     {
       // Checked before opening the login form so a player already at the limit never reaches the
       // friend list.
-      if (GameData.invitesData.lastTimeData.InvitesCountOnSameDay >= GameData.invitesData.configData.MaxCountInvitedFriendsPerDay)
+      if (GameData.invitesData.lastTimeData != null && GameData.invitesData.lastTimeData.InvitesCountOnSameDay >= GameData.invitesData.configData.MaxCountInvitedFriendsPerDay)
       {
         MessageForm.Warning("INVITE_FRIENDS_DAILY_LIMIT");
         return;
@@ -108,9 +108,8 @@ namespace Gui
         _fillDailyInviteStatus();
         if (GameData.invitesData.userInvites != null && GameData.invitesData.userInvites.rewardsPrototype != null && GameData.invitesData.userInvites.rewardsPrototype.Count>0)
         {
-          // OrderBy returns a new sequence that is not used here, so rewards stay in their stored
-          // order.
-          GameData.invitesData.userInvites.rewardsPrototype.OrderBy(rd => rd.friendsCount);
+          // Rewards are kept sorted by friend count.
+          GameData.invitesData.userInvites.rewardsPrototype = GameData.invitesData.userInvites.rewardsPrototype.OrderBy(rd => rd.friendsCount).ToList();
           _fillClaimedRewards();
           _showConfirmedRewards();
         }
@@ -164,12 +163,14 @@ namespace Gui
           // Only the last reached milestone decides; if it is beyond the last claimed index, the
           // take button replaces the progress bar.
           prevFork = GameData.invitesData.userInvites.GetLastClaimedRewardIndex() < i;
-          _progressWidgetsList[i].SetProgress(1.0f);
+          if (i < _progressWidgetsList.Count)
+            _progressWidgetsList[i].SetProgress(1.0f);
         }
         else
         {
           float progress = (float)realFriendsInvited/ (float)GameData.invitesData.userInvites.rewardsPrototype[i].friendsCount;
-          _progressWidgetsList[i].SetProgress(progress);
+          if (i < _progressWidgetsList.Count)
+            _progressWidgetsList[i].SetProgress(progress);
           _progress.Value = progress;
           _rewardProgressText.Format(realFriendsInvited, GameData.invitesData.userInvites.rewardsPrototype[i].friendsCount);
           realFriendsInvited = 0;
