@@ -86,8 +86,7 @@ namespace Gui
         public override void ResetOwnData()
         {
             base.ResetOwnData();
-            _dragSrc = null;
-            _dragDst = null;
+            clearDragState();
             _itemProto = null;
             _item = null;
             SetHightLight(false);
@@ -544,9 +543,9 @@ namespace Gui
         void _ShowActionsForm()
         {
             var action = InventoryUseButton.ItemAction.ITEM_INFO;
-            if (canUse)
+            if (canUse && Item != null)
             {
-                // Only reached when ItemProto is set; Item itself is assumed non-null here.
+                // Only reached when ItemProto is set; a prototype-only slot has no Item and keeps info only.
                 if (Item.canUse() || Item.isBag())
                 {
                     if (Item.isPresent())
@@ -801,6 +800,8 @@ namespace Gui
             }
             set
             {
+                if (_item != value)
+                    _currentBrokenState = null;
                 _item = value;
                 _itemProto = value != null ? value.proto : null;
                 _fullUpdate();
