@@ -944,8 +944,8 @@ namespace Gui
             if (_slotUpgrade != null)
                 _slotUpgrade.Item = item;
 
-            // Upgrade info is fetched again only for a different item than the one already
-            // previewed.
+            // _resetUpgradeSlot above clears the preview, so the upgrade info is fetched again even
+            // for the same item.
             if (_updatedItem == null || _updatedItem.id != item.id)
                 _requestUpgrade(item);
         }
@@ -965,6 +965,7 @@ namespace Gui
         void _resetUpgradeSlot()
         {
             _clear(true);
+            _updatedItem = null;
             if (_slotToUpgrade != null)
             {
                 _slotToUpgrade.canDrag = true;
