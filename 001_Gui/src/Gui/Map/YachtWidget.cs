@@ -56,6 +56,10 @@ namespace Gui.Map
 		
 		void IDynamicGeometrySource.UpdateGeometry(IDynamicGeometryBuffer buffer, Animations.Matrix2D transform)
 		{
+			if (_state == null)
+			{
+				return;
+			}
 			Geom2d.Vector origin = _state.currentOrigin + _state.diffProgress;
 			// Heading comes from Atan of the slope, so the tilt stays within ±90 degrees and
 			// leftward steps are not mirrored.
@@ -169,7 +173,6 @@ namespace Gui.Map
 			{
 				progress += delta / 50.0f;
 				
-				startFrom += progress;
 				_state.slope = startFrom + progress;
 				
 				bool ready = Mathf.Abs(progress - delta) < 0.01;
