@@ -85,6 +85,8 @@ namespace Gui
 			 	mGeometry.Release();
 			
 			mGeometry = geometry;
+			if (mOverrideMaterialName != null && mOverrideMaterial == null)
+				mOverrideMaterial = Graphics.UnityMaterialPool.Create(mOverrideMaterialName);
 			RefreshParams();
 			
 			// This makes the next UpdateGeometry rebuild the dynamic buffer once.
@@ -95,11 +97,11 @@ namespace Gui
 		{
 			if (mGeometry != null)
 			{
-                if (mOverrideMaterialName != null)
+                if (mOverrideMaterial != null)
                 {
                     // The holder's ownership passes to the geometry here and the field is cleared,
-                    // so a later refresh with the same name passes null rather than the same
-                    // holder twice.
+                    // so a later refresh leaves the geometry's material as it is rather than
+                    // passing the same holder twice.
                     mGeometry.ReplaceSharedMaterial(mOverrideMaterial);
                     mOverrideMaterial = null;
                 }
