@@ -308,7 +308,10 @@ namespace Gui
 
 			int skip = _pages[_tab] * _itemsOnPage[_tab];
 			if (list.Count > 0 && skip == list.Count)
-				skip = Mathf.Max(0, skip - _pages[_tab] * _itemsOnPage[_tab]);
+			{
+				_pages[_tab]--;
+				skip = Mathf.Max(0, skip - _itemsOnPage[_tab]);
+			}
 
 			// The blacklist comes from the chat client rather than the server, so it is paged
 			// locally.
