@@ -494,7 +494,7 @@ namespace Gui
                                   youAttacker.HasValue && youAttacker.Value == false && 
                                   GameData.heroGroup.CanRevenge(opponentHeroId);
 
-            bool ignoreRevengeAttackShield = true;
+            bool ignoreRevengeAttackShield = false;
             bool ignoreShield = _ignoreRevengeShield.Value;
 
             long? shet = data.data.getShet() != null ? (long?)data.data.getShet().Value : null;
