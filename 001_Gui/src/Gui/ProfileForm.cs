@@ -164,7 +164,7 @@ namespace Gui
             _updateShowGC();
 
             //order image
-            var texture = GameCore.MainSocialApi.GetOwnerUserData().avatarImage;
+            var texture = userData != null ? userData.avatarImage : null;
             if (texture != null)
             {
                 _img_avatar.Image = texture;
