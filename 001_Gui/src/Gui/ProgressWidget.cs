@@ -556,8 +556,7 @@ namespace Gui
         }
 
         /// <summary>
-        /// current is clamped to 0..max before dividing; a max of 0 produces NaN or infinity before
-        /// Value's clamp is applied.
+        /// current is clamped to 0..max before dividing; a max of 0 sets Value to 0.
         /// </summary>
         public void setValues(int current, int max)
         {
@@ -571,7 +570,7 @@ namespace Gui
                 current = 0;
             }
 
-            Value = ((float) current / max);
+            Value = max != 0 ? ((float) current / max) : 0f;
         }
     }
 }
