@@ -84,20 +84,22 @@ namespace Gui {
 
         private void _OnNextTrack( ButtonWidget w ) {
             if (_currentStation != null) {
+                // Locked before the call, so a Play or Error event raised during it unlocks again
+                // and isn't overwritten. A null result means nothing was started, so the lock is lifted.
+                LockGui(true);
                 var station = Radio.Manager.PlayNext(_currentStation);
-                if (station != null) {
-                    // The controls stay locked until the manager reports Play or Error for the new
-                    // track. A null result means nothing was started, so nothing is locked.
-                    LockGui(true);
+                if (station == null) {
+                    LockGui(false);
                 }
             }
         }
 
         private void _OnPrevTrack( ButtonWidget w ) {
             if (_currentStation != null) {
+                LockGui(true);
                 var station = Radio.Manager.PlayPrev(_currentStation);
-                if (station != null) {
-                    LockGui(true);
+                if (station == null) {
+                    LockGui(false);
                 }
             }
         }
