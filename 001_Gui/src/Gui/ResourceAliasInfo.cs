@@ -56,11 +56,13 @@ namespace Gui
                 Common.XmlAttributes.ReadAttributes(theReader, this);
                 if (!theReader.IsEmptyElement)
                 {
-                    // Every deeper node is read as a specialization; a later entry with the same
+                    // Every deeper element is read as a specialization; a later entry with the same
                     // locale and hd key replaces an earlier one.
                     int petrifiedDepth = theReader.Depth;
                     while (theReader.Read() && theReader.Depth > petrifiedDepth)
                     {
+                        if (theReader.NodeType != XmlNodeType.Element)
+                            continue;
                         Specialization spec = CreateLocaleReader();
                         Common.XmlAttributes.ReadAttributes(theReader, spec);
                         vLocaleSpecificNames[spec.key] = spec;
