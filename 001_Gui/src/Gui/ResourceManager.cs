@@ -125,7 +125,7 @@ namespace Gui
 			}
 			else if (GuiScreenInfo.IsHd())
 			{
-				image = _FindImage(_atlasesHd, imageId);
+				image = _FindImage(_atlasesHd, imageId) ?? _FindImage(_atlases, imageId);
 			}
 			else
 			{
