@@ -226,7 +226,7 @@ public abstract class RevengeBaseForm : DialogForm
 			Animations.ObjectPhotographer.MakeGray(portrait.Snapshot, grayPortrait);
 		}
 		
-		slot.setPortrait(portrait.Clone(), grayPortrait);
+		slot.setPortrait(portrait != null ? portrait.Clone() : null, grayPortrait);
 		return true;
 	}
 
