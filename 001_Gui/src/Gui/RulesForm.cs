@@ -105,8 +105,8 @@ namespace Gui
                  // Shows the 0:00-8:00 window of server time converted into local time by the
                  // server-to-local clock offset.
                  TimeSpan diffServTime = GameCore.LogicSession.serverTime.Subtract(DateTime.Now);
-                 TimeSpan startTime = new TimeSpan(0, 0, 0).Subtract(diffServTime);
-                 TimeSpan endTime = new TimeSpan(8, 0, 0).Subtract(diffServTime);
+                 TimeSpan startTime = new TimeSpan(new TimeSpan(0, 0, 0).Subtract(diffServTime).Ticks % TimeSpan.TicksPerDay + TimeSpan.TicksPerDay);
+                 TimeSpan endTime = new TimeSpan(new TimeSpan(8, 0, 0).Subtract(diffServTime).Ticks % TimeSpan.TicksPerDay + TimeSpan.TicksPerDay);
                  string startStr = string.Format("{0}:{1:00}", startTime.Hours, startTime.Minutes);
                  string endStr = string.Format("{0}:{1:00}", endTime.Hours, endTime.Minutes);
                  _text_rules.Format(startStr, endStr);
