@@ -591,16 +591,16 @@ namespace Gui
 				case ScrollBarOrientation.east:
 				    // This is the inverse of UpdateIndicator: the touch point becomes the thumb
 				    // centre. It divides by zero when the thumb fills the track.
-				    res = (thePos.x - mAnchor.x - mThumbButton.Width / 2        + 0.5f) / (w - mThumbButton.Width);
+				    res = (thePos.x - _scrollIndent.x - mThumbButton.Width / 2        + 0.5f) / (w - mThumbButton.Width);
 					break;
 				case ScrollBarOrientation.north:
-				    res = (h - thePos.y - mAnchor.y - mThumbButton.Height / 2   + 0.5f) / (h - mThumbButton.Height);
+				    res = (h - thePos.y + _scrollIndent.y - mThumbButton.Height / 2   + 0.5f) / (h - mThumbButton.Height);
 					break;
 				case ScrollBarOrientation.west:
-				    res = (w - thePos.x - mAnchor.x - mThumbButton.Width / 2    + 0.5f)  / (w - mThumbButton.Width);
+				    res = (w - thePos.x + _scrollIndent.x - mThumbButton.Width / 2    + 0.5f)  / (w - mThumbButton.Width);
 					break;
 				case ScrollBarOrientation.south:
-				    res = (thePos.y - mAnchor.y - mThumbButton.Height / 2       + 0.5f) / (h - mThumbButton.Height);
+				    res = (thePos.y - _scrollIndent.y - mThumbButton.Height / 2       + 0.5f) / (h - mThumbButton.Height);
 					break;
 			}
 			
