@@ -132,11 +132,11 @@ namespace Gui
 			Vector result = vec;
 			if(ScrollDiscreteStep != 0)
 			{
-				result = Vector.Zero;
+				result = vec;
 				int   steps = 0;
 				float delta = 0;
 				// Only one axis is snapped, x if it is enabled, else y; the other axis of the
-				// result is 0.
+				// result keeps its value.
 				if(enableAbscissaScroll)
 				{
 					steps = (int)(vec.x / ScrollDiscreteStep);
@@ -152,9 +152,9 @@ namespace Gui
 				if(Math.Abs(delta) > ScrollDiscreteStep / 2)
 					steps += Math.Sign(delta);
 				if(enableAbscissaScroll)
-					result.x += steps * ScrollDiscreteStep;
+					result.x = steps * ScrollDiscreteStep;
 				else if(enableOrdinateScroll)
-					result.y += steps * ScrollDiscreteStep;
+					result.y = steps * ScrollDiscreteStep;
 			}
 			return result;
 		}
@@ -257,12 +257,14 @@ namespace Gui
 			// Dragging further into an overscroll moves at half speed.
 			if(Vector.Scalar(contentDeltaGesture, overscroll) > 0)
 				contentDeltaGesture /= 2;
+			Vector prevScrollPos = scrollPos;
 			ScrollPos = scrollPos + contentDeltaGesture;
 			if(touch.type == TouchType.Hold)
 				touchVelocity = Vector.Zero;
 			else if(!Vector.Approximately(contentDeltaGesture, Vector.Zero))
 				touchVelocity = (touchVelocity + contentDeltaGesture / Time.smoothDeltaTime) / 2;
-			storedTouch = touch;
+			if(scrollPos != prevScrollPos)
+				storedTouch = touch;
 		}
 
 		void BreakGesture(Touch touch)
@@ -385,10 +387,9 @@ namespace Gui
 		/// <returns>x, y - координаты левого верхнего угла видимой области</returns>
 		public Vector GetScrollValue()
 		{
-			// Divides by the limit, so a zero limit on an axis gives NaN or infinity for that
-			// axis.
-			float hor = scrollPos.x / scrollLimit.x;
-			float ver = scrollPos.y / scrollLimit.y;
+			// Divides by the limit; a zero limit on an axis gives 0 for that axis.
+			float hor = scrollLimit.x != 0 ? scrollPos.x / scrollLimit.x : 0;
+			float ver = scrollLimit.y != 0 ? scrollPos.y / scrollLimit.y : 0;
 			return new Vector(hor, ver);
 		}
 
