@@ -344,8 +344,8 @@ namespace Gui
         }
 
         /// <summary>
-        /// Assigning ScrollPos does not raise moved by itself here; this class only follows
-        /// positions that the area or bar report through moved.
+        /// Assigning ScrollPos does not raise moved by itself here, so the visible items and offset
+        /// are moved back to the beginning directly.
         /// </summary>
         public void ScrollToBegin()
         {
@@ -354,6 +354,9 @@ namespace Gui
 
             if (_bar != null && _bar.ScrollPos != 0.0f)
                 _bar.ScrollPos = 0.0f;
+
+            if (_items != null)
+                _onScroll(0.0f);
         }
 
 
