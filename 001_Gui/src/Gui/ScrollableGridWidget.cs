@@ -248,11 +248,11 @@ namespace Gui
                     {
                         _scrollSizes.Add(scrollStep);
                         scrollLength += scrollStep;
+                        scrollStep = _grid.FillMode == GridWidget.GridFillMode.Cols ? itemSize.Width : itemSize.Height;
                     }
                     else
                     {
-                        // The first item of each new line does not update scrollStep, so a line's
-                        // size is carried over from the previous line's maximum.
+                        // Later items in the line raise scrollStep to the line's largest extent.
                         scrollStep = Math.Max(scrollStep, _grid.FillMode == GridWidget.GridFillMode.Cols ? itemSize.Width : itemSize.Height);
                     }
 
