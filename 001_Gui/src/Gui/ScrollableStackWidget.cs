@@ -196,9 +196,8 @@ namespace Gui
                 }
                 else if (_bar.Orientation == ScrollBarOrientation.north || _bar.Orientation == ScrollBarOrientation.south)
                 {
-                    // The vertical margin adds almost one item, not two, so the pool has one spare
-                    // view fewer than the horizontal case.
-                    _maxItemCount = (int)(Mathf.RoundToInt((Height + _itemSize.Height * 1.0f - 1.0f) / _itemSize.Height));
+                    // Vertical pool with almost two spare views for partly shown edge items.
+                    _maxItemCount = (int)(Mathf.RoundToInt((Height + _itemSize.Height * 2.0f - 1.0f) / _itemSize.Height));
                     _stack.Width = Width;
                     _stack.Axis = StackWidget.StackAxis.Y;
                 }
