@@ -374,8 +374,8 @@ namespace Gui
 		}
 
 		/// <summary>
-		/// The currency is picked from the right prototype only: the first nonzero of cost, ads1,
-		/// ads2, ads3, stars, reals. The left side is compared in that same currency, and both
+		/// Each prototype's currency is its first nonzero of cost, ads1, ads2, ads3, stars, reals.
+		/// Items are ordered by currency in that order first, then by amount, and both
 		/// prototypes must exist.
 		/// </summary>
 		public static int SortOnPrice(AbstractData left, AbstractData right)
@@ -385,6 +385,13 @@ namespace Gui
 
 			ItemProto leftProto = GameData.getItemProto(currentLeft.id);
 			ItemProto rightProto = GameData.getItemProto(currentRight.id);
+
+			int leftCurrency = _priceCurrency(leftProto);
+			int rightCurrency = _priceCurrency(rightProto);
+			if (leftCurrency != rightCurrency)
+			{
+				return leftCurrency.CompareTo(rightCurrency);
+			}
 
 			int leftCost = 0;
 			int rightCost = 0;
@@ -429,6 +436,19 @@ namespace Gui
 				string rightName = (rightProto != null) ? TextManager.Singleton.GetText(rightProto.name) : string.Empty;
 				return string.Compare(leftName, rightName);
 			}
+		}
+
+		private static int _priceCurrency(ItemProto proto)
+		{
+			int[] prices = { proto.cost, proto.ads1, proto.ads2, proto.ads3, proto.stars, proto.reals };
+			for (int i = 0; i < prices.Length; ++i)
+			{
+				if (prices[i] != 0)
+				{
+					return i;
+				}
+			}
+			return prices.Length;
 		}
 
 		protected virtual int _SortOnId(AbstractData left, AbstractData right)
