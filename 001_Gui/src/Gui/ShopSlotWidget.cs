@@ -313,6 +313,10 @@ namespace Gui
 		private void _OnInfoButton(ButtonWidget widget)
 		{
 			ShopItemData localData = _data;
+			if (localData == null)
+			{
+				return;
+			}
 			Item upgradeItem = null;
 			if (localData.useItemData != null && localData.useItemData.item != null)
 			{
@@ -431,9 +435,8 @@ namespace Gui
 		private void initItem(ShopItemData.ItemUseData useItemData)
 		{
 			SetButtonColor(YELLOW_SLOT_COLOR, YELLOW_STAR_COLOR);
-			// A null item is not rejected here, but the next lines read _proto, which keeps its
-			// value from before.
-			if (useItemData == null || useItemData.item != null && !setPrototype(useItemData.item.proto))
+			// A null item or a missing prototype leaves the slot yellow but without image or name.
+			if (useItemData == null || useItemData.item == null || !setPrototype(useItemData.item.proto))
                 return;			
 
             _inStoreTextBox.Visible = true;
@@ -537,6 +540,10 @@ namespace Gui
             _itemNameTextBox.Visible = false;
             _priceTextBox.Visible = false;
             _itemIconBig.Visible = false;
+            if (_itemIconSmall != null)
+            {
+                _itemIconSmall.Visible = false;
+            }
             // The star also gets the slot grey here, not GREY_STAR_COLOR.
             SetButtonColor(GREY_SLOT_COLOR, GREY_SLOT_COLOR);
 			_inStoreTextBox.Visible = false;
