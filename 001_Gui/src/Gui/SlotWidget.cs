@@ -147,6 +147,8 @@ namespace Gui{
 				_columns = (int)Mathf.Round((Height + _cellDY)/(_cellH + _cellDY));
 			else
 				_columns = (int)Mathf.Round((Width + _cellDX)/(_cellW + _cellDX));
+			if(_columns < 1)
+				_columns = 1;
 			if(_columnsMax > 0)
 				_columns = _columnsMax;
 			if(numVisible == 0)
