@@ -136,6 +136,8 @@ namespace Gui.Studio.ActionsPanel
       _item = item;
       if (_item != null)
         _proto = _item.proto;
+      else
+        _proto = null;
       InvalidateData();
     }
 
