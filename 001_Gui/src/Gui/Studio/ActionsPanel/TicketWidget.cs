@@ -26,8 +26,8 @@ namespace Gui.Studio.ActionsPanel
 
     protected override bool _UseItem()
     {
-      // The free ticket is claimed through the server first, then the base use still runs for any
-      // owned ticket.
+      // The free ticket is claimed through the server first; an owned ticket is only used when no
+      // free ticket is available.
       if (GameData.hasFreeTicket)
       {
         // use ticket
@@ -37,6 +37,7 @@ namespace Gui.Studio.ActionsPanel
           ShopBuyMessageForm._processUseBuyResult(msg, ticketProto.id);
         Audio.SoundManager.PlaySoundCoroutine("click_plus");
         GameData.notificationData.clearNotification("ticket");
+        return true;
       }
       return base._UseItem();
     }
