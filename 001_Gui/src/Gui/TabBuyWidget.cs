@@ -107,10 +107,17 @@ namespace Gui
         {
             var ind = _currState;
 
-            // The selected index maps directly into accountsShopData, while buttons were filled
-            // only from paid account items, so both lists line up only when every item qualifies.
+            // The selected index counts only paid account items, the same way buttons were filled.
             if (GameData.accountsShopData != null && (int)ind < GameData.accountsShopData.Count && (int)ind >= 0)
-                return GameData.accountsShopData[(int)ind] as ShopData;
+            {
+                var n = 0;
+                foreach (ShopData item in GameData.accountsShopData)
+                {
+                    ClubItemProto cip = GameData.getItemProto(item.id) as ClubItemProto;
+                    if (cip != null && cip.isAccount() && cip.reals > 0 && n++ == (int)ind)
+                        return item;
+                }
+            }
 
             return null;
         }
