@@ -177,11 +177,14 @@ namespace Gui.TaskQuests
 
 			Subs(0, GameData.hero.name, GameData.hero.sex, GameData.hero.classID);
 			Subs(9, _data.buildRewardText(GameRender.IconSize.BIG, 16777215));
-			// proto is dereferenced here and below without the null check used above.
-			Subs(1, proto.getAvatar().name);
-			Subs(10, Common.TextHelper.MakeTimeDiff(proto.duration * 1000L));
+			// proto-dependent values are set only when the prototype exists.
+			if (proto != null)
+			{
+				Subs(1, proto.getAvatar().name);
+				Subs(10, Common.TextHelper.MakeTimeDiff(proto.duration * 1000L));
 
-            _lblTitle.Text = TextManager.Singleton.GetText(proto.name);
+	            _lblTitle.Text = TextManager.Singleton.GetText(proto.name);
+			}
             _lblTime.Visible = (_data.expiredTime > 0);
 			_lblReward.Text = _data.buildRewardText(GameRender.IconSize.BIG, 16777215);
 			_lblReward.setItems(_data.getRewardItems());
@@ -189,11 +192,11 @@ namespace Gui.TaskQuests
 			string progress = string.Empty;
 			// Falls back to the start text for Daily quests without progress text; otherwise the
 			// text stays empty.
-			if (TextManager.Singleton.IsText(proto.textProgress))
+			if (proto != null && TextManager.Singleton.IsText(proto.textProgress))
 			{
 				progress = proto.textProgress;
 			} else 
-			if (proto.type == "Daily")
+			if (proto != null && proto.type == "Daily")
 			{
 				progress = proto.textStart;
 			}
