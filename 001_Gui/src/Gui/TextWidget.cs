@@ -487,8 +487,8 @@ namespace Gui {
             // from the previous round's result. Round n asks for a change of -2n, so round 3 gives
             // -6.
             string oldText = Text;
-            float width = Width - TextIndent.left - TextIndent.right;
-            float height = Height - TextIndent.top - TextIndent.bottom;
+            float width = Width;
+            float height = Height;
             int roundFontSize = 0;
             // At most six rounds are tried, a change of -12 at most. The text may still overflow
             // after the last round.
