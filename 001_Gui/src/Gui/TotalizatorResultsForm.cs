@@ -311,7 +311,10 @@ namespace Gui
                 return new History.RestoreAction(() =>
                 {
                     TotalizatorResultsForm form = TotalizatorResultsForm.Spawn(this._tote);
-                    form._selectParticipant(participant, _selectedStage);
+                    if (participant != null)
+                    {
+                        form._selectParticipant(participant, _selectedStage);
+                    }
                     return true;
                 });
             }
@@ -323,8 +326,7 @@ namespace Gui
             if (data != null)
             {
                 // Selecting a participant opens their last battle stage. If a participant has no
-                // battles, the index is -1; _selectStage does not reject it, and battles[-1]
-                // throws.
+                // battles, the index is -1, which _selectStage ignores.
                 _selectParticipant(data.participant, data.participant.battles.Count - 1);
             }
             else
@@ -438,9 +440,9 @@ namespace Gui
 
         private void _selectStage(int index)
         {
-            // Indices at or past the battle count are ignored, so pressing a blank stage button
-            // changes nothing.
-            if(participant == null || participant.battles == null || index >= participant.battles.Count)
+            // Negative indices and indices at or past the battle count are ignored, so pressing a
+            // blank stage button changes nothing.
+            if(participant == null || participant.battles == null || index < 0 || index >= participant.battles.Count)
             {
                 return;
             }
@@ -699,7 +701,8 @@ namespace Gui
             }
             else
             {
-                GameData.getHero(itemData.participant.heroId, HeroPortraitHandler);
+                ParticipantItemData requestedItem = itemData;
+                GameData.getHero(itemData.participant.heroId, e => _data != requestedItem || HeroPortraitHandler(e));
             }
         }
 
@@ -714,8 +717,8 @@ namespace Gui
             Units.UnitData unitData = HeroPortraitWidgetBase.GetUnitData(data);
             GeometrySnapshot snapshot = HeroPortraitHelper.DrawHeroPortrait(HeroPortraitToteWidget.portraitSize, unitData);
 
-            // By the time the hero data arrives, this recycled row may be bound to another item.
-            // The snapshot is then stored on whatever item the row currently holds.
+            // Responses that arrive after this recycled row was bound to another item are dropped
+            // before this handler runs, so the snapshot is stored on the item that requested it.
             ParticipantItemData itemData = _data as ParticipantItemData;
             if (itemData != null)
             {
