@@ -178,7 +178,7 @@ namespace Gui
 			if(_heroData != null)
 				_updateAbilities();
 		    // Masters' abilities are laid out once, and only after the hero has a positive id.
-		    if (!_abilitiesInited && _heroData.id > 0)
+		    if (!_abilitiesInited && _heroData != null && _heroData.id > 0)
 		    {
 		        _initMastersAbilities();
 		        _abilitiesInited = true;
@@ -572,8 +572,8 @@ namespace Gui
 			if (master != null)
 			{
 				_selectedMasterId = master.id;
-				// Switches the button layout by master tag name, Master1..Master3.
-				_buttonsStates.Switch(((MastersTags)master.id).ToString());
+				// Presses the master tab by master tag name, Master1..Master3.
+				_tabButtons.PressedButtonTag = ((MastersTags)master.id).ToString();
 			}
 		}
 
@@ -607,7 +607,7 @@ namespace Gui
 			_programStats.SetProgramValues();
 		    int ablTargetInd = -1;
 		    // Finds the slot showing the program's ability. If none shows it, no animation runs
-		    // and the wait overlay stays up.
+		    // and the wait overlay is closed at once.
 		    for (int i = 0; i < _abilsOrdered.Count; ++i)
 		    {
 				if (_abilsOrdered[i].getData() is Ability)
@@ -635,6 +635,12 @@ namespace Gui
 		        // trained ability. With 5 slots and the target at index 3, iters = 5*2 + 3 = 13,
 		        // and 13 % 5 lands on slot 3.
 		        animData.StartAnimation(_abilsOrdered, _abilsOrdered.Count*2 + ablTargetInd);
+		    }
+		    else
+		    {
+		        WaitForm.hide(WAIT_PARAM);
+		        WaitForm.EnableClock(true);
+		        IsAnimating = false;
 		    }
 		}
 
