@@ -494,6 +494,7 @@ namespace Gui
                 }
 
                 bool handled = false;
+                bool capturedHere = false;
 
                 for (int i = 0; i < _currentWidgets.Count; ++i)
                 {
@@ -506,6 +507,7 @@ namespace Gui
                         if (actualTouchType == TouchType.Begin)
                         {
                             _touchedWidget = _currentWidgets[i].widget;
+                            capturedHere = true;
                         }
                         Touch tutorialTouch = new Touch()
                         {
@@ -531,6 +533,7 @@ namespace Gui
                             if (actualTouchType == TouchType.Begin)
                             {
                                 _touchedWidget = _touchableWidgets[i];
+                                capturedHere = true;
                             }
                             Touch tutorialTouch = new Touch()
                             {
@@ -544,7 +547,7 @@ namespace Gui
                     }
                 }
 
-                if (_touchedWidget != null)
+                if (_touchedWidget != null && !capturedHere)
                 {
                     Touch tutorialTouch = new Touch()
                     {
@@ -862,6 +865,7 @@ namespace Gui
 						// widget is left subscribed twice.
 						_releaseCurrentWidgets();
 						_findSnapWidgets(_currentSnap, _currentForm);
+						if (_currentSnap == null) return;
 						_startMapAnimation = true;
 					}
 				}
@@ -1827,6 +1831,14 @@ namespace Gui
 
         private void _releaseTouchableWidgets()
         {
+            foreach (var widget in _touchableWidgets)
+            {
+                ItemSlotWidget slot = widget as ItemSlotWidget;
+                if (slot != null && !_currentWidgets.Exists(w => w.widget == slot))
+                {
+                    slot.endDrag -= _onEndDrag;
+                }
+            }
             _touchableWidgets.Clear();
         }
 
