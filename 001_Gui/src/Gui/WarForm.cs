@@ -636,6 +636,25 @@ namespace Gui
         _warInfo = warInfo;
         _curStatus = -1;
 
+        foreach (var memberData in _sideMembers)
+        {
+          foreach (var memberSlot in memberData.Value)
+          {
+            memberSlot.RemoveDataListeners();
+          }
+        }
+        _sideMembers.Clear();
+        if (_scrollableStackLeft != null)
+        {
+          _scrollableStackLeft.Destroy();
+          _scrollableStackLeft = null;
+        }
+        if (_scrollableStackRight != null)
+        {
+          _scrollableStackRight.Destroy();
+          _scrollableStackRight = null;
+        }
+
         List<GroupWarMemberData> leftMembers, rightMembers;
 
         // In the hero's own war, the hero's group goes on the left. For any other war, attackers
@@ -845,7 +864,7 @@ namespace Gui
 
       var slots = new List<GroupWarMemberSlotWidget>();
       // Dictionary.Add throws if a side is already present. An empty or null member list adds no
-      // entry, and _sortMembers then indexes _sideMembers directly.
+      // entry, and _sortMembers then finds no slots for that side.
       _sideMembers.Add(side, slots);
 
       for (int i = 0; i < membersData.Count; ++i)
@@ -908,7 +927,8 @@ namespace Gui
       }
       _setCheckSortState(slotsType);
 
-      List<GroupWarMemberSlotWidget> slots = _sideMembers[slotsType];
+      List<GroupWarMemberSlotWidget> slots;
+      _sideMembers.TryGetValue(slotsType, out slots);
       ScrollView scrollView = (slotsType == SLOTS_LEFT) ? _scrollViewLeft : _scrollViewRight;
       StackWidget stackWidget = (slotsType == SLOTS_LEFT) ? _scrollableStackLeft : _scrollableStackRight;
 
