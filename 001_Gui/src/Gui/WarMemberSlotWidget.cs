@@ -95,6 +95,13 @@ namespace Gui
         /// </summary>
         public virtual void initMemberData(Logic.GroupWarMemberData hero, Logic.WarInfoData warInfo, bool externalPortrait)
         {
+            if (_inReanimation)
+            {
+                _levelImage.Visible = true;
+                _heroPortrait.showPortrait(true);
+                if (_deadImage != null)
+                    _deadImage.Visible = false;
+            }
             _inReanimation = false;
             _warInfo = warInfo;
 
