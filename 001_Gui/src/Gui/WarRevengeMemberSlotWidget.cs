@@ -239,8 +239,8 @@ namespace Gui
 			}
 			else
 			{
-				// _state is not reset here, so a slot that expired from Reanimation or Defence
-				// keeps that state and its timer image until initMemberData runs again.
+				// Once both timers have expired the slot returns to Normal.
+				_state = State.Normal;
 				_enabled = true;
 			}
 			
