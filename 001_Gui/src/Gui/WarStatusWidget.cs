@@ -183,6 +183,7 @@ namespace Gui {
                     break;
             }
 
+            WarCrowdWidget oldCrowdLeft = _groupWarCrowdLeft;
             _switchStatus.Switch(switcherTag);
 
             // Preparation leaves _statusTime unchanged and war leaves both time fields unchanged,
@@ -241,6 +242,8 @@ namespace Gui {
                 }
                     break;
             }
+
+            needUpdateCrowd = needUpdateCrowd || oldCrowdLeft != _groupWarCrowdLeft;
 
             if (_group.warStatus == (Int32)WarStatus.Peace) {
                 if (_lblStatusTime != null) {
