@@ -164,7 +164,7 @@ namespace Gui
 
 		/// <summary>
 		/// Maps a scroll position to an index, where index i sits at position -labelHeight*i. With
-		/// offset, half a label is subtracted so the switch happens halfway between entries.
+		/// offset, the position moves half a label away from zero so the switch happens halfway between entries.
 		/// Example: height 64, position -100 becomes -132, and -ceil(-2.06) gives 2.
 		/// </summary>
 		private int ComputeIndexAt(float position, bool offset, bool clamp)
@@ -172,7 +172,7 @@ namespace Gui
 			int result = 0;
 			if (offset)
 			{
-				position -= this.labelHeight / 2;
+				position += (position > 0) ? this.labelHeight / 2 : -this.labelHeight / 2;
 			}
 
 			if (position > 0)
@@ -391,7 +391,7 @@ namespace Gui
 				for (int i = 0; i != toBeRemoved; ++i)
 				{
 					// Remove existing labels. Note: we must purge pending invalidation!
-					var index = this.labels.Count - 1 - i;
+					var index = this.labels.Count - 1;
 					// Labels are cleared before removal so no pending invalidation is left on a
 					// detached label.
 					this.labels[index].Clear();
