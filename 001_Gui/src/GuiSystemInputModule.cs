@@ -262,7 +262,7 @@ public class GuiSystemInputModule : BaseInputModule
     /// </summary>
     private static float MmToPx(float mm)
     {
-        float dpi = (Platform.Editor) ? 96 : Screen.dpi;
+        float dpi = (Platform.Editor || Screen.dpi <= 0f) ? 96 : Screen.dpi;
         float width = GuiScreenInfo.Width;
         float iw = 25.4f * (width / dpi);
 		float mmtoiw = mm / iw;
