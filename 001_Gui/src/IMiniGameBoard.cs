@@ -111,6 +111,7 @@ public abstract class IMiniGameBoard : AnimationObject
 				}
 			}
 			
+			if (mTable != null)
 			for (int i = 0; i < SIZE; ++i)
 			{
 				for (int j = 0; j < SIZE+1; ++j)
@@ -132,7 +133,7 @@ public abstract class IMiniGameBoard : AnimationObject
 			{
 				bool isInAction = mIsInAction;
 				
-				if (!isInAction)
+				if (!isInAction && mTable != null)
 				{
 					// Loops stop at the first busy token; the extra row SIZE is included.
 					for (int i = 0; i < SIZE && !isInAction; ++i)
@@ -154,6 +155,12 @@ public abstract class IMiniGameBoard : AnimationObject
 		{
 			// Calling Construct again tears down the previous pools and animations first.
 			if (IsConstructed) Deconstruct();
+			
+			if (mTable == null)
+			{
+				mTable = new Token[SIZE][];
+				for (int i = 0; i < SIZE; ++i) mTable[i] = new Token[SIZE+1];
+			}
 			
 			mTokenAnimsPool = new TokenAnimsPool();
 			mSparklesPool = new SparklesPool(30);
