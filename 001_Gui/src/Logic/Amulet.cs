@@ -109,7 +109,7 @@ namespace Logic
 									       + TextManager.Singleton.GetText("LVL")
 									       + Gui.FormattedText.getColored(TextManager.Singleton.ParseAndFormat("LABEL_LVL_BRACES", new object[] { "+" + abil }), color);
 								else
-									res += Gui.FormattedText.getColored(abilityProto.name, color) + " " + TextManager.Singleton.ParseAndFormat("LABEL_LVL_BRACES", new object[] { "+" + abil });
+									res += Gui.FormattedText.getColored(TextManager.Singleton.GetText(abilityProto.name), color) + " " + TextManager.Singleton.ParseAndFormat("LABEL_LVL_BRACES", new object[] { "+" + abil });
 							}
 				}
 
