@@ -332,6 +332,7 @@ namespace Logic
             string url = GameCore.getBattleUrl(battleId);
             if (string.IsNullOrEmpty(url))
             {
+                Gui.WaitForm.hide(REQ_GET_BATTLE);
                 _battleFormsStopWaitOnFail();
                 return;
             }
@@ -737,7 +738,7 @@ namespace Logic
                 _dec_fight = 1;
                 lastCowardHeroId = 0;
                 // A live fight is stepped by the server and shown at once, without a download.
-                _startManagedBattle(model.battleData.battleId, 0, model.managedBattleData, false);
+                _startManagedBattle((model.battleData != null) ? model.battleData.battleId : 0, 0, model.managedBattleData, false);
             }
             else if (model.battleData != null && model.battleData.battleId != 0)
             {
