@@ -75,8 +75,9 @@ namespace Logic
             if (collData != null)
             {
                 collData.parse(protoModel.collection);
-                // protoModel.list is not null-checked here, unlike in the list handlers.
-                GameData.parseCollectionsData(protoModel.list.collections);
+                // protoModel.list is null-checked here, as in the list handlers.
+                if (protoModel.list != null && protoModel.list.collections != null)
+                    GameData.parseCollectionsData(protoModel.list.collections);
             }
         }
 
