@@ -60,9 +60,9 @@ namespace Logic
 
         public static EquipData from(UnitData.EquipClass equipClass, UnitData data)
         {
-            // The indexer throws if data.equip has no entry for equipClass; only NONE and null are
-            // checked here.
-            if (equipClass != UnitData.EquipClass.NONE && data != null && data.equip != null)
+            // Returns null for NONE, for null data, and when data.equip has no entry for
+            // equipClass.
+            if (equipClass != UnitData.EquipClass.NONE && data != null && data.equip != null && data.equip.ContainsKey(equipClass))
             {
                 return new EquipData(0, data.equip[equipClass].Key, data.getEquipType(equipClass), data.getEquipColorNum(equipClass));
             }
