@@ -57,6 +57,7 @@ namespace Logic.Group {
 				case 6:
 					MapRegion mapRegionOccupied = new MapRegion();
 					mapRegionOccupied.parse(data, false);
+					mapRegionOccupied.win = true;
 					return mapRegionOccupied;
 				case 7:
 					WarStartEvent warStartEvent = new WarStartEvent();
