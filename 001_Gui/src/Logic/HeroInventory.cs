@@ -675,7 +675,7 @@ namespace Logic
         {
             // The target's highlight is read before resetHighlight clears it; it decides whether
             // the move request is sent.
-            bool needToMove = toSlot.IsHighlighted;
+            bool needToMove = toSlot != null && toSlot.IsHighlighted;
             resetHighlight();
             if (fromSlot == null || toSlot == null || fromSlot == toSlot)
                 return;
