@@ -35,7 +35,8 @@ namespace Logic
                 if (resource != null)
                 {
                     // The text is copied so it stays usable after the resource is released.
-                    protoData.Add(new KeyValuePair<ProtoDataLoader, string>(proto, resource.Value() != null ? string.Copy(resource.Value().text) : null));
+                    if (resource.Value() != null)
+                        protoData.Add(new KeyValuePair<ProtoDataLoader, string>(proto, resource.Value() != null ? string.Copy(resource.Value().text) : null));
                     resource.Release();
                 }
                 
