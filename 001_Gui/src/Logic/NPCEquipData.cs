@@ -157,7 +157,7 @@ namespace Logic
 							List<byte> colors = set[modelId];
 
 							int colorIndex = r.Next(colors.Count);
-							byte color = colors[colorIndex];
+							byte color = colors.Count > 0 ? colors[colorIndex] : (byte)0;
 
 							res.equip[i] = modelId;
 							res.colors[i] = color;
@@ -187,16 +187,16 @@ namespace Logic
 
 				if(set != null)
 				{
-					// hasRandom is overwritten for every slot and every model, so only the last
-					// model checked decides it.
-					hasRandom = set.Count > 1;
+					// hasRandom is set once any slot has several models or any model has
+					// several colors.
+					hasRandom |= set.Count > 1;
 
 					short justId = 0;
 					byte justColor = 0;
 					bool firstIter = true;
 					foreach (KeyValuePair<short, List<byte>> pair in set)
 					{
-						hasRandom = pair.Value.Count > 1;
+						hasRandom |= pair.Value.Count > 1;
 						if(firstIter)
 						{
 							firstIter = false;
