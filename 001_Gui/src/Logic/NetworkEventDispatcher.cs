@@ -308,7 +308,7 @@ namespace Logic
 
 			// Hides the wait screen under the same key that the timeout path shows it with
 			// ("send:" + full command).
-			WaitForm.hide ("send:" + cmd + "." + subCmd);
+			WaitForm.hide ("send:" + cmd + (string.IsNullOrEmpty(subCmd) ? "" : "." + subCmd));
 
 			// Change notifications are applied before the feature handler runs, so handlers see
 			// updated data.
@@ -362,8 +362,8 @@ namespace Logic
 		#endregion
 		
 		/// <summary>
-		/// The message is sent immediately if it is at the head; otherwise the head is re-sent,
-		/// since sending reads only index zero.
+		/// The message is sent immediately if it is at the head; otherwise it is sent once the
+		/// requests ahead of it are answered or time out.
 		/// </summary>
 		public void pushMsg(ClientMsg msg)
 		{
