@@ -456,7 +456,7 @@ namespace Logic
 
                 // Daily, Unique, Repeated and Promo quests never get a screen button, and no more
                 // quests are placed than there are buttons.
-                if (questAvatar != null && questAvatar.screen == screenName && widgtetList.Count > cButton
+                if (questAvatar != null && questAvatar.screen == screenName && widgtetList.Count > 0
                     &&  (type != "Daily" && type != "Unique" && type != "Repeated" && type != "Promo"))
                 {
                     // A button whose name matches the image is reused and taken off the free list;
@@ -465,13 +465,10 @@ namespace Logic
                     QuestButtonWidget btn =  widgtetList.Find( btn_ => btn_.Name.EndsWith(questAvatar.image) );
                     if (btn == null)
                     {
-                        btn = widgtetList[cButton];
+                        btn = widgtetList[0];
                         ++cButton;
                     }
-                    else
-                    {
-                        widgtetList.Remove(btn);
-                    }
+                    widgtetList.Remove(btn);
 
                     btn.Visible = true;
                     btn.setQuestImage(questData, true);
