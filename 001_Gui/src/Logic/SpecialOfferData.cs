@@ -141,9 +141,9 @@ namespace Logic
 
         private bool _isAllowedToShow()
         {
-            // Proceeds when only one of the two is null; both must be non-null for the loop to
+            // Returns false when either of the two is null; both must be non-null for the loop to
             // run.
-            if (showConditions == null && GameData.specialOfferChecker == null)
+            if (showConditions == null || GameData.specialOfferChecker == null)
             {
                 return false;
             }
