@@ -84,6 +84,7 @@ namespace Logic
 			}
 			clearHandlers();
 			diffData.Clear();
+			isInited = false;
 		}
 		
 		/// <summary>
