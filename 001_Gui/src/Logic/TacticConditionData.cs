@@ -112,15 +112,15 @@ namespace Logic
 		}
 
 		/// <summary>
-		/// Puts the saved objects themselves into tactics, not copies, so the two lists share
-		/// entries until the next updateSave.
+		/// Puts copies of the saved objects into tactics, so later edits do not change the
+		/// snapshot.
 		/// </summary>
 		public void loadFromSave ()
 		{
 			this.tactics = new List<TacticData> ();
 			
 			foreach (TacticData data in this.savedTactics) {
-				this.tactics.Add (data);
+				this.tactics.Add (data.copy ());
 			}
 		}
 		
