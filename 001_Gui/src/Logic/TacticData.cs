@@ -64,7 +64,7 @@ namespace Logic
         {
             int pos = (position - 1)*2;
 
-            if(this.cond[pos - 1] != AND && this.cond[pos - 1] != OR)
+            if(pos > 0 && this.cond[pos - 1] != AND && this.cond[pos - 1] != OR)
             {
                 this.cond[pos - 1] = OR;                
             }
