@@ -140,9 +140,16 @@ namespace Logic
                 if(_needShowCurrrentTote)
                 {
                     _needShowCurrrentTote = false;
-                    // Cleared before the call so that if the refetched tote is still past its
-                    // time, only one more request is sent, not a loop through the flag.
-                    ShowTotalizator();
+                    // Cleared before showing; the refetched current tote is shown directly, so a
+                    // tote still past its time opens its results rather than requesting again.
+                    if(GameData.getCurrentTote() == null)
+                    {
+                        Gui.MessageForm.Wait("TOTALIZATOR_UNAVAILABLE_NOW");
+                    }
+                    else
+                    {
+                        showTote(GameData.getCurrentTote().id, false);
+                    }
                 }
             }
         }
