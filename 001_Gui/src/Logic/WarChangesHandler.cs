@@ -159,10 +159,10 @@ namespace Logic
                         warInfo.notify();
 
                         bool isMyFight = false;
-                        // This reads the attacker's id, so it requires the attacker to be found in
-                        // the war.
+                        // This reads the attacker's id, so it never matches when the attacker is
+                        // not found in the war.
                         foreach (GroupWarMemberData member in warInfo.yourMembers)
-                            if (member.id == attacker.id)
+                            if (attacker != null && member.id == attacker.id)
                             {
                                 isMyFight = true;
                                 break;
