@@ -182,8 +182,8 @@ namespace Network
                             errorCode = (eErrors)errorResponseProtocolModel.errorCode;
                         }
 
-                        // Unknown codes leave the callback result as set earlier, which may be
-                        // Fail or Success from a previous attempt.
+                        // Unknown codes report Fail.
+                        _loginCallback_param = LoginResult.Fail;
                         if (errorCode == eErrors.LOGIN_INVALID_LOGIN_OR_PASSWORD)
                         {
                             _loginCallback_param = LoginResult.Guest;
