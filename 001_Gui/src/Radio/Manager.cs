@@ -284,6 +284,16 @@ namespace Radio
         /// </summary>
         private int _radioSync;
         
+        /// <summary>
+        /// Counts play and stop requests; a stream opened for an older request is not attached.
+        /// </summary>
+        private int _playRequest;
+        
+        /// <summary>
+        /// Kept in a field so the delegate handed to native code stays alive.
+        /// </summary>
+        private static readonly SYNCPROC _metaSyncProc = OnMetaSync;
+        
         /// <summary> Список действий, выполняемых методах Unity-цикла. Доступ только через lock! </summary>
         private List<Action> _unityActions = new List<Action>();
         
@@ -534,6 +544,7 @@ namespace Radio
         /// </summary>
         private void PlayStation(Station station)
         {
+            int request = _playRequest;
             _RunInThread(() =>
                         {
                             _AddUnityAction(() =>
@@ -555,7 +566,7 @@ namespace Radio
                                                 // If another stream got attached while this one was
                                                 // loading, the newer result is dropped and freed, so
                                                 // only one stream plays.
-                                                if (_radioStream == 0)
+                                                if (_radioStream == 0 && request == _playRequest)
                                                 {
                                                     _radioStream = stream;
                                                     _station = station;
@@ -569,7 +580,7 @@ namespace Radio
                                                     _GetChannelMeta();
                                                     // The current title is read once at start; the sync
                                                     // then refreshes it on every metadata change.
-                                                    _radioSync = BASS_ChannelSetSync(_radioStream, BASS_SYNC_META, 0L, OnMetaSync, IntPtr.Zero);
+                                                    _radioSync = BASS_ChannelSetSync(_radioStream, BASS_SYNC_META, 0L, _metaSyncProc, IntPtr.Zero);
                                                 }
                                                 else
                                                 {
@@ -599,6 +610,7 @@ namespace Radio
         /// </summary>
         private void StopStream()
         {
+            _playRequest++;
             if (_radioStream != 0)
             {
                 if (_radioSync != 0)
