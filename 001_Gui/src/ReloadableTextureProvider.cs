@@ -193,7 +193,10 @@ public abstract class ReloadableTextureProvider : TrivialTextureProvider
             if (mInternalFormat == (TextureFormat)(-1))
             {
                 Reload();
-                mInternalFormat = mTexture.format;
+                if (mTexture != null)
+                {
+                    mInternalFormat = mTexture.format;
+                }
             }
             return (int)mInternalFormat;
         }
