@@ -68,9 +68,10 @@ public static class ResourceLoader
         TextAsset textAsset = textResource.Value() as TextAsset;
         xmlDoc.LoadXml(textAsset.text);
         XmlNode root = xmlDoc.FirstChild;
-        // Skips the first node, assuming it is the XML declaration. Unlike the string overload,
-        // this does not check that a next sibling exists.
-        root = root.NextSibling;
+        // Skips the first node, assuming it is the XML declaration. Like the string overload,
+        // falls back to the first node when the document has only one top-level node.
+        if (root.NextSibling != null)
+            root = root.NextSibling;
         Storage.CStorageFolder parseTo = fld;
         if (addRoot) 
         {
