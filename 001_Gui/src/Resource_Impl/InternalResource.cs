@@ -42,6 +42,7 @@ namespace Resource_Impl
 
         private static void _UnloadAsset(Object asset)
         {
+            if (asset is GameObject || asset is Component) return;
             Resources.UnloadAsset (asset);
         }
 
