@@ -21,13 +21,12 @@ public class TextureRect : ITextureRect
 
         // The provider is read for its size and unloaded again only if it was not loaded before,
         // so the caller's load state is kept.
-        bool unloadAtEnd = !textureProvider.IsLoaded;
-        // This dereferences the argument, not mTexture, so a null provider fails here despite the
-        // fallback above.
-        mRect = new Geom2d.Rect(0, 0, textureProvider.Width, textureProvider.Height);
+        bool unloadAtEnd = !mTexture.IsLoaded;
+        // This reads mTexture, not the argument, so a null provider uses the fallback above.
+        mRect = new Geom2d.Rect(0, 0, mTexture.Width, mTexture.Height);
 
         if (unloadAtEnd) {
-            textureProvider.Unload();
+            mTexture.Unload();
         }
     }
 
