@@ -26,6 +26,7 @@ public class TrivialTextureProvider : ITextureProvider
     protected void SetTexture(Texture2D texture, bool refreshParams)
     {
         mTexture = texture;
+        mNativeTexturePtr = System.IntPtr.Zero;
         // With refreshParams false, the size and format stay as before, even if the texture is
         // null.
         if (refreshParams)
