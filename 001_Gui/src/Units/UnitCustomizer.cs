@@ -159,9 +159,9 @@ namespace Units
           Log.e("Equip types for {0} is empty", equipClass);
           return false;
         }
-        // First throws when no type matches typeNum, so the null check after it only catches a
-        // matching entry whose value is null.
-        var q = equip.equipmentTypes.First(pair => pair.Value.num == equipData.typeNum);
+        // FirstOrDefault yields a pair with a null value when no type matches typeNum, so the null
+        // check after it catches a missing type.
+        var q = equip.equipmentTypes.FirstOrDefault(pair => pair.Value.num == equipData.typeNum);
         EquipmentType eType = q.Value;
         if (eType == null)
         {
