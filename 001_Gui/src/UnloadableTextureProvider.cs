@@ -9,8 +9,8 @@ internal class UnloadableTextureProvider : TrivialTextureProvider
 {
     private         int         mRefCount = 1;
     /// <summary>
-    /// Each thread adds to its own list. The shared outer list is locked only when a thread
-    /// registers its list.
+    /// Each thread adds to its own list under that list's lock. The shared outer list is locked
+    /// when a thread registers its list and while DeferredProcess walks it.
     /// </summary>
     [System.ThreadStatic] private static List<Texture2D>                  mTexturesToDelete = null;
     private         static List<List<Texture2D>>                         mListOfThexturesToDelete = new List<List<Texture2D>>();
@@ -27,15 +27,21 @@ internal class UnloadableTextureProvider : TrivialTextureProvider
     
     static void DeferredProcess()
     {
-        for (int i = 0; i < mListOfThexturesToDelete.Count; ++i)
+        lock (mListOfThexturesToDelete)
         {
-            List<Texture2D> currentDeleteList = mListOfThexturesToDelete[i];
-            for (int j = 0; j < currentDeleteList.Count; ++j)
+            for (int i = 0; i < mListOfThexturesToDelete.Count; ++i)
             {
-                // The second argument true also allows destroying asset-backed textures.
-                Object.DestroyImmediate(currentDeleteList[j], true);
+                List<Texture2D> currentDeleteList = mListOfThexturesToDelete[i];
+                lock (currentDeleteList)
+                {
+                    for (int j = 0; j < currentDeleteList.Count; ++j)
+                    {
+                        // The second argument true also allows destroying asset-backed textures.
+                        Object.DestroyImmediate(currentDeleteList[j], true);
+                    }
+                    currentDeleteList.Clear();
+                }
             }
-            currentDeleteList.Clear();
         }
     }
 
@@ -61,7 +67,10 @@ internal class UnloadableTextureProvider : TrivialTextureProvider
                     mListOfThexturesToDelete.Add(mTexturesToDelete);
                 }
             }
-            mTexturesToDelete.Add(mTexture);
+            lock (mTexturesToDelete)
+            {
+                mTexturesToDelete.Add(mTexture);
+            }
                 
             mTexture = null;
         
