@@ -73,8 +73,8 @@ public class WwwDownloader : MonoBehaviour
             }
         }
 
-        // The callback gets null on timeout and must handle it.
-        byte[] data = www != null ? www.bytes : null;
+        // The callback gets null on timeout or error and must handle it.
+        byte[] data = www != null && string.IsNullOrEmpty(www.error) ? www.bytes : null;
         if (callback != null)
         {
             callback(data);
