@@ -45,6 +45,7 @@ public static class Base64 {
 		if (value is float) return 4;
 		if (value is byte) return 1;
 		if (value is char) return 2;
+		if (value is double || value is Int64 || value is UInt64) return 8;
 
 		return 4;
 	}
