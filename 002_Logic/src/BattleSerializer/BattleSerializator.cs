@@ -309,6 +309,22 @@ namespace BattleSerializer
             }
         }
 
+        public override int GetHashCode()
+        {
+            return id ^ flags ^ damage ^ armorDamage;
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (this == obj)
+                return true;
+            if (obj == null || !(obj is MassDamage))
+                return false;
+
+            MassDamage o = (MassDamage)obj;
+            return id == o.id && flags == o.flags && damage == o.damage && armorDamage == o.armorDamage;
+        }
+
         public override string ToString()
         {
             var loc = toStringData();
@@ -433,9 +449,9 @@ namespace BattleSerializer
             base.writeExternal(outObj);
             outObj.writeInt(wpn);
             outObj.writeInt(damage);
-            // The byte is 0 for a crit and 1 otherwise. The reader treats any nonzero byte as a
-            // crit, so a written crit reads back as no crit.
-            outObj.writeByte(crit ? 0 : 1);
+            // The byte is 1 for a crit and 0 otherwise. The reader treats any nonzero byte as a
+            // crit, so a written crit reads back as a crit.
+            outObj.writeByte(crit ? 1 : 0);
             outObj.writeInt(armored);
         }
 
@@ -455,9 +471,9 @@ namespace BattleSerializer
             {
                 damage = inObj.readInt();
                 crit = inObj.readByte() != 0;
-                // ver is dereferenced here without a null check, unlike the check above. The
+                // ver is checked for null here, like the check above. The
                 // armored field exists only from version 35.
-                if (ver.minorVersion >= 35)
+                if (ver != null && ver.minorVersion >= 35)
                 {
                     armored = inObj.readInt();
                 }
@@ -533,8 +549,8 @@ namespace BattleSerializer
             // so the caller can still read the memory stream.
             var zipStream = new DeflateStream((decompress ? inp: outp), 
                 decompress ? CompressionMode.Decompress : CompressionMode.Compress, true);
-            var input = decompress ? inp : zipStream;
-            var output = decompress ? zipStream : outp;
+            var input = decompress ? zipStream : inp;
+            var output = decompress ? outp : zipStream;
             int readByte = 0;
             while ((readByte = input.Read(_deflateBuff, 0, _deflateBuff.Length)) > 0)
             {
