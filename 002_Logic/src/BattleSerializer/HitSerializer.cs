@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BattleSerializer
 {	
@@ -271,7 +272,7 @@ namespace BattleSerializer
 			{
 				// Old streams store flags as a single byte, which limits them to the low eight
 				// bits.
-				this.flags = (short)inObj.readByte();
+				this.flags = (short)((this.flags & (HIT | IS_CRIT | MISS | DODGE)) | inObj.readByte());
 			}
 			else
 			{				
@@ -280,7 +281,7 @@ namespace BattleSerializer
 				if (this.isHit())
 				{
 					// Damage moved from short to int at minorVersion 27.
-					if (this.ver.minorVersion < 27)
+					if (this.ver != null && this.ver.minorVersion < 27)
 					{
 						this.damage = inObj.readShort();
 					}
@@ -371,9 +372,9 @@ namespace BattleSerializer
 			if (this.damage != b.damage) return false;
 			if (this.flags != b.flags) return false;
 			if (this.wpn != b.wpn) return false;
-			// Lists are compared with List.Equals, which compares references, not their contents.
-			if (this.hits == null ? b.hits != null : !this.hits.Equals(b.hits)) return false;
-			if (this.targets == null ? b.targets != null : !this.targets.Equals(b.targets)) return false;
+			// Lists are compared element by element.
+			if (this.hits == null ? b.hits != null : (b.hits == null || !this.hits.SequenceEqual(b.hits))) return false;
+			if (this.targets == null ? b.targets != null : (b.targets == null || !this.targets.SequenceEqual(b.targets))) return false;
 
 			return true;
 		}
