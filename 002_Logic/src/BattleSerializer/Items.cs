@@ -146,7 +146,14 @@ namespace BattleSerializer
         
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = type;
+                hash = hash * 31 + level;
+                hash = hash * 31 + (resId != null ? resId.GetHashCode() : 0);
+                hash = hash * 31 + protoId;
+                return hash;
+            }
         }
         
         public override bool Equals(object obj)
