@@ -73,8 +73,8 @@ namespace BattleSerializer
 
         /// <summary>
         /// Takes a comma-separated string such as "1, 2, 300" and writes each entry as a byte. The
-        /// count byte is written before parsing, so entries that fail byte.TryParse, like 300, are
-        /// dropped while the count still includes them, and readers lose sync.
+        /// count byte covers only the entries written; entries that fail byte.TryParse, like 300,
+        /// are dropped.
         /// </summary>
         public static void writeStringArray(string array, ObjectOutput outObj)
         {
@@ -85,16 +85,21 @@ namespace BattleSerializer
             }
             string[] arrayData = array.Split(new char[]{","[0]});
             int len = arrayData == null ? 0 : arrayData.Length;
-            outObj.writeByte(len);
+            byte[] parsed = new byte[len];
+            int count = 0;
             if (arrayData != null) {
                 for (int i = 0; i < len; i++) {
                     byte data = 0;
                     if (byte.TryParse(arrayData[i].Trim(), out data))
                     {
-                        outObj.writeByte(data);
+                        parsed[count++] = data;
                     }
                 }
-            }            
+            }
+            outObj.writeByte(count);
+            for (int i = 0; i < count; i++) {
+                outObj.writeByte(parsed[i]);
+            }
         }
 
         /// <summary>
