@@ -42,6 +42,10 @@ namespace Common.Logger {
 #endif
             string configText = null;
             TextAsset logConfigText = Resources.Load<TextAsset>(configName);
+            if (logConfigText == null) {
+                _configInited = true;
+                return;
+            }
             configText = logConfigText.text;
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(configText);
