@@ -70,6 +70,7 @@ namespace Graphics {
 		static private Texture2D mAlphaTexMask = null;
 		static private List<MaterialHolder> mListToFree = new List<MaterialHolder>();
 		static private List<MaterialHolder> mListToFreeShadow = new List<MaterialHolder>();
+		static private readonly object mListToFreeLock = new object();
 
 		static MaterialHolder() {
 			// Freeing runs later through the deferred collector, so Free can be called off the
@@ -84,7 +85,7 @@ namespace Graphics {
 		private static void DeferredProcessing() {
 			int attempts = 0;
 			while (true) {
-				lock (mListToFree) {
+				lock (mListToFreeLock) {
 					// Freeing can queue more items; after 10 swaps the rest is left for the next
 					// deferred run.
 					if (mListToFree.Count == 0 || ++attempts > 10) {
@@ -113,7 +114,7 @@ namespace Graphics {
 			// Only a holder in use is queued, so calling Free twice queues it once.
 			if (mInUse) {
 				mInUse = false;
-				lock (mListToFree) {
+				lock (mListToFreeLock) {
 					mListToFree.Add(this);
 				}
 			}
