@@ -346,7 +346,7 @@ namespace Logic {
 				// Value types that both implement IConvertible are converted, for example an int
 				// into a float field.
 				if(needConvert) {
-					value = System.Convert.ChangeType(value, propType);
+					value = propType.IsEnum ? Enum.ToObject(propType, value) : System.Convert.ChangeType(value, propType);
 				}
 			}
 
@@ -832,9 +832,9 @@ namespace Logic {
 			JsonObject jsonData = new JsonObject();
 			if (data.Count > 0) {
 				foreach (System.Collections.DictionaryEntry item in data) {
-					// Dictionary keys are cast to string, and each value is written by its runtime
+					// Dictionary keys are written as strings, and each value is written by its runtime
 					// type rather than the declared one.
-					jsonData[item.Key as string] = _writeDataFieldValue_Json(item.Value, item.Value.GetType());
+					jsonData[item.Key.ToString()] = _writeDataFieldValue_Json(item.Value, item.Value != null ? item.Value.GetType() : typeof(object));
 				}
 			}
 			return jsonData;
@@ -1199,11 +1199,11 @@ namespace Logic {
 						resObj = _readDataFieldValue_Json(dictVal, schemaType, alias);
 					}
 					
-					// Entries whose value can't be assigned to the declared value type are logged
-					// and skipped.
-					if(!valType.IsAssignableFrom(resObj.GetType())) {
+					// Entries whose value is missing or can't be assigned to the declared value
+					// type are logged and skipped.
+					if(resObj == null || !valType.IsAssignableFrom(resObj.GetType())) {
 						Log.e("Can not convert from {0} to {1}. Key = {2}", 
-						       resObj.GetType(), valType, dictKey);
+						       resObj != null ? (object)resObj.GetType() : "null", valType, dictKey);
 						continue;
 					}
 					
