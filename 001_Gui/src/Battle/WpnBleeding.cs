@@ -21,7 +21,7 @@ namespace Battle
 				{
 					
 					// The hurt action waits for the effect to shoot.
-					hurt.waitComplete(hurtEffect, GameEvent.ACTION_SHOOT);
+					hurt.waitComplete(hurtEffect, GameEvent.EFFECT_SHOOT);
 				}
 			}
         }
