@@ -747,7 +747,8 @@ namespace Gui
 
         void _scrollMoved(ScrollBarWidget sc)
         {
-            this._scrollView.SetScrollPos(new Geom2d.Vector(0, sc.ScrollPos));
+            if (this._scrollView != null)
+                this._scrollView.SetScrollPos(new Geom2d.Vector(0, sc.ScrollPos));
         }
     }
 }
