@@ -190,8 +190,8 @@ public sealed class TouchManager
     private static float MmToPx(float mm)
     {
         // The editor assumes 96 dpi. The steps reduce to mm / 25.4 * dpi, so at 96 dpi 2 mm is
-        // about 7.6 px. A dpi of 0 makes the width in mm infinite and the result 0.
-        float dpi = Common.Platform.EDITOR ? 96 : Screen.dpi;
+        // about 7.6 px. A dpi of 0 (unknown density) is taken as 96 too.
+        float dpi = (Common.Platform.EDITOR || Screen.dpi <= 0f) ? 96 : Screen.dpi;
         float screenWidth = Screen.width;
         float mmInPx = 25.4f * (screenWidth / dpi);
         float mulDpi = mm / mmInPx;
