@@ -67,7 +67,8 @@ public class ProtocolTests
 		var buffs = new BuffsCmdSerializer();
 		buffs.addBuff(new BuffSerializer { buffId = 3, abilityId = 45, target = 1, turns = 2, level = 1 });
 		var summon = new SummonSerializer { pet = new PetSerializer { Id = 2, ProtoId = 40, ResId = "p10" } };
-		battle.commands.AddRange(new CommandSerializer[] { hit, buffs, summon, new CommandSerializer(SerializeHelper.CMD_WIN) });
+		var critThrow = new ThrowSerializer { owner = 0, target = 1, wpn = 500, damage = 40, crit = true };
+		battle.commands.AddRange(new CommandSerializer[] { hit, buffs, summon, critThrow, new CommandSerializer(SerializeHelper.CMD_WIN) });
 		var output = new ObjectOutput();
 		battle.writeExternal(output);
 
@@ -85,6 +86,7 @@ public class ProtocolTests
 		Assert.Equal(500, readHero.Equip[1]);
 		Assert.Equal(30, readHero.Statistic.Exp);
 		Assert.Equal(9, ((NPCSerializer)read.teams[1][0]).EquipSeed);
+		Assert.True(((ThrowSerializer)read.commands[3]).crit);
 		Assert.Equal(battle.commands, read.commands);
 	}
 }
