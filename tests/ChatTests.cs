@@ -81,6 +81,11 @@ public class ChatTests
 			((Gui.EditBoxWidget)form.FindDescendantByName("_editbox")).EditWidget.Text = "/p Rocky: hello rocky";
 			game.Tap(form.FindDescendantByName("button_send"));
 			Assert.True(game.RunUntil(() => Shows<Gui.ChatMessageWidget>(form, "> Rocky</b>: hello rocky"), 10));
+			// The backslash form is private too, not a line to the whole room.
+			game.Type((Gui.EditBoxWidget)form.FindDescendantByName("_editbox"), "\\p Rocky: hello again");
+			game.Tap(form.FindDescendantByName("button_send"));
+			Assert.True(game.RunUntil(() => Shows<Gui.ChatMessageWidget>(form, "> Rocky</b>: hello again"), 10));
+			Assert.False(Shows<Gui.ChatMessageWidget>(form, "p Rocky: hello again"));
 		}
 		finally
 		{
