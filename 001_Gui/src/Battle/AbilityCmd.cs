@@ -143,7 +143,7 @@ namespace Battle
                     {
                         // Disarmed units always use DISARMED_HURT in place of the given hurt
                         // animation.
-                        act = UnitAction.createAction(u, null, (u.CurHurtAnim((GameEnum.eAnims)(ch.disarmed ? GameEnum.eAnims.DISARMED_HURT : hurtAnimId))), hurtAnimTime);
+                        act = UnitAction.createAction(u, null, (u.CurHurtAnim(ch.disarmed ? GameEnum.eAnims.DISARMED_HURT : hurtAnimId)), hurtAnimTime);
                     }
 
                     if (act != null)

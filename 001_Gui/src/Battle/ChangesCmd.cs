@@ -43,7 +43,7 @@ namespace Battle
             // units; otherwise it plays half a second of idle.
             if (ch.isHurted(owner.hitPoints))
             {
-                anim = owner.CurHurtAnim((GameEnum.eAnims)(ch.disarmed ? GameEnum.eAnims.DISARMED_HURT : GameEnum.eAnims.HURT));
+                anim = owner.CurHurtAnim(ch.disarmed ? GameEnum.eAnims.DISARMED_HURT : GameEnum.eAnims.HURT);
                 dt = 0;
             }
 

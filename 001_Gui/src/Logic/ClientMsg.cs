@@ -79,7 +79,7 @@ namespace Logic
 
         public void addEventListener(dispatchHandlerDelegate handler)
         {
-            addEventListener((GameEvent)NetworkQueryEvent.RESULT, handler);
+            addEventListener(NetworkQueryEvent.RESULT, handler);
         }
 
         public void dispatchEvent(NetworkQueryEvent.State result)

@@ -123,7 +123,7 @@ namespace Logic
         {
             var hitAnimProto = GameData.getHitAnim(hitAnim);
             // An unknown hit animation id falls back to the fist animation.
-            return hitAnimProto != null ? (GameEnum.eAnims)hitAnimProto.animID() : GameEnum.eAnims.FIST;
+            return hitAnimProto != null ? hitAnimProto.animID() : GameEnum.eAnims.FIST;
         }
 
         //!Return true if weapon attack type is ranged type
