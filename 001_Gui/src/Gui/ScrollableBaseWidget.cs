@@ -91,9 +91,9 @@ namespace Gui
             {
 
                 if (_orientation == ScrollableOrientation.horizontal)
-                    _widgetsCount = (int)(Mathf.RoundToInt((Width + _itemSize.Width * 2.0f - 1.0f) / _itemSize.Width));
+                    _widgetsCount = Mathf.RoundToInt((Width + _itemSize.Width * 2.0f - 1.0f) / _itemSize.Width);
                 else if (_orientation == ScrollableOrientation.vertical)
-                    _widgetsCount = (int)(Mathf.RoundToInt((Height + _itemSize.Height * 2.0f - 1.0f) / _itemSize.Height));
+                    _widgetsCount = Mathf.RoundToInt((Height + _itemSize.Height * 2.0f - 1.0f) / _itemSize.Height);
 
                 _widgets = new List<T1>();
 

@@ -158,10 +158,10 @@ namespace Gui
                 // Cols or rows set by a subclass before creation win; only zero is derived from
                 // the grid size, which divides by the bound item size and so needs it non-zero.
                 if (_cols == 0)
-                    _cols = (int)(Mathf.RoundToInt(_grid.Width / _itemSize.Width));
+                    _cols = Mathf.RoundToInt(_grid.Width / _itemSize.Width);
 
                 if(_rows == 0)
-                    _rows = (int)(Mathf.RoundToInt(_grid.Height / _itemSize.Height));
+                    _rows = Mathf.RoundToInt(_grid.Height / _itemSize.Height);
                
 
                 _maxItemCount = _cols * _rows;

@@ -183,14 +183,14 @@ namespace Gui
                 {
                     _stack.Width = Width;
                     _stack.Height = Height;
-                    _maxItemCount = (int)(Mathf.RoundToInt(_stack.Width / _itemSize.Width));
+                    _maxItemCount = Mathf.RoundToInt(_stack.Width / _itemSize.Width);
                     _stack.Axis = StackWidget.StackAxis.X;
                     _stack.Align = StackWidget.StackAlign.Center;
                 }
                 else if (_bar.Orientation == ScrollBarOrientation.east || _bar.Orientation == ScrollBarOrientation.west)
                 {
                     // Horizontal pool with almost two spare views for partly shown edge items.
-                    _maxItemCount = (int)(Mathf.RoundToInt((Width + _itemSize.Width * 2.0f - 1.0f) / _itemSize.Width));
+                    _maxItemCount = Mathf.RoundToInt((Width + _itemSize.Width * 2.0f - 1.0f) / _itemSize.Width);
                     _stack.Height = Height;
                     _stack.Axis = StackWidget.StackAxis.X;
                 }
