@@ -2935,7 +2935,7 @@ namespace Gui
 
         public void setRewardLeftStat(BattleSerializer.StatisticSerializer stat)
         {
-            setRewardLeftStat((int)stat.Exp, (int)stat.Fame, (int)stat.Influence);
+            setRewardLeftStat(stat.Exp, stat.Fame, stat.Influence);
         }
 
         /// <summary>
@@ -2965,7 +2965,7 @@ namespace Gui
 
         public void setRewardRightStat(BattleSerializer.StatisticSerializer stat)
         {
-            setRewardRightStat((int)stat.Exp, (int)stat.Fame, (int)stat.Influence);
+            setRewardRightStat(stat.Exp, stat.Fame, stat.Influence);
         }
 
         public void setRewardRightStat(int exp, int fame, int influence)

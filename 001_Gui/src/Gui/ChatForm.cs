@@ -1059,7 +1059,7 @@ public class ChatForm : Form, IFancyForm
 					}
 					if (!string.IsNullOrEmpty(text)) {
 						ChatMessageDataProtocolModel mdl = new ChatMessageDataProtocolModel();
-						mdl.sent = (int)timestamp;
+						mdl.sent = timestamp;
 						mdl.sender = TextManager.Singleton.GetText("CHAT_SYSTEM");
 						mdl.message = text;
 						mdl.warningMessage = true;

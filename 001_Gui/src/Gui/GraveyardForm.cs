@@ -65,14 +65,14 @@ namespace Gui
             {
                 ItemProto proto = GameData.getItemProtoByName("graveGood");
                 if(proto != null)
-                    _goodPrice = (int)proto.stars;
+                    _goodPrice = proto.stars;
             }
 
             if(_badPrice == 0)
             {
                 ItemProto proto = GameData.getItemProtoByName("graveBad");
                 if(proto != null)
-                    _badPrice = (int)proto.stars;
+                    _badPrice = proto.stars;
             }
 
 

@@ -656,7 +656,7 @@ namespace Gui
                     if (GameData.hero.lvl < 4)
                     {
                         var msg = MessageForm.Warning();
-                        msg.setMessageText("GROUP_JOIN_REQUIRED_MSG", (int)4);
+                        msg.setMessageText("GROUP_JOIN_REQUIRED_MSG", 4);
                         return;
                     }
                     // A join request is sent as mail to the group leader.
@@ -954,7 +954,7 @@ namespace Gui
 			// Creating a band needs hero level 7, while joining needs level 4.
 			if (GameData.hero.lvl < 7)
 			{
-				MessageForm.Warning().setMessageText("GROUP_CREATE_REQUIRED_MSG", (int)7).setTitleText("GROUP_CREATE_TITLE");
+				MessageForm.Warning().setMessageText("GROUP_CREATE_REQUIRED_MSG", 7).setTitleText("GROUP_CREATE_TITLE");
 				return;
 			}
             // Leaving for creation or search turns off history storing, so going back does not

@@ -115,7 +115,7 @@ namespace Gui
                 // Only root rows can be highlighted; reply rows never change _highlight here.
                 _highlight.Visible = IsSelected();
                 _portraitCurr = _parentPortrait;
-                _parentName.Text = _buildNameText(messageItemData.data.hid, messageItemData.data.n, (long) messageItemData.data.tm, true);
+                _parentName.Text = _buildNameText(messageItemData.data.hid, messageItemData.data.n, messageItemData.data.tm, true);
                 _parentMsg.Text = messageItemData.data.msg;
                 _resizeMsg(_parentMsg);
                 _parentRemove.Visible = canDeleteText;
@@ -126,7 +126,7 @@ namespace Gui
             {
                 _switchMsg.Switch("child");
                 _portraitCurr = _childPortrait;
-                _childName.Text = _buildNameText(messageItemData.data.hid, messageItemData.data.n, (long) messageItemData.data.tm, true);
+                _childName.Text = _buildNameText(messageItemData.data.hid, messageItemData.data.n, messageItemData.data.tm, true);
                 _childMsg.Text = messageItemData.data.msg;
                 _resizeMsg(_childMsg);
                 _childRemove.Visible = canDeleteText;

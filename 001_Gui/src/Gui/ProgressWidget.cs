@@ -23,7 +23,7 @@ namespace Gui
 
         public override int GetValues(ProgressWidget target, int tweenType, float[] returnValues)
         {
-            switch ((int)tweenType)
+            switch (tweenType)
             {
                 case (int)TweenType.VALUE:
                     returnValues[0] = target.Value;
@@ -34,7 +34,7 @@ namespace Gui
 
         public override void SetValues(ProgressWidget target, int tweenType, float[] newValues)
         {
-            switch ((int)tweenType)
+            switch (tweenType)
             {
                 case (int)TweenType.VALUE:
                     target.Value = newValues[0];

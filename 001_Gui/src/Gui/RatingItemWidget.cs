@@ -123,7 +123,7 @@ namespace Gui
 				
 				uint newFrame = _back.ImageFrame;
 				
-				_back.ImageFrame = (uint)( _data.isSelected() ? 2 : newFrame );	
+				_back.ImageFrame = _data.isSelected() ? 2 : newFrame;	
 
 				if( ! IsNull(_labelPlace) )
 					_labelPlace.Text = rData.Rate.ToString();
@@ -317,7 +317,7 @@ namespace Gui
 			{
 				RatingItemData rData = _data as RatingItemData;
 				
-				_back.ImageFrame = (uint)( _data.isSelected() ? 2 : rData.ImageFrameId);				
+				_back.ImageFrame = _data.isSelected() ? 2 : rData.ImageFrameId;				
 			}
 		}
 	}

@@ -340,7 +340,7 @@ namespace Logic
 
             // Bit n of reqClass allows class n, so classID 2 tests mask value 4. A reqClass of
             // zero allows every class.
-            if (reqClass > 0 && (((1 << (int)hero.classID) & reqClass) == 0))
+            if (reqClass > 0 && (((1 << hero.classID) & reqClass) == 0))
                 iRet |= REQ_CLASS;
 
             // Sex is used as a bit index too: sex 1 needs bit value 2 set in reqSex. A reqSex of

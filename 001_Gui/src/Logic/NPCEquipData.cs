@@ -142,7 +142,7 @@ namespace Logic
 				{
 					// The same seed always draws the same equipment, so a given NPC looks the same
 					// each time it is drawn.
-					System.Random r = new System.Random((int)seed);
+					System.Random r = new System.Random(seed);
 
 					for(int i = 0; i < equip.Count; ++i)
 					{

@@ -76,7 +76,7 @@ namespace Logic
 									equip = new short[items.Length];
 									short itemId = 0;
 									short.TryParse(item, out itemId);
-									equip[i] = (short)itemId;
+									equip[i] = itemId;
 							}
 							if(fieldName == "equipColors")
 							{
@@ -84,7 +84,7 @@ namespace Logic
 									equipColors = new byte[items.Length];
 									byte itemColor = 0;
 									byte.TryParse(item, out itemColor);
-									equipColors[i] = (byte)itemColor;
+									equipColors[i] = itemColor;
 							}
 						}
 					}

@@ -35,7 +35,7 @@ namespace Logic
 			
 			// A name id from the server takes priority, and the proto name is only the fallback.
 			if(nid != 0)
-				name = GameData.getNpcName( (int)nid );
+				name = GameData.getNpcName( nid );
 			
 			if(proto != null)
 			{

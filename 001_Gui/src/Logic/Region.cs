@@ -102,13 +102,13 @@ namespace Logic
 
 		public void init(RegionMapDataProtocolModel data, bool needNotify)
 		{                                             
-			owner = (int)data.ownerClassId;
-			group = (int)data.ownerGroupId;
+			owner = data.ownerClassId;
+			group = data.ownerGroupId;
 			groupName = data.groupName;
 			
-			changeTime = (int)data.nextStateChangeTime;
-			nextBonus = (int)data.nextBonusId;
-			curBonus = (int)data.currendBonusId;
+			changeTime = data.nextStateChangeTime;
+			nextBonus = data.nextBonusId;
+			curBonus = data.currendBonusId;
 
 			int flags = 0;
 			

@@ -353,7 +353,7 @@ namespace Units
 		{
             // The stored id is one-based and the returned id is zero-based. Because id is a byte,
             // an id of 0 gives -1.
-            return (int)(id - 1); ;
+            return id - 1; ;
 		}
 
 		protected override bool _parseNode(System.Xml.XmlNode childNode)

@@ -176,7 +176,7 @@ namespace Units
         }
         EquipmentColor color = null;
         // Colour numbers are stored as bytes, so the lookup truncates equipData.color to 0..255.
-        if (!colors.TryGetValue((byte)equipData.color, out color) || color == null)
+        if (!colors.TryGetValue(equipData.color, out color) || color == null)
         {
           Log.e("Color {2} for equip type {0} {1} not found", equipClass, equipData.typeName, equipData.color);
           return false;
@@ -366,7 +366,7 @@ namespace Units
       if (hero == null)
         return false;
 
-      return unpackUnitData((int)hero.Sex, hero.Equip, hero.Colors);
+      return unpackUnitData(hero.Sex, hero.Equip, hero.Colors);
     }
 
     /// <summary>

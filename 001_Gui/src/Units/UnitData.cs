@@ -116,8 +116,8 @@ namespace Units
       // packed arrays are null.
       if (equipClass > 0 && equip != null)
       {
-        packedEquip[class2id(equipClass)] = (short)equip.typeNum;
-        packedEquipColors[class2id(equipClass)] = (byte)equip.color;
+        packedEquip[class2id(equipClass)] = equip.typeNum;
+        packedEquipColors[class2id(equipClass)] = equip.color;
       }
     }
 

@@ -363,7 +363,7 @@ namespace Logic.Group {
 		public string buildMsg() {
 			// tm in seconds times 1000, minus the current server time, gives the remaining
 			// milliseconds before truncation.
-			int lostTimeInMilliseconds = ((int) tm * 1000) - ((int) GameCore.LogicSession.serverTimeL);
+			int lostTimeInMilliseconds = (tm * 1000) - ((int) GameCore.LogicSession.serverTimeL);
 			string cooldownText = TextHelper.MakeTimeDiff(GameUtils.Utils.truncateTime(lostTimeInMilliseconds));
 
 			return TextManager.Singleton.ParseAndFormat("GROUP_EVENT_WAR_COOLDOWN", new object[] {FormattedText.getBold(cooldownText)});
