@@ -421,14 +421,14 @@ namespace Graphics
                         int nQuadNum = source.vVertices.Length / 4;
                         for( int nQuad = 0; nQuad < nQuadNum; ++nQuad )
                         {
-                            GL.Vertex( (Vector3)geometryTransform.ApplyTo( source.vVertices[nQuad*4+0] ) + new Vector3(0.5f, 0.5f, 0));
-                            GL.Vertex( (Vector3)geometryTransform.ApplyTo( source.vVertices[nQuad*4+1] ) + new Vector3(-0.5f, 0.5f, 0));
-                            GL.Vertex( (Vector3)geometryTransform.ApplyTo( source.vVertices[nQuad*4+1] ) + new Vector3(-0.5f, 0.5f, 0));
-                            GL.Vertex( (Vector3)geometryTransform.ApplyTo( source.vVertices[nQuad*4+2] ) + new Vector3(-0.5f, -0.5f, 0));
-                            GL.Vertex( (Vector3)geometryTransform.ApplyTo( source.vVertices[nQuad*4+2] ) + new Vector3(-0.5f, -0.5f, 0));
-                            GL.Vertex( (Vector3)geometryTransform.ApplyTo( source.vVertices[nQuad*4+3] ) + new Vector3(0.5f, -0.5f, 0));
-                            GL.Vertex( (Vector3)geometryTransform.ApplyTo( source.vVertices[nQuad*4+3] ) + new Vector3(0.5f, -0.5f, 0));
-                            GL.Vertex( (Vector3)geometryTransform.ApplyTo( source.vVertices[nQuad*4+0] ) + new Vector3(0.5f, 0.5f, 0));
+                            GL.Vertex( geometryTransform.ApplyTo( source.vVertices[nQuad*4+0] ) + new Vector3(0.5f, 0.5f, 0));
+                            GL.Vertex( geometryTransform.ApplyTo( source.vVertices[nQuad*4+1] ) + new Vector3(-0.5f, 0.5f, 0));
+                            GL.Vertex( geometryTransform.ApplyTo( source.vVertices[nQuad*4+1] ) + new Vector3(-0.5f, 0.5f, 0));
+                            GL.Vertex( geometryTransform.ApplyTo( source.vVertices[nQuad*4+2] ) + new Vector3(-0.5f, -0.5f, 0));
+                            GL.Vertex( geometryTransform.ApplyTo( source.vVertices[nQuad*4+2] ) + new Vector3(-0.5f, -0.5f, 0));
+                            GL.Vertex( geometryTransform.ApplyTo( source.vVertices[nQuad*4+3] ) + new Vector3(0.5f, -0.5f, 0));
+                            GL.Vertex( geometryTransform.ApplyTo( source.vVertices[nQuad*4+3] ) + new Vector3(0.5f, -0.5f, 0));
+                            GL.Vertex( geometryTransform.ApplyTo( source.vVertices[nQuad*4+0] ) + new Vector3(0.5f, 0.5f, 0));
                         }
                     }
                     nGeomId = vGeometryList.Next(nGeomId);
@@ -452,10 +452,10 @@ namespace Graphics
                     {
                         Vector3[] vBBoxPoints = new Vector3[]
                         {
-                            (Vector3)mTransform.ApplyTo( new Vector3( bbox.Pt00.x, bbox.Pt00.y, 0 ) ) + new Vector3(0.5f, 0.5f, 0),
-                            (Vector3)mTransform.ApplyTo( new Vector3( bbox.Pt01.x, bbox.Pt01.y, 0 ) ) + new Vector3(-0.5f, 0.5f, 0),
-                            (Vector3)mTransform.ApplyTo( new Vector3( bbox.Pt11.x, bbox.Pt11.y, 0 ) ) + new Vector3(-0.5f, -0.5f, 0),
-                            (Vector3)mTransform.ApplyTo( new Vector3( bbox.Pt10.x, bbox.Pt10.y, 0 ) ) + new Vector3(0.5f, -0.5f, 0)
+                            mTransform.ApplyTo( new Vector3( bbox.Pt00.x, bbox.Pt00.y, 0 ) ) + new Vector3(0.5f, 0.5f, 0),
+                            mTransform.ApplyTo( new Vector3( bbox.Pt01.x, bbox.Pt01.y, 0 ) ) + new Vector3(-0.5f, 0.5f, 0),
+                            mTransform.ApplyTo( new Vector3( bbox.Pt11.x, bbox.Pt11.y, 0 ) ) + new Vector3(-0.5f, -0.5f, 0),
+                            mTransform.ApplyTo( new Vector3( bbox.Pt10.x, bbox.Pt10.y, 0 ) ) + new Vector3(0.5f, -0.5f, 0)
                         };
                         for( int i=0; i<4; ++i )
                         {

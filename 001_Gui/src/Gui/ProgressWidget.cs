@@ -449,7 +449,7 @@ namespace Gui
             {
                 return base.GetActualSize();
             }
-            return (Size)_image.FrameSize;
+            return _image.FrameSize;
         }
 
         /// <summary>

@@ -323,7 +323,7 @@ namespace Gui
 					if (!_moving && touch.type == TouchType.Move)
 					{
 						_oldValue = mValue;
-						_startPos = (Geom2d.Vector)touch.position;
+						_startPos = touch.position;
 						_moving = true;
 					}
 					if (_moving)
@@ -334,7 +334,7 @@ namespace Gui
 						}
 						else
 						{
-							Geom2d.Vector v = (Geom2d.Vector)touch.position - _startPos;
+							Geom2d.Vector v = touch.position - _startPos;
 							float value = CalculateValue(v);
 							// Dragging in the positive axis direction lowers the value, so the
 							// content follows the finger.

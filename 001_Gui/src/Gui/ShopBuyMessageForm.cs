@@ -378,7 +378,7 @@ namespace Gui
                 Graphics.Image res = ResourceManager.Singleton.GetImage(GameRender.GetItemIconTagBig(proto.resId));
                 _itemIcon.Image = res;
                 // Outside HD the frame is doubled: a 64x64 frame is shown at 128x128.
-                Geom2d.Size frameSize = (Geom2d.Size)res.FrameSize * (GuiScreenInfo.IsHd() ? 1.0f : 2.0f);                
+                Geom2d.Size frameSize = res.FrameSize * (GuiScreenInfo.IsHd() ? 1.0f : 2.0f);                
                 _itemIcon.Size = frameSize;
                 
                 if (_mode == BuyMode.MODE_GENETICS)

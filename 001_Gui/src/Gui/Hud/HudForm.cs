@@ -576,7 +576,7 @@ namespace Gui.Hud
                 _actionButton.ImageCols = 2u;
                 // The texture has two columns per frame; on non-HD screens the frame size is
                 // doubled.
-                this.Size = (Geom2d.Size)_actionButton.Image.FrameSize * (GuiScreenInfo.IsHd() ? 1f : 2f);
+                this.Size = _actionButton.Image.FrameSize * (GuiScreenInfo.IsHd() ? 1f : 2f);
 
             }
         }

@@ -148,7 +148,7 @@ namespace Gui.Roulette
             {
                 _superPrizeImagePlace.Image = img;
                 // Non-HD screens show the image at double frame size.
-                _superPrizeImagePlace.Size = (Geom2d.Size)img.FrameSize*(GuiScreenInfo.IsHd() ? 1f : 2f);
+                _superPrizeImagePlace.Size = img.FrameSize*(GuiScreenInfo.IsHd() ? 1f : 2f);
                 _superPrizeImagePlace.Visible = true;
             }
             _setLevel(level);
