@@ -153,7 +153,7 @@ namespace Common
                         break;
 
                     default:
-                        Resource_Impl.BundledResource<Object>.RegisterAsset(resource.sName, (Object)assetBundle.Load(assetName));
+                        Resource_Impl.BundledResource<Object>.RegisterAsset(resource.sName, assetBundle.Load(assetName));
                         break;
                 }
             }

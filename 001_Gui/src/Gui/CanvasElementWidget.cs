@@ -437,7 +437,7 @@ namespace Gui
 		/// </summary>
 		private int YieldGeometry(ICanvas canvas, ref Matrix2D transform, int id)
 		{
-			CanvasElementWidget _this = (CanvasElementWidget)this;
+			CanvasElementWidget _this = this;
 
 			IStaticGeometrySource staticGeometrySource = _this.AsIStaticGeometrySource;
 			if ((commitActions & CommitAction.SpawnGeometry) != 0)
@@ -465,7 +465,7 @@ namespace Gui
 
 				if (null != material)
 				{
-					canvas.SetFillRect(id, dynamicRect, (MaterialHolder)material, color, dynamicRect);
+					canvas.SetFillRect(id, dynamicRect, material, color, dynamicRect);
 				}
 				else if (imageRectList.Count > 0)
 				{

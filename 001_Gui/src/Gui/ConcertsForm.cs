@@ -87,7 +87,7 @@ namespace Gui
             int deltaTime = -400;
             for(int i = 1; i < 25; i++)
             {
-                TimeLineWidget label = (TimeLineWidget)_time_line.SpawnChild<TimeLineWidget>();
+                TimeLineWidget label = _time_line.SpawnChild<TimeLineWidget>();
                 label.X = SCROLL_START_POS + i * deltaTime;
                 if((i & 1) == 0)
                 {
@@ -100,7 +100,7 @@ namespace Gui
                     label.setTime(new_time);
                 }
             }
-            TimeLineWidget time_line = (TimeLineWidget)_time_line.SpawnChild<TimeLineWidget>();
+            TimeLineWidget time_line = _time_line.SpawnChild<TimeLineWidget>();
             time_line.X = SCROLL_START_POS + FINISH_OFFSET;
             time_line.setTime(new TimeSpan(0, 0, 0));
             _time_line.FindDescendantByName("finish_line").X = SCROLL_START_POS ;
@@ -110,7 +110,7 @@ namespace Gui
             float pos = SCROLL_START_POS + FINISH_OFFSET;
             for(int i = 1; i < 19; i++)
             {
-                TimeLineWidget label = (TimeLineWidget)_time_line.SpawnChild<TimeLineWidget>();
+                TimeLineWidget label = _time_line.SpawnChild<TimeLineWidget>();
                 label.X = pos + i * deltaTime;
                 if((i & 1) == 0)
                 {

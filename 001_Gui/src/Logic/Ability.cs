@@ -121,7 +121,7 @@ namespace Logic
 
         public void setAbilityHints(Dictionary<string, ObjectValue> protoHints)
         {
-            setAbilityHints((Dictionary<string, object>)ObjectValue.convertHintData(protoHints));
+            setAbilityHints(ObjectValue.convertHintData(protoHints));
         }
 
         public bool hasAdditional()

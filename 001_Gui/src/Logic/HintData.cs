@@ -103,13 +103,13 @@ namespace Logic
 			{
 				// A text value is parsed into T rather than cast, so a hint stored as the string
 				// "5" can be read as an int.
-				return (T)((object)Common.Convert.Parse(typeof(T), (string)hint));
+				return (T)Common.Convert.Parse(typeof(T), (string)hint);
 			}
 			// Non-string values are converted by System.Convert, so a stored long can be read as
 			// an int; a value of another type falls through to default(T).
 			if (typeof(IConvertible).IsAssignableFrom(hint.GetType()))
 			{
-				return (T)((object)System.Convert.ChangeType(hint, typeof(T)));
+				return (T)System.Convert.ChangeType(hint, typeof(T));
 			}
 			return default(T);
 		}

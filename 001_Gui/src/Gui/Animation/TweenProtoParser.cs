@@ -56,7 +56,7 @@ namespace Gui.Animation
 				Log.wtf("Failed to parse animation", e);
 			}
 			
-			return tweenProto != null ? (ITweenProto)tweenProto : null;
+			return tweenProto != null ? tweenProto : null;
 		}
 		
 		/// <summary>Parse element.</summary>
