@@ -65,7 +65,7 @@ public static class ResourceLoader
     public static void LoadFromXML( Storage.CStorageFolder fld, Resource<TextAsset> textResource, bool addRoot, bool rootFilename )
     {
         XmlDocument xmlDoc = new XmlDocument();
-        TextAsset textAsset = textResource.Value() as TextAsset;
+        TextAsset textAsset = textResource.Value();
         xmlDoc.LoadXml(textAsset.text);
         XmlNode root = xmlDoc.FirstChild;
         // Skips the first node, assuming it is the XML declaration. Like the string overload,
@@ -91,7 +91,7 @@ public static class ResourceLoader
         {
             return null;
         }
-        TextAsset textAsset = textResource.Value() as TextAsset;
+        TextAsset textAsset = textResource.Value();
         return LoadFromXML(textAsset.text);
     }
 

@@ -95,7 +95,7 @@ namespace Common
 					// setting.
 					bool fx = Form.enableFx;
 	                Form.enableFx = false;
-	                StudioForm form = StudioForm.Spawn() as StudioForm;
+	                StudioForm form = StudioForm.Spawn();
 					Form.enableFx = fx;
 						if (link == OpenFormLink.Gym)
 						{
@@ -114,7 +114,7 @@ namespace Common
 				{
 					bool fx = Form.enableFx;
                     Form.enableFx = false;
-					    LabForm form = LabForm.Spawn() as LabForm; 
+					    LabForm form = LabForm.Spawn(); 
                     Form.enableFx = fx;
 				});
 				return true;

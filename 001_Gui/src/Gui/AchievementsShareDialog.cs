@@ -44,7 +44,7 @@ namespace Gui
 
         private void _onShareClick(ButtonWidget button)
         {
-            var achievement = mAchievement as Achievement;
+            var achievement = mAchievement;
             var socialData = new SocialPublishData(SocialPublishData.ShareType.ACHIEVEMENT,
                 new string[] {
                     Common.TextManager.Singleton.GetText(AchievementProto.getAchievementTagName(achievement.id)), 

@@ -453,7 +453,7 @@ namespace Gui
 			BattleAbilitySlot slot = FindSlot();
 			if (slot != null)
 			{
-				var ability = slot.getData() as Ability;
+				var ability = slot.getData();
 				if (ability != null)
 				{
 					AbilityHintForm hint = null;

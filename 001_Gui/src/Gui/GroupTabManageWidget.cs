@@ -614,7 +614,7 @@ namespace Gui
 
         void _handleRemoveGroup(bool result)
         {
-            GroupData group = GroupForm.Get().group() as GroupData;
+            GroupData group = GroupForm.Get().group();
             if (group != null && result)
             {
                 // A guild with other members needs a second confirmation; a lone leader deletes at

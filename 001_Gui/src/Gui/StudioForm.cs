@@ -418,7 +418,7 @@ namespace Gui
             _newTicket = newTicket;
 
 			// With no open studio the flag stays set and is checked on the form's next update.
-			StudioForm form = Instance() as StudioForm;
+			StudioForm form = Instance();
 			if(form != null)
 			{
 				form.checkForNewTickets();

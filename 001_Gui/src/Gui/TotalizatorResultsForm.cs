@@ -305,7 +305,7 @@ namespace Gui
         /// </summary>
         protected override History.RestoreAction Store()
         {
-            TotalizatorStartForm startForm = TotalizatorStartForm.Instance() as TotalizatorStartForm;
+            TotalizatorStartForm startForm = TotalizatorStartForm.Instance();
             if (startForm == null)
             {
                 return new History.RestoreAction(() =>

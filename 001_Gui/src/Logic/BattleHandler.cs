@@ -103,7 +103,7 @@ namespace Logic
                     Log.e("eErrors.BUSY_AT_SOMEWHERE");
                     break;
                 case eErrors.BATTLE_DEFENDED_TIMEOUT:
-                    Gui.FindEnemyForm screen = Gui.FindEnemyForm.getScreen() as Gui.FindEnemyForm;
+                    Gui.FindEnemyForm screen = Gui.FindEnemyForm.getScreen();
                     if (screen != null)
                         screen.requestAttackTime();
                     retFlag = true;
@@ -461,7 +461,7 @@ namespace Logic
 
         private static void _showBattle(int battleId, bool firstView, bool forView, object battleExtraData, int questId, Battle.BattleDataProvider battle)
         {
-            Gui.FindEnemyForm screen = Gui.FindEnemyForm.getScreen() as Gui.FindEnemyForm;
+            Gui.FindEnemyForm screen = Gui.FindEnemyForm.getScreen();
             if (screen != null)
                 screen.requestAttackTime();
 

@@ -77,7 +77,7 @@ namespace Graphics {
 		public ImageRect(Rect rect, ITextureRect texture) :
 			this(rect) {
 			if (texture != null) {
-				_textureRect = texture.AddRef() as ITextureRect;
+				_textureRect = texture.AddRef();
 			}
 		}
 
@@ -155,7 +155,7 @@ namespace Graphics {
 			rect._pt11 = pt11;
 			// Construct always takes its own texture reference, so callers keep theirs and the
 			// result must be released separately.
-			rect._textureRect = (tex == null) ? null : tex.AddRef() as ITextureRect;
+			rect._textureRect = (tex == null) ? null : tex.AddRef();
 			rect._tx00 = tx00;
 			rect._tx11 = tx11;
 			rect._color = color;

@@ -399,7 +399,7 @@ namespace Graphics {
 				}
 				// Only the last texture set before a draw counts; SetPass consumes and releases
 				// it.
-				mTextureForAlphaSetup = (mainTexture == null) ? null : mainTexture.AddRef() as ITextureRect;
+				mTextureForAlphaSetup = (mainTexture == null) ? null : mainTexture.AddRef();
 			}
 		}
 
