@@ -28,54 +28,54 @@ namespace Logic.Group {
 		/// </summary>
 		protected override IMailBuilder createMail(int subType, object data) {
 			switch (subType) {
-				case 1:
+				case SUBTYPE_GROUP_CREATED:
 					GroupCreated groupCreated = new GroupCreated();
 					groupCreated.parse(data, false);
 					return groupCreated;
-				case 2:
+				case SUBTYPE_JOIN_REQUEST:
 					JoinRequest joinRequest = new JoinRequest();
 					joinRequest.parse(data, false);
 					return joinRequest;
-				case 3:
+				case SUBTYPE_LEAVE_GROUP:
 					LeaveGroup leaveGroup = new LeaveGroup();
 					leaveGroup.parse(data, false);
 					return leaveGroup;
-				case 13:
+				case SUBTYPE_LEADER_WILL_CHANGED:
 					GroupLeaderWillChanged leaderWillChanged = new GroupLeaderWillChanged();
 					leaderWillChanged.parse(data, false);
 					return leaderWillChanged;
-				case 4:
+				case SUBTYPE_LEADER_CHANGED:
 					GroupLeaderChanged leaderChanged = new GroupLeaderChanged();
 					leaderChanged.parse(data, false);
 					return leaderChanged;
 				// Lost and occupied regions share MapRegion. Its win field has no binder, so parse
 				// leaves it false.
-				case 5:
+				case SUBTYPE_REGION_LOST:
 					MapRegion mapRegionLost = new MapRegion();
 					mapRegionLost.parse(data, false);
 					return mapRegionLost;
-				case 6:
+				case SUBTYPE_REGION_OCCUPIED:
 					MapRegion mapRegionOccupied = new MapRegion();
 					mapRegionOccupied.parse(data, false);
 					mapRegionOccupied.win = true;
 					return mapRegionOccupied;
-				case 7:
+				case SUBTYPE_WAR_START:
 					WarStartEvent warStartEvent = new WarStartEvent();
 					warStartEvent.parse(data, false);
 					return warStartEvent;
-				case 8:
+				case SUBTYPE_WAR_COOLDOWN:
 					WarCooldownEvent warCooldownEvent = new WarCooldownEvent();
 					warCooldownEvent.parse(data, false);
 					return warCooldownEvent;
-				case 9:
+				case SUBTYPE_WAR_IMMUNITY:
 					WarImmunityEvent warImm = new WarImmunityEvent();
 					warImm.parse(data, false);
 					return warImm;
-				case 10:
+				case SUBTYPE_WAR_FINISH:
 					WarFinishEvent warF = new WarFinishEvent();
 					warF.parse(data, false);
 					return warF;
-				case 12:
+				case SUBTYPE_REGION_SELECT:
 					MapRegionSelect select = new MapRegionSelect();
 					select.parse(data, false);
 					return select;
