@@ -87,7 +87,7 @@ namespace Logic
         /// </summary>
         public int getAllowStakesTime()
         {
-            return this.bt - 1;
+            return this.bt - TOTE_MAKE_BETS_TIME_DELTA;
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Logic
         /// </summary>
         public int getFakeBattleTime()
         {
-            return this.bt + 9;
+            return this.bt + TOTE_FAKE_BATTLE_TIME_DELTA;
         }
 
         /// <summary>
