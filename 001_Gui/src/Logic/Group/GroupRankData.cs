@@ -44,8 +44,7 @@ namespace Logic.Group {
 		}
 
 		public bool isLeader() {
-			// Same value as LEADER_RANK_ID.
-			return id == 4;
+			return id == LEADER_RANK_ID;
 		}
 
 		public string getPolicyString() {
