@@ -116,9 +116,9 @@ namespace Logic
 		{
 			// Maps medal constants to icon ids: 4 gives 0, 2 gives 1, anything else gives 2.
 			int medalIconId = 2;
-			if(medalId == 2)
+			if(medalId == MEDAL_MEDIUM)
 				medalIconId = 1;
-			else if(medalId == 4)
+			else if(medalId == MEDAL_HIGH)
 				medalIconId = 0;
 			return GameRender.MakeGroupBonusIconString((uint)medalIconId);
 		}
