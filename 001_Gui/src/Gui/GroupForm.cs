@@ -653,10 +653,10 @@ namespace Gui
                     }
 
                     // Joining needs hero level 4, and this is checked only after checkJoin passes.
-                    if (GameData.hero.lvl < 4)
+                    if (GameData.hero.lvl < HeroData.GROUP_JOIN_REQUIRED_LEVEL)
                     {
                         var msg = MessageForm.Warning();
-                        msg.setMessageText("GROUP_JOIN_REQUIRED_MSG", 4);
+                        msg.setMessageText("GROUP_JOIN_REQUIRED_MSG", HeroData.GROUP_JOIN_REQUIRED_LEVEL);
                         return;
                     }
                     // A join request is sent as mail to the group leader.
@@ -952,9 +952,9 @@ namespace Gui
 		private void _buttonCreate_pressed(ButtonWidget button)
 		{
 			// Creating a band needs hero level 7, while joining needs level 4.
-			if (GameData.hero.lvl < 7)
+			if (GameData.hero.lvl < HeroData.GROUP_CREATE_REQUIRED_LEVEL)
 			{
-				MessageForm.Warning().setMessageText("GROUP_CREATE_REQUIRED_MSG", 7).setTitleText("GROUP_CREATE_TITLE");
+				MessageForm.Warning().setMessageText("GROUP_CREATE_REQUIRED_MSG", HeroData.GROUP_CREATE_REQUIRED_LEVEL).setTitleText("GROUP_CREATE_TITLE");
 				return;
 			}
             // Leaving for creation or search turns off history storing, so going back does not
@@ -965,9 +965,9 @@ namespace Gui
 
 		private void _buttonJoin_pressed(ButtonWidget button)
 		{
-			if (GameData.hero.lvl < 4)
+			if (GameData.hero.lvl < HeroData.GROUP_JOIN_REQUIRED_LEVEL)
 			{
-				MessageForm.Warning().setMessageText("GROUP_JOIN_REQUIRED_MSG", 4).setTitleText("LABEL_BAND");
+				MessageForm.Warning().setMessageText("GROUP_JOIN_REQUIRED_MSG", HeroData.GROUP_JOIN_REQUIRED_LEVEL).setTitleText("LABEL_BAND");
 				return;
 			}
             _allowStore = false;
