@@ -477,7 +477,7 @@ public class NotificationData : AbstractData
 	private void checkMinigameTime(HeroData hero, int nowInSeconds)
 	{
 		// This is sent on every tick while the conditions hold, not only once.
-		if (hero.lvl >= 5 && musboxGameTime <= nowInSeconds && !MusBoxForm.IsGameInProcess)
+		if (hero.lvl >= HeroData.MINIGAME_REQUIRED_LEVEL && musboxGameTime <= nowInSeconds && !MusBoxForm.IsGameInProcess)
 			sendNotification(MUSBOX);
 	}
 

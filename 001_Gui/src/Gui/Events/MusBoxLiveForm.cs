@@ -52,9 +52,9 @@ namespace Gui.Events
             if (_promoEvent == null || _promoEvent.EventType != PromoEventType.TYPE_MATCH3) return;
 
             // Level 5 is both the check and the value shown in the message; keep them equal.
-            if (GameData.hero.lvl < 5)
+            if (GameData.hero.lvl < Logic.HeroData.MINIGAME_REQUIRED_LEVEL)
             {
-                MessageForm.WaitMusbox().setMessageText("STUDIO_MINIGAME_REQUIRED_LEVEL_MSG", 5);
+                MessageForm.WaitMusbox().setMessageText("STUDIO_MINIGAME_REQUIRED_LEVEL_MSG", Logic.HeroData.MINIGAME_REQUIRED_LEVEL);
                 return;
             }
             // musboxGameTime is in seconds and serverTimeU in milliseconds, hence the factor of

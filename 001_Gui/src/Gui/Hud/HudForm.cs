@@ -135,9 +135,9 @@ namespace Gui.Hud
                 _musboxButton.pressed += (b) => 
                 {
                     // Level gate matches the lock icon shown in OnUpdateData (level below 5).
-                    if (GameData.hero.lvl < 5)
+                    if (GameData.hero.lvl < HeroData.MINIGAME_REQUIRED_LEVEL)
                     {
-                        MessageForm.WaitMusbox().setMessageText("STUDIO_MINIGAME_REQUIRED_LEVEL_MSG", 5);
+                        MessageForm.WaitMusbox().setMessageText("STUDIO_MINIGAME_REQUIRED_LEVEL_MSG", HeroData.MINIGAME_REQUIRED_LEVEL);
                     }
                     else
                     {
@@ -489,7 +489,7 @@ namespace Gui.Hud
             _heroLevelLabel.Visible = ((GameData.hero != null) && (GameData.hero.lvl > 0));
             _heroLevelImg.Visible = _heroLevelLabel.Visible; 
             _heroLevelLabel.Text = GameData.hero.lvl.ToString();
-            _musboxLock.Visible = GameData.hero.lvl < 5;
+            _musboxLock.Visible = GameData.hero.lvl < HeroData.MINIGAME_REQUIRED_LEVEL;
             _UpdatePortrait();
         }
 
