@@ -36,7 +36,7 @@ namespace Logic
         {
             // The waiting flag keeps a second list query from going out while one is in flight;
             // heroes below level 6 never query.
-            if (hero.lvl >= 6 && !GameData.waitingStemCellsData)
+            if (hero.lvl >= HeroData.GENETIC_REQUIRED_LEVEL && !GameData.waitingStemCellsData)
             {
                 // Unless forced, refresh only when the jar count differs from sc and the server
                 // time in milliseconds has passed ft, which is in seconds (ft 100 means 100000

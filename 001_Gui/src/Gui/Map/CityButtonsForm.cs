@@ -67,7 +67,7 @@ public class CityButtonsForm : Form, QuestAvatarFormInterface {
         }
         // Locks reflect the level gates checked again on press; genetics needs hero level 6.
         _rouletteLock.Visible = GameData.hero.lvl < RouletteModel.MinHeroLevel;
-        _geneticsLock.Visible = GameData.hero.lvl < 6;
+        _geneticsLock.Visible = GameData.hero.lvl < HeroData.GENETIC_REQUIRED_LEVEL;
         _showCityButtons(true);
         showQuestAvatar(null);
     }
@@ -88,9 +88,9 @@ public class CityButtonsForm : Form, QuestAvatarFormInterface {
                 Destroy();
             }
         } else if (button == _btn_genetic) {
-            if (GameData.hero.lvl < 6) {
+            if (GameData.hero.lvl < HeroData.GENETIC_REQUIRED_LEVEL) {
                 var msgForm = MessageForm.WaitGenetics("GENETIC_REQ_LEVEL_TEXT");
-                msgForm.setMessageTextParams(6);
+                msgForm.setMessageTextParams(HeroData.GENETIC_REQUIRED_LEVEL);
             } else {
                 GeneticsForm.Spawn();
                 Destroy();    
