@@ -98,7 +98,7 @@ namespace Gui
 		private void _OnButtonPressed(ButtonWidget button)
 		{
 			// Under level 12 the tactics button only shows an error message.
-			if(GameData.hero.lvl < 12)
+			if(GameData.hero.lvl < HeroData.TACTIC_REQUIRED_LEVEL)
 			{
 				MessageForm.Error("STUDIO_TACTIC_REQUIRED_LEVEL_MSG");
 				return;

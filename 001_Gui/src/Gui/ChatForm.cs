@@ -343,7 +343,7 @@ public class ChatForm : Form, IFancyForm
 			}
 
 			// check hero level
-			if (!Config.Platform.Editor && GameData.hero.lvl < 3) {
+			if (!Config.Platform.Editor && GameData.hero.lvl < HeroData.MIN_CHAT_LEVEL) {
 				MessageForm.Warning("CHAT_NEED_HERO_LEVEL");
 				_editBoxSend.ClearText();
 				return;

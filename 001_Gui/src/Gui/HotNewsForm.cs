@@ -146,7 +146,7 @@ namespace Gui
 		{
 			// Waits on each server tick until the tutorial is done, the hero is level 2 or higher
 			// and promo, offer and betting data are loaded.
-			if (TutorialForm.isMainTutorialFinished && GameData.hero.lvl >= 2 && GameData.PromoEventList.Value != null && GameData.specialOffers != null && GameData.isTotesInited)
+			if (TutorialForm.isMainTutorialFinished && GameData.hero.lvl >= HeroData.MIN_HOT_NEWS_LEVEL && GameData.PromoEventList.Value != null && GameData.specialOffers != null && GameData.isTotesInited)
 			{
 				if (_hotNewsCurrentData == null)
 				{

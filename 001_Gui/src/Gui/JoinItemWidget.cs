@@ -128,7 +128,7 @@ namespace Gui
         Logic.HeroData hero = GameData.heroes.Get(data.data.hid) as Logic.HeroData;
         // Heroes below level 6 need a confirmation before approval; heroes missing from the cache
         // skip the prompt.
-        if (hero != null && hero.lvl < 6)
+        if (hero != null && hero.lvl < HeroData.INFLUENCE_LEVEL)
         {
           MessageForm.Warning()
                      .setMessageText("GROUP_JOIN_INFLUENCE_REQ_LEVEL_TEXT", data.data.n)

@@ -71,7 +71,7 @@ namespace Gui {
 
         private static void _oneSecondPassed() {
 
-            if (Logic.GameData.hero.lvl >= 6) {
+            if (Logic.GameData.hero.lvl >= Logic.HeroData.RATE_US_START_LEVEL) {
                 _rateSeconds++;
                 int seen = (int)(GameCore.LogicSession.serverTimeL / 1000);
                 // Both must hold: more than 300 counted seconds, and more than a day since the

@@ -705,7 +705,7 @@ namespace Logic
                 return false;
             }
             // Sharing needs level 10 for a level-up reward and level 4 for other rewards.
-            return levelUp ? hero.lvl >= 10 : hero.lvl >= 4;
+            return levelUp ? hero.lvl >= HeroData.SHARE_REWARD_LEVELUP_START_LEVEL : hero.lvl >= HeroData.SHARE_REWARD_START_LEVEL;
         }
 
         #region ACHIEVEMENTS

@@ -396,7 +396,7 @@ public class NotificationData : AbstractData
 	{
 		// No level-up request is made past level 25, and levelup keeps one request outstanding at
 		// a time until its response arrives.
-		if (data.exp != 0 && data.exp >= data.expNext && data.lvl < 25 && levelup == null)
+		if (data.exp != 0 && data.exp >= data.expNext && data.lvl < HeroData.MAX_LEVEL && levelup == null)
 		{
 			levelup = NetworkClient.SendQuery("update.lup", null, true);
 			if (levelup != null)
