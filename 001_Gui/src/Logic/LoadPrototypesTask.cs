@@ -36,7 +36,7 @@ namespace Logic
                 {
                     // The text is copied so it stays usable after the resource is released.
                     if (resource.Value() != null)
-                        protoData.Add(new KeyValuePair<ProtoDataLoader, string>(proto, resource.Value() != null ? string.Copy(resource.Value().text) : null));
+                        protoData.Add(new KeyValuePair<ProtoDataLoader, string>(proto, string.Copy(resource.Value().text)));
                     resource.Release();
                 }
                 

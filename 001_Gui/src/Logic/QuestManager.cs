@@ -446,7 +446,6 @@ namespace Logic
                 btn.Visible = false;
             }
 
-            int cButton = 0;
             foreach (TaskQuestData questData in GameData.taskQuestList.value)
             {
                 QuestAvatar questAvatar = questData.getPrototype().getAvatar();
@@ -466,7 +465,6 @@ namespace Logic
                     if (btn == null)
                     {
                         btn = widgtetList[0];
-                        ++cButton;
                     }
                     widgtetList.Remove(btn);
 
