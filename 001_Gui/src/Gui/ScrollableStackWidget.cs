@@ -197,7 +197,7 @@ namespace Gui
                 else if (_bar.Orientation == ScrollBarOrientation.north || _bar.Orientation == ScrollBarOrientation.south)
                 {
                     // Vertical pool with almost two spare views for partly shown edge items.
-                    _maxItemCount = (int)(Mathf.RoundToInt((Height + _itemSize.Height * 2.0f - 1.0f) / _itemSize.Height));
+                    _maxItemCount = Mathf.RoundToInt((Height + _itemSize.Height * 2.0f - 1.0f) / _itemSize.Height);
                     _stack.Width = Width;
                     _stack.Axis = StackWidget.StackAxis.Y;
                 }

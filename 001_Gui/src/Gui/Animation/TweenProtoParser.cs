@@ -56,7 +56,7 @@ namespace Gui.Animation
 				Log.wtf("Failed to parse animation", e);
 			}
 			
-			return tweenProto != null ? tweenProto : null;
+			return tweenProto;
 		}
 		
 		/// <summary>Parse element.</summary>
