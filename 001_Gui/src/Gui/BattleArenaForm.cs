@@ -405,7 +405,10 @@ namespace Gui
                     _battle = null;
                 }
 
-                this.deattachController();
+                if (battleController != null)
+                {
+                    this.deattachController();
+                }
             }
         }
 
