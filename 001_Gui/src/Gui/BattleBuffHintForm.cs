@@ -82,6 +82,7 @@ namespace Gui
 
         private bool _onHintChange(Logic.Event e)
         {
+            _ClearContent();
             Init(_buff);
             return true;
         }
