@@ -74,9 +74,7 @@ namespace BattleSerialiser
         public BattleSerializer.VersionKeeper ver;
 
         /// <summary>
-        /// Bits are only ever ORed in, never cleared. Writing again after a field returns to zero
-        /// keeps its stale bit while the value itself is skipped, and the stream then
-        /// desynchronises.
+        /// Set from the fields on each write, and from the stream on each read.
         /// </summary>
         int dataMask = 0;
 
@@ -118,6 +116,7 @@ namespace BattleSerialiser
         /// </summary>
         private void fillFlags()
         {
+            dataMask = 0;
             if(exp != 0){
                 dataMask |= 1 << EXP;
             }
@@ -460,7 +459,7 @@ namespace BattleSerialiser
 
         /// <summary>
         /// Compares every field, including the mask and the version. Null items, cars or resources
-        /// on either side make the result false even when both sides are null.
+        /// equal only null on the other side.
         /// </summary>
         public override bool Equals(object obj) {
             if(this == obj) {
@@ -558,7 +557,7 @@ namespace BattleSerialiser
                         }
                     }
                 }
-            } else {
+            } else if (items != cs.items) {
                 return false;
             }
             if (cars != null && cs.cars != null) {
@@ -577,7 +576,7 @@ namespace BattleSerialiser
                         return false;
                     }
                 }
-            } else {
+            } else if (cars != cs.cars) {
                 return false;
             }
             if (resources != null && cs.resources != null) {
@@ -596,7 +595,7 @@ namespace BattleSerialiser
                         return false;
                     }
                 }
-            } else {
+            } else if (resources != cs.resources) {
                 return false;
             }
             if (ver == null ? cs.ver != null : !ver.Equals(cs.ver)) {
