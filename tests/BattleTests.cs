@@ -301,6 +301,24 @@ public class BattleTests
 		Assert.Equal(7, read.cars[0].carId);
 	}
 
+	// A reward written again after one of its fields went to zero reads back as the second write.
+	[Fact]
+	public void RewardWrittenAgainAfterAFieldWentToZeroReadsBack()
+	{
+		var prize = new PrizeSerializer { exp = 3, money = 5 };
+		prize.writeExternal(new ObjectOutput());
+		prize.exp = 0;
+		var output = new ObjectOutput();
+		prize.writeExternal(output);
+		var input = new ObjectInput();
+		input.init(output.getRawData(), false, 0);
+		var read = new PrizeSerializer();
+		read.readExternal(input);
+
+		Assert.Equal(0, read.exp);
+		Assert.Equal(5, read.money);
+	}
+
 	// In a JSON reply an inline part whose keys are all absent is absent, as in a binary one: an
 	// NPC fight without managed data is downloaded, not stepped.
 	[Fact]
