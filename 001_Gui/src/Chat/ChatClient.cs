@@ -1403,12 +1403,15 @@ namespace Chat
               if (model != null)
               {
                 bool isBuyer = false; // true => from your group
-                foreach (GroupMemberData m in GameData.heroGroup.members)
+                if (GameData.heroGroup.members != null)
                 {
-                  if (m.id == model.memberId)
+                  foreach (GroupMemberData m in GameData.heroGroup.members)
                   {
-                    isBuyer = true;
-                    break;
+                    if (m.id == model.memberId)
+                    {
+                      isBuyer = true;
+                      break;
+                    }
                   }
                 }
                 uint color = (uint)(isBuyer ? 0x6BAACF : 0xFD6868);
