@@ -414,9 +414,9 @@ public class ChatForm : Form, IFancyForm
 				cmdName = command.Substring(0, first_space);
 				param = command.Substring(first_space + 1);
 			}
-			// A prefix match, so "cheatX ..." also counts. param is everything after the first
-			// space; with no space it stays empty.
-			isCheat = cmdName.StartsWith(CHEAT_CMD);
+			// The first word must be the cheat word itself, so "cheaters ..." stays a chat message.
+			// param is everything after the first space; with no space it stays empty.
+			isCheat = cmdName == CHEAT_CMD;
 			if (!isCheat && cmdName.StartsWith(CHEAT_ALIAS_CMD))
 			{
 				// For the alias, param is the whole text after the leading '@', trimmed of spaces.
