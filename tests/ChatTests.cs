@@ -130,4 +130,29 @@ public class ChatTests
 			GameCore.ChatClient.SendDelFromBlackList("Rocky");
 		}
 	}
+
+	// A line whose first word only begins with the cheat word is a message to the room, not a cheat.
+	[Fact]
+	public void MessageBeginningWithTheCheatWordComesBackToTheRoom()
+	{
+		Gui.ChatForm form = OpenChat();
+		game.Type((Gui.EditBoxWidget)form.FindDescendantByName("_editbox"), "cheaters never win");
+		game.Tap(form.FindDescendantByName("button_send"));
+		Assert.True(game.RunUntil(() => Shows<Gui.ChatMessageWidget>(form, "cheaters never win"), 10));
+		game.Home();
+	}
+
+	// The war's note that someone bought a member support shows in the chat, though no members tab
+	// has loaded the band's members since the login.
+	[Fact]
+	public void WarBuySupportNoteShowsBeforeTheMembersAreLoaded()
+	{
+		game.Restart();
+		Gui.ChatForm form = OpenChat();
+		foreach (GameServer.Session session in game.Server.Sessions())
+			if (session.zone == GameServer.Session.ChatZone)
+				session.Reply("chat.warn", LitJson.JsonMapper.ToObject("{\"n\": \"War\", \"m\": \"{\\\"id\\\": 9001, \\\"n\\\": \\\"Rocky\\\", \\\"b\\\": \\\"Buyer\\\"}\", \"w\": true, \"c\": 301, \"ur\": 1, \"room\": 1}"));
+		Assert.True(game.RunUntil(() => Shows<Gui.ChatMessageWidget>(form, "bought war support for"), 10));
+		game.Home();
+	}
 }
