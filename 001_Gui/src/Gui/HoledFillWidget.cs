@@ -49,8 +49,8 @@ namespace Gui
 			// The colour is pushed to the material on the next geometry update, and again later if
 			// the material was not ready yet.
 			if (mColorUpdated) {
-				mColorUpdated = false;
 				if (Material != null) {
+					mColorUpdated = false;
 					Material.SetColor("_Color", mFillColor);
 					RefreshMaterial();
 				}
