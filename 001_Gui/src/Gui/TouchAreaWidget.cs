@@ -69,8 +69,8 @@ namespace Gui {
                     RaiseReleasedEvent();
                     if ( !_longHoldFired )
                         RaiseTappedEvent();
-                    _isTouched = false;
                 }
+                _isTouched = false;
                 _moveHappened = false;
             } else if ( touch.type == TouchType.Move ) {
                 if ( _isTouched && screenDelta != Vector.Empty ) {
