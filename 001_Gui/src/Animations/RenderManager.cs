@@ -253,7 +253,7 @@ public class RenderManager
 				}
 				var w = mOffscreenJobs[i].jobTarget.Width;
 				var h = mOffscreenJobs[i].jobTarget.Height;
-				FillColorTechique.FillZero.Apply(null, unitSquareRect, Matrix2D.Scale(w, h), Color.white, mOffscreenJobs[i].jobTarget);
+				new FillColorTechique(mOffscreenJobs[i].clearColor).Apply(null, unitSquareRect, Matrix2D.Scale(w, h), Color.white, mOffscreenJobs[i].jobTarget);
 			}
 			// Shrinks back to the unpadded rect so geometry is drawn only inside the target rect.
 			viewport.xMin += P;
@@ -421,6 +421,7 @@ public class RenderManager
 			if (automaticDestroyGeometry) geometry.Clear();
 			if (mGeometryToKill != null) {mGeometryToKill.Release(); mGeometryToKill = null;}
 			if (mOnFinish != null) {mOnFinish(wasRendered); mOnFinish = null;}
+			clearColor = new Color(0,0,0,0);
 			mIsValid = false;
 		}
 		
