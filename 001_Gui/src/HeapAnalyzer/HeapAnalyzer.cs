@@ -47,6 +47,7 @@ namespace HeapAnalyzer
 		private static HeapAnalyzer Instance = null;
 
 		private List<FieldInfo> staticFields = new List<FieldInfo>();
+		private List<KeyValuePair<object, object>> pendingObjects = new List<KeyValuePair<object, object>>();
 		private HashSet<Type> processedTypes = new HashSet<Type>();
 
 		private Dictionary<object, int> mObjectMap = new Dictionary<object, int>(ReferenceEqualityComparer.Instance);
@@ -127,6 +128,14 @@ namespace HeapAnalyzer
 
 				IndexTypeForStaticFields(fieldType);
 				ProcessField(null, null, field, fieldType);
+				// Objects found are walked from this list, not by recursion, so a long chain of
+				// objects does not deepen the stack.
+				while (pendingObjects.Count > 0)
+				{
+					var pending = pendingObjects[pendingObjects.Count - 1];
+					pendingObjects.RemoveAt(pendingObjects.Count - 1);
+					ProcessObject(pending.Key, pending.Value);
+				}
 			}
 		}
 
@@ -185,7 +194,7 @@ namespace HeapAnalyzer
 				}
 				else
 				{
-					ProcessObject(classOwner, value);
+					pendingObjects.Add(new KeyValuePair<object, object>(classOwner, value));
 				}
 			}
 			else if (valueType.IsArray)
@@ -208,7 +217,7 @@ namespace HeapAnalyzer
 			}
 			else
 			{
-				ProcessObject(classOwner, value);
+				pendingObjects.Add(new KeyValuePair<object, object>(classOwner, value));
 			}
 		}
 
