@@ -123,4 +123,33 @@ public class GuiTests
 			game.Home();
 		}
 	}
+
+	// A short drag on a rival studio's attack slot, lifted before the long hold's time: its hint does not open after the release.
+	[Fact]
+	public void ADragLiftedBeforeTheLongHoldOpensNoHintAfterIt()
+	{
+		Gui.FindEnemyForm find = BattleTests.OpenEnemySearch(game);
+		Gui.Widget name = null;
+		Assert.True(game.RunUntil(() => (name = find.FindDescendant<Gui.FindEnemySlotWidget>(s => s.getData() is Logic.SearchHero)?.FindDescendantByName("username_btn")) != null && name.Visible && name.Parent.Visible, 10));
+		game.Tap(name);
+		Gui.StudioForm studio = game.Open<Gui.StudioForm>(10);
+		Gui.Studio.ActionsPanel.AttackWidget attack = null;
+		Assert.True(game.RunUntil(() => (attack = studio.FindDescendant<Gui.Studio.ActionsPanel.AttackWidget>(w => w.GetHeroData() != null)) != null, 10));
+		game.Settle();
+		Geom2d.Vector start = attack.ScreenRect.Center;
+		foreach (float x in new[] { 0f, 10f, 20f, 20f })
+			Mouse(start + new Geom2d.Vector(x, 0), true);
+		Mouse(start + new Geom2d.Vector(20, 0), false);
+		game.RunUntil(() => false, 1);
+		Assert.Null(Gui.Form.Query(form => form is Gui.CommonHintForm));
+		game.Home();
+	}
+
+	private static void Mouse(Geom2d.Vector point, bool down)
+	{
+		Geom2d.Vector at = (point * Gui.GuiSystem.Scale + Gui.GuiSystem.Translation) * GuiScreenInfo.AvRatio();
+		UnityEngine.Input.mousePosition = new UnityEngine.Vector3(at.x, GuiScreenInfo.Height - at.y, 0);
+		UnityEngine.Input.SetMouseButton(0, down);
+		UnityEngine.PlayerLoop.RunFrame();
+	}
 }
