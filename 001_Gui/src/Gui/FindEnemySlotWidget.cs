@@ -473,6 +473,7 @@ namespace Gui
 				AttackResult = 0;
 				npcData = data;
                 _hero = null;
+				heroClass = null;
 				setData(npcData);
 			}
 		}
