@@ -57,6 +57,7 @@ namespace Logic
 					}
 					else if(proto.hasEquip())
 					{
+						sex = proto.sex;
 						equip = proto.equip;
 						colors = proto.equipColors;
 					}
