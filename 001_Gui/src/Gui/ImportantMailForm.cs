@@ -271,6 +271,7 @@ namespace Gui
 
 			if (data == null)
 			{
+				this._updateButtons();
 				return;
 			}
 
