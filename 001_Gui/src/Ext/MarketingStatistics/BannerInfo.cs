@@ -76,13 +76,14 @@ namespace Ext.MarketingStatistics
         }
 
         /// <summary>
-        /// Builds JSON by plain string formatting, so the values are not escaped. wasDownloaded
-        /// prints as True or False.
+        /// Builds JSON through LitJson, so the values are escaped (a null URL as "") and
+        /// wasDownloaded prints as true or false.
         /// </summary>
         public override string ToString()
         {
-            return string.Format("{{\"landing_url\":\"{0}\",\"store_url\":\"{1}\",\"image_url\":\"{2}\",\"format\":\"{3}\",\"was_downloaded\":{4}}}"
-                , LandingUrl, StoreUrl, ImageUrl, Format, wasDownloaded);
+            return LitJson.JsonMapper.ToJson(new System.Collections.Generic.Dictionary<string, object> {
+                { "landing_url", LandingUrl ?? string.Empty }, { "store_url", StoreUrl ?? string.Empty }, { "image_url", ImageUrl ?? string.Empty },
+                { "format", Format.ToString() }, { "was_downloaded", wasDownloaded } });
         }
     }
 }
