@@ -169,6 +169,34 @@ public class MailTests
 		game.Home();
 	}
 
+	// A fight's letter last among the important ones is not shown; paging onto it still leaves Next disabled.
+	[Fact]
+	public void ImportantLettersPageNoFurtherThanTheLast()
+	{
+		game.Home();
+		Push(game, "mail.imc", "{\"total\": 2}");
+		Assert.True(game.RunUntil(() => GameData.importantMailCount == 2));
+		game.Tap(Gui.Hud.HudForm.Get().FindDescendantByName("button_notepad"));
+		ImportantMailForm form = game.Open<ImportantMailForm>();
+		try
+		{
+			Assert.True(game.RunUntil(() => GameData.importantMailCount == 0));
+			Push(game, "mail.iml", "{\"list\": [{\"type\": 3, \"tm\": 1700000300, \"im\": true, \"desc\": {\"t\": 35, \"tit\": \"Stage news\", \"msg\": \"Two letters.\"}}, "
+				+ "{\"type\": 1, \"tm\": 1700000400, \"im\": true, \"desc\": {\"t\": 1, \"bid\": 0, \"n\": \"Rocky\", \"hid\": 2, \"money\": 25, \"at\": true, \"wr\": true}}], \"count\": 2}");
+			Assert.True(game.RunUntil(() => Texts(form, "label_message").Any(t => t.EndsWith("Stage news: Two letters."))));
+			ButtonWidget next = W<ButtonWidget>(form, "button_next");
+			game.Tap(next);
+			Assert.True(game.RunUntil(() => next.GetState() == ButtonWidget.State.Disabled, 2));
+		}
+		finally
+		{
+			game.Server.Sessions().First(s => s.zone != GameServer.Session.ChatZone).hero["iml_read"] = 1;
+			Push(game, "mail.imc", "{\"total\": 0}");
+			Assert.True(game.RunUntil(() => GameData.importantMailCount == 0));
+		}
+		game.Home();
+	}
+
 	[Fact]
 	public void AwaySummaryCountsUpTheIncome()
 	{
