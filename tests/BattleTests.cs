@@ -290,15 +290,21 @@ public class BattleTests
 		var prize = new PrizeSerializer { money = 5,
 			resources = new List<ResourceSerializer> { new ResourceSerializer(2, 3, 4) },
 			cars = new List<CarSerializer> { new CarSerializer(7, 1, 2) } };
+		var read = WrittenAndReadBack(prize);
+
+		Assert.Equal(4, read.resources[0].count);
+		Assert.Equal(7, read.cars[0].carId);
+	}
+
+	private static PrizeSerializer WrittenAndReadBack(PrizeSerializer prize)
+	{
 		var output = new ObjectOutput();
 		prize.writeExternal(output);
 		var input = new ObjectInput();
 		input.init(output.getRawData(), false, 0);
 		var read = new PrizeSerializer();
 		read.readExternal(input);
-
-		Assert.Equal(4, read.resources[0].count);
-		Assert.Equal(7, read.cars[0].carId);
+		return read;
 	}
 
 	// A reward written again after one of its fields went to zero reads back as the second write.
@@ -308,12 +314,7 @@ public class BattleTests
 		var prize = new PrizeSerializer { exp = 3, money = 5 };
 		prize.writeExternal(new ObjectOutput());
 		prize.exp = 0;
-		var output = new ObjectOutput();
-		prize.writeExternal(output);
-		var input = new ObjectInput();
-		input.init(output.getRawData(), false, 0);
-		var read = new PrizeSerializer();
-		read.readExternal(input);
+		var read = WrittenAndReadBack(prize);
 
 		Assert.Equal(0, read.exp);
 		Assert.Equal(5, read.money);

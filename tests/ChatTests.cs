@@ -110,9 +110,7 @@ public class ChatTests
 	{
 		Gui.ChatForm form = OpenChat();
 		// Rocky writes in the room.
-		foreach (GameServer.Session session in game.Server.Sessions())
-			if (session.zone == GameServer.Session.ChatZone)
-				session.Reply("chat.pubMsg", LitJson.JsonMapper.ToObject("{\"x\": 9001, \"n\": \"Rocky\", \"m\": \"rock on\", \"i\": 2, \"p\": true, \"ur\": 1, \"room\": 1}"));
+		SayInTheRoom("chat.pubMsg", "{\"x\": 9001, \"n\": \"Rocky\", \"m\": \"rock on\", \"i\": 2, \"p\": true, \"ur\": 1, \"room\": 1}");
 		Gui.ChatMessageWidget line = null;
 		Assert.True(game.RunUntil(() => (line = form.FindDescendant<Gui.ChatMessageWidget>(w => ((Gui.TextWidget)w.FindDescendantByName("label_text")).Text?.Contains("rock on") == true)) != null, 10));
 		game.Tap(line.FindDescendantByName("touch_area"));
@@ -149,10 +147,16 @@ public class ChatTests
 	{
 		game.Restart();
 		Gui.ChatForm form = OpenChat();
-		foreach (GameServer.Session session in game.Server.Sessions())
-			if (session.zone == GameServer.Session.ChatZone)
-				session.Reply("chat.warn", LitJson.JsonMapper.ToObject("{\"n\": \"War\", \"m\": \"{\\\"id\\\": 9001, \\\"n\\\": \\\"Rocky\\\", \\\"b\\\": \\\"Buyer\\\"}\", \"w\": true, \"c\": 301, \"ur\": 1, \"room\": 1}"));
+		SayInTheRoom("chat.warn", "{\"n\": \"War\", \"m\": \"{\\\"id\\\": 9001, \\\"n\\\": \\\"Rocky\\\", \\\"b\\\": \\\"Buyer\\\"}\", \"w\": true, \"c\": 301, \"ur\": 1, \"room\": 1}");
 		Assert.True(game.RunUntil(() => Shows<Gui.ChatMessageWidget>(form, "bought war support for"), 10));
 		game.Home();
+	}
+
+	// The chat server stand-in sends a message to the room.
+	private void SayInTheRoom(string cmd, string json)
+	{
+		foreach (GameServer.Session session in game.Server.Sessions())
+			if (session.zone == GameServer.Session.ChatZone)
+				session.Reply(cmd, LitJson.JsonMapper.ToObject(json));
 	}
 }
